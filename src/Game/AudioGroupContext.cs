@@ -1,0 +1,11 @@
+namespace Game
+{
+  public enum AudioGroupContext
+  {
+    /// <summary>
+    /// Audio groups: sound effects and music.
+    /// </summary>
+    SFX
+    , Music
+  }
+}

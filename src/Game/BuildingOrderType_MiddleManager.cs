@@ -1,0 +1,61 @@
+using RALREVAN;
+using RALREVAN.WB;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Game
+{
+	public class BuildingOrderType_MiddleManager : BuildingOrderType
+	{
+		public BuildingOrderType_MiddleManager(BuildingOrderTypeSpec pSpec)
+			: base(pSpec)
+		{
+		}
+		public BuildingOrderType_MiddleManager(BuildingOrderTypeData pData)
+			: base(pData)
+		{
+		}
+
+		/// <summary>
+		/// Picks randomly among the buildings with the greatest sub-level progress. Starting the
+		/// best value at -1 lets a progress of 0 still qualify.
+		/// </summary>
+		public override BuildingObject FindBuilding()
+		{
+			BuildingObject result = null;
+			List<BuildingObject> availableUpgradeableBuildings = BuildingOrderManager.Get.GetAvailableUpgradeableBuildings();
+			if (availableUpgradeableBuildings != null && availableUpgradeableBuildings.Count > 0)
+			{
+				List<BuildingObject> list = new List<BuildingObject>();
+				float num = -1f;
+				for (int i = 0; i < availableUpgradeableBuildings.Count; i++)
+				{
+					BuildingObject buildingObject = availableUpgradeableBuildings[i];
+					float subLevelProgress = buildingObject.GetSubLevelProgress();
+					if (subLevelProgress > num)
+					{
+						num = subLevelProgress;
+						list.Clear();
+						list.Add(buildingObject);
+					}
+					else if (Mathf.Approximately(subLevelProgress, num))
+					{
+						list.Add(buildingObject);
+					}
+				}
+				if (list.Count > 0)
+				{
+					result = list.GetRandomMember();
+				}
+			}
+			return result;
+		}
+		public override bool ShouldFindNewBuilding()
+		{
+			BuildingObject buildingObject = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(base.BuildingInstanceID) as BuildingObject;
+			// The cast result is not null-checked, so the tracked instance must still resolve to a
+			// BuildingObject.
+			return buildingObject.GetSubLevelProgress() == 0f && base.ShouldFindNewBuilding();
+		}
+	}
+}

@@ -1,0 +1,187 @@
+using Dalvatia;
+using RALREVAN;
+using RALREVAN.TK2D;
+using RALREVAN.Util;
+using RALREVAN.WB;
+using RALREVAN.WB2D;
+using System;
+using System.Collections.Generic;
+using tk2dRuntime.TileMap;
+using UnityEngine;
+
+namespace Game
+{
+	public class CommandLine : RALREVAN.WB.CommandLine
+	{
+		private static CommandLine s_instance;
+
+		public static CommandLine Get
+		{
+			get
+			{
+				return CommandLine.s_instance;
+			}
+		}
+
+		public CommandLine()
+		{
+			CommandLine.s_instance = this;
+		}
+
+		~CommandLine()
+		{
+			CommandLine.s_instance = null;
+		}
+
+		/// <summary>
+		/// The first token is matched without regard to case. Extra arguments are read by position
+		/// with no length check, so a missing argument throws. Every command, matched or not, is
+		/// also passed on to the base handler.
+		/// </summary>
+		protected override bool ExecuteCommand(string[] ary_strTokens)
+		{
+			if (ary_strTokens.Length > 0)
+			{
+				string strCommand = ary_strTokens[0].ToLower();
+				switch (strCommand)
+				{
+				case "shutdown":
+					GameLogic.Get.ShutdownWorld(true);
+					break;
+				case "abbreviatenumber":
+					this.TestAbbreviateNumber(long.Parse(ary_strTokens[1]));
+					break;
+				case "board":
+					// "board force a b" passes only the tokens after the first two to the forced
+					// roll.
+					if (ary_strTokens[1].ToLower() == "force")
+					{
+						List<string> list = new List<string>(ary_strTokens);
+						list.RemoveAt(0);
+						list.RemoveAt(0);
+						BoardGamePresentation.Get.Debug_ForceRoll(list.ToArray());
+					}
+					break;
+				case "levelup":
+					DebugCommandHandler.Get.HandleLevelUp(int.Parse(ary_strTokens[1]));
+					break;
+				case "orders":
+				{
+					int iPositionID = int.Parse(ary_strTokens[1]);
+					int iRow = int.Parse(ary_strTokens[2]);
+					int iColor = int.Parse(ary_strTokens[3]);
+					int iHouse = int.Parse(ary_strTokens[4]);
+					int iColumn = int.Parse(ary_strTokens[5]);
+					// A seventh token equal to "summary" is what asks for the summary form.
+					bool bSummary = ary_strTokens.Length >= 7 && ary_strTokens[6] == "summary";
+					// Builds the house spec ID from colour and house numbers. For example, colour
+					// 3 and house 2 give "R_House_C03_H02".
+					string strSpecID = string.Concat(new string[]
+					{
+						"R_House_C0",
+						iColor.ToString(),
+						"_H0",
+						iHouse.ToString()
+					});
+					DebugCommandHandler.Get.LogOrdersForBuilding(iPositionID, iRow, strSpecID, iColumn, bSummary);
+					break;
+				}
+				case "goods":
+					if (ary_strTokens[1] == "etpt")
+					{
+						// Groups goods by estimated total production time. SortedDictionary visits
+						// the groups in rising order of time.
+						SortedDictionary<int, List<string>> sortedDictionary = new SortedDictionary<int, List<string>>();
+						using (List<string>.Enumerator enumerator = ProductionPipelineManager.Get.GetProductionGoodIDs().GetEnumerator())
+						{
+							while (enumerator.MoveNext())
+							{
+								string current = enumerator.Current;
+								// Water and Electricity are left out of both listings.
+								if (!(current == "Water") && !(current == "Electricity"))
+								{
+									ProductionGoodSpec productionGoodSpec = ProductionPipelineManager.Get.GetProductionGoodSpec(current);
+									sortedDictionary.TryGetValueOrInsertAndReturnNew(productionGoodSpec.EstimatedTotalProductionTimeInSeconds).Add(current);
+								}
+							}
+						}
+						using (SortedDictionary<int, List<string>>.Enumerator enumerator2 = sortedDictionary.GetEnumerator())
+						{
+							while (enumerator2.MoveNext())
+							{
+								KeyValuePair<int, List<string>> current2 = enumerator2.Current;
+								using (List<string>.Enumerator enumerator3 = current2.Value.GetEnumerator())
+								{
+									while (enumerator3.MoveNext())
+									{
+										string strGoodID = enumerator3.Current;
+										ProductionGoodSpec productionGoodSpec2 = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID);
+										if (strGoodID == productionGoodSpec2.TextKey_Name.LocalizeKey())
+										{
+										}
+									}
+								}
+							}
+						}
+					}
+					else if (ary_strTokens[1] == "level")
+					{
+						SortedDictionary<int, List<string>> sortedDictionary2 = new SortedDictionary<int, List<string>>();
+						using (List<string>.Enumerator enumerator4 = ProductionPipelineManager.Get.GetProductionGoodIDs().GetEnumerator())
+						{
+							while (enumerator4.MoveNext())
+							{
+								string current3 = enumerator4.Current;
+								if (!(current3 == "Water") && !(current3 == "Electricity"))
+								{
+									ProductionGoodSpec productionGoodSpec3 = ProductionPipelineManager.Get.GetProductionGoodSpec(current3);
+									sortedDictionary2.TryGetValueOrInsertAndReturnNew(productionGoodSpec3.LevelRequired).Add(current3);
+								}
+							}
+						}
+						using (SortedDictionary<int, List<string>>.Enumerator enumerator5 = sortedDictionary2.GetEnumerator())
+						{
+							while (enumerator5.MoveNext())
+							{
+								KeyValuePair<int, List<string>> current4 = enumerator5.Current;
+								using (List<string>.Enumerator enumerator6 = current4.Value.GetEnumerator())
+								{
+									while (enumerator6.MoveNext())
+									{
+										string strGoodID2 = enumerator6.Current;
+										ProductionGoodSpec productionGoodSpec4 = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID2);
+										if (strGoodID2 == productionGoodSpec4.TextKey_Name.LocalizeKey())
+										{
+										}
+									}
+								}
+							}
+						}
+					}
+					break;
+				case "simulate":
+				{
+					int iNumSimulations = int.Parse(ary_strTokens[1]);
+					int iMaxLevel = int.Parse(ary_strTokens[2]);
+					int iNumIterations = int.Parse(ary_strTokens[3]);
+					bool bIncludeAnimations = false;
+					// Animations are on only when there are exactly five tokens and the last one
+					// is "live".
+					if (ary_strTokens.Length == 5)
+					{
+						bIncludeAnimations = (ary_strTokens[4] == "live");
+					}
+					SimulationManager.Get.StartSimulation(iNumSimulations, iMaxLevel, iNumIterations, bIncludeAnimations);
+					break;
+				}
+				}
+			}
+			return base.ExecuteCommand(ary_strTokens);
+		}
+
+		private void TestAbbreviateNumber(long iNumber)
+		{
+			string abbreviatedNumber = Text.GetAbbreviatedNumber(iNumber);
+		}
+	}
+}

@@ -1,0 +1,41 @@
+namespace RALREVAN
+{
+	/// <summary>
+	/// Defines AudioMixer Group should be used to route a particular clip.
+	/// </summary>
+	public abstract class AudioGroupContexts : GameComponent
+	{
+		/// <summary>
+		/// These are group IDs supplied by the subclass.
+		/// </summary>
+		public abstract int Music { get; }
+		public abstract int SFX { get; }
+
+		#region OBJECT
+
+		/**********************************************/
+		/**                 OBJECT                   **/
+		/********************************************/
+
+		public AudioGroupContexts()
+		{
+			// Only the last subclass constructed is reachable through Get.
+			s_instance = this;
+		}
+
+		~AudioGroupContexts()
+		{
+			s_instance = null;
+		}
+
+		public static AudioGroupContexts Get
+		{
+			get
+			{
+				return s_instance;
+			}
+		}
+
+		#endregion
+	}
+}

@@ -1,0 +1,104 @@
+namespace RALREVAN
+{
+	using System.Collections.Generic;
+	using SimpleJSON;
+	using RALREVAN.Util;
+
+    /// <summary>
+    /// Four border values picked by screen key. Two values [a, b] expand to [a, b, a, b].
+    /// </summary>
+    public class ScreenNineGridBorders : JSON_BaseSimple
+	{
+		public Dictionary<string, float[]> ScreenMap;
+		List<float> Borders;
+
+        public ScreenNineGridBorders() : base() { }
+        public ScreenNineGridBorders(List<float> lst_fBorders) : base() { Borders = lst_fBorders; }
+        public ScreenNineGridBorders(bool callBasePost) : base(callBasePost) { }
+
+        public List<float> ToBorders()
+        {
+            return Borders;
+        }
+
+        public override void Deserialize(JSONNode pNode)
+        {
+            JSONNode childNode = pNode["ScreenMap"];
+
+            if ((childNode != null) && (childNode != "null"))
+            {
+                JSONClass childObject = childNode.AsObject;
+
+                int iSize = childObject.Count;
+                ScreenMap = new Dictionary<string, float[]>(iSize);
+
+                foreach (KeyValuePair<string, JSONNode> pair in childObject)
+                {
+
+                    JSONArray childArray = pair.Value.AsArray;
+                    int iArraySize = childArray.Count;
+                    float[] childFloat = new float[iArraySize];
+
+                    for (int i = 0; i < iArraySize; i++)
+                    {
+                        childFloat[i] = childArray[i].AsFloat;
+                    }
+
+                    ScreenMap.Add(pair.Key, childFloat);
+                }
+            }
+
+            PostReadOrganize();
+        }
+
+        /// <summary>
+        /// This override does not call base.PostReadOrganize, unlike the sibling types.
+        /// </summary>
+        public override void PostReadOrganize()
+        {
+            float[] f;
+
+            int iScreenKeys = Screen.ScreenKeys.Length;
+            for (int i = 0; i < iScreenKeys; i++)
+            {
+                // Throws if ScreenMap was never set, for example with the list constructor
+                // followed by this call.
+                if (ScreenMap.TryGetValue(Screen.ScreenKeys[i], out f))
+                {
+                    // Any length other than 4 or 2 stops the search without setting Borders,
+                    // leaving it null.
+                    if (f.Length == 4)
+                    {
+                        Borders = new List<float>();
+                        Borders.Add(f[0]);
+                        Borders.Add(f[1]);
+                        Borders.Add(f[2]);
+                        Borders.Add(f[3]);
+                    }
+                    else if (f.Length == 2)
+                    {
+                        Borders = new List<float>();
+                        Borders.Add(f[0]);
+                        Borders.Add(f[1]);
+                        Borders.Add(f[0]);
+                        Borders.Add(f[1]);
+                    }
+
+                    break;
+                }
+            }
+
+            ScreenMap = null;
+        }
+
+        public new ScreenNineGridBorders Clone()
+		{
+			ScreenNineGridBorders clone = new ScreenNineGridBorders();
+
+			// Throws when Borders is null.
+			clone.Borders = new List<float>(Borders);
+
+			return clone;
+		}
+	}
+}

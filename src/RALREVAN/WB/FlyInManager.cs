@@ -1,0 +1,26 @@
+namespace RALREVAN.WB
+{
+	/// <summary>
+	/// FlyInManager moves the camera around the world.
+	/// </summary>
+	public abstract class FlyInManager : GameComponent
+	{
+		static FlyInManager s_instance = null;
+		static public FlyInManager Get { get { return s_instance; } }
+
+		public FlyInManager()
+		{
+			s_instance = this;
+		}
+		
+		/// <summary>
+		/// Clears the shared instance on finalization, even if a newer instance has replaced it.
+		/// </summary>
+		~FlyInManager()
+		{
+			s_instance = null;
+		}
+		
+		public abstract void SaveCurrentViewLocationAndZoom();
+	}
+}

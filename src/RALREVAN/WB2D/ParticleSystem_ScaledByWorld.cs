@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using UnityEngine;
+using P31.ResourceManagement;
+
+namespace RALREVAN.WB2D
+{
+    /// <summary>
+    /// Rescales every child particle system as the world zoom changes, keeping sizes proportional
+    /// to the scale at creation.
+    /// </summary>
+    public class ParticleSystem_ScaledByWorld : MonoBehaviour
+    {
+        float m_fPrevScale;
+        /// <summary>
+        /// Flat list in child order: start size, then length and velocity scale only for systems
+        /// with a renderer. UpdateScale reads it in the same order, so the set of children must
+        /// stay as it was in Awake.
+        /// </summary>
+        List<float> n_lst_fInitialSizes = new List<float>();
+        
+        void Awake()
+        {
+            ParticleSystem[] pParticlesInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
+            foreach (var pParticleSystem in pParticlesInChildren)
+            {
+                n_lst_fInitialSizes.Add(pParticleSystem.startSize);
+                var pRenderer = pParticleSystem.GetComponent<ParticleSystemRenderer>();
+                if (pRenderer)
+                {
+                    n_lst_fInitialSizes.Add(pRenderer.lengthScale);
+                    n_lst_fInitialSizes.Add(pRenderer.velocityScale);
+                }
+            }
+            m_fPrevScale = WorldView.Get.GetWorldScale();
+        }
+
+        public void LateUpdate()
+        {
+            UpdateScale(WorldView.Get.GetWorldScale());
+        }
+
+        void UpdateScale(float fScale)
+        {
+            // Skips the work when zoom is unchanged and guards against dividing by a near-equal
+            // previous scale.
+            if (Mathf.Approximately(fScale, m_fPrevScale))
+            {
+                return;
+            }
+            // Ratio to the last applied scale: zooming from 2 to 3 gives 1.5, used for live
+            // particles and z scale.
+            float fScaleWorld = fScale / m_fPrevScale;
+            m_fPrevScale = fScale;
+            int iSizeIndex = 0;
+            ParticleSystem[] pParticlesInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
+            foreach (var pParticleSystem in pParticlesInChildren)
+            {
+                {
+                    var scale = pParticleSystem.transform.localScale;
+                    pParticleSystem.transform.localScale = new Vector3(scale.x, scale.y, scale.z * fScaleWorld);
+                }
+                
+                // New emissions use the initial value times the absolute scale, not the ratio, so
+                // errors do not accumulate.
+                pParticleSystem.startSize = n_lst_fInitialSizes[iSizeIndex++] * fScale;
+                var pRenderer = pParticleSystem.GetComponent<ParticleSystemRenderer>();
+                if (pRenderer)
+                {
+                    pRenderer.lengthScale = n_lst_fInitialSizes[iSizeIndex++] * fScale;
+                    pRenderer.velocityScale = n_lst_fInitialSizes[iSizeIndex++] * fScale;
+                }
+
+                int iCount = pParticleSystem.particleCount;
+                ParticleSystem.Particle[] lst = new ParticleSystem.Particle[iCount];
+                pParticleSystem.GetParticles(lst);
+                for (int ii = 0; ii < iCount; ++ii)
+                {
+                    // Particles already alive are scaled by the ratio so they match the new zoom
+                    // at once.
+                    lst[ii].startSize *= fScaleWorld;
+                    lst[ii].position *= fScaleWorld;
+                    lst[ii].velocity *= fScaleWorld;
+                }
+                pParticleSystem.SetParticles(lst, iCount);
+            }
+        }
+    }
+}
