@@ -80,28 +80,28 @@ namespace UnityEngine
             get
             {
                 // rotation matrix R = Ry * Rx * Rz; read the angles back from its entries
-                float m12 = 2f * (y * z - w * x);
-                float fSinX = Mathf.Clamp(-m12, -1f, 1f);
-                float fX = (float)Math.Asin(fSinX);
-                float fY;
-                float fZ;
-                if (Math.Abs(fSinX) < 0.99999f)
+                double m02 = 2.0 * ((double)x * z + (double)w * y);
+                double m12 = 2.0 * ((double)y * z - (double)w * x);
+                double m22 = 1.0 - 2.0 * ((double)x * x + (double)y * y);
+                double dCosX = Math.Sqrt(m02 * m02 + m22 * m22);
+                double dX = Math.Atan2(-m12, dCosX);
+                double dY;
+                double dZ;
+                if (dCosX > 1E-06)
                 {
-                    float m02 = 2f * (x * z + w * y);
-                    float m22 = 1f - 2f * (x * x + y * y);
-                    float m10 = 2f * (x * y + w * z);
-                    float m11 = 1f - 2f * (x * x + z * z);
-                    fY = (float)Math.Atan2(m02, m22);
-                    fZ = (float)Math.Atan2(m10, m11);
+                    double m10 = 2.0 * ((double)x * y + (double)w * z);
+                    double m11 = 1.0 - 2.0 * ((double)x * x + (double)z * z);
+                    dY = Math.Atan2(m02, m22);
+                    dZ = Math.Atan2(m10, m11);
                 }
                 else
                 {
-                    float m00 = 1f - 2f * (y * y + z * z);
-                    float m20 = 2f * (x * z - w * y);
-                    fY = (float)Math.Atan2(-m20, m00);
-                    fZ = 0f;
+                    double m00 = 1.0 - 2.0 * ((double)y * y + (double)z * z);
+                    double m20 = 2.0 * ((double)x * z - (double)w * y);
+                    dY = Math.Atan2(-m20, m00);
+                    dZ = 0.0;
                 }
-                return new Vector3(WrapDegrees(fX * Mathf.Rad2Deg), WrapDegrees(fY * Mathf.Rad2Deg), WrapDegrees(fZ * Mathf.Rad2Deg));
+                return new Vector3(WrapDegrees(dX), WrapDegrees(dY), WrapDegrees(dZ));
             }
             set
             {
@@ -109,14 +109,15 @@ namespace UnityEngine
             }
         }
 
-        private static float WrapDegrees(float fAngle)
+        private static float WrapDegrees(double dRadians)
         {
-            fAngle %= 360f;
-            if (fAngle < 0f)
+            double dAngle = dRadians * (180.0 / Math.PI) % 360.0;
+            if (dAngle < 0.0)
             {
-                fAngle += 360f;
+                dAngle += 360.0;
             }
-            return fAngle;
+            float fAngle = (float)dAngle;
+            return fAngle >= 360f || fAngle == 0f ? 0f : fAngle;
         }
 
         public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
