@@ -1,0 +1,64 @@
+// Stand-in for the Unity engine: the immediate-mode GUI (GUI, GUIStyle, GUIUtility, TextEditor); it draws nothing.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class GUIStyleState
+    {
+        public Color textColor;
+    }
+
+    public class GUIStyle
+    {
+        public GUIStyleState normal = new GUIStyleState();
+        public int fontSize;
+    }
+
+    public class TextEditor
+    {
+        public int cursorIndex;
+        public int selectIndex;
+    }
+
+    public static class GUIUtility
+    {
+        private static Dictionary<KeyValuePair<Type, int>, object> s_dct_pKey_to_pState = new Dictionary<KeyValuePair<Type, int>, object>();
+
+        public static int keyboardControl { get; set; }
+
+        /// One state object per type and control id, made on first request.
+        public static object GetStateObject(Type t, int controlID)
+        {
+            KeyValuePair<Type, int> pKey = new KeyValuePair<Type, int>(t, controlID);
+            object pState;
+            if (!s_dct_pKey_to_pState.TryGetValue(pKey, out pState))
+            {
+                pState = Activator.CreateInstance(t);
+                s_dct_pKey_to_pState[pKey] = pState;
+            }
+            return pState;
+        }
+    }
+
+    public static class GUI
+    {
+        public static void Label(Rect position, string text, GUIStyle style)
+        {
+        }
+
+        /// Nothing is typed into it: the text comes back as it went in.
+        public static string TextField(Rect position, string text)
+        {
+            return text;
+        }
+
+        public static void SetNextControlName(string name)
+        {
+        }
+
+        public static void FocusControl(string name)
+        {
+        }
+    }
+}
