@@ -120,8 +120,15 @@ namespace UnityEngine
             return pOperation;
         }
 
-        // The asset a file gives by its extension, if it is of the asked type.
+        // The asset a file gives, if it is of the asked type.
         private static Object LoadFile(string strFile, Type pType)
+        {
+            Object pAsset = AssetFromBytes(strFile, File.ReadAllBytes(strFile));
+            return pAsset != null && pType.IsInstanceOfType(pAsset) ? pAsset : null;
+        }
+
+        // The asset that a file's contents give by its extension; null for a kind the engine would not load.
+        internal static Object AssetFromBytes(string strFile, byte[] ary_byData)
         {
             string strName = Path.GetFileNameWithoutExtension(strFile);
             Object pAsset;
@@ -136,7 +143,7 @@ namespace UnityEngine
                 case ".htm":
                 case ".yaml":
                 case ".fnt":
-                    pAsset = new TextAsset(File.ReadAllBytes(strFile));
+                    pAsset = new TextAsset(ary_byData);
                     break;
                 case ".png":
                 case ".jpg":
@@ -145,7 +152,7 @@ namespace UnityEngine
                 case ".psd":
                 case ".gif":
                 case ".bmp":
-                    pAsset = Texture2D.FromImageFile(strFile);
+                    pAsset = Texture2D.FromImageBytes(ary_byData);
                     break;
                 case ".mat":
                     pAsset = new Material((Shader)null);
@@ -171,7 +178,7 @@ namespace UnityEngine
                     return null;
             }
             pAsset.name = strName;
-            return pType.IsInstanceOfType(pAsset) ? pAsset : null;
+            return pAsset;
         }
     }
 }

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Texture and Texture2D, which keep their size and pixels and draw nothing.
-using System.IO;
-
 namespace UnityEngine
 {
     public class Texture : Object
@@ -29,18 +27,14 @@ namespace UnityEngine
             m_iHeight = height;
         }
 
-        // A texture read from an image file: the size comes from a PNG header; the pixels are not decoded.
-        internal static Texture2D FromImageFile(string strFile)
+        // A texture from an image file's bytes: the size comes from a PNG header; the pixels are not decoded.
+        internal static Texture2D FromImageBytes(byte[] ary_byData)
         {
             Texture2D pTexture = new Texture2D(0, 0);
-            byte[] ary_byHeader = new byte[24];
-            using (FileStream pStream = File.OpenRead(strFile))
+            if (ary_byData.Length >= 24 && ary_byData[0] == 0x89 && ary_byData[1] == (byte)'P' && ary_byData[2] == (byte)'N' && ary_byData[3] == (byte)'G')
             {
-                if (pStream.Read(ary_byHeader, 0, 24) == 24 && ary_byHeader[0] == 0x89 && ary_byHeader[1] == (byte)'P' && ary_byHeader[2] == (byte)'N' && ary_byHeader[3] == (byte)'G')
-                {
-                    pTexture.m_iWidth = (ary_byHeader[16] << 24) | (ary_byHeader[17] << 16) | (ary_byHeader[18] << 8) | ary_byHeader[19];
-                    pTexture.m_iHeight = (ary_byHeader[20] << 24) | (ary_byHeader[21] << 16) | (ary_byHeader[22] << 8) | ary_byHeader[23];
-                }
+                pTexture.m_iWidth = (ary_byData[16] << 24) | (ary_byData[17] << 16) | (ary_byData[18] << 8) | ary_byData[19];
+                pTexture.m_iHeight = (ary_byData[20] << 24) | (ary_byData[21] << 16) | (ary_byData[22] << 8) | ary_byData[23];
             }
             return pTexture;
         }

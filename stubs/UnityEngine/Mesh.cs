@@ -1,0 +1,58 @@
+// Stand-in for the Unity engine: Mesh and MeshFilter, which keep vertex data and draw nothing.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class Mesh : Object
+    {
+        private List<int[]> m_lst_ary_iTriangles = new List<int[]> { new int[0] };
+
+        public Vector3[] vertices = new Vector3[0];
+        public Vector2[] uv = new Vector2[0];
+        public Color[] colors = new Color[0];
+
+        public int subMeshCount
+        {
+            get { return m_lst_ary_iTriangles.Count; }
+            set
+            {
+                while (m_lst_ary_iTriangles.Count < value)
+                    m_lst_ary_iTriangles.Add(new int[0]);
+                if (value >= 0 && m_lst_ary_iTriangles.Count > value)
+                    m_lst_ary_iTriangles.RemoveRange(value, m_lst_ary_iTriangles.Count - value);
+            }
+        }
+
+        public int[] triangles
+        {
+            get { return GetTriangles(0); }
+            set { SetTriangles(value, 0); }
+        }
+
+        public int[] GetTriangles(int submesh)
+        {
+            return (int[])m_lst_ary_iTriangles[submesh].Clone();
+        }
+
+        public void SetTriangles(int[] triangles, int submesh)
+        {
+            m_lst_ary_iTriangles[submesh] = (int[])triangles.Clone();
+        }
+
+        /// <summary>Reorders data for drawing; with nothing drawn it leaves the mesh as it is.</summary>
+        public void Optimize()
+        {
+        }
+    }
+
+    public sealed class MeshFilter : Component
+    {
+        public Mesh sharedMesh;
+
+        public Mesh mesh
+        {
+            get { return sharedMesh; }
+            set { sharedMesh = value; }
+        }
+    }
+}

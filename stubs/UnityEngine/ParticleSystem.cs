@@ -1,0 +1,65 @@
+// Stand-in for the Unity engine: ParticleSystem and its renderer, which keep their settings and particles; nothing is simulated or drawn.
+namespace UnityEngine
+{
+    public sealed class ParticleSystem : Component
+    {
+        public struct Particle
+        {
+            public Vector3 position;
+            public Vector3 velocity;
+            public float startSize;
+        }
+
+        private Particle[] m_ary_pParticles = new Particle[0];
+        private bool m_bPlaying;
+        private bool m_bPaused;
+
+        public float startSize = 1f;
+
+        public bool isPlaying
+        {
+            get { return m_bPlaying && !m_bPaused; }
+        }
+
+        public int particleCount
+        {
+            get { return m_ary_pParticles.Length; }
+        }
+
+        public int GetParticles(Particle[] particles)
+        {
+            int iCount = System.Math.Min(particles.Length, m_ary_pParticles.Length);
+            System.Array.Copy(m_ary_pParticles, particles, iCount);
+            return iCount;
+        }
+
+        public void SetParticles(Particle[] particles, int size)
+        {
+            m_ary_pParticles = new Particle[size];
+            System.Array.Copy(particles, m_ary_pParticles, size);
+        }
+
+        public void Play()
+        {
+            m_bPlaying = true;
+            m_bPaused = false;
+        }
+
+        public void Pause()
+        {
+            m_bPaused = true;
+        }
+
+        public void Stop()
+        {
+            m_bPlaying = false;
+            m_bPaused = false;
+        }
+    }
+
+    public sealed class ParticleSystemRenderer : Renderer
+    {
+        public float lengthScale = 2f;
+        public float velocityScale;
+    }
+}

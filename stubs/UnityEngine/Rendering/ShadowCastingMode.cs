@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: UnityEngine.Rendering.ShadowCastingMode (kept by renderers; nothing is drawn).
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode
+    {
+        Off = 0,
+        On = 1,
+        TwoSided = 2,
+        ShadowsOnly = 3
+    }
+}
