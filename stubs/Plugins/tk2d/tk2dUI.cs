@@ -1,0 +1,260 @@
+// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+public struct tk2dUITouch
+{
+	public TouchPhase phase;
+	public int fingerId;
+	public Vector2 position;		//	Screen pixels, y up.
+	public Vector2 deltaPosition;
+	public float deltaTime;
+
+	public tk2dUITouch(TouchPhase ePhase, int iFingerId, Vector2 vPosition, Vector2 vDeltaPosition, float fDeltaTime)
+	{
+		phase = ePhase;
+		fingerId = iFingerId;
+		position = vPosition;
+		deltaPosition = vDeltaPosition;
+		deltaTime = fDeltaTime;
+	}
+
+	public Vector2 GetPosition()
+	{
+		return position;
+	}
+}
+
+/// <summary>
+/// A touchable item. A press raises down; its release raises up, click and release, in that
+/// order, each as a plain event and as one that passes the item.
+/// </summary>
+public class tk2dUIItem : MonoBehaviour
+{
+	public event Action OnDown;
+	public event Action OnUp;
+	public event Action OnClick;
+	public event Action OnRelease;
+	public event Action OnMove;
+	public event Action OnHoverOver;
+	public event Action OnHoverOut;
+	public event Action<tk2dUIItem> OnDownUIItem;
+	public event Action<tk2dUIItem> OnUpUIItem;
+	public event Action<tk2dUIItem> OnClickUIItem;
+	public event Action<tk2dUIItem> OnReleaseUIItem;
+
+	private tk2dUITouch m_touch;
+	private bool m_bPressed;
+
+	/// <summary>
+	/// The touch that last pressed the item, as it was last seen.
+	/// </summary>
+	public tk2dUITouch Touch { get { return m_touch; } }
+	public bool IsPressed { get { return m_bPressed; } }
+
+	internal void Press(tk2dUITouch touch)
+	{
+		m_touch = touch;
+		m_bPressed = true;
+		if (OnDown != null)
+			OnDown();
+		if (OnDownUIItem != null)
+			OnDownUIItem(this);
+	}
+
+	/// <summary>
+	/// Ends the press: up always, then click when the touch ended on the item, then release.
+	/// </summary>
+	internal void Release(tk2dUITouch touch, bool bClick)
+	{
+		if (!m_bPressed)
+			return;
+		m_touch = touch;
+		m_bPressed = false;
+		if (OnUp != null)
+			OnUp();
+		if (OnUpUIItem != null)
+			OnUpUIItem(this);
+		if (bClick)
+		{
+			if (OnClick != null)
+				OnClick();
+			if (OnClickUIItem != null)
+				OnClickUIItem(this);
+		}
+		if (OnRelease != null)
+			OnRelease();
+		if (OnReleaseUIItem != null)
+			OnReleaseUIItem(this);
+	}
+}
+
+/// <summary>
+/// The touch manager: raises OnInputUpdate every frame, and turns the host's presses into the
+/// items' events.
+/// </summary>
+public class tk2dUIManager : MonoBehaviour
+{
+	private static tk2dUIManager s_pInstance;
+	private static List<tk2dUIItem> s_lst_pPressedItems = new List<tk2dUIItem>();
+
+	public static tk2dUIManager Instance { get { return s_pInstance; } }
+
+	public LayerMask raycastLayerMask = -1;
+
+	public event Action OnInputUpdate;
+	public event Action<float> OnScrollWheelChange;
+
+	void Awake()
+	{
+		s_pInstance = this;
+	}
+
+	void OnDestroy()
+	{
+		if (s_pInstance == this)
+			s_pInstance = null;
+	}
+
+	void Update()
+	{
+		if (OnInputUpdate != null)
+			OnInputUpdate();
+	}
+
+	/// <summary>
+	/// Ends, without a click, the presses of every item below pItem, so a drag that pItem takes
+	/// over does not click what it started on.
+	/// </summary>
+	public void OverrideClearAllChildrenPresses(tk2dUIItem pItem)
+	{
+		foreach (tk2dUIItem pPressed in s_lst_pPressedItems.ToArray())
+		{
+			if (pPressed != null && pPressed != pItem && pPressed.transform.IsChildOf(pItem.transform))
+			{
+				s_lst_pPressedItems.Remove(pPressed);
+				pPressed.Release(pPressed.Touch, false);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The host's tap on an item, at the item's place on the screen.
+	/// </summary>
+	public static bool Press(tk2dUIItem pItem)
+	{
+		return pItem != null && Press(pItem, ScreenPositionOf(pItem));
+	}
+
+	/// <summary>
+	/// The host's tap on an item at a screen position (pixels, y up): the item is pressed and
+	/// released by one touch, raising down, up, click and release. An item that is disabled or
+	/// not active takes no press, and the result is false.
+	/// </summary>
+	public static bool Press(tk2dUIItem pItem, Vector2 vScreenPosition)
+	{
+		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+			return false;
+		s_lst_pPressedItems.Add(pItem);
+		pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
+		// A down handler may have ended the press already.
+		if (s_lst_pPressedItems.Remove(pItem))
+			pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, vScreenPosition, Vector2.zero, Time.deltaTime), true);
+		return true;
+	}
+
+	private static Vector2 ScreenPositionOf(tk2dUIItem pItem)
+	{
+		Camera pCamera = Camera.main;
+		if (pCamera == null)
+			return pItem.transform.position;
+		return pCamera.WorldToScreenPoint(pItem.transform.position);
+	}
+}
+
+public class tk2dUICamera : MonoBehaviour
+{
+	public LayerMask raycastLayerMask = -1;
+
+	public void AssignRaycastLayerMask(LayerMask mask)
+	{
+		raycastLayerMask = mask;
+	}
+}
+
+public static class tk2dUITime
+{
+	/// <summary>
+	/// The frame's time, unaffected by the time scale.
+	/// </summary>
+	public static float deltaTime { get { return Time.unscaledDeltaTime; } }
+}
+
+public class tk2dUIBaseItemControl : MonoBehaviour
+{
+	public static void ChangeGameObjectActiveState(GameObject pGameObject, bool bActive)
+	{
+		pGameObject.SetActive(bActive);
+	}
+}
+
+/// <summary>
+/// A depth mask of the given size about its anchor; it hides nothing here, but its collider, if
+/// it has one, covers its area.
+/// </summary>
+public class tk2dUIMask : MonoBehaviour
+{
+	public tk2dBaseSprite.Anchor anchor = tk2dBaseSprite.Anchor.MiddleCenter;
+	public Vector2 size = new Vector2(1f, 1f);
+	public float depth = 1f;
+
+	public void Build()
+	{
+		BoxCollider pCollider = GetComponent<BoxCollider>();
+		if (pCollider == null)
+			return;
+		Vector2 vAnchor = tk2dSpriteCollectionData.AnchorToFraction(anchor);
+		pCollider.center = new Vector3((0.5f - vAnchor.x) * size.x, (vAnchor.y - 0.5f) * size.y, 0f);
+		pCollider.size = new Vector3(size.x, size.y, depth);
+	}
+}
+
+/// <summary>
+/// A scroll position from 0 to 1. Setting Value raises OnScroll; the fixed steps move it by
+/// fixedScrollPercent.
+/// </summary>
+public class tk2dUIScrollbar : MonoBehaviour
+{
+	public float fixedScrollPercent = 0.1f;
+
+	private float m_fValue;
+
+	public event Action<tk2dUIScrollbar> OnScroll;
+
+	public float Value
+	{
+		get { return m_fValue; }
+		set
+		{
+			m_fValue = Mathf.Clamp01(value);
+			if (OnScroll != null)
+				OnScroll(this);
+		}
+	}
+
+	public void SetScrollPercentWithoutEvent(float fPercent)
+	{
+		m_fValue = Mathf.Clamp01(fPercent);
+	}
+
+	public void ScrollUpFixed()
+	{
+		Value = m_fValue - fixedScrollPercent;
+	}
+
+	public void ScrollDownFixed()
+	{
+		Value = m_fValue + fixedScrollPercent;
+	}
+}
