@@ -1,5 +1,4 @@
 // Shared by the service stand-ins: writes one console line for each call a service receives.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,7 +8,7 @@ namespace StandIns
 	{
 		internal static void Report(string strService, string strText)
 		{
-			Console.WriteLine("[" + strService + "] " + strText);
+			UnityEngine.Debug.Log("[" + strService + "] " + strText);
 		}
 
 		internal static string Payload(IDictionary<string, string> dct_Data)
