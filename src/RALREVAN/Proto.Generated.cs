@@ -15,6 +15,26 @@ namespace RALREVAN {
         East,
         West
     }
+    public enum Direction_2D_Compass_8Way {
+        North,
+        NorthEast,
+        East,
+        SouthEast,
+        South,
+        SouthWest,
+        West,
+        NorthWest
+    }
+    public enum Direction_2D_8Way {
+        Up,
+        RightUp,
+        Right,
+        RightDown,
+        Down,
+        LeftDown,
+        Left,
+        LeftUp
+    }
     public interface IAdService {
         bool AdIsAvailable { get; }
         void Register();
@@ -43,6 +63,17 @@ namespace RALREVAN {
     }
     public interface IUpdateable {
         bool Update(float fDeltaTime);
+    }
+    public enum PositionAnchor {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
     }
     public enum RenderLayer {
         Default,
