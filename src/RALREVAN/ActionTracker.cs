@@ -26,7 +26,7 @@ namespace RALREVAN
 		{
 			// A database reset leaves the tracked counts untouched, so nothing is written into the
 			// message.
-			if (iMode == (int)GameSaver.MemoryModifierState.DatabaseReset)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -87,7 +87,7 @@ namespace RALREVAN
 		{
 			// This mirrors the write side: a database reset restores nothing and leaves the
 			// in-memory data as it is.
-			if (iMode == (int)GameSaver.MemoryModifierState.DatabaseReset)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

@@ -96,7 +96,7 @@ namespace RALREVAN
 		public void WriteToRestoreCode( IMessage pMessage, int iMode )
 		{
 			// A database reset keeps the analytics data, so nothing is written.
-			if (iMode == (int)GameSaver.MemoryModifierState.DatabaseReset)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				//Do nothing. We want to maintain the data.
 				return;
@@ -125,7 +125,7 @@ namespace RALREVAN
 
 		public void ReadFromRestoreCode( IMessage pMessage, int iMode )
 		{
-			if (iMode == (int)GameSaver.MemoryModifierState.DatabaseReset)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				//Do nothing. We want to maintain the data.
 				return;

@@ -16,6 +16,8 @@ namespace RALREVAN
 		public abstract int Menu_Close_Default { get; }
 		public abstract int BonusReward { get; }
 
+		private static AudioClipContexts s_instance;
+
 		#region OBJECT
 
 		/**********************************************/

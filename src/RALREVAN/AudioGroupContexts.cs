@@ -11,6 +11,8 @@ namespace RALREVAN
 		public abstract int Music { get; }
 		public abstract int SFX { get; }
 
+		private static AudioGroupContexts s_instance;
+
 		#region OBJECT
 
 		/**********************************************/

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using RALREVAN.Util;
+using Math = System.Math;
 
 namespace RALREVAN
 {

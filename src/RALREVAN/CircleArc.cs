@@ -97,6 +97,22 @@ namespace RALREVAN
             return m_fRadius * Mathf.Abs(m_fAngle0 - m_fAngle2) * Mathf.Deg2Rad;
         }
 
+        /// <summary>
+        /// The circle through three points: its centre is where the perpendicular bisectors of
+        /// two chords cross. Points on one line give an infinite radius.
+        /// </summary>
+        private static void FindCircle(Vector2 vPoint0, Vector2 vPoint1, Vector2 vPoint2, out Vector2 vCenter, out float fRadius)
+        {
+            float fDenominator = 2.0f * (vPoint0.x * (vPoint1.y - vPoint2.y) + vPoint1.x * (vPoint2.y - vPoint0.y) + vPoint2.x * (vPoint0.y - vPoint1.y));
+            float fSq0 = vPoint0.sqrMagnitude;
+            float fSq1 = vPoint1.sqrMagnitude;
+            float fSq2 = vPoint2.sqrMagnitude;
+            vCenter = new Vector2(
+                (fSq0 * (vPoint1.y - vPoint2.y) + fSq1 * (vPoint2.y - vPoint0.y) + fSq2 * (vPoint0.y - vPoint1.y)) / fDenominator,
+                (fSq0 * (vPoint2.x - vPoint1.x) + fSq1 * (vPoint0.x - vPoint2.x) + fSq2 * (vPoint1.x - vPoint0.x)) / fDenominator);
+            fRadius = (vPoint0 - vCenter).magnitude;
+        }
+
         private Vector2 m_vCenter;
         private float m_fRadius;
         private float m_fAngle0;

@@ -251,10 +251,9 @@ namespace RALREVAN
                     }
                     else if( ary_strTokens[ 1 ] == "query" )
                     {
-                        // The collection is built with chance lists and choices turned off, and it
-                        // is built again for each iteration so that repeated random results can be
-                        // counted.
-                        ResourceCollection resourceCollection = EconomyManager.Get.GetResourceCollection( ary_strTokens[ 2 ], null, performChancesList: false, performChoices: false );
+                        // The collection is built again for each iteration so that repeated
+                        // random results can be counted.
+                        ResourceCollection resourceCollection = EconomyManager.Get.GetResourceCollection( ary_strTokens[ 2 ] );
                         if( resourceCollection != null )
                         {
                             // The iteration count defaults to 1 and comes from the fourth token,
@@ -285,7 +284,7 @@ namespace RALREVAN
                                 // collection is built.
                                 if( i != iIterations - 1 )
                                 {
-                                    resourceCollection = EconomyManager.Get.GetResourceCollection( ary_strTokens[ 2 ], null, performChancesList: false, performChoices: false );
+                                    resourceCollection = EconomyManager.Get.GetResourceCollection( ary_strTokens[ 2 ] );
                                 }
                             }
 

@@ -10,7 +10,7 @@ using System.Linq;
 using System.Security.Cryptography;
 using Google.Protobuf;
 using Ralrevan.Gameserver.Base.Proto;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 
 namespace RALREVAN {
     public class ConnectionManager : GameComponent {
@@ -649,9 +649,9 @@ namespace RALREVAN {
                 if ((iSize >> 8 * 3) != 0) {
                     throw new Exception("Message size too big to serialize: " + iSize);
                 }
-                pOut.WriteRawByte((byte)iSize);
-                pOut.WriteRawByte((byte)(iSize >> 8));
-                pOut.WriteRawByte((byte)(iSize >> 16));
+                pOut.WriteRawTag((byte)iSize);
+                pOut.WriteRawTag((byte)(iSize >> 8));
+                pOut.WriteRawTag((byte)(iSize >> 16));
                 pRequest.WriteTo(pOut);
                 pOut.Flush();
             }
@@ -819,6 +819,36 @@ namespace RALREVAN {
         #endregion
 
         #region Network Connection
+        /// <summary>
+        /// Reads at most the given number of bytes from the stream beneath; Length is what is
+        /// left of them.
+        /// </summary>
+        class LimitedInputStream : Stream {
+            private Stream m_pStream;
+            private int m_iBytesLeft;
+
+            public LimitedInputStream(Stream pStream, int iSize) {
+                m_pStream = pStream;
+                m_iBytesLeft = iSize;
+            }
+
+            public override int Read(byte[] pBuffer, int iOffset, int iCount) {
+                int iRead = m_pStream.Read(pBuffer, iOffset, Math.Min(iCount, m_iBytesLeft));
+                m_iBytesLeft -= iRead;
+                return iRead;
+            }
+
+            public override bool CanRead { get { return true; } }
+            public override bool CanSeek { get { return false; } }
+            public override bool CanWrite { get { return false; } }
+            public override long Length { get { return m_iBytesLeft; } }
+            public override long Position { get { throw new NotSupportedException(); } set { throw new NotSupportedException(); } }
+            public override void Flush() { }
+            public override long Seek(long iOffset, SeekOrigin eOrigin) { throw new NotSupportedException(); }
+            public override void SetLength(long iLength) { throw new NotSupportedException(); }
+            public override void Write(byte[] pBuffer, int iOffset, int iCount) { throw new NotSupportedException(); }
+        }
+
         class NetworkConnection : Stream, IDestroyable {
 
             private Socket m_pSocket = null;

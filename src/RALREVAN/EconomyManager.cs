@@ -76,7 +76,7 @@ namespace RALREVAN
     /// Returns null for an unknown context. A cost comes back negated, e.g. a constant of 5 gold
     /// returns -5 gold in a fresh copy.
     /// </summary>
-    public ResourceCollection GetResourceCollection(String strContext, Dictionary<String, Object> ContextualParameters, bool bIsCost, bool bEnsureMutable = false)
+    public ResourceCollection GetResourceCollection(String strContext, Dictionary<String, Object> ContextualParameters = null, bool bIsCost = false, bool bEnsureMutable = false)
     {
       ResourceCollectionInfo pCollectionInfo = m_dct_strContext_to_ResourceCollectionInfo.TryGetValueOrReturnDefault(strContext);
       if (pCollectionInfo == null)

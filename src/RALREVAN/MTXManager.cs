@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using RALREVAN.Base;
 using RALREVAN.MTX;
 using RALREVAN.Prime31;
 using RALREVAN.Util;

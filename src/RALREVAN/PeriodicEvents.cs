@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Google.Protobuf;
-using RALREVAN.Base;
 using RALREVAN.Util;
 using SimpleJSON;
 
@@ -29,7 +28,7 @@ namespace RALREVAN
 
 		public void WriteToRestoreCode( IMessage pMessage, int iMode )
 		{
-			if( iMode == SaveGameSerializationContexts.I_HISTORY ) {
+			if( iMode == (int)RestoreCodeMode.Lean ) {
 				return;
 			}
 

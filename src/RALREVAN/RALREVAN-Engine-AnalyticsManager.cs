@@ -3,7 +3,6 @@ using UnityEngine.SceneManagement;
 
 using SimpleJSON;
 
-using RALREVAN.Util.ErrorHandling;
 
 namespace RALREVAN {
 	/// <summary>

@@ -52,7 +52,7 @@ namespace RALREVAN
 			}
 		}
 
-		public ResourceCollection(Dictionary<string, long> dct, bool bAmountsAreCosts)
+		public ResourceCollection(Dictionary<string, long> dct, bool bAmountsAreCosts = false)
 		{
 			// Costs are stored negated, so {gold: 5} read as a cost becomes gold -5.
 			long iFactor = (bAmountsAreCosts) ? -1 : 1;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using RALREVAN.Util;
+using Math = System.Math;
 
 namespace RALREVAN
 {

@@ -101,9 +101,9 @@ namespace RALREVAN
 		
 		public void PutBytes(Byte[] bytes)
 		{
-			// AttachBytes wraps the array without copying, so changing it before GetCode can
+			// UnsafeWrap wraps the array without copying, so changing it before GetCode can
 			// change what gets written.
-			m_pOutput.WriteBytes(Google.Protobuf.ByteString.AttachBytes(bytes));
+			m_pOutput.WriteBytes(Google.Protobuf.UnsafeByteOperations.UnsafeWrap(bytes));
 		}
 		
 		public void PutMessage(Google.Protobuf.IMessage pMessage)
@@ -289,21 +289,17 @@ namespace RALREVAN
 		
 		public Byte[] GetBytes()
 		{
-			// Returns the ByteString's backing buffer directly rather than a copy.
-			return Google.Protobuf.ByteString.Unsafe.GetBuffer(m_pInput.ReadBytes());
+			return m_pInput.ReadBytes().ToByteArray();
 		}
 		
 		public T GetMessage<T>() where T : Google.Protobuf.IMessage, new()
 		{
-			// For reference types default(T) is null, so a new instance is built; MergeFrom then
+			// For reference types default(T) is null, so a new instance is built; ReadMessage then
 			// fills it.
 			T message = default(T) == null ? new T() : default(T);
-			int length = m_pInput.ReadLength();
-			// Limits reading to this message's length; PopLimit restores the outer limit so later
-			// reads continue after it.
-			int iOldLimit = m_pInput.PushLimit(length);
-			message.MergeFrom(m_pInput);
-			m_pInput.PopLimit(iOldLimit);
+			// Reads the length prefix and stops at the end of this message, so later reads
+			// continue after it.
+			m_pInput.ReadMessage(message);
 			return message;
 		}
 		

@@ -4,7 +4,7 @@ using System;
 using Google.Protobuf;
 using Google.Protobuf.Collections;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using UnityEngine;
 using RALREVAN.Social;
 

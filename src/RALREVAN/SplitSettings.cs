@@ -2,7 +2,7 @@ using System.Collections;
 using Google.Protobuf;
 using Ralrevan.Gameserver.Socialservice.Proto;
 using RALREVAN.Util;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using UnityEngine;
 
 

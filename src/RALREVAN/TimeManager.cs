@@ -1,7 +1,7 @@
 using System;
 using Google.Protobuf;
 using RALREVAN.Util;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using Ralrevan.Gameserver.Base.Proto;
 using UnityEngine;
 using System.Collections;
@@ -88,7 +88,7 @@ namespace RALREVAN
 			{
 				m_iSecondsOnServer = (int) (DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
 			}
-			else if (result.responseCode == (int)ResponseCode.Succeeded)
+			else if (result.responseCode == (int)ServerCommunication.ResponseCode.success)
 			{
 				m_iSecondsOnServer = (int)result.data.Time.Seconds;
 			}
@@ -113,13 +113,13 @@ namespace RALREVAN
 			return bAllowNegativeTime ? fSeconds : System.Math.Max(0f, fSeconds);
 		}
 
-		public int GetTimeSinceMoment(int iMoment, bool bAllowNegativeTime)
+		public int GetTimeSinceMoment(int iMoment, bool bAllowNegativeTime = false)
 		{
 			int iSeconds = GetEstimatedCurrentTimeOnServer() - iMoment;
 			return bAllowNegativeTime ? iSeconds : System.Math.Max(0,iSeconds);
 		}
 
-		public int GetFutureMomentFromNow(int iTimeUntilMoment)
+		public int GetFutureMomentFromNow(int iTimeUntilMoment = 0)
 		{
 			return GetEstimatedCurrentTimeOnServer() + iTimeUntilMoment;
 		}

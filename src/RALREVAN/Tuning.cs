@@ -5,7 +5,7 @@ using RALREVAN;
 using RALREVAN.Social;
 using RALREVAN.Util;
 using System.Linq;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 
 namespace RALREVAN
 {

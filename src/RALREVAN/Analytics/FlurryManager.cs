@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using Prime31;
 using MTLDBProto;
 
-using DataKeys = RALREVAN.PersistentDataKeys;
 using RALREVAN;
 
 namespace RALREVAN.Analytics

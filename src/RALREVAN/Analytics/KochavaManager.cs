@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using DataKeys = RALREVAN.PersistentDataKeys;
 
 using RALREVAN;
 

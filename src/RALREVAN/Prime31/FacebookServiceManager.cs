@@ -10,7 +10,6 @@ using UnityEngine;
 using RALREVAN.Social;
 using Prime31;
 
-using DataKeys = RALREVAN.PersistentDataKeys;
 
 
 

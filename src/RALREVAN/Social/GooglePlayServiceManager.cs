@@ -9,7 +9,7 @@ using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using RALREVAN;
 using RALREVAN.Util;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 
 namespace RALREVAN.Social
 {

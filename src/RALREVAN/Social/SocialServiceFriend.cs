@@ -1,5 +1,5 @@
 using UnityEngine;
-using ServerCommunication;
+using static RALREVAN.ServerCommunication;
 
 namespace RALREVAN.Social
 {
