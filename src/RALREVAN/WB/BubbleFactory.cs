@@ -1,7 +1,6 @@
 using RALREVAN;
 using RALREVAN.TK2D;
 using UnityEngine;
-using tk2dRuntime;
 
 namespace RALREVAN.WB
 {

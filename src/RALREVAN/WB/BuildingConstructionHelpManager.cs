@@ -3,11 +3,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
-using RALREVAN.Layouts;
-using RALREVAN.TilePlacement;
-using RALREVAN.State;
 using RALREVAN.TK2D;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using Google.Protobuf;
 using UnityEngine;
 
@@ -496,7 +493,7 @@ namespace RALREVAN.WB
 					// substituted for <ID>. Whether the upper bound is inclusive depends on
 					// GetRandomValueInRange.
 					SocialMessage.MessageData pMessageData = SocialMessageManager.Get.CreateSocialMessageData(JSONData.Get.Tuning_WB.SocialHelp.ThankYouNoteContext.Replace("<ID>", RALREVAN.Util.Math.GetRandomValueInRange(1, JSONData.Get.Tuning_WB.SocialHelp.MaxThankYouNoteID).ToString()), null);
-					yield return RALREVANEngine.Get.StartCoroutine(SocialMessageManager.Get.TrackCoroutine(SocialMessageManager.Get.SendMessage(pMessageData, pInfo.HelperID.Value, SocialMessageType.ThankNoteMessage)));
+					yield return RALREVANEngine.Get.StartCoroutine(SocialMessageManager.Get.TrackCoroutine(SocialMessageManager.Get.SendMessage(pMessageData, pInfo.HelperID.Value)));
 				}
 
 				// The entry is removed after the send coroutine finishes, whatever its outcome.

@@ -3,7 +3,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RALREVAN.Config.WB2D;
 using RALREVAN.WB2D;
 using UnityEngine;
 using Google.Protobuf;

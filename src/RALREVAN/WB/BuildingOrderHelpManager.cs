@@ -1,5 +1,5 @@
 using Google.Protobuf;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.TK2D;
 using System;
 using System.Collections;

@@ -61,7 +61,7 @@ public class CarManager : GameComponent {
 
 	#region Restore Code
 	public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-		if(iMode == (int)RestoreCodeMode.GameSave)
+		if(iMode == (int)RestoreCodeMode.Lean)
 			return;
 
 		CarManagerData pData = pMessage as CarManagerData;
@@ -73,7 +73,7 @@ public class CarManager : GameComponent {
 	}
 
 	public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-		if(iMode == (int)RestoreCodeMode.GameSave)
+		if(iMode == (int)RestoreCodeMode.Lean)
 			return;
 		
 		CarManagerData pData = pMessage as CarManagerData;

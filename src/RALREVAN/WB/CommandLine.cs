@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using Ralrevan.WorldBuilder.Services.Society.Proto;
 using RALREVAN.Util;
 
 namespace RALREVAN.WB
@@ -114,8 +113,8 @@ namespace RALREVAN.WB
 						string strSpecialSenderType = (ary_strTokens.Length < 6) ? "Default" : ary_strTokens[5];
 						var pSocialMessage = new SocialMessage(
 							pMessageData: pMessageData,
-							uiMessageCategory: uiMessageCategory,
-							pSenderId: SocialMessageManager.Get.GetSenderIdForSpecialSender(strSpecialSenderType));
+							iPriority: uiMessageCategory,
+							senderId: SocialMessageManager.Get.GetSenderIdForSpecialSender(strSpecialSenderType));
 						SocialMessageManager.Get.AddMessageLocally(pSocialMessage);
 					}
 					else

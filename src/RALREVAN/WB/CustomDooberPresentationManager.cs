@@ -1,7 +1,6 @@
 using System.Linq;
 using RALREVAN;
 using RALREVAN.Util;
-using RALREVAN.P31.JSON;
 using RALREVAN.TK2D;
 using UnityEngine;
 

@@ -2,7 +2,7 @@ using UnityEngine;
 
 
 using RALREVAN.TK2D;
-using RALREVAN.Util.Math;
+using static RALREVAN.Util.Math;
 
 namespace RALREVAN.WB
 {

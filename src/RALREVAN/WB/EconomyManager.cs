@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 
 using RALREVAN.Util;
-using RALREVAN.Util.Math;
+using static RALREVAN.Util.Math;
 
 namespace RALREVAN.WB
 {

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Google.Protobuf;
 using RALREVAN;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.TK2D;
 using UnityEngine;
 using RALREVAN.Util;

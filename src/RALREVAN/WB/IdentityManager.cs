@@ -1,7 +1,5 @@
 using Google.Protobuf;
-using RALREVAN.Core;
-using RALREVAN.Core.UI;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Social;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using System.Collections;

@@ -2,9 +2,9 @@ using System.Collections.Generic;
 
 using RALREVAN.Util;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.NeedleGuage;
-using RALREVAN.TK2D.RALREVANText;
-using RALREVAN.TK2D.ProgressBar;
+using static RALREVAN.TK2D.NeedleGuage;
+using static RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.ProgressBar;
 
 namespace RALREVAN.WB
 {

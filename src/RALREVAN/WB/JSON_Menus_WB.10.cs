@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 using RALREVAN.Util;
 using SimpleJSON;
 
-using tk2dRuntime;
 
 namespace RALREVAN.WB
 {
@@ -598,11 +597,5 @@ namespace RALREVAN.WB
 	        }
 	    }
 
-	    public partial class JSON_Context_WorldEditor : JSON_BaseSimple
-	    {
-	        public ScreenVector2 Pos_Root;
-	        public JSON_AssetMap_TK2D.JSON_ButtonConfig ButtonConfig_Confirm;
-	        public JSON_AssetMap_TK2D.JSON_ButtonConfig ButtonConfig_Cancel;
-	    }
 	}
 }

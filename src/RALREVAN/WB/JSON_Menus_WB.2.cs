@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using SimpleJSON;
-using tk2dRuntime.TileMap;
 using RALREVAN.Util;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 using RALREVAN.WB;
 
 

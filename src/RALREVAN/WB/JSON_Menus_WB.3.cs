@@ -1,6 +1,5 @@
-using TK2D;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 using RALREVAN.Util;
 using SimpleJSON;
 using System;

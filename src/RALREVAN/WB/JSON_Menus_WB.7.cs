@@ -1,7 +1,7 @@
 using SimpleJSON;
 using UnityEngine;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 using RALREVAN.Util;
 
 namespace RALREVAN.WB

@@ -1,12 +1,8 @@
-using RALREVAN.WB.Menu.Build;
-using RALREVAN.WB.Menu.Upgrade;
-using RALREVAN.WB.Menu.ResourceDetail;
 using System.Collections.Generic;
-using RALREVAN.TK2D.JSON_AssetMap_TK2D;
+using static RALREVAN.TK2D.JSON_AssetMap_TK2D;
 using SimpleJSON;
-using RALREVAN.TK2D.RALREVANText;
-using RALREVAN.TK2D.JSON_ScreenPositions_TK2D;
-using RALREVAN.WB.Menu.Unlock;
+using static RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.JSON_ScreenPositions_TK2D;
 using System;
 
 namespace RALREVAN.WB

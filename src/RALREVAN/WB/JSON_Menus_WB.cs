@@ -3,15 +3,171 @@ using System.Collections.Generic;
 using SimpleJSON;
 
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.JSON_AssetMap_TK2D;
-using RALREVAN.TK2D.ProgressBar;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.JSON_AssetMap_TK2D;
+using static RALREVAN.TK2D.ProgressBar;
+using static RALREVAN.TK2D.RALREVANText;
 using RALREVAN.Util;
 
 namespace RALREVAN.WB {
 
   /* JSON-MAPPED CLASSES */
 public partial class JSON_Menus_WB : JSON_BaseSimple {
+  /// <summary>
+  /// One entry per menu of the world layer, each read from the key of the same name.
+  /// </summary>
+  public JSON_Achievements                           Achievements;
+  public JSON_AdvancedSettings                       AdvancedSettings;
+  public JSON_ChangeName                             ChangeName;
+  public JSON_Context_Building_Hurry                 Context_Building_Hurry;
+  public JSON_Context_Building_InteractiveDecoration Context_Building_InteractiveDecoration;
+  public JSON_Context_Building_Production_Base       Context_Building_Production_Base;
+  public JSON_Context_Building_ProductionQueue       Context_Building_ProductionQueue;
+  public JSON_Context_Building_ProductionSingleSlot  Context_Building_ProductionSingleSlot;
+  public JSON_Context_Building_RestoreLandmark       Context_Building_RestoreLandmark;
+  public JSON_Context_Building_SocialHelp_Upgrade    Context_Building_SocialHelp_Upgrade;
+  public JSON_Context_Building_Storage               Context_Building_Storage;
+  public JSON_Context_Building_Upgrade               Context_Building_Upgrade;
+  public JSON_Context_Clearable                      Context_Clearable;
+  public JSON_Context_PlaceObject                    Context_PlaceObject;
+  public JSON_Context_WorldEditor                    Context_WorldEditor;
+  public JSON_DecalSelection                         DecalSelection;
+  public JSON_FacebookSignInCancelled                FacebookSignInCancelled;
+  public JSON_FeatureTease                           FeatureTease;
+  public JSON_HUD                                    HUD;
+  public JSON_Help                                   Help;
+  public JSON_Inbox                                  Inbox;
+  public JSON_InboxMessage                           InboxMessage;
+  public JSON_LandmarkRestore_Dependant              LandmarkRestore_Dependant;
+  public JSON_LevelUp                                LevelUp;
+  public JSON_ManualWorldRecovery                    ManualWorldRecovery;
+  public JSON_MapExpansion                           MapExpansion;
+  public JSON_Menu_LikeTown                          Menu_LikeTown;
+  public JSON_NotEnoughResources                     NotEnoughResources;
+  public JSON_PlayerMarket_CreateSale                PlayerMarket_CreateSale;
+  public JSON_PlayerMarket_EditSale                  PlayerMarket_EditSale;
+  public JSON_PlayerMarket_Listings                  PlayerMarket_Listings;
+  public JSON_PlayerMarket_Storefront                PlayerMarket_Storefront;
+  public JSON_QuestDetails                           QuestDetails;
+  public JSON_Quests                                 Quests;
+  public JSON_ResolveMultipleWorlds                  ResolveMultipleWorlds;
+  public JSON_ResourceDetails                        ResourceDetails;
+  public JSON_ResourceOrderBoard                     ResourceOrderBoard;
+  public JSON_SellBuilding                           SellBuilding;
+  public JSON_Settings                               Settings;
+  public JSON_Social                                 Social;
+  public JSON_SpecialCurrency                        SpecialCurrency;
+  public JSON_TimedCargoShipmentPort                 TimedCargoShipmentPort;
+  public JSON_TimedCargoShipmentPort_SendAwayEarly   TimedCargoShipmentPort_SendAwayEarly;
+  public JSON_WorldConfirmation                      WorldConfirmation;
+  public JSON_WorldEditor                            WorldEditor;
+  public JSON_WorldRecovery                          WorldRecovery;
+  /// <summary>
+  /// The user info views by kind; each key must name a Menu_UserInfoBase.UserInfoMenuType value.
+  /// </summary>
+  public Dictionary<Menu_UserInfoBase.UserInfoMenuType, JSON_HUD_UserInfo> View_UserInfo_ConfigData;
+
+  public override void Deserialize( JSONNode pNode ) {
+    Achievements = new JSON_Achievements();
+    Achievements.Deserialize( pNode["Achievements"] );
+    AdvancedSettings = new JSON_AdvancedSettings();
+    AdvancedSettings.Deserialize( pNode["AdvancedSettings"] );
+    ChangeName = new JSON_ChangeName();
+    ChangeName.Deserialize( pNode["ChangeName"] );
+    Context_Building_Hurry = new JSON_Context_Building_Hurry();
+    Context_Building_Hurry.Deserialize( pNode["Context_Building_Hurry"] );
+    Context_Building_InteractiveDecoration = new JSON_Context_Building_InteractiveDecoration();
+    Context_Building_InteractiveDecoration.Deserialize( pNode["Context_Building_InteractiveDecoration"] );
+    Context_Building_Production_Base = new JSON_Context_Building_Production_Base();
+    Context_Building_Production_Base.Deserialize( pNode["Context_Building_Production_Base"] );
+    Context_Building_ProductionQueue = new JSON_Context_Building_ProductionQueue();
+    Context_Building_ProductionQueue.Deserialize( pNode["Context_Building_ProductionQueue"] );
+    Context_Building_ProductionSingleSlot = new JSON_Context_Building_ProductionSingleSlot();
+    Context_Building_ProductionSingleSlot.Deserialize( pNode["Context_Building_ProductionSingleSlot"] );
+    Context_Building_RestoreLandmark = new JSON_Context_Building_RestoreLandmark();
+    Context_Building_RestoreLandmark.Deserialize( pNode["Context_Building_RestoreLandmark"] );
+    Context_Building_SocialHelp_Upgrade = new JSON_Context_Building_SocialHelp_Upgrade();
+    Context_Building_SocialHelp_Upgrade.Deserialize( pNode["Context_Building_SocialHelp_Upgrade"] );
+    Context_Building_Storage = new JSON_Context_Building_Storage();
+    Context_Building_Storage.Deserialize( pNode["Context_Building_Storage"] );
+    Context_Building_Upgrade = new JSON_Context_Building_Upgrade();
+    Context_Building_Upgrade.Deserialize( pNode["Context_Building_Upgrade"] );
+    Context_Clearable = new JSON_Context_Clearable();
+    Context_Clearable.Deserialize( pNode["Context_Clearable"] );
+    Context_PlaceObject = new JSON_Context_PlaceObject();
+    Context_PlaceObject.Deserialize( pNode["Context_PlaceObject"] );
+    Context_WorldEditor = new JSON_Context_WorldEditor();
+    Context_WorldEditor.Deserialize( pNode["Context_WorldEditor"] );
+    DecalSelection = new JSON_DecalSelection();
+    DecalSelection.Deserialize( pNode["DecalSelection"] );
+    FacebookSignInCancelled = new JSON_FacebookSignInCancelled();
+    FacebookSignInCancelled.Deserialize( pNode["FacebookSignInCancelled"] );
+    FeatureTease = new JSON_FeatureTease();
+    FeatureTease.Deserialize( pNode["FeatureTease"] );
+    HUD = new JSON_HUD();
+    HUD.Deserialize( pNode["HUD"] );
+    Help = new JSON_Help();
+    Help.Deserialize( pNode["Help"] );
+    Inbox = new JSON_Inbox();
+    Inbox.Deserialize( pNode["Inbox"] );
+    InboxMessage = new JSON_InboxMessage();
+    InboxMessage.Deserialize( pNode["InboxMessage"] );
+    LandmarkRestore_Dependant = new JSON_LandmarkRestore_Dependant();
+    LandmarkRestore_Dependant.Deserialize( pNode["LandmarkRestore_Dependant"] );
+    LevelUp = new JSON_LevelUp();
+    LevelUp.Deserialize( pNode["LevelUp"] );
+    ManualWorldRecovery = new JSON_ManualWorldRecovery();
+    ManualWorldRecovery.Deserialize( pNode["ManualWorldRecovery"] );
+    MapExpansion = new JSON_MapExpansion();
+    MapExpansion.Deserialize( pNode["MapExpansion"] );
+    Menu_LikeTown = new JSON_Menu_LikeTown();
+    Menu_LikeTown.Deserialize( pNode["Menu_LikeTown"] );
+    NotEnoughResources = new JSON_NotEnoughResources();
+    NotEnoughResources.Deserialize( pNode["NotEnoughResources"] );
+    PlayerMarket_CreateSale = new JSON_PlayerMarket_CreateSale();
+    PlayerMarket_CreateSale.Deserialize( pNode["PlayerMarket_CreateSale"] );
+    PlayerMarket_EditSale = new JSON_PlayerMarket_EditSale();
+    PlayerMarket_EditSale.Deserialize( pNode["PlayerMarket_EditSale"] );
+    PlayerMarket_Listings = new JSON_PlayerMarket_Listings();
+    PlayerMarket_Listings.Deserialize( pNode["PlayerMarket_Listings"] );
+    PlayerMarket_Storefront = new JSON_PlayerMarket_Storefront();
+    PlayerMarket_Storefront.Deserialize( pNode["PlayerMarket_Storefront"] );
+    QuestDetails = new JSON_QuestDetails();
+    QuestDetails.Deserialize( pNode["QuestDetails"] );
+    Quests = new JSON_Quests();
+    Quests.Deserialize( pNode["Quests"] );
+    ResolveMultipleWorlds = new JSON_ResolveMultipleWorlds();
+    ResolveMultipleWorlds.Deserialize( pNode["ResolveMultipleWorlds"] );
+    ResourceDetails = new JSON_ResourceDetails();
+    ResourceDetails.Deserialize( pNode["ResourceDetails"] );
+    ResourceOrderBoard = new JSON_ResourceOrderBoard();
+    ResourceOrderBoard.Deserialize( pNode["ResourceOrderBoard"] );
+    SellBuilding = new JSON_SellBuilding();
+    SellBuilding.Deserialize( pNode["SellBuilding"] );
+    Settings = new JSON_Settings();
+    Settings.Deserialize( pNode["Settings"] );
+    Social = new JSON_Social();
+    Social.Deserialize( pNode["Social"] );
+    SpecialCurrency = new JSON_SpecialCurrency();
+    SpecialCurrency.Deserialize( pNode["SpecialCurrency"] );
+    TimedCargoShipmentPort = new JSON_TimedCargoShipmentPort();
+    TimedCargoShipmentPort.Deserialize( pNode["TimedCargoShipmentPort"] );
+    TimedCargoShipmentPort_SendAwayEarly = new JSON_TimedCargoShipmentPort_SendAwayEarly();
+    TimedCargoShipmentPort_SendAwayEarly.Deserialize( pNode["TimedCargoShipmentPort_SendAwayEarly"] );
+    WorldConfirmation = new JSON_WorldConfirmation();
+    WorldConfirmation.Deserialize( pNode["WorldConfirmation"] );
+    WorldEditor = new JSON_WorldEditor();
+    WorldEditor.Deserialize( pNode["WorldEditor"] );
+    WorldRecovery = new JSON_WorldRecovery();
+    WorldRecovery.Deserialize( pNode["WorldRecovery"] );
+
+    View_UserInfo_ConfigData = new Dictionary<Menu_UserInfoBase.UserInfoMenuType, JSON_HUD_UserInfo>();
+    foreach ( KeyValuePair<string, JSONNode> pPair in pNode["View_UserInfo_ConfigData"].AsObject ) {
+      JSON_HUD_UserInfo pConfig = new JSON_HUD_UserInfo();
+      pConfig.Deserialize( pPair.Value );
+      View_UserInfo_ConfigData.Add( pPair.Key.ToEnum<Menu_UserInfoBase.UserInfoMenuType>(), pConfig );
+    }
+  }//Deserialize()
+
   /// <summary>
   /// Settings for a building's context menu. MenuConfig and Padding_FromBounds are always built
   /// from their keys; the two screen-bounds vectors stay null when their keys are absent.

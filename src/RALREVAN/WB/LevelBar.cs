@@ -5,7 +5,7 @@ using UnityEngine;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 
-using JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN;
 
 namespace RALREVAN.WB

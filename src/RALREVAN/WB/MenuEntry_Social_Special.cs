@@ -1,4 +1,5 @@
 using RALREVAN;
+using RALREVAN.TK2D;
 
 namespace RALREVAN.WB
 {

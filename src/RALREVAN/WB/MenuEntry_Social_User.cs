@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using RALREVAN.Events;
 using RALREVAN.Social;
 using RALREVAN.TK2D;
 

@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using RALREVAN;
-using RALREVAN.Events;
 using RALREVAN.TK2D;
 using UnityEngine;
 using DooberTransaction = RALREVAN.TK2D.DooberTransaction;

@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using RALREVAN;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.TK2D;
 
 namespace RALREVAN.WB

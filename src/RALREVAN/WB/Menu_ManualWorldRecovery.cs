@@ -1,6 +1,6 @@
 namespace RALREVAN.WB {
   using Ralrevan.Gameserver.Worldbuilder.Proto;
-  using RALREVAN.ServerCommunication;
+  using static RALREVAN.ServerCommunication;
   using RALREVAN.TK2D;
   using System;
   using System.Collections;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using RALREVAN.Util;
-using RALREVAN.SimpleJson;
 using RALREVAN.TK2D;
 
 namespace RALREVAN.WB

@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 #region Non-Application Specific Namespaces.
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 #endregion

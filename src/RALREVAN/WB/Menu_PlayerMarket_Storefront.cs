@@ -1,6 +1,6 @@
 using System.Collections;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using System.Collections.Generic;
 using RALREVAN;
 using System;
@@ -523,9 +523,9 @@ namespace RALREVAN.WB
                     // it through GetSelectedSlotIndex.
                     m_iSelectedSlotIndex = iEntryIndex;
 
-                    // only create sale if the slot is currently purchasable
+                    // only create sale if the slot is owned, not one still to unlock
                     PlayerMarketManager.PurchaseSlotType eOption = PlayerMarketManager.Get.IsStorefrontSlotPurchasable(m_iSelectedSlotIndex);
-                    if(eOption == PlayerMarketManager.PurchaseSlotType.Purchasable)
+                    if(eOption == PlayerMarketManager.PurchaseSlotType.NONE)
                     {
                         Menu_PlayerMarket_CreateSale.Get.Create();
                     }

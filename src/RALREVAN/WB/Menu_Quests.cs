@@ -1,5 +1,4 @@
-using JSON_Menus_WB;
-using JSON_Restful_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN.TK2D;
 using System.Collections.Generic;
 using UnityEngine;

@@ -5,7 +5,6 @@ namespace RALREVAN.WB
 	using Google.Protobuf;
 	using Ralrevan.Gameserver.Worldbuilder.Proto;
 	using ServerCommunication;
-	using TK2D;
 	using UnityEngine;
 	using Util;
 

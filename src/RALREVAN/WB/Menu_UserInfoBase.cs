@@ -5,30 +5,10 @@ using System.Collections;
 using System.Collections.Generic;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
-using RALREVAN.ClientFileFormat.Map;
-using RALREVAN.ClientFileFormat.Quest;
-using RALREVAN.ServerCommunication;
-using RALREVAN.ServerCommunication.ResponseObjects;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Util;
-using RALREVAN.File;
-using RALREVAN.Unity3d;
-using RALREVAN.Unity3d.Map;
-using RALREVAN.NGUI;
-using RALREVAN.NGUI.Theming;
-using RALREVAN.WB_Specific.OpenIVS_AssetFlow;
-using RALREVAN.WB_Specific.OpenIVS_PuzzleMinigame;
-using RALREVAN.WB_Specific.OpenIVS_Factory;
-using RALREVAN.WB_Specific.OpenIVS_Inventory;
-using RALREVAN.WB_Specific.OpenIVS_Transformation;
-using RALREVAN.WB_Specific.OpenIVS_XPromo;
-using RALREVAN.WB_Specific.ConveyorSystem;
-using RALREVAN.WB_Specific.BuildingAccess;
-using RALREVAN.WB_Specific.OpenIVSSlotGame;
-using RALREVAN.WB_Specific.BreedingPopulationMinigame;
-using RALREVAN.WB_Specific.HapticFeedback;
-using OIVS;
 using RALREVAN.TK2D;
-using JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 #endregion
 
 

@@ -2,7 +2,7 @@ using System.Collections;
 
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.TK2D;
 
 namespace RALREVAN.WB

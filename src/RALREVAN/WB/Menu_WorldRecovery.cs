@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Google.Protobuf;
 using Ralrevan;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using ICSharpCode.SharpZipLib;
 using RALREVAN.TK2D;
 using RALREVAN.Util; 

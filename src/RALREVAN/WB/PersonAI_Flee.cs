@@ -1,4 +1,3 @@
-using RALREVAN.WB.Situation;
 using UnityEngine;
 
 namespace RALREVAN.WB {

@@ -1,7 +1,7 @@
 namespace RALREVAN.WB
 {
     using Ralrevan.Gameserver.Worldbuilder.Proto;
-    using RALREVAN.ServerCommunication;
+    using static RALREVAN.ServerCommunication;
     using System;
     using System.Collections;
     using System.Collections.Generic;
@@ -93,7 +93,7 @@ namespace RALREVAN.WB
             RALREVAN.ServerCommunication.Response<Ralrevan.Gameserver.Worldbuilder.Proto.AdvertisementList> response = new RALREVAN.ServerCommunication.Response<Ralrevan.Gameserver.Worldbuilder.Proto.AdvertisementList>();
             // Asks for at most the tuned listing count, filtered by the player's current xp level.
             yield return RALREVANEngine.Get.StartCoroutine(base.TrackCoroutine(ServerCommunication.Get.GetRandomAds((uint) JSONData.Get.Tuning_WB.PlayerMarket.Num_MaxListings, (uint) LevelManager.Get.GetLevel("xp", true), response), string.Empty));
-            if (response.responseCode != RC.Success)
+            if (response.responseCode != (int)ResponseCode.success)
             {
                 GameLogic.Get.HandleError(response.message);
             }

@@ -1,7 +1,7 @@
 namespace RALREVAN.WB
 {
     using Ralrevan.Gameserver.Worldbuilder.Proto;
-    using RALREVAN.ServerCommunication;
+    using static RALREVAN.ServerCommunication;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -1,6 +1,6 @@
 using Google.Protobuf;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Util;
 using SimpleJSON;
 using UnityEngine;

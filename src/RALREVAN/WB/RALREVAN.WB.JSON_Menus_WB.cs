@@ -1,19 +1,14 @@
 using UnityEngine;
 using SimpleJSON;
-using P31RestKit;
 using RALREVAN.Util;
-using RALREVAN.CM;
-using RALREVAN.CM.RC;
-using RALREVAN.P31.RC;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
-using RALREVAN.TK2D.ViewLayer;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.WB
 {
 	//====================================================================================================================
 	//====================================================================================================================
-	public class JSON_Menus_WB : JSON_BaseSimple
+	public partial class JSON_Menus_WB : JSON_BaseSimple
 	{
 		//================================================================================================================
 		//================================================================================================================

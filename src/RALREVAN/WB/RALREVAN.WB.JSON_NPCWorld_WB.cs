@@ -1,13 +1,8 @@
 using UnityEngine;
 using SimpleJSON;
-using P31RestKit;
 using RALREVAN.Util;
-using RALREVAN.CM;
-using RALREVAN.CM.RC;
-using RALREVAN.P31.RC;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
-using RALREVAN.TK2D.ViewLayer;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.WB
 {

@@ -2,13 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using SimpleJSON;
 using RALREVAN.Util;
-using RALREVAN.CM;
-using RALREVAN.CM.RC;
-using RALREVAN.P31.RC;
-using RALREVAN.P31.Action;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
-using RALREVAN.TK2D.ViewLayer;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.WB
 {

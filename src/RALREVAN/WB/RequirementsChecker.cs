@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Diagnostics;
 
-using Debug = RALREVAN.Util.Debug;
 
 using RALREVAN.Util;
 using RALREVAN.TK2D;

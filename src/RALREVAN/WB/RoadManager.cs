@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RALREVAN.Json;
 using RALREVAN.Util;
 using UnityEngine;
 

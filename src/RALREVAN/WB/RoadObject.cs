@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using RALREVAN.Util;
 using UnityEngine;
-using Extensions_Enums = RALREVAN.Util.Extensions_Enums;
 using Math = RALREVAN.Util.Math;
 
 namespace RALREVAN.WB

@@ -2,11 +2,10 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN.Util;
 using Google.Protobuf;
-using RALREVAN.Analytics.GameMetrics;
 
 namespace RALREVAN.WB
 {

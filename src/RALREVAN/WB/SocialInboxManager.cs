@@ -1,5 +1,5 @@
 using UnityEngine;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN.Util;
 

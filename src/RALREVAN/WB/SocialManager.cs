@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using Ralrevan;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using UnityEngine;
 
 namespace RALREVAN.WB

@@ -1,6 +1,6 @@
 using Google.Protobuf;
 using Ralrevan.Gameserver.Base.Proto;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Util;
 namespace RALREVAN.WB {
   /// <summary>

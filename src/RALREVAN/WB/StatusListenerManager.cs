@@ -1,4 +1,4 @@
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 
 namespace RALREVAN.WB {
     /// <summary>

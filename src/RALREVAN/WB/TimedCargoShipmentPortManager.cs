@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Google.Protobuf;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Util;
 
 namespace RALREVAN.WB

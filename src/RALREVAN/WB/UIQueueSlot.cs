@@ -5,7 +5,6 @@ using UnityEngine;
 using RALREVAN.TK2D;
 
 using RALREVAN.Util;
-using RALREVAN.JSON;
 
 namespace RALREVAN.WB
 {

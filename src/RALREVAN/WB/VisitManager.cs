@@ -1,6 +1,6 @@
 using Google.Protobuf;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Util;
 using System;
 using System.Collections;
@@ -56,9 +56,9 @@ namespace RALREVAN.WB
 		#endregion
 
 		#region GameSave.Misc_ForeignWorld Stuff
-		public void WriteToRestoreCode(IMessage pMessage, RestoreCodeSubset.ENUM_Mode iMode)
+		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == RestoreCodeSubset.ENUM_Mode.EMPTY)
+			if (iMode == 1)
 			{
 				return;
 			}
@@ -76,11 +76,11 @@ namespace RALREVAN.WB
 
 			lMisc.VisitManagerData = lData.ToByteString();
 		}
-		public void ReadFromRestoreCode(IMessage pMessage, RestoreCodeSubset.ENUM_Mode iMode)
+		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
 			// History is only restored while in the home world, so loading a foreign world leaves
 			// the buffer untouched.
-			if (iMode == RestoreCodeSubset.ENUM_Mode.EMPTY || !GameLogic.Get.IsInHomeWorld())
+			if (iMode == 1 || !GameLogic.Get.IsInHomeWorld())
 			{
 				return;
 			}
@@ -102,9 +102,9 @@ namespace RALREVAN.WB
 		#endregion
 
 		#region GameSave.Misc Stuff
-		public void ReadFromRestoreCode_Legacy(IMessage pMessage, RestoreCodeSubset.ENUM_Mode iMode)
+		public void ReadFromRestoreCode_Legacy(IMessage pMessage, int iMode)
 		{
-			if (iMode == RestoreCodeSubset.ENUM_Mode.EMPTY || !GameLogic.Get.IsInHomeWorld())
+			if (iMode == 1 || !GameLogic.Get.IsInHomeWorld())
 			{
 				return;
 			}

@@ -1,4 +1,4 @@
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using Google.Protobuf;
 using System.Collections.Generic;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
@@ -30,9 +30,9 @@ namespace RALREVAN.WB
 		}
 
 		#region GameSave
-		public void WriteToRestoreCode(IMessage pMessage, RestoreCodeSubset.ENUM_Mode iMode)
+		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == RestoreCodeSubset.ENUM_Mode.EMPTY)
+			if (iMode == 1)
 			{
 				return;
 			}
@@ -52,9 +52,9 @@ namespace RALREVAN.WB
 
 			lMisc.WorldEditorManagerData = lData.ToByteString();
 		}
-		public void ReadFromRestoreCode(IMessage pMessage, RestoreCodeSubset.ENUM_Mode iMode)
+		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == RestoreCodeSubset.ENUM_Mode.EMPTY)
+			if (iMode == 1)
 			{
 				return;
 			}

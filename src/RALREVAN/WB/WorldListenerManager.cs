@@ -1,5 +1,5 @@
 using Ralrevan.Gameserver.Worldbuilder.Proto;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using System.Collections;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-using JSON_WorldObjectArtSpec;
+using static RALREVAN.WB.JSON_WorldObjectArtSpec;
 
 using UnityEngine;
 

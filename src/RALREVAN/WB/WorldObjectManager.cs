@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using RALREVAN.Util;
-using RALREVAN.PQ;
 
 
 namespace RALREVAN.WB

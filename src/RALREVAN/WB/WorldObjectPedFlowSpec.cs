@@ -1,6 +1,4 @@
 using RALREVAN.DictionaryList;
-using RALREVAN.Pathfinding;
-using RALREVAN.Pslib.UnityPathfinding;
 using Proto.Structure;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Renderers = RALREVAN.Util.Renderers;
-using Protofwk;
 
 namespace RALREVAN.WB
 {

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 
-using Renderers = RALREVAN.Util.Renderers;
-using Protofwk;
 
 namespace RALREVAN.WB
 {

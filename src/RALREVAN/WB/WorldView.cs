@@ -1,10 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using RALREVAN.OpenAL;
 using RALREVAN.Util;
-using Spatial = RALREVAN.Motion.Spatial;
-using Protofwk;
 
 namespace RALREVAN.WB
 {
