@@ -52,7 +52,6 @@ namespace UnityEngine
             }
 
             ResumeCoroutines(false);
-            RunStarts();
 
             foreach (MonoBehaviour pBehaviour in s_lst_pBehaviours.ToArray())
             {

@@ -6,6 +6,9 @@ namespace UnityEngine
         internal int m_iWidth;
         internal int m_iHeight;
 
+        public TextureWrapMode wrapMode;
+        public int anisoLevel = 1;
+
         public virtual int width
         {
             get { return m_iWidth; }
@@ -21,10 +24,32 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
+        private byte[] m_ary_byImage;
+
+        public TextureFormat format { get; private set; }
+
         public Texture2D(int width, int height)
         {
             m_iWidth = width;
             m_iHeight = height;
+            format = TextureFormat.RGBA32;
+        }
+
+        public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
+        {
+            this.format = format;
+        }
+
+        /// <summary>Takes a PNG image (its size is read, its bytes kept); false for other data.</summary>
+        public bool LoadImage(byte[] data)
+        {
+            Texture2D pRead = FromImageBytes(data);
+            if (pRead.m_iWidth == 0)
+                return false;
+            m_iWidth = pRead.m_iWidth;
+            m_iHeight = pRead.m_iHeight;
+            m_ary_byImage = data;
+            return true;
         }
 
         // A texture from an image file's bytes: the size comes from a PNG header; the pixels are not decoded.
