@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: WWW, a web request (real HTTP GET or POST, or a file:// read) that a coroutine can wait on.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -26,20 +27,27 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            m_pTask = Send(url, null);
+            m_pTask = Send(url, null, null);
         }
 
         /// Sends the data as the body of a POST request.
         public WWW(string url, byte[] postData)
         {
             this.url = url;
-            m_pTask = Send(url, postData);
+            m_pTask = Send(url, postData, null);
+        }
+
+        /// Sends the data as the body of a POST request with the given headers.
+        public WWW(string url, byte[] postData, Dictionary<string, string> headers)
+        {
+            this.url = url;
+            m_pTask = Send(url, postData, headers);
         }
 
         private WWW(string url, Hash128 hash)
         {
             this.url = url;
-            m_pTask = Send(url, null).ContinueWith(t =>
+            m_pTask = Send(url, null, null).ContinueWith(t =>
             {
                 if (t.Result.strError == null)
                 {
@@ -55,7 +63,7 @@ namespace UnityEngine
             return new WWW(url, hash);
         }
 
-        private static Task<Result> Send(string strURL, byte[] ary_byPostData)
+        private static Task<Result> Send(string strURL, byte[] ary_byPostData, Dictionary<string, string> dct_strHeaders)
         {
             Uri pUri;
             if (Uri.TryCreate(strURL, UriKind.Absolute, out pUri) && pUri.IsFile)
@@ -71,26 +79,33 @@ namespace UnityEngine
                 }
                 return Task.FromResult(pResult);
             }
-            return SendHttp(strURL, ary_byPostData);
+            return SendHttp(strURL, ary_byPostData, dct_strHeaders);
         }
 
-        private static async Task<Result> SendHttp(string strURL, byte[] ary_byPostData)
+        private static async Task<Result> SendHttp(string strURL, byte[] ary_byPostData, Dictionary<string, string> dct_strHeaders)
         {
             Result pResult = new Result();
             try
             {
-                HttpResponseMessage pResponse;
+                HttpRequestMessage pRequest = new HttpRequestMessage(ary_byPostData != null ? HttpMethod.Post : HttpMethod.Get, strURL);
                 if (ary_byPostData != null)
                 {
-                    ByteArrayContent pContent = new ByteArrayContent(ary_byPostData);
-                    pContent.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
-                    pResponse = await s_pClient.PostAsync(strURL, pContent).ConfigureAwait(false);
+                    pRequest.Content = new ByteArrayContent(ary_byPostData);
+                    pRequest.Content.Headers.ContentType = new System.Net.Http.Headers.MediaTypeHeaderValue("application/x-www-form-urlencoded");
                 }
-                else
+                if (dct_strHeaders != null)
                 {
-                    pResponse = await s_pClient.GetAsync(strURL).ConfigureAwait(false);
+                    foreach (KeyValuePair<string, string> kvp in dct_strHeaders)
+                    {
+                        if (!pRequest.Headers.TryAddWithoutValidation(kvp.Key, kvp.Value) && pRequest.Content != null)
+                        {
+                            pRequest.Content.Headers.Remove(kvp.Key);
+                            pRequest.Content.Headers.TryAddWithoutValidation(kvp.Key, kvp.Value);
+                        }
+                    }
                 }
-                using (pResponse)
+                using (pRequest)
+                using (HttpResponseMessage pResponse = await s_pClient.SendAsync(pRequest).ConfigureAwait(false))
                 {
                     pResult.ary_byData = await pResponse.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                     if (!pResponse.IsSuccessStatusCode)
