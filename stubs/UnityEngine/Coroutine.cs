@@ -60,7 +60,6 @@ namespace UnityEngine
 
         internal MonoBehaviour m_pOwner;
         internal IEnumerator m_pRoutine;
-        internal string m_strMethodName;
         internal bool m_bDone;
         internal bool m_bStopped;
         internal List<Coroutine> m_lst_pWaiters = new List<Coroutine>();

@@ -422,12 +422,11 @@ namespace UnityEngine
         #endregion
 
         #region Coroutines
-        internal static Coroutine StartCoroutine(MonoBehaviour pOwner, IEnumerator pRoutine, string strMethodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour pOwner, IEnumerator pRoutine)
         {
             Coroutine pCoroutine = new Coroutine();
             pCoroutine.m_pOwner = pOwner;
             pCoroutine.m_pRoutine = pRoutine;
-            pCoroutine.m_strMethodName = strMethodName;
             pOwner.m_lst_pCoroutines.Add(pCoroutine);
             s_lst_pCoroutines.Add(pCoroutine);
             Resume(pCoroutine);
@@ -485,7 +484,7 @@ namespace UnityEngine
             {
                 Coroutine pChild = pYielded as Coroutine;
                 if (pChild == null)
-                    pChild = StartCoroutine(pCoroutine.m_pOwner, (IEnumerator)pYielded, null);
+                    pChild = StartCoroutine(pCoroutine.m_pOwner, (IEnumerator)pYielded);
                 if (pChild.m_bDone)
                 {
                     pCoroutine.m_eWait = Coroutine.Wait.NextFrame;

@@ -18,7 +18,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the game object '" + (m_pGameObject == null ? "" : m_pGameObject.name) + "' is inactive!");
                 return null;
             }
-            return HostLoop.StartCoroutine(this, routine, null);
+            return HostLoop.StartCoroutine(this, routine);
         }
 
         public void StopCoroutine(IEnumerator routine)

@@ -71,16 +71,19 @@ namespace UnityEngine
             if (s_dct_strKey_to_pAsset.TryGetValue(strKey, out pAsset) && pAsset != null)
                 return pAsset;
             pAsset = null;
-            string strFullPath = Path.Combine(RootFolder, path.Replace('\\', '/').Trim('/'));
-            string strDirectory = Path.GetDirectoryName(strFullPath);
-            string strBaseName = Path.GetFileName(strFullPath);
-            if (Directory.Exists(strDirectory))
+            // Paths are matched without regard to case, as the engine matches them.
+            string[] ary_strParts = path.Replace('\\', '/').Trim('/').Split('/');
+            string strDirectory = RootFolder;
+            for (int i = 0; i < ary_strParts.Length - 1 && strDirectory != null; ++i)
+                strDirectory = FindEntry(Directory.Exists(strDirectory) ? Directory.GetDirectories(strDirectory) : new string[0], ary_strParts[i]);
+            if (strDirectory != null && Directory.Exists(strDirectory))
             {
-                string[] ary_strFiles = Directory.GetFiles(strDirectory, strBaseName + ".*");
+                string strBaseName = ary_strParts[ary_strParts.Length - 1];
+                string[] ary_strFiles = Directory.GetFiles(strDirectory);
                 Array.Sort(ary_strFiles, StringComparer.Ordinal);
                 foreach (string strFile in ary_strFiles)
                 {
-                    if (Path.GetFileNameWithoutExtension(strFile) != strBaseName)
+                    if (!string.Equals(Path.GetFileNameWithoutExtension(strFile), strBaseName, StringComparison.OrdinalIgnoreCase))
                         continue;
                     pAsset = LoadFile(strFile, systemTypeInstance);
                     if (pAsset != null)
@@ -90,6 +93,21 @@ namespace UnityEngine
             if (pAsset != null)
                 s_dct_strKey_to_pAsset[strKey] = pAsset;
             return pAsset;
+        }
+
+        // The entry of that name, the one of exactly that case first.
+        private static string FindEntry(string[] ary_strEntries, string strName)
+        {
+            string strFound = null;
+            foreach (string strEntry in ary_strEntries)
+            {
+                string strEntryName = Path.GetFileName(strEntry);
+                if (strEntryName == strName)
+                    return strEntry;
+                if (strFound == null && string.Equals(strEntryName, strName, StringComparison.OrdinalIgnoreCase))
+                    strFound = strEntry;
+            }
+            return strFound;
         }
 
         /// <summary>Loads at once; the request is done when returned.</summary>
