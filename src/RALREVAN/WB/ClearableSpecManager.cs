@@ -1,7 +1,6 @@
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 namespace RALREVAN.WB
 {

@@ -2,7 +2,6 @@ using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace RALREVAN.WB
 {

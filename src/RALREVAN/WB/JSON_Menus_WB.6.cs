@@ -1,6 +1,5 @@
 using UnityEngine;
 using SimpleJSON;
-using FullInspector;
 using System.Collections.Generic;
 
 namespace RALREVAN.WB

@@ -3,7 +3,7 @@ using RALREVAN.TK2D;
 using RALREVAN.Util;
 using System;
 using UnityEngine;
-using JSON_MenuEntry_Listings_Listing = JSON_Menus_WB.JSON_PlayerMarket_Listings.JSON_PlayerMarket_AuctionData;
+using JSON_MenuEntry_Listings_Listing = RALREVAN.WB.JSON_Menus_WB.JSON_PlayerMarket_Listings.JSON_PlayerMarket_AuctionData;
 
 namespace RALREVAN.WB
 {

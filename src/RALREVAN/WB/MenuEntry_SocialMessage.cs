@@ -3,7 +3,7 @@ using RALREVAN.TK2D;
 using RALREVAN.Util;
 using System.Collections.Generic;
 using UnityEngine;
-using JSONEntryConfig = JSON_Menus_WB.JSON_Inbox.JSON_EntryConfig;
+using JSONEntryConfig = RALREVAN.WB.JSON_Menus_WB.JSON_Inbox.JSON_EntryConfig;
 namespace RALREVAN.WB
 {
     public class MenuEntry_SocialMessage : MenuEntry_Base

@@ -4,7 +4,8 @@ namespace RALREVAN.WB
 	using System.Collections.Generic;
 	using Google.Protobuf;
 	using Ralrevan.Gameserver.Worldbuilder.Proto;
-	using ServerCommunication;
+	using static RALREVAN.ServerCommunication;
+	using TK2D;
 	using UnityEngine;
 	using Util;
 

@@ -1,5 +1,6 @@
 using RALREVAN;
 using Google.Protobuf;
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
