@@ -50,7 +50,7 @@ namespace Game {
       set {
         // Null is rejected. Use ByteString.Empty instead; it is treated as unset and never
         // written.
-        baseData_ = pb::Preconditions.CheckNotNull(value, "value");
+        baseData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 

@@ -30,8 +30,8 @@ public static class FlyInManagerReflection {
     // order 1, 2, 3 for reflection and JSON output to line up.
     descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
         new pbr::FileDescriptor[] { },
-        new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-          new pbr::GeneratedCodeInfo(typeof(global::Game.FlyInManager_GameData), global::Game.FlyInManager_GameData.Parser, new[]{ "EnabledLandmarkList", "LandmarksFocusedOn", "MomentOfMostRecentLandmarkFocus" }, null, null, null)
+        new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+          new pbr::GeneratedClrTypeInfo(typeof(global::Game.FlyInManager_GameData), global::Game.FlyInManager_GameData.Parser, new[]{ "EnabledLandmarkList", "LandmarksFocusedOn", "MomentOfMostRecentLandmarkFocus" }, null, null, null)
         }));
   }
   #endregion

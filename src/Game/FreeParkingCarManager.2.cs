@@ -37,8 +37,8 @@ public static class FreeParkingCarManagerReflection {
     // every later name stays aligned with its field.
     descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
         new pbr::FileDescriptor[] { },
-        new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-          new pbr::GeneratedCodeInfo(typeof(global::Game.FreeParkingCarManager_GameData), global::Game.FreeParkingCarManager_GameData.Parser, new[]{ "OBSOLETE1", "OBSOLETE2", "OBSOLETE3", "OBSOLETE4", "MomentTappedFirstFPCHome", "MomentTappedLastFPCHome", "IsUnlockedHome", "OBSOLETE5", "MomentTappedFirstFPCForeign", "MomentTappedLastFPCForeign", "IsUnlockedForeign", "OBSOLETE6", "NumUnlockedCarsTappedInCycleHome", "NumUnlockedCarsTappedInCycleForeign" }, null, null, null)
+        new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+          new pbr::GeneratedClrTypeInfo(typeof(global::Game.FreeParkingCarManager_GameData), global::Game.FreeParkingCarManager_GameData.Parser, new[]{ "OBSOLETE1", "OBSOLETE2", "OBSOLETE3", "OBSOLETE4", "MomentTappedFirstFPCHome", "MomentTappedLastFPCHome", "IsUnlockedHome", "OBSOLETE5", "MomentTappedFirstFPCForeign", "MomentTappedLastFPCForeign", "IsUnlockedForeign", "OBSOLETE6", "NumUnlockedCarsTappedInCycleHome", "NumUnlockedCarsTappedInCycleForeign" }, null, null, null)
         }));
   }
   #endregion
@@ -50,7 +50,7 @@ public static class FreeParkingCarManagerReflection {
 /// last-tap moment, unlock flag and a per-cycle tap count for each. Six OBSOLETE fields keep their
 /// numbers.
 /// </summary>
-public sealed class FreeParkingCarManager_GameData : pb::IMessage<FreeParkingCarManager_GameData> {
+public sealed partial class FreeParkingCarManager_GameData : pb::IMessage<FreeParkingCarManager_GameData> {
   private int oBSOLETE1_;
   private int oBSOLETE2_;
   private int oBSOLETE3_;
@@ -66,52 +66,8 @@ public sealed class FreeParkingCarManager_GameData : pb::IMessage<FreeParkingCar
   private int numUnlockedCarsTappedInCycleHome_;
   private int numUnlockedCarsTappedInCycleForeign_;
 
-  public override bool Equals(object other) {
-    return Equals(other as FreeParkingCarManager_GameData);
-  }
-
-  public bool Equals(FreeParkingCarManager_GameData other) {
-    if (ReferenceEquals(other, null)) {
-      return false;
-    }
-    if (ReferenceEquals(other, this)) {
-      return true;
-    }
-    return true;
-  }
-
-  public override int GetHashCode() {
-    int hash = 1;
-    return hash;
-  }
-
   public override string ToString() {
     return pb::JsonFormatter.ToDiagnosticString(this);
-  }
-
-  public void WriteTo(pb::CodedOutputStream output) {
-  }
-
-  public int CalculateSize() {
-    int size = 0;
-    return size;
-  }
-
-  public void MergeFrom(FreeParkingCarManager_GameData other) {
-    if (other == null) {
-      return;
-    }
-  }
-
-  public void MergeFrom(pb::CodedInputStream input) {
-    uint tag;
-    while ((tag = input.ReadTag()) != 0) {
-      switch(tag) {
-        default:
-          input.SkipLastField();
-          break;
-      }
-    }
   }
 
   #region Static variables

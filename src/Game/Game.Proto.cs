@@ -22,8 +22,8 @@ namespace Game {
             "IAMoBWIGcHJvdG8z"));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.AdTracker_GameData), global::Game.AdTracker_GameData.Parser, new[] { "KeyAdType", "ValueAdAmount" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.AdTracker_GameData), global::Game.AdTracker_GameData.Parser, new[] { "KeyAdType", "ValueAdAmount" }, null, null, null)
           }));
     }
   }

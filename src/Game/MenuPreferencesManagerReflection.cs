@@ -34,8 +34,8 @@ namespace Game {
       // to three in order.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.MenuPreferencesManagerData), global::Game.MenuPreferencesManagerData.Parser, new[]{ "WorldEditorMode", "WorldEditorModeMenuOpen", "WorldEditorMoveMenuOpen" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.MenuPreferencesManagerData), global::Game.MenuPreferencesManagerData.Parser, new[]{ "WorldEditorMode", "WorldEditorModeMenuOpen", "WorldEditorMoveMenuOpen" }, null, null, null)
           }));
     }
     #endregion

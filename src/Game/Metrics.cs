@@ -72,7 +72,7 @@ namespace Game {
       get { return currencyMetricsData_; }
       set {
         // Null is rejected with an exception; assign ByteString.Empty to clear the field instead.
-        currencyMetricsData_ = pb::Preconditions.CheckNotNull(value, "value");
+        currencyMetricsData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -82,7 +82,7 @@ namespace Game {
     public pb::ByteString ResourcesMetricsData {
       get { return resourcesMetricsData_; }
       set {
-        resourcesMetricsData_ = pb::Preconditions.CheckNotNull(value, "value");
+        resourcesMetricsData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -92,7 +92,7 @@ namespace Game {
     public pb::ByteString StorageMetricsData {
       get { return storageMetricsData_; }
       set {
-        storageMetricsData_ = pb::Preconditions.CheckNotNull(value, "value");
+        storageMetricsData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -102,7 +102,7 @@ namespace Game {
     public pb::ByteString TimeMetricsData {
       get { return timeMetricsData_; }
       set {
-        timeMetricsData_ = pb::Preconditions.CheckNotNull(value, "value");
+        timeMetricsData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -112,7 +112,7 @@ namespace Game {
     public pb::ByteString WorldStateMetricsData {
       get { return worldStateMetricsData_; }
       set {
-        worldStateMetricsData_ = pb::Preconditions.CheckNotNull(value, "value");
+        worldStateMetricsData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 

@@ -34,8 +34,8 @@ namespace Game {
       // empty array means the file imports no other descriptors.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.PersonIdentity_GameData), global::Game.PersonIdentity_GameData.Parser, new[]{ "PersonType", "UniqueID" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.PersonIdentity_GameData), global::Game.PersonIdentity_GameData.Parser, new[]{ "PersonType", "UniqueID" }, null, null, null)
           }));
     }
     #endregion

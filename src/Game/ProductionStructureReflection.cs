@@ -38,9 +38,9 @@ namespace Game {
       // dependencies, so nothing else loads first.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.ProductionStructure_RecyclingLotData), global::Game.ProductionStructure_RecyclingLotData.Parser, new[]{ "BaseData", "MomentForTruckToReturn" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Game.ProductionStructureManager_GameData), global::Game.ProductionStructureManager_GameData.Parser, new[]{ "BaseData", "LevelUpgradesProcessed" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.ProductionStructure_RecyclingLotData), global::Game.ProductionStructure_RecyclingLotData.Parser, new[]{ "BaseData", "MomentForTruckToReturn" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.ProductionStructureManager_GameData), global::Game.ProductionStructureManager_GameData.Parser, new[]{ "BaseData", "LevelUpgradesProcessed" }, null, null, null)
           }));
     }
     #endregion

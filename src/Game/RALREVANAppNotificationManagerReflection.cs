@@ -36,8 +36,8 @@ namespace Game {
       // list must match the message's field order.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.RALREVANAppNotificationManagerData), global::Game.RALREVANAppNotificationManagerData.Parser, new[]{ "NotificationsEnabled" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.RALREVANAppNotificationManagerData), global::Game.RALREVANAppNotificationManagerData.Parser, new[]{ "NotificationsEnabled" }, null, null, null)
           }));
     }
     #endregion

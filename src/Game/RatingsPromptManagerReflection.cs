@@ -35,8 +35,8 @@ namespace Game {
       // empty array means this file depends on no other descriptor.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.RatingsPromptManagerData), global::Game.RatingsPromptManagerData.Parser, new[]{ "AskedForRating", "DisallowRatingPrompt" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.RatingsPromptManagerData), global::Game.RatingsPromptManagerData.Parser, new[]{ "AskedForRating", "DisallowRatingPrompt" }, null, null, null)
           }));
     }
     #endregion

@@ -28,8 +28,8 @@ namespace Game {
       // descriptor fails.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.ResourceOrderGenerationManager_GameData), global::Game.ResourceOrderGenerationManager_GameData.Parser, new[]{ "OBSOLETE0", "MaxHouseTypeRating", "KeysHouseIDToMaxLevel", "ValuesHouseIDToMaxLevel" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.ResourceOrderGenerationManager_GameData), global::Game.ResourceOrderGenerationManager_GameData.Parser, new[]{ "OBSOLETE0", "MaxHouseTypeRating", "KeysHouseIDToMaxLevel", "ValuesHouseIDToMaxLevel" }, null, null, null)
           }));
     }
     #endregion

@@ -46,10 +46,10 @@ namespace Game {
       // state is carried in the message fields, and its contents are read elsewhere.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.GameContextData), global::Game.GameContextData.Parser, new[]{ "BoardManagerData", "CardInventoryData", "CollectibleManagerData", "TutorialManagerData", "DiceManagerData", "ShipManagerData", "IncentivizedAdsManagerData", "DiceRollManagerData", "CumulativeFreeParkingManagerData", "AdTrackerData", "RatingsPromptManagerData", "PerPlayerManagerData", "TuningChangeManagerData", "BoardGamePresentationData", "PennysParcelsManagerData", "ResourceOrderGenerationManagerData", "InitialProductionStructureManagerData", "FlyInManagerData", "RalrevanAppNotificationManagerData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Game.GameForeignWorldContextData), global::Game.GameForeignWorldContextData.Parser, new[]{ "FreeParkingCarManagerData", "JailbirdJakeManagerData", "PartyManagerData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Game.MetricsContextData), global::Game.MetricsContextData.Parser, new[]{ "MetricsManagerData" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.GameContextData), global::Game.GameContextData.Parser, new[]{ "BoardManagerData", "CardInventoryData", "CollectibleManagerData", "TutorialManagerData", "DiceManagerData", "ShipManagerData", "IncentivizedAdsManagerData", "DiceRollManagerData", "CumulativeFreeParkingManagerData", "AdTrackerData", "RatingsPromptManagerData", "PerPlayerManagerData", "TuningChangeManagerData", "BoardGamePresentationData", "PennysParcelsManagerData", "ResourceOrderGenerationManagerData", "InitialProductionStructureManagerData", "FlyInManagerData", "RalrevanAppNotificationManagerData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.GameForeignWorldContextData), global::Game.GameForeignWorldContextData.Parser, new[]{ "FreeParkingCarManagerData", "JailbirdJakeManagerData", "PartyManagerData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.MetricsContextData), global::Game.MetricsContextData.Parser, new[]{ "MetricsManagerData" }, null, null, null)
           }));
     }
     #endregion

@@ -35,8 +35,8 @@ namespace Game {
       // descriptor, or reflection will bind properties to the wrong fields.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Game.BuildingObject_GameData), global::Game.BuildingObject_GameData.Parser, new[]{ "BaseData", "GuestOccupancy" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Game.BuildingObject_GameData), global::Game.BuildingObject_GameData.Parser, new[]{ "BaseData", "GuestOccupancy" }, null, null, null)
           }));
     }
     #endregion

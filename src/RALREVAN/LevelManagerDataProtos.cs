@@ -27,8 +27,8 @@ namespace RALREVAN {
             "BnByb3RvMw=="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.LevelManagerData), global::RALREVAN.LevelManagerData.Parser, new[]{ "ResourceCodesToLevelKeys", "ResourceCodesToLevelValues", "ResourceCodesToRatioToNextLevelValues", "ResourceCodesToXPToNextLevelValues" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.LevelManagerData), global::RALREVAN.LevelManagerData.Parser, new[]{ "ResourceCodesToLevelKeys", "ResourceCodesToLevelValues", "ResourceCodesToRatioToNextLevelValues", "ResourceCodesToXPToNextLevelValues" }, null, null, null)
           }));
     }
     #endregion

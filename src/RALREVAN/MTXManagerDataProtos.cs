@@ -25,8 +25,8 @@ namespace RALREVAN {
             "Lk1UTC5UcmFuc2FjdGlvbkhpc3RvcnlEYXRhYgZwcm90bzM="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::RALREVAN.TransactionHistoryReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.MTXManagerData), global::RALREVAN.MTXManagerData.Parser, new[]{ "RecentTransactions", "TransactionHistory" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.MTXManagerData), global::RALREVAN.MTXManagerData.Parser, new[]{ "RecentTransactions", "TransactionHistory" }, null, null, null)
           }));
     }
     #endregion

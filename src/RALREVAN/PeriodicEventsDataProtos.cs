@@ -24,8 +24,8 @@ namespace RALREVAN {
             "ZW50X3RvX01vbWVudF9WYWx1ZXMYAiADKAViBnByb3RvMw=="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.PeriodicEventsData), global::RALREVAN.PeriodicEventsData.Parser, new[]{ "EventToMomentKeys", "EventToMomentValues" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.PeriodicEventsData), global::RALREVAN.PeriodicEventsData.Parser, new[]{ "EventToMomentKeys", "EventToMomentValues" }, null, null, null)
           }));
     }
     #endregion

@@ -40,8 +40,8 @@ namespace RALREVAN {
       // declaration order, so they must stay aligned with the schema.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::RALREVAN.ResourceCollectionReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.ResourceManagerData), global::RALREVAN.ResourceManagerData.Parser, new[]{ "ResourceCollection", "ResourcesSeen", "KeysContextsToUnconfirmedTransactions", "ValuesContextsToUnconfirmedTransactions", "ValuesContextsToUnconfirmedTransactionTypes", "ValuesContextsToUnconfirmedTransactionAlwaysHomeWorld" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.ResourceManagerData), global::RALREVAN.ResourceManagerData.Parser, new[]{ "ResourceCollection", "ResourcesSeen", "KeysContextsToUnconfirmedTransactions", "ValuesContextsToUnconfirmedTransactions", "ValuesContextsToUnconfirmedTransactionTypes", "ValuesContextsToUnconfirmedTransactionAlwaysHomeWorld" }, null, null, null)
           }));
     }
     #endregion

@@ -35,10 +35,10 @@ public static class SaveGameContextsProtoReflection {
     // schema bytes, or reflection binds properties to the wrong fields.
     descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
         new pbr::FileDescriptor[] { },
-        new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-          new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.SaveUpgradeVersionContextData), global::RALREVAN.SaveUpgradeVersionContextData.Parser, new[]{ "SaveUpgradeVersion", "OBSOLETE0", "SaveGameVersionKeys", "SaveGameVersionValues" }, null, null, null),
-          new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.ResourcesContextData), global::RALREVAN.ResourcesContextData.Parser, new[]{ "ResourceManagerData", "LevelManagerData", "StorageCapacityManagerData" }, null, null, null),
-          new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.TimeContextData), global::RALREVAN.TimeContextData.Parser, new[]{ "TimeManagerData", "PeriodicEventsData" }, null, null, null)
+        new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+          new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.SaveUpgradeVersionContextData), global::RALREVAN.SaveUpgradeVersionContextData.Parser, new[]{ "SaveUpgradeVersion", "OBSOLETE0", "SaveGameVersionKeys", "SaveGameVersionValues" }, null, null, null),
+          new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.ResourcesContextData), global::RALREVAN.ResourcesContextData.Parser, new[]{ "ResourceManagerData", "LevelManagerData", "StorageCapacityManagerData" }, null, null, null),
+          new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.TimeContextData), global::RALREVAN.TimeContextData.Parser, new[]{ "TimeManagerData", "PeriodicEventsData" }, null, null, null)
         }));
   }
   #endregion

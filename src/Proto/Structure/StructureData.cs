@@ -96,7 +96,7 @@ namespace Proto.Structure {
       // Null is rejected with ArgumentNullException; assign "" to clear the ID, which then is not
       // serialized at all.
       set {
-        iD_ = pb::Preconditions.CheckNotNull(value, "value");
+        iD_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -104,7 +104,7 @@ namespace Proto.Structure {
     public string EffectID {
       get { return effectID_; }
       set {
-        effectID_ = pb::Preconditions.CheckNotNull(value, "value");
+        effectID_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -410,7 +410,7 @@ namespace Proto.Structure {
     public string ID {
       get { return iD_; }
       set {
-        iD_ = pb::Preconditions.CheckNotNull(value, "value");
+        iD_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -758,7 +758,7 @@ namespace Proto.Structure {
     public string ActiveIntervals {
       get { return activeIntervals_; }
       set {
-        activeIntervals_ = pb::Preconditions.CheckNotNull(value, "value");
+        activeIntervals_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 

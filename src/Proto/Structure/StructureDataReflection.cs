@@ -108,26 +108,26 @@ namespace Proto.Structure {
       // entry breaks reflection.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(new[] {typeof(global::Proto.Structure.ProtoCompass8Way), }, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.Vec2), global::Proto.Structure.Vec2.Parser, new[]{ "X", "Y" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.PhaseInfo), global::Proto.Structure.PhaseInfo.Parser, new[]{ "Phase", "SortingDepth" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.ArtAsset), global::Proto.Structure.ArtAsset.Parser, new[]{ "Asset", "SubFolder", "Type", "Anim", "VisualID", "UIPixelOffset", "LocationIDS", "Selectable", "DecalCategory", "SelectionEmitterIDs", "Phases", "HighlightPhases", "PixelLocationCenter", "ColorProfile", "ActiveIntervals", "ActiveIntervalsList", "Ground", "Skin" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.PersonSortingOrder), global::Proto.Structure.PersonSortingOrder.Parser, new[]{ "ID", "Phases" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.Marker), global::Proto.Structure.Marker.Parser, new[]{ "MarkerName", "NormalPosition", "FlippedPosition" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.GridSquares), global::Proto.Structure.GridSquares.Parser, new[]{ "PhaseName", "GridOffset" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.AnimGraph), global::Proto.Structure.AnimGraph.Parser, new[]{ "Name", "Direction" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.CustomProperty), global::Proto.Structure.CustomProperty.Parser, new[]{ "Name", "Property" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.Point), global::Proto.Structure.Point.Parser, new[]{ "ID", "Center", "PixelCenter", "WaitDuration", "AnimGraphs", "CanSpawnPed", "Phases", "PSOID", "EnableOnVisualIDs", "DisableOnVisualIDs", "CustomProperties" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.Emitter), global::Proto.Structure.Emitter.Parser, new[]{ "ID", "EffectID", "Center", "PixelCenter", "Phases", "PSOID", "CustomProperties" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.Crossing), global::Proto.Structure.Crossing.Parser, new[]{ "ID", "PixelLocation1", "PixelLocation2", "PixelLocation1Center", "PixelLocation2Center", "Phases", "EnableOnVisualIDs", "DisableOnVisualIDs" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.Path), global::Proto.Structure.Path.Parser, new[]{ "Nodes", "Weight", "Phases", "ActiveIntervals", "ActiveIntervalsList", "EnableOnVisualIDs", "DisableOnVisualIDs" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.TimeOfDay), global::Proto.Structure.TimeOfDay.Parser, new[]{ "TimeID", "EarliestTime", "LatestTime" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.CollisionCircle), global::Proto.Structure.CollisionCircle.Parser, new[]{ "PixelCenter", "PixelOnCircle" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.CollisionWallPoint), global::Proto.Structure.CollisionWallPoint.Parser, new[]{ "PointID", "PixelPosition" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.CollisionWall), global::Proto.Structure.CollisionWall.Parser, new[]{ "Points", "BlockFromLeft", "BlockFromRight" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.StructureData), global::Proto.Structure.StructureData.Parser, new[]{ "TextureSize4X", "GridSize", "SnapSize", "Flippable", "ArtAssets", "PersonSortingOrders", "FlippableMarkers", "GridOcclusion", "GridTouchDetection", "Points", "Emitters", "Crossings", "Paths", "TimesOfDay", "CollisionCircles", "CollisionWallPoints", "CollisionWalls" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.SpecData), global::Proto.Structure.SpecData.Parser, new[]{ "SpecName", "SpecData_" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::Proto.Structure.MergedStructureData), global::Proto.Structure.MergedStructureData.Parser, new[]{ "Specs" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(new[] {typeof(global::Proto.Structure.ProtoCompass8Way), }, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.Vec2), global::Proto.Structure.Vec2.Parser, new[]{ "X", "Y" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.PhaseInfo), global::Proto.Structure.PhaseInfo.Parser, new[]{ "Phase", "SortingDepth" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.ArtAsset), global::Proto.Structure.ArtAsset.Parser, new[]{ "Asset", "SubFolder", "Type", "Anim", "VisualID", "UIPixelOffset", "LocationIDS", "Selectable", "DecalCategory", "SelectionEmitterIDs", "Phases", "HighlightPhases", "PixelLocationCenter", "ColorProfile", "ActiveIntervals", "ActiveIntervalsList", "Ground", "Skin" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.PersonSortingOrder), global::Proto.Structure.PersonSortingOrder.Parser, new[]{ "ID", "Phases" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.Marker), global::Proto.Structure.Marker.Parser, new[]{ "MarkerName", "NormalPosition", "FlippedPosition" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.GridSquares), global::Proto.Structure.GridSquares.Parser, new[]{ "PhaseName", "GridOffset" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.AnimGraph), global::Proto.Structure.AnimGraph.Parser, new[]{ "Name", "Direction" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.CustomProperty), global::Proto.Structure.CustomProperty.Parser, new[]{ "Name", "Property" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.Point), global::Proto.Structure.Point.Parser, new[]{ "ID", "Center", "PixelCenter", "WaitDuration", "AnimGraphs", "CanSpawnPed", "Phases", "PSOID", "EnableOnVisualIDs", "DisableOnVisualIDs", "CustomProperties" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.Emitter), global::Proto.Structure.Emitter.Parser, new[]{ "ID", "EffectID", "Center", "PixelCenter", "Phases", "PSOID", "CustomProperties" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.Crossing), global::Proto.Structure.Crossing.Parser, new[]{ "ID", "PixelLocation1", "PixelLocation2", "PixelLocation1Center", "PixelLocation2Center", "Phases", "EnableOnVisualIDs", "DisableOnVisualIDs" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.Path), global::Proto.Structure.Path.Parser, new[]{ "Nodes", "Weight", "Phases", "ActiveIntervals", "ActiveIntervalsList", "EnableOnVisualIDs", "DisableOnVisualIDs" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.TimeOfDay), global::Proto.Structure.TimeOfDay.Parser, new[]{ "TimeID", "EarliestTime", "LatestTime" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.CollisionCircle), global::Proto.Structure.CollisionCircle.Parser, new[]{ "PixelCenter", "PixelOnCircle" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.CollisionWallPoint), global::Proto.Structure.CollisionWallPoint.Parser, new[]{ "PointID", "PixelPosition" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.CollisionWall), global::Proto.Structure.CollisionWall.Parser, new[]{ "Points", "BlockFromLeft", "BlockFromRight" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.StructureData), global::Proto.Structure.StructureData.Parser, new[]{ "TextureSize4X", "GridSize", "SnapSize", "Flippable", "ArtAssets", "PersonSortingOrders", "FlippableMarkers", "GridOcclusion", "GridTouchDetection", "Points", "Emitters", "Crossings", "Paths", "TimesOfDay", "CollisionCircles", "CollisionWallPoints", "CollisionWalls" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.SpecData), global::Proto.Structure.SpecData.Parser, new[]{ "SpecName", "SpecData_" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Proto.Structure.MergedStructureData), global::Proto.Structure.MergedStructureData.Parser, new[]{ "Specs" }, null, null, null)
           }));
     }
     #endregion

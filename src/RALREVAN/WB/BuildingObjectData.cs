@@ -199,8 +199,8 @@ namespace RALREVAN.WB {
 
     /// <summary>Field number for the "UpgradeCost" field.</summary>
     public const int UpgradeCostFieldNumber = 11;
-    private global::RALREVAN.WB.ResourceCollectionData upgradeCost_;
-    public global::RALREVAN.WB.ResourceCollectionData UpgradeCost {
+    private global::RALREVAN.ResourceCollectionData upgradeCost_;
+    public global::RALREVAN.ResourceCollectionData UpgradeCost {
       get { return upgradeCost_; }
       set {
         upgradeCost_ = value;
@@ -209,14 +209,14 @@ namespace RALREVAN.WB {
 
     /// <summary>Field number for the "BubbleResources" field.</summary>
     public const int BubbleResourcesFieldNumber = 12;
-    private static readonly pb::FieldCodec<global::RALREVAN.WB.ResourceCollectionData> _repeated_bubbleResources_codec
-        = pb::FieldCodec.ForMessage(98, global::RALREVAN.WB.ResourceCollectionData.Parser);
+    private static readonly pb::FieldCodec<global::RALREVAN.ResourceCollectionData> _repeated_bubbleResources_codec
+        = pb::FieldCodec.ForMessage(98, global::RALREVAN.ResourceCollectionData.Parser);
     /// <summary>
     /// The list is never null and cannot be replaced. Callers can only add to it, remove from it or
     /// clear it.
     /// </summary>
-    private readonly pbc::RepeatedField<global::RALREVAN.WB.ResourceCollectionData> bubbleResources_ = new pbc::RepeatedField<global::RALREVAN.WB.ResourceCollectionData>();
-    public pbc::RepeatedField<global::RALREVAN.WB.ResourceCollectionData> BubbleResources {
+    private readonly pbc::RepeatedField<global::RALREVAN.ResourceCollectionData> bubbleResources_ = new pbc::RepeatedField<global::RALREVAN.ResourceCollectionData>();
+    public pbc::RepeatedField<global::RALREVAN.ResourceCollectionData> BubbleResources {
       get { return bubbleResources_; }
     }
 
@@ -291,8 +291,8 @@ namespace RALREVAN.WB {
     }
     /// <summary>Field number for the "UpgradeReward" field.</summary>
     public const int UpgradeRewardFieldNumber = 20;
-    private global::RALREVAN.WB.ResourceCollectionData upgradeReward_;
-    public global::RALREVAN.WB.ResourceCollectionData UpgradeReward {
+    private global::RALREVAN.ResourceCollectionData upgradeReward_;
+    public global::RALREVAN.ResourceCollectionData UpgradeReward {
       get { return upgradeReward_; }
       set {
         upgradeReward_ = value;
@@ -337,7 +337,7 @@ namespace RALREVAN.WB {
       set {
         // A null value throws ArgumentNullException. Use an empty string to mean "unset", because
         // a zero-length string is never written.
-        oBSOLETE2_ = pb::Preconditions.CheckNotNull(value, "value");
+        oBSOLETE2_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -347,7 +347,7 @@ namespace RALREVAN.WB {
     public string OBSOLETE3 {
       get { return oBSOLETE3_; }
       set {
-        oBSOLETE3_ = pb::Preconditions.CheckNotNull(value, "value");
+        oBSOLETE3_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -357,7 +357,7 @@ namespace RALREVAN.WB {
     public string OBSOLETE4 {
       get { return oBSOLETE4_; }
       set {
-        oBSOLETE4_ = pb::Preconditions.CheckNotNull(value, "value");
+        oBSOLETE4_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -712,7 +712,7 @@ namespace RALREVAN.WB {
       }
       if (other.upgradeCost_ != null) {
         if (upgradeCost_ == null) {
-          upgradeCost_ = new global::RALREVAN.WB.ResourceCollectionData();
+          upgradeCost_ = new global::RALREVAN.ResourceCollectionData();
         }
         UpgradeCost.MergeFrom(other.UpgradeCost);
       }
@@ -734,7 +734,7 @@ namespace RALREVAN.WB {
       }
       if (other.upgradeReward_ != null) {
         if (upgradeReward_ == null) {
-          upgradeReward_ = new global::RALREVAN.WB.ResourceCollectionData();
+          upgradeReward_ = new global::RALREVAN.ResourceCollectionData();
         }
         UpgradeReward.MergeFrom(other.UpgradeReward);
       }
@@ -832,7 +832,7 @@ namespace RALREVAN.WB {
           }
           case 90: {
             if (upgradeCost_ == null) {
-              upgradeCost_ = new global::RALREVAN.WB.ResourceCollectionData();
+              upgradeCost_ = new global::RALREVAN.ResourceCollectionData();
             }
             input.ReadMessage(upgradeCost_);
             break;
@@ -878,7 +878,7 @@ namespace RALREVAN.WB {
           // for the two bytes 0xA2 0x01 written by WriteTo.
           case 162: {
             if (upgradeReward_ == null) {
-              upgradeReward_ = new global::RALREVAN.WB.ResourceCollectionData();
+              upgradeReward_ = new global::RALREVAN.ResourceCollectionData();
             }
             input.ReadMessage(upgradeReward_);
             break;

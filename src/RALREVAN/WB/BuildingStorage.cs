@@ -73,7 +73,7 @@ namespace RALREVAN.WB {
       get { return uniqueWorldObjectID_; }
       set {
         // Null throws. Use "" to clear the ID, which also keeps it off the wire.
-        uniqueWorldObjectID_ = pb::Preconditions.CheckNotNull(value, "value");
+        uniqueWorldObjectID_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
@@ -133,8 +133,8 @@ namespace RALREVAN.WB {
     /// Null means absent. The getter never creates an empty message on demand, so callers must
     /// check for null before reading into it.
     /// </summary>
-    private global::RALREVAN.WB.ResourceCollectionData upgradeCost_;
-    public global::RALREVAN.WB.ResourceCollectionData UpgradeCost {
+    private global::RALREVAN.ResourceCollectionData upgradeCost_;
+    public global::RALREVAN.ResourceCollectionData UpgradeCost {
       get { return upgradeCost_; }
       set {
         upgradeCost_ = value;
@@ -143,8 +143,8 @@ namespace RALREVAN.WB {
 
     /// <summary>Field number for the "upgradeReward" field.</summary>
     public const int UpgradeRewardFieldNumber = 7;
-    private global::RALREVAN.WB.ResourceCollectionData upgradeReward_;
-    public global::RALREVAN.WB.ResourceCollectionData UpgradeReward {
+    private global::RALREVAN.ResourceCollectionData upgradeReward_;
+    public global::RALREVAN.ResourceCollectionData UpgradeReward {
       get { return upgradeReward_; }
       set {
         upgradeReward_ = value;
@@ -511,13 +511,13 @@ namespace RALREVAN.WB {
         // An empty target is created first so the incoming message merges into it. An existing
         // target keeps any field the incoming one leaves at its default.
         if (upgradeCost_ == null) {
-          upgradeCost_ = new global::RALREVAN.WB.ResourceCollectionData();
+          upgradeCost_ = new global::RALREVAN.ResourceCollectionData();
         }
         UpgradeCost.MergeFrom(other.UpgradeCost);
       }
       if (other.upgradeReward_ != null) {
         if (upgradeReward_ == null) {
-          upgradeReward_ = new global::RALREVAN.WB.ResourceCollectionData();
+          upgradeReward_ = new global::RALREVAN.ResourceCollectionData();
         }
         UpgradeReward.MergeFrom(other.UpgradeReward);
       }
@@ -597,14 +597,14 @@ namespace RALREVAN.WB {
             // If the field occurs more than once, later occurrences merge into the same instance
             // instead of replacing it.
             if (upgradeCost_ == null) {
-              upgradeCost_ = new global::RALREVAN.WB.ResourceCollectionData();
+              upgradeCost_ = new global::RALREVAN.ResourceCollectionData();
             }
             input.ReadMessage(upgradeCost_);
             break;
           }
           case 58: {
             if (upgradeReward_ == null) {
-              upgradeReward_ = new global::RALREVAN.WB.ResourceCollectionData();
+              upgradeReward_ = new global::RALREVAN.ResourceCollectionData();
             }
             input.ReadMessage(upgradeReward_);
             break;

@@ -30,8 +30,8 @@ namespace RALREVAN.WB {
       // field order of the message, and the nulls mean it has no oneofs, enums or nested types.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.BuildingUpgradeTracker_WorldBuilderData), global::RALREVAN.WB.BuildingUpgradeTracker_WorldBuilderData.Parser, new[]{ "NumberOfUpgrades", "LastTime" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.BuildingUpgradeTracker_WorldBuilderData), global::RALREVAN.WB.BuildingUpgradeTracker_WorldBuilderData.Parser, new[]{ "NumberOfUpgrades", "LastTime" }, null, null, null)
           }));
     }
     #endregion

@@ -14,8 +14,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<NPCWorldManager_WorldBuilderData> _parser = new pb::MessageParser<NPCWorldManager_WorldBuilderData>(() => new NPCWorldManager_WorldBuilderData());
     public static pb::MessageParser<NPCWorldManager_WorldBuilderData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<NPCWorldManager_WorldBuilderData> pb::IMessage<NPCWorldManager_WorldBuilderData>.Parser { get { return NPCWorldManager_WorldBuilderData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
@@ -33,8 +31,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<PersistentData_WorldBuilderData> _parser = new pb::MessageParser<PersistentData_WorldBuilderData>(() => new PersistentData_WorldBuilderData());
     public static pb::MessageParser<PersistentData_WorldBuilderData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<PersistentData_WorldBuilderData> pb::IMessage<PersistentData_WorldBuilderData>.Parser { get { return PersistentData_WorldBuilderData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {

@@ -31,9 +31,9 @@ namespace RALREVAN.WB {
       // refers to a message type declared in that file; resolution fails if it is absent.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::RALREVAN.WB.PlayerMarketSaleInfoReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.NPCWorldManager_WorldBuilderData), global::RALREVAN.WB.NPCWorldManager_WorldBuilderData.Parser, new[]{ "HomeworldData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersistentData_WorldBuilderData), global::RALREVAN.WB.PersistentData_WorldBuilderData.Parser, new[]{ "SaleInfo", "NumAvailableSales", "DayIndexToRefreshSales", "LikedTown", "NumTimesVisited" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.NPCWorldManager_WorldBuilderData), global::RALREVAN.WB.NPCWorldManager_WorldBuilderData.Parser, new[]{ "HomeworldData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersistentData_WorldBuilderData), global::RALREVAN.WB.PersistentData_WorldBuilderData.Parser, new[]{ "SaleInfo", "NumAvailableSales", "DayIndexToRefreshSales", "LikedTown", "NumTimesVisited" }, null, null, null)
           }));
     }
 

@@ -14,8 +14,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<AIStateManagerData> _parser = new pb::MessageParser<AIStateManagerData>(() => new AIStateManagerData());
     public static pb::MessageParser<AIStateManagerData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<AIStateManagerData> pb::IMessage<AIStateManagerData>.Parser { get { return AIStateManagerData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
@@ -29,8 +27,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<PersonAIData> _parser = new pb::MessageParser<PersonAIData>(() => new PersonAIData());
     public static pb::MessageParser<PersonAIData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<PersonAIData> pb::IMessage<PersonAIData>.Parser { get { return PersonAIData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
@@ -44,8 +40,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<PersonAIResidentData> _parser = new pb::MessageParser<PersonAIResidentData>(() => new PersonAIResidentData());
     public static pb::MessageParser<PersonAIResidentData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<PersonAIResidentData> pb::IMessage<PersonAIResidentData>.Parser { get { return PersonAIResidentData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
@@ -58,8 +52,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<PersonData> _parser = new pb::MessageParser<PersonData>(() => new PersonData());
     public static pb::MessageParser<PersonData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<PersonData> pb::IMessage<PersonData>.Parser { get { return PersonData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
@@ -72,8 +64,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<PersonManagerData> _parser = new pb::MessageParser<PersonManagerData>(() => new PersonManagerData());
     public static pb::MessageParser<PersonManagerData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<PersonManagerData> pb::IMessage<PersonManagerData>.Parser { get { return PersonManagerData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
@@ -86,8 +76,6 @@ namespace RALREVAN.WB {
     private static readonly pb::MessageParser<InteractiveActionData> _parser = new pb::MessageParser<InteractiveActionData>(() => new InteractiveActionData());
     public static pb::MessageParser<InteractiveActionData> Parser { get { return _parser; } }
 
-    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-    pb::MessageParser<InteractiveActionData> pb::IMessage<InteractiveActionData>.Parser { get { return InteractiveActionData.Parser; } }
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {

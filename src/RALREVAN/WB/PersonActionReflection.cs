@@ -64,13 +64,13 @@ namespace RALREVAN.WB {
       // message's field order, or reflection binds properties to the wrong fields.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::RALREVAN.WB.VectorReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonActionData), global::RALREVAN.WB.PersonActionData.Parser, new[]{ "ActionTypeID" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAction_FleeData), global::RALREVAN.WB.PersonAction_FleeData.Parser, new[]{ "BaseData", "GridLocationToFleeFrom", "GridLocationToRunTowards", "GridLocationStart", "GridLocationEnd", "GridLocationCollisionModifiedEnd", "FleeDistance" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAction_TurnData), global::RALREVAN.WB.PersonAction_TurnData.Parser, new[]{ "BaseData", "StartingFacingAngle", "DesiredFacingAngle", "TotalTime", "ElapsedTime" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAction_WaitData), global::RALREVAN.WB.PersonAction_WaitData.Parser, new[]{ "BaseData", "WaitTime" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAction_WalkData), global::RALREVAN.WB.PersonAction_WalkData.Parser, new[]{ "BaseData", "Destination", "AlwaysFaceDestination", "TotalDistance", "Progress" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAction_WalkCircularCurveData), global::RALREVAN.WB.PersonAction_WalkCircularCurveData.Parser, new[]{ "BaseData", "Destination", "InitialPosition", "AlwaysFaceDestination", "TotalDistance", "Progress", "CircleCenter", "Radius", "CurrentAngle", "DistanceTraveled", "IsClockwise" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonActionData), global::RALREVAN.WB.PersonActionData.Parser, new[]{ "ActionTypeID" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAction_FleeData), global::RALREVAN.WB.PersonAction_FleeData.Parser, new[]{ "BaseData", "GridLocationToFleeFrom", "GridLocationToRunTowards", "GridLocationStart", "GridLocationEnd", "GridLocationCollisionModifiedEnd", "FleeDistance" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAction_TurnData), global::RALREVAN.WB.PersonAction_TurnData.Parser, new[]{ "BaseData", "StartingFacingAngle", "DesiredFacingAngle", "TotalTime", "ElapsedTime" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAction_WaitData), global::RALREVAN.WB.PersonAction_WaitData.Parser, new[]{ "BaseData", "WaitTime" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAction_WalkData), global::RALREVAN.WB.PersonAction_WalkData.Parser, new[]{ "BaseData", "Destination", "AlwaysFaceDestination", "TotalDistance", "Progress" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAction_WalkCircularCurveData), global::RALREVAN.WB.PersonAction_WalkCircularCurveData.Parser, new[]{ "BaseData", "Destination", "InitialPosition", "AlwaysFaceDestination", "TotalDistance", "Progress", "CircleCenter", "Radius", "CurrentAngle", "DistanceTraveled", "IsClockwise" }, null, null, null)
           }));
     }
     #endregion

@@ -44,13 +44,13 @@ namespace RALREVAN.WB {
       // order of its message, and the entry order sets the MessageTypes indexes used above.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.AIStateManagerData), global::RALREVAN.WB.AIStateManagerData.Parser, new[]{ "NameToStatesKeys", "HasCurrentState", "CurrentStateName", "CurrentStateEndTime" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAIData), global::RALREVAN.WB.PersonAIData.Parser, new[]{ "TypeID", "ActionTypeIDs", "QueuedActions", "HasCurrentWalkableObject", "CurrentObjectX", "CurrentObjectY", "CurrentNodeID", "DerivedData", "CurrentNodeIDInt", "CurrentNodeType" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonAIResidentData), global::RALREVAN.WB.PersonAIResidentData.Parser, new[]{ "StateManager", "HasHome", "HomeUniqueInstanceID" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonData), global::RALREVAN.WB.PersonData.Parser, new[]{ "UniquePersonID", "PersonIdentity", "BaseWalkSpeed", "GridLocationX", "GridLocationY", "FacingDirectionX", "FacingDirectionY", "InteractiveDecorationInstanceID", "InteractiveDecorationSlot", "PersonAI" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.PersonManagerData), global::RALREVAN.WB.PersonManagerData.Parser, new[]{ "PersonTypes", "Persons" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.InteractiveActionData), global::RALREVAN.WB.InteractiveActionData.Parser, new[]{ "ActionId", "ActionEndTime" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.AIStateManagerData), global::RALREVAN.WB.AIStateManagerData.Parser, new[]{ "NameToStatesKeys", "HasCurrentState", "CurrentStateName", "CurrentStateEndTime" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAIData), global::RALREVAN.WB.PersonAIData.Parser, new[]{ "TypeID", "ActionTypeIDs", "QueuedActions", "HasCurrentWalkableObject", "CurrentObjectX", "CurrentObjectY", "CurrentNodeID", "DerivedData", "CurrentNodeIDInt", "CurrentNodeType" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonAIResidentData), global::RALREVAN.WB.PersonAIResidentData.Parser, new[]{ "StateManager", "HasHome", "HomeUniqueInstanceID" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonData), global::RALREVAN.WB.PersonData.Parser, new[]{ "UniquePersonID", "PersonIdentity", "BaseWalkSpeed", "GridLocationX", "GridLocationY", "FacingDirectionX", "FacingDirectionY", "InteractiveDecorationInstanceID", "InteractiveDecorationSlot", "PersonAI" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.PersonManagerData), global::RALREVAN.WB.PersonManagerData.Parser, new[]{ "PersonTypes", "Persons" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.InteractiveActionData), global::RALREVAN.WB.InteractiveActionData.Parser, new[]{ "ActionId", "ActionEndTime" }, null, null, null)
           }));
     }
 

@@ -28,7 +28,7 @@ namespace RALREVAN.WB
         private static readonly MessageParser<GoodGenerator_WorldBuilderData> _parser = new MessageParser<GoodGenerator_WorldBuilderData>(() => new GoodGenerator_WorldBuilderData());
         private readonly pbc::RepeatedField<string> orderCategories_ = new pbc::RepeatedField<string>();
         private readonly pbc::RepeatedField<string> keyGoodItemBucket_ = new pbc::RepeatedField<string>();
-        private readonly pbc::RepeatedField<global::RALREVAN.WB.ItemBucketData> valueGoodItemBucket_ = new pbc::RepeatedField<global::RALREVAN.WB.ItemBucketData>();
+        private readonly pbc::RepeatedField<global::RALREVAN.ItemBucketData> valueGoodItemBucket_ = new pbc::RepeatedField<global::RALREVAN.ItemBucketData>();
 
         public static pb::MessageParser<GoodGenerator_WorldBuilderData> Parser
         {
@@ -114,9 +114,9 @@ namespace RALREVAN.WB
             get { return keyGoodItemBucket_; }
         }
         
-        private static readonly pb::FieldCodec<global::RALREVAN.WB.ItemBucketData> _repeated_valueGoodItemBucket_codec
-            = pb::FieldCodec.ForMessage(42, global::RALREVAN.WB.ItemBucketData.Parser);
-        public pbc::RepeatedField<global::RALREVAN.WB.ItemBucketData> ValueGoodItemBucket
+        private static readonly pb::FieldCodec<global::RALREVAN.ItemBucketData> _repeated_valueGoodItemBucket_codec
+            = pb::FieldCodec.ForMessage(42, global::RALREVAN.ItemBucketData.Parser);
+        public pbc::RepeatedField<global::RALREVAN.ItemBucketData> ValueGoodItemBucket
         {
             get { return valueGoodItemBucket_; }
         }
@@ -233,7 +233,7 @@ namespace RALREVAN.WB
             {
                 if (structureItemBucket_ == null)
                 {
-                    structureItemBucket_ = new global::RALREVAN.WB.ItemBucketData();
+                    structureItemBucket_ = new global::RALREVAN.ItemBucketData();
                 }
                 StructureItemBucket.MergeFrom(other.StructureItemBucket);
             }
@@ -266,7 +266,7 @@ namespace RALREVAN.WB
                         // into the same bucket, matching the message merge above.
                         if (structureItemBucket_ == null)
                         {
-                            structureItemBucket_ = new global::RALREVAN.WB.ItemBucketData();
+                            structureItemBucket_ = new global::RALREVAN.ItemBucketData();
                         }
                         input.ReadMessage(structureItemBucket_);
                         break;

@@ -46,10 +46,10 @@ namespace RALREVAN.WB {
       // without it, resolving that field fails.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::RALREVAN.WB.ActionQueueReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.ProductionActionData), global::RALREVAN.WB.ProductionActionData.Parser, new[]{ "QueueableActionInfo", "ProductionGoodSpecID" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.ProductionStructureData), global::RALREVAN.WB.ProductionStructureData.Parser, new[]{ "UniqueInstanceID", "StructureInstanceID", "ProductionStructureID", "NumQueueSlots", "ActionQueue", "ResourceCodeToNumCompletedKeys", "ResourceCodeToNumCompletedValues" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.ProductionStructureManagerData), global::RALREVAN.WB.ProductionStructureManagerData.Parser, new[]{ "NextUniqueID", "StructureIDs", "ProductionStructures", "DerivedData" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.ProductionActionData), global::RALREVAN.WB.ProductionActionData.Parser, new[]{ "QueueableActionInfo", "ProductionGoodSpecID" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.ProductionStructureData), global::RALREVAN.WB.ProductionStructureData.Parser, new[]{ "UniqueInstanceID", "StructureInstanceID", "ProductionStructureID", "NumQueueSlots", "ActionQueue", "ResourceCodeToNumCompletedKeys", "ResourceCodeToNumCompletedValues" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.ProductionStructureManagerData), global::RALREVAN.WB.ProductionStructureManagerData.Parser, new[]{ "NextUniqueID", "StructureIDs", "ProductionStructures", "DerivedData" }, null, null, null)
           }));
     }
     #endregion

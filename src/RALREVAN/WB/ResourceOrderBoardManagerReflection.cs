@@ -54,10 +54,10 @@ namespace RALREVAN.WB {
       // properties by position.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::RALREVAN.ResourceCollectionReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.ResourceOrderBoardManager_WorldBuilderData), global::RALREVAN.WB.ResourceOrderBoardManager_WorldBuilderData.Parser, new[]{ "KeyOrderBoardContexts", "ValueOrderBoards" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.ResourceOrderBoard_WorldBuilderData), global::RALREVAN.WB.ResourceOrderBoard_WorldBuilderData.Parser, new[]{ "OrderBoardContext", "Orders", "OldOrders" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.ResourceOrder_WorldBuilderData), global::RALREVAN.WB.ResourceOrder_WorldBuilderData.Parser, new[]{ "ResourceCost", "ResourceReward", "OrderRequesterIndex", "MomentAvailable", "MomentFillable", "Departing", "Arriving", "ReadyToFill", "Collected" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.ResourceOrderBoardManager_WorldBuilderData), global::RALREVAN.WB.ResourceOrderBoardManager_WorldBuilderData.Parser, new[]{ "KeyOrderBoardContexts", "ValueOrderBoards" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.ResourceOrderBoard_WorldBuilderData), global::RALREVAN.WB.ResourceOrderBoard_WorldBuilderData.Parser, new[]{ "OrderBoardContext", "Orders", "OldOrders" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.ResourceOrder_WorldBuilderData), global::RALREVAN.WB.ResourceOrder_WorldBuilderData.Parser, new[]{ "ResourceCost", "ResourceReward", "OrderRequesterIndex", "MomentAvailable", "MomentFillable", "Departing", "Arriving", "ReadyToFill", "Collected" }, null, null, null)
           }));
     }
     #endregion

@@ -34,13 +34,13 @@ namespace RALREVAN.WB {
       // values to the wrong properties.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(ResourceOrderSpawnManager_WorldBuilderData), ResourceOrderSpawnManager_WorldBuilderData.Parser, new[]{ "KeyOrderBoardContexts", "ValueNumTimesSpawned" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(ResourceOrderSpawnManager_WorldBuilderData), ResourceOrderSpawnManager_WorldBuilderData.Parser, new[]{ "KeyOrderBoardContexts", "ValueNumTimesSpawned" }, null, null, null)
           }));
     }
 
   }
-}
+
 #region Messages
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
 public sealed partial class ResourceOrderSpawnManager_WorldBuilderData : pb::IMessage<ResourceOrderSpawnManager_WorldBuilderData> {
@@ -63,30 +63,9 @@ public sealed partial class ResourceOrderSpawnManager_WorldBuilderData : pb::IMe
     get { return Descriptor; }
   }
 
-  /// <summary>
-  /// Key half of a board-to-count pair. The setter takes the value as given and does not check for
-  /// null.
-  /// </summary>
-  [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-  public string KeyOrderBoardContexts {
-    get { return keyOrderBoardContexts_; }
-    set {
-      keyOrderBoardContexts_ = value;
-    }
-  }
-
-  /// <summary>
-  /// Value half of the pair. It is unsigned, so a spawn count can never be negative.
-  /// </summary>
-  [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
-  public ulong ValueNumTimesSpawned {
-    get { return valueNumTimesSpawned_; }
-    set {
-      valueNumTimesSpawned_ = value;
-    }
-  }
-
 }
 #endregion
+
+}
 
 #endregion Designer generated code

@@ -56,17 +56,17 @@ namespace RALREVAN.WB {
       // obsolete entries in place so the later names still line up with their fields.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(WorldStateContextData), WorldStateContextData.Parser, new[]{ "WorldMapExpansionManagerData", "WorldSurfaceManagerData", "BuildingStorageManagerData", "PersonStorageManagerData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(QueueableActionsContextData), QueueableActionsContextData.Parser, new[]{ "QuestManagerData", "ProductionStructureManagerData", "InteractiveDecorationStructureManagerData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(ResourceOrdersContextData), ResourceOrdersContextData.Parser, new[]{ "ResourceOrderBoardManagerData", "ResourceOrderSpawnManagerData", "TimedCargoShipmentPortManagerData", "TimedCargoShipmentSpawnerData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(MiscContextData), MiscContextData.Parser, new[]{ "MenuPreferencesManagerData", "AchievementManagerData", "BuildingArtManagerData", "VisitManagerData", "BuildingUpgradeManagerDataOBSOLETE", "BuildingUpgradeTrackerData", "WorldEditorManagerData", "SettingsManagerData", "IdentityManagerData", "BuildingOrderManagerData", "OBSOLETE0", "BuildingOrderHelpManagerData", "BuildingConstructionHelpManagerData", "ProductionPipelineManagerData", "HudEventManagerData" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(MiscForeignWorldContextData), MiscForeignWorldContextData.Parser, new[]{ "NpcWorldManagerData", "SocialHelpManagerData", "VisitManagerData" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(WorldStateContextData), WorldStateContextData.Parser, new[]{ "WorldMapExpansionManagerData", "WorldSurfaceManagerData", "BuildingStorageManagerData", "PersonStorageManagerData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(QueueableActionsContextData), QueueableActionsContextData.Parser, new[]{ "QuestManagerData", "ProductionStructureManagerData", "InteractiveDecorationStructureManagerData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(ResourceOrdersContextData), ResourceOrdersContextData.Parser, new[]{ "ResourceOrderBoardManagerData", "ResourceOrderSpawnManagerData", "TimedCargoShipmentPortManagerData", "TimedCargoShipmentSpawnerData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(MiscContextData), MiscContextData.Parser, new[]{ "MenuPreferencesManagerData", "AchievementManagerData", "BuildingArtManagerData", "VisitManagerData", "BuildingUpgradeManagerDataOBSOLETE", "BuildingUpgradeTrackerData", "WorldEditorManagerData", "SettingsManagerData", "IdentityManagerData", "BuildingOrderManagerData", "OBSOLETE0", "BuildingOrderHelpManagerData", "BuildingConstructionHelpManagerData", "ProductionPipelineManagerData", "HudEventManagerData" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(MiscForeignWorldContextData), MiscForeignWorldContextData.Parser, new[]{ "NpcWorldManagerData", "SocialHelpManagerData", "VisitManagerData" }, null, null, null)
           }));
     }
 
   }
-}
+
 #region Messages
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
 public sealed partial class WorldStateContextData : pb::IMessage<WorldStateContextData> {
@@ -430,5 +430,7 @@ public sealed partial class MiscForeignWorldContextData : pb::IMessage<MiscForei
 
 }
 #endregion
+
+}
 
 #endregion Designer generated code

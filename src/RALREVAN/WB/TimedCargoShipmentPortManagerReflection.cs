@@ -52,11 +52,11 @@ namespace RALREVAN.WB {
       // building fails if it is absent or listed out of order.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { ResourceCollectionReflection.Descriptor, },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.TimedCargoShipmentPortManager_WorldBuilderData), global::RALREVAN.WB.TimedCargoShipmentPortManager_WorldBuilderData.Parser, new[]{ "KeyPortContexts", "ValueTimedCargoShipments" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.TimedCargoShipmentPort_WorldBuilderData), global::RALREVAN.WB.TimedCargoShipmentPort_WorldBuilderData.Parser, new[]{ "PortContext", "PortID", "CurrentShipment" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.TimedCargoShipment_WorldBuilderData), global::RALREVAN.WB.TimedCargoShipment_WorldBuilderData.Parser, new[]{ "UniqueID", "MomentAvailable", "DurationAvailable", "MomentExpires", "MomentShipped", "NumHelpsRemaining", "Shipped", "Reward", "Parcels", "HasArrived" }, null, null, null),
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.TimedCargoParcel_WorldBuilderData), global::RALREVAN.WB.TimedCargoParcel_WorldBuilderData.Parser, new[]{ "ResourceCode", "Quantity", "Reward", "Filled", "OBSOLETEHelpTaskID", "AlternateCostSpent", "HelpTaskID" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.TimedCargoShipmentPortManager_WorldBuilderData), global::RALREVAN.WB.TimedCargoShipmentPortManager_WorldBuilderData.Parser, new[]{ "KeyPortContexts", "ValueTimedCargoShipments" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.TimedCargoShipmentPort_WorldBuilderData), global::RALREVAN.WB.TimedCargoShipmentPort_WorldBuilderData.Parser, new[]{ "PortContext", "PortID", "CurrentShipment" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.TimedCargoShipment_WorldBuilderData), global::RALREVAN.WB.TimedCargoShipment_WorldBuilderData.Parser, new[]{ "UniqueID", "MomentAvailable", "DurationAvailable", "MomentExpires", "MomentShipped", "NumHelpsRemaining", "Shipped", "Reward", "Parcels", "HasArrived" }, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.TimedCargoParcel_WorldBuilderData), global::RALREVAN.WB.TimedCargoParcel_WorldBuilderData.Parser, new[]{ "ResourceCode", "Quantity", "Reward", "Filled", "OBSOLETEHelpTaskID", "AlternateCostSpent", "HelpTaskID" }, null, null, null)
           }));
     }
     #endregion

@@ -35,8 +35,8 @@ namespace RALREVAN.WB {
       // position. No dependency descriptors are passed because the schema imports no other files.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB.WorldSurfaceManagerData), global::RALREVAN.WB.WorldSurfaceManagerData.Parser, new[]{ "SingleDimensionIndexToSurfaceTypeKeys", "SingleDimensionIndexToSurfaceTypeValues", "EmptySingleDimensionIndices" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB.WorldSurfaceManagerData), global::RALREVAN.WB.WorldSurfaceManagerData.Parser, new[]{ "SingleDimensionIndexToSurfaceTypeKeys", "SingleDimensionIndexToSurfaceTypeValues", "EmptySingleDimensionIndices" }, null, null, null)
           }));
     }
     #endregion

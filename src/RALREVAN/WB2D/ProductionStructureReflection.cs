@@ -27,8 +27,8 @@ namespace RALREVAN.WB2D {
             "GXNlbGVjdGVkUHJvZHVjdGlvblZpc3VhbHMYAiADKAliBnByb3RvMw=="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
-          new pbr::GeneratedCodeInfo(null, new pbr::GeneratedCodeInfo[] {
-            new pbr::GeneratedCodeInfo(typeof(global::RALREVAN.WB2D.ProductionStructureData), global::RALREVAN.WB2D.ProductionStructureData.Parser, new[]{ "BaseData", "SelectedProductionVisuals" }, null, null, null)
+          new pbr::GeneratedClrTypeInfo(null, new pbr::GeneratedClrTypeInfo[] {
+            new pbr::GeneratedClrTypeInfo(typeof(global::RALREVAN.WB2D.ProductionStructureData), global::RALREVAN.WB2D.ProductionStructureData.Parser, new[]{ "BaseData", "SelectedProductionVisuals" }, null, null, null)
           }));
     }
     #endregion
@@ -69,7 +69,7 @@ namespace RALREVAN.WB2D {
       get { return baseData_; }
       set {
         // Null is rejected. Assign ByteString.Empty to clear the field.
-        baseData_ = pb::Preconditions.CheckNotNull(value, "value");
+        baseData_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
       }
     }
 
