@@ -8,7 +8,6 @@ namespace GooglePlayGames
 	public class PlayGamesPlatform
 	{
 		private static PlayGamesPlatform s_pInstance;
-		private static PlayGamesClientConfiguration s_pConfiguration;
 
 		public static PlayGamesPlatform Instance
 		{
@@ -24,7 +23,6 @@ namespace GooglePlayGames
 
 		public static void InitializeInstance(PlayGamesClientConfiguration pConfiguration)
 		{
-			s_pConfiguration = pConfiguration;
 			ServiceLog.Report("GooglePlayGames", "initialize with scopes [" + string.Join(", ", pConfiguration.Scopes) + "]");
 		}
 
