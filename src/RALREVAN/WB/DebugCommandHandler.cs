@@ -334,9 +334,37 @@ namespace RALREVAN.WB
             }
         }
 
+        /// <summary>
+        /// Gives the xp for one level at a time until the player reaches iTargetLevel; each
+        /// level-up calls Notify_LevelUp, which gives the xp for the next one.
+        /// </summary>
+        public void HandleLevelUp(int iTargetLevel)
+        {
+            m_iDebugTargetLevel = iTargetLevel;
+            GiveXPForNextDebugLevel();
+        }
+
+        public void Notify_LevelUp()
+        {
+            GiveXPForNextDebugLevel();
+        }
+
         protected override void ProcessCommand(string strButtonFullName)
         {
             base.ProcessCommand(strButtonFullName);
         }
+
+        private void GiveXPForNextDebugLevel()
+        {
+            int iLevel = LevelManager.Get.GetLevel("xp", true);
+            if (iLevel >= m_iDebugTargetLevel)
+                return;
+
+            long iXPNeeded = LevelRequirementsManager.Get.GetExperienceRequiredForLevel(iLevel + 1, "xp") - ResourceManager.Get.GetResourceCount("xp");
+            if (iXPNeeded > 0)
+                ResourceManager.Get.AddResourceCount("xp", iXPNeeded);
+        }
+
+        private int m_iDebugTargetLevel;
     }
 }

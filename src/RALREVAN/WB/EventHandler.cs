@@ -180,7 +180,7 @@ namespace RALREVAN.WB
 			long iSoftCurrency = ResourceManager.Get.GetResourceCount("sc");
 			long iHardCurrency = ResourceManager.Get.GetResourceCount("hc");
 			
-			if(!DebugOptions.Get.OfflineMode)
+			if(!RALREVAN.DebugOptions.Get.OfflineMode)
 			{
 				ServerCommunication.GenericResponse updateUserResult = new ServerCommunication.GenericResponse();
 				// XP, soft currency and hard currency are sent together in a single user update,

@@ -240,12 +240,12 @@ public abstract class GameLogic : RALREVAN.GameLogic
 		Profiler.maxNumberOfSamplesPerFrame = -1;
 		
 		RALREVANEngine pRALREVANEngine = RALREVANEngine.Get;
-		if (DebugOptions.Get.ShowFrameCounter) 
+		if (RALREVAN.DebugOptions.Get.ShowFrameCounter) 
 		{
 			FrameCountTracker.Initialize();
 		}
 		
-		if (DebugOptions.Get.ShowCommandLineAtStartup)
+		if (RALREVAN.DebugOptions.Get.ShowCommandLineAtStartup)
 		{
 			CommandLine.Get.Show();
 		}
@@ -268,7 +268,7 @@ public abstract class GameLogic : RALREVAN.GameLogic
 		}
 		
 		// Create the game thread and kick it off.
-		m_pWorkerThread = (DebugOptions.Get.DisableMultithreadedLoading ? (RunLoop)new DebugRunLoop() : new RunLoop());
+		m_pWorkerThread = (RALREVAN.DebugOptions.Get.DisableMultithreadedLoading ? (RunLoop)new DebugRunLoop() : new RunLoop());
 		m_pWorkerThread.Start();
 
 		// The save version is loaded before the persistent data is read from file.
@@ -543,7 +543,7 @@ public abstract class GameLogic : RALREVAN.GameLogic
 	/// </summary>
 	protected virtual IEnumerator InitializeComponents()
 	{
-		m_pWorkerThread = (DebugOptions.Get.DisableMultithreadedLoading ? (RunLoop)new DebugRunLoop() : new RunLoop());
+		m_pWorkerThread = (RALREVAN.DebugOptions.Get.DisableMultithreadedLoading ? (RunLoop)new DebugRunLoop() : new RunLoop());
 		m_pWorkerThread.Start();
 
 		DebugMenuHandler.Get.Initialize(DebugOptions.Get.UseDevDebugMenu ? InputFiles.Get.TXT_DebugButtons_Dev.text : InputFiles.Get.TXT_DebugButtons_Test.text);

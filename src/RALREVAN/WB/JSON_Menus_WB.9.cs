@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RALREVAN.TK2D;
 using static RALREVAN.TK2D.JSON_AssetMap_TK2D;
 using SimpleJSON;
 using static RALREVAN.TK2D.RALREVANText;

@@ -299,7 +299,7 @@ namespace RALREVAN.WB
 			// success.
 			m_bNameSucceeded = true;
 
-			if (string.IsNullOrEmpty(m_pTextInputBox.Text) == false && DebugOptions.Get.OfflineMode == false)
+			if (string.IsNullOrEmpty(m_pTextInputBox.Text) == false && RALREVAN.DebugOptions.Get.OfflineMode == false)
 			{
 				RALREVAN.ServerCommunication.GenericResponse setWorldNameResult = new RALREVAN.ServerCommunication.GenericResponse();
 				// Resource counts are sent along with the name in the same user update.

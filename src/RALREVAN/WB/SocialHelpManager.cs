@@ -360,7 +360,7 @@ namespace RALREVAN.WB
 		public IEnumerator CheckForHelpTasks()
 		{
 			// Debug options can force offline mode persistency
-			if (DebugOptions.Get.OfflineMode)
+			if (RALREVAN.DebugOptions.Get.OfflineMode)
 				yield break;
 			
 			Response<TaskList> result_Get = new Response<TaskList>();

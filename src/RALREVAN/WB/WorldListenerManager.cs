@@ -32,7 +32,7 @@ namespace RALREVAN.WB
 
 		public IEnumerator StartWatchingCurrentWorld()
 		{
-			if (!DebugOptions.Get.OfflineMode)
+			if (!RALREVAN.DebugOptions.Get.OfflineMode)
 			{
 				// Pending stop-watch requests are sent first in queue order; each is dequeued only
 				// after its call ends, so events are ignored throughout.
@@ -126,7 +126,7 @@ namespace RALREVAN.WB
 
 		private IEnumerator StopWatchingWorldImpl(UserId? ulUserId)
 		{
-			if (!DebugOptions.Get.OfflineMode)
+			if (!RALREVAN.DebugOptions.Get.OfflineMode)
 			{
 				GenericResponse response = new GenericResponse();
 				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ServerCommunication.Get.EndWatchUserWorld(ulUserId, response)));

@@ -1,4 +1,4 @@
-using Proto;
+using Structure = Proto.Structure;
 using System.Collections.Generic;
 
 namespace RALREVAN.WB
