@@ -1,6 +1,7 @@
 using System;
 using RALREVAN.Util;
 using SimpleJSON;
+using JSON = RALREVAN.Util.JSON;
 using System.Security.Cryptography;
 
 namespace RALREVAN

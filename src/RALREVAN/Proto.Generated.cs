@@ -480,7 +480,7 @@ namespace Ralrevan.Gameserver.Base.Proto {
         /// Values are implicit and run from 0 in declaration order. Adding a command anywhere but
         /// the end renumbers the ones after it.
         /// </summary>
-        getTime, getMessages, sendMessage, deleteMessages, verifyIapReceiptIos, verifyIapReceiptAndroid
+        getTime, getMessages, sendMessage, deleteMessages, verifyIapReceiptIos, verifyIapReceiptAndroid, broadcastWorld, broadcastStatus
     }
     public enum PushCommand {
         /// <summary>

@@ -460,7 +460,7 @@ namespace RALREVAN
 		
 		// reading
 		Google.Protobuf.CodedInputStream m_pInput;
-		Object m_pPeekObject;
+		object m_pPeekObject;
 		bool m_bPeeked;
 		bool m_bHasData;
 	};

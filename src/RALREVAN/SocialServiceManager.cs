@@ -358,7 +358,7 @@ namespace RALREVAN
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ServerCommunication.Get.ExchangeAuthIdsForUserIds(GetSocialServiceType(service), ary_strAuthIds, pResponse)));
 
             // A failed batch is skipped without retry; its friends are left out of the list.
-            if (pResponse.responseCode == (int)ResponseCode.Succeeded)
+            if (pResponse.responseCode == (int)ResponseCode.success)
             {
               RepeatedField<ByteString> ary_pUserIds = pResponse.data.UserIds;
               // Assumes the server answers with one id per auth id in the same order; an empty id

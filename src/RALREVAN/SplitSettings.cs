@@ -1,6 +1,5 @@
 using System.Collections;
 using Google.Protobuf;
-using Ralrevan.Gameserver.Socialservice.Proto;
 using RALREVAN.Util;
 using static RALREVAN.ServerCommunication;
 using UnityEngine;

@@ -6,7 +6,6 @@ using RALREVAN;
 using System.Runtime.CompilerServices;
 
 using Prime31;
-using MTLDBProto;
 
 using RALREVAN;
 

@@ -20,8 +20,8 @@ namespace RALREVAN.Util
 
         public static void ParseCSV(string strText,
             Dictionary<string, List<Dictionary<string, string>>> out_dct_lst_DataByHeaders,
-            List<List<string>> out_lst_DataByRows,
-            Dictionary<string, string> out_dct_DataByCell)
+            List<List<string>> out_lst_DataByRows = null,
+            Dictionary<string, string> out_dct_DataByCell = null)
         {
 			// Passed in as null and never assigned here, so each GetNextColumn call creates its
 			// own builder when it needs one.

@@ -285,7 +285,7 @@ namespace RALREVAN.Util
 			requestParams[applicationVersion]	= s.ApplicationVersion;
 			requestParams[applicationId]	= s.ApplicationId;
 			// Uses the current display resolution, e.g. 1920 by 1080 gives "1920x1080".
-			requestParams[screenResolution]= Screen.currentResolution.width + "x" + Screen.currentResolution.height;
+			requestParams[screenResolution]= UnityEngine.Screen.currentResolution.width + "x" + UnityEngine.Screen.currentResolution.height;
 		}
 		
 		static void SubmitToAnalytics(IDictionary requestParams)
