@@ -101,7 +101,7 @@ namespace RALREVAN.WB
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
 			// There's no need to save/restore anything while in the Editor; it should always start clean
-			if (iMode == (int)LoadSaveMode.EDITOR)
+			if (iMode == 1)
 			{
 				return;
 			}
@@ -139,7 +139,7 @@ namespace RALREVAN.WB
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
 			// There's no need to save/restore anything while in the Editor; it should always start clean
-			if (iMode == (int)LoadSaveMode.EDITOR)
+			if (iMode == 1)
 			{
 				return;
 			}
@@ -210,7 +210,7 @@ namespace RALREVAN.WB
 			// Example: BuildTime 1000 with a threshold of 0.25 gives a duration of 750. The cast
 			// truncates toward zero, so fractional seconds are dropped.
 			int iDuration = (int)(pBuilding.Spec.BuildTime * (1 - pBuilding.Spec.PercentBuildTimeThresholdForAssist));
-			yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CreateHelpTask(result, strHelpTaskID.ToString(), (int)HelpContextType.BuildingConstruction, iDuration)));
+			yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CreateHelpTask(result, strHelpTaskID.ToString(), (int)HelpContextID.BuildingConstructionAssist, iDuration)));
 
 			if (SocialHelpManager.Get.CheckHelpTaskResponse(result) == true)
 			{
@@ -231,7 +231,7 @@ namespace RALREVAN.WB
 			if (pInfo != null)
 			{
 				GenericResponse result = new GenericResponse();
-				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CompleteHelpTask(result, pInfo.GenerateHelpTaskID(), (int)HelpContextType.BuildingConstruction)));
+				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CompleteHelpTask(result, pInfo.GenerateHelpTaskID(), (int)HelpContextID.BuildingConstructionAssist)));
 
 				if (SocialHelpManager.Get.CheckHelpTaskResponse(result) == true)
 				{
@@ -424,7 +424,7 @@ namespace RALREVAN.WB
 			{
 				// Since it's already impossible to create a help task at this level due to
 				// SocialHelpManager blocking it, this is more of a visual thing
-				int iUnlockLevel = SocialHelpManager.Get.GetUnlockLevel_ToHelp((int)HelpContextType.BuildingConstruction);
+				int iUnlockLevel = SocialHelpManager.Get.GetUnlockLevel_ToHelp((int)HelpContextID.BuildingConstructionAssist);
 				int iPlayerLevel = LevelManager.Get.GetLevel("xp", true);
 
 				if (iPlayerLevel < iUnlockLevel)
@@ -439,7 +439,7 @@ namespace RALREVAN.WB
 				// .Value assumes the current world has a user ID whenever a task is tracked. A
 				// null here would throw.
 				UserId pUserID = GameLogic.Get.UserIDOfCurrentWorld.Value;
-				return SocialHelpManager.Get.CanHelpWorld(pUserID, (int)HelpContextType.BuildingConstruction);
+				return SocialHelpManager.Get.CanHelpWorld(pUserID, (int)HelpContextID.BuildingConstructionAssist);
 			}
 
 			return false;

@@ -206,7 +206,7 @@ namespace RALREVAN.WB
          string strHelpTaskID = pInfo.GenerateHelpTaskID();
 
          GenericResponse result = new GenericResponse();
-         yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CreateHelpTask(result, strHelpTaskID, HelpWorldType.HomeWorld), string.Empty));
+         yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CreateHelpTask(result, strHelpTaskID, (int)HelpContextID.BuildingOrder), string.Empty));
 
          // here we don't TryHandleCreatedHelpTask because that is for both it needs to be done on accepted and it doesn't relies on confirmation
          // so we are going to account for the possibility we still get a websocket that comes in even though we confirmation fails
@@ -235,7 +235,7 @@ namespace RALREVAN.WB
          if (pInfo != null)
          {
             GenericResponse result = new GenericResponse();
-            yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CompleteHelpTask(result, pInfo.GenerateHelpTaskID(), HelpWorldType.HomeWorld), string.Empty));
+            yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CompleteHelpTask(result, pInfo.GenerateHelpTaskID(), (int)HelpContextID.BuildingOrder), string.Empty));
 
             // here we don't TryHandleHelpTaskCompleted because that is for both and it requires confirmation
             // so we are going to account for it ourselves
@@ -388,7 +388,7 @@ namespace RALREVAN.WB
       {
          if(!GameLogic.Get.IsInHomeWorld())
          {
-            int iHelpingLevelRequired = SocialHelpManager.Get.GetUnlockLevel_ToHelp(HelpWorldType.HomeWorld);
+            int iHelpingLevelRequired = SocialHelpManager.Get.GetUnlockLevel_ToHelp((int)HelpContextID.BuildingOrder);
             int iCurrentLevel = LevelManager.Get.GetLevel("xp", true);
             if (iCurrentLevel < iHelpingLevelRequired)
             {
@@ -403,7 +403,7 @@ namespace RALREVAN.WB
          {
             return false;
          }
-         else if (!SocialHelpManager.Get.CanHelpWorld(GameLogic.Get.UserIDOfCurrentWorld.Value, HelpWorldType.HomeWorld))
+         else if (!SocialHelpManager.Get.CanHelpWorld(GameLogic.Get.UserIDOfCurrentWorld.Value, (int)HelpContextID.BuildingOrder))
          {
             return false;
          }

@@ -71,8 +71,8 @@ namespace RALREVAN.WB
 				}
 				
 				//If we are switching levels of a landmark we need to turn on references to other landmarks structures, inactive versions
-				if( (eOldPhase >= WorldObject.Phase.BUILD_LANDMARK_1 && eOldPhase <= WorldObject.Phase.BUILD_LANDMARK_2 ) ||
-					(eOldPhase >= WorldObject.Phase.DEMOLISH_LANDMARK_1 && eOldPhase <= WorldObject.Phase.DEMOLISH_LANDMARK_2 ) )
+				if( (eOldPhase >= WorldObject.Phase.RestoringStart && eOldPhase <= WorldObject.Phase.RestoringEnd ) ||
+					(eOldPhase >= WorldObject.Phase.RestoreFinishedStart && eOldPhase <= WorldObject.Phase.RestoreFinishedEnd ) )
 				{
 					if( pBuildingObject.IsRestored() )
 					{
@@ -81,7 +81,7 @@ namespace RALREVAN.WB
 							// Each landmark whose dependency is this building's landmark structure
 							// is switched to its inactive-available state.
 							if( LandmarkSpecManager.Get.GetLandmarkSpec(pOtherBuilding.Spec.LandmarkStructure).LandmarkDependentOn == pBuildingObject.Spec.LandmarkStructure )
-								pOtherBuilding.SwitchToLevelInstantly( WorldObject.State.LANDMARK_DEPENDENCY_INACTIVE_AVAILABLE, true, true );
+								pOtherBuilding.SwitchToLevelInstantly( 2, true, true );
 						}
 					}
 				}
@@ -189,7 +189,7 @@ namespace RALREVAN.WB
 
 				// Any response other than success is passed to the game's error handler with the
 				// server message.
-				if(updateUserResult.responseCode != ServerCommunication.ResponseCode.SUCCESS)
+				if(updateUserResult.responseCode != 0)
 					GameLogic.Get.HandleError(updateUserResult.message);
 			}
 		}
@@ -401,7 +401,7 @@ namespace RALREVAN.WB
 			
 			// The level-up menu receives doober destruction only while it is showing.
 			if(Menu_LevelUp.Get.Showing)
-				Menu_LevelUp.Get.Notify_DooberDestroyed(pDoober);
+				Menu_LevelUp.Get.Notify_DooberDestroyed(pDoober as ResourceDoober);
 		}
 
 		public virtual void Notify_ResourceOrderRushed( int iResourceOrderIndex, string strOrderBoardContext )

@@ -144,7 +144,7 @@ namespace RALREVAN.WB
             {
                 yield break;
             }
-            GameLogic.Get.ShutdownWorld();
+            GameLogic.Get.ShutdownWorld(true);
             GenericResponse loginResult = new GenericResponse();
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Get.Login(loginResult)));
             if (loginResult.responseCode != (int)GenericResult.Ok)
@@ -186,7 +186,7 @@ namespace RALREVAN.WB
         /// </summary>
         private IEnumerator CleanupAndRestartWorld()
         {
-            GameLogic.Get.ShutdownWorld();
+            GameLogic.Get.ShutdownWorld(true);
             GenericResponse loginResult = new GenericResponse();
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Get.Login(loginResult)));
             if (loginResult.responseCode != (int)GenericResult.Ok)

@@ -22,7 +22,10 @@ namespace RALREVAN.WB {
             OnStartEdge,
             Inside,
             OnEndEdge,
-            Outside
+            Outside,
+            // A queued car is one still waiting to reach the stop line and to start across.
+            WaitingToStart = Queued,
+            WaitingToStop = Queued
         }
 
         /// <summary>

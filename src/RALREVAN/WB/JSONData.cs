@@ -30,6 +30,11 @@ namespace RALREVAN.WB
 		public JSON_NPCWorld_WB NPCWorld_WB { get { return m_NPCWorld_WB; } }
 		public JSON_WorldMapUpgrade_WB WorldMapUpgrade_WB { get { return m_WorldMapUpgrade_WB; } }
 		public JSON_Achievements Achievements { get { return m_Achievements; } }
+
+		// The base and TK2D files the world layer reads through this class as well.
+		public JSON_IAP_Base IAP_Base { get { return RALREVAN.JSONData.Get.IAP_Base; } }
+		public JSON_BuildVersion BuildVersion { get { return RALREVAN.JSONData.Get.BuildVersion; } }
+		public TK2D.JSON_ScreenPositions_TK2D ScreenPositions_TK2D { get { return TK2D.JSONData.Get.ScreenPositions_TK2D; } }
 		
 		/// <summary>
 		/// Every property is null until this runs. Menus, NPCWorld and WorldMapUpgrades are read

@@ -575,7 +575,7 @@ namespace RALREVAN.WB
                     // icon and background stay visible.
                     if (iAmount > 0)
                     {
-                        ResourceDoober pDoober = ResourceDooberManager.Get.CreateResourceDooberAtScreenLocation(vPos, strResourceCode, iAmount, "LevelUp", -1.0f, null);
+                        ResourceDoober pDoober = ResourceDooberManager.Get.CreateResourceDooberAtScreenLocation(vPos, strResourceCode, iAmount, "LevelUp", -1.0f, null) as ResourceDoober;
 
                         ModifyDoober(pDoober);
 

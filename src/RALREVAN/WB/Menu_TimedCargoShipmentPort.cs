@@ -653,7 +653,7 @@ namespace RALREVAN.WB
 					{
 						var pResponse = new GenericResponse();
 						yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CompleteHelpTask(
-							pResponse, pParcel.HelpTaskID)));
+							pResponse, pParcel.HelpTaskID, (int)HelpContextID.TimedCargoPorts)));
 
 						if (SocialHelpManager.Get.CheckHelpTaskResponse(pResponse))
 						{

@@ -66,7 +66,7 @@ namespace RALREVAN.WB {
             
         }
         protected override int GetAITypeID() {
-            return (int)ePersonAIType.Flee;
+            return (int)PersonAIType.Flee;
         }
         protected override bool ShouldSaveActions() {
             return true;

@@ -36,7 +36,7 @@ namespace RALREVAN.WB {
             Person.SetGridLocation(WorldView.Get.GetPreciseGridLocationFromScreenPosition(vScreenPosition), false);
         }
         protected override int GetAITypeID() {
-            return (int)ePersonAIType.Grab;
+            return (int)PersonAIType.Grab;
         }
         protected override bool ShouldSaveActions() {
             return true;

@@ -30,7 +30,7 @@ namespace RALREVAN.WB {
 
 
 		protected override int GetAITypeID() {
-			return (int)ePathOptionsAITypes.PersonAI_VacateWorldObject;
+			return (int)PersonAIType.VacateWorldObject;
 		}
 
 

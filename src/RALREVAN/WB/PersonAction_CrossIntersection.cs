@@ -86,7 +86,7 @@ namespace RALREVAN.WB {
 
 
 		public override int GetActionTypeID() {
-			return (int)ePersonAction.kCrossIntersection;
+			return (int)PersonActionType.CrossIntersection;
 		}
 
 

@@ -397,7 +397,7 @@ namespace RALREVAN.WB
             {
                 ResourceManager.Get.ApplyTransaction_WithConfirmationContext(pCost, strContext, ResourceManager.ConfirmableTransactionType.ApplyTransactionImmediately_ReverseIfUnableToConfirm);
                 DooberTransactionManager.Get.CreateDooberTransaction(new DooberTransactionManager.DooberTransactionCreationSpec(pCost, vStartPosition, 0.3f,
-                    "Upgrade Doober End", "Upgrade Doober Shadow", "SpentHC_Screen", DooberTransaction.DooberPositionType.Screen));
+                    "Upgrade Doober End", "Upgrade Doober Shadow", "SpentHC_Screen", RALREVAN.TK2D.DooberTransaction.DooberPositionType.Screen));
             }
 
             m_dct_iSlot_to_ePendingAction[iSlot] = PlayerMarketAction.PlaceAd;

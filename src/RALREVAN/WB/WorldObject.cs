@@ -48,7 +48,11 @@ namespace RALREVAN.WB
             RestoringStart = U2,
             RestoringEnd = U3,
             RestoreFinishedStart = UF2,
-            RestoreFinishedEnd = UF3
+            RestoreFinishedEnd = UF3,
+            // The phase before the first of each run, so that adding a level gives its phase:
+            // U1 + 2 is U2, R1Complete + 2 is UF2.
+            U1 = U2 - 1,
+            R1Complete = UF2 - 1
         }
 
         public const string sc_DefaultPhase = "L1";
