@@ -370,7 +370,7 @@ namespace RALREVAN.WB {
         /// </summary>
         private void OnClick_Collect(tk2dUIItem pItem)
         {
-            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.DOOBERS);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AlwaysOnTop);
 
 
             // Play exchange for items

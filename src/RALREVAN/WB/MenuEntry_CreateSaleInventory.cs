@@ -10,7 +10,7 @@ namespace RALREVAN.WB {
         public MenuEntry_CreateSaleInventory(ScrollableMenu pScrollableMenu, string strResourceCode, long iCount) {
             // Everything built here goes on the DOOBERS render layer; the Pop at the end must
             // match this Push.
-            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.DOOBERS);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AlwaysOnTop);
 
             Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
 

@@ -372,7 +372,7 @@ namespace RALREVAN.WB
         private void ReplaceProfilePicture(Texture2D pTexture)
         {
             // Create a sprite for the social profile picture and make sure the depth layers are the same as the default profile icon it replaces
-            MTLTK2D.Get.PushRenderLayer((int)RALREVANEngine.PrebuiltLayer.PopUp_Menu);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             // The new sprite takes the default icon's depth and parent, so it sits in the same
             // spot in the layering.
             m_pSprite_SocialProfile = TK2DFactory.Get.CreateSpriteFromTexture(pTexture, m_pProfile_Icon.GetLocalDepth(), m_pProfile_Icon.transform.parent);

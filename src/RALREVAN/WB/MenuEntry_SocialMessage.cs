@@ -36,7 +36,7 @@ namespace RALREVAN.WB
 
             // The layer is pushed before any shape is created and popped at the end of the
             // constructor, so every sprite in this entry lands on the pop-up menu layer.
-            MTLTK2D.Get.PushRenderLayer((int)RALREVANEngine.PrebuiltLayer.PopUp_Menu);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
             Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (float)LocalSpriteDepth.Button);
 
@@ -81,7 +81,7 @@ namespace RALREVAN.WB
         {
             SocialMessageManager.MessageContextData pContext = SocialMessageManager.Get.GetMessageContext(m_pMessage.GetMessageData());
 
-            MTLTK2D.Get.PushRenderLayer((int)RALREVANEngine.PrebuiltLayer.PopUp_Menu);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             if (m_pMessage.HasBeenRead())
             {
                 SetBackgroundColor(m_jConfig.Color_Background_Read.ToColor(), State.ALL);
@@ -112,7 +112,7 @@ namespace RALREVAN.WB
 
             if (m_pResourceCollection != null)
             {
-                MTLTK2D.Get.PushRenderLayer((int)RALREVANEngine.PrebuiltLayer.PopUp_Menu);
+                MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
                 // Icon sets are looked up by message type, and the "Default" set is used when the
                 // type has none.

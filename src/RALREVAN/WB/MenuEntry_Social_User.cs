@@ -346,11 +346,11 @@ namespace RALREVAN.WB
 			//	Go to profile layer temporarily
 			if (Menu_Social.Get.AlwaysOnTop)
 			{
-				MTLTK2D.Get.PushRenderLayer(MTLTK2D.ELayerType.SocialMenuOnTop);
+				MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AlwaysOnTop);
 			}
 			else
 			{
-				MTLTK2D.Get.PushRenderLayer(MTLTK2D.ELayerType.SocialMenu);
+				MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 			}
 			
 			// Create a new profile sprite

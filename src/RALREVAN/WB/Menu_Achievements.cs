@@ -144,7 +144,7 @@ namespace RALREVAN.WB
 
 			JSON_Menus_WB.JSON_Achievements	pJson = JSONData.Get.Menus_WB.Achievements;
 
-			MTLTK2D.Get.PushRenderLayer(TK2DLayerID.WBMenu);
+			MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
 			Create("Menu Achievements",
 				SpriteDepths.Get.Menu_Achievements_MinDepth,
@@ -240,7 +240,7 @@ namespace RALREVAN.WB
 				// order.
 				DestroyScrollableMenu("Achievements");
 
-				MTLTK2D.Get.PushRenderLayer(TK2DLayerID.WBMenu);
+				MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 				{
 					JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig	pConfig	= JSONData.Get.Menus_WB.Achievements.ScrollableMenuConfig;
 
@@ -330,7 +330,7 @@ namespace RALREVAN.WB
 
 		private IEnumerator CreateAchievementEntriesImpl()
 		{
-			MTLTK2D.Get.PushRenderLayer(TK2DLayerID.WBMenu);
+			MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
 			//	Create an entry for each achievement.
 
@@ -357,7 +357,7 @@ namespace RALREVAN.WB
 						// frame does not see the menu layer pushed.
 						MTLTK2D.Get.PopRenderLayer();
 						yield return CoroutineCaches.NextFrame;
-						MTLTK2D.Get.PushRenderLayer(TK2DLayerID.WBMenu);
+						MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 					}
 				}
 

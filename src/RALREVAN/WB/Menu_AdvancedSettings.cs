@@ -187,7 +187,7 @@ namespace RALREVAN.WB
 			// and line up with the entries created below.
 			Destroy();
 
-			MTLTK2D.Get.PushRenderLayer(TK2DLayerID.WBMenu);
+			MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
 			JSON_Menus_WB.JSON_AdvancedSettings	pJson	= JSONData.Get.Menus_WB.AdvancedSettings;
 

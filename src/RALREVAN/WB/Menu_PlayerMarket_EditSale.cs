@@ -104,7 +104,7 @@ namespace RALREVAN.WB
 			Destroy();
 
 			//  Mark which TK2D render layer we are using, and push it onto the stack.
-			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( RALREVANEngine.RALREVANRenderLayer.Layer_MNG_Double2D_NoBlur );
+			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( (int)RenderLayer.AboveBlur );
 
             m_pConfig = JSONData.Get.Menus_WB.PlayerMarket_EditSale;
 
@@ -483,7 +483,7 @@ namespace RALREVAN.WB
 		{
 			if( m_pSprite_AdEnabled == null )
 			{
-				RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( RALREVANEngine.RALREVANRenderLayer.Layer_MNG_Double2D_NoBlur );
+				RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( (int)RenderLayer.AboveBlur );
 				m_pSprite_AdEnabled = RALREVAN.TK2D.TK2DFactory.Get.CreateSprite
 				(
 					null,
@@ -502,7 +502,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		private void CreateHurryAdButton()
 		{
-			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( RALREVANEngine.RALREVANRenderLayer.Layer_MNG_Double2D_NoBlur );
+			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( (int)RenderLayer.AboveBlur );
 
 			//  Create Cost of Ad...
 			if (m_pButtonWithCost_Hurry == null)
@@ -525,7 +525,7 @@ namespace RALREVAN.WB
 
 		private void RefreshAdTimer()
 		{
-			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( RALREVANEngine.RALREVANRenderLayer.Layer_MNG_Double2D_NoBlur );
+			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( (int)RenderLayer.AboveBlur );
 
 			//  You may also choose to
 			SetText
@@ -554,7 +554,7 @@ namespace RALREVAN.WB
 
 		private void CreateAdDescription()
 		{
-			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( RALREVANEngine.RALREVANRenderLayer.Layer_MNG_Double2D_NoBlur );
+			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( (int)RenderLayer.AboveBlur );
 			SetText
 			(
 				"Text_Ad",
@@ -571,7 +571,7 @@ namespace RALREVAN.WB
 
 		private void CreateAdButton()
 		{
-			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( RALREVANEngine.RALREVANRenderLayer.Layer_MNG_Double2D_NoBlur );
+			RALREVAN.TK2D.MTLTK2D.Get.PushRenderLayer( (int)RenderLayer.AboveBlur );
 			//  The Ad button.
 			m_pButton_Ad = RALREVAN.TK2D.TK2DFactory.Get.CreateButton
 			(

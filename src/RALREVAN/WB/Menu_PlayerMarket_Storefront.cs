@@ -175,7 +175,7 @@ namespace RALREVAN.WB
 
             // Every element created inside this block goes on the UI overlay layer. Each push must
             // be matched by the PopRenderLayer at the end of the block.
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             {
                 Create(    "Menu PlayerMarket Storefront", 
                            SpriteDepths.Get.Menu_PlayerMarket_Storefront_MinDepth, 
@@ -280,7 +280,7 @@ namespace RALREVAN.WB
                 List<PlayerMarketSaleInfo> lstSales = PlayerMarketManager.Get.GetSaleInfos_Storefront();
                 if (lstSales != null)
                 {
-                    MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+                    MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
                     {
                         int iNumEntries = pSlotMenu.Entries.Count;
                         // A refresh runs only when the menu has no more rows than there are sales.
@@ -409,7 +409,7 @@ namespace RALREVAN.WB
 
         private TK2D.ScrollableMenu CreateScrollableMenu(bool bNewEntry = false)
         {
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
             // add one if there is a new entry
             int iNumSlots = PlayerMarketManager.Get.NumStorefrontSlots;
@@ -933,7 +933,7 @@ namespace RALREVAN.WB
             // Make sure PlayerCycleManager creates users ahead of performing the jump. 
             yield return PlayerMarketCycleManager.Get.ReacquireUsers( m_bOpenedByTap );
 
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             {   
                 UserInfo pPreviousUser;
                 PlayerMarketCycleManager.Get.PeekPreviousUser(out pPreviousUser);
@@ -1020,7 +1020,7 @@ namespace RALREVAN.WB
 
         private void ReplaceProfilePicture(Texture2D pTexture, tk2dSprite pSprite)
         {
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             {
                 // The icon is dropped from the list before it is destroyed, so Destroy does not
                 // touch it again. The replacement is tracked in its own list.

@@ -84,7 +84,7 @@ public class Menu_ResolveMultipleWorlds : Menu_Base
 
 
     // present UI
-    MTLTK2D.Get.PushRenderLayer((int)RenderLayers.Menus);
+    MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
     {
       m_pConfig = JSONData.Get.Menus_WB.ResolveMultipleWorlds;    
       Create("Menu Resolve Multiple Worlds", SpriteDepths.Get.Menu_ResolveMultipleWorlds_MinDepth, SpriteDepths.Get.Menu_ResolveMultipleWorlds_TouchInterceptor, m_pConfig.MenuConfig);

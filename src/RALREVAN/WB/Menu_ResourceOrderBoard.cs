@@ -68,7 +68,7 @@ public class Menu_ResourceOrderBoard : Menu_Base
     Destroy();
 
     // present UI
-    MTLTK2D.Get.PushRenderLayer((int)RenderLayers.Menus);
+    MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
     {
       m_strOrderBoardContext = strOrderBoardContext;
       // The order board context is resolved to a positioning context through config. An unknown

@@ -46,7 +46,7 @@ namespace RALREVAN.WB
 
 			// Everything built here goes to the FarUI layer; every push must be matched by the pop
 			// at the end of the method.
-			TK2D.MTLTK2D.Get.PushRenderLayer((int)WorldRenderLayerIndex.FarUI);
+			TK2D.MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 			Create("Menu Special Currency", SpriteDepths.Get.Menu_SpecialCurrency_MinDepth, SpriteDepths.Get.Menu_SpecialCurrency_TouchInterceptor, JSONData.Get.Menus_WB.SpecialCurrency.MenuConfig);
 			CreateCloseButton();
 
@@ -162,7 +162,7 @@ namespace RALREVAN.WB
 
 		private void UpdateResourceCount(string strResource)
 		{
-			TK2D.MTLTK2D.Get.PushRenderLayer((int)WorldRenderLayerIndex.FarUI);
+			TK2D.MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 			SetText("Text_Count_" + strResource, JSONData.Get.Menus_WB.SpecialCurrency.TextConfig_ResourceCount, ResourceManager.Get.GetResourceCount(strResource, true).ToString());
 			TK2D.MTLTK2D.Get.PopRenderLayer();
 		}

@@ -384,7 +384,7 @@ namespace RALREVAN.WB
             m_pAI = new PersonAI_Grab(this, m_pAI.CurrentWalkableObject, m_pAI.CurrentNode);
             // A grabbed person is drawn on the overlay layer; Release moves the view back to the
             // world layer but leaves the grab AI in place.
-            m_pView.SetRenderLayer((int)RALREVANRenderLayers.Overlay);
+            m_pView.SetRenderLayer((int)RenderLayer.AboveBlur);
         }
 
         public void SetGrabLocation(Vector2 vScreenPosition)
@@ -396,7 +396,7 @@ namespace RALREVAN.WB
 
         public void Release()
         {
-            m_pView.SetRenderLayer((int)RALREVANRenderLayers.World);
+            m_pView.SetRenderLayer((int)RenderLayer.Blurrable);
         }
 
         public void HideAIText()

@@ -51,7 +51,7 @@ namespace RALREVAN.WB {
 		public View_ResourceOrder( string strOrderBoardContext, int iResourceOrderIndex, ResourceOrder pResourceOrder, GameObject pParentObject, int iMinDepth ) {
 			// Every sprite and text built below goes onto this render layer; the matching pop at
 			// the end must stay after all creation.
-			MTLTK2D.Get.PushRenderLayer((int)RenderManager_WorldBuilder.RALREVANRenderLayer.ResourceOrdersMenu);
+			MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
 			m_strOrderBoardContext = strOrderBoardContext;
 			m_iResourceOrderIndex = iResourceOrderIndex;
@@ -153,7 +153,7 @@ namespace RALREVAN.WB {
 		/// Select this order
 		/// </summary>
 		public void Select() {
-			MTLTK2D.Get.PushRenderLayer((int)RenderManager_WorldBuilder.RALREVANRenderLayer.ResourceOrdersMenu);
+			MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 			JSON_ScreenPositions_WB.ScreenPositions_ResourceOrderBoards pOrderScreenPositions_Root = JSONData.Get.ScreenPositions_WB.ResourceOrderBoards;
 			JSON_ScreenPositions_WB.ScreenPositions_ResourceOrderBoards.ScreenPositions_ResourceOrderBoard pOrderBoardPositions = pOrderScreenPositions_Root.PositioningContexts[pOrderScreenPositions_Root.OrderBoardContextToPositioningContext[m_strOrderBoardContext]];
 			// m_pSprite_Background is created on every constructor branch, so this assumes a
@@ -166,7 +166,7 @@ namespace RALREVAN.WB {
 		/// Deselect this order
 		/// </summary>
 		public void Deselect() {
-			MTLTK2D.Get.PushRenderLayer((int)RenderManager_WorldBuilder.RALREVANRenderLayer.ResourceOrdersMenu);
+			MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 			JSON_ScreenPositions_WB.ScreenPositions_ResourceOrderBoards pOrderScreenPositions_Root = JSONData.Get.ScreenPositions_WB.ResourceOrderBoards;
 			JSON_ScreenPositions_WB.ScreenPositions_ResourceOrderBoards.ScreenPositions_ResourceOrderBoard pOrderBoardPositions = pOrderScreenPositions_Root.PositioningContexts[pOrderScreenPositions_Root.OrderBoardContextToPositioningContext[m_strOrderBoardContext]];
 			// Uses the same priority as the constructor: locked first, then reached moments,

@@ -177,14 +177,14 @@ public class View_ResourceOrderDetails : View
 
 		if ( Menu_ResourceOrderBoard.Get.OrderLocked( iResourceOrderIndex ) )
 		{
-			JSON_AssetMap_WB.JSON_OrderBoardInfo.JSON_OrderBoardDefinition pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
+			JSON_AssetMap_WB.JSON_OrderBoardInfo pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
 			strDestinationName = Extensions_String.LocalizeKey( pOrderBoardInfo.TextKey_OrderUnavailable_Details_Short );
 			// Order locked.
 			CreateLockedState();
 		}
 		else if ( TimeManager.Get.HasMomentBeenReached( pOrder.MomentAvailable ) && TimeManager.Get.HasMomentBeenReached( pOrder.MomentFillable ) )
 		{
-			JSON_AssetMap_WB.JSON_OrderBoardInfo.JSON_OrderBoardDefinition pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
+			JSON_AssetMap_WB.JSON_OrderBoardInfo pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
 			strDestinationName = Extensions_String.LocalizeKey( pOrderBoardInfo.TextKeys_OrderRequesterNames[ pOrder.OrderRequesterIndex ] );
 			// Order is ready.
 			CreateReadyState();
@@ -195,12 +195,12 @@ public class View_ResourceOrderDetails : View
 			// therefore always sets the title.
 			if ( !TimeManager.Get.HasMomentBeenReached( pOrder.MomentAvailable ) )
 			{
-				JSON_AssetMap_WB.JSON_OrderBoardInfo.JSON_OrderBoardDefinition pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
+				JSON_AssetMap_WB.JSON_OrderBoardInfo pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
 				strDestinationName = Extensions_String.LocalizeKey( pOrderBoardInfo.TextKey_OrderUnavailable_Details_Short );
 			}
 			else if ( !TimeManager.Get.HasMomentBeenReached( pOrder.MomentFillable ) )
 			{
-				JSON_AssetMap_WB.JSON_OrderBoardInfo.JSON_OrderBoardDefinition pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
+				JSON_AssetMap_WB.JSON_OrderBoardInfo pOrderBoardInfo = JSONData.Get.AssetMap_WB.OrderBoardInfoByContext[ m_strOrderBoardContext ];
 				strDestinationName = Extensions_String.LocalizeKey( pOrderBoardInfo.TextKey_OrderUnfillable_Details_Short );
 			}
 

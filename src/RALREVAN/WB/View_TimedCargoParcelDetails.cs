@@ -27,7 +27,7 @@ namespace RALREVAN.WB
 
             // All widgets are made on the menu UI layer, and this push is matched by the pop at
             // the end of the constructor.
-            MTLTK2D.Get.PushRenderLayer(RuntimeGameConstants.RenderLayers.MenuUI);
+            MTLTK2D.Get.PushRenderLayer(9);
             m_pButton_FillParcel    = TK2DFactory.Get.CreateButton(null, pConfig.AvailableShipment.ParcelDetailsView.Asset_Button_FillParcel_Normal, pConfig.AvailableShipment.ParcelDetailsView.Asset_Button_FillParcel_Pressed, null, null, iMinDepth + (int)LocalSpriteDepth.Buttons, null, null, null, null, this.OnClick_FillParcel, pParentTransform, false);
             m_pButton_FillParcel.SetPositionXY(pConfig.AvailableShipment.ParcelDetailsView.Pos_Button_FillParcel.V2);
             // The ask-for-help button exists only in the home world. Elsewhere it stays null, so
@@ -55,7 +55,7 @@ namespace RALREVAN.WB
             m_pResourceRequiredList = new UIResourceCostList(  new ResourceCollection(pParcel.ResourceCode, pParcel.Quantity),                                                                   // 1st param is the resources to show.
                                                                pConfig.AvailableShipment.ParcelDetailsView.ResourceGrid_RequiredResource,                                                           // 2nd param is the position/size of the grid cell.
                                                                iMinDepth + (int)LocalSpriteDepth.ResourceIcon,                                                                                      // 3rd param is the depth of these sprites.
-                                                               RuntimeGameConstants.ResourceDefinitions.AssetType.TimedCargoShipmentParcelDetailsIcon.Replace(RuntimeGameConstants.ResourceDefinitions.Wildcards.PORT_POSITIONING_CONTEXT, strPositioningContext),  // 4th param is the dictionary key for this asset.
+                                                               ResourceAssetContext.Icon_TimedCargoShipment_ParcelDetails.Replace("<PORT_POSITIONING_CONTEXT>", strPositioningContext),  // 4th param is the dictionary key for this asset.
                                                                pParentTransform,                                                                                                                    // 5th param is the transform that will be the parent of these sprites.
                                                                false,                                                                                                                               // 6th param is whether the value cost text is on top or bottom.
                                                                false,                                                                                                                               // 7th param is whether the callout text is on top or bottom.
@@ -66,7 +66,7 @@ namespace RALREVAN.WB
             m_pRewardList = new UIResourceCostList(pParcel.Reward,                                                                                                                              // 1st param is the resources to show.
                                                    pConfig.AvailableShipment.ParcelDetailsView.ResourceGrid_Reward,                                                                             // 2nd param is the position/size of the grid cell.
                                                    iMinDepth + (int)LocalSpriteDepth.Reward,                                                                                                    // 3rd param is the depth of these sprites.
-                                                   RuntimeGameConstants.ResourceDefinitions.AssetType.TimedCargoShipmentParcelRewardIcon.Replace(RuntimeGameConstants.ResourceDefinitions.Wildcards.PORT_POSITIONING_CONTEXT, strPositioningContext), // 4th param is the dictionary key for this asset.
+                                                   ResourceAssetContext.Icon_TimedCargoShipment_ParcelRewards.Replace("<PORT_POSITIONING_CONTEXT>", strPositioningContext), // 4th param is the dictionary key for this asset.
                                                    pParentTransform);                                                                                                                           // 5th param is the transform that will be the parent of these sprites.
 
             MTLTK2D.Get.PopRenderLayer();
@@ -114,7 +114,7 @@ namespace RALREVAN.WB
         public void DisableHelpButton()
         {
             // If already requested or have no more left, then gray out the button.
-            MTLTK2D.Get.PushRenderLayer(RuntimeGameConstants.RenderLayers.MenuUI);
+            MTLTK2D.Get.PushRenderLayer(9);
             m_pButton_AskForHelp.GetNormalSprite().SwitchToAlternateMaterial();
             m_pButton_AskForHelp.DisableCollider();
             MTLTK2D.Get.PopRenderLayer();
@@ -126,7 +126,7 @@ namespace RALREVAN.WB
         /// </summary>
         public void EnableHelpButton()
         {
-            MTLTK2D.Get.PushRenderLayer(RuntimeGameConstants.RenderLayers.MenuUI);
+            MTLTK2D.Get.PushRenderLayer(9);
             m_pButton_AskForHelp.GetNormalSprite().SwitchToBaseMaterial();
             m_pButton_AskForHelp.EnableCollider();
             MTLTK2D.Get.PopRenderLayer();
@@ -146,11 +146,11 @@ namespace RALREVAN.WB
 
         public void RefreshHelpButtonText(int iNumHelpsRemaining, int iNumHelpsTotal)
         {
-            MTLTK2D.Get.PushRenderLayer(RuntimeGameConstants.RenderLayers.MenuUI);
+            MTLTK2D.Get.PushRenderLayer(9);
 
             // The text key is looked up by port context, and that context must exist in
             // TextKeysByContext. The used count is derived as total minus remaining.
-            m_pButton_AskForHelp.SetText(JSONData.Get.Menus_WB.TimedCargoShipmentPort.TextKeysByContext[m_strPortContext].AskForHelp.LocalizeKey().Replace(RuntimeGameConstants.TimedCargoShipment.HelpsUsedWildcard, (iNumHelpsTotal - iNumHelpsRemaining).ToString()).Replace(RuntimeGameConstants.TimedCargoShipment.HelpsTotalWildcard, iNumHelpsTotal.ToString()));
+            m_pButton_AskForHelp.SetText(JSONData.Get.Menus_WB.TimedCargoShipmentPort.TextKeysByContext[m_strPortContext].AskForHelp.LocalizeKey().Replace("<NUM_USED>", (iNumHelpsTotal - iNumHelpsRemaining).ToString()).Replace("<NUM_TOTAL>", iNumHelpsTotal.ToString()));
 
             MTLTK2D.Get.PopRenderLayer();
         }
