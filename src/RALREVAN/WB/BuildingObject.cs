@@ -1064,7 +1064,7 @@ namespace RALREVAN.WB
 			if ( IsShowingBubbleOfType( (int)BubbleType.LandmarkRestorable ) )
 			{
 				DestroyBubble( GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.LandmarkRestorable ) );
-				HUDEventManager.Get.DisableEvent( (int)HUDEventManager.HUDEvent.Landmark_Not_Restored, this );
+				HUDEventManager.Get.DisableEvent( (int)HUDEventManager.EventType.LandmarkRestorable, this );
 			}
 
 			LocalNotification_LandmarkRestore();
@@ -2136,7 +2136,7 @@ namespace RALREVAN.WB
 					if ( bShowBubble && !IsShowingBubbleOfType( (int)BubbleType.LandmarkRestorable ) )
 					{
 						AddBubble( BubbleFactory.Get.CreateBubble_GenericBouncing( (int)BubbleType.LandmarkRestorable, this, new BubbleView.del_Action( OnClick_LandmarkRestorable ) ) );
-						HUDEventManager.Get.EnableEvent( (int)HUDEventManager.HUDEvent.Landmark_Not_Restored, this );
+						HUDEventManager.Get.EnableEvent( (int)HUDEventManager.EventType.LandmarkRestorable, this );
 					}
 				}
 			}

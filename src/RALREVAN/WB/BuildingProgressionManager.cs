@@ -43,9 +43,9 @@ namespace RALREVAN.WB
                 return;
             }
 
-            // The global row's table name embeds the home-world data identifier; if it is missing,
-            // all three ratios stay 0.
-            string strPropResourceGeneration = string.Format("Resource Generation Per Minute ({0})", MiscWorldContextData.Get.HomeWorldGameDataIdentifier);
+            // The global row's table is the "Default" one of its name, as for the other tables; if
+            // it is missing, all three ratios stay 0.
+            string strPropResourceGeneration = string.Format("Resource Generation Per Minute ({0})", "Default");
             if (dct_lst_ProgressionData.ContainsKey(strPropResourceGeneration))
             {
                 var dct_properties = dct_lst_ProgressionData[strPropResourceGeneration][0];

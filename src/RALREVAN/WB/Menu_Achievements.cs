@@ -136,7 +136,7 @@ namespace RALREVAN.WB
 
 		public void Create()
 		{
-			HUDEventManager.Get.FlagEventTypeAsSeenIfShowing(WB_EventType.ACHIEVEMENT);
+			HUDEventManager.Get.FlagEventTypeAsSeenIfShowing((int)HUDEventManager.EventType.AchievementUnlocked);
 
 			// Tears down any earlier build first, so calling Create while open rebuilds the menu
 			// instead of stacking a second copy.

@@ -310,8 +310,8 @@ namespace RALREVAN.WB
 				DisplayNameValidating();
 
 				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(IdentityManager.Get.UpdateUser(m_pTextInputBox.Text,
-																									bUseNewDisplayName:true,
-																									responseResult:setWorldNameResult,
+																									bUserIsChanging:true,
+																									result:setWorldNameResult,
 																									iXp: iXp,
 																									iSoftCurrency: iSoftCurrency,
 																									iHardCurrency: iHardCurrency)));

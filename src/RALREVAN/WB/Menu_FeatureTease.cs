@@ -188,7 +188,7 @@ namespace RALREVAN.WB
 		{
 			// Marks the unlockable-building HUD event as seen before the menu opens, so it is not
 			// reported again for this building.
-			HUDEventManager.Get.FlagEventTypeAsSeenIfShowing(HUDEventStackID.HUDEvent.UnlockableBuilding);
+			HUDEventManager.Get.FlagEventTypeAsSeenIfShowing((int)HUDEventManager.EventType.LandmarkRestorable);
 
 			Destroy();
 			// Scripted presentation content uses the same render layer 9 that is pushed here.
@@ -393,7 +393,7 @@ namespace RALREVAN.WB
 
 			yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pSpec.RestoreCost, "Default", pResult, "RestoreLandmark")));
 			
-			if(pResult.State == ResourceTransactionManager.TransactionResults.Completed)
+			if(pResult.State == ResourceTransactionManager.TransactionResults.Success)
 			{
 				// The doober animation for spent resources is shown only when the regular cost was
 				// paid, not when an alternate transaction covered it.

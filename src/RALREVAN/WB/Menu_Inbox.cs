@@ -94,7 +94,7 @@ namespace RALREVAN.WB
 
         public void Create()
         {
-            HUDEventManager.Get.FlagEventTypeAsSeenIfShowing(HUDEventManager.HUDEventType.Social);
+            HUDEventManager.Get.FlagEventTypeAsSeenIfShowing((int)HUDEventManager.EventType.UnreadMail);
             // Reset so Update may start the tutorial presentation again after an earlier close.
             m_bClosing = false;
 

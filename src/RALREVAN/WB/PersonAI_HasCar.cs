@@ -69,7 +69,7 @@ namespace RALREVAN.WB
                     out pClosestWalkableObject, out m_pCurrentNode);
                 SetCurrentWalkableObject(pClosestWalkableObject);
 
-                this.Person.SetGridLocation(CurrentWalkableObject.PointSpecCachedWorldLocations[m_pCurrentNode.ID.id].Value, teleport:false);
+                this.Person.SetGridLocation(CurrentWalkableObject.PointSpecCachedWorldLocations[m_pCurrentNode.ID.id].Value, bRestored:false);
                 DestroyAndClearCar();
                 ResetCurrentPathData();
 
@@ -92,7 +92,7 @@ namespace RALREVAN.WB
                     WalkableAreaManager.Get.TryGetClosestWalkableObjectAndPoint(m_pCar.CurrentLocation,
                         out pClosestWalkableObject, out m_pCurrentNode);
                     SetCurrentWalkableObject(pClosestWalkableObject);
-                    this.Person.SetGridLocation(CurrentWalkableObject.PointSpecCachedWorldLocations[m_pCurrentNode.ID.id].Value, teleport:false);
+                    this.Person.SetGridLocation(CurrentWalkableObject.PointSpecCachedWorldLocations[m_pCurrentNode.ID.id].Value, bRestored:false);
                     DestroyAndClearCar();
                     ResetCurrentPathData();
 
@@ -156,7 +156,7 @@ namespace RALREVAN.WB
             } else {
                 // With no walkable object under the car, the person is set at the car's exact
                 // position.
-                this.Person.SetGridLocation(vCarPosition, teleport:false);
+                this.Person.SetGridLocation(vCarPosition, bRestored:false);
                 pCurrentWalkableObject = pObject;           
             }
 
@@ -409,7 +409,7 @@ namespace RALREVAN.WB
             WorldObjectPedFlowPointSpec pPoint  = CurrentWalkableObject.GetClosestPoint(m_pCar.CurrentLocation);
             m_pCurrentNode                      = pPoint;
 
-            this.Person.SetGridLocation(CurrentWalkableObject.PointSpecCachedWorldLocations[CurrentNode.ID.id].Value, teleport:false);
+            this.Person.SetGridLocation(CurrentWalkableObject.PointSpecCachedWorldLocations[CurrentNode.ID.id].Value, bRestored:false);
         }
         //---------------------------------------------------------------------
         private void FindObjectPath(WorldObject_Walkable pDestination)

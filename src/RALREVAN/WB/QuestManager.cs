@@ -240,7 +240,7 @@ namespace RALREVAN.WB
                     {
                         foreach (QuestObjective pObjective in kvpQuest.Value.Objectives)
                         {
-                            if (pObjective.Spec.GoalType == QuestSpec.eQuestGoalType.Doable)
+                            if (pObjective.Spec.GoalType == QuestObjectiveGoalType.Doable)
                             {
                                 // The quest is reported only when the objective says it changed,
                                 // but a save is requested whenever any Doable objective exists.

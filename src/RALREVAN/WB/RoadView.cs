@@ -5,6 +5,11 @@ namespace RALREVAN.WB
     public abstract class RoadView
     {
         /// <summary>
+        /// Roads take the lowest of the sorting levels of a tile: level 0 of the two.
+        /// </summary>
+        private enum SortingDepth { RoadMacro, RoadMicro }
+
+        /// <summary>
         /// The shared sorting depth for all road visuals, built from the road macro and micro
         /// sorting levels.
         /// </summary>

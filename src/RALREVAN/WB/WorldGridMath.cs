@@ -109,7 +109,7 @@ namespace RALREVAN.WB
                     fMaxCross = vGridLocation2.x;
                 }
 
-                eDirection = (Mathf.Abs(vGridLocation1.y) <= s_fTolerance ? Direction_2D_Compass.SouthWest : Direction_2D_Compass.NorthEast);
+                eDirection = (Mathf.Abs(vGridLocation1.y) <= s_fTolerance ? Direction_2D_Compass.South : Direction_2D_Compass.North);
             }
             else
             {

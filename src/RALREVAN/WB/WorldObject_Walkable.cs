@@ -670,6 +670,42 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
+        /// Two crossings meet when, in world coordinates, they lie on the same grid line and their
+        /// spans along it overlap; the meeting point is the middle of the overlap.
+        /// </summary>
+        private bool TryComputeCrossingMidpoint(WorldObject_Walkable pWorldObject, WorldObjectPedFlowCrossingSpec pCrossingSpec
+            , WorldObject_Walkable pWorldObject_Neighbor, WorldObjectPedFlowCrossingSpec pCrossingSpec_Neighbor, out Vector2 vMidpoint)
+        {
+            const float fTolerance = 0.01f;
+            Vector2 vStart = pWorldObject.LocalToWorld(pCrossingSpec.GridLocation1);
+            Vector2 vEnd = pWorldObject.LocalToWorld(pCrossingSpec.GridLocation2);
+            Vector2 vStart_Neighbor = pWorldObject_Neighbor.LocalToWorld(pCrossingSpec_Neighbor.GridLocation1);
+            Vector2 vEnd_Neighbor = pWorldObject_Neighbor.LocalToWorld(pCrossingSpec_Neighbor.GridLocation2);
+
+            float fMidpoint;
+            if (Mathf.Abs(vStart.x - vEnd.x) <= fTolerance && Mathf.Abs(vStart_Neighbor.x - vEnd_Neighbor.x) <= fTolerance
+                && Mathf.Abs(vStart.x - vStart_Neighbor.x) <= fTolerance
+                && TryComputeMidpointBetweenTwoLineSegments(Mathf.Min(vStart.y, vEnd.y), Mathf.Max(vStart.y, vEnd.y)
+                    , Mathf.Min(vStart_Neighbor.y, vEnd_Neighbor.y), Mathf.Max(vStart_Neighbor.y, vEnd_Neighbor.y), out fMidpoint))
+            {
+                vMidpoint = new Vector2(vStart.x, fMidpoint);
+                return true;
+            }
+
+            if (Mathf.Abs(vStart.y - vEnd.y) <= fTolerance && Mathf.Abs(vStart_Neighbor.y - vEnd_Neighbor.y) <= fTolerance
+                && Mathf.Abs(vStart.y - vStart_Neighbor.y) <= fTolerance
+                && TryComputeMidpointBetweenTwoLineSegments(Mathf.Min(vStart.x, vEnd.x), Mathf.Max(vStart.x, vEnd.x)
+                    , Mathf.Min(vStart_Neighbor.x, vEnd_Neighbor.x), Mathf.Max(vStart_Neighbor.x, vEnd_Neighbor.x), out fMidpoint))
+            {
+                vMidpoint = new Vector2(fMidpoint, vStart.y);
+                return true;
+            }
+
+            vMidpoint = Vector2.zero;
+            return false;
+        }
+
+        /// <summary>
         /// Touching ends count as an overlap. Example: [0,4] and [2,6] overlap on [2,4], so the
         /// midpoint is 3; [0,1] and [1,3] give 1.
         /// </summary>
