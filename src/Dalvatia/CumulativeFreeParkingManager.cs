@@ -1,4 +1,3 @@
-using DealerWars_MonopolyData;
 using RALREVAN;
 using Google.Protobuf;
 using System.Collections;

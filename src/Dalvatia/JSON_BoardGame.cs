@@ -5,7 +5,7 @@ using SimpleJSON;
 using RALREVAN;
 using RALREVAN.Util;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace Dalvatia
 {

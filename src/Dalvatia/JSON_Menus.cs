@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANSprite;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANSprite;
+using static RALREVAN.TK2D.RALREVANText;
 using RALREVAN.Util;
 using UnityEngine;
 

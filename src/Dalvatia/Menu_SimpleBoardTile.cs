@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
-using RALREVAN.UI_Dynamic;
 
 namespace Dalvatia
 {

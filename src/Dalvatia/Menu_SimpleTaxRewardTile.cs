@@ -5,7 +5,6 @@ using System.Text;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
-using RALREVAN.UI_Dynamic;
 
 namespace Dalvatia
 {

@@ -1,4 +1,3 @@
-using RALREVAN.Store;
 using RALREVAN.WB;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
-using RALREVAN.WB.TrafficSystem;
 using RALREVAN.WB2D;
 
 using System.Collections;

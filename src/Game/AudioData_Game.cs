@@ -1,7 +1,5 @@
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.WB.Audio;
-using RALREVAN.WB2D.Audio;
 
 using System.Collections.Generic;
 using UnityEngine;

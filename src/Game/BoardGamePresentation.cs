@@ -3,7 +3,6 @@ using Google.Protobuf;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.UniversalResource;
 using UnityEngine;
 
 namespace Game

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Google.Protobuf;
 using RALREVAN;
 using RALREVAN.WB;
-using RALREVAN.WB.UniversalResource;
 using UnityEngine;
 
 namespace Game

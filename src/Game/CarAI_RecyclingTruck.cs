@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using RALREVAN.WB;
 using RALREVAN;
 using UnityEngine;
-using P31;
-using RALREVAN.App;
 
 namespace Game
 {

@@ -1,4 +1,3 @@
-using RALREVAN.App;
 using RALREVAN.WB;
 
 namespace Game

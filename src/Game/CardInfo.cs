@@ -1,4 +1,3 @@
-using RALREVAN.App;
 
 namespace Game
 {

@@ -1,5 +1,4 @@
 using Dalvatia;
-using Monopoly.Markets;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;

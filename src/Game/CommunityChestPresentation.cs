@@ -1,5 +1,3 @@
-using Monopoly.Audio;
-using Monopoly.Effects;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;

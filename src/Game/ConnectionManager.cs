@@ -1,4 +1,3 @@
-using Monopoly.Markets;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;

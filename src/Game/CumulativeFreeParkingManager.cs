@@ -1,6 +1,4 @@
 using Dalvatia;
-using Monopoly.Effects;
-using Monopoly.Markets;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;

@@ -1,4 +1,3 @@
-using Monopoly.Effects;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;

@@ -6,7 +6,6 @@ using UnityEngine;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
-using RALREVAN.WB.UI;
 using RALREVAN.WB2D;
 
 namespace Game

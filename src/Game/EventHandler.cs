@@ -5,7 +5,6 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.MiniMap2D;
 
 namespace Game
 {

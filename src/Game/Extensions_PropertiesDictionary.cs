@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.TK2D;
-using Data;
 
 //**********************************************************************
 //**********************************************************************

@@ -1,11 +1,12 @@
 using RALREVAN;
 using RALREVAN.WB;
 
+using System;
 using System.Collections.Generic;
 
 using UnityEngine;
 
-using JSON_Truck = JSON_Tuning_Game.JSON_FarmersMarketTruck.JSON_TruckData;
+using JSON_Truck = Game.JSON_Tuning_Game.JSON_FarmersMarketTruck.JSON_TruckData;
 
 namespace Game
 {

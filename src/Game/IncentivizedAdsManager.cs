@@ -3,8 +3,6 @@ using System;
 using Google.Protobuf;
 
 using RALREVAN;
-using RALREVAN.Backgrounds;
-using RALREVAN.Collections;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;

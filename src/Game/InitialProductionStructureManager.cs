@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Google.Protobuf;
 
 using RALREVAN;
-using RALREVAN.Morphs;
 using RALREVAN.Util;
 using RALREVAN.WB;
 

@@ -7,11 +7,9 @@ using AssetBundles;
 using RALREVAN;
 using RALREVAN.WB;
 
-using RALREVAN.Randomization;
 
 using System.Collections.Generic;
 using RALREVAN.TK2D;
-using RALREVAN.Extensions;
 using RALREVAN.Util;
 namespace Game {
 	/// <summary>

@@ -1,4 +1,3 @@
-using RALREVAN.Scenery;
 using RALREVAN.Util;
 using System.Collections.Generic;
 

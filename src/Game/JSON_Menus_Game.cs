@@ -6,9 +6,9 @@ using RALREVAN.Util;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
-using RALREVAN.TK2D.JSON_AssetMap_TK2D;
-using RALREVAN.TK2D.JSON_ScreenPositions_TK2D;
+using static RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.JSON_AssetMap_TK2D;
+using static RALREVAN.TK2D.JSON_ScreenPositions_TK2D;
 
 using tk2dRuntime;
 

@@ -3,7 +3,7 @@ using UnityEngine;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace Game {
 	/// <summary>

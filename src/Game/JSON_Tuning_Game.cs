@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.WB2D;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 
 using RALREVAN.Util;
 

@@ -1,8 +1,6 @@
 using RALREVAN;
-using RALREVAN.Backgrounds;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
-using RALREVAN.Tweening;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 

@@ -3,8 +3,6 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB2D;
 using RALREVAN.WB;
-using RALREVAN.WB.EventDispatching;
-using RALREVAN.WB.Signatures;
 
 namespace Game
 {

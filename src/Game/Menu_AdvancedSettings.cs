@@ -2,11 +2,8 @@ using RALREVAN;
 using UnityEngine;
 
 using WB = RALREVAN.WB;
-using WBW = RALREVAN.WB.World;
 using TK2D = RALREVAN.TK2D;
 
-using GameExt = Extensions_RALREVANApp;
-using RALREVANExt = Extensions_MonoBehaviour;
 
 namespace Game
 {

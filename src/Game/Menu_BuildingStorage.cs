@@ -4,13 +4,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using WB = RALREVAN.WB;
-using WBW = RALREVAN.WB.World;
 using WB2 = RALREVAN.WB2D;
-using WBWUI = RALREVAN.WB.World.UI;
 using TK2D = RALREVAN.TK2D;
-using GameExt = Extensions_RALREVANApp;
-using TK2DExt = RALREVAN.TK2D.Extensions_MTLTK2D;
-using RALREVANExt = Extensions_MonoBehaviour;
 
 namespace Game
 {

@@ -4,12 +4,11 @@ using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using UnityEngine;
-using RALREVAN.WB.CAMERAS;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.Extensions;
 using RALREVAN.Util;
 using System;
-using RALREVAN.Unity.Attributes;
+using TK2D = RALREVAN.TK2D;
+using WB = RALREVAN.WB;
 
 namespace Game
 {

@@ -3,9 +3,8 @@ using System;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN.TK2D;
-using Extensions_String = RALREVAN.Extensions_String;
 
 namespace Game {
 	public class Menu_Context_Building_InteractiveDecoration : RALREVAN.WB2D.Menu_Context_Building_InteractiveDecoration {

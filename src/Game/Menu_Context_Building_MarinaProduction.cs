@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN.TK2D;
-using Extensions_Vector3 = RALREVAN.Extensions_Vector3;
-using Extensions_Transform = RALREVAN.Extensions_Transform;
 
 namespace Game {
 	/// <summary>

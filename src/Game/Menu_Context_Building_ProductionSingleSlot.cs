@@ -2,7 +2,7 @@ using UnityEngine;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN.TK2D;
 
 namespace Game {

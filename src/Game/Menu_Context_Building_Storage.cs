@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN.TK2D;
 
 namespace Game {

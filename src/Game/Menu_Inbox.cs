@@ -1,5 +1,4 @@
 using RALREVAN.TK2D;
-using RALREVAN.UI.TK2D;
 
 namespace Game
 {

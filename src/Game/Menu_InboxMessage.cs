@@ -1,6 +1,5 @@
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.UI.TK2D;
 using RALREVAN.WB;
 
 namespace Game

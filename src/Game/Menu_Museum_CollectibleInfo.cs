@@ -5,10 +5,9 @@ using RALREVAN;
 using RALREVAN.TK2D;
 
 using RALREVAN.WB;
-using RALREVAN.WB.Unity3D;
 
-using JSON_Menus_Game;
-using JSON_Museum;
+using static Game.JSON_Menus_Game;
+using static Game.JSON_Menus_Game.JSON_Museum;
 
 namespace Game
 {

@@ -10,8 +10,7 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 
-using JSON_Menus_Base;
-using JSON_Menus_Game;
+using static Game.JSON_Menus_Game;
 
 namespace Game
 {

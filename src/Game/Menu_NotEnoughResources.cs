@@ -6,7 +6,7 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 
-using JSON_Menus_Game;
+using static Game.JSON_Menus_Game;
 
 namespace Game
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ICSharpCode.SharpZipLib.Zip;
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.Driver;
 using RALREVAN.WB;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 

@@ -1,6 +1,5 @@
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.Driver;
 using RALREVAN.WB;
 using System.Collections;
 using UnityEngine;

@@ -2,7 +2,6 @@ using UnityEngine;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.Driver;
 using RALREVAN.WB;
 using System.IO;
 using System.Collections.Generic;

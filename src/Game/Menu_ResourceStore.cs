@@ -2,7 +2,6 @@ using UnityEngine;
 using ICSharpCode.SharpZipLib.Zip;
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.Driver;
 using RALREVAN.WB;
 using RALREVAN.MTX;
 

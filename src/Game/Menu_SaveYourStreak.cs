@@ -1,7 +1,6 @@
 using UnityEngine;
 using RALREVAN;
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.Driver;
 using RALREVAN.WB;
 using Dalvatia;
 

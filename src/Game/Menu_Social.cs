@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using RALREVAN;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using RALREVAN.Social;
 using RALREVAN.TK2D;
 using RALREVAN.WB;

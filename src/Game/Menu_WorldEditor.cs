@@ -1,7 +1,6 @@
 namespace Game {
   using RALREVAN;
   using RALREVAN.TK2D;
-  using RALREVAN.TK2D.Util;
   using RALREVAN.WB;
   using RALREVAN.WB2D;
   using System.Collections;

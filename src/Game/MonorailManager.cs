@@ -1,5 +1,4 @@
 using RALREVAN;
-using RALREVAN.Player;
 using RALREVAN.Spine;
 using RALREVAN.WB;
 using RALREVAN.WB2D;

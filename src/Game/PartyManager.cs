@@ -2,7 +2,7 @@ namespace Game
 {
 	using RALREVAN;
 	using RALREVAN.Util;
-	using RALREVAN.ServerCommunication;
+	using static RALREVAN.ServerCommunication;
 	using RALREVAN.WB;
 	using System.Collections;
 	using System.Collections.Generic;

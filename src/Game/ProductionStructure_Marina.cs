@@ -1,6 +1,5 @@
 using Google.Protobuf;
 using RALREVAN;
-using RALREVAN.Action;
 using System.Collections.Generic;
 using WB = RALREVAN.WB;
 

@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Marvin;
-using Renrafen;
-using Renrafen.UI;
-using Renrafen.ReflectedEnum;
 using RALREVAN.WB;
 using TMPro;
 

@@ -3,8 +3,6 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB2D;
 using RALREVAN.WB;
-using RALREVAN.WB.Signatures;
-using RALREVAN.WB.Structures;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 
 namespace Game

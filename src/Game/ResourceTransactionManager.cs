@@ -1,4 +1,3 @@
-using GameSettings;
 using RALREVAN;
 using RALREVAN.WB;
 using System.Collections;

@@ -1,6 +1,5 @@
 using RALREVAN;
 using RALREVAN.WB;
-using RALREVAN.WB.ResourceOrders;
 using System.Collections.Generic;
 using UnityEngine;
 using RALREVAN.WB2D;

@@ -1,4 +1,3 @@
-using GameSettings;
 using Google.Protobuf;
 using RALREVAN;
 using RALREVAN.WB;

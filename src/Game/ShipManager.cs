@@ -7,12 +7,10 @@ using System.Collections.Generic;
 using UnityEngine;
 using ICSharpCode.SharpZipLib.Zip;
 
-using SimpleJson;
 
 using RALREVAN;
-using RALREVAN.MiniJson;
 using RALREVAN.WB;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 using Google.Protobuf;
 
 #endregion

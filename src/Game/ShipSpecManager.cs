@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using ICSharpCode.SharpZipLib.Zip;
 
-using SimpleJson;
 
 using RALREVAN;
 

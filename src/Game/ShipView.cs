@@ -1,7 +1,6 @@
 namespace Game
 {
 	using RALREVAN;
-	using RALREVAN.UI;
 	using RALREVAN.TK2D;
 	using RALREVAN.Util;
 	using UnityEngine;

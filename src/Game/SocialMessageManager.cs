@@ -1,4 +1,3 @@
-using P31RestKit;
 using RALREVAN.WB;
 
 namespace Game

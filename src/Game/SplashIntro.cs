@@ -1,5 +1,4 @@
 using RALREVAN.WB;
-using P31RestKit;
 using Prime31;
 using RALREVAN.Social;
 using RALREVAN;

@@ -1,5 +1,4 @@
 using RALREVAN.TK2D;
-using TK2DROOT.TK2D;
 using RALREVAN.WB2D;
 
 namespace Game

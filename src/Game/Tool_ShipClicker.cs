@@ -1,8 +1,7 @@
 using System.Collections;
 using RALREVAN;
 using RALREVAN.WB;
-using RALREVAN.ServerCommunicationRequests;
-using RALREVAN.ServerCommunication;
+using static RALREVAN.ServerCommunication;
 
 namespace Game
 {

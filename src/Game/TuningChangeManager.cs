@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
-using Com.Scramble.PoolTables.Data;
 using Google.Protobuf;
 using UnityEngine;
 using RALREVAN;

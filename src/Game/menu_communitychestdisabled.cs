@@ -6,7 +6,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using JSON_Menus_Game;
+using static Game.JSON_Menus_Game;
 
 namespace Game
 {
