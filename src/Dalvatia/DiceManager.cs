@@ -3,6 +3,7 @@ using System.Collections.Generic;
 
 using RALREVAN;
 using RALREVAN.Util;
+using Google.Protobuf;
 
 namespace Dalvatia
 {

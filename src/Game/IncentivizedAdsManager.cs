@@ -79,10 +79,10 @@ namespace Game
 			}
 		}
 
-		public void WriteToRestoreCode(IMessage pMessage, ProtobufSerializationMode iMode)
+		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
 			// Ad state is never written to or read from social data.
-			if(iMode == ProtobufSerializationMode.SocialData)
+			if(iMode == (int)ProtobufSerializationMode.SocialData)
 			{
 				return;
 			}
@@ -94,9 +94,9 @@ namespace Game
 			GameContextData pContextData = pMessage as GameContextData;
 			pContextData.IncentivizedAdsManagerData = pData.ToByteString();
 		}
-		public void ReadFromRestoreCode(IMessage pMessage, ProtobufSerializationMode iMode)
+		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == ProtobufSerializationMode.SocialData)
+			if(iMode == (int)ProtobufSerializationMode.SocialData)
 			{
 				return;
 			}
@@ -220,7 +220,7 @@ namespace Game
 		}
 		private void Save()
 		{
-			GameSaver.Get.RequestSave(ProtobufSerializationMode.GameForeignWorldContextData);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 		private void LocalNotification_AdIsReady()
 		{

@@ -38,9 +38,9 @@ namespace Game
 			s_instance = null;
 		}
 
-		public void WriteToRestoreCode(IMessage pMessage, ProtobufSerializationMode iMode)
+		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == ProtobufSerializationMode.SocialData)
+			if(iMode == (int)ProtobufSerializationMode.SocialData)
 			{
 				return;
 			}
@@ -56,9 +56,9 @@ namespace Game
 
 			pContextData.InitialProductionStructureManagerData = pPacket.ToByteString();
 		}
-		public void ReadFromRestoreCode(IMessage pMessage, ProtobufSerializationMode iMode)
+		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == ProtobufSerializationMode.SocialData)
+			if(iMode == (int)ProtobufSerializationMode.SocialData)
 			{
 				return;
 			}
@@ -163,7 +163,7 @@ namespace Game
 
 		private void RequestSave()
 		{
-			GameSaver.Get.RequestSave(ProtobufSerializationMode.GameForeignWorldContextData);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 		/// <summary>
 		/// Sets completion 10 seconds ahead and runs one update so the field shows as nearly done,

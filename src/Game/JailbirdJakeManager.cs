@@ -67,9 +67,9 @@ namespace Game
 			m_bCheckForPersonSpawn = false;
 		}
 
-		public void WriteToRestoreCode(IMessage pMessage, ProtobufSerializationMode iMode)
+		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == ProtobufSerializationMode.SocialData)
+			if(iMode == (int)ProtobufSerializationMode.SocialData)
 			{
 				return;
 			}
@@ -86,9 +86,9 @@ namespace Game
 
 			pContextData.JailbirdJakeManagerData = pData.ToByteString();
 		}
-		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, ProtobufSerializationMode iMode)
+		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if(iMode == ProtobufSerializationMode.SocialData)
+			if(iMode == (int)ProtobufSerializationMode.SocialData)
 			{
 				return;
 			}
@@ -220,7 +220,7 @@ namespace Game
 
 			m_bCheckForPersonSpawn = FeaturesManager.Get.IsFeatureEnabled("JailbirdJake");
 
-			GameSaver.Get.RequestSave(ProtobufSerializationMode.GameContextData);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 		}
 		private void SetSpawnForNextPerson_Foriegn(bool bForCollection=true)
 		{
@@ -237,7 +237,7 @@ namespace Game
 
 			m_bCheckForPersonSpawn = FeaturesManager.Get.IsFeatureEnabled("JailbirdJake");
 
-			GameSaver.Get.RequestSave(ProtobufSerializationMode.GameContextData);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 		}
 		private PersistentData GetPersistentData(bool bAlwaysHomeWorld=false)
 		{
@@ -264,7 +264,7 @@ namespace Game
 				GetPersistentData(true).m_iNextTimeToAutoRemove_Foreign = TimeManager.Get.GetFutureMomentFromNow(iSecondsToDespawn);
 			}
 
-			GameSaver.Get.RequestSave(ProtobufSerializationMode.GameContextData);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 		}
 
 		private IEnumerator AnimateOutJailbirdJake()
