@@ -38,9 +38,9 @@ namespace Game
 		{
 			get
 			{
-				// Context indices run from 0 up to but not including SaveGameContext.Num, so Num
+				// Context indices run from 0 up to but not including SaveGameContext.COUNT, so Num
 				// has to stay the last enum member.
-				return (int)SaveGameContext.Num;
+				return (int)SaveGameContext.COUNT;
 			}
 		}
 
@@ -62,18 +62,18 @@ namespace Game
 		{
 			// Every manager's Get must already return an instance when this runs, because the
 			// write method is read from it at registration.
-			RegisterSaveFunction((int)SaveGameContext.GameRestorer, RALREVAN.GameRestorer.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.SessionState, ResourceManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.SaveUpgradeVersion, RALREVAN.GameRestorer.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Resources, ResourceManager.Get.WriteToRestoreCode);
 			// Several managers share one context, so each writer registered for SessionState fills
 			// part of the same message. The same holds for TimeManager, WorldState,
 			// QueueableActions, ResourceOrders, Misc, Misc_ForeignWorldState, GameContext and
 			// GameForeignWorldContext.
-			RegisterSaveFunction((int)SaveGameContext.SessionState, LevelManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.TimeManager, TimeManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.TimeManager, PeriodicEvents.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.AnalyticDataManager, AnalyticDataManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.MTXManager, MTXManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.SessionState, StorageCapacityManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Resources, LevelManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Time, TimeManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Time, PeriodicEvents.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.AnalyticData, AnalyticDataManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Transactions, MTXManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Resources, StorageCapacityManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.WorldState, WorldSurfaceManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.WorldState, BuildingStorageManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.WorldState, RALREVAN.WB.PersonStorageManager.Get.WriteToRestoreCode);
@@ -81,21 +81,21 @@ namespace Game
 			// The default-object writer is called through the RALREVAN.WB2D WorldObjectManager,
 			// while the roads, static, clearables and sorted writers below use the unqualified
 			// WorldObjectManager.
-			RegisterSaveFunction((int)SaveGameContext.WorldObjectDefaultProperties, RALREVAN.WB2D.WorldObjectManager.Get.WriteToRestoreCode_DefaultObjects);
+			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Default, RALREVAN.WB2D.WorldObjectManager.Get.WriteToRestoreCode_DefaultObjects);
 			RegisterSaveFunction((int)SaveGameContext.WorldState, RALREVAN.WB2D.WorldMapExpansionManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.PersonManager, Game.PersonManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.CarManager, Game.CarManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Persons, Game.PersonManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Cars, Game.CarManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.QueueableActions, QuestManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.QueueableActions, ProductionStructureManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.QueueableActions, InteractiveDecorationStructureManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.ActionHistory, ActionTracker.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Base_TrackedActions, ActionTracker.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.ResourceOrders, ResourceOrderBoardManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.ResourceOrders, ResourceOrderSpawnManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.ResourceOrders, TimedCargoShipmentPortManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.ResourceOrders, TimedCargoShipmentSpawner.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.LevelUpManager, LevelUpManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.PlayerMarketManager, PlayerMarketManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.SocialMessageManager, SocialMessageManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.LevelUp, LevelUpManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.PlayerMarket, PlayerMarketManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Social, SocialMessageManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Misc, MenuPreferencesManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Misc, AchievementManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Misc, BuildingArtManager.Get.WriteToRestoreCode);
@@ -109,40 +109,40 @@ namespace Game
 			RegisterSaveFunction((int)SaveGameContext.Misc, HUDEventManager.Get.WriteToRestoreCode);
 			// These three writers go into Misc_ForeignWorldState, one of the contexts that can
 			// still be saved outside the home world.
-			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorldState, NPCWorldManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorldState, SocialHelpManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorldState, VisitManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, BoardManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, CardInventory.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, CollectibleManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, TutorialManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, DiceManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, ShipManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, IncentivizedAdsManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, DiceRollManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, CumulativeFreeParkingManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, AdTracker.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, RatingsPromptManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, PerPlayerDataManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, TuningChangeManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, BoardGamePresentation.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, PennysParcelsManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, ResourceOrderGenerationManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, InitialProductionStructureManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, FlyInManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameContext, RALREVANAppNotificationManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorld, NPCWorldManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorld, SocialHelpManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorld, VisitManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, BoardManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, CardInventory.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, CollectibleManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, TutorialManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, DiceManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, ShipManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, IncentivizedAdsManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, DiceRollManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, CumulativeFreeParkingManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, AdTracker.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, RatingsPromptManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, PerPlayerDataManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, TuningChangeManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, BoardGamePresentation.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, PennysParcelsManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, ResourceOrderGenerationManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, InitialProductionStructureManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, FlyInManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game, RALREVANAppNotificationManager.Get.WriteToRestoreCode);
 			// GameForeignWorldContext can also be saved outside the home world, unlike the
 			// GameContext writers above.
-			RegisterSaveFunction((int)SaveGameContext.GameForeignWorldContext, FreeParkingCarManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameForeignWorldContext, JailbirdJakeManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.GameForeignWorldContext, PartyManager.Get.WriteToRestoreCode);
-			RegisterSaveFunction((int)SaveGameContext.WorldObjectRoads, WorldObjectManager.Get.WriteToRestoreCode_Roads);
-			RegisterSaveFunction((int)SaveGameContext.WorldObjectStatic, WorldObjectManager.Get.WriteToRestoreCode_Static);
-			RegisterSaveFunction((int)SaveGameContext.WorldObjectClearables, WorldObjectManager.Get.WriteToRestoreCode_Clearables);
+			RegisterSaveFunction((int)SaveGameContext.Game_ForeignWorld, FreeParkingCarManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game_ForeignWorld, JailbirdJakeManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.Game_ForeignWorld, PartyManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Roads, WorldObjectManager.Get.WriteToRestoreCode_Roads);
+			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Static, WorldObjectManager.Get.WriteToRestoreCode_Static);
+			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Clearables, WorldObjectManager.Get.WriteToRestoreCode_Clearables);
 			// The enum member is spelled WorlfObjectsSorted, and the same spelling must be used in
 			// CreateNewMessageForSaveGameContext.
-			RegisterSaveFunction((int)SaveGameContext.WorlfObjectsSorted, WorldObjectManager.Get.WriteToRestoreCode_Sorted);
-			RegisterSaveFunction((int)SaveGameContext.MetricsManager, GameMetricsManager.Get.WriteToRestoreCode);
+			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Sorted, WorldObjectManager.Get.WriteToRestoreCode_Sorted);
+			RegisterSaveFunction((int)SaveGameContext.Metrics, GameMetricsManager.Get.WriteToRestoreCode);
 		}
 		
 		protected override bool IsSaveAllowed()
@@ -158,11 +158,11 @@ namespace Game
 			if(GameLogic.Get.IsInHomeWorld() == false)
 			{
 				//but we need to be able to save if we are leaving the world...
-				if(iContext != (int)SaveGameContext.ActionHistory
-					&& iContext != (int)SaveGameContext.SessionState
-					&& iContext != (int)SaveGameContext.Misc_ForeignWorldState
-					&& iContext != (int)SaveGameContext.GameForeignWorldContext
-					&& iContext != (int)SaveGameContext.SocialMessageManager
+				if(iContext != (int)SaveGameContext.Base_TrackedActions
+					&& iContext != (int)SaveGameContext.Resources
+					&& iContext != (int)SaveGameContext.Misc_ForeignWorld
+					&& iContext != (int)SaveGameContext.Game_ForeignWorld
+					&& iContext != (int)SaveGameContext.Social
 				)
 				{
 					// Away from the home world, only ActionHistory, SessionState,
@@ -185,10 +185,10 @@ namespace Game
 				case (int)SaveGameContext.WorldState:
 					return new WorldStateContextData();
 					
-				case (int)SaveGameContext.PersonManager:
+				case (int)SaveGameContext.Persons:
 					return new PersonManagerData();
 					
-				case (int)SaveGameContext.CarManager:
+				case (int)SaveGameContext.Cars:
 					return new CarManagerData();
 					
 				case (int)SaveGameContext.QueueableActions:
@@ -197,41 +197,41 @@ namespace Game
 				case (int)SaveGameContext.ResourceOrders:
 					return new ResourceOrdersContextData();
 					
-				case (int)SaveGameContext.LevelUpManager:
+				case (int)SaveGameContext.LevelUp:
 					return new LevelUpManager_WorldBuilderData();
 
-				case (int)SaveGameContext.PlayerMarketManager:
+				case (int)SaveGameContext.PlayerMarket:
 					return new PlayerMarketManager_WorldBuilderData();
 					
-				case (int)SaveGameContext.SocialMessageManager:
+				case (int)SaveGameContext.Social:
 					return new SocialMessageManager_WorldBuilderData();
 					
 				case (int)SaveGameContext.Misc:
 					return new MiscContextData();
 
-				case (int)SaveGameContext.Misc_ForeignWorldState:
+				case (int)SaveGameContext.Misc_ForeignWorld:
 					return new MiscForeignWorldContextData();
 
-				case (int)SaveGameContext.GameContext:
+				case (int)SaveGameContext.Game:
 					return new GameContextData();
 
-				case (int)SaveGameContext.GameForeignWorldContext:
+				case (int)SaveGameContext.Game_ForeignWorld:
 					return new GameForeignWorldContextData();
 
-				case (int)SaveGameContext.WorldObjectDefaultProperties:
-				case (int)SaveGameContext.WorldObjectClearables:
-				case (int)SaveGameContext.WorldObjectStatic:
-				case (int)SaveGameContext.WorldObjectRoads:
+				case (int)SaveGameContext.WorldObjects_Default:
+				case (int)SaveGameContext.WorldObjects_Clearables:
+				case (int)SaveGameContext.WorldObjects_Static:
+				case (int)SaveGameContext.WorldObjects_Roads:
 					// The default-properties, clearables, static and roads contexts share one
 					// message type, and WorldObjectManager writes each through its own
 					// WriteToRestoreCode_* method. Adding a new world-object context means adding
 					// a case here as well as a registration.
 					return new WorldObjectManagerData_WorldObjects();
 
-				case (int)SaveGameContext.WorlfObjectsSorted:
+				case (int)SaveGameContext.WorldObjects_Sorted:
 					return new WorldObjectManagerData_SortedObjects();
 
-				case (int)SaveGameContext.MetricsManager:
+				case (int)SaveGameContext.Metrics:
 					return new MetricsContextData();
 
 				default:
