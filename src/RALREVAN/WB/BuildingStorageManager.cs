@@ -190,7 +190,7 @@ public class BuildingStorageManager : GameComponent
     /// </summary>
     public void RestoreBuilding(BuildingObject pObject, int iSelectedIndex, Vector2i vPosition, bool bFlipped, bool bFromAutoStorage) {
         WorldObjectManager.Get.AddWorldObjectAtLocation(pObject, vPosition, bFlipped, false, false);
-        pObject.ConnectCrossingsToNeighbors(bPaintingJustFinished:true);
+        pObject.ConnectCrossingsToNeighbors(bUpdateNeighbors:true);
 
         EventHandler.Get.Notify_WorldObjectAdded(pObject);
 
@@ -218,7 +218,7 @@ public class BuildingStorageManager : GameComponent
     public ResourceCollection GetIncreaseStorageCost()
         => EconomyManager.Get.GetResourceCollection("BuildingStorage_IncreaseCost", new System.Collections.Generic.Dictionary<string, object>() {
             { "CURRENT_CAPACITY", m_iCurrentMaxCapacity }
-        }, bShowAlertIfInsufficient:true);
+        }, bIsCost:true);
 
     /// <summary>
     /// Searches manual storage first and falls back to the auto-storage list for strWorldObjectID;

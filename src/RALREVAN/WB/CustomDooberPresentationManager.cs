@@ -45,12 +45,12 @@ namespace RALREVAN.WB
             // count above int range wraps.
             int iNumCustomDoobersDisplayed = System.Math.Min(10, (int)lTotalSoftCurrencyToCollect);
             CreatePresentation_Explode_Float_Seek(
-                strResourceCode: strResourceCode,
-                lTotalAmountOfResourceToShow: lTotalSoftCurrencyToCollect,
-                iNumCustomDoobersDisplayed: iNumCustomDoobersDisplayed,
-                strCustomDooberPresentationKey: strCustomDooberPresentationKey,
-                pCustomDooberPresentationSpec: pSpec,
-                vPos_Spawn: vPos_Spawn);
+                strResourceCode,
+                lTotalSoftCurrencyToCollect,
+                iNumCustomDoobersDisplayed,
+                strCustomDooberPresentationKey,
+                pSpec,
+                vPos_Spawn);
         }
         #endregion
     }

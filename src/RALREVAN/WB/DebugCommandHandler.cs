@@ -105,15 +105,15 @@ namespace RALREVAN.WB
                 int iETPTOfDesiredOrder = rng_Desired_EstimatedTotalProductionTimeSO.GetRandomValueInRange();
                 string strOrderLevelKey = null;
                 var pOrder = ProductionPipelineManager.Get.GetCollectionOfGoodsForEstimatedTotalProductionTime_BuildingUpgrade(
-                    estimatedTotalProductionTimeOfOrderInSeconds: iETPTOfDesiredOrder,
-                    totalCapacityOfOrderInUnits: int.MaxValue,
+                    iTargetETPT_Order_Seconds: iETPTOfDesiredOrder,
+                    iSoftCutoffETPT_Order_Seconds: int.MaxValue,
                     iUserLevel: iUserLevel,
-                    pOrderCategories: spec_Building.OrderCategories,
-                    orderCategoryGroupKey: spec_Building.OrderCategoryGroupKey,
-                    sourceRentMechanism: "Rent Upgrade",
-                    iNextOrderIndex: -1,
-                    strOrderLevelKey: ref strOrderLevelKey,
-                    bCapCostFactor: true);
+                    ary_strAllowedCategories: spec_Building.OrderCategories,
+                    strCategoryGroupKey: spec_Building.OrderCategoryGroupKey,
+                    strOrderContext: "Rent Upgrade",
+                    iUniqueBuildingInstanceID: -1,
+                    strDebugDescription: ref strOrderLevelKey,
+                    bCommandLine: true);
                 // Reports the order as generated with index -1, the same placeholder passed as
                 // iNextOrderIndex above.
                 ProductionPipelineManager.Get.Notify_BuildingOrderGenerated(-1, pOrder);
@@ -228,7 +228,7 @@ namespace RALREVAN.WB
                 // at 120 s plus 2 at 300 s give 960 s, shown as "(16m)".
                 iETPTOfOrder += (pGoodSpec.EstimatedTotalProductionTimeInSeconds * (int)pOrder.GetResourceCount(strResourceCode));
             }
-            return "(" + (iETPTOfOrder / 60).ToString() + "m) : " + pOrder.ToString(bUseCSV: true);
+            return "(" + (iETPTOfOrder / 60).ToString() + "m) : " + pOrder.ToString();
         }
 
         string GetStructureDetailsFromOrder(ResourceCollection pOrder)

@@ -72,13 +72,9 @@ namespace RALREVAN.WB
         {
             // Rewards are looked up per person, not per decoration, in the collection named
             // "InteractiveDecoration_ActivityReward_" followed by the person ID. For example,
-            // person "baker" reads "InteractiveDecoration_ActivityReward_baker". A missing
-            // collection is not logged.
+            // person "baker" reads "InteractiveDecoration_ActivityReward_baker".
             return EconomyManager.Get.GetResourceCollection(
-                strCollectionID: $"InteractiveDecoration_ActivityReward_{strPersonId}", 
-                pResMultipliersPerCollectionID: null, 
-                bMultiplierCollection: false, 
-                bLogIfResourceCollectionIsMissing: false);
+                $"InteractiveDecoration_ActivityReward_{strPersonId}");
         }
 
         #endregion

@@ -312,7 +312,7 @@ namespace RALREVAN.WB
 				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(IdentityManager.Get.UpdateUser(m_pTextInputBox.Text,
 																									bUserIsChanging:true,
 																									result:setWorldNameResult,
-																									iXp: iXp,
+																									iUserXp: iXp,
 																									iSoftCurrency: iSoftCurrency,
 																									iHardCurrency: iHardCurrency)));
 

@@ -237,7 +237,7 @@ namespace RALREVAN.WB
             base.Update(fDeltaTime);
             if (Showing && !m_bClosing)
             {
-                JSON_ScriptedPresentationConfig pConfig_ReadMessage = JSONData.Get.Menus_WB.Inbox.ScriptedPresentationConfig_ReadMessage;
+                JSON_AssetMap_TK2D.JSON_Menu_ScriptedPresentationConfig pConfig_ReadMessage = JSONData.Get.Menus_WB.Inbox.ScriptedPresentationConfig_ReadMessage;
                 if (TutorialManager.Get.ShouldShowPresentationForReadingInboxMessage())
                 {
                     // Only start the tutorial presentation when no other presentation is running.
@@ -262,7 +262,7 @@ namespace RALREVAN.WB
             // Set before Close so Update can't restart the tutorial presentation in the meantime.
             m_bClosing = true;
 
-            JSON_ScriptedPresentationConfig pConfig_ReadMessage = JSONData.Get.Menus_WB.Inbox.ScriptedPresentationConfig_ReadMessage;
+            JSON_AssetMap_TK2D.JSON_Menu_ScriptedPresentationConfig pConfig_ReadMessage = JSONData.Get.Menus_WB.Inbox.ScriptedPresentationConfig_ReadMessage;
             if (ScriptedPresentationConfig == pConfig_ReadMessage)
             {
                 StopScriptedPresentation();
@@ -275,7 +275,7 @@ namespace RALREVAN.WB
         {
             m_bClosing = true;
 
-            JSON_ScriptedPresentationConfig pConfig_ReadMessage = JSONData.Get.Menus_WB.Inbox.ScriptedPresentationConfig_ReadMessage;
+            JSON_AssetMap_TK2D.JSON_Menu_ScriptedPresentationConfig pConfig_ReadMessage = JSONData.Get.Menus_WB.Inbox.ScriptedPresentationConfig_ReadMessage;
             if (ScriptedPresentationConfig == pConfig_ReadMessage)
             {
                 StopScriptedPresentation();

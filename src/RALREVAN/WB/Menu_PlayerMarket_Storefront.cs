@@ -856,10 +856,10 @@ namespace RALREVAN.WB
                     DooberTransactionManager.DooberTransactionCreationSpec pDooberSpec = new DooberTransactionManager.DooberTransactionCreationSpec(pCost, 
                                                                                                                                                     m_pConfig.Pos_DooberTransaction.V2, 
                                                                                                                                                     0.3f, 
-                                                                                                                                                    DooberStartAudio:  "Upgrade Doober End",
-                                                                                                                                                    DooberLoopAudio:   "Upgrade Doober Shadow", 
-                                                                                                                                                    DooberEndAudio:    "SpentSC_Screen",
-                                                                                                                                                    DooberTransactionType : DooberTransaction.DooberPositionType.Screen);
+                                                                                                                                                    "Upgrade Doober End",
+                                                                                                                                                    "Upgrade Doober Shadow", 
+                                                                                                                                                    "SpentSC_Screen",
+                                                                                                                                                    DooberTransaction.DooberPositionType.Screen);
                     DooberTransactionManager.Get.CreateDooberTransaction(pDooberSpec);
                 }
                 
@@ -924,8 +924,9 @@ namespace RALREVAN.WB
             // Any earlier fetch is stopped before a new one starts, so two coroutines never create
             // duplicate user buttons.
             RALREVANEngine.Get.SafeStopCoroutine( ref m_corAcquireFriendsAndCreateButtons );
-            m_corAcquireFriendsAndCreateButtons =   RALREVANEngine.Get.StartCoroutine( TrackCoroutine( CreateButtonsImpl(), 
-                                                                             string.Empty ) );
+            m_corAcquireFriendsAndCreateButtons =   TrackCoroutine( CreateButtonsImpl(), 
+                                                                             string.Empty );
+            RALREVANEngine.Get.StartCoroutine( m_corAcquireFriendsAndCreateButtons );
         }
 
         private IEnumerator CreateButtonsImpl()

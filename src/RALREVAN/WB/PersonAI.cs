@@ -986,7 +986,7 @@ namespace RALREVAN.WB
                 WorldObject_Walkable pLastWalkableObject = m_lst_currentPaths[ m_lst_currentPaths.Count - 1 ].WorldObject_Walkable;
 
                 // then add direct to destination
-                PersonPathfinding.AddPath( m_lst_currentPaths, m_vFinalDestinationLocation, pLastWalkableObject );
+                PersonPathfinding.AddPath( m_lst_currentPaths, m_vFinalDestinationLocation, pLastWalkableObject, null, false );
             }
 
             // reference all walkable points for obstructions

@@ -32,7 +32,7 @@ namespace RALREVAN.WB
                     the destination while walking.
         OUTPUT: 
         ===============================================================*/
-        public PersonAction_Walk(Person pPerson, Vector2 vDestination, bool bAlwaysFaceDestination) : base(pPerson)
+        public PersonAction_Walk(Person pPerson, Vector2 vDestination, bool bAlwaysFaceDestination = false) : base(pPerson)
 		{
 			m_vDestination = vDestination;
 			m_bAlwaysFaceDestination = bAlwaysFaceDestination;

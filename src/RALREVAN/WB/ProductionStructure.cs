@@ -450,13 +450,13 @@ namespace RALREVAN.WB
                 
                 //Create doobers for the player
                 DooberTransactionManager.DooberTransactionCreationSpec pDooberTransactionCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec(
-                    pResourceCollection: pHurryCost,
-                    v2StartPosition: v2GridPosition,
-                    fTimeBetweenTriggeringDoobers: 0.3f,
-                    strStartSFX: "Upgrade Doober End",
-                    strArrivalSFX: "Upgrade Doober Shadow",
-                    strArrivalContext: "SpentHC_Grid",
-                    eDooberPositionType: DooberTransaction.DooberPositionType.Grid
+                    pHurryCost,
+                    v2GridPosition,
+                    0.3f,
+                    "Upgrade Doober End",
+                    "Upgrade Doober Shadow",
+                    "SpentHC_Grid",
+                    DooberTransaction.DooberPositionType.Grid
                     );
                 DooberTransactionManager.Get.CreateDooberTransaction(pDooberTransactionCreationSpec);
 
