@@ -1,3 +1,4 @@
+using Google.Protobuf;
 namespace RALREVAN.WB {
 /// <summary>
 /// Keeps buildings the player has put away, either in the manual list (bounded by a raisable

@@ -1,3 +1,4 @@
+using Google.Protobuf;
 namespace RALREVAN.WB {
 /// <summary>
 /// Counts building upgrades within a time window that restarts on the first upgrade after the

@@ -1,3 +1,4 @@
+using Google.Protobuf;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -488,8 +488,7 @@ namespace RALREVAN.WB
         #region World broadcasts
         public void OnOfferingAdded(UserOffering pOffering)
         {
-            int iSlot = (int)pOffering.Slot;
-            SetSlot(iSlot, new PlayerMarketSaleInfo(pOffering));
+            int iSlot = PlaceOffering(new PlayerMarketSaleInfo(pOffering));
             StorefrontChangeHandler(iSlot);
         }
 
@@ -499,7 +498,8 @@ namespace RALREVAN.WB
             if (iSlot < 0)
                 return;
 
-            m_lst_pSaleInfos_Storefront[iSlot].SoldToName = pPurchasedData.BuyerName;
+            // The broadcast names no buyer; any name marks the sale as sold.
+            m_lst_pSaleInfos_Storefront[iSlot].SoldToName = "x";
             StorefrontChangeHandler(iSlot);
         }
 
@@ -534,19 +534,32 @@ namespace RALREVAN.WB
                 yield break;
             }
 
+            // A sale the server still holds stays in its slot; the others fill the empty slots in
+            // the server's order.
+            List<PlayerMarketSaleInfo> lst_pKnownSales = new List<PlayerMarketSaleInfo>(m_lst_pSaleInfos_Storefront);
             m_lst_pSaleInfos_Storefront.Clear();
             if (GameLogic.Get.IsInHomeWorld())
             {
                 UpdateSocialSlots();
             }
 
-            int iSlotToAnimate = -1;
+            List<PlayerMarketSaleInfo> lst_pNewSales = new List<PlayerMarketSaleInfo>();
             foreach (UserOffering pOffering in pResponse.data.Offerings)
             {
                 PlayerMarketSaleInfo pSaleInfo = new PlayerMarketSaleInfo(pOffering);
-                SetSlot((int)pOffering.Slot, pSaleInfo);
+                int iKnownSlot = lst_pKnownSales.FindIndex(pKnown => pKnown != null && pKnown.SaleID == pSaleInfo.SaleID);
+                if (iKnownSlot >= 0)
+                    SetSlot(iKnownSlot, pSaleInfo);
+                else
+                    lst_pNewSales.Add(pSaleInfo);
+            }
+
+            int iSlotToAnimate = -1;
+            foreach (PlayerMarketSaleInfo pSaleInfo in lst_pNewSales)
+            {
+                int iSlot = PlaceOffering(pSaleInfo);
                 if (m_pVisitedSaleID.HasValue && m_pVisitedSaleID.Value == pSaleInfo.SaleID)
-                    iSlotToAnimate = (int)pOffering.Slot;
+                    iSlotToAnimate = iSlot;
             }
             m_pVisitedSaleID = null;
 
@@ -580,6 +593,21 @@ namespace RALREVAN.WB
 
             m_lst_pSaleInfos_Storefront[iSlot] = pSaleInfo;
             RefreshSlotCount();
+        }
+
+        /// <summary>
+        /// Puts a sale into the slot that already holds it, or else into the first empty one.
+        /// </summary>
+        private int PlaceOffering(PlayerMarketSaleInfo pSaleInfo)
+        {
+            int iSlot = FindSlot(pSaleInfo.SaleID);
+            if (iSlot < 0)
+                iSlot = m_lst_pSaleInfos_Storefront.IndexOf(null);
+            if (iSlot < 0)
+                iSlot = m_lst_pSaleInfos_Storefront.Count;
+
+            SetSlot(iSlot, pSaleInfo);
+            return iSlot;
         }
 
         private int FindSlot(OfferingId pOfferingId)

@@ -2,6 +2,7 @@ namespace RALREVAN.WB
 {
     using System;
     using System.Collections.Generic;
+    using Google.Protobuf;
 
     // quest manager, handles quest triggers and quest data loading 
     public class QuestManager : GameComponent

@@ -1,3 +1,4 @@
+using Google.Protobuf;
 using UnityEngine;
 using System.Collections.Generic;
 
