@@ -1433,7 +1433,7 @@ namespace RALREVAN.WB
 			m_lst_pBubbleInfos = ( m_lst_pBubbleInfos != null ) ? new List<BubbleInfo>( m_lst_pBubbleInfos ) : new List<BubbleInfo>();
 			m_lst_pBubbleInfos.Add( pBubbleInfo );
 
-			if ( pBubbleInfo.BubbleType == (int)BubbleType.BuildingProductionGood )
+			if ( pBubbleInfo.BubbleType == (int)BubbleType.ProductionGood )
 			{
 				if ( m_lst_pBubbleInfos_ProductionGoods == null )
 					m_lst_pBubbleInfos_ProductionGoods = new List<BubbleInfo>();
@@ -1571,7 +1571,7 @@ namespace RALREVAN.WB
 				{
 				if ( pBubbleInfo.BubbleView == pBubbleView )
 					{
-						if ( pBubbleInfo.BubbleType == (int)BubbleType.BuildingProductionGood )
+						if ( pBubbleInfo.BubbleType == (int)BubbleType.ProductionGood )
 						{
 							ResourceCollection pResources = pBubbleInfo.ResourceCollection;
 
@@ -1587,7 +1587,7 @@ namespace RALREVAN.WB
 							int iCode = 0;
 							foreach ( BubbleInfo pInfo in m_lst_pBubbleInfos )
 							{
-								if ( pInfo.BubbleType == (int)BubbleType.BuildingProductionGood )
+								if ( pInfo.BubbleType == (int)BubbleType.ProductionGood )
 								{
 									pInfo.BubbleView.RefreshLocationIndex( iCode );
 									if ( iCode == 0 )
@@ -1637,7 +1637,7 @@ namespace RALREVAN.WB
 						{
 							return false;
 						}
-						else if( pBubbleInfo.BubbleType == (int)BubbleType.Achievement_Completed )
+						else if( pBubbleInfo.BubbleType == (int)BubbleType.AchievementCompleted )
 						{
 							return false;
 						}

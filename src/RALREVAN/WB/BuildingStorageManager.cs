@@ -114,7 +114,7 @@ public class BuildingStorageManager : GameComponent
     /// modes.
     /// </summary>
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         WorldStateContextData pContext = pMessage as WorldStateContextData;
@@ -141,7 +141,7 @@ public class BuildingStorageManager : GameComponent
     /// Shutdown having emptied them or on a fresh instance.
     /// </summary>
     public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         WorldStateContextData pContext = pMessage as WorldStateContextData;

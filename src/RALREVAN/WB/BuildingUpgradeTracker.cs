@@ -46,7 +46,7 @@ public class BuildingUpgradeTracker : GameComponent {
     /// Like the other managers, this is skipped in GameSave mode.
     /// </summary>
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         MiscContextData pContext = pMessage as MiscContextData;
@@ -59,7 +59,7 @@ public class BuildingUpgradeTracker : GameComponent {
     }
 
     public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         MiscContextData pContext = pMessage as MiscContextData;

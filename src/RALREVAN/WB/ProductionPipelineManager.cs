@@ -216,7 +216,7 @@ namespace RALREVAN.WB
 
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if(iMode==(int)RestoreCode.SaveMode.CLIENT_FOR_REPORT)
+            if(iMode==1)
             {
                 return;
             }
@@ -235,7 +235,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if(iMode==(int)RestoreCode.SaveMode.CLIENT_FOR_REPORT)
+            if(iMode==1)
             {
                 return;
             }

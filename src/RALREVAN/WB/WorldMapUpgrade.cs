@@ -124,7 +124,7 @@ namespace RALREVAN.WB
 								else if ( str == "c" )
 								{
 									// Constructible
-									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.CONSTRUCTIBLE;
+									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Buildable;
 									RegisterLocationWithData( ref flagBounds, iMapX, iMapY );
 								}
 								else if ( str.StartsWith( "loc=" ) )
@@ -170,16 +170,16 @@ namespace RALREVAN.WB
 							case "L":
 							{
 								// Higher Elevation
-								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.HIGHER_ELEVATION;
+								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Land;
 								// Structure Allowed
-								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.STRUCTURE_ALLOWED;
+								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Buildable;
 								RegisterLocationWithData( ref flagBounds, iMapX, iMapY );
 							}
 							break;
 							case "W":
 							{
 								// Water
-								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.WATER;
+								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Water;
 								RegisterLocationWithData( ref flagBounds, iMapX, iMapY );
 							}
 							break;
@@ -187,8 +187,8 @@ namespace RALREVAN.WB
 							// flagged the same and also stored as the structure name.
 							case "empty":
 							{
-								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.HIGHER_ELEVATION;
-								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.STRUCTURE_ALLOWED;
+								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Land;
+								m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Buildable;
 								RegisterLocationWithData( ref flagBounds, iMapX, iMapY );
 							}
 							break;
@@ -198,8 +198,8 @@ namespace RALREVAN.WB
 								// trims away as margin.
 								if ( !string.IsNullOrEmpty( strMapElement ) )
 								{
-									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.HIGHER_ELEVATION;
-									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.STRUCTURE_ALLOWED;
+									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Land;
+									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.Buildable;
 									RegisterLocationWithData( ref flagBounds, iMapX, iMapY );
 
 									// This is a structure at that location.
