@@ -15,16 +15,6 @@ namespace RALREVAN {
         East,
         West
     }
-    public enum Direction_2D_Compass_8Way {
-        North,
-        NorthEast,
-        East,
-        SouthEast,
-        South,
-        SouthWest,
-        West,
-        NorthWest
-    }
     public enum Direction_2D_8Way {
         Up,
         RightUp,

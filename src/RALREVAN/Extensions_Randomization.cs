@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+
+namespace RALREVAN
+{
+	public static class Extensions_Randomization
+	{
+		/// <summary>
+		/// A member picked at random; an empty list gives the default value.
+		/// </summary>
+		public static T GetRandomMember<T>(this IList<T> lst)
+		{
+			if (lst.Count == 0)
+			{
+				return default(T);
+			}
+			return lst[Util.Math.GetRandomValueInRange(0, lst.Count - 1)];
+		}
+
+		/// <summary>
+		/// Puts the members in a random order, in place.
+		/// </summary>
+		public static void Shuffle<T>(this IList<T> lst)
+		{
+			for (int i = lst.Count - 1; i > 0; --i)
+			{
+				int iSwap = Util.Math.GetRandomValueInRange(0, i);
+				T temp = lst[i];
+				lst[i] = lst[iSwap];
+				lst[iSwap] = temp;
+			}
+		}
+	}
+}
