@@ -118,9 +118,10 @@ namespace RALREVAN.WB
         public virtual void AddGridLocationToWorldAudio(int iAudioClipContext, Vector2i vGridLocation) { }
         /// <summary>
         /// bStopIfLastLocation tells the override whether removing the final grid location should
-        /// also stop the clip.
+        /// also stop the clip; a source that goes away for good (a building destroyed or lifted
+        /// for relocation) leaves it at its default and so stops the clip.
         /// </summary>
-        public virtual void RemoveGridLocationFromWorldAudio(int iAudioClipContext, Vector2i vGridLocation, bool bStopIfLastLocation) { }
+        public virtual void RemoveGridLocationFromWorldAudio(int iAudioClipContext, Vector2i vGridLocation, bool bStopIfLastLocation = true) { }
 
         protected override bool ShouldShutdownAudioClip(int iAudioClipContext)
         {

@@ -50,8 +50,7 @@ namespace RALREVAN.WB
 						// int.Parse throws on a non-numeric count, so a malformed command surfaces
 						// as an exception rather than being ignored.
 						int iIncrement = int.Parse(ary_strTokens[2]);
-						EventHandler.Get.Notify_ActionOccurred(strActionTypeID, iIncrement,
-							bForceSend: false, bShowStatusMessage: false);
+						EventHandler.Get.Notify_ActionOccurred(strActionTypeID, iIncrement);
 					}
 				}
 				else if (strCommandToken == "resource")
@@ -60,8 +59,7 @@ namespace RALREVAN.WB
 					{
 						string strResourceCode = ary_strTokens[1];
 						int iCount = int.Parse(ary_strTokens[2]);
-						ResourceManager.Get.ApplyTransaction(new RALREVAN.ResourceCollection(strResourceCode, iCount),
-							bSendGameServerCommand: false);
+						ResourceManager.Get.ApplyTransaction(new RALREVAN.ResourceCollection(strResourceCode, iCount));
 					}
 				}
 				else if (strCommandToken == "building")

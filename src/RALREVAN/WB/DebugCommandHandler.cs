@@ -102,7 +102,7 @@ namespace RALREVAN.WB
             var dct_StructuresToProduceDetails_NumInstances = new SortedDictionary<string, int>();
             for (int i = 0; i < iNumOrders; i++)
             {
-                int iETPTOfDesiredOrder = rng_Desired_EstimatedTotalProductionTimeSO.GetRandomValueInRange();
+                int iETPTOfDesiredOrder = RALREVAN.Util.Math.GetRandomValueInRange(rng_Desired_EstimatedTotalProductionTimeSO.Min, rng_Desired_EstimatedTotalProductionTimeSO.Max);
                 string strOrderLevelKey = null;
                 var pOrder = ProductionPipelineManager.Get.GetCollectionOfGoodsForEstimatedTotalProductionTime_BuildingUpgrade(
                     iTargetETPT_Order_Seconds: iETPTOfDesiredOrder,

@@ -146,7 +146,9 @@ namespace RALREVAN.WB
                                                                             null,
                                                                             OnClick_LevelBar,
                                                                             pRootObject.transform,
-                                                                            tk2dBaseSprite.Anchor.UpperLeft);
+                                                                            tk2dBaseSprite.Anchor.UpperLeft,
+                                                                            Vector2.zero,
+                                                                            Vector2.zero);
 
             // The button is fully transparent and serves only as the tap area over the bar.
             m_pButton_ClickableLevelBar.SetAlpha(0.0f);
@@ -426,7 +428,7 @@ namespace RALREVAN.WB
             // Width is cached per character count, not per value, so all strings of the same
             // length share one measured width and the bar does not jitter as digits change while
             // counting.
-            int iCurrentXPTextWidth = m_dct_iNumDigitsOrCommas_to_iTextWidth.TryGetValueOrReturnDefault(iNumCharsInXPText, 0);
+            int iCurrentXPTextWidth = m_dct_iNumDigitsOrCommas_to_iTextWidth.TryGetValueOrReturnDefault(iNumCharsInXPText);
             // An empty string keeps width 0 and is never cached. A measured width of 0 is taken as
             // "not cached" and measured again on each call.
             if (iNumCharsInXPText > 0 && iCurrentXPTextWidth == 0)

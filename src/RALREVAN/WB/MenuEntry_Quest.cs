@@ -30,7 +30,7 @@ namespace RALREVAN.WB
 
             // Using the current entry count as the index places this entry after every entry
             // already in the menu.
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (float)LocalSpriteDepth.Button);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (int)LocalSpriteDepth.Button);
 
             // Create shapes
             SetText("QuestName", JSONData.Get.Menus_WB.Quests.TextConfig_QuestName, m_pQuest.GetName());

@@ -87,7 +87,7 @@ namespace RALREVAN.WB
             m_iObjectiveIndex = iObjectiveIndex;
             m_onClick_StatusSquare = onClick_StatusSquare;
 
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (float)LocalSpriteDepth.Button);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (int)LocalSpriteDepth.Button);
 
             // Create shapes
             SetText("QuestObjective", JSONData.Get.Menus_WB.QuestDetails.TextConfig_QuestObjective, m_pQuestObjective.Spec.Name);

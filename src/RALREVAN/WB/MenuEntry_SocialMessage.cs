@@ -38,7 +38,7 @@ namespace RALREVAN.WB
             // constructor, so every sprite in this entry lands on the pop-up menu layer.
             MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (float)LocalSpriteDepth.Button);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (int)LocalSpriteDepth.Button);
 
             SetText(TextID.Description.ToString(), m_jConfig.TextConfig_Description, pContext.ShortMessageKey.LocalizeKey());
 

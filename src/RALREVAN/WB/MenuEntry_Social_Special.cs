@@ -15,7 +15,7 @@ namespace RALREVAN.WB
         /// </summary>
         public MenuEntry_Social_Special(ScrollableMenu pScrollableMenu, string strText)
         {
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (float)LocalSpriteDepth.Button);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, (int)LocalSpriteDepth.Button);
             // A null text is shown as empty.
             SetText("Entry", JSONData.Get.Menus_WB.Social.TextConfig_SpecialEntry, strText ?? string.Empty);
 

@@ -105,7 +105,7 @@ namespace RALREVAN.WB
                 case Menu_Base.LocalSpriteDepth.Background: return 26;
             }
 
-            return LocalSpriteDepth.Scroller_Min.ToInt();
+            return (int)LocalSpriteDepth.Scroller_Min;
         }
 
         protected BuildingObject Building

@@ -87,7 +87,7 @@ namespace RALREVAN.WB
                 case Menu_Base.LocalSpriteDepth.Background: return 29;
             }
 
-            return LocalSpriteDepth.Scroller_Min.ToInt();
+            return (int)LocalSpriteDepth.Scroller_Min;
         }
 
         #region creation-related

@@ -215,7 +215,7 @@ namespace RALREVAN.WB
                 this.CreateScrollable(social.ScrollableMenuConfig_Friends);
                 // The add-friends button exists only on the Friends tab and is removed again in
                 // FetchUsers and Destroy.
-                this.m_pButton_AddFriends = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, social.Asset_AddFriends_Normal, social.Asset_AddFriends_Pressed, social.Borders_AddFriends, social.AddFriends_Anchor, null, null, new int?(this.ResolveLocalSpriteDepth(RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Button)), null, null, null, null, new Action<tk2dUIItem>(this.OnClick_AddFriends), base.PositionParent.transform, false);
+                this.m_pButton_AddFriends = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, social.Asset_AddFriends_Normal, social.Asset_AddFriends_Pressed, social.Borders_AddFriends, social.AddFriends_Anchor, null, null, this.ResolveLocalSpriteDepth(RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Button), null, null, null, null, new Action<tk2dUIItem>(this.OnClick_AddFriends), base.PositionParent.transform, false);
                 this.m_pButton_AddFriends.SetPositionXY(social.Pos_AddFriends.V2);
                 this.m_pButton_AddFriends.SetDimensions(social.Size_AddFriends.V2);
                 base.SetText("Add_Friends", social.TextConfig_AddFriends, social.TextKey_AddFriends.LocalizeKey(), null);
@@ -291,7 +291,7 @@ namespace RALREVAN.WB
             {
                 selectedTab = LocalSpriteDepth.UnselectedTab;
             }
-            RALREVAN.TK2D.Button button = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Normal, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Pressed, null, tk2dBaseSprite.Anchor.MiddleCenter, null, null, new int?((int) selectedTab), null, null, null, null, new Action<tk2dUIItem>(this.OnClick_Tab), base.PositionParent.transform, false);
+            RALREVAN.TK2D.Button button = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Normal, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Pressed, null, tk2dBaseSprite.Anchor.MiddleCenter, null, null, (int) selectedTab, null, null, null, null, new Action<tk2dUIItem>(this.OnClick_Tab), base.PositionParent.transform, false);
             button.SetDimensions(JSONData.Get.Menus_WB.Social.TabButtons.Size_Tabs[eTabType].V2);
             button.SetPositionXY(JSONData.Get.Menus_WB.Social.TabButtons.Pos_Tabs[eTabType].V2);
             button.ButtonInfo = (int) eTabType;

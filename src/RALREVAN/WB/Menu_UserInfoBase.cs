@@ -454,7 +454,7 @@ namespace RALREVAN.WB
 			pScrollable.SelectedTab = Tabs.TownUnlockInfo;
 
 			//*********************** Create relevant entries first
-			for (int i=0; i< (int)MenuEntry_UserInfoUnlock.EntryType.COUNT; ++i)
+			for (int i=0; i< (int)MenuEntry_UserInfoUnlock.EntryType.END; ++i)
 			{
 				MenuEntry_UserInfoUnlock.EntryType eEntryType = (MenuEntry_UserInfoUnlock.EntryType)i;
 				if (MenuEntry_UserInfoUnlock.CanCreateEntryType(eEntryType))

@@ -92,7 +92,7 @@ namespace RALREVAN.WB
 			yield return ServerCommunication.Get.GetNumFollowers(null, pNumFollowersResult);
 			// On failure the count is left at its previous value (zero for a fresh object), and
 			// the error message is passed on.
-			if(pNumFollowersResult.responseCode != (uint)S_RESPONSE_CODES.SUCCESS)
+			if(pNumFollowersResult.responseCode != (int)ServerCommunication.ResponseCode.success)
 			{
 				GameLogic.Get.HandleError(pNumFollowersResult.message);
 			}
@@ -110,7 +110,7 @@ namespace RALREVAN.WB
 			// The visit count is limited by a tuning value in seconds, so only visits within that
 			// window are counted.
 			yield return ServerCommunication.Get.GetNumRecentVisitors(pNumRecentVisitorsResult, null, JSONData.Get.Tuning_WB.Menu_UserInfoData[UserInfoMenuType.Homeworld].MinTime_RecentVisitors_Seconds);
-			if(pNumRecentVisitorsResult.responseCode != (uint)S_RESPONSE_CODES.SUCCESS)
+			if(pNumRecentVisitorsResult.responseCode != (int)ServerCommunication.ResponseCode.success)
 			{
 				GameLogic.Get.HandleError(pNumRecentVisitorsResult.message);
 			}
@@ -124,7 +124,7 @@ namespace RALREVAN.WB
 		{
 			Response<GetNumLikesResponseData> pNumLikesResult = new Response<GetNumLikesResponseData>();
 			yield return ServerCommunication.Get.GetNumLikes(pNumLikesResult, null);
-			if(pNumLikesResult.responseCode != (uint)S_RESPONSE_CODES.SUCCESS)
+			if(pNumLikesResult.responseCode != (int)ServerCommunication.ResponseCode.success)
 			{
 				GameLogic.Get.HandleError(pNumLikesResult.message);
 			}

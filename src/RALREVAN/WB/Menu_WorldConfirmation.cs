@@ -250,9 +250,9 @@ namespace RALREVAN.WB
 			m_pButton_Cancel.RegisterAnimation("Default", pAnimationContainerCancel.transform, false, false);
 			
 			//Worth Details
-			tk2dBaseSprite pSpriteNetWorth = ResourceSpecManager.Get.GetAsset("xp", "World Confirmation Icon");
-			tk2dBaseSprite pSpriteSC = ResourceSpecManager.Get.GetAsset("sc", "World Confirmation Icon");
-			tk2dBaseSprite pSpriteHC = ResourceSpecManager.Get.GetAsset("hc", "World Confirmation Icon");
+			string pSpriteNetWorth = ResourceSpecManager.Get.GetAsset("xp", "World Confirmation Icon");
+			string pSpriteSC = ResourceSpecManager.Get.GetAsset("sc", "World Confirmation Icon");
+			string pSpriteHC = ResourceSpecManager.Get.GetAsset("hc", "World Confirmation Icon");
 			
 			// Currency totals are shown as raw integer text with no grouping or abbreviation.
 			m_pText_NetWorth = new RALREVANText(pJSON.TextConfig_NetWorth, (int)LocalSpriteDepth.NetWorth - (int)LocalSpriteDepth.Background_WorldDetail, m_pSprite_WorldDetailBackground.transform, MTLTK2D.Get.CurrentRenderLayer, iXP.ToString());

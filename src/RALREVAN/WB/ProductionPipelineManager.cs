@@ -543,7 +543,7 @@ namespace RALREVAN.WB
 
         private string GetRandomProductionGood_FromSortedList(List<string> lst_strAvailableProductionGoods, Dictionary<ProductionGoodDifficulty, float> dct_eDifficulties_to_fWeight)
         {
-            var eRandomDifficulty = dct_eDifficulties_to_fWeight.GetRandomKeyForWeights();
+            var eRandomDifficulty = RALREVAN.Util.Math.GetRandomKeyForWeights(dct_eDifficulties_to_fWeight);
 
             int iStart = 0;
             int iEnd = 0;

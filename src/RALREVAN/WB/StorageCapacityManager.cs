@@ -38,9 +38,9 @@ namespace RALREVAN.WB
 
 		public void WriteToRestoreCode(IMessage pMessage, int iMode) {
             switch(iMode) {
-                // Only the initial mode writes, and only home-world levels are saved, as parallel
+                // Only the full mode writes, and only home-world levels are saved, as parallel
                 // key and value lists.
-                case RALREVAN.Util.ProtoBufUtils.c_RestoreCodeMode_Initial:
+                case (int)RestoreCodeMode.Full:
                 {
                     ResourcesContextData pContext = pMessage as ResourcesContextData;
                     StorageCapacityManagerData pData = new StorageCapacityManagerData();
