@@ -105,15 +105,15 @@ namespace RALREVAN.WB
                 int iETPTOfDesiredOrder = rng_Desired_EstimatedTotalProductionTimeSO.GetRandomValueInRange();
                 string strOrderLevelKey = null;
                 var pOrder = ProductionPipelineManager.Get.GetCollectionOfGoodsForEstimatedTotalProductionTime_BuildingUpgrade(
-                    estimatedTotalProductionTimeOfOrderInSeconds: iETPTOfDesiredOrder,
-                    totalCapacityOfOrderInUnits: int.MaxValue,
+                    iTargetETPT_Order_Seconds: iETPTOfDesiredOrder,
+                    iSoftCutoffETPT_Order_Seconds: int.MaxValue,
                     iUserLevel: iUserLevel,
-                    pOrderCategories: spec_Building.OrderCategories,
-                    orderCategoryGroupKey: spec_Building.OrderCategoryGroupKey,
-                    sourceRentMechanism: "Rent Upgrade",
-                    iNextOrderIndex: -1,
-                    strOrderLevelKey: ref strOrderLevelKey,
-                    bCapCostFactor: true);
+                    ary_strAllowedCategories: spec_Building.OrderCategories,
+                    strCategoryGroupKey: spec_Building.OrderCategoryGroupKey,
+                    strOrderContext: "Rent Upgrade",
+                    iUniqueBuildingInstanceID: -1,
+                    strDebugDescription: ref strOrderLevelKey,
+                    bCommandLine: true);
                 // Reports the order as generated with index -1, the same placeholder passed as
                 // iNextOrderIndex above.
                 ProductionPipelineManager.Get.Notify_BuildingOrderGenerated(-1, pOrder);
@@ -228,7 +228,7 @@ namespace RALREVAN.WB
                 // at 120 s plus 2 at 300 s give 960 s, shown as "(16m)".
                 iETPTOfOrder += (pGoodSpec.EstimatedTotalProductionTimeInSeconds * (int)pOrder.GetResourceCount(strResourceCode));
             }
-            return "(" + (iETPTOfOrder / 60).ToString() + "m) : " + pOrder.ToString(bUseCSV: true);
+            return "(" + (iETPTOfOrder / 60).ToString() + "m) : " + pOrder.ToString();
         }
 
         string GetStructureDetailsFromOrder(ResourceCollection pOrder)
@@ -334,9 +334,37 @@ namespace RALREVAN.WB
             }
         }
 
+        /// <summary>
+        /// Gives the xp for one level at a time until the player reaches iTargetLevel; each
+        /// level-up calls Notify_LevelUp, which gives the xp for the next one.
+        /// </summary>
+        public void HandleLevelUp(int iTargetLevel)
+        {
+            m_iDebugTargetLevel = iTargetLevel;
+            GiveXPForNextDebugLevel();
+        }
+
+        public void Notify_LevelUp()
+        {
+            GiveXPForNextDebugLevel();
+        }
+
         protected override void ProcessCommand(string strButtonFullName)
         {
             base.ProcessCommand(strButtonFullName);
         }
+
+        private void GiveXPForNextDebugLevel()
+        {
+            int iLevel = LevelManager.Get.GetLevel("xp", true);
+            if (iLevel >= m_iDebugTargetLevel)
+                return;
+
+            long iXPNeeded = LevelRequirementsManager.Get.GetExperienceRequiredForLevel(iLevel + 1, "xp") - ResourceManager.Get.GetResourceCount("xp");
+            if (iXPNeeded > 0)
+                ResourceManager.Get.AddResourceCount("xp", iXPNeeded);
+        }
+
+        private int m_iDebugTargetLevel;
     }
 }

@@ -175,7 +175,7 @@ namespace RALREVAN.WB
 
             // Every element created inside this block goes on the UI overlay layer. Each push must
             // be matched by the PopRenderLayer at the end of the block.
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             {
                 Create(    "Menu PlayerMarket Storefront", 
                            SpriteDepths.Get.Menu_PlayerMarket_Storefront_MinDepth, 
@@ -280,7 +280,7 @@ namespace RALREVAN.WB
                 List<PlayerMarketSaleInfo> lstSales = PlayerMarketManager.Get.GetSaleInfos_Storefront();
                 if (lstSales != null)
                 {
-                    MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+                    MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
                     {
                         int iNumEntries = pSlotMenu.Entries.Count;
                         // A refresh runs only when the menu has no more rows than there are sales.
@@ -409,7 +409,7 @@ namespace RALREVAN.WB
 
         private TK2D.ScrollableMenu CreateScrollableMenu(bool bNewEntry = false)
         {
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
             // add one if there is a new entry
             int iNumSlots = PlayerMarketManager.Get.NumStorefrontSlots;
@@ -856,10 +856,10 @@ namespace RALREVAN.WB
                     DooberTransactionManager.DooberTransactionCreationSpec pDooberSpec = new DooberTransactionManager.DooberTransactionCreationSpec(pCost, 
                                                                                                                                                     m_pConfig.Pos_DooberTransaction.V2, 
                                                                                                                                                     0.3f, 
-                                                                                                                                                    DooberStartAudio:  "Upgrade Doober End",
-                                                                                                                                                    DooberLoopAudio:   "Upgrade Doober Shadow", 
-                                                                                                                                                    DooberEndAudio:    "SpentSC_Screen",
-                                                                                                                                                    DooberTransactionType : DooberTransaction.DooberPositionType.Screen);
+                                                                                                                                                    "Upgrade Doober End",
+                                                                                                                                                    "Upgrade Doober Shadow", 
+                                                                                                                                                    "SpentSC_Screen",
+                                                                                                                                                    DooberTransaction.DooberPositionType.Screen);
                     DooberTransactionManager.Get.CreateDooberTransaction(pDooberSpec);
                 }
                 
@@ -924,8 +924,9 @@ namespace RALREVAN.WB
             // Any earlier fetch is stopped before a new one starts, so two coroutines never create
             // duplicate user buttons.
             RALREVANEngine.Get.SafeStopCoroutine( ref m_corAcquireFriendsAndCreateButtons );
-            m_corAcquireFriendsAndCreateButtons =   RALREVANEngine.Get.StartCoroutine( TrackCoroutine( CreateButtonsImpl(), 
-                                                                             string.Empty ) );
+            m_corAcquireFriendsAndCreateButtons =   TrackCoroutine( CreateButtonsImpl(), 
+                                                                             string.Empty );
+            RALREVANEngine.Get.StartCoroutine( m_corAcquireFriendsAndCreateButtons );
         }
 
         private IEnumerator CreateButtonsImpl()
@@ -933,7 +934,7 @@ namespace RALREVAN.WB
             // Make sure PlayerCycleManager creates users ahead of performing the jump. 
             yield return PlayerMarketCycleManager.Get.ReacquireUsers( m_bOpenedByTap );
 
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             {   
                 UserInfo pPreviousUser;
                 PlayerMarketCycleManager.Get.PeekPreviousUser(out pPreviousUser);
@@ -1020,7 +1021,7 @@ namespace RALREVAN.WB
 
         private void ReplaceProfilePicture(Texture2D pTexture, tk2dSprite pSprite)
         {
-            MTLTK2D.Get.PushRenderLayer((int)TK2DFactory.RenderLayer.UI_Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             {
                 // The icon is dropped from the list before it is destroyed, so Destroy does not
                 // touch it again. The replacement is tracked in its own list.

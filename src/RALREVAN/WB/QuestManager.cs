@@ -2,6 +2,7 @@ namespace RALREVAN.WB
 {
     using System;
     using System.Collections.Generic;
+    using Google.Protobuf;
 
     // quest manager, handles quest triggers and quest data loading 
     public class QuestManager : GameComponent
@@ -240,7 +241,7 @@ namespace RALREVAN.WB
                     {
                         foreach (QuestObjective pObjective in kvpQuest.Value.Objectives)
                         {
-                            if (pObjective.Spec.GoalType == QuestSpec.eQuestGoalType.Doable)
+                            if (pObjective.Spec.GoalType == QuestObjectiveGoalType.Doable)
                             {
                                 // The quest is reported only when the objective says it changed,
                                 // but a save is requested whenever any Doable objective exists.

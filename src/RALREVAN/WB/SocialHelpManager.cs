@@ -1,5 +1,6 @@
 using UnityEngine;
 using System;
+using Math = System.Math;
 using System.Collections;
 using System.Collections.Generic;
 using static RALREVAN.ServerCommunication;
@@ -360,7 +361,7 @@ namespace RALREVAN.WB
 		public IEnumerator CheckForHelpTasks()
 		{
 			// Debug options can force offline mode persistency
-			if (DebugOptions.Get.OfflineMode)
+			if (RALREVAN.DebugOptions.Get.OfflineMode)
 				yield break;
 			
 			Response<TaskList> result_Get = new Response<TaskList>();
