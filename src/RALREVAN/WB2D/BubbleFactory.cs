@@ -7,13 +7,7 @@ using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVAN.WB.Managed;
 
-using RALREVAN.SFX;
-using RALREVAN.Async.Managed;
-using RALREVAN.CoroutineBehavior.Managed;
-using RALREVAN.FloatingText.Managed;
-using RALREVAN.NetCode.Managed;
 
 namespace RALREVAN.WB2D
 {

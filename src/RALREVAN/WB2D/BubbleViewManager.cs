@@ -10,8 +10,6 @@ using TouchScript.Gestures;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;
-using RALREVAN.WB.Managed;
-using RALREVAN.NetCode.Managed;
 using RALREVAN.WB2D;
 
 namespace RALREVAN.WB2D

@@ -80,17 +80,17 @@ namespace RALREVAN.WB2D
             string strButtonAsset, 
             JSON_Tuning_WB2D._BubbleViewBehavior pBehavior,
             Vector2 vBasePosition,
-            Vector2 vBasePosition_Ground,
-            Vector2 vBasePosition_WhenFlipped,
-            Vector2 vBasePosition_Ground_WhenFlipped,
-            int iLocationIndex,
+            Vector2 vBasePosition_Ground = default(Vector2),
+            Vector2 vBasePosition_WhenFlipped = default(Vector2),
+            Vector2 vBasePosition_Ground_WhenFlipped = default(Vector2),
+            int iLocationIndex = 0,
             
-            del_Action             fnAction_DragStart,
-            del_Action             fnAction_DragOver,
-            del_Action_Drop        fnAction_DragEnd,
-            del_Action             fnAction_Click,
-            bool                bSuppressWorldPan,
-            bool            bIsDraggable
+            del_Action             fnAction_DragStart = null,
+            del_Action             fnAction_DragOver = null,
+            del_Action_Drop        fnAction_DragEnd = null,
+            del_Action             fnAction_Click = null,
+            bool                bSuppressWorldPan = false,
+            bool            bIsDraggable = false
             )
         {
             m_bFlipped = bParentIsFlipped;

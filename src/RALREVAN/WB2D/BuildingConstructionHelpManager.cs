@@ -1,7 +1,3 @@
-using RALREVAN.WB.Managed;
-using RALREVAN.TK2D.Managed;
-using RALREVAN.NetCode.Managed;
-using RALREVAN.Async.Managed;
 using UnityEngine;
 
 namespace RALREVAN.WB2D

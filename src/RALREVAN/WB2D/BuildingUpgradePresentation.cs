@@ -6,7 +6,6 @@ namespace RALREVAN.WB2D
     using System.Collections.Generic;
     using RALREVAN.WB;
     using RALREVAN.TK2D;
-    using Util = RALREVAN.Util.Util;
 
     /// <summary>
     /// Presents a paid building upgrade: charges the cost, flies resource doobers into the
@@ -121,7 +120,7 @@ namespace RALREVAN.WB2D
 
                     // Icons start loading early so the selection menu has them ready;
                     // Handle_FinalizeUpgrade unloads them.
-                    ResourceLoadingManager.Get.BeginLoadingSelectableDecalIcons(pBuildingObject.NextSelectableDecals);
+                    RALREVAN.WB.ResourceLoadingManager.Get.BeginLoadingSelectableDecalIcons(pBuildingObject.NextSelectableDecals);
                 }
 
                 if(!DebugOptions.Get.BuildingUpgradesAreInstantaneous)
@@ -181,7 +180,7 @@ namespace RALREVAN.WB2D
 
                 // Resource and context come from overridable hooks, and both are null in this
                 // class.
-                ResourceDooberManager.Get.CreateResourceDooberAtGridLocation(pBuildingObject.GridLocation.ToV2() + vGridOffset_Ground, GetBuildingLevelUpDooberResource(pBuildingObject), pBuildingObject.Level, GetBuildingLevelUpDooberContext(pBuildingObject));
+                RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDooberAtGridLocation(pBuildingObject.GridLocation.ToV2() + vGridOffset_Ground, GetBuildingLevelUpDooberResource(pBuildingObject), pBuildingObject.Level, GetBuildingLevelUpDooberContext(pBuildingObject));
             }
 
             EventHandler.Get.Notify_BuildingUpgraded(pBuildingObject);
@@ -191,7 +190,7 @@ namespace RALREVAN.WB2D
             yield return new WaitForSeconds(fDelay_BuildingUpgradeAfterBuildingDoober);
 
             // display reward doobers
-            List<ResourceDoober> lst_pRewardDoobers = ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(pBuildingObject, pReward, GetUpgradeRewardDooberContext(), true);
+            List<RALREVAN.TK2D.ResourceDoober> lst_pRewardDoobers = RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(pBuildingObject, pReward, GetUpgradeRewardDooberContext(), true);
             ConfigureRewardDoobers(lst_pRewardDoobers);
 
 			// On level-up the menu is not refreshed here, because level-up and decal flows take
@@ -204,7 +203,7 @@ namespace RALREVAN.WB2D
 			}
 			
             m_bDecalSelectionMenuPending = false;
-            ResourceLoadingManager.Get.UnloadSelectableDecalIcons();
+            RALREVAN.WB.ResourceLoadingManager.Get.UnloadSelectableDecalIcons();
 
             m_pTouchBlocker.UnblockTouch();
             yield break;
@@ -220,7 +219,7 @@ namespace RALREVAN.WB2D
         }
 
         // Methods
-        protected virtual void ConfigureRewardDoobers(List<ResourceDoober> lst_pRewardDoobers)
+        protected virtual void ConfigureRewardDoobers(List<RALREVAN.TK2D.ResourceDoober> lst_pRewardDoobers)
         {
         }
 
@@ -251,8 +250,8 @@ namespace RALREVAN.WB2D
 
             for (int i = 0; i < pSelectedDecal.BaseDecalSpec.SelectionEmitterIDs.Length; ++i)
             {
-                string strEmitterID = pSelectedDecal.BaseDecalSpec.SelectionEmitterIDs[i];
-                WorldObjectArtSpec.Emitter pEmitterData = pBuildingObject.GetArtSpec().GetEmitterFromID(strEmitterID);
+                int iEmitterID = pSelectedDecal.BaseDecalSpec.SelectionEmitterIDs[i];
+                WorldObjectArtSpec.Emitter pEmitterData = pBuildingObject.GetArtSpec().GetEmitterFromID(iEmitterID);
                 if (pEmitterData != null)
                 {
                     Vector2 vEmitterPos = pEmitterData.Center;
@@ -308,8 +307,8 @@ namespace RALREVAN.WB2D
 
             // Completion callback arguments are passed as object[] and cast back in the same order
             // in DooberTransactionComplete.
-            DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
-            DooberTransactionManager.Get.CreateDooberTransaction(
+            RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
+            RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction(
                 pDooberCreationSpec,
 
                 // Current

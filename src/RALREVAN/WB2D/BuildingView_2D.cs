@@ -322,7 +322,7 @@ namespace RALREVAN.WB2D
             {
                 m_pSprite_Grabber.SetPositionXY(
                     this.GetParentObject().transform.GetLocalPositionXY() +
-                    WorldView.Get.GetPixelDisplacementFromGridDisplacement(GameUtility.OffsetForBuildingGrabber(m_bFlipped, m_pArtSpec.Size)));
+                    WorldView.Get.GetPixelDisplacementFromGridDisplacement(WB.GameUtility.OffsetForBuildingGrabber(m_bFlipped, m_pArtSpec.Size)));
 
                 m_pSprite_GrabberOverlay.SetPositionXY(
                     m_pSprite_Grabber.GetPositionXY());
@@ -676,7 +676,7 @@ namespace RALREVAN.WB2D
             bool bFlipped,
             Vector2i vSize)
         {
-            var vLoc = vBuildingLocation + GameUtility.OffsetForBuildingGrabber(bFlipped, vSize);
+            var vLoc = vBuildingLocation + WB.GameUtility.OffsetForBuildingGrabber(bFlipped, vSize);
 
             var vScreenLoc = WorldView.Get.GetScreenPositionFromGridLocation(vLoc);
             var fRadius = JSONData.Get.Tuning_WB.ObjectPlacement.Radius_Grabber_AtWorldScaleOf1.V2.x * WorldView.Get.GetWorldScale();
@@ -925,7 +925,7 @@ namespace RALREVAN.WB2D
                         {
                             string strAtlasPath;
                             string strTextureName;
-                            GameUtility.GetAtlasAndTextureForStructureAsset(pVisualSpec.Asset, pVisualSpec.SubFolder, out strAtlasPath, out strTextureName);
+                            WB.GameUtility.GetAtlasAndTextureForStructureAsset(pVisualSpec.Asset, pVisualSpec.SubFolder, out strAtlasPath, out strTextureName);
 
                             var pNewSprite = RALREVAN.TK2D.TK2DFactory.Get.CreateSprite(
                                 strTextureName,

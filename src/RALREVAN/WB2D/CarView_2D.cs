@@ -130,9 +130,9 @@ namespace RALREVAN.WB2D
                 m_strCarViewID = m_pSpec.UniqueCarID + " - " + strID;
                 // Needs m_pSprite, so ShowCarID only works after the first facing direction has
                 // been set.
-                m_pText_CarID = new RALREVANText(JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, 0, m_pSprite.transform, MTLTK2D.Get.CurrentRenderLayer, m_strCarViewID);
+                m_pText_CarID = new RALREVANText(RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, 0, m_pSprite.transform, MTLTK2D.Get.CurrentRenderLayer, m_strCarViewID);
                 m_pText_CarID.SetPositionXY(0, 0);
-                m_pPositionVis = TK2DFactory.Get.CreateSlicedSprite(string.Empty, JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, 0, m_pRootObject.transform);
+                m_pPositionVis = TK2DFactory.Get.CreateSlicedSprite(string.Empty, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, 0, m_pRootObject.transform);
                 m_pPositionVis.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
                 m_pPositionVis.SetPositionXY(m_vCurrentLocation);
                 m_pPositionVis.SetDimensions(JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Size_Point.V2);

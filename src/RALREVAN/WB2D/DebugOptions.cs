@@ -11,6 +11,7 @@ namespace RALREVAN.WB2D
 
         [Header("World Builder 2D")]
         public bool RegenerateMap = false;
+        public bool BuildingUpgradesAreInstantaneous = false;
 
         static public DebugOptions Get { get { return s_instance; } }
 

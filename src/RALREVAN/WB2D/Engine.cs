@@ -1,6 +1,4 @@
 using RALREVAN.TK2D;
-using RALREVAN.TK2D.InspectorCurve;
-using RALREVAN.WB.Net;
 
 namespace RALREVAN.WB2D
 {

@@ -48,7 +48,7 @@ namespace RALREVAN.WB2D
             ToolManager.Get.DeactivateActiveTool<Tool_InteractWithObject>();
         }
 
-        public override void Notify_ProductionGoodFinished(ProductionStructure pProductionStructure, string strResourceProduced)
+        public override void Notify_ProductionGoodFinished(RALREVAN.WB.ProductionStructure pProductionStructure, string strResourceProduced)
         {
             base.Notify_ProductionGoodFinished(pProductionStructure, strResourceProduced);
 
@@ -59,7 +59,7 @@ namespace RALREVAN.WB2D
             }
         }
 
-        public override void Notify_ProductionGoodQueued(ProductionStructure pProductionStructure, string strResourceQueued)
+        public override void Notify_ProductionGoodQueued(RALREVAN.WB.ProductionStructure pProductionStructure, string strResourceQueued)
         {
             base.Notify_ProductionGoodQueued(pProductionStructure, strResourceQueued);
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 using RALREVAN.Util;
-using RALREVAN.TK2D.RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.WB2D {
 

@@ -1,8 +1,5 @@
 using RALREVAN.TK2D;
-using RALREVANEngine;
 using System.Collections;
-
-using Extensions_String = RALREVAN.TK2D.Extensions_String;
 
 namespace RALREVAN.WB2D
 {
@@ -59,7 +56,7 @@ namespace RALREVAN.WB2D
 				WB.ResourceTransactionManager.ResourceTransactionResult pResult = new WB.ResourceTransactionManager.ResourceTransactionResult();
 				// The transaction runs as a coroutine and writes its outcome into pResult. State
 				// is only read after it finishes.
-				yield return RALREVANEngine.RALREVANEngine.Get.StartCoroutine( TrackCoroutine( WB.ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(
+				yield return RALREVANEngine.Get.StartCoroutine( TrackCoroutine( WB.ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(
 						pTransaction
 						, "Default"
 						, pResult

@@ -169,8 +169,8 @@ namespace RALREVAN.WB2D {
 
             // The floating texts hang off the hurry button, so they are removed here to avoid
             // leaving messages behind once the menu closes.
-            FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
-            FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey );
+            FloatingTextPresentationManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
+            FloatingTextPresentationManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey );
             FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext );
 
             base.Destroy();
@@ -299,7 +299,7 @@ namespace RALREVAN.WB2D {
 
                 Vector2 v2GridLocation = m_pBuildingObject.GridLocation.ToV2();
 
-                DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec( 
+                RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec( 
                     pCost, 
                     v2GridLocation, 
                     0.3f, 
@@ -308,7 +308,7 @@ namespace RALREVAN.WB2D {
                     "SpentHC_Grid",
                     DooberTransaction.DooberPositionType.Grid );
                 
-                DooberTransactionManager.Get.CreateDooberTransaction( 
+                RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction( 
                     pCreationSpec,
                     null,
                     null,
@@ -324,10 +324,10 @@ namespace RALREVAN.WB2D {
                 if ( FeaturesManager.Get.IsFeatureEnabled( "IAP" ) ) {
                     // Show HC store
                     List<string> pResourceList = new List<string>( pCost.GetResourceCodes() );
-                    Menu_ResourceStore.Get.Create( pResourceList[ 0 ], "Rush", GetRushAnalyticContext(), false  );
+                    RALREVAN.WB.Menu_ResourceStore.Get.Create( pResourceList[ 0 ], "Rush", GetRushAnalyticContext(), false  );
                 }
                 else {
-                    JSON_IAP_Base   pConfig     = JSONData.Get.IAP_Base;
+                    JSON_IAP_Base   pConfig     = RALREVAN.JSONData.Get.IAP_Base;
 
                     // With purchases switched off, two messages are shown: the high priority one
                     // for the missing resource and a detail line coloured with the "hc" key.
@@ -413,7 +413,7 @@ namespace RALREVAN.WB2D {
                 // longer under construction.
                 ResourceCollection  pReward       = m_pBuildingObject.Spec.ConstructionAssistReward;
 
-                ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(
+                RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(
                     m_pBuildingObject, 
                     pReward, 
                     "ConstructionHelpTaskReward", 

@@ -319,7 +319,7 @@ namespace RALREVAN.WB2D {
                 m_pStructure.FillFirstEmptySlot();
                 m_bDeactivate   = true;
 
-                DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec( 
+                RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec( 
                     pResourceCost, 
                     m_pStructure.BuildingObject.GridLocation.ToV2(), 
                     0f, 
@@ -328,7 +328,7 @@ namespace RALREVAN.WB2D {
                     "BuildingUpgradeCost",
                     DooberTransaction.DooberPositionType.Grid );
 
-                DooberTransactionManager.Get.CreateDooberTransaction( 
+                RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction( 
                     pCreationSpec,
                     DooberTransactionFading,
                     null,

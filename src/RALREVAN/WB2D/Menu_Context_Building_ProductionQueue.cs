@@ -3,7 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 
 namespace RALREVAN.WB2D
 {
@@ -69,7 +69,7 @@ namespace RALREVAN.WB2D
 
 			// Clears any "IAP disabled" hint left over from this menu so that it does not linger
 			// after the menu closes.
-			FloatingTextManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
+			FloatingTextManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
 
 			base.Destroy();
 		}
@@ -81,7 +81,7 @@ namespace RALREVAN.WB2D
 			m_pQueueSlotList.Update( fDeltaTime );
 		}
 
-		public override void Notify_ProductionGoodFinished( ProductionStructure pProductionStructure )
+		public override void Notify_ProductionGoodFinished( RALREVAN.WB.ProductionStructure pProductionStructure )
 		{
 		    base.Notify_ProductionGoodFinished( pProductionStructure );
 
@@ -113,7 +113,7 @@ namespace RALREVAN.WB2D
 		/// </summary>
 		protected override void HandleIAPDisabled( int iQueueSlot )
 		{
-			JSON_IAP_Base iapConfig = JSONData.Get.IAP_Base;
+			JSON_IAP_Base iapConfig = RALREVAN.JSONData.Get.IAP_Base;
 
 			FloatingTextPresentationManager.Get.PresentText( iapConfig.IAPDisabled_FloatTextKey,
 				iapConfig.IAPDisabled_NoResourceMessage.LocalizeKey(),

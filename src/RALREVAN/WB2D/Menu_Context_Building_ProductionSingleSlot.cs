@@ -2,7 +2,7 @@ using UnityEngine;
 using System;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 
 namespace RALREVAN.WB2D
 {
@@ -73,7 +73,7 @@ namespace RALREVAN.WB2D
 
 			DestroyProducingDisplay();
 
-		    FloatingTextManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
+		    FloatingTextManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
 
 			base.Destroy();
 		}
@@ -121,7 +121,7 @@ namespace RALREVAN.WB2D
 			}
 		}
 
-		public override void Notify_ProductionGoodFinished( ProductionStructure pProductionStructure )
+		public override void Notify_ProductionGoodFinished( RALREVAN.WB.ProductionStructure pProductionStructure )
 		{
 		    base.Notify_ProductionGoodFinished( pProductionStructure );
 
@@ -337,8 +337,8 @@ namespace RALREVAN.WB2D
 
 			StopScriptedPresentation();
 
-			FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
-			FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey );
+			FloatingTextPresentationManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
+			FloatingTextPresentationManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey );
 			FloatingTextPresentationManager.Get.DestroyText(JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext);
 
 			ClearText("FreeToRush");
@@ -423,7 +423,7 @@ namespace RALREVAN.WB2D
 				}
 				else
 				{
-					JSON_IAP_Base iapConfig = JSONData.Get.IAP_Base;
+					JSON_IAP_Base iapConfig = RALREVAN.JSONData.Get.IAP_Base;
 
 					FloatingTextPresentationManager.Get.PresentText( iapConfig.IAPDisabled_FloatTextKey,
 						iapConfig.IAPDisabled_NoResourceMessage.LocalizeKey(),

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using Debug = UnityEngine.Debug;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 
 namespace RALREVAN.WB2D
 {
@@ -206,7 +206,7 @@ namespace RALREVAN.WB2D
             DestroyRectangle("Rectangle_Separator");
             // Removes the IAP-disabled floating text that HandleIAPDisabled may have posted on the
             // help button.
-            FloatingTextManager.Get.DestroyText(JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
+            FloatingTextManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
 
             base.Destroy();
         }
@@ -319,7 +319,7 @@ namespace RALREVAN.WB2D
 		{
 			if (FeaturesManager.Get.IsFeatureEnabled("IAP") == false)
 			{
-				JSON_IAP_Base configIAPBase = JSONData.Get.IAP_Base;
+				JSON_IAP_Base configIAPBase = RALREVAN.JSONData.Get.IAP_Base;
 
 				// Two floating texts are shown at the help button. The first is keyed so that
 				// Destroy can remove it.
@@ -405,7 +405,7 @@ namespace RALREVAN.WB2D
                         }
                     }
 
-                    ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pBuildingObject, pReward, "OrderHelpTaskReward");
+                    RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pBuildingObject, pReward, "OrderHelpTaskReward");
                     RandomResourceSpawnManager.Get.Notify_HelpTaskCompleted(JSONWorldConstants.SocialCategories.Building, m_pBuildingObject);
 
                     // Audio
@@ -444,8 +444,8 @@ namespace RALREVAN.WB2D
             // Doobers
             string strDooberContext = DebugCommandHandler.Get.QuickBuildingUpgrade ? "BuildingUpgradeCost_Quick" : "BuildingUpgradeCost";
             float fBetweenDooberDelay = DebugCommandHandler.Get.QuickBuildingUpgrade ? 0f : JSONData.Get.Menus_WB.Context_Building_Upgrade.Delay_BetweenResourceDoobers;
-            DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
-            DooberTransactionManager.Get.CreateDooberTransaction(pDooberCreationSpec, null, null, null, null);
+            RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
+            RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction(pDooberCreationSpec, null, null, null, null);
 
             // The charge is applied right away, not when the doobers finish flying.
             ResourceManager.Get.ApplyTransaction(pTransactionCost);

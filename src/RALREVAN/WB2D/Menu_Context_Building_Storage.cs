@@ -767,7 +767,7 @@ namespace RALREVAN.WB2D
 					EventHandler.Get.Notify_ClickInWorld();
 					// The store opens on the first resource code of the alternate cost. This
 					// throws if that cost has no codes.
-					Menu_ResourceStore.Get.Create( new List<string>( pAlternateCost.GetResourceCodes() )[0],
+					RALREVAN.WB.Menu_ResourceStore.Get.Create( new List<string>( pAlternateCost.GetResourceCodes() )[0],
 						"MissingResources", "StorageExpansion", false );
 				}
 				else

@@ -355,7 +355,7 @@ namespace RALREVAN.WB2D
 					// The scale pulse is only driven while the button is idle; a press animation
 					// or non-normal state drops the interpolator so the pulse restarts cleanly
 					// afterwards.
-					if(m_pButton_Upgrade.IsAnimatingScale() == false && m_pButton_Upgrade.VisualState == TK2DUIButton.State.Normal)
+					if(m_pButton_Upgrade.IsAnimatingScale() == false && m_pButton_Upgrade.VisualState == RALREVAN.TK2D.ButtonState.Normal)
 					{
 						if(ResourceManager.Get.CanAffordTransaction(GetUpgradeCost(), false) == false)
 						{
@@ -579,7 +579,7 @@ namespace RALREVAN.WB2D
 			if (	DebugOptions.Get.BuildingUpgradesAreInstantaneous
 				&&	ResourceManager.Get.CanAffordTransaction(GetUpgradeCost(), false))
 			{
-				RALREVAN.WB.BuildingUpgradePresentation.Get.UpgradeBuilding_NoPresentation(m_pBuildingObject);
+				BuildingUpgradePresentation.Get.UpgradeBuilding_NoPresentation(m_pBuildingObject);
 				Refresh();
 			}
 			else
@@ -597,7 +597,7 @@ namespace RALREVAN.WB2D
 				// starts, so the two do not run at the same time.
 				StopScriptedPresentation();
 
-				RALREVAN.WB.BuildingUpgradePresentation	pBuildingUpgradePresentation	= RALREVAN.WB.BuildingUpgradePresentation.Get;
+				BuildingUpgradePresentation	pBuildingUpgradePresentation	= BuildingUpgradePresentation.Get;
 				// The coroutine runs on the engine object, not on this menu, so it keeps going
 				// after this menu is destroyed.
 				RALREVANEngine.Get.StartCoroutine(pBuildingUpgradePresentation.TrackCoroutine( pBuildingUpgradePresentation.Handle_UpgradeBuilding(GetUpgradeCost(), lstResources, m_pBuildingObject), string.Empty) );
@@ -613,7 +613,7 @@ namespace RALREVAN.WB2D
 			// prompt, and nothing is spent until the second tap.
 			if(RALREVAN.WB.SettingsManager.Get.HardCurrencyConfirmation && pButton.IsFirstClick())
 			{
-				RALREVAN.TK2D.FloatingTextPresentationManager.Get.PresentText(RALREVAN.JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, RALREVAN.JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(), RALREVAN.JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, pButton.transform.gameObject);
+				RALREVAN.TK2D.FloatingTextPresentationManager.Get.PresentText(RALREVAN.WB.JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, RALREVAN.WB.JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(), RALREVAN.WB.JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, pButton.transform.gameObject);
 				return;
 			}
 
@@ -664,6 +664,51 @@ namespace RALREVAN.WB2D
 			RALREVAN.WB.ToolManager.Get.DeactivateActiveTools();
 			RALREVAN.WB.ToolManager.Get.GetTool<RALREVAN.WB.Tool_InteractWithObject>().Configure(GetPrevBuilding());
 			RALREVAN.WB.ToolManager.Get.ActivateTool<RALREVAN.WB.Tool_InteractWithObject>();
+		}
+
+		//=======================================================================
+		// The order-ready display: the upgrade cost with its checkmarks, the
+		// upgrade button, the trash button when the order can be trashed, and
+		// the rewards the upgrade gives.
+		//=======================================================================
+		protected virtual void CreateUpgradeReadyDisplay()
+		{
+			m_eDisplayMode										= DisplayMode.OrderReady;
+
+			ResourceCollection pUpgradeCost						= GetUpgradeCost();
+			m_pUIResourceCostDisplay_UpgradeCost				= new RALREVAN.TK2D.UIResourceCostList(pUpgradeCost, m_pConfig.GetResourceGridConfigForCount(pUpgradeCost.GetResourceCodes().Count), (int) LocalSpriteDepth.ResourceDisplay_Min, "Upgrade Menu Resource Cost Icon", PositionParent.transform, false, false, null, null, null, OnDown_Icon);
+
+			m_pButton_Upgrade									= RALREVAN.TK2D.TK2DFactory.Get.CreateButton(null, m_pConfig.Button_Upgrade_Normal, m_pConfig.Button_Upgrade_Pressed, null, null, (int) LocalSpriteDepth.Button, null, null, null, null, OnClick_Upgrade, PositionParent.transform, false);
+			m_pButton_Upgrade.SetPositionXY(m_pConfig.Pos_Button_Upgrade.V2);
+			m_pOverlay_Upgrade									= RALREVAN.TK2D.TK2DFactory.Get.CreateSprite(null, m_pConfig.Asset_Overlay_Upgrade, (int) LocalSpriteDepth.ButtonDecal, PositionParent.transform);
+			m_pOverlay_Upgrade.SetPositionXY(m_pConfig.Pos_Overlay_Upgrade.V2);
+			m_pButton_Upgrade.RegisterAnimation("Default", m_pOverlay_Upgrade.transform, false, false);
+
+			if(ShouldShowTrashButton())
+			{
+				m_pButton_Trash									= RALREVAN.TK2D.TK2DFactory.Get.CreateButton(null, m_pConfig.Button_Trash_Normal, m_pConfig.Button_Trash_Pressed, null, null, (int) LocalSpriteDepth.Button, null, null, null, null, OnClick_Trash, PositionParent.transform, false);
+				m_pButton_Trash.SetPositionXY(m_pConfig.Pos_Button_Trash.V2);
+				m_pOverlay_Trash								= RALREVAN.TK2D.TK2DFactory.Get.CreateSprite(null, m_pConfig.Asset_Overlay_Trash, (int) LocalSpriteDepth.ButtonDecal, PositionParent.transform);
+				m_pOverlay_Trash.SetPositionXY(m_pConfig.Pos_Overlay_Trash.V2);
+				m_pButton_Trash.RegisterAnimation("Default", m_pOverlay_Trash.transform, false, false);
+
+				RALREVAN.WB.JSON_Menus_WB.JSON_Context_Building_Upgrade.JSON_Context_Building_ExtraSlicedBackground pTrashBackground = m_pConfig.Trash_Background;
+				m_pSprite_MainTrashBackground					= RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedSprite(null, pTrashBackground.Asset_Background, pTrashBackground.Background_Borders, (int) LocalSpriteDepth.Rectangle_Back, PositionParent.transform);
+				m_pSprite_MainTrashBackground.SetDimensions(pTrashBackground.Size_Background.V2);
+				m_pSprite_MainTrashBackground.anchor			= pTrashBackground.Anchor;
+				m_pSprite_MainTrashBackground.SetColor(pTrashBackground.Color_Background.ToColor());
+				m_pSprite_MainTrashBackground.SetPositionXY(pTrashBackground.Pos_Background.V2);
+			}
+
+			m_pSprite_Reward_Currency							= RALREVAN.TK2D.TK2DFactory.Get.CreateSprite(null, ResourceSpecManager.Get.GetAsset("sc", "Upgrade Menu Reward Icon"), (int) LocalSpriteDepth.Rectangle_Front, PositionParent.transform);
+			m_pSprite_Reward_Currency.SetPositionXY(m_pConfig.Pos_UpgradeCurrency.V2);
+			m_pText_Reward_Currency								= new RALREVAN.TK2D.RALREVANText(m_pConfig.TextConfig_Reward_Currency, (int) LocalSpriteDepth.Text, PositionParent.transform, RALREVAN.TK2D.MTLTK2D.Get.CurrentRenderLayer);
+			m_pSprite_Reward_XP									= RALREVAN.TK2D.TK2DFactory.Get.CreateSprite(null, ResourceSpecManager.Get.GetAsset("xp", "Upgrade Menu Reward Icon"), (int) LocalSpriteDepth.Rectangle_Front, PositionParent.transform);
+			m_pSprite_Reward_XP.SetPositionXY(m_pConfig.Pos_UpgradeStar.V2);
+			m_pText_Reward_XP									= new RALREVAN.TK2D.RALREVANText(m_pConfig.TextConfig_Reward_XP, (int) LocalSpriteDepth.Text, PositionParent.transform, RALREVAN.TK2D.MTLTK2D.Get.CurrentRenderLayer);
+
+			// Fills the cost, checkmarks and reward amounts.
+			RefreshUpgradeReady();
 		}
 
 		//=======================================================================
@@ -746,15 +791,15 @@ namespace RALREVAN.WB2D
 		{
 			// Bloop coroutines are stopped before the checkmark sprites they scale are destroyed.
 			StopAllTrackedCoroutinesForContext("BloopCheckmark");
-			MTLTK2D.SafeDestroyAndClear(m_lst_pSprite_UpgradeCheckmarks);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroyAndClear(m_lst_pSprite_UpgradeCheckmarks);
 			RALREVANEngine.SafeDestroy(ref m_pUIResourceCostDisplay_UpgradeCost);
-			MTLTK2D.SafeDestroy(ref m_pButton_Upgrade);
-			MTLTK2D.SafeDestroy(ref m_pOverlay_Upgrade);
-			MTLTK2D.SafeDestroy(ref m_pButton_Trash);
-			MTLTK2D.SafeDestroy(ref m_pOverlay_Trash);
-			MTLTK2D.SafeDestroy(ref m_pSprite_MainTrashBackground);
-			MTLTK2D.SafeDestroy(ref m_pSprite_Reward_Currency);
-			MTLTK2D.SafeDestroy(ref m_pSprite_Reward_XP);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pButton_Upgrade);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pOverlay_Upgrade);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pButton_Trash);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pOverlay_Trash);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pSprite_MainTrashBackground);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pSprite_Reward_Currency);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pSprite_Reward_XP);
 			RALREVANEngine.SafeDestroy(ref m_pText_Reward_Currency);
 			RALREVANEngine.SafeDestroy(ref m_pText_Reward_XP);
 		}
@@ -765,14 +810,14 @@ namespace RALREVAN.WB2D
 		{
 			RALREVAN.TK2D.FloatingTextPresentationManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
 			RALREVAN.TK2D.FloatingTextPresentationManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey);
-			RALREVAN.TK2D.FloatingTextPresentationManager.Get.DestroyText(RALREVAN.JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext);
+			RALREVAN.TK2D.FloatingTextPresentationManager.Get.DestroyText(RALREVAN.WB.JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext);
 			ClearText("Text_UpgradeRequest");
 			ClearText("Text_RequestTimer");
 			RALREVANEngine.SafeDestroy(ref m_pUIResourceCostDisplay_RushCost);
-			MTLTK2D.SafeDestroy(ref m_pButton_Rush);
-			MTLTK2D.SafeDestroy(ref m_pOverlay_Rush);
-			MTLTK2D.SafeDestroy(ref m_pSprite_TimerIcon);
-			MTLTK2D.SafeDestroy(ref m_pSprite_RushBackground);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pButton_Rush);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pOverlay_Rush);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pSprite_TimerIcon);
+			RALREVAN.TK2D.MTLTK2D.SafeDestroy(ref m_pSprite_RushBackground);
 			// This is a separate manager from FloatingTextPresentationManager above, and the same
 			// key is cleared in both.
 			RALREVAN.TK2D.FloatingTextManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
@@ -863,7 +908,7 @@ namespace RALREVAN.WB2D
 				
 				// Checkmarks are rebuilt from scratch, with a null entry kept per resource that
 				// has none, so the list stays index-aligned with the cost list.
-				MTLTK2D.SafeDestroyAndClear(m_lst_pSprite_UpgradeCheckmarks);
+				RALREVAN.TK2D.MTLTK2D.SafeDestroyAndClear(m_lst_pSprite_UpgradeCheckmarks);
 				for(int i=0; i<m_pUIResourceCostDisplay_UpgradeCost.ResourceCostList.Count; i++)
 				{
 					string sResourceCode				= m_pUIResourceCostDisplay_UpgradeCost.ResourceCostList[i].ResourceCode;

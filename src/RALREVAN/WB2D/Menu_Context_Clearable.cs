@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using JsonFx.Json;
 using UnityEngine;
 using System.Collections;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 
 namespace RALREVAN.WB2D
 {
@@ -121,8 +120,8 @@ namespace RALREVAN.WB2D
 
             // Removes the floating messages that the failed-clear path may have left on screen, so
             // they do not outlive the menu.
-            FloatingTextManager.Get.DestroyText(JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
-            FloatingTextManager.Get.DestroyText(JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey);
+            FloatingTextManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
+            FloatingTextManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey);
             RALREVANEngine.SafeDestroy(ref m_pView_DraggableEntries);
 
             base.Destroy();
@@ -220,7 +219,7 @@ namespace RALREVAN.WB2D
                 {
                     // Reward doobers are spawned at the object while it still exists; destruction
                     // follows.
-                    ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pClearableObject, pReward, "ClearableObjectReward", true);
+                    RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pClearableObject, pReward, "ClearableObjectReward", true);
                 }
 
                 MetricsManager.Get.Notify_ClearedClearable(m_pClearableObject, pReward);
@@ -247,7 +246,7 @@ namespace RALREVAN.WB2D
             if (false == FeaturesManager.Get.IsFeatureEnabled("IAP") &&
                 ResourceTransactionManager.TransactionResults.Failed == pResult.State)
             {
-                JSON_IAP_Base jsonData = JSONData.Get.IAP_Base;
+                JSON_IAP_Base jsonData = RALREVAN.JSONData.Get.IAP_Base;
 
                 FloatingTextPresentationManager.Get.PresentText(jsonData.IAPDisabled_FloatTextKey, jsonData.IAPDisabled_NoResourceMessage.LocalizeKey(), jsonData.IAPDisabled_FloatTextKey, m_pView_DraggableEntries.RootObject.transform.gameObject, 10);
                 FloatingTextPresentationManager.Get.PresentText(jsonData.IAPDisabled_ResourceDetail_FloatTextKey, jsonData.IAPDisabled_ResourceDetailMessage.LocalizeKey(), jsonData.IAPDisabled_ResourceDetail_FloatTextKey, m_pView_DraggableEntries.RootObject.transform.gameObject, 0, "hc");

@@ -3,7 +3,7 @@ using System.Collections;
 using UnityEngine;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 
 namespace RALREVAN.WB2D
 {

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 using UnityEngine;
 
-using RALREVANEngine;
 using RALREVAN.WB;
-using RALREVAN.WB.ManagedData;
 using RALREVAN.WB2D;
 
 namespace RALREVAN.WB2D

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using P31.ResourceManagement;
 
 namespace RALREVAN.WB2D
 {

@@ -7,7 +7,6 @@ using RALREVAN.Util;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
-using RALREVANEngine;
 
 namespace RALREVAN.WB2D
 {
@@ -66,7 +65,7 @@ namespace RALREVAN.WB2D
 			if ( m_hash_lst_PersonPaths.ContainsKey( pPerson ) == true )
 			{
 				var pLst_LineSegments = m_hash_lst_PersonPaths[ pPerson ];
-				RALREVANEngine.RALREVANEngine.SafeDestroyAndClear( pLst_LineSegments );
+				RALREVANEngine.SafeDestroyAndClear( pLst_LineSegments );
 			}
 
 			if ( lst_gridLocations != null )
@@ -106,7 +105,7 @@ namespace RALREVAN.WB2D
 			if ( m_has_lst_CarPaths.ContainsKey( pCar ) == true )
 			{
 				List< LineSegment >	pLst_LineSegments = m_has_lst_CarPaths[ pCar ];
-				RALREVANEngine.RALREVANEngine.SafeDestroyAndClear( pLst_LineSegments );
+				RALREVANEngine.SafeDestroyAndClear( pLst_LineSegments );
 			}
 
 			List< LineSegment >	pLst_CarLineSegments = null;

@@ -5,7 +5,6 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.Util;
 using org.critterai.nav;
-using RALREVAN.WB.AntMazeAlgorithm;
 
 namespace RALREVAN.WB2D
 {
@@ -50,7 +49,7 @@ namespace RALREVAN.WB2D
 			{
 				foreach (WorldObjectPedFlowPointSpec pPointSpec in lst_pPointSpecs)
 				{
-					tk2dSlicedSprite pSprite = TK2DFactory.Get.CreateSlicedSprite(string.Empty, JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Parent.transform);
+					tk2dSlicedSprite pSprite = TK2DFactory.Get.CreateSlicedSprite(string.Empty, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Parent.transform);
 					pSprite.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
 					pSprite.SetPositionXY(WorldView.Get.GetWorldDisplacementFromGridDisplacement(pPointSpec.GridLocation));
 					pSprite.SetDimensions(JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Size_Point.V2);
@@ -66,7 +65,7 @@ namespace RALREVAN.WB2D
 					
 					m_lst_pSprite_PedFlowPoints.Add(pSprite);
 					
-					RALREVANText pText = new RALREVANText(JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Parent.transform, MTLTK2D.Get.CurrentRenderLayer, pPointSpec.ID.ToString());
+					RALREVANText pText = new RALREVANText(RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Parent.transform, MTLTK2D.Get.CurrentRenderLayer, pPointSpec.ID.ToString());
 					pText.SetPositionXY(WorldView.Get.GetWorldDisplacementFromGridDisplacement(pPointSpec.GridLocation));
 					// The point box is resized to fit its ID label, which replaces the Size_Point
 					// dimensions set above.
@@ -110,7 +109,7 @@ namespace RALREVAN.WB2D
 					// gathered for its X.
 					Vector2 vFlag = vPoint + new Vector2(0.0f, -800.0f + fY);
 					
-					tk2dSlicedSprite pSprite_Point = TK2DFactory.Get.CreateSlicedSprite(string.Empty, JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Flag.transform);
+					tk2dSlicedSprite pSprite_Point = TK2DFactory.Get.CreateSlicedSprite(string.Empty, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Flag.transform);
 					pSprite_Point.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
 					pSprite_Point.SetPositionXY(vPoint);
 					pSprite_Point.SetDimensions(JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Size_Point.V2);
@@ -138,12 +137,12 @@ namespace RALREVAN.WB2D
 					LineSegment pSegment = new LineSegment(vPoint, vFlag, pColor, pColor, 4.0f, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Flag);
 					pSegment.SetBorders1x(new List<float>(){0.0f, 0.0f, 0.0f, 0.0f}, new List<float>(){0.0f, 0.0f, 0.0f, 0.0f});
 
-					tk2dSlicedSprite pSprite_Flag = TK2DFactory.Get.CreateSlicedSprite(string.Empty, JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.LabelBackground), pGameObject_Flag.transform);
+					tk2dSlicedSprite pSprite_Flag = TK2DFactory.Get.CreateSlicedSprite(string.Empty, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.LabelBackground), pGameObject_Flag.transform);
 					pSprite_Flag.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
 					pSprite_Flag.SetPositionXY(vFlag);
 					pSprite_Flag.SetColor(pColor);
 					
-					RALREVANText pText_Flag = new RALREVANText(JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Flag.transform, MTLTK2D.Get.CurrentRenderLayer, string.Format("  {0}  \n{1:F1}", pPointSpec.ID, pPointSpec.Elevation));
+					RALREVANText pText_Flag = new RALREVANText(RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Flag.transform, MTLTK2D.Get.CurrentRenderLayer, string.Format("  {0}  \n{1:F1}", pPointSpec.ID, pPointSpec.Elevation));
 					pText_Flag.SetPositionXY(vFlag);
 					pSprite_Flag.SetDimensions(pText_Flag.GetSize());
 					
@@ -294,7 +293,7 @@ namespace RALREVAN.WB2D
 										LineSegment pSegment = CreateLineSegmentWithOffsetToLocalRight(vLocation_Start, vLocation_End, JSONData.Get.AssetMap_WB2D.PedFlowView2D.Path.Path_CrossingToPoint.Color_Border.ToColor(), JSONData.Get.AssetMap_WB2D.PedFlowView2D.Path.Path_CrossingToPoint.Color_Fill.ToColor(), 0.0f, JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Width_Path.V2.x, pGameObject_Parent);
 										m_lst_pLineSegment_ConnectedCrossings.Add(pSegment);
 										
-										RALREVANText pText = new RALREVANText(JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Parent.transform, MTLTK2D.Get.CurrentRenderLayer, string.Format("C{0}", i));
+										RALREVANText pText = new RALREVANText(RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Parent.transform, MTLTK2D.Get.CurrentRenderLayer, string.Format("C{0}", i));
 										// The label sits at the point end of the link, not at the
 										// crossing.
 										pText.SetPositionXY(vLocation_End);
@@ -389,10 +388,10 @@ namespace RALREVAN.WB2D
 			
 			CreateLineSegmentWithOffsetToLocalRight(vLocation_Start, vLocation_End, JSONData.Get.AssetMap_WB2D.PedFlowView2D.Path.Path_PointToPoint.Color_Border.ToColor(), JSONData.Get.AssetMap_WB2D.PedFlowView2D.Path.Path_PointToPoint.Color_Fill.ToColor(), JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Offset_PathFromPoint.V2.x, JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Width_Path.V2.x, pGameObject_Path);
 
-			RALREVANText pText_Start = new RALREVANText(JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Path.transform, MTLTK2D.Get.CurrentRenderLayer, pNodeSpec_Start.ID.ToString());
+			RALREVANText pText_Start = new RALREVANText(RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Path.transform, MTLTK2D.Get.CurrentRenderLayer, pNodeSpec_Start.ID.ToString());
 			pText_Start.SetPositionXY(vLocation_Start);
 			
-			RALREVANText pText_End = new RALREVANText(JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Path.transform, MTLTK2D.Get.CurrentRenderLayer, pNodeSpec_End.ID.ToString());
+			RALREVANText pText_End = new RALREVANText(RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.TextConfig_DebugText, GetFloatDepth(LocalSpriteDepth.Label), pGameObject_Path.transform, MTLTK2D.Get.CurrentRenderLayer, pNodeSpec_End.ID.ToString());
 			pText_End.SetPositionXY(vLocation_End);
 			
 			m_lst_pGameObject_Paths_PointSpecToPointSpec.Add(pGameObject_Path);
@@ -407,7 +406,7 @@ namespace RALREVAN.WB2D
 			// and only each chord is converted to world space.
 			Vector2 vCenter = PersonAction_Walk_CircularCurve.CalculateCenterForCirclePath(pPointSpec_Start.GridLocation, pPointSpec_End.GridLocation, fRadius, vGridLocation_ControlPoint);
 			
-			tk2dSlicedSprite pSprite_Point = TK2DFactory.Get.CreateSlicedSprite(string.Empty, JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Path.transform);
+			tk2dSlicedSprite pSprite_Point = TK2DFactory.Get.CreateSlicedSprite(string.Empty, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter, RALREVAN.TK2D.JSONData.Get.AssetMap_TK2D.Shared.Borders_Buttons, GetFloatDepth(LocalSpriteDepth.Point), pGameObject_Path.transform);
 			pSprite_Point.anchor = tk2dBaseSprite.Anchor.MiddleCenter;
 			pSprite_Point.SetPositionXY(WorldView.Get.GetWorldDisplacementFromGridDisplacement(vCenter));
 			pSprite_Point.SetDimensions(JSONData.Get.ScreenPositions_WB2D.PedFlowView2D.Size_Point.V2);

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using RALREVANEngine;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 

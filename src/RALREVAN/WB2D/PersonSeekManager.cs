@@ -1,5 +1,4 @@
 using UnityEngine;
-using RALREVANEngine;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 

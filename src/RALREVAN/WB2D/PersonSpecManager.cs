@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 
-using RALREVANEngine;
 
 namespace RALREVAN.WB2D
 {
@@ -29,7 +28,7 @@ namespace RALREVAN.WB2D
 
 		public override IEnumerator	Initialize( Dictionary< string, List< Dictionary< string, string > > > dct_lst_Persons, RunLoop pSceneStartupThread )
 		{
-			yield return RALREVANEngine.RALREVANEngine.Get.StartCoroutine( TrackCoroutine( base.Initialize( dct_lst_Persons, pSceneStartupThread ), string.Empty ) );
+			yield return RALREVANEngine.Get.StartCoroutine( TrackCoroutine( base.Initialize( dct_lst_Persons, pSceneStartupThread ), string.Empty ) );
 			// Set after base initialization. The x magnification is truncated, so 2.7 becomes
 			// "2x".
 			m_strSpineSet = ((int)JSONData.Get.Tuning_WB2D.SpineMagnifications.People.V2.x).ToString() + "x";

@@ -4,8 +4,6 @@ using RALREVAN.Spine;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;
-using RALREVAN.WB.Exceptions;
-using RALREVAN.WB.JSON;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using P31.ResourceManagement;
 using I2.Loc;
 using RALREVAN.WB;
 

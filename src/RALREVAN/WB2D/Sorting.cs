@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using RALREVANEngine;
 
 namespace RALREVAN.WB2D
 {

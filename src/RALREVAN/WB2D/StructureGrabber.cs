@@ -4,7 +4,6 @@ using System.IO.Compression;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using RALREVAN;
-using RALREVAN.VQOS.Person;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;

@@ -109,7 +109,7 @@ namespace RALREVAN.WB2D
             UpdateLocationBasedOnCenterOfObject(m_vCenterGridLocation);
         }
 
-		public void Notify_ProductionGoodFinished( ProductionStructure pProductionStructure )
+		public void Notify_ProductionGoodFinished( RALREVAN.WB.ProductionStructure pProductionStructure )
 		{
 			if( m_pMenu_Context_Building != null )
 			{
@@ -121,7 +121,7 @@ namespace RALREVAN.WB2D
 			}
 		}
 
-		public void Notify_ProductionGoodQueued( ProductionStructure pProductionStructure )
+		public void Notify_ProductionGoodQueued( RALREVAN.WB.ProductionStructure pProductionStructure )
 		{
 			if( m_pMenu_Context_Building != null )
 			{

@@ -1,7 +1,6 @@
 using System;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
-using RALREVAN.WB.Presentation;
 using UnityEngine;
 
 namespace RALREVAN.WB2D

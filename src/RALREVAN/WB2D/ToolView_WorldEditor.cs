@@ -399,7 +399,7 @@ namespace RALREVAN.WB2D
 			
 			WorldSurfaceSpec	pSurfaceSpec		= WorldSurfaceSpecManager.Get.GetSurfaceSpec(m_iSurfaceType);
 			
-			WorldSurface		pWorldSurface		= new WorldSurface(vGridLocation, pSurfaceSpec, forceDepth: true, isHollow: false);
+			WorldSurface		pWorldSurface		= new WorldSurface(vGridLocation, pSurfaceSpec, true, false);
 			
 			m_lst_pSurfaces.Add(pWorldSurface);
 		}

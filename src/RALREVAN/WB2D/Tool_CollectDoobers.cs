@@ -139,7 +139,7 @@ namespace RALREVAN.WB2D
 
                 // Checked around the raw touch position, while the tool itself later checks around
                 // the screen point of the grid location.
-                var lstResourceDoobers = ResourceDooberManager.Get.GetCollectibleResourceDoobersNearScreenPosition(vTouchLocation, fRadiusToCheck);
+                var lstResourceDoobers = RALREVAN.WB.ResourceDooberManager.Get.GetCollectibleResourceDoobersNearScreenPosition(vTouchLocation, fRadiusToCheck);
 
                 if (lstResourceDoobers.Count > 0)
                 {
@@ -165,11 +165,11 @@ namespace RALREVAN.WB2D
         private void CollectNearbyDoobers(Vector2 vPreciseGridLocation)
         {
             Vector2 vScreenPositionCenter = WorldView.Get.GetScreenPositionFromGridLocation(vPreciseGridLocation);
-            var lstResourceDoobers = ResourceDooberManager.Get.GetCollectibleResourceDoobersNearScreenPosition(vScreenPositionCenter, m_fRadius * m_fRadius);
+            var lstResourceDoobers = RALREVAN.WB.ResourceDooberManager.Get.GetCollectibleResourceDoobersNearScreenPosition(vScreenPositionCenter, m_fRadius * m_fRadius);
 
             foreach (var pResourceDoober in lstResourceDoobers)
             {
-                ResourceDooberManager.Get.CollectDoober(pResourceDoober);
+                RALREVAN.WB.ResourceDooberManager.Get.CollectDoober(pResourceDoober);
             }
         }
     }

@@ -126,13 +126,13 @@ namespace RALREVAN.WB2D
             }
         }
 
-		public void Notify_ProductionGoodFinished( ProductionStructure pProductionStructure )
+		public void Notify_ProductionGoodFinished( RALREVAN.WB.ProductionStructure pProductionStructure )
 		{
 			// These forwards assume the tool has been activated and so has a context menu.
 			m_pContextMenu.Notify_ProductionGoodFinished(pProductionStructure);
 		}
 
-		public void Notify_ProductionGoodQueued( ProductionStructure pProductionStructure )
+		public void Notify_ProductionGoodQueued( RALREVAN.WB.ProductionStructure pProductionStructure )
 		{
 			m_pContextMenu.Notify_ProductionGoodQueued(pProductionStructure);
 		}

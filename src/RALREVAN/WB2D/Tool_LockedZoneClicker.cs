@@ -1,7 +1,6 @@
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace RALREVAN.WB2D
 {

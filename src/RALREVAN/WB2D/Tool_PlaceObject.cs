@@ -339,7 +339,7 @@ namespace RALREVAN.WB2D
 					
 					Vector2 vDooberPosition = pObjectCreatedOrMoved.GridLocation.ToV2();
 					
-					DooberTransactionManager.DooberTransactionCreationSpec pSpec = new DooberTransactionManager.DooberTransactionCreationSpec(	m_pPlacementTransaction,
+					RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec(	m_pPlacementTransaction,
                                                                                                                                                 vDooberPosition,
                                                                                                                                                 0.3f,
                                                                                                                                                 "Upgrade Doober End",
@@ -347,7 +347,7 @@ namespace RALREVAN.WB2D
                                                                                                                                                 "SpentSC_Grid",
                                                                                                                                                 DooberTransaction.DooberPositionType.Grid							);
                     
-					DooberTransactionManager.Get.CreateDooberTransaction(pSpec);
+					RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction(pSpec);
 				}
 				
 				BuildingObject pPlacedBuildingObject = pObjectCreatedOrMoved as BuildingObject;

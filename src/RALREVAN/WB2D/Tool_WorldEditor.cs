@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.WB;
-using RALREVAN.WB.UI;
 using RALREVAN.Util;
 using RALREVAN.WB2D;
 
@@ -179,7 +178,7 @@ namespace RALREVAN.WB2D
                     // The spec ID depends only on the selected surface, so it is the same for
                     // every location.
                     string strSurfaceSpecID = JSONData.Get.Tuning_WB.WorldEditor.Surfaces[m_iSelectedSurfaceIndex];
-                    WorldSurfaceManager.Get.CreateSurfaceAtLocation(vLocation, strSurfaceSpecID);
+                    WorldSurfaceManager.Get.CreateSurfaceAtLocation(vLocation, strSurfaceSpecID, false, true, false);
                 }
 
                 RALREVANEngine.SafeDestroy(ref m_pView_PlaceSurface);
@@ -266,7 +265,7 @@ namespace RALREVAN.WB2D
                             Vector2i vSurfaceSize = GetSnapSize();
                             WorldGridMath.SnapToGrid(ref vSurfaceLoc, vSurfaceSize);
 
-                            WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
+                            RALREVAN.WB.WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
 
                             List<WorldObject> kObjects = WorldObjectManager.Get.GetWorldObjectsWithinSize( vSurfaceLoc, vSurfaceSize);
                             bool bContainsClearableObject = false;
@@ -294,7 +293,7 @@ namespace RALREVAN.WB2D
                             Vector2i vSurfaceSize = GetSnapSize();
                             WorldGridMath.SnapToGrid(ref vSurfaceLoc, vSurfaceSize);
 
-                            WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
+                            RALREVAN.WB.WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
                             bAllowDrawMode = (pSurface != null && !pSurface.Fixed);
                         }
 
@@ -402,7 +401,7 @@ namespace RALREVAN.WB2D
                         Vector2i vSurfaceSize = GetSnapSize();
                         WorldGridMath.SnapToGrid(ref vSurfaceLoc, vSurfaceSize);
 
-                        WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
+                        RALREVAN.WB.WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
                         if(pSurface != null && (!pSurface.Fixed))
                         {
                             AudioManager.Get.PlayAudio(AudioClipContexts.Get.Erase_Surface);
@@ -458,7 +457,7 @@ namespace RALREVAN.WB2D
                 Vector2i vSurfaceSize = GetSnapSize();
                 WorldGridMath.SnapToGrid(ref vSurfaceLoc, vSurfaceSize);
 
-                WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
+                RALREVAN.WB.WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
                 if(pSurface != null && (!pSurface.Fixed))
                 {
                     // The menu is notified only if the manager reports that a surface was actually
@@ -749,7 +748,7 @@ namespace RALREVAN.WB2D
 
                     Vector2i vSurfaceLoc = vTestVector;
                     WorldGridMath.SnapToGrid(ref vSurfaceLoc, vSnapSize);
-                    WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
+                    RALREVAN.WB.WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
                     if(pSurface != null && pSurface.Fixed)
                     {
                         break;

@@ -77,8 +77,8 @@ namespace RALREVAN.WB2D
 				
 				// Attract doobers
 				UnityEngine.Vector2 vGridPosition = m_pProductionStructure.BuildingObject.GridLocation.ToV2();
-				DooberTransactionManager.DooberTransactionCreationSpec pDSpec = new DooberTransactionManager.DooberTransactionCreationSpec( pCost, vGridPosition, 0.3f, "Upgrade Doober End", "Upgrade Doober Shadow", "SpentHC_Grid", DooberTransaction.DooberPositionType.Grid );
-				DooberTransactionManager.Get.CreateDooberTransaction( pDSpec );
+				RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pDSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec( pCost, vGridPosition, 0.3f, "Upgrade Doober End", "Upgrade Doober Shadow", "SpentHC_Grid", DooberTransaction.DooberPositionType.Grid );
+				RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction( pDSpec );
 
 				// Log event
 				LogEvent_ExpandSlot( pCost );
@@ -89,11 +89,11 @@ namespace RALREVAN.WB2D
 				{
 					// The store opens on the first resource code in the cost, so a cost with
 					// several resources only offers the first.
-					Menu_ResourceStore.Get.Create(new List<string>(pCost.GetResourceCodes())[0] , "Expand" , "Production");
+					RALREVAN.WB.Menu_ResourceStore.Get.Create(new List<string>(pCost.GetResourceCodes())[0] , "Expand" , "Production");
 				}
 				else
 				{
-					JSON_IAP_Base pIAPBaseJSON = JSONData.Get.IAP_Base;
+					JSON_IAP_Base pIAPBaseJSON = RALREVAN.JSONData.Get.IAP_Base;
 					// With IAP off, two floating texts replace the store: a message and a
 					// resource-detail line tagged with the first cost resource.
 					FloatingTextPresentationManager.Get.PresentText( pIAPBaseJSON.IAPDisabled_FloatTextKey ,pIAPBaseJSON.IAPDisabled_NoResourceMessage.LocalizeKey() , pIAPBaseJSON.IAPDisabled_FloatTextKey , m_pParentTransform.gameObject, 10);

@@ -1,6 +1,4 @@
 using UnityEngine;
-using P31.LocalizationKit;
-using P31.ResourceManagement;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
 

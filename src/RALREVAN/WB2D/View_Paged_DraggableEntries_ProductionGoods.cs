@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using RALREVAN.WB;
-using P31.LocalizationKit;
-using P31.ResourceManagement;
 
 namespace RALREVAN.WB2D
 {

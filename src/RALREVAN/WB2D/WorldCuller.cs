@@ -6,7 +6,6 @@ using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using UnityEngine;
 using RALREVAN;
-using RALREVAN.VQOS.Person;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;

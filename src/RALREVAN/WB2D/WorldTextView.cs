@@ -8,7 +8,6 @@ using System.Collections.Generic;
 
 using UnityEngine;
 using RALREVAN.Util;
-using RALREVAN.Util.DefineEnums;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
 

@@ -414,7 +414,7 @@ public abstract class Menu_Context_Building_Production_Base : Menu_Context_Base
 		m_pView_DraggableEntries.RootObject.transform.SetPositionXY(vOffset);
 	}
 
-	private RALREVAN.WB.ProductionStructure m_pProductionStructure;
+	private ProductionStructure m_pProductionStructure;
 	private GameObject m_pParentObject_BuildingAnchor;
 	private GameObject m_pParentObject_BuildingCycler;
 	private GameObject m_pParentObject_DraggableGoods;
