@@ -391,10 +391,9 @@ namespace RALREVAN.WB2D
                 bubbleView.ShowBubbleWithAnimation();
             }
 
-            // The type is always HelpFlag_Constructing, even when the building is not
-            // constructing.
+            // The type is always BuildingHelpFlag, even when the building is not constructing.
             RALREVAN.WB.BubbleInfo bubbleInfo = new RALREVAN.WB.BubbleInfo(
-                (int)WB.BubbleType.HelpFlag_Constructing,
+                (int)WB.BubbleType.BuildingHelpFlag,
                 null,
                 bubbleView);
 
@@ -467,13 +466,11 @@ namespace RALREVAN.WB2D
         // Virtual functions to be overridden in case there are more generic bouncing bubbles in other games...
         protected virtual string GetMarkerForBubbleType_GenericBouncing(int iBubbleType)
         {
-            // All three landmark types share one marker; any other type returns null and gets a
-            // null marker key.
+            // The landmark type has a marker; any other type returns null and gets a null marker
+            // key.
             switch (iBubbleType)
             {
-                case (int)WB.BubbleType.Landmark_RestorationRequired: return "Landmark Restorable";
-                case (int)WB.BubbleType.LandmarkReward_Problem: return "Landmark Restorable";
-                case (int)WB.BubbleType.LandmarkReward_ReadyToCollect: return "Landmark Restorable";
+                case (int)WB.BubbleType.LandmarkRestorable: return "Landmark Restorable";
             }
 
             return null;

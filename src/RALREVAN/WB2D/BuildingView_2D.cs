@@ -921,7 +921,7 @@ namespace RALREVAN.WB2D
 
                             pVisual = pNewVisual;
                         }
-                        else if (pVisualSpec.Type == WB.WorldObjectArtAssetSpec.AssetType.Sprite)
+                        else if (pVisualSpec.Type == WB.WorldObjectArtAssetSpec.AssetType.TK2D)
                         {
                             string strAtlasPath;
                             string strTextureName;

@@ -359,7 +359,7 @@ namespace RALREVAN.WB2D
                 {
                     // Drawn 2 above the base world depth, like the shadow.
                     m_pSprite_Glow = new Spine.RALREVANSkeleton2D(JSONData.Get.AssetMap_WB2D.Asset_CarGlow.String, Sorting.Get.MinWorldObjectDepth + 2, m_pRootObject.transform);
-                    ((m_pSprite_Glow as Spine.RALREVANSkeleton2D)).PlayAnimation(JSONData.Get.AssetMap_WB2D.CarGlowSpineAnim, true);
+                    ((m_pSprite_Glow as Spine.RALREVANSkeleton2D)).PlayAnimation(JSONData.Get.AssetMap_WB2D.CarGlowSpineAnim, true, true);
                 }
                 else
                 {

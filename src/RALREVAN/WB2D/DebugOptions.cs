@@ -11,7 +11,6 @@ namespace RALREVAN.WB2D
 
         [Header("World Builder 2D")]
         public bool RegenerateMap = false;
-        public bool BuildingUpgradesAreInstantaneous = false;
 
         static public DebugOptions Get { get { return s_instance; } }
 

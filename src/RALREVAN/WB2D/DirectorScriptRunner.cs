@@ -65,7 +65,7 @@ namespace RALREVAN.WB2D
 
         protected override IEnumerator Handle_FocusViewLocation(Vector2 vEndGridLocation, string strSeekContext, bool bWaitForSettle, float fZoomLevel, bool bQuitOnSkipFlag, Vector2? vScreenRatio = null)
         {
-            if (DebugOptions.Get.QuickDirectorScript)
+            if (RALREVAN.TK2D.DebugOptions.Get.QuickDirectorScript)
             {
                 // The "Quick" seek context speeds up camera moves while debugging.
                 strSeekContext = "Quick";

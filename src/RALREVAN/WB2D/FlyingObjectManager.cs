@@ -488,7 +488,7 @@ namespace RALREVAN.WB2D
 
                 if ( pSpec.AnimationSpec != null )
                 {
-					pVisual.PlayAnimation(pSpec.AnimationSpec.MainAnimation, true);
+					pVisual.PlayAnimation(pSpec.AnimationSpec.MainAnimation, true, true);
 
                     // The coroutine is kept so Destroy can stop it; otherwise it would keep
                     // running against a visual that has already been destroyed.
@@ -565,7 +565,7 @@ namespace RALREVAN.WB2D
 				// Play animation
                 if (pSkeleton2D != null)
                 {
-					pSkeleton2D.PlayAnimation(m_pSpec.AnimationSpec.PeriodicAnimation, false);
+					pSkeleton2D.PlayAnimation(m_pSpec.AnimationSpec.PeriodicAnimation, true, false);
                 }
 
 				// Wait to play animation
@@ -574,7 +574,7 @@ namespace RALREVAN.WB2D
 				// Play animation
                 if (pSkeleton2D != null)
                 {
-					pSkeleton2D.PlayAnimation(m_pSpec.AnimationSpec.MainAnimation, false);
+					pSkeleton2D.PlayAnimation(m_pSpec.AnimationSpec.MainAnimation, true, false);
                 }
 			}
 		}

@@ -129,7 +129,7 @@ namespace RALREVAN.WB2D
       // different platform points to the store upgrade.
       if ( IsInHomeWorld() && GameRestorer.Get.DidRestoreSaveGameSavedWithFutureVersion(out bSamePlatform))
       {
-        OnRequiredUpdate(bSamePlatform ? PromptForUpdateContext.ErrorRestartToUpdate : PromptForUpdateContext.StoreUpgradeRequired);
+        OnRequiredUpdate(bSamePlatform ? PromptForUpdateContext.NoGoingBack_SamePlatform : PromptForUpdateContext.NoGoingBack_CrossPlatform);
         yield break;
       }
 
@@ -260,7 +260,7 @@ namespace RALREVAN.WB2D
         bool bSamePlatform;
         if (GameRestorer.Get.DidRestoreSaveGameSavedWithFutureVersion(out bSamePlatform))
         {
-          OnRequiredUpdate(bSamePlatform ? PromptForUpdateContext.ErrorRestartToUpdate : PromptForUpdateContext.StoreUpgradeRequired);
+          OnRequiredUpdate(bSamePlatform ? PromptForUpdateContext.NoGoingBack_SamePlatform : PromptForUpdateContext.NoGoingBack_CrossPlatform);
           yield break;
         }
       }
@@ -362,7 +362,7 @@ namespace RALREVAN.WB2D
         strWorldName = JSONData.Get.Tuning_WB.NameChange.Default.LocalizeKey();
 
         ServerCommunication.GenericResponse setWorldNameResult = new ServerCommunication.GenericResponse();
-        yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(RALREVAN.WB.IdentityManager.Get.UpdateUser(strWorldName, false, setWorldNameResult), ""));
+        yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(RALREVAN.WB.IdentityManager.Get.UpdateUser(strWorldName, false, setWorldNameResult, ResourceManager.Get.GetResourceCount("xp"), ResourceManager.Get.GetResourceCount("sc"), ResourceManager.Get.GetResourceCount("hc")), ""));
         if (setWorldNameResult.responseCode != 0)
         {
           HandleError(setWorldNameResult.message);

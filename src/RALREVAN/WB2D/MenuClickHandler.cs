@@ -65,7 +65,7 @@ namespace RALREVAN.WB2D
 						)
 					, string.Empty ) );
 
-				if ( pResult.State == WB.ResourceTransactionManager.TransactionResults.Completed )
+				if ( pResult.State == WB.ResourceTransactionManager.TransactionResults.Success )
 				{
 					// The confirm is repeated as paid, passing how much alternate cost the
 					// transaction used.

@@ -117,7 +117,7 @@ namespace RALREVAN.WB2D {
                     // reads the upgrade time of level 4.
                     fTotalTime = m_pBuildingObject.Spec.GetUpgradeTime( m_pBuildingObject.Level + 1 );
                 } else {
-                    LandmarkStructureSpec   pSpec   = LandmarkSpecManager.Get.GetLandmarkSpec( m_pBuildingObject.Spec.LandmarkStructure  );
+                    LandmarkSpec   pSpec   = LandmarkSpecManager.Get.GetLandmarkSpec( m_pBuildingObject.Spec.LandmarkStructure  );
 
                     fTotalTime = pSpec.RestoreTime;                    
                 }
@@ -318,7 +318,7 @@ namespace RALREVAN.WB2D {
 
                 LogEvent_RushedConstruction( pCost );
 
-                AudioManager.Get.PlayAudio( AudioClipContexts.Get.Hurry_General );
+                AudioManager.Get.PlayAudio( WB.AudioClipContexts.Get.Hurry_General );
             }
             else {
                 if ( FeaturesManager.Get.IsFeatureEnabled( "IAP" ) ) {
@@ -400,7 +400,7 @@ namespace RALREVAN.WB2D {
                 pResponse
             ) ) );
 
-            if ( pResponse.ResponseCode == BuildingConstructionHelpManager.Response.ResponseCodes.OK ) {
+            if ( pResponse.ResponseCode == BuildingConstructionHelpManager.ResponseCode.Success ) {
 
                 if ( m_pBuildingObject.IsConstructing() ) {
                     // The assist takes off a share of the full build time, not of the remaining
@@ -452,7 +452,7 @@ namespace RALREVAN.WB2D {
 
             // The free flag is refreshed on every cost query so that a tutorial step starting or
             // ending is reflected on the next refresh or tap.
-            m_bIsFree   = TutorialManager.Get.IsFreeToHurryBuilding( m_pBuildingObject, strBuildType );
+            m_bIsFree   = WB.TutorialManager.Get.IsFreeToHurryBuilding( m_pBuildingObject, strBuildType );
 
             // The cost comes from the whole seconds left, so it can fall while the menu stays
             // open; RefreshHurryCost updates the button.
@@ -549,11 +549,7 @@ namespace RALREVAN.WB2D {
         |
         +=================================================================*/
         private void CreateAssistDisplay() {
-            CreateButton( 
-                strKey           : "Button_Assist", 
-                pConfig        : m_pConfig.AssistDisplay.ButtonConfig_Assist, 
-                pClickCallback     : OnClick_Assist                                               
-            );
+            CreateButton("Button_Assist", m_pConfig.AssistDisplay.ButtonConfig_Assist, OnClick_Assist);
         }
 
         /*==================================================================

@@ -315,7 +315,7 @@ namespace RALREVAN.WB2D {
             
             // The slot is filled only after payment succeeds; on failure the guard is cleared so
             // the player can try again.
-            if ( pResult.State == ResourceTransactionManager.ResourceTransactionResult.State.Succeeded ) {
+            if ( pResult.State == ResourceTransactionManager.TransactionResults.Success ) {
                 m_pStructure.FillFirstEmptySlot();
                 m_bDeactivate   = true;
 
@@ -336,7 +336,7 @@ namespace RALREVAN.WB2D {
                     null
                     );        
 
-                AudioManager.Get.PlayAudio(AudioClipContexts.Get.Interactive_AddResource_Default);
+                AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.Interactive_AddResource_Default);
             } else {
                 m_bAttemptingDrag = false;            
             } 

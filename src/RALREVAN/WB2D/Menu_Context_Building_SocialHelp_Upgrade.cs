@@ -380,14 +380,14 @@ namespace RALREVAN.WB2D
                                                                                                                                       false), string.Empty));
             // Any result other than Succeeded or Failed ends with no charge, no server call and no
             // message; only the button is re-enabled.
-            if (pResult.State == ResourceTransactionManager.TransactionResults.Succeeded)
+            if (pResult.State == ResourceTransactionManager.TransactionResults.Success)
             {
                 // Hit the server
                 BuildingOrderHelpManager.Response pResponseResult = new BuildingOrderHelpManager.Response();
                 yield return RALREVANEngine.Get.StartCoroutine(BuildingOrderHelpManager.Get.TrackCoroutine(BuildingOrderHelpManager.Get.CompleteHelpTaskForBuilding(m_pBuildingObject, pResponseResult), string.Empty));
                 // Resources are applied only after the server returns OK. On any other code,
                 // nothing is charged and no reward is given.
-                if (pResponseResult.ResponseCode == BaseRequestV2.ResponseCodes.OK)
+                if (pResponseResult.ResponseCode == BuildingOrderHelpManager.ResponseCode.Success)
                 {
                     // Reward and spawn doobers
                     ResourceCollection pReward = new ResourceCollection(ProductionPipelineManager.Get.GetProductionGoodSpec(pHelpCost.GetOnlyResource()).BaseReward);
@@ -406,10 +406,10 @@ namespace RALREVAN.WB2D
                     }
 
                     RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pBuildingObject, pReward, "OrderHelpTaskReward");
-                    RandomResourceSpawnManager.Get.Notify_HelpTaskCompleted(JSONWorldConstants.SocialCategories.Building, m_pBuildingObject);
+                    RandomResourceSpawnManager.Get.Notify_HelpTaskCompleted((int)HelpContextID.BuildingOrder, m_pBuildingObject);
 
                     // Audio
-                    AudioManager.Get.PlayAudio(AudioClipContexts.Get.Building_OrderFulfilled);
+                    AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.Building_OrderFulfilled);
 
                     // Presentation
                     ResourceCollection pTransactionCost = pResult.ChargedTransaction;
@@ -442,8 +442,8 @@ namespace RALREVAN.WB2D
         private IEnumerator Handle_Presentation(ResourceCollection pSudoUpgradeCost, ResourceCollection pTransactionCost, List<string> lst_strResourcesInOrder, BuildingObject pBuildingObject)
         {
             // Doobers
-            string strDooberContext = DebugCommandHandler.Get.QuickBuildingUpgrade ? "BuildingUpgradeCost_Quick" : "BuildingUpgradeCost";
-            float fBetweenDooberDelay = DebugCommandHandler.Get.QuickBuildingUpgrade ? 0f : JSONData.Get.Menus_WB.Context_Building_Upgrade.Delay_BetweenResourceDoobers;
+            string strDooberContext = RALREVAN.WB.DebugCommandHandler.Get.QuickBuildingUpgrade ? "BuildingUpgradeCost_Quick" : "BuildingUpgradeCost";
+            float fBetweenDooberDelay = RALREVAN.WB.DebugCommandHandler.Get.QuickBuildingUpgrade ? 0f : JSONData.Get.Menus_WB.Context_Building_Upgrade.Delay_BetweenResourceDoobers;
             RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
             RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction(pDooberCreationSpec, null, null, null, null);
 

@@ -280,7 +280,7 @@ namespace RALREVAN.WB2D
 		private void RefreshCountText()
 		{
 			// Get the resources that can be stored in this type of inventory
-			m_lst_strResourceCodes = GameUtility.GetVisibleResourcesForInventoryID( m_iInventoryID );
+			m_lst_strResourceCodes = GameUtility.GetVisibleResourcesForInventoryID( m_iInventoryID, false, false );
 
 			// Refresh the resources
 			m_pResources_Inventory = new ResourceCollection( ResourceManager.Get.GetFullResourceCollection() );

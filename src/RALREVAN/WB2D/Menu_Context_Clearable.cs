@@ -200,7 +200,7 @@ namespace RALREVAN.WB2D
 
             m_bAttemptingClearObject = true;
 
-            TutorialManager.Get.Notify_AttemptingToClearClearable();
+            WB.TutorialManager.Get.Notify_AttemptingToClearClearable();
 
             StopScriptedPresentation();
 
@@ -209,7 +209,7 @@ namespace RALREVAN.WB2D
             var pResult = new ResourceTransactionManager.ResourceTransactionResult();
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pToolCost, "Clearable", pResult, GetSecondaryContext(), false)));
 
-            if (ResourceTransactionManager.TransactionResults.Succeeded == pResult.State)
+            if (ResourceTransactionManager.TransactionResults.Success == pResult.State)
             {
                 // Spec is captured before DestroyWorldObject so the log call after destruction
                 // still has it.

@@ -326,7 +326,7 @@ namespace RALREVAN.WB2D
             // Ignores clicks during the closing animation so a decal is not applied twice.
             if (false == IsClosing)
             {
-                TutorialManager.Get.SetLastUpgradedBuilding(Building);
+                WB.TutorialManager.Get.SetLastUpgradedBuilding(Building);
 
                 ButtonInfo_Decal pInfo = pItem.GetComponent<Button>().ButtonInfo as ButtonInfo_Decal;
 

@@ -384,7 +384,7 @@ namespace RALREVAN.WB2D
             m_pCoroutine_SpawnBounceOut = RunAnimationCoroutine(
                 JSONData.Get.Tuning_WB.AI.Time_Scale_PersonBounceIn, "PersonView_BounceIn");
             RALREVANEngine.Get.StartCoroutine(PersonManager.Get.TrackCoroutine(m_pCoroutine_SpawnBounceOut, string.Empty));
-            AudioManager.Get.PlayOneShotWorldAudio(AudioClipContexts.Get.BloopIn_Default, "Bloop_Default",
+            AudioManager.Get.PlayOneShotWorldAudio(WB.AudioClipContexts.Get.BloopIn_Default, "Bloop_Default",
                 new Vector2i[] { m_vCurrentLocation.ToV2I() });
         }
         /// <summary>
@@ -398,7 +398,7 @@ namespace RALREVAN.WB2D
             m_pCoroutine_SpawnBounceOut = RunAnimationCoroutine(
                 JSONData.Get.Tuning_WB.AI.Time_Scale_PersonBounceIn, "PersonView_BounceIn");
             yield return RALREVANEngine.Get.StartCoroutine(PersonManager.Get.TrackCoroutine(m_pCoroutine_SpawnBounceOut, string.Empty));
-            AudioManager.Get.PlayOneShotWorldAudio(AudioClipContexts.Get.BloopIn_Default, "Bloop_Default",
+            AudioManager.Get.PlayOneShotWorldAudio(WB.AudioClipContexts.Get.BloopIn_Default, "Bloop_Default",
                 new Vector2i[] { m_vCurrentLocation.ToV2I() });
         }
 
@@ -410,7 +410,7 @@ namespace RALREVAN.WB2D
             m_pCoroutine_SpawnBounceOut = RunAnimationCoroutine(
                 JSONData.Get.Tuning_WB.AI.Time_Scale_PersonBounceOut, "PersonView_BounceOut");
             RALREVANEngine.Get.StartCoroutine(PersonManager.Get.TrackCoroutine(m_pCoroutine_SpawnBounceOut, string.Empty));
-            AudioManager.Get.PlayOneShotWorldAudio(AudioClipContexts.Get.BloopOut_Default, "Bloop_Default",
+            AudioManager.Get.PlayOneShotWorldAudio(WB.AudioClipContexts.Get.BloopOut_Default, "Bloop_Default",
                 new Vector2i[] { m_vCurrentLocation.ToV2I() });
         }
         /// <summary>

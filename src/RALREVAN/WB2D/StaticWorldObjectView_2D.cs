@@ -162,7 +162,7 @@ namespace RALREVAN.WB2D
                                                 "World", 
                                                 8);
         }
-        else if (pArtAssetSpec.Type == RALREVAN.WB.WorldObjectArtAssetSpec.AssetType.Sprite)
+        else if (pArtAssetSpec.Type == RALREVAN.WB.WorldObjectArtAssetSpec.AssetType.TK2D)
         {
           string strAtlas, strTexture;
           RALREVAN.WB.GameUtility.GetAtlasAndTextureForStructureAsset(pArtAssetSpec.Asset, pArtAssetSpec.SubFolder, out strAtlas, out strTexture);

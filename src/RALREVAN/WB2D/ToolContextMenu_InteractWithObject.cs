@@ -232,7 +232,7 @@ namespace RALREVAN.WB2D
 				string sLandmarkSpecCode = pBuilding.Spec.LandmarkStructure;
 				if( string.IsNullOrEmpty(sLandmarkSpecCode) == false && pBuilding.IsRestoring() == false && pBuilding.IsWaitingForRestoreCompletion() == false && pBuilding.IsRestored() == false )
 				{
-					int iCurrentLevel = LevelManager.Get.GetLevel( "xp", false) ;
+					int iCurrentLevel = WB.LevelManager.Get.GetLevel( "xp", false) ;
 					LandmarkSpec pLandmarkSpec = LandmarkSpecManager.Get.GetLandmarkSpec(sLandmarkSpecCode);
 
 					// Above the unlock level the teaser always shows. At exactly the unlock level
@@ -316,7 +316,7 @@ namespace RALREVAN.WB2D
 								// Full-experience display shows the XP total needed for the unlock
 								// level; otherwise the level number itself.
 								long iLevelRequired;
-								if (LevelManager.Get.ShouldDisplayFullExperience())
+								if (WB.LevelManager.Get.ShouldDisplayFullExperience())
 								{
 									iLevelRequired = LevelRequirementsManager.Get.GetExperienceRequiredForLevel(pLandmarkSpec.LevelUnlocked, "xp");
 								}
@@ -353,7 +353,7 @@ namespace RALREVAN.WB2D
 			// Check for Clearables and show the teaser if the player isn't high enough level
 			if( pBuilding.IsClearable() )
 			{
-				int iCurrentLevel = LevelManager.Get.GetLevel( "xp", false) ;
+				int iCurrentLevel = WB.LevelManager.Get.GetLevel( "xp", false) ;
 				// Clearables need their own level, set in tuning; below it a floating hint is
 				// shown instead of the menu.
 				if(iCurrentLevel >= JSONData.Get.Tuning_WB.Clearables.LevelRequired)
@@ -362,7 +362,7 @@ namespace RALREVAN.WB2D
 				}
 				else
 				{
-					if( LevelManager.Get.ShouldDisplayFullExperience() == false )
+					if( WB.LevelManager.Get.ShouldDisplayFullExperience() == false )
 					{
 						string sTextToPresent = Extensions_String.LocalizeKey(JSONData.Get.Tuning_WB.Clearables.TextKey_Clearables_NotUnlocked_Detail_Normal).Replace ( "<LEVEL>" , JSONData.Get.Tuning_WB.Clearables.LevelRequired.ToString() );
 						RALREVAN.TK2D.FloatingTextPresentationManager.Get.PresentText( "NotUnlocked_Default" , sTextToPresent , "NotUnlocked_Default" , pBuilding.BaseView.GetParentObject()); 

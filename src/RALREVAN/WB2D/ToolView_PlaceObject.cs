@@ -47,7 +47,7 @@ namespace RALREVAN.WB2D
         {
             m_pTool = pTool;
             m_pWorldObjectSpec = pWorldObjectSpec;
-            m_pWorldObjectView = WorldObjectFactory.Get.CreateWorldObjectView(m_pWorldObjectSpec);
+            m_pWorldObjectView = WorldObjectFactory.Get.CreateWorldObjectView(m_pWorldObjectSpec, null, true);
             m_bMovingPreExistingObject = false;
             m_pWorldObjectView.Notify_BeingPlaced(true);
             m_pWorldObjectView.SetMacroSortingDepth(0);

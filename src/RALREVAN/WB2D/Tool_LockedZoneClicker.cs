@@ -53,7 +53,7 @@ namespace RALREVAN.WB2D
                     }
                     
                     JSON_Tuning_WB2D.JSON_ExpansionLimit pLimitsJSON = JSONData.Get.Tuning_WB2D.ExpansionConfig;
-                    int iPlayerLevel = LevelManager.Get.GetLevel("xp", false);
+                    int iPlayerLevel = WB.LevelManager.Get.GetLevel("xp", false);
 
                     // The level requirement is checked before adjacency, so a player below the
                     // minimum level sees the level message even for a zone that is not adjacent.
@@ -63,7 +63,7 @@ namespace RALREVAN.WB2D
                     }
                     else if (iPlayerLevel < pLimitsJSON.UnlockedExpansion_MinimumLevel)
                     {
-                        if (LevelManager.Get.ShouldDisplayFullExperience() == false)
+                        if (WB.LevelManager.Get.ShouldDisplayFullExperience() == false)
                         {
                             string sTextToPresent = pLimitsJSON.TextKey_LevelNotMetNormal.LocalizeKey().Replace("<LEVEL>", pLimitsJSON.UnlockedExpansion_MinimumLevel.ToString());
                             FloatingTextPresentationManager.Get.PresentText("Expansion_LevelRequirementNotMet", sTextToPresent, "Expansion_LevelRequirementNotMet", WorldView.Get.FloatingWorldTextRoot, (Vector3)WorldView.Get.GetWorldPositionFromGridLocation(vPreciseGridLocation), SpriteDepths.Get.InGame_FloatingTextMinDepth);

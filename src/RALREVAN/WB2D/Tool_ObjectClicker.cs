@@ -225,7 +225,7 @@ namespace RALREVAN.WB2D {
 					ToolManager.Get.DeactivateActiveTools();
 					ToolManager.Get.GetTool<Tool_InteractWithObject>().Configure(pWorldObject, false);
 					ToolManager.Get.ActivateTool<Tool_InteractWithObject>();
-					TutorialManager.Get.Notify_WorldObjectSelected(pWorldObject);
+					WB.TutorialManager.Get.Notify_WorldObjectSelected(pWorldObject);
 					return true;
 				}
 			}

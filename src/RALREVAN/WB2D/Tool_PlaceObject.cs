@@ -276,7 +276,7 @@ namespace RALREVAN.WB2D
 					pObjectCreatedOrMoved = m_pPreExistingObject;
 					bWasRelocation = true;
 					
-					AudioManager.Get.PlayAudio(AudioClipContexts.Get.RelocateBuilding);
+					AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.RelocateBuilding);
 				}
 				else
 				{
@@ -315,7 +315,7 @@ namespace RALREVAN.WB2D
 				
 				if (pBuildingSpec != null)
 				{
-					IEnumerator<string> pIterator = pBuildingSpec.ActionsOnPlace.GetEnumerator();
+					IEnumerator<string> pIterator = ((IEnumerable<string>)pBuildingSpec.ActionsOnPlace).GetEnumerator();
 					while (pIterator.MoveNext())
 					{
 						EventHandler.Get.Notify_ActionOccurred(pIterator.Current, 1);
@@ -328,7 +328,7 @@ namespace RALREVAN.WB2D
 				{
 					ResourceManager.Get.ApplyTransaction(m_pPlacementTransaction);
 					
-					AudioManager.Get.PlayAudio(AudioClipContexts.Get.PlaceBuilding);
+					AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.PlaceBuilding);
 					
 					LogEvent_PlacedObject(m_pPlacementTransaction, m_pCurrentObjectSpec);
 					
@@ -365,24 +365,24 @@ namespace RALREVAN.WB2D
 					{
 						if (FeatureAvailable_ConstructionHelp())
 						{
-							int iFriendsLevelToBeHelped = SocialHelpManager.Get.GetUnlockLevel_ToBeHelped((int)SocialHelpManager.Types.HelpingFriendStructureConstruction);
-							int iPlayerLevel = LevelManager.Get.GetLevel("xp");
+							int iFriendsLevelToBeHelped = SocialHelpManager.Get.GetUnlockLevel_ToBeHelped((int)HelpContextID.BuildingConstructionAssist);
+							int iPlayerLevel = WB.LevelManager.Get.GetLevel("xp");
 							int iPeopleInNeed;
 							
 							// Asking friends for help needs the player's xp level to be at least
 							// the unlock level, a free help slot, and no suppression by the
 							// simulation.
 							if (iPlayerLevel >= iFriendsLevelToBeHelped &&
-							SocialHelpManager.Get.CanAskForHelp((int)SocialHelpManager.Types.HelpingFriendStructureConstruction, out iPeopleInNeed) &&
+							SocialHelpManager.Get.CanAskForHelp((int)HelpContextID.BuildingConstructionAssist, out iPeopleInNeed) &&
 							!SimulationManager.Get.ShouldSuppressConstructionHelpTasks())
 							{
 								RALREVANEngine.Get.StartCoroutine(BuildingConstructionHelpManager.Get.TrackCoroutine(BuildingConstructionHelpManager.Get.CreateHelpTaskForBuilding(pPlacedBuildingObject), string.Empty));
 							}
 						}
 
-						AudioManager.Get.PlayAudio(AudioClipContexts.Get.BuildingUnderConstruction);
+						AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.BuildingUnderConstruction);
 						
-						AudioManager.Get.PlayLoopedWorldAudio(AudioClipContexts.Get.BuildingConstructing_Proximity, "BuildingConstructing_Proximity", GameUtility.GetWorldObjectCenterGridPosition(pPlacedBuildingObject).ToV2I());
+						AudioManager.Get.PlayLoopedWorldAudio(WB.AudioClipContexts.Get.BuildingConstructing_Proximity, "BuildingConstructing_Proximity", GameUtility.GetWorldObjectCenterGridPosition(pPlacedBuildingObject).ToV2I());
 					}
 				}
 			}

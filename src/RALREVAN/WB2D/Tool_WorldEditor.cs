@@ -386,7 +386,7 @@ namespace RALREVAN.WB2D
                         if(pRoadObject != null  && 
                                 RoadDataManager.Get.GetRoadTuningData(pRoadObject.Spec.UniqueWorldObjectID_Prefix).Editable)
                         {
-                            AudioManager.Get.PlayAudio(AudioClipContexts.Get.Erase_Road);
+                            AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.Erase_Road);
                             RoadManager.Get.DestroyRoad(pRoadObject);
                             ActionTracker.Get.TrackAction("WorldEditor_ErasedRoad", 1L);
                         }
@@ -404,7 +404,7 @@ namespace RALREVAN.WB2D
                         RALREVAN.WB.WorldSurface pSurface = WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vSurfaceLoc);
                         if(pSurface != null && (!pSurface.Fixed))
                         {
-                            AudioManager.Get.PlayAudio(AudioClipContexts.Get.Erase_Surface);
+                            AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.Erase_Surface);
                             WorldSurfaceManager.Get.DestroySurfaceAtLocation(vSurfaceLoc);
                         }
                     }

@@ -111,7 +111,7 @@ namespace RALREVAN.WB2D
 			else
 			{
 				// Yield depends on the current "xp" level.
-				var iAmount = GetProductionGoodSpec(iButtonIndex).GetAmountCreatedForLevel(LevelManager.Get.GetLevel("xp", false));
+				var iAmount = GetProductionGoodSpec(iButtonIndex).GetAmountCreatedForLevel(WB.LevelManager.Get.GetLevel("xp", false));
 				if (iAmount > 1)
 				{
 					return iAmount.ToString();

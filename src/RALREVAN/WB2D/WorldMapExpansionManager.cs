@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 
@@ -75,6 +76,91 @@ namespace RALREVAN.WB2D
             // Paths are cleared separately because they are keyed by grid cell and may be shared
             // across zones.
             RALREVANEngine.SafeDestroyAndClear(m_dct_vGridLocation_to_pPath);
+        }
+
+        /// <summary>
+        /// Dresses every locked, lockable zone block by block: decoration tiles over the block,
+        /// paths at its corners joined along its edges, fences along the edges that face another
+        /// zone, and border objects on the unlocked land just outside those edges. One zone is
+        /// built per frame.
+        /// </summary>
+        public override IEnumerator CreateExpansionVisuals()
+        {
+            if (s_pGameObject_ExpansionRoot == null)
+            {
+                s_pGameObject_ExpansionRoot = MTLTK2D.Get.CreateEmptyGameObject("Expansions", WorldView.Get.RootObject);
+            }
+
+            JSON_AssetMap_WB.AssetMap_Expansion pConfig = JSONData.Get.AssetMap_WB.Expansion;
+            int iBlockSize = pConfig.ExpansionBlockSize;
+
+            foreach (int iZoneID in AllZoneIDs)
+            {
+                List<Vector2i> lst_vBlockLocations = WB.WorldMap.Get.GetBlockLocationsForLockableZoneID(iZoneID);
+                if (IsZoneUnlocked(iZoneID) || lst_vBlockLocations == null || m_dct_iZoneID_to_pExpansion.ContainsKey(iZoneID))
+                {
+                    continue;
+                }
+
+                Expansion pExpansion = new Expansion();
+                m_dct_iZoneID_to_pExpansion.Add(iZoneID, pExpansion);
+
+                foreach (Vector2i vBlock in lst_vBlockLocations)
+                {
+                    if (pConfig.ShowTileDecals.Bool)
+                    {
+                        for (int x = 0; x < iBlockSize; x += pConfig.ExpansionTileSize)
+                        {
+                            for (int y = 0; y < iBlockSize; y += pConfig.ExpansionTileSize)
+                            {
+                                AddRandomSpriteForLocation(pExpansion, vBlock + new Vector2i(x, y));
+                            }
+                        }
+                    }
+
+                    if (pConfig.ShowPaths.Bool)
+                    {
+                        AddPathSprite(pExpansion, vBlock, new Vector2i(0, 0), SpecConnections.North | SpecConnections.East);
+                        AddPathSprite(pExpansion, vBlock, new Vector2i(iBlockSize, 0), SpecConnections.North | SpecConnections.West);
+                        AddPathSprite(pExpansion, vBlock, new Vector2i(0, iBlockSize), SpecConnections.South | SpecConnections.East);
+                        AddPathSprite(pExpansion, vBlock, new Vector2i(iBlockSize, iBlockSize), SpecConnections.South | SpecConnections.West);
+                    }
+
+                    // Each side: the first cell of the block's edge row, the step out of the block,
+                    // the direction along the side, and the letter that names the side's fence.
+                    AddBlockSide(iZoneID, pExpansion, pConfig, vBlock, new Vector2i(0, -1), new Vector2i(1, 0), "S");
+                    AddBlockSide(iZoneID, pExpansion, pConfig, vBlock + new Vector2i(0, iBlockSize - 1), new Vector2i(0, 1), new Vector2i(1, 0), "N");
+                    AddBlockSide(iZoneID, pExpansion, pConfig, vBlock, new Vector2i(-1, 0), new Vector2i(0, 1), "W");
+                    AddBlockSide(iZoneID, pExpansion, pConfig, vBlock + new Vector2i(iBlockSize - 1, 0), new Vector2i(1, 0), new Vector2i(0, 1), "E");
+                }
+
+                yield return CoroutineCaches.NextFrame;
+            }
+        }
+
+        /// <summary>
+        /// A side facing the edge of the map or another block of the same zone gets nothing;
+        /// otherwise it is fenced piece by piece and its outer row is checked for border objects.
+        /// </summary>
+        private void AddBlockSide(int iZoneID, Expansion pExpansion, JSON_AssetMap_WB.AssetMap_Expansion pConfig, Vector2i vEdge, Vector2i vOutward, Vector2i vSide, string strSide)
+        {
+            Vector2i vOutside = vEdge + vOutward;
+            if (vOutside.x < 0 || vOutside.y < 0 || vOutside.x >= WB.WorldMap.Get.SizeX || vOutside.y >= WB.WorldMap.Get.SizeY
+                || WB.WorldMap.Get.GetZoneID(vOutside) == iZoneID)
+            {
+                return;
+            }
+
+            if (pConfig.ShowFences.Bool)
+            {
+                Vector2i vSize = vSide.x != 0 ? new Vector2i(pConfig.ExpansionFenceSize, 1) : new Vector2i(1, pConfig.ExpansionFenceSize);
+                for (int i = 0; i < pConfig.ExpansionBlockSize; i += pConfig.ExpansionFenceSize)
+                {
+                    AddFenceSprite(pExpansion, pConfig.FenceEdgePrefix + "_" + strSide, vEdge + new Vector2i(vSide.x * i, vSide.y * i), new Vector2i(0, 0), vSize);
+                }
+            }
+
+            AddBorderObjects(iZoneID, pExpansion, vOutside, vSide);
         }
 
         /// <summary>

@@ -367,7 +367,7 @@ namespace RALREVAN.WB2D
 			{
 				sStringBuilder.Clear();
 				UnityEngine.Object pAs = AssetBundles.AssetBundleManager.LoadAsset( strAssetBundle, pInfo.FileName );
-				GameObject pTerrain = Instantiate( pAs ) as GameObject;
+				GameObject pTerrain = UnityEngine.Object.Instantiate( pAs ) as GameObject;
 			
 				// force our material to be consistent
 				pTerrain.GetComponentInChildren<Renderer>().material = pAtlasMaterial;

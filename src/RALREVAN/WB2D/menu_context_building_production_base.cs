@@ -353,7 +353,7 @@ public abstract class Menu_Context_Building_Production_Base : Menu_Context_Base
 																    "Default",
 																    lTransactionResult,
 																    "Production"), string.Empty));
-		if(lTransactionResult.State == RALREVAN.WB.ResourceTransactionManager.ResourceTransactionResult.EState.SUCCESS) {
+		if(lTransactionResult.State == RALREVAN.WB.ResourceTransactionManager.TransactionResults.Success) {
 			m_pView_DraggableEntries.TriggerSpineAnimation(iEntryIndex);
 			QueueProductionGood(pProductionStructure, iGoodIndex, iQueueIndex);
 		} else {
