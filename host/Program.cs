@@ -1,0 +1,162 @@
+// The start program: does the Unity player's part. It builds the scene (Scene.cs), runs the engine
+// stand-in's frame loop, prints the game's log (the engine's Debug writes to the console) and takes
+// the player's touches as typed lines on standard input:
+//   press <name or path>   taps the UI item (tk2dUIItem) of that GameObject, then one frame passes
+//   tap <x> <y>            touches the world at that position (down one frame, up the next)
+//   frames <n>             lets n frames pass (a bare number does the same)
+//   items                  lists the UI items that can be pressed now, by path
+//   quit                   ends the program; the end of the input does too
+// Options: --data <folder> the persistent data folder (default: PersistentData under the working
+// directory), --fps <n> the frame rate of the loop (default 30).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Program
+    {
+        private static float s_fDeltaTime = 1.0f / 30.0f;
+
+        public static int Main(string[] args)
+        {
+            string strDataFolder = Path.Combine(Directory.GetCurrentDirectory(), "PersistentData");
+            for (int i = 0; i < args.Length - 1; ++i)
+            {
+                if (args[i] == "--data")
+                {
+                    strDataFolder = Path.GetFullPath(args[++i]);
+                }
+                else if (args[i] == "--fps")
+                {
+                    s_fDeltaTime = 1.0f / float.Parse(args[++i], CultureInfo.InvariantCulture);
+                }
+            }
+
+            // The saves stay out of git: the folder ignores itself.
+            Directory.CreateDirectory(strDataFolder);
+            File.WriteAllText(Path.Combine(strDataFolder, ".gitignore"), "*\n");
+            Application.persistentDataPath = strDataFolder;
+            Debug.Log("Resources: " + HostLoop.ResourcesRoot);
+            Debug.Log("Persistent data: " + strDataFolder);
+
+            HostLoop.LoadScene("Main", Scene.Build);
+
+            string strLine;
+            while ((strLine = Console.In.ReadLine()) != null)
+            {
+                string[] ary_strWords = strLine.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+                if (ary_strWords.Length == 0 || ary_strWords[0].StartsWith("#"))
+                    continue;
+                if (ary_strWords[0] == "quit")
+                    break;
+                Run(ary_strWords, strLine.Trim());
+            }
+
+            HostLoop.Quit();
+            return 0;
+        }
+
+        private static void Run(string[] ary_strWords, string strLine)
+        {
+            int iFrames;
+            switch (ary_strWords[0])
+            {
+                case "press":
+                    Press(strLine.Substring("press".Length).Trim());
+                    break;
+                case "tap":
+                    if (ary_strWords.Length < 3)
+                    {
+                        Console.WriteLine("> tap needs a world position: tap <x> <y>");
+                        break;
+                    }
+                    Tap(new Vector3(float.Parse(ary_strWords[1], CultureInfo.InvariantCulture), float.Parse(ary_strWords[2], CultureInfo.InvariantCulture), 0.0f));
+                    break;
+                case "frames":
+                    Frames(ary_strWords.Length > 1 ? int.Parse(ary_strWords[1]) : 1);
+                    break;
+                case "items":
+                    foreach (tk2dUIItem pItem in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
+                    {
+                        if (pItem.enabled && pItem.gameObject.activeInHierarchy)
+                            Console.WriteLine("> " + PathOf(pItem.transform));
+                    }
+                    break;
+                default:
+                    if (int.TryParse(ary_strWords[0], out iFrames))
+                        Frames(iFrames);
+                    else
+                        Console.WriteLine("> unknown command: " + strLine + " (press, tap, frames, items, quit)");
+                    break;
+            }
+        }
+
+        private static void Frames(int iCount)
+        {
+            for (int i = 0; i < iCount; ++i)
+            {
+                Input.BeginFrame();
+                HostLoop.Step(s_fDeltaTime);
+            }
+        }
+
+        // The item of the GameObject found by path (as GameObject.Find takes it) or else by name
+        // anywhere in the scene.
+        private static void Press(string strNameOrPath)
+        {
+            tk2dUIItem pFound = null;
+            GameObject pGameObject = GameObject.Find(strNameOrPath);
+            if (pGameObject != null)
+                pFound = pGameObject.GetComponent<tk2dUIItem>() ?? pGameObject.GetComponentInChildren<tk2dUIItem>();
+            if (pFound == null)
+            {
+                foreach (tk2dUIItem pItem in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
+                {
+                    if (pItem.gameObject.name == strNameOrPath && pItem.enabled && pItem.gameObject.activeInHierarchy)
+                    {
+                        pFound = pItem;
+                        break;
+                    }
+                }
+            }
+            if (pFound == null)
+            {
+                Console.WriteLine("> no UI item named " + strNameOrPath);
+                return;
+            }
+            Console.WriteLine("> press " + PathOf(pFound.transform) + (tk2dUIManager.Press(pFound) ? string.Empty : " (took no press)"));
+            Frames(1);
+        }
+
+        // A touch at the screen point of a world position, through the main camera (the first
+        // camera when none is tagged MainCamera): down in one frame, up in the next.
+        private static void Tap(Vector3 vWorld)
+        {
+            Camera pCamera = Camera.main;
+            if (pCamera == null && Camera.allCamerasCount > 0)
+                pCamera = Camera.allCameras[0];
+            Vector3 vScreen = pCamera != null ? pCamera.WorldToScreenPoint(vWorld) : vWorld;
+            Vector2 vPosition = new Vector2(vScreen.x, vScreen.y);
+            Console.WriteLine("> tap " + vWorld.x + " " + vWorld.y + " at screen " + vPosition.x + " " + vPosition.y);
+            foreach (TouchPhase ePhase in new[] { TouchPhase.Began, TouchPhase.Ended })
+            {
+                Input.BeginFrame();
+                Input.SetMousePosition(vScreen);
+                Input.SetMouseButton(0, ePhase == TouchPhase.Began);
+                Input.AddTouch(new Touch { fingerId = 0, position = vPosition, rawPosition = vPosition, phase = ePhase, tapCount = 1 });
+                HostLoop.Step(s_fDeltaTime);
+            }
+        }
+
+        private static string PathOf(Transform pTransform)
+        {
+            List<string> lst_strNames = new List<string>();
+            for (Transform pLevel = pTransform; pLevel != null; pLevel = pLevel.parent)
+                lst_strNames.Insert(0, pLevel.gameObject.name);
+            return string.Join("/", lst_strNames);
+        }
+    }
+}
