@@ -17,6 +17,14 @@ namespace RALREVAN
 		}
 
 		/// <summary>
+		/// Both ends are included.
+		/// </summary>
+		public static int GetRandomValueInRange(this Range<int> range)
+		{
+			return Util.Math.GetRandomValueInRange(range.Min, range.Max);
+		}
+
+		/// <summary>
 		/// Puts the members in a random order, in place.
 		/// </summary>
 		public static void Shuffle<T>(this IList<T> lst)

@@ -265,6 +265,14 @@ namespace RALREVAN {
       }
     }
 
+    /// <summary>RemoveCountsForIndex for the index that holds the item; an item not in the bucket changes nothing.</summary>
+    public void RemoveCountsForItem(T item) {
+      int iIndex = m_lst_Items.IndexOf(item);
+      if (iIndex >= 0) {
+        RemoveCountsForIndex(iIndex);
+      }
+    }
+
     #region - Utility -----
     /// <summary>
     /// Keys are 0..n-1 in insertion order, and the draw routines rely on that order.

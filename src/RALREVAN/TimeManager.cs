@@ -94,7 +94,7 @@ namespace RALREVAN
 			}
 		}
 
-		public int GetTimeUntilMoment(int iMoment, bool bAllowNegativeTime)
+		public int GetTimeUntilMoment(int iMoment, bool bAllowNegativeTime = false)
 		{
 			int iSeconds = iMoment - GetEstimatedCurrentTimeOnServer();
 			return bAllowNegativeTime ? iSeconds : System.Math.Max(0,iSeconds);
@@ -103,7 +103,7 @@ namespace RALREVAN
 		/// <summary>
 		/// Same as GetTimeUntilMoment but keeps the fraction of a second passed on the device.
 		/// </summary>
-		public float GetPreciseTimeUntilMoment(int iMoment, bool bAllowNegativeTime)
+		public float GetPreciseTimeUntilMoment(int iMoment, bool bAllowNegativeTime = false)
 		{
 			int iSecondsOnServer = m_iSecondsOnServer + m_iDebugTimeOffset;
 
