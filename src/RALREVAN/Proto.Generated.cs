@@ -15,16 +15,6 @@ namespace RALREVAN {
         East,
         West
     }
-    public enum Direction_2D_Compass_8Way {
-        North,
-        NorthEast,
-        East,
-        SouthEast,
-        South,
-        SouthWest,
-        West,
-        NorthWest
-    }
     public enum Direction_2D_8Way {
         Up,
         RightUp,
@@ -480,7 +470,7 @@ namespace Ralrevan.Gameserver.Base.Proto {
         /// Values are implicit and run from 0 in declaration order. Adding a command anywhere but
         /// the end renumbers the ones after it.
         /// </summary>
-        getTime, getMessages, sendMessage, deleteMessages, verifyIapReceiptIos, verifyIapReceiptAndroid
+        getTime, getMessages, sendMessage, deleteMessages, verifyIapReceiptIos, verifyIapReceiptAndroid, broadcastWorld, broadcastStatus
     }
     public enum PushCommand {
         /// <summary>
