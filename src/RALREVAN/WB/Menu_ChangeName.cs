@@ -310,9 +310,9 @@ namespace RALREVAN.WB
 				DisplayNameValidating();
 
 				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(IdentityManager.Get.UpdateUser(m_pTextInputBox.Text,
-																									bUseNewDisplayName:true,
-																									responseResult:setWorldNameResult,
-																									iXp: iXp,
+																									bUserIsChanging:true,
+																									result:setWorldNameResult,
+																									iUserXp: iXp,
 																									iSoftCurrency: iSoftCurrency,
 																									iHardCurrency: iHardCurrency)));
 
