@@ -91,14 +91,7 @@ namespace RALREVAN.WB2D {
             m_pBuildingObject   = pBuildingObject;
             m_pConfig       = JSONData.Get.Menus_WB.Context_Building_Hurry;
 
-            CreateContextMenu(
-                Name        : "Menu Context Building Hurry", 
-                iMinDepth       : SpriteDepths.Get.Menu_HurryContextMenu_MinDepth, 
-                iTouchInterceptDepth : SpriteDepths.Get.Menu_HurryContextMenu_TouchInterceptor, 
-                GridLocation    : m_pBuildingObject.GridLocation.ToV2(), 
-                v2LocationOffset  : Vector2.zero, 
-                pConfig       : m_pConfig.MenuContextBuildingConfig 
-            );
+            CreateContextMenu("Menu Context Building Hurry", SpriteDepths.Get.Menu_HurryContextMenu_MinDepth, SpriteDepths.Get.Menu_HurryContextMenu_TouchInterceptor, m_pBuildingObject.GridLocation.ToV2(), Vector2.zero, m_pConfig.MenuContextBuildingConfig);
 
             Background.Hide();
 
@@ -253,19 +246,7 @@ namespace RALREVAN.WB2D {
             // When hard currency confirmation is on, the first tap only shows a "tap again"
             // message and returns, so nothing is spent until a second tap.
             if ( ( SettingsManager.Get.HardCurrencyConfirmation ) && pButton.IsFirstClick() ) {
-                FloatingTextPresentationManager.Get.PresentText(
-                    uniqueKey                   : JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext,
-                    strText                     : JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(),
-                    strLocKey : JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext,
-                    pParent                     : pItem.transform.gameObject,
-                    iPriority                   : 0,
-                    strColorKey                 : null,
-                    pTouchBeganCallback         : null,
-                    pTouchMovedCallback         : null,
-                    pTouchEndedCallback         : null,
-                    pTouchHoverCallback         : null,
-                    pTouchCanceledCallback      : null
-                );
+                FloatingTextPresentationManager.Get.PresentText(JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(), JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, pItem.transform.gameObject, 0, null);
                 return;
             }
 
@@ -331,33 +312,9 @@ namespace RALREVAN.WB2D {
 
                     // With purchases switched off, two messages are shown: the high priority one
                     // for the missing resource and a detail line coloured with the "hc" key.
-                    FloatingTextPresentationManager.Get.PresentText(
-                        uniqueKey                   : pConfig.IAPDisabled_FloatTextKey,
-                        strText                     : pConfig.IAPDisabled_NoResourceMessage.LocalizeKey(),
-                        strLocKey : pConfig.IAPDisabled_FloatTextKey,
-                        pParent                     : pItem.transform.gameObject,
-                        iPriority                   : 10,
-                        strColorKey                 : null,
-                        pTouchBeganCallback         : null,
-                        pTouchMovedCallback         : null,
-                        pTouchEndedCallback         : null,
-                        pTouchHoverCallback         : null,
-                        pTouchCanceledCallback      : null
-                        );
+                    FloatingTextPresentationManager.Get.PresentText(pConfig.IAPDisabled_FloatTextKey, pConfig.IAPDisabled_NoResourceMessage.LocalizeKey(), pConfig.IAPDisabled_FloatTextKey, pItem.transform.gameObject, 10, null);
 
-                    FloatingTextPresentationManager.Get.PresentText(
-                        uniqueKey                   : pConfig.IAPDisabled_ResourceDetail_FloatTextKey,
-                        strText                     : pConfig.IAPDisabled_ResourceDetailMessage.LocalizeKey(),
-                        strLocKey : pConfig.IAPDisabled_ResourceDetail_FloatTextKey,
-                        pParent                     : pItem.transform.gameObject,
-                        iPriority                   : 0,
-                        strColorKey                 : "hc",
-                        pTouchBeganCallback         : null,
-                        pTouchMovedCallback         : null,
-                        pTouchEndedCallback         : null,
-                        pTouchHoverCallback         : null,
-                        pTouchCanceledCallback      : null
-                        );
+                    FloatingTextPresentationManager.Get.PresentText(pConfig.IAPDisabled_ResourceDetail_FloatTextKey, pConfig.IAPDisabled_ResourceDetailMessage.LocalizeKey(), pConfig.IAPDisabled_ResourceDetail_FloatTextKey, pItem.transform.gameObject, 0, "hc");
                 }
             }
         }

@@ -79,14 +79,7 @@ namespace RALREVAN.WB2D {
             // until Create runs again.
             m_bHasEmptyFullfillmentSlots    = m_pStructure.HasPersonWaitingForFullfillment() && m_pStructure.AnyEmptyFulfillmentSlots();
 
-            CreateContextMenu(
-                Name        : "Menu Context Interactive Decoration", 
-                iMinDepth       : SpriteDepths.Get.Menu_Context_InteractiveDecoration_MinDepth, 
-                iTouchInterceptDepth : SpriteDepths.Get.Menu_Context_InteractiveDecoration_TouchInterceptor, 
-                GridLocation    : m_pStructure.BuildingObject.GridLocation.ToV2(), 
-                v2LocationOffset  : UnityEngine.Vector2.zero, 
-                pConfig       : m_pConfig.MenuContextConfig 
-            );      
+            CreateContextMenu("Menu Context Interactive Decoration", SpriteDepths.Get.Menu_Context_InteractiveDecoration_MinDepth, SpriteDepths.Get.Menu_Context_InteractiveDecoration_TouchInterceptor, m_pStructure.BuildingObject.GridLocation.ToV2(), UnityEngine.Vector2.zero, m_pConfig.MenuContextConfig);      
 
             m_pView_DraggableEntries    = new View_Paged_DraggableEntries_InteractiveDecoration();
 

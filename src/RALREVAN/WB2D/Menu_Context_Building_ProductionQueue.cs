@@ -224,7 +224,7 @@ namespace RALREVAN.WB2D
 				{
 					FloatingTextPresentationManager.Get.PresentText("QueueFull",
 						"Queue Full!", "QueueFull", WorldView.Get.FloatingWorldTextRoot, 0);
-					FloatingTextManager.Get.GetText("QueueFull").SetPositionXY( Object.BaseView.GetParentObject().transform.GetLocalPositionXY() + WorldView.Get.GetPixelDisplacementFromGridDisplacement( Object.GetArtSpec().Size.V2F() * .5f ) );
+					FloatingTextManager.Get.GetText("QueueFull").SetPositionXY( Object.BaseView.GetParentObject().transform.GetLocalPositionXY() + WorldView.Get.GetPixelDisplacementFromGridDisplacement( Object.GetArtSpec().Size.ToV2F() * .5f ) );
 				}
 			}
 
