@@ -1,3 +1,4 @@
+using Google.Protobuf;
 namespace RALREVAN.WB {
 /// <summary>
 /// Keeps buildings the player has put away, either in the manual list (bounded by a raisable
@@ -113,7 +114,7 @@ public class BuildingStorageManager : GameComponent
     /// modes.
     /// </summary>
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         WorldStateContextData pContext = pMessage as WorldStateContextData;
@@ -140,7 +141,7 @@ public class BuildingStorageManager : GameComponent
     /// Shutdown having emptied them or on a fresh instance.
     /// </summary>
     public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         WorldStateContextData pContext = pMessage as WorldStateContextData;
@@ -190,7 +191,7 @@ public class BuildingStorageManager : GameComponent
     /// </summary>
     public void RestoreBuilding(BuildingObject pObject, int iSelectedIndex, Vector2i vPosition, bool bFlipped, bool bFromAutoStorage) {
         WorldObjectManager.Get.AddWorldObjectAtLocation(pObject, vPosition, bFlipped, false, false);
-        pObject.ConnectCrossingsToNeighbors(bPaintingJustFinished:true);
+        pObject.ConnectCrossingsToNeighbors(bUpdateNeighbors:true);
 
         EventHandler.Get.Notify_WorldObjectAdded(pObject);
 
@@ -218,7 +219,7 @@ public class BuildingStorageManager : GameComponent
     public ResourceCollection GetIncreaseStorageCost()
         => EconomyManager.Get.GetResourceCollection("BuildingStorage_IncreaseCost", new System.Collections.Generic.Dictionary<string, object>() {
             { "CURRENT_CAPACITY", m_iCurrentMaxCapacity }
-        }, bShowAlertIfInsufficient:true);
+        }, bIsCost:true);
 
     /// <summary>
     /// Searches manual storage first and falls back to the auto-storage list for strWorldObjectID;

@@ -1,3 +1,4 @@
+using Google.Protobuf;
 namespace RALREVAN.WB {
 /// <summary>
 /// Counts building upgrades within a time window that restarts on the first upgrade after the
@@ -45,7 +46,7 @@ public class BuildingUpgradeTracker : GameComponent {
     /// Like the other managers, this is skipped in GameSave mode.
     /// </summary>
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         MiscContextData pContext = pMessage as MiscContextData;
@@ -58,7 +59,7 @@ public class BuildingUpgradeTracker : GameComponent {
     }
 
     public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
-        if(iMode == (int)RestoreCodeMode.GameSave)
+        if(iMode == (int)RestoreCodeMode.Lean)
             return;
 
         MiscContextData pContext = pMessage as MiscContextData;

@@ -91,14 +91,7 @@ namespace RALREVAN.WB2D {
             m_pBuildingObject   = pBuildingObject;
             m_pConfig       = JSONData.Get.Menus_WB.Context_Building_Hurry;
 
-            CreateContextMenu(
-                Name        : "Menu Context Building Hurry", 
-                iMinDepth       : SpriteDepths.Get.Menu_HurryContextMenu_MinDepth, 
-                iTouchInterceptDepth : SpriteDepths.Get.Menu_HurryContextMenu_TouchInterceptor, 
-                GridLocation    : m_pBuildingObject.GridLocation.ToV2(), 
-                v2LocationOffset  : Vector2.zero, 
-                pConfig       : m_pConfig.MenuContextBuildingConfig 
-            );
+            CreateContextMenu("Menu Context Building Hurry", SpriteDepths.Get.Menu_HurryContextMenu_MinDepth, SpriteDepths.Get.Menu_HurryContextMenu_TouchInterceptor, m_pBuildingObject.GridLocation.ToV2(), Vector2.zero, m_pConfig.MenuContextBuildingConfig);
 
             Background.Hide();
 
@@ -117,7 +110,7 @@ namespace RALREVAN.WB2D {
                     // reads the upgrade time of level 4.
                     fTotalTime = m_pBuildingObject.Spec.GetUpgradeTime( m_pBuildingObject.Level + 1 );
                 } else {
-                    LandmarkStructureSpec   pSpec   = LandmarkSpecManager.Get.GetLandmarkSpec( m_pBuildingObject.Spec.LandmarkStructure  );
+                    LandmarkSpec   pSpec   = LandmarkSpecManager.Get.GetLandmarkSpec( m_pBuildingObject.Spec.LandmarkStructure  );
 
                     fTotalTime = pSpec.RestoreTime;                    
                 }
@@ -169,8 +162,8 @@ namespace RALREVAN.WB2D {
 
             // The floating texts hang off the hurry button, so they are removed here to avoid
             // leaving messages behind once the menu closes.
-            FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
-            FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey );
+            FloatingTextPresentationManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey );
+            FloatingTextPresentationManager.Get.DestroyText( RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_ResourceDetail_FloatTextKey );
             FloatingTextPresentationManager.Get.DestroyText( JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext );
 
             base.Destroy();
@@ -253,19 +246,7 @@ namespace RALREVAN.WB2D {
             // When hard currency confirmation is on, the first tap only shows a "tap again"
             // message and returns, so nothing is spent until a second tap.
             if ( ( SettingsManager.Get.HardCurrencyConfirmation ) && pButton.IsFirstClick() ) {
-                FloatingTextPresentationManager.Get.PresentText(
-                    uniqueKey                   : JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext,
-                    strText                     : JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(),
-                    strLocKey : JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext,
-                    pParent                     : pItem.transform.gameObject,
-                    iPriority                   : 0,
-                    strColorKey                 : null,
-                    pTouchBeganCallback         : null,
-                    pTouchMovedCallback         : null,
-                    pTouchEndedCallback         : null,
-                    pTouchHoverCallback         : null,
-                    pTouchCanceledCallback      : null
-                );
+                FloatingTextPresentationManager.Get.PresentText(JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(), JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, pItem.transform.gameObject, 0, null);
                 return;
             }
 
@@ -299,7 +280,7 @@ namespace RALREVAN.WB2D {
 
                 Vector2 v2GridLocation = m_pBuildingObject.GridLocation.ToV2();
 
-                DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec( 
+                RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec( 
                     pCost, 
                     v2GridLocation, 
                     0.3f, 
@@ -308,7 +289,7 @@ namespace RALREVAN.WB2D {
                     "SpentHC_Grid",
                     DooberTransaction.DooberPositionType.Grid );
                 
-                DooberTransactionManager.Get.CreateDooberTransaction( 
+                RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction( 
                     pCreationSpec,
                     null,
                     null,
@@ -318,46 +299,22 @@ namespace RALREVAN.WB2D {
 
                 LogEvent_RushedConstruction( pCost );
 
-                AudioManager.Get.PlayAudio( AudioClipContexts.Get.Hurry_General );
+                AudioManager.Get.PlayAudio( WB.AudioClipContexts.Get.Hurry_General );
             }
             else {
                 if ( FeaturesManager.Get.IsFeatureEnabled( "IAP" ) ) {
                     // Show HC store
                     List<string> pResourceList = new List<string>( pCost.GetResourceCodes() );
-                    Menu_ResourceStore.Get.Create( pResourceList[ 0 ], "Rush", GetRushAnalyticContext(), false  );
+                    RALREVAN.WB.Menu_ResourceStore.Get.Create( pResourceList[ 0 ], "Rush", GetRushAnalyticContext(), false  );
                 }
                 else {
-                    JSON_IAP_Base   pConfig     = JSONData.Get.IAP_Base;
+                    JSON_IAP_Base   pConfig     = RALREVAN.JSONData.Get.IAP_Base;
 
                     // With purchases switched off, two messages are shown: the high priority one
                     // for the missing resource and a detail line coloured with the "hc" key.
-                    FloatingTextPresentationManager.Get.PresentText(
-                        uniqueKey                   : pConfig.IAPDisabled_FloatTextKey,
-                        strText                     : pConfig.IAPDisabled_NoResourceMessage.LocalizeKey(),
-                        strLocKey : pConfig.IAPDisabled_FloatTextKey,
-                        pParent                     : pItem.transform.gameObject,
-                        iPriority                   : 10,
-                        strColorKey                 : null,
-                        pTouchBeganCallback         : null,
-                        pTouchMovedCallback         : null,
-                        pTouchEndedCallback         : null,
-                        pTouchHoverCallback         : null,
-                        pTouchCanceledCallback      : null
-                        );
+                    FloatingTextPresentationManager.Get.PresentText(pConfig.IAPDisabled_FloatTextKey, pConfig.IAPDisabled_NoResourceMessage.LocalizeKey(), pConfig.IAPDisabled_FloatTextKey, pItem.transform.gameObject, 10, null);
 
-                    FloatingTextPresentationManager.Get.PresentText(
-                        uniqueKey                   : pConfig.IAPDisabled_ResourceDetail_FloatTextKey,
-                        strText                     : pConfig.IAPDisabled_ResourceDetailMessage.LocalizeKey(),
-                        strLocKey : pConfig.IAPDisabled_ResourceDetail_FloatTextKey,
-                        pParent                     : pItem.transform.gameObject,
-                        iPriority                   : 0,
-                        strColorKey                 : "hc",
-                        pTouchBeganCallback         : null,
-                        pTouchMovedCallback         : null,
-                        pTouchEndedCallback         : null,
-                        pTouchHoverCallback         : null,
-                        pTouchCanceledCallback      : null
-                        );
+                    FloatingTextPresentationManager.Get.PresentText(pConfig.IAPDisabled_ResourceDetail_FloatTextKey, pConfig.IAPDisabled_ResourceDetailMessage.LocalizeKey(), pConfig.IAPDisabled_ResourceDetail_FloatTextKey, pItem.transform.gameObject, 0, "hc");
                 }
             }
         }
@@ -400,7 +357,7 @@ namespace RALREVAN.WB2D {
                 pResponse
             ) ) );
 
-            if ( pResponse.ResponseCode == BuildingConstructionHelpManager.Response.ResponseCodes.OK ) {
+            if ( pResponse.ResponseCode == BuildingConstructionHelpManager.ResponseCode.Success ) {
 
                 if ( m_pBuildingObject.IsConstructing() ) {
                     // The assist takes off a share of the full build time, not of the remaining
@@ -413,7 +370,7 @@ namespace RALREVAN.WB2D {
                 // longer under construction.
                 ResourceCollection  pReward       = m_pBuildingObject.Spec.ConstructionAssistReward;
 
-                ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(
+                RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(
                     m_pBuildingObject, 
                     pReward, 
                     "ConstructionHelpTaskReward", 
@@ -452,7 +409,7 @@ namespace RALREVAN.WB2D {
 
             // The free flag is refreshed on every cost query so that a tutorial step starting or
             // ending is reflected on the next refresh or tap.
-            m_bIsFree   = TutorialManager.Get.IsFreeToHurryBuilding( m_pBuildingObject, strBuildType );
+            m_bIsFree   = WB.TutorialManager.Get.IsFreeToHurryBuilding( m_pBuildingObject, strBuildType );
 
             // The cost comes from the whole seconds left, so it can fall while the menu stays
             // open; RefreshHurryCost updates the button.
@@ -549,11 +506,7 @@ namespace RALREVAN.WB2D {
         |
         +=================================================================*/
         private void CreateAssistDisplay() {
-            CreateButton( 
-                strKey           : "Button_Assist", 
-                pConfig        : m_pConfig.AssistDisplay.ButtonConfig_Assist, 
-                pClickCallback     : OnClick_Assist                                               
-            );
+            CreateButton("Button_Assist", m_pConfig.AssistDisplay.ButtonConfig_Assist, OnClick_Assist);
         }
 
         /*==================================================================

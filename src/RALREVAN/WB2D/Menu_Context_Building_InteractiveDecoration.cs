@@ -79,14 +79,7 @@ namespace RALREVAN.WB2D {
             // until Create runs again.
             m_bHasEmptyFullfillmentSlots    = m_pStructure.HasPersonWaitingForFullfillment() && m_pStructure.AnyEmptyFulfillmentSlots();
 
-            CreateContextMenu(
-                Name        : "Menu Context Interactive Decoration", 
-                iMinDepth       : SpriteDepths.Get.Menu_Context_InteractiveDecoration_MinDepth, 
-                iTouchInterceptDepth : SpriteDepths.Get.Menu_Context_InteractiveDecoration_TouchInterceptor, 
-                GridLocation    : m_pStructure.BuildingObject.GridLocation.ToV2(), 
-                v2LocationOffset  : UnityEngine.Vector2.zero, 
-                pConfig       : m_pConfig.MenuContextConfig 
-            );      
+            CreateContextMenu("Menu Context Interactive Decoration", SpriteDepths.Get.Menu_Context_InteractiveDecoration_MinDepth, SpriteDepths.Get.Menu_Context_InteractiveDecoration_TouchInterceptor, m_pStructure.BuildingObject.GridLocation.ToV2(), UnityEngine.Vector2.zero, m_pConfig.MenuContextConfig);      
 
             m_pView_DraggableEntries    = new View_Paged_DraggableEntries_InteractiveDecoration();
 
@@ -315,11 +308,11 @@ namespace RALREVAN.WB2D {
             
             // The slot is filled only after payment succeeds; on failure the guard is cleared so
             // the player can try again.
-            if ( pResult.State == ResourceTransactionManager.ResourceTransactionResult.State.Succeeded ) {
+            if ( pResult.State == ResourceTransactionManager.TransactionResults.Success ) {
                 m_pStructure.FillFirstEmptySlot();
                 m_bDeactivate   = true;
 
-                DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec( 
+                RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec( 
                     pResourceCost, 
                     m_pStructure.BuildingObject.GridLocation.ToV2(), 
                     0f, 
@@ -328,7 +321,7 @@ namespace RALREVAN.WB2D {
                     "BuildingUpgradeCost",
                     DooberTransaction.DooberPositionType.Grid );
 
-                DooberTransactionManager.Get.CreateDooberTransaction( 
+                RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction( 
                     pCreationSpec,
                     DooberTransactionFading,
                     null,
@@ -336,7 +329,7 @@ namespace RALREVAN.WB2D {
                     null
                     );        
 
-                AudioManager.Get.PlayAudio(AudioClipContexts.Get.Interactive_AddResource_Default);
+                AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.Interactive_AddResource_Default);
             } else {
                 m_bAttemptingDrag = false;            
             } 

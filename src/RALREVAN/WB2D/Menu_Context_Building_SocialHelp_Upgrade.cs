@@ -5,7 +5,7 @@ using System.Diagnostics;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using Debug = UnityEngine.Debug;
-using RALREVAN.WB.JSON_Menus_WB;
+using static RALREVAN.WB.JSON_Menus_WB;
 
 namespace RALREVAN.WB2D
 {
@@ -206,7 +206,7 @@ namespace RALREVAN.WB2D
             DestroyRectangle("Rectangle_Separator");
             // Removes the IAP-disabled floating text that HandleIAPDisabled may have posted on the
             // help button.
-            FloatingTextManager.Get.DestroyText(JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
+            FloatingTextManager.Get.DestroyText(RALREVAN.JSONData.Get.IAP_Base.IAPDisabled_FloatTextKey);
 
             base.Destroy();
         }
@@ -319,7 +319,7 @@ namespace RALREVAN.WB2D
 		{
 			if (FeaturesManager.Get.IsFeatureEnabled("IAP") == false)
 			{
-				JSON_IAP_Base configIAPBase = JSONData.Get.IAP_Base;
+				JSON_IAP_Base configIAPBase = RALREVAN.JSONData.Get.IAP_Base;
 
 				// Two floating texts are shown at the help button. The first is keyed so that
 				// Destroy can remove it.
@@ -380,14 +380,14 @@ namespace RALREVAN.WB2D
                                                                                                                                       false), string.Empty));
             // Any result other than Succeeded or Failed ends with no charge, no server call and no
             // message; only the button is re-enabled.
-            if (pResult.State == ResourceTransactionManager.TransactionResults.Succeeded)
+            if (pResult.State == ResourceTransactionManager.TransactionResults.Success)
             {
                 // Hit the server
                 BuildingOrderHelpManager.Response pResponseResult = new BuildingOrderHelpManager.Response();
                 yield return RALREVANEngine.Get.StartCoroutine(BuildingOrderHelpManager.Get.TrackCoroutine(BuildingOrderHelpManager.Get.CompleteHelpTaskForBuilding(m_pBuildingObject, pResponseResult), string.Empty));
                 // Resources are applied only after the server returns OK. On any other code,
                 // nothing is charged and no reward is given.
-                if (pResponseResult.ResponseCode == BaseRequestV2.ResponseCodes.OK)
+                if (pResponseResult.ResponseCode == BuildingOrderHelpManager.ResponseCode.Success)
                 {
                     // Reward and spawn doobers
                     ResourceCollection pReward = new ResourceCollection(ProductionPipelineManager.Get.GetProductionGoodSpec(pHelpCost.GetOnlyResource()).BaseReward);
@@ -405,11 +405,11 @@ namespace RALREVAN.WB2D
                         }
                     }
 
-                    ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pBuildingObject, pReward, "OrderHelpTaskReward");
-                    RandomResourceSpawnManager.Get.Notify_HelpTaskCompleted(JSONWorldConstants.SocialCategories.Building, m_pBuildingObject);
+                    RALREVAN.WB.ResourceDooberManager.Get.CreateResourceDoobersAtWorldObject(m_pBuildingObject, pReward, "OrderHelpTaskReward");
+                    RandomResourceSpawnManager.Get.Notify_HelpTaskCompleted((int)HelpContextID.BuildingOrder, m_pBuildingObject);
 
                     // Audio
-                    AudioManager.Get.PlayAudio(AudioClipContexts.Get.Building_OrderFulfilled);
+                    AudioManager.Get.PlayAudio(WB.AudioClipContexts.Get.Building_OrderFulfilled);
 
                     // Presentation
                     ResourceCollection pTransactionCost = pResult.ChargedTransaction;
@@ -442,10 +442,10 @@ namespace RALREVAN.WB2D
         private IEnumerator Handle_Presentation(ResourceCollection pSudoUpgradeCost, ResourceCollection pTransactionCost, List<string> lst_strResourcesInOrder, BuildingObject pBuildingObject)
         {
             // Doobers
-            string strDooberContext = DebugCommandHandler.Get.QuickBuildingUpgrade ? "BuildingUpgradeCost_Quick" : "BuildingUpgradeCost";
-            float fBetweenDooberDelay = DebugCommandHandler.Get.QuickBuildingUpgrade ? 0f : JSONData.Get.Menus_WB.Context_Building_Upgrade.Delay_BetweenResourceDoobers;
-            DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
-            DooberTransactionManager.Get.CreateDooberTransaction(pDooberCreationSpec, null, null, null, null);
+            string strDooberContext = RALREVAN.WB.DebugCommandHandler.Get.QuickBuildingUpgrade ? "BuildingUpgradeCost_Quick" : "BuildingUpgradeCost";
+            float fBetweenDooberDelay = RALREVAN.WB.DebugCommandHandler.Get.QuickBuildingUpgrade ? 0f : JSONData.Get.Menus_WB.Context_Building_Upgrade.Delay_BetweenResourceDoobers;
+            RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
+            RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction(pDooberCreationSpec, null, null, null, null);
 
             // The charge is applied right away, not when the doobers finish flying.
             ResourceManager.Get.ApplyTransaction(pTransactionCost);

@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using RALREVAN.WB;
-using P31.LocalizationKit;
-using P31.ResourceManagement;
 
 namespace RALREVAN.WB2D
 {
@@ -113,7 +111,7 @@ namespace RALREVAN.WB2D
 			else
 			{
 				// Yield depends on the current "xp" level.
-				var iAmount = GetProductionGoodSpec(iButtonIndex).GetAmountCreatedForLevel(LevelManager.Get.GetLevel("xp", false));
+				var iAmount = GetProductionGoodSpec(iButtonIndex).GetAmountCreatedForLevel(WB.LevelManager.Get.GetLevel("xp", false));
 				if (iAmount > 1)
 				{
 					return iAmount.ToString();
