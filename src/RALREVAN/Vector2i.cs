@@ -42,6 +42,19 @@ namespace RALREVAN
 			return new Vector2i(lhs.x - rhs.x, lhs.y - rhs.y);
 		}
 
+		public static Vector2i operator *(Vector2i lhs, int rhs)
+		{
+			return new Vector2i(lhs.x * rhs, lhs.y * rhs);
+		}
+
+		/// <summary>
+		/// A division by a float gives the exact, fractional result.
+		/// </summary>
+		public static Vector2 operator /(Vector2i lhs, float rhs)
+		{
+			return new Vector2(lhs.x / rhs, lhs.y / rhs);
+		}
+
 		public static bool operator ==(Vector2i lhs, Vector2i rhs)
 		{
 			return lhs.x == rhs.x && lhs.y == rhs.y;
