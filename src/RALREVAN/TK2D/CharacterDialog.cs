@@ -1,5 +1,3 @@
-using Okay.TK2D;
-using Overworld.Data;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ namespace RALREVAN.TK2D
 {
     using System.Collections;
     using System.Collections.Generic;
-    using JSON;
     using Util;
     using UnityEngine;
 

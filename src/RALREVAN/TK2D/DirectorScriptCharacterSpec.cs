@@ -1,7 +1,6 @@
 namespace RALREVAN.TK2D
 {
     using System.Collections.Generic;
-    using JSON;
     using Util;
     using UnityEngine;
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using RALREVAN.Util;
-using RALREVAN.Util.Math;
+using static RALREVAN.Util.Math;
 using UnityEngine;
 
 namespace RALREVAN.TK2D

@@ -1,6 +1,5 @@
 namespace RALREVAN.TK2D
 {
-    using JSON;
     using UnityEngine;
 
     /// <summary>

@@ -2,7 +2,6 @@ namespace RALREVAN.TK2D
 {
     using System;
     using System.Collections.Generic;
-    using JSON;
     using Util;
     using UnityEngine;
 

@@ -1,5 +1,5 @@
 using RALREVAN.Util;
-using RALREVANText;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.TK2D
 {

@@ -2,6 +2,7 @@ using RALREVAN.Util;
 using SimpleJSON;
 using System.Collections.Generic;
 using UnityEngine;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.TK2D
 {

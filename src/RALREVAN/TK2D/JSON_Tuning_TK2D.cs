@@ -1,6 +1,7 @@
 using RALREVAN.Util;
 using System.Collections.Generic;
 using UnityEngine;
+using static RALREVAN.TK2D.RALREVANText;
 
 namespace RALREVAN.TK2D
 {

@@ -50,7 +50,7 @@ namespace RALREVAN.TK2D
 				GameObject pGO = new GameObject();
 
 				pGO.transform.parent = MTLTK2D.Get.transform;
-				pGO.layer = (int)LayerAssignment.TWOD_FX;
+				pGO.layer = (int)RenderLayer.AlwaysOnTop;
 				pGO.name = "Letter Box Left Or Top";
 				m_pSprite_LeftOrBottom = pGO.AddComponent< tk2dSpriteFromTexture >();
 				// At one pixel per meter, together with SetScaleForSize, the one-pixel texture
@@ -64,7 +64,7 @@ namespace RALREVAN.TK2D
 
 				pGO = new GameObject();
 				pGO.transform.parent = MTLTK2D.Get.transform;
-				pGO.layer = (int)LayerAssignment.TWOD_FX;
+				pGO.layer = (int)RenderLayer.AlwaysOnTop;
 				pGO.name = "Letter Box Right Or Bottom";
 				m_pSprite_RightOrTop = pGO.AddComponent< tk2dSpriteFromTexture >();
 				m_pSprite_RightOrTop.spriteCollectionSize.pixelsPerMeter = 1;

@@ -168,7 +168,7 @@ namespace RALREVAN.TK2D
 
                 // Row times columns plus column gives back iIndex, so buttons are numbered in
                 // creation order.
-                Index_0or1 iButtonIndex = new Index_0or1( ( iRow * m_iNumColumns ) + iColumn );
+                Index_0or1 iButtonIndex = new Index_0( ( iRow * m_iNumColumns ) + iColumn );
                 
                 // Missing or short name lists fall back to the one based number, so the tenth
                 // button shows "10".

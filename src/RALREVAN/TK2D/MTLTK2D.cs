@@ -31,6 +31,23 @@ namespace RALREVAN.TK2D
 		}
 		//----------------------------------------------------------------------
 		//----------------------------------------------------------------------
+		/// <summary>
+		/// The Unity layers that widgets are pushed onto with PushRenderLayer, from the HUD (the
+		/// layer pushed by Initialize) up to the debug menus drawn over everything.
+		/// </summary>
+		public enum RenderLayer
+		{
+			Game_HUD = 8,
+			Menu,
+			Menu_2,
+			Menu_3,
+			PopUpMenu,
+			InAppPurchaseButtons,
+			UI_Overlay,
+			Debug,
+		}
+		//----------------------------------------------------------------------
+		//----------------------------------------------------------------------
 		private enum CompressionType
 		{
 			ASTC = 0,
@@ -415,7 +432,7 @@ namespace RALREVAN.TK2D
 
 			// Override device dimentions if re-profiling
 			//------------------------------------
-			foreach (DebugOptions.ScreenResolutionOverride pOverride in DebugOptions.Get.ScreenResolutionOverrides)
+			foreach (RALREVAN.DebugOptions.ScreenResolutionOverride pOverride in RALREVAN.DebugOptions.Get.ScreenResolutionOverrides)
 			{
 				if (pOverride.Enabled)
 				{
@@ -492,13 +509,13 @@ namespace RALREVAN.TK2D
 
 			string strManifestPath = m_strAssetBundleManifestPath + "/";
 
-			if (!string.IsNullOrEmpty(DebugOptions.Get.AssetBundleServerOverride))
+			if (!string.IsNullOrEmpty(RALREVAN.DebugOptions.Get.AssetBundleServerOverride))
 			{
-				AssetBundleManager.SetSourceAssetBundleURL(DebugOptions.Get.AssetBundleServerOverride, false, strManifestPath);
+				AssetBundleManager.SetSourceAssetBundleURL(RALREVAN.DebugOptions.Get.AssetBundleServerOverride, false, strManifestPath);
 			}
 			else
 			{
-				string strSourceURL = JSONData.Get.ServerSettings.Servers[RALREVAN.JSONData.Get.Server.ServerBranch].URL_Assets;
+				string strSourceURL = RALREVAN.JSONData.Get.ServerSettings.Servers[RALREVAN.JSONData.Get.Server.ServerBranch].URL_Assets;
 
 				AssetBundleManager.SetSourceAssetBundleURL(strSourceURL, true, strManifestPath);
 			}

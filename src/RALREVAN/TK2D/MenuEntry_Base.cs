@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using jsonv2;
 using System;
 
 
@@ -810,7 +809,7 @@ namespace RALREVAN.TK2D
 			}
 				
 			// Mandatories
-			tk2dSprite			pSprite		=	TK2DFactory.Get.CreateSprite(asset:pConfig.Asset, depth:fDepth_Local, parentTransform:ParentTransform);
+			tk2dSprite			pSprite		=	TK2DFactory.Get.CreateSprite(null, pConfig.Asset, fDepth_Local, ParentTransform);
 			
 			// Position override
 			if (pConfig.Pos != null)
@@ -897,16 +896,14 @@ namespace RALREVAN.TK2D
 		public void EnableInputAnimation(string strAnimationContext)
 		{
 			// Add a transparent input button to detect button animations from
-			m_pButton_InputAnimation	=	StandardWidgets.Get.CreateSlicedButton(asset:null, 
-																				callbackID:0, 
-																				strTitle:null,
-																				config_Title:null, 
-																				parentTransform:m_pGameObject_Root.transform,
-																				eTextSpriteAnchor:tk2dBaseSprite.Anchor.MiddleCenter,
-																				vSize:Vector2.zero, 
-																				vPosition:Vector2.one,
-																				bCenterPivot:false, 
-																				bOutlineChild:false);
+			m_pButton_InputAnimation	=	StandardWidgets.Get.CreateSlicedButton(null,
+																				0,
+																				null,
+																				null,
+																				m_pGameObject_Root.transform,
+																				tk2dBaseSprite.Anchor.MiddleCenter,
+																				Vector2.one,
+																				Vector2.zero);
 			m_pButton_InputAnimation.SetPositionXY(Vector2.zero);
 			m_pButton_InputAnimation.SetAlpha(0);
 			m_pButton_InputAnimation.SetScaleXY(1);

@@ -1,5 +1,3 @@
-using Extensions;
-using FormationLib;
 using I2.Loc;
 using Prime31;
 using UnityEngine;
@@ -90,7 +88,7 @@ namespace RALREVAN.TK2D
                 }
                 else
                 {
-                    JSON_Tuning_Base.JSON_PromptForQuit pQuitSpec = JSONData.Get.Tuning_Base.PromptForQuit;
+                    JSON_Tuning_Base.JSON_PromptForQuit pQuitSpec = RALREVAN.JSONData.Get.Tuning_Base.PromptForQuit;
                     // Subscribes just before showing the alert, and the handler unsubscribes
                     // itself. Each back press with no menu open adds another subscription, so two
                     // presses before an answer make the handler run twice.
@@ -151,7 +149,7 @@ namespace RALREVAN.TK2D
             // the prompt is answered.
             EtceteraAndroidManager.alertButtonClickedEvent -= OnClick_PromptForQuitButton;
 
-            JSON_Tuning_Base.JSON_PromptForQuit pQuitSpec = JSONData.Get.Tuning_Base.PromptForQuit;
+            JSON_Tuning_Base.JSON_PromptForQuit pQuitSpec = RALREVAN.JSONData.Get.Tuning_Base.PromptForQuit;
             // The alert reports the text of the pressed button, so the choice is found by matching
             // the localized Quit label. If the Quit and Resume labels localize to the same text,
             // pressing either one quits.

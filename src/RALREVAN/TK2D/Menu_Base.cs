@@ -779,7 +779,7 @@ namespace RALREVAN.TK2D
                 // AnchorInBackground. If the anchor maps to (0.5,0.5) on a 400x300 background, the
                 // button moves by (200,150) plus Pos.
                 pButton.SetPositionXY(pButtonConfig.Pos.V2 +
-                                        Vectors.GetProduct(GetBackgroundSize(),
+                                        Extensions_Vectors.GetProduct(GetBackgroundSize(),
                                                            Utility.GetVectorFromSpriteAnchor(pButtonConfig.AnchorInBackground)));
 
                 if (pButtonConfig.Color_Normal != null)
@@ -896,7 +896,7 @@ namespace RALREVAN.TK2D
                 // The same anchor rule as when the button was created, so a reposition after a
                 // background resize keeps the button in the same relative place.
                 pButton.SetPositionXY(pButtonConfig.Pos.V2 +
-                                        Vectors.GetProduct(GetBackgroundSize(),
+                                        Extensions_Vectors.GetProduct(GetBackgroundSize(),
                                                             Utility.GetVectorFromSpriteAnchor(pButtonConfig.AnchorInBackground)));
 
                 if (pButtonConfig.Size != null)
@@ -1256,8 +1256,7 @@ namespace RALREVAN.TK2D
                 if (ShouldPlayOpenAndCloseAudioClip())
                     {
                     AudioManager.Get.PlayAudio(GetOpenAudioClipContext(),
-                                               1.0f,
-                                               RALREVANAudio.EAudioType.SFX);
+                                               1.0f);
                     }
 
                 // Menu
@@ -1300,8 +1299,7 @@ namespace RALREVAN.TK2D
                 if (ShouldPlayOpenAndCloseAudioClip())
                     {
                     AudioManager.Get.PlayAudio(GetCloseAudioClipContext(),
-                                               1.0f,
-                                               RALREVANAudio.EAudioType.SFX);
+                                               1.0f);
                     }
 
                 // Menu

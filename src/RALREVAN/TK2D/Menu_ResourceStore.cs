@@ -396,7 +396,7 @@ namespace RALREVAN.TK2D
 			for(int iIndex = 0; iIndex < m_jConfig.EntryConfig.NumberOfColumns * m_jConfig.EntryConfig.NumberOfRows; iIndex++)
 			{
 				// Get the Economy Context Product from the string.
-				JSON_IAP_Base.JSON_Product pJSON_Product =																							JSONData.Get.IAP_Base.IAP_Resources[m_strResourceCode][iIndex];
+				JSON_IAP_Base.JSON_Product pJSON_Product =																							RALREVAN.JSONData.Get.IAP_Base.IAP_Resources[m_strResourceCode][iIndex];
 				// The quantity is a long but is cast to int for the entry view.
 				long lQuantity =																													MTXManager.Get.GetQuantityFromEconomyContext(pJSON_Product.EconomyContext_Product);
 
@@ -540,7 +540,7 @@ namespace RALREVAN.TK2D
 				// Get the Entry and raw resource information.
 				View_ResourceStoreEntry pEntry =																								m_lst_pResourceChoices[iIndex];
 				// The quantity comes from the JSON list at this index again, not from the entry.
-				long lQuantity =																												MTXManager.Get.GetQuantityFromEconomyContext(JSONData.Get.IAP_Base.IAP_Resources[m_strResourceCode][iIndex].EconomyContext_Product);
+				long lQuantity =																												MTXManager.Get.GetQuantityFromEconomyContext(RALREVAN.JSONData.Get.IAP_Base.IAP_Resources[m_strResourceCode][iIndex].EconomyContext_Product);
 
 				// Start a purchase if this store is functional.
 				RALREVANEngine.Get.StartCoroutine(MTXManager.Get.TrackCoroutine(PurchaseItem(pEntry.Product, (int) lQuantity), string.Empty));

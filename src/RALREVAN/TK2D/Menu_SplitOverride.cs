@@ -1,6 +1,5 @@
 using UnityEngine;
 using RALREVAN;
-using RALREVAN.Extensions;
 
 namespace RALREVAN.TK2D {
 	// Display a menu that lets the next run override the split region, split number and language

@@ -3,6 +3,7 @@
 using RALREVAN;
 using RALREVAN.Util;
 using UnityEngine;
+using Screen = UnityEngine.Screen;
 
 #endregion
 

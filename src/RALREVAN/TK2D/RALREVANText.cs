@@ -134,7 +134,7 @@ namespace RALREVAN.TK2D
                     // if the part after the colon is not a number, and an unknown context throws
                     // on the dictionary lookup.
                     float fBasePtSize = float.Parse(jTextConfig.FontSizeKey.Substring(iColonIdx + 1));
-                    m_pText.fontSize = fBasePtSize * JSONData.Get.Tuning_Base.MagnificationsByContext[strMagificationContext].Float * FONT_SIZE_FUDGE;
+                    m_pText.fontSize = fBasePtSize * RALREVAN.JSONData.Get.Tuning_Base.MagnificationsByContext[strMagificationContext].Float * FONT_SIZE_FUDGE;
                 }
                 else
                 {

@@ -1,4 +1,3 @@
-using FormationLib;
 
 namespace RALREVAN.TK2D
 {

@@ -446,6 +446,25 @@ namespace RALREVAN.TK2D
             m_bExpeditedPostEjectSettleDelay = true;
         }
 
+        /// <summary>
+        /// Samples the settle animation at fTime for a flight from vStart to vDestination, the same
+        /// way as the flight to a grid location: the curves' positions lerp between the two ends,
+        /// their scales multiply vStartScale. True once the animation has run its full time.
+        /// </summary>
+        private bool GetAnimData(string strAnimKey, float fTime, Vector2 vStart, Vector2 vDestination, Vector2 vStartScale,
+            out Vector2 vLocation, out Vector2 vScale, out float fAlpha)
+        {
+            MultidimensionalCurveData pData_Anims = DooberBehaviorSpecManager.Get.GetPresentationAnim(strAnimKey);
+            MultidimensionalCurveData.State pState_Current = pData_Anims.GetCurrentState(fTime);
+
+            vLocation = new Vector2(RALREVAN.Util.Math.GetInterpolatedValue(vStart.x, vDestination.x, pState_Current.Position_X),
+                                    RALREVAN.Util.Math.GetInterpolatedValue(vStart.y, vDestination.y, pState_Current.Position_Y));
+            vScale = new Vector2(pState_Current.Scale_X * vStartScale.x, pState_Current.Scale_Y * vStartScale.y);
+            fAlpha = pState_Current.Alpha;
+
+            return fTime >= pData_Anims.GetTotalTime();
+        }
+
         #endregion
 
 
@@ -692,7 +711,7 @@ namespace RALREVAN.TK2D
 
                     if (string.IsNullOrEmpty(pDecalConfig.ScaleCurve) == false)
                     {
-                        float fNewScale = JSONData.Get.Tuning_Inspector.GetCurve(pDecalConfig.ScaleCurve).Evaluate(m_fTimeSincePostSettleMovementStarted);
+                        float fNewScale = InspectorTuning.Get.GetCurve(pDecalConfig.ScaleCurve).Evaluate(m_fTimeSincePostSettleMovementStarted);
                         pair.Value.SetScaleXY(fNewScale, fNewScale);
                     }
                 }

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Extensions;
-using FormationLib;
 using UnityEngine;
 
 namespace RALREVAN.TK2D

@@ -1,8 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using AssetBundles;
-using Extensions;
-using FormationLib;
 using UnityEngine;
 
 namespace RALREVAN.TK2D

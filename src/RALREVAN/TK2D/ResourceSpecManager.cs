@@ -1,5 +1,3 @@
-using FormationLib;
-using P31RestKit;
 using UnityEngine;
 
 namespace RALREVAN.TK2D

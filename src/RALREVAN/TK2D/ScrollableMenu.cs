@@ -95,7 +95,7 @@ namespace RALREVAN.TK2D
 			Action<Vector2> action_OnDown_Scroller = null)
 		{
 			// Create scroller parent
-			m_pGameObject_Parent = System.MTLTK2D.Get.CreateEmptyGameObject("ScrollableMenu", pParentObject);
+			m_pGameObject_Parent = MTLTK2D.Get.CreateEmptyGameObject("ScrollableMenu", pParentObject);
 			m_pGameObject_Parent.transform.SetLocalDepth(iDepth_Min);
 
 			// Store params
@@ -229,18 +229,18 @@ namespace RALREVAN.TK2D
 		/// </summary>
 		public override void Destroy()
 		{
-			System.MTLEngine.SafeDestroyAndClear(m_lst_pEntries);
-			System.MTLTK2D.SafeDestroy(ref m_pMask_LeftOrTop);
-			System.MTLTK2D.SafeDestroy(ref m_pMask_RightOrBottom);
-			System.MTLTK2D.SafeDestroy(ref m_pButton_OverMask_LeftOrTop);
-			System.MTLTK2D.SafeDestroy(ref m_pButton_OverMask_RightOrBottom);
+			RALREVANEngine.SafeDestroyAndClear(m_lst_pEntries);
+			MTLTK2D.SafeDestroy(ref m_pMask_LeftOrTop);
+			MTLTK2D.SafeDestroy(ref m_pMask_RightOrBottom);
+			MTLTK2D.SafeDestroy(ref m_pButton_OverMask_LeftOrTop);
+			MTLTK2D.SafeDestroy(ref m_pButton_OverMask_RightOrBottom);
 			
-			System.MTLTK2D.SafeDestroy(ref m_pScrollerBorder);
-			System.MTLTK2D.SafeDestroy(ref m_pScrollerBackground);
+			MTLTK2D.SafeDestroy(ref m_pScrollerBorder);
+			MTLTK2D.SafeDestroy(ref m_pScrollerBackground);
 
-			System.MTLTK2D.SafeDestroy(ref m_pGameObject_ScrollerContent);
-			System.MTLTK2D.SafeDestroy(ref m_pScroller);
-			System.MTLTK2D.SafeDestroy(ref m_pGameObject_Parent);
+			MTLTK2D.SafeDestroy(ref m_pGameObject_ScrollerContent);
+			MTLTK2D.SafeDestroy(ref m_pScroller);
+			MTLTK2D.SafeDestroy(ref m_pGameObject_Parent);
 			
 			base.Destroy();
 		}
@@ -252,8 +252,8 @@ namespace RALREVAN.TK2D
 		/// </summary>
 		public void EnableMaskColliders(Action<tk2dUIItem> onClick)
 		{
-			System.MTLTK2D.SafeDestroy(ref m_pButton_OverMask_LeftOrTop);
-			System.MTLTK2D.SafeDestroy(ref m_pButton_OverMask_RightOrBottom);
+			MTLTK2D.SafeDestroy(ref m_pButton_OverMask_LeftOrTop);
+			MTLTK2D.SafeDestroy(ref m_pButton_OverMask_RightOrBottom);
 			
 			m_pButton_OverMask_LeftOrTop = TK2DFactory.Get.CreateSlicedButton(null,
 				JSONData.Get.AssetMap_TK2D.Shared.WhiteSquare_BlackBorder_MiddleCenter,
@@ -274,7 +274,7 @@ namespace RALREVAN.TK2D
 		
 		public void SetBackgroundAsset(string strBackgroundAsset, ScreenNineGridBorders borders, tk2dBaseSprite.Anchor eAnchor = tk2dBaseSprite.Anchor.UpperLeft)
 		{
-			System.MTLTK2D.SafeDestroy(ref m_pScrollerBackground);
+			MTLTK2D.SafeDestroy(ref m_pScrollerBackground);
 			m_pScrollerBackground = TK2DFactory.Get.CreateSlicedSprite(null, strBackgroundAsset, borders, (float)ResolveLocalSpriteDepth(LocalSpriteDepth.Scroller_Background), m_pGameObject_Parent.transform);
 			m_pScrollerBackground.anchor = eAnchor;
 			m_pScrollerBackground.SetDimensions(m_pScrollableMenuConfig.Size_ScrollerBorder.V2);
@@ -291,7 +291,7 @@ namespace RALREVAN.TK2D
 		
 		public void SetBorderAsset(string strBorderAsset, ScreenNineGridBorders borders, tk2dBaseSprite.Anchor eAnchor = tk2dBaseSprite.Anchor.UpperLeft)
 		{
-			System.MTLTK2D.SafeDestroy(ref m_pScrollerBorder);
+			MTLTK2D.SafeDestroy(ref m_pScrollerBorder);
 			m_pScrollerBorder = TK2DFactory.Get.CreateSlicedSprite(null, strBorderAsset, borders, (float)ResolveLocalSpriteDepth(LocalSpriteDepth.Scroller_Border), m_pGameObject_Parent.transform);
 			m_pScrollerBorder.anchor = eAnchor;
 			m_pScrollerBorder.SetDimensions(m_pScrollableMenuConfig.Size_ScrollerBorder.V2);
@@ -308,7 +308,7 @@ namespace RALREVAN.TK2D
 		
 		public void HideBorder()
 		{
-			System.MTLTK2D.SafeDestroy(ref m_pScrollerBorder);
+			MTLTK2D.SafeDestroy(ref m_pScrollerBorder);
 		}
 		
 		/// <summary>
@@ -1253,7 +1253,7 @@ namespace RALREVAN.TK2D
 			if (iIndex < m_lst_pEntries.Count)
 			{
 				MenuEntry_Base pEntry = m_lst_pEntries[iIndex];
-				System.MTLEngine.SafeDestroy(ref pEntry);
+				RALREVANEngine.SafeDestroy(ref pEntry);
 				m_lst_pEntries.RemoveAt(iIndex);
 			}
 			

@@ -7,6 +7,7 @@ using SimpleJSON;
 using RALREVAN.Util;
 using TMPro;
 using Math = RALREVAN.Util.Math;
+using Screen = UnityEngine.Screen;
 
 
 namespace RALREVAN.TK2D
@@ -139,7 +140,7 @@ namespace RALREVAN.TK2D
 		
 			// Splash Screen Config JSON
 			TextAsset	pSplashScreenConfig = Resources.Load("SplashScreens/SplashScreensConfig") as TextAsset;
-			this.m_jRoot = JSON.Parse(pSplashScreenConfig.text);
+			this.m_jRoot = SimpleJSON.JSON.Parse(pSplashScreenConfig.text);
 		
 			// Dynamic Splash Breakdown Screens and Timings
 			this.m_lst_strSplashScreens = this.m_jRoot.GetStringList("SplashScreens");
@@ -224,7 +225,7 @@ namespace RALREVAN.TK2D
 			// of loading milestones.
 			if (m_bUpdateDownloadingProgress)
 			{
-				m_lf0to1Progress.TrueValue = global::AssetBundleHelper.Get.AssetBundleDownloadProgress;
+				m_lf0to1Progress.TrueValue = AssetBundleHelper.Get.AssetBundleDownloadProgress;
 				m_lf0to1Progress.CatchupTime = m_fProgressCatchUpTime;
 			}
 		

@@ -21,6 +21,10 @@ namespace RALREVAN.TK2D
         public TK2DFactory() { s_instance = this; }
         public static TK2DFactory Get { get { return s_instance; } }
         /// <summary>
+        /// The depth to pass for a sprite that sits at its parent's depth.
+        /// </summary>
+        public static readonly float s_fUseDefaultSpriteDepth = 0f;
+        /// <summary>
         /// Clears the static reference when the instance is finalized. This runs even if a newer
         /// instance has already replaced it.
         /// </summary>

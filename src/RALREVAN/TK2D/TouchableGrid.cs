@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using RALREVAN.UI;
 using UnityEngine;
 
 
@@ -212,8 +211,8 @@ namespace RALREVAN.TK2D
 		/// </summary>
 		Vector2i GetGridLocationFromTouchPosition(Vector2 vTouchPosition)
 		{
-			return new Vector2i(Mathf.Clamp(vTouchPosition.x / (m_pPositions.Size_Grid.V2.x / m_iNumColumns), 0, m_iNumColumns - 1),
-								Mathf.Clamp(vTouchPosition.y / (m_pPositions.Size_Grid.V2.y / m_iNumRows), 0, m_iNumRows - 1));
+			return new Vector2i((int)Mathf.Clamp(vTouchPosition.x / (m_pPositions.Size_Grid.V2.x / m_iNumColumns), 0, m_iNumColumns - 1),
+								(int)Mathf.Clamp(vTouchPosition.y / (m_pPositions.Size_Grid.V2.y / m_iNumRows), 0, m_iNumRows - 1));
 		}
 		#endregion
 	}

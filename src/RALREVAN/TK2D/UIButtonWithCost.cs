@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using UnityEngine;
-using RALREVAN.UI;
 using RALREVAN.Util;
 
 namespace RALREVAN.TK2D

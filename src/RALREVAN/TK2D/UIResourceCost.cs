@@ -1,6 +1,5 @@
 using UnityEngine;
 using RALREVAN.TK2D;
-using RALREVAN.UI;
 
 namespace RALREVAN.TK2D
 {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Progressor;
 
 namespace RALREVAN.TK2D
 {
