@@ -70,6 +70,33 @@ namespace RALREVAN
 			return vPosition - TreatmentSpecManager.Get.GetPosition(strContainerContext, eContainerAnchor, bIsLandscape).Value;
 		}
 
+		public static WB.Vector2Data WriteData(this Vector2 v)
+		{
+			WB.Vector2Data pData = new WB.Vector2Data();
+			pData.X = v.x;
+			pData.Y = v.y;
+			return pData;
+		}
+
+		public static WB.Vector2iData WriteData(this Vector2i v)
+		{
+			WB.Vector2iData pData = new WB.Vector2iData();
+			pData.X = v.x;
+			pData.Y = v.y;
+			return pData;
+		}
+
+		/// <summary>
+		/// Sets the vector from the saved data; a missing message leaves it as it is.
+		/// </summary>
+		public static void ReadData(this ref Vector2 v, WB.Vector2Data pData)
+		{
+			if (pData != null)
+			{
+				v = new Vector2(pData.X, pData.Y);
+			}
+		}
+
 		/// <summary>
 		/// True when rect lies inside rectBounds. Otherwise vOverlap is how far it sticks out on
 		/// each axis; subtracting it moves the rect back inside.
