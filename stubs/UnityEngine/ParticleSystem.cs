@@ -15,6 +15,7 @@ namespace UnityEngine
         private bool m_bPaused;
 
         public float startSize = 1f;
+        public bool loop = true;
 
         public bool isPlaying
         {
@@ -37,6 +38,12 @@ namespace UnityEngine
         {
             m_ary_pParticles = new Particle[size];
             System.Array.Copy(particles, m_ary_pParticles, size);
+        }
+
+        // Nothing is simulated, so a system that doesn't loop has ended as soon as it has no particles.
+        public bool IsAlive()
+        {
+            return (m_bPlaying && loop) || m_ary_pParticles.Length > 0;
         }
 
         public void Play()

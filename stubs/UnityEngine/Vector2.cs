@@ -47,6 +47,8 @@ namespace UnityEngine
         public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
         public float sqrMagnitude { get { return x * x + y * y; } }
 
+        public float SqrMagnitude() { return sqrMagnitude; }
+
         public Vector2 normalized
         {
             get
