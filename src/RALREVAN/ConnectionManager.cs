@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Threading.Tasks;
 using Google.Protobuf;
 using Ralrevan.Gameserver.Base.Proto;
 using static RALREVAN.ServerCommunication;
@@ -574,7 +575,8 @@ namespace RALREVAN {
                 pRequest.Signature = ByteString.CopyFrom(GenerateSignature(pRequest));
 
                 WriteState pState = new WriteState(WriteRequest);
-                pState.action.BeginInvoke(m_pConnection, pRequest, FinishWrite, pState);
+                NetworkConnection pStream = m_pConnection;
+                Task.Factory.StartNew(s => ((WriteState)s).action(pStream, pRequest), pState).ContinueWith(t => FinishWrite(t));
                 float fStartTime = Time.time;
                 while (!pState.complete && Time.time - fStartTime < requestTimeout) {
                     yield return null;
@@ -669,7 +671,7 @@ namespace RALREVAN {
             private static void FinishWrite(IAsyncResult pResult) {
                 WriteState pState = (WriteState)pResult.AsyncState;
                 try {
-                    pState.action.EndInvoke(pResult);
+                    ((Task)pResult).GetAwaiter().GetResult();
                 }
                 catch (Exception e) {
                     pState.error = e;
@@ -682,7 +684,8 @@ namespace RALREVAN {
                 // SendRequest or GetError to pick up.
                 while (m_pConnection != null && m_pConnection.Connected && m_responseData.error == null) {
                     ReadState pState = new ReadState(ReadRequestFromStream);
-                    pState.action.BeginInvoke(m_pConnection, FinishRead, pState);
+                    NetworkConnection pStream = m_pConnection;
+                    Task.Factory.StartNew(s => ((ReadState)s).action(pStream), pState).ContinueWith(t => FinishRead(t));
                     while (!pState.complete) {
                         yield return null;
                     }
@@ -764,7 +767,7 @@ namespace RALREVAN {
             private static void FinishRead(IAsyncResult pResult) {
                 ReadState pState = (ReadState)pResult.AsyncState;
                 try {
-                    pState.result = pState.action.EndInvoke(pResult);
+                    pState.result = ((Task<Request>)pResult).GetAwaiter().GetResult();
                 }
                 catch (Exception e) {
                     pState.error = e;
@@ -987,13 +990,13 @@ namespace RALREVAN {
                 // Waits on another thread for the peer to close, or for data, before calling
                 // Close. This way the main thread never blocks on the close.
                 Func<int, SelectMode, bool> pPoll = pSocket.Poll;
-                pPoll.BeginInvoke(-1, SelectMode.SelectRead, FinishClose, pPoll);
+                Task.Factory.StartNew(s => pPoll(-1, SelectMode.SelectRead), pPoll).ContinueWith(t => FinishClose(t));
             }
 
             private static void FinishClose(IAsyncResult pResult) {
                 Func<int, SelectMode, bool> pPoll = (Func<int, SelectMode, bool>)pResult.AsyncState;
                 try {
-                    pPoll.EndInvoke(pResult);
+                    ((Task)pResult).GetAwaiter().GetResult();
                 }
                 catch (Exception) {
                 }
