@@ -18,29 +18,9 @@ namespace RALREVAN.TK2D
             pObject.transform.SetPositionX(fX);
         }
 
-        public static float GetPositionX(this tk2dBaseSprite pObject)
-        {
-            return pObject.transform.GetPositionX();
-        }
-
         public static void TranslateX(this tk2dBaseSprite pObject, float fDeltaX)
         {
             pObject.transform.TranslateX(fDeltaX);
-        }
-
-        public static void SetPositionY(this tk2dBaseSprite pObject, float fY)
-        {
-            pObject.transform.SetPositionY(fY);
-        }
-
-        public static float GetPositionY(this tk2dBaseSprite pObject)
-        {
-            return pObject.transform.GetPositionY();
-        }
-
-        public static void TranslateY(this tk2dBaseSprite pObject, float fDeltaY)
-        {
-            pObject.transform.TranslateY(fDeltaY);
         }
 
         public static void SetPositionXY(this tk2dBaseSprite pObject, Vector2 vPos)
@@ -66,19 +46,9 @@ namespace RALREVAN.TK2D
             pObject.transform.TranslateXY(vDelta);
         }
 
-        public static void TranslateXY(this tk2dBaseSprite pObject, float fDeltaX, float fDeltaY)
-        {
-            pObject.transform.TranslateXY(fDeltaX, fDeltaY);
-        }
-
         public static void SetRotation_Degrees(this tk2dBaseSprite pObject, float fRot_Deg)
         {
             pObject.transform.SetRotation_Degrees(fRot_Deg);
-        }
-
-        public static float GetRotation_Degrees(this tk2dBaseSprite pObject)
-        {
-            return pObject.transform.GetRotation_Degrees();
         }
 
         public static void Rotate_Degrees(this tk2dBaseSprite pObject, float fDelta_Deg)
@@ -94,11 +64,6 @@ namespace RALREVAN.TK2D
         public static float GetScaleX(this tk2dBaseSprite pObject)
         {
             return pObject.transform.GetScaleX();
-        }
-
-        public static void SetScaleY(this tk2dBaseSprite pObject, float fY)
-        {
-            pObject.transform.SetScaleY(fY);
         }
 
         public static float GetScaleY(this tk2dBaseSprite pObject)
@@ -141,11 +106,6 @@ namespace RALREVAN.TK2D
             pObject.transform.SetGlobalDepth(fDepth);
         }
 
-        public static float GetGlobalDepth(this tk2dBaseSprite pObject)
-        {
-            return pObject.transform.GetGlobalDepth();
-        }
-
         public static void SetLayer(this tk2dBaseSprite pObject, int iLayer)
         {
             pObject.gameObject.layer = iLayer;
@@ -177,11 +137,6 @@ namespace RALREVAN.TK2D
         public static bool IsShowing(this tk2dBaseSprite pObject)
         {
             return pObject != null && pObject.gameObject.IsShowing();
-        }
-
-        public static bool IsHidden(this tk2dBaseSprite pObject)
-        {
-            return !pObject.IsShowing();
         }
 
         //----------------------------------------------------------------------
@@ -429,9 +384,24 @@ namespace RALREVAN.TK2D
             pObject.transform.SetPositionXY(fX, fY);
         }
 
+        public static Vector2 GetPositionXY(this tk2dSpriteFromTexture pObject)
+        {
+            return pObject.transform.GetLocalPositionXY();
+        }
+
+        public static void TranslateX(this tk2dSpriteFromTexture pObject, float fDeltaX)
+        {
+            pObject.transform.TranslateX(fDeltaX);
+        }
+
         public static void SetGlobalDepth(this tk2dSpriteFromTexture pObject, float fDepth)
         {
             pObject.transform.SetGlobalDepth(fDepth);
+        }
+
+        public static void SetScaleX(this tk2dSpriteFromTexture pObject, float fX)
+        {
+            pObject.transform.SetScaleX(fX);
         }
 
         public static void SetScaleXY(this tk2dSpriteFromTexture pObject, Vector2 vScale)
