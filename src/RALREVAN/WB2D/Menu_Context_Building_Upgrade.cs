@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
 using UnityEngine;
+using RALREVAN.TK2D;
 
 namespace RALREVAN.WB2D
 {

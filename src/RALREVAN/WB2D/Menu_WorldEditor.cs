@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using RALREVAN.TK2D;
 
 namespace RALREVAN.WB2D
 {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using RALREVAN.TK2D;
 using RALREVAN.WB;
 
 namespace RALREVAN.WB2D

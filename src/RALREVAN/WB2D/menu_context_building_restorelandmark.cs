@@ -1,5 +1,6 @@
 using System.Collections;
 using UnityEngine;
+using RALREVAN.TK2D;
 
 namespace RALREVAN.WB2D {
 
