@@ -3,6 +3,7 @@ using RALREVAN.TK2D;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Util = RALREVAN.Util;
 
 namespace Dalvatia
 {

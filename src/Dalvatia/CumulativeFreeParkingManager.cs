@@ -74,7 +74,7 @@ namespace Dalvatia
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
 			// Streak data is never written in volatile mode.
-			if (iMode == (int)RestoreMode.Volatile)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -93,7 +93,7 @@ namespace Dalvatia
 
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == (int)RestoreMode.Volatile)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

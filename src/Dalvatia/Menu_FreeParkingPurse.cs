@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using RALREVAN;
 using RALREVAN.TK2D;
+using Util = RALREVAN.Util;
 namespace Dalvatia
 {
 public class Menu_FreeParkingPurse : Menu_ComplexRays_Base
@@ -390,7 +391,7 @@ public class Menu_FreeParkingPurse : Menu_ComplexRays_Base
 					m_eState			= State.DooberTravel;
 					m_fTimeInState		= 0.0f;
 
-					string				strTextID = m_eMode == Mode.Donation_Board || m_eMode == Mode.Donation_Daily ? DoobersTextKeys.Board_TaxDonation : DoobersTextKeys.Board_FreeParkingCollection;
+					string				strTextID = m_eMode == Mode.Donation_Board || m_eMode == Mode.Donation_Daily ? ResourceDooberContext.Board_TaxDonation : ResourceDooberContext.Board_FreeParkingCollection;
 
 					List<ResourceDoober>	lstDoobers	= ResourceDooberManager.Get.CreateResourceDoobersAtScreenLocation(m_pConfig.Pos_Doober.V2, m_pAmount, strTextID);
 

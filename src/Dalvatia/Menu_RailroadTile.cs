@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.TK2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 namespace Dalvatia
 {
   /// <summary>

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Dalvatia
 {

@@ -5,6 +5,7 @@ using System.Text;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Dalvatia
 {
@@ -140,7 +141,7 @@ public class Menu_SimpleTaxRewardTile : Menu_ComplexRays_Base
     m_pSprite_TopLeftResource.SetScaleXY( pConfig.Scale_TopLeftResource.Float );
     // The jackpot's soft currency total is taken before any claim. It is the starting point the
     // counter animates from.
-    m_iStartingAmountInFreeParking = CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount( ResourceManager.s_strSoftCurrency );
+    m_iStartingAmountInFreeParking = CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount( ResourceType.SoftCurrency );
     SetText( "TopLeftResource", pConfig.TextConfig_TopLeftResource, GetCurrentAmountText( m_iStartingAmountInFreeParking ) );
     MTLTK2D.Get.PopRenderLayer();
     }
@@ -200,20 +201,20 @@ public class Menu_SimpleTaxRewardTile : Menu_ComplexRays_Base
     switch( m_eRewardType )
       {
       case TaxRewardType.FreeParking:
-        string strCollectFreeParking = TransactionType.Board_FreeParkingCollection.ToString();
+        string strCollectFreeParking = ResourceDooberContext.Board_FreeParkingCollection;
         // The amount must be read before the jackpot is cleared. Reading after would always give 0
         // for the payout.
-        long iAmountCollected = CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount( ResourceManager.s_strSoftCurrency );
+        long iAmountCollected = CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount( ResourceType.SoftCurrency );
         CumulativeFreeParkingManager.Get.ClearCumulativeAmount();
-        m_pDoober = ResourceDooberManager.Get.CreateResourceDooberAtScreenLocation( pConfig.Pos_RewardDoober.V2, ResourceManager.s_strSoftCurrency, iAmountCollected, strCollectFreeParking, -1, null );
+        m_pDoober = ResourceDooberManager.Get.CreateResourceDooberAtScreenLocation( pConfig.Pos_RewardDoober.V2, ResourceType.SoftCurrency, iAmountCollected, strCollectFreeParking, -1, null );
         break;
       default:
-        string strTransType = TransactionType.Board_TaxDonation.ToString();
-        long iAmount = m_pAmountToAddToFreeParking.GetResourceCount( ResourceManager.s_strSoftCurrency );
+        string strTransType = ResourceDooberContext.Board_TaxDonation;
+        long iAmount = m_pAmountToAddToFreeParking.GetResourceCount( ResourceType.SoftCurrency );
         // A tax tile adds its amount to the jackpot and also sends out a doober of the same soft
         // currency value.
         CumulativeFreeParkingManager.Get.AddToCumulativeAmount( m_pAmountToAddToFreeParking );
-        m_pDoober = ResourceDooberManager.Get.CreateResourceDooberAtScreenLocation( pConfig.Pos_RewardDoober.V2, ResourceManager.s_strSoftCurrency, iAmount, strTransType, -1, null );
+        m_pDoober = ResourceDooberManager.Get.CreateResourceDooberAtScreenLocation( pConfig.Pos_RewardDoober.V2, ResourceType.SoftCurrency, iAmount, strTransType, -1, null );
         break;
       }
 
@@ -241,7 +242,7 @@ public class Menu_SimpleTaxRewardTile : Menu_ComplexRays_Base
 
     // The target is the jackpot after the claim. For example, a start of 1000 goes to 0 after a
     // jackpot payout, or to 1500 after a tax of 500.
-    long iFinalAmountInFreeParking = CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount( ResourceManager.s_strSoftCurrency );
+    long iFinalAmountInFreeParking = CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount( ResourceType.SoftCurrency );
     do
       {
       pProgressor.Update( RALREVANEngine.Get.DeltaTime );

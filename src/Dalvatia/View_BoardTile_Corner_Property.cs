@@ -2,6 +2,7 @@ using RALREVAN;
 using System.Collections;
 using UnityEngine;
 using TK2D = RALREVAN.TK2D;
+using Util = RALREVAN.Util;
 
 namespace Dalvatia
 {

@@ -40,8 +40,8 @@ namespace Game
 
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            // Init mode neither writes nor reads ad counts.
-            if (iMode == (int) GameLogic.Mode.Init)
+            // Lean mode neither writes nor reads ad counts.
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             AdTracker_GameData pAdTracker_GameData = new AdTracker_GameData();
@@ -58,7 +58,7 @@ namespace Game
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == (int) GameLogic.Mode.Init)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             var pGameContextData = (GameContextData)pMessage;
@@ -97,7 +97,7 @@ namespace Game
             }
 
             // Every increment asks for a save so view counts persist right away.
-            GameSaver.Get.RequestSave(GameLogic.SaveFlags.RalrevanGame);
+            GameSaver.Get.RequestSave((int)SaveGameContext.Game);
         }
     }
 }

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using RALREVAN; 
 using RALREVAN.WB;
 using UnityEngine;
+using URLManager = RALREVAN.WB.URLManager;
+using Util = RALREVAN.Util;
 
 namespace Game
 {
@@ -148,7 +150,7 @@ namespace Game
                 {
                     // The index in the ID gives each time-away entry its own notification, e.g.
                     // "AwayAwhile_0", "AwayAwhile_1".
-                    RALREVANAppNotificationManager.Get.LocalNotification(notificationData, "AwayAwhile_<ID>".Replace("<ID>", i.ToString()), (int)AppNotificationType.AppNotification_AwayAwhile);
+                    RALREVANAppNotificationManager.Get.LocalNotification(notificationData, "AwayAwhile_<ID>".Replace("<ID>", i.ToString()), (int)LocalNotificationCategory.AwayAwhile, false);
                 }
             }
         }

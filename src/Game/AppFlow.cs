@@ -5,6 +5,7 @@ using RALREVAN.WB2D;
 
 using System.Collections;
 using UnityEngine;
+using DeviceOrientationHandler = RALREVAN.TK2D.DeviceOrientationHandler;
 
 namespace Game
 {

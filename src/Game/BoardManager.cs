@@ -3,6 +3,7 @@ using Google.Protobuf;
 using RALREVAN;
 using RALREVAN.WB;
 using UnityEngine;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

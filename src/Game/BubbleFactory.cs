@@ -295,7 +295,7 @@ namespace Game
         /// </summary>
         protected override string GetMarkerForBubbleType_GenericBouncing( int iBubbleType )
         {
-            if ( iBubbleType == (int) BubbleType.LandmarkRestorable )
+            if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable )
             {
                 return "Landmark Restorable";
             }
@@ -305,11 +305,11 @@ namespace Game
 
         protected override string GetStringForBubbleType_GenericBouncing( int iBubbleType )
         {
-            if ( iBubbleType == (int) BubbleType.LandmarkRestorable )
+            if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable )
             {
                 // The identifier is the enum member's name, so renaming that member changes the
                 // string.
-                return ((BubbleType) iBubbleType).ToString();
+                return ((RALREVAN.WB.BubbleType) iBubbleType).ToString();
             }
 
             return base.GetStringForBubbleType_GenericBouncing( iBubbleType );

@@ -2,6 +2,7 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {

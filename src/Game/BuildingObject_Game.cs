@@ -8,6 +8,8 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using Google.Protobuf;
+using VFXManager = RALREVAN.WB2D.VFXManager;
+using Util = RALREVAN.Util;
 
 
 namespace Game
@@ -122,14 +124,14 @@ namespace Game
                 base.Notify_Selected();
             }
 
-            BubbleInfo pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType(BubbleType.BuildingUpgrade);
+            BubbleInfo pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.BuildingUpgrade);
             if (pUpgradeBubbleInfo != null)
             {
                 BubbleView_2D_BuildingUpgradeBubble pBubbleView = pUpgradeBubbleInfo.BubbleView as BubbleView_2D_BuildingUpgradeBubble;
                 pBubbleView.HideBubbleWithAnimation();
             }            
 
-            pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType(BubbleType.HelpNeeded);
+            pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.BuildingHelpFlag);
             if (pUpgradeBubbleInfo != null)
             {
                 BubbleView_2D_HelpNeeded pBubbleView = pUpgradeBubbleInfo.BubbleView as BubbleView_2D_HelpNeeded;
@@ -143,14 +145,14 @@ namespace Game
         {
             base.Notify_Deselected();
 
-            BubbleInfo pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType(BubbleType.BuildingUpgrade);
+            BubbleInfo pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.BuildingUpgrade);
             if (pUpgradeBubbleInfo != null)
             {
                 BubbleView_2D_BuildingUpgradeBubble pBubbleView = pUpgradeBubbleInfo.BubbleView as BubbleView_2D_BuildingUpgradeBubble;
                 pBubbleView.ShowBubbleWithAnimation();
             }
 
-            pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType(BubbleType.HelpNeeded);
+            pUpgradeBubbleInfo = GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.BuildingHelpFlag);
             if (pUpgradeBubbleInfo != null)
             {
                 BubbleView_2D_HelpNeeded pBubbleView = pUpgradeBubbleInfo.BubbleView as BubbleView_2D_HelpNeeded;
@@ -180,9 +182,9 @@ namespace Game
             {
                 return false;
             }
-            else if(GetBubbleInfoForFirstBubbleOfType(BubbleType.CoinHarvestInterval) != null)
+            else if(GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.PeriodicResourceCollection) != null)
             {
-                return base.TryCollectBubble(GetBubbleInfoForFirstBubbleOfType(BubbleType.CoinHarvestInterval).BubbleView);
+                return base.TryCollectBubble(GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.PeriodicResourceCollection).BubbleView);
             }
             else if(m_lst_pBubbleInfos != null)
             {
@@ -190,20 +192,20 @@ namespace Game
                 {
                     if (pBubbleInfo.BubbleView == pBubbleView)
                     {
-                        if (pBubbleInfo.BubbleType == BubbleType.StartupCoin)
+                        if (pBubbleInfo.BubbleType == (int)BubbleType.StarterPerson_Award)
                         {
                             return false;
                         }
-                        if (pBubbleInfo.BubbleType == BubbleType.PartyIcon)
+                        if (pBubbleInfo.BubbleType == (int)BubbleType.PartyIcon)
                         {
                             return false;
                         }
-                        if (pBubbleInfo.BubbleType == BubbleType.PartyFavor)
+                        if (pBubbleInfo.BubbleType == (int)BubbleType.PartyFavor)
                         {
                             PartyManager.Get.EndPartyAtBuilding(this);
                             return true;
                         }
-                        if (pBubbleInfo.BubbleType == BubbleType.Party)
+                        if (pBubbleInfo.BubbleType == (int)BubbleType.PartyIcon)
                         {
                             return false;
                         }
@@ -481,19 +483,19 @@ namespace Game
 
         public void Notify_AchievementRewardReady()
         {
-            if (GameLogic.Get.IsInHomeWorld() && IsRestored() && !IsShowingBubbleOfType(BubbleType.AchievementComplete))
+            if (GameLogic.Get.IsInHomeWorld() && IsRestored() && !IsShowingBubbleOfType((int)RALREVAN.WB.BubbleType.AchievementCompleted))
             {
-                AddBubble(BubbleFactory.Get.CreateBubble_GenericBouncing(BubbleType.AchievementComplete, this, OnClick_AchievementCompleted), false);
-                HUDEventManager.Get.EnableEvent(HUDEvent.AchievementComplete, this);
+                AddBubble(BubbleFactory.Get.CreateBubble_GenericBouncing((int)RALREVAN.WB.BubbleType.AchievementCompleted, this, OnClick_AchievementCompleted), false);
+                HUDEventManager.Get.EnableEvent((int)RALREVAN.WB.HUDEventManager.EventType.AchievementUnlocked, this);
             }
         }
 
         public void Notify_AchievementRewardCollected()
         {
-            if (!AchievementManager.Get.HasPendingCompletedAchievements() && IsShowingBubbleOfType(BubbleType.AchievementComplete))
+            if (!AchievementManager.Get.HasPendingCompletedAchievements() && IsShowingBubbleOfType((int)RALREVAN.WB.BubbleType.AchievementCompleted))
             {
-                DestroyBubble(GetBubbleInfoForFirstBubbleOfType(BubbleType.AchievementComplete), false);
-                HUDEventManager.Get.DisableEvent(HUDEvent.AchievementComplete, this);
+                DestroyBubble(GetBubbleInfoForFirstBubbleOfType((int)RALREVAN.WB.BubbleType.AchievementCompleted), false);
+                HUDEventManager.Get.DisableEvent((int)RALREVAN.WB.HUDEventManager.EventType.AchievementUnlocked, this);
             }
         }
 
@@ -518,7 +520,7 @@ namespace Game
                 // If several rent bubbles exist, the last one found is the one destroyed.
                 for (int i = 0; i < m_lst_pBubbleInfos.Count; i++)
                 {
-                    if (m_lst_pBubbleInfos[i].BubbleType == BubbleType.CoinHarvestInterval)
+                    if (m_lst_pBubbleInfos[i].BubbleType == (int)RALREVAN.WB.BubbleType.PeriodicResourceCollection)
                     {
                         pUnlockedBubble = m_lst_pBubbleInfos[i];
                     }
@@ -550,14 +552,14 @@ namespace Game
             {
                 if (PartyManager.Get.IsFinishedHostingParty(this))
                 {
-                    if (!IsShowingBubbleOfType(BubbleType.PartyFavor))
+                    if (!IsShowingBubbleOfType((int)BubbleType.PartyFavor))
                     {
                         AddBubble(BubbleFactory.Get.CreateBubble_PartyFavorIcon(this), false);
                     }
                 }
-                else if (IsShowingBubbleOfType(BubbleType.PartyFavor))
+                else if (IsShowingBubbleOfType((int)BubbleType.PartyFavor))
                 {
-                    BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType(BubbleType.PartyFavor);
+                    BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType((int)BubbleType.PartyFavor);
                     DestroyBubble(pBubbleInfo, false);
                 }
             }
@@ -569,14 +571,14 @@ namespace Game
             {
                 if (PartyManager.Get.IsHostingActiveParty(this))
                 {
-                    if (!IsShowingBubbleOfType(BubbleType.PartyIcon))
+                    if (!IsShowingBubbleOfType((int)BubbleType.PartyIcon))
                     {
                         AddBubble(BubbleFactory.Get.CreateBubble_PartyIcon(this), false);
                     }
                 }
-                else if (IsShowingBubbleOfType(BubbleType.PartyIcon))
+                else if (IsShowingBubbleOfType((int)BubbleType.PartyIcon))
                 {
-                    BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType(BubbleType.PartyIcon);
+                    BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType((int)BubbleType.PartyIcon);
                     DestroyBubble(pBubbleInfo, false);
                 }
             }
@@ -720,7 +722,7 @@ namespace Game
 
         /// <summary>
         /// Game data wraps the serialized base data as bytes. Guest occupancy is persisted except
-        /// in Memory mode, and the -1 "unset" value is never written, so reading back an absent
+        /// in Lean mode, and the -1 "unset" value is never written, so reading back an absent
         /// field restores -1.
         /// </summary>
         protected override Google.Protobuf.IMessage WriteDerivedData(int iMode)
@@ -731,7 +733,7 @@ namespace Game
             {
                 pBuildingObject_GameData.BaseData = pBaseData.ToByteString();
             }
-            if(iMode != WorldObject.WriteDataMode.Memory)
+            if(iMode != (int)RestoreCodeMode.Lean)
             {
                 if (m_iGuestOccupancy != -1)
                 {
@@ -750,7 +752,7 @@ namespace Game
             BuildingObject_GameData pBuildingObject_GameData = new BuildingObject_GameData();
             pBuildingObject_GameData.MergeFrom(pBytes);
             base.ReadDerivedData(iMode, pBuildingObject_GameData.BaseData);
-            if (iMode != WorldObject.WriteDataMode.Memory)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 // A missing field maps back to -1 so that the unset state survives a save and load
                 // round trip.
@@ -1104,7 +1106,7 @@ namespace Game
                 pStringBuilder.Replace("<ID>", UniqueInstanceID.ToString());
                 if (SettingsManager.Get.NotificationBuildingComplete)
                 {
-                    RALREVANAppNotificationManager.Get.LocalNotification(pNotificationData, pStringBuilder.ToString(), RALREVANAppNotificationManager.NotificationType.Building_Complete);
+                    RALREVANAppNotificationManager.Get.LocalNotification(pNotificationData, pStringBuilder.ToString(), (int)LocalNotificationCategory.BuildingCompleted, false);
                 }
             }
         }
@@ -1134,7 +1136,7 @@ namespace Game
             RALREVANAppNotificationManager.NotificationData pNotificationData = new RALREVANAppNotificationManager.NotificationData(JSONData.Get.Tuning_WB.AppNotificationData.TextKey_RentReady.LocalizeKey(), iSecondsFromNowToNotify);
             if (SettingsManager.Get.NotificationRentReady)
             {
-                RALREVANAppNotificationManager.Get.LocalNotification(pNotificationData, "Rent_Ready", RALREVANAppNotificationManager.NotificationType.Rent);
+                RALREVANAppNotificationManager.Get.LocalNotification(pNotificationData, "Rent_Ready", (int)LocalNotificationCategory.RentReady, false);
             }
         }
 
@@ -1169,7 +1171,7 @@ namespace Game
                 pStringBuilder.Replace("<ID>", UniqueInstanceID.ToString());
 
                 RALREVANAppNotificationManager.NotificationData pNotificationData = new RALREVANAppNotificationManager.NotificationData(JSONData.Get.Tuning_WB.AppNotificationData.TextKey_LandmarkRestored.LocalizeKey().Replace("<NAME>", Spec.GetDisplayName()), Moment_PhaseComplete - TimeManager.Get.GetCurrentMoment());
-                RALREVANAppNotificationManager.Get.LocalNotification(pNotificationData, pStringBuilder.ToString(), RALREVANAppNotificationManager.NotificationType.Landmark_Restored);
+                RALREVANAppNotificationManager.Get.LocalNotification(pNotificationData, pStringBuilder.ToString(), (int)LocalNotificationCategory.LandmarkRestored, false);
             }
         }
 

@@ -4,6 +4,7 @@ using RALREVAN.WB2D;
 
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

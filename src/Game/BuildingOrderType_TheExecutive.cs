@@ -1,6 +1,7 @@
 using RALREVAN;
 using RALREVAN.WB;
 using System.Collections.Generic;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

@@ -3,6 +3,7 @@ using Google.Protobuf.Collections;
 using RALREVAN;
 using RALREVAN.WB;
 using System.Collections.Generic;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {
@@ -117,9 +118,9 @@ namespace Game
 		/// </summary>
 		public void	WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			// A GameRefresh neither writes nor reads card state, so the in-memory dictionary is
+			// A Lean save neither writes nor reads card state, so the in-memory dictionary is
 			// kept as it is.
-			if (iMode == (int)RestoreCodeManager.Mode.GameRefresh)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -143,7 +144,7 @@ namespace Game
 		
 		public void	ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == (int)RestoreCodeManager.Mode.GameRefresh)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -582,7 +583,7 @@ namespace Game
 
 		void	RequestSave()
 		{
-			GameSaver.Get.RequestSave(GameSaver.WriteDataHint.CardInventory);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 	}
 }

@@ -5,6 +5,7 @@ namespace Game
 	using RALREVAN.WB;
 	using RALREVAN.WB2D;
 	using System.Collections.Generic;
+	using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 	/// <summary>
 	/// Loads card and rarity specs from the "Default" and "Rarities" tables. It also builds the

@@ -5,6 +5,7 @@ using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {

@@ -144,7 +144,7 @@ namespace Game
 					this.m_dct_strResourceCode_to_iNumSpent[current] = this.m_dct_strResourceCode_to_iNumSpent[current] + 1;
 				}
 			}
-			GameSaver.Get.RequestSave(GameSaver.GameContextSection.Monopoly);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		public bool HasCollectibleSetBeenCompleted(string strCollectibleSetID)
@@ -163,7 +163,7 @@ namespace Game
 		public void Notify_CollectibleTappedInMuseum(string strResourceCode)
 		{
 			this.m_set_strCollectiblesTappedInMuseum.Add(strResourceCode);
-			GameSaver.Get.RequestSave(GameSaver.GameContextSection.Monopoly);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		public bool HasBeenTappedInMuseum(string strResourceCode)

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using tk2dRuntime.TileMap;
 using UnityEngine;
+using DebugCommandHandler = RALREVAN.WB.DebugCommandHandler;
 
 namespace Game
 {

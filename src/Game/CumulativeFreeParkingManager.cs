@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Google.Protobuf;
 using tk2dRuntime.TileMap;
 using UnityEngine;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {
@@ -34,7 +35,7 @@ namespace Game
 
 		protected override void RequestSave()
 		{
-			GameSaver.Get.RequestSave(GameSaver.GameContextSection.Monopoly);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		/// <summary>

@@ -113,7 +113,7 @@ namespace Game
             {
                 // The top bound is the center of the user level icon plus half its height, which
                 // is the icon's upper edge.
-                fTopScreenPosY = MTLTK2D.Get.GetGlobalPosition(HUD.Get.LevelBar.UserLevelIcon.transform).y + 0.5f * Extensions_tk2dSprite.GetHeight(HUD.Get.LevelBar.UserLevelIcon);
+                fTopScreenPosY = MTLTK2D.Get.GetGlobalPosition(HUD.Get.LevelBar.UserLevelIcon.transform).y + 0.5f * Extensions_MTLTK2D.GetHeight(HUD.Get.LevelBar.UserLevelIcon);
             }
 
             if (fBottomScreenPosY != null)
@@ -1929,7 +1929,7 @@ namespace Game
 
             // The NPC is also registered in the dynamic person list, while the starter person is
             // tracked only by the tutorial manager.
-            PersonManager.Get.RegisterPerson(pNPCPerson, (int)PersonListType.Dynamic);
+            PersonManager.Get.RegisterPerson(pNPCPerson, (int)PersonType.NPCPerson);
         }
 
         private IEnumerator Handle_CreateSpeechBubbleOnPerson(Person_Game pPerson, string strTextKey, string strContext, bool bFocusView,
@@ -2012,7 +2012,7 @@ namespace Game
             // A null person is allowed and is ignored.
             if (pPerson != null)
             {
-                pPerson.RemoveAllBubblesOfType(BubbleType.Bubble_SpeechBubble);
+                pPerson.RemoveAllBubblesOfType((int)RALREVAN.WB.BubbleType.SpeechBubble);
             }
         }
 

@@ -5,6 +5,9 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
+using DebugCommandHandler = RALREVAN.WB.DebugCommandHandler;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 namespace Game
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.TK2D;
+using Util = RALREVAN.Util;
 
 //**********************************************************************
 //**********************************************************************

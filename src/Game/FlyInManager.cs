@@ -9,6 +9,7 @@ using System;
 using UnityEngine;
 
 using Google.Protobuf;
+using PersistentDataManager = RALREVAN.WB.PersistentDataManager;
 
 namespace Game
 {
@@ -264,7 +265,7 @@ namespace Game
 
         private void RequestSave()
         {
-            GameSaver.Get.RequestSave( GameSaver.SaveMode.GameComponent_FlyInManager );
+            GameSaver.Get.RequestSave( (int)SaveGameContext.Game );
         }
 
 		#endregion

@@ -4,6 +4,9 @@ using UnityEngine;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
+using BuildingOrderHelpManager = RALREVAN.WB2D.BuildingOrderHelpManager;
+using IdentityManager = RALREVAN.WB.IdentityManager;
+using WorldMapExpansionManager = RALREVAN.WB2D.WorldMapExpansionManager;
 
 
 namespace Game

@@ -1,6 +1,7 @@
 using Google.Protobuf;
 using RALREVAN;
 using RALREVAN.WB;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

@@ -5,6 +5,11 @@ using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using UnityEngine;
+using BuildingOrderHelpManager = RALREVAN.WB2D.BuildingOrderHelpManager;
+using IdentityManager = RALREVAN.WB.IdentityManager;
+using LevelManager = RALREVAN.WB.LevelManager;
+using WorldMapExpansionManager = RALREVAN.WB2D.WorldMapExpansionManager;
+using WorldSurfaceManager = RALREVAN.WB2D.WorldSurfaceManager;
 
 namespace Game
 {

@@ -1,6 +1,8 @@
 using Google.Protobuf;
 using RALREVAN;
 using RALREVAN.WB;
+using IdentityManager = RALREVAN.WB.IdentityManager;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

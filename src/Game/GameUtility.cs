@@ -7,6 +7,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
+using Util = RALREVAN.Util;
 
 //**********************************************************************
 //**********************************************************************

@@ -9,6 +9,8 @@ using RALREVAN.WB;
 
 using UnityEngine;
 using Object = UnityEngine.Object;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {
@@ -155,12 +157,12 @@ namespace Game
 
 		public void Create()
 		{
-			Create("HUD", (int)SpriteDepth.HUD_Container_Main_Other);
+			Create("HUD", (int)SpriteDepth.MIN);
 
 			m_pText_Objects = new RALREVAN.TK2D.RALREVANText
 			(
 				JSONData.Get.Menus_Game.HUD.TextConfig_Stats,
-				(int)SpriteDepth.HUD_Text_Game_World,
+				(int)SpriteDepth.HUD_Stats,
 				PositionParent.transform,
 				MTLTK2D.Get.CurrentRenderLayer
 			);
@@ -170,7 +172,7 @@ namespace Game
 			m_pText_GameTime = new RALREVAN.TK2D.RALREVANText
 			(
 				JSONData.Get.Menus_Game.HUD.TextConfig_Stats,
-				(int)SpriteDepth.HUD_Text_Game_World,
+				(int)SpriteDepth.HUD_Stats,
 				PositionParent.transform,
 				MTLTK2D.Get.CurrentRenderLayer
 			);
@@ -185,7 +187,7 @@ namespace Game
 				JSONData.Get.Menus_Game.HUD.Asset_Button_MainMenu_Normal,
 				JSONData.Get.Menus_Game.HUD.Asset_Button_MainMenu_Pressed,
 				null, null,
- 				(int)SpriteDepth.HUD_Button_ArrayMenu,
+ 				(int)SpriteDepth.HUD_MainButton,
 				OnDown_All, 
 				null, null, 
 				null,
@@ -194,7 +196,7 @@ namespace Game
 
 			m_pButton_MainMenu.SetPositionXY( JSONData.Get.Menus_Game.HUD.Pos_Button_MainMenu.V2 );
 
-			m_pOverlay_MainMenu = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_Overlay_MainMenu, (int)SpriteDepth.HUD_ArrayMenu_Overlays, PositionParent.transform);
+			m_pOverlay_MainMenu = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_Overlay_MainMenu, (int)SpriteDepth.HUD_MainButtonOverlay, PositionParent.transform);
 			m_pOverlay_MainMenu.SetPositionXY( JSONData.Get.Menus_Game.HUD.Pos_Overlay_MainMenu.V2 );
 
 			m_pButton_MainMenu.RegisterAnimation("Default", m_pOverlay_MainMenu.transform);
@@ -205,7 +207,7 @@ namespace Game
                 JSONData.Get.Menus_Game.HUD.Asset_Button_SpecialCurrency_Normal,
                 JSONData.Get.Menus_Game.HUD.Asset_Button_SpecialCurrency_Pressed,
                 null, null,
-                (int)SpriteDepth.HUD_Button_SpecialCurrency,
+                (int)SpriteDepth.HUD_Button,
                 OnDown_All,
                 null, null,
                 null,
@@ -226,7 +228,7 @@ namespace Game
 
 			//create the rays background
 			{
-				m_pSprite_Rays = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_Rays_Background, (int)SpriteDepth.HUD_SlowDisplay_Rays, PositionParent.transform);
+				m_pSprite_Rays = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_Rays_Background, (int)SpriteDepth.Menu_InGame_InventoryRays, PositionParent.transform);
 				m_pSprite_Rays.SetPositionXY(JSONData.Get.Menus_Game.HUD.Position_Rays.V2);
 				m_pSprite_Rays.SetScaleXY(JSONData.Get.Menus_Game.HUD.Scale_Rays.V2);
 				m_pSprite_Rays.Hide();
@@ -238,7 +240,7 @@ namespace Game
 				JSONData.Get.Menus_Game.HUD.Asset_Button_CardInventory_Normal,
 				JSONData.Get.Menus_Game.HUD.Asset_Button_CardInventory_Pressed,
 				null, null,
- 				(int)SpriteDepth.HUD_Button_Inventory,
+ 				(int)SpriteDepth.Menu_InGame_InventoryButtons,
 				OnDown_All, 
 				null, null, 
 				null,
@@ -247,10 +249,10 @@ namespace Game
 
 			m_pButton_CardInventory.SetPositionXY( JSONData.Get.Menus_Game.HUD.Pos_Button_CardInventory.V2 );
 
-			m_pOverlay_CardInventory = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_Overlay_CardInventory, (int)SpriteDepth.HUD_Inventory_Overlay, PositionParent.transform);
+			m_pOverlay_CardInventory = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_Overlay_CardInventory, (int)SpriteDepth.Menu_InGame_InventoryOverlays, PositionParent.transform);
 			m_pOverlay_CardInventory.SetPositionXY( m_pButton_CardInventory.GetPositionXY() );
 
-			m_pSprite_NewIcon = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_NewIcon, (int)SpriteDepth.HUD_Inventory_NewIcon, PositionParent.transform);
+			m_pSprite_NewIcon = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_NewIcon, (int)SpriteDepth.Menu_InGame_InventoryNewIcon, PositionParent.transform);
 			m_pSprite_NewIcon.SetPositionXY( m_pButton_CardInventory.GetPositionXY() );
 			m_pSprite_NewIcon.TranslateXY( JSONData.Get.Menus_Game.HUD.Offset_NewIcon.V2 );
 			m_pSprite_NewIcon.SetScaleXY( JSONData.Get.Menus_Game.HUD.Scale_NewIcon.V2 );
@@ -341,7 +343,7 @@ namespace Game
 					m_pButton_DebugMenu = StandardWidgets.Get.CreateSlicedButtonWithDragAndDrop
 					(
 						"Debug",
-						(int)SpriteDepth.HUD_Debug_Button,
+						(int)SpriteDepth.Menu_Debug_MinDepth,
 						null,
 						null,
 						OnCancel_Debug,
@@ -360,7 +362,7 @@ namespace Game
 					m_pButton_DebugMenu = StandardWidgets.Get.CreateSlicedButton
 					(
 						"Debug",
-						(int)SpriteDepth.HUD_ArrayMenu_Overlays,
+						(int)SpriteDepth.HUD_MainButtonOverlay,
 
 						OnDown_All,
 						OnClick_Debug,
@@ -794,7 +796,7 @@ namespace Game
 					
 					JSON_Tuning_Game.Tuning_Tutorial.Tuning_TutorialHelp_SpriteAnimation pSprAnimData = 
 						JSONData.Get.Tuning_Game.Tutorial.TutorialHelp_SpriteAnimations["HUD_Array_Arrow"];
-					CreateAnimatedSprite(pSprAnimData.SpriteConfig, pSprAnimData.AnimationConfig, (int)SpriteDepth.Tutorial_Focus);
+					CreateAnimatedSprite(pSprAnimData.SpriteConfig, pSprAnimData.AnimationConfig, (int)SpriteDepth.TutorialArrow);
 					
 					TutorialMessageManager.Get.AddTutorialIndicator(c_strIndicatorMessageContext);
 	                m_bPulsingMain = true;
@@ -1073,18 +1075,18 @@ namespace Game
 				switch (eMode)
 				{
 					case BackplateMode.LevelBar:
-						iDepth = (int)SpriteDepth.HUD_LevelBar_Backplate;
+						iDepth = (int)SpriteDepth.HUD_Backplate_LevelBar;
 						break;
 					case BackplateMode.SCWallet:
-						iDepth = (int)SpriteDepth.HUD_SCWalletDisplay_Backplate;
+						iDepth = (int)SpriteDepth.HUD_Backplate_SCWallet;
 						//Extra: this mode needs the display to move up above the rest of the HUD
-						m_pParentObject_SCDisplay.transform.SetLocalDepth((int)SpriteDepth.Menu_Inventory_OnTopOf_HUD);
+						m_pParentObject_SCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_ResourceDisplay_TutorialSC_Min);
 						break;
 					case BackplateMode.HouseHotelProgression:
-						iDepth = (int)SpriteDepth.Menu_WorldEditor_Backplate_Toolkit;
+						iDepth = (int)SpriteDepth.HUD_Backplate_Cover;
 						break;
 					case BackplateMode.DiceRoll:
-						iDepth = (int)SpriteDepth.DiceRoll_Backplate;
+						iDepth = (int)SpriteDepth.HUD_Backplate_DiceRoll;
 						break;
 					default:
 						iDepth = 0;
@@ -1138,7 +1140,7 @@ namespace Game
 					case BackplateMode.DiceRoll:
 						break;
 					case BackplateMode.SCWallet:
-						m_pParentObject_SCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_Display_SoftCurrency);
+						m_pParentObject_SCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_ResourceDisplay_SC_Min);
 						break;
 				}
 			}
@@ -1362,7 +1364,7 @@ namespace Game
 				JSONData.Get.Menus_Game.HUD.Asset_Button_Roll_Normal,
 				JSONData.Get.Menus_Game.HUD.Asset_Button_Roll_Pressed,
 				null, null,
- 				(int)SpriteDepth.HUD_Button_Roll,
+ 				(int)SpriteDepth.HUD_Button_DiceRoll,
 				OnDown_All, 
 				null, null, 
 				null,
@@ -1372,7 +1374,7 @@ namespace Game
 			m_pButton_Roll.SetPositionXY(JSONData.Get.Menus_Game.HUD.Pos_Button_Roll.V2);
 
 			// Create the 'Roll Available' icon
-			m_pSprite_RollAvailable = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_RollAvailableIcon, (int)SpriteDepth.HUD_Icon_Roll, PositionParent.transform);
+			m_pSprite_RollAvailable = TK2DFactory.Get.CreateSprite((string)null, JSONData.Get.Menus_Game.HUD.Asset_RollAvailableIcon, (int)SpriteDepth.HUD_ButtonOverlay_DiceRoll, PositionParent.transform);
 			m_pSprite_RollAvailable.SetPositionXY(JSONData.Get.Menus_Game.HUD.Pos_Button_Roll.V2 + JSONData.Get.Menus_Game.HUD.Offset_RollAvailableIcon.V2);
 			m_pSprite_RollAvailable.SetScaleXY(JSONData.Get.Menus_Game.HUD.Scale_RollAvailableIcon.V2);
 
@@ -1391,7 +1393,7 @@ namespace Game
 
 			//SOFT CURRENCY STORE DISPLAY
 			m_pParentObject_SCDisplay = MTLTK2D.Get.CreateEmptyGameObject("SC Parent", PositionParent);
-			m_pParentObject_SCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_Display_SoftCurrency);
+			m_pParentObject_SCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_ResourceDisplay_SC_Min);
 
 			//-------- background --------
 			JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig pSliceConfig;
@@ -1466,7 +1468,7 @@ namespace Game
 
 			//HARD CURRENCY STORE DISPLAY
 			m_pParentObject_HCDisplay = MTLTK2D.Get.CreateEmptyGameObject("HC Parent", PositionParent);
-			m_pParentObject_HCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_Display_HardCurrency);
+			m_pParentObject_HCDisplay.transform.SetLocalDepth((int)SpriteDepth.HUD_ResourceDisplay_HC_Min);
 			
 			//-------- background --------
 			pSliceConfig = JSONData.Get.Menus_Game.HUD.SpriteConfig_Background_HardCurrency;

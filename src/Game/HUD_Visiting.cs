@@ -7,6 +7,10 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.Social;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
+using LevelManager = RALREVAN.WB.LevelManager;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

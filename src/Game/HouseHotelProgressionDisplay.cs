@@ -6,6 +6,7 @@ using System.Text;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB2D;
+using VFXManager = RALREVAN.WB2D.VFXManager;
 
 namespace Game
 {

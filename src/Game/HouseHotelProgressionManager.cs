@@ -2,6 +2,8 @@ using RALREVAN;
 using RALREVAN.WB;
 using System.Collections.Generic;
 using UnityEngine;
+using LevelManager = RALREVAN.WB.LevelManager;
+using Util = RALREVAN.Util;
 
 namespace Game
 {
@@ -686,7 +688,7 @@ namespace Game
 
         private void RequestSave()
         {
-            GameSaver.Get.RequestSave(GameSaveInfo.SaveToken.HouseHotelProgression);
+            GameSaver.Get.RequestSave((int)SaveGameContext.Game);
         }
 
     }

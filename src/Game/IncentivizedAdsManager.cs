@@ -82,7 +82,7 @@ namespace Game
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
 			// Ad state is never written to or read from social data.
-			if(iMode == (int)ProtobufSerializationMode.SocialData)
+			if(iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -96,7 +96,7 @@ namespace Game
 		}
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == (int)ProtobufSerializationMode.SocialData)
+			if(iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

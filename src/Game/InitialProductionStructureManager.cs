@@ -40,7 +40,7 @@ namespace Game
 
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == (int)ProtobufSerializationMode.SocialData)
+			if(iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -58,7 +58,7 @@ namespace Game
 		}
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == (int)ProtobufSerializationMode.SocialData)
+			if(iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

@@ -100,7 +100,7 @@ namespace Game {
 					// InteractiveDecorationPersons.
 					pPerson.AttachToInteractiveDecorationStructure(pInteractiveDecorationStructure.UniqueInstanceID, j);
 
-					PersonManager.Get.RegisterPerson(pPerson, (pPersonSpec as PersonSpec_Game).PersonType);
+					PersonManager.Get.RegisterPerson(pPerson, (int)(pPersonSpec as PersonSpec_Game).PersonType);
 
 					// Filling PersonObject means the slot is skipped on the next check.
 					pInfo.PersonObject = pPerson;

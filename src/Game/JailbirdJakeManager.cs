@@ -69,7 +69,7 @@ namespace Game
 
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if(iMode == (int)ProtobufSerializationMode.SocialData)
+			if(iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -88,7 +88,7 @@ namespace Game
 		}
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if(iMode == (int)ProtobufSerializationMode.SocialData)
+			if(iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

@@ -13,6 +13,9 @@ namespace Game
     /// </summary>
     public class LevelUpManager : RALREVAN.WB.LevelUpManager
     {
+        private const int SECONDS_PER_MINUTE = 60;
+        private const int MINUTES_PER_DAY = TimeManager.SECONDS_IN_ONE_DAY / SECONDS_PER_MINUTE;
+
         private static LevelUpManager s_instance = null;
         public LevelUpManager()
         {
@@ -128,8 +131,8 @@ namespace Game
 			// Durations longer than a day are rounded down to whole days but still reported in
 			// minutes, e.g. 100000 seconds is 1 day, giving 1440; anything up to a day is
 			// truncated to whole minutes.
-			if (iSecondsToLevelUp > SECONDS_PER_DAY) {
-				int iDaysToLevelUp = iSecondsToLevelUp / SECONDS_PER_DAY;
+			if (iSecondsToLevelUp > TimeManager.SECONDS_IN_ONE_DAY) {
+				int iDaysToLevelUp = iSecondsToLevelUp / TimeManager.SECONDS_IN_ONE_DAY;
 				iTimeToLevelRounded = iDaysToLevelUp * MINUTES_PER_DAY;
 			} else {
 				iTimeToLevelRounded = iSecondsToLevelUp / SECONDS_PER_MINUTE;

@@ -6,6 +6,7 @@ using RALREVAN.WB2D;
 using UnityEngine;
 
 using Vector2 = UnityEngine.Vector2;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

@@ -7,6 +7,7 @@ using System.Linq;
 using RALREVAN.Util;
 using RALREVAN;
 using RALREVAN.WB2D;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 
 namespace Game

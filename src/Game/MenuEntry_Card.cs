@@ -387,7 +387,7 @@ namespace Game
 
                 if(bShowObjectName)
                 {
-                    if(this.Spec.InventoryType == InventoryType.COLORED)
+                    if(this.Spec.InventoryType == CardInventoryType.Rent)
                     {
                         this.SetText(TextID.ObjectName.ToString(), m_pConfig.TextConfig_ColoredBuilding, sObjectName ?? string.Empty);
                     }

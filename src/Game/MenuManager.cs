@@ -1,6 +1,7 @@
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

@@ -71,7 +71,7 @@ namespace Game
 
       // Every entry is created under the menu render layer; the matching pop at the end must stay
       // after the last entry, including the airport ones.
-      TK2D.MTLTK2D.Get.PushRenderLayer((int)RALREVANApp.RenderLayer.MENU);
+      TK2D.MTLTK2D.Get.PushRenderLayer((int)TK2D.MTLTK2D.RenderLayer.Menu);
 
       var pConfig_Base = JSONData.Get.Menus_WB.AdvancedSettings;
       var pConfig = JSONData.Get.Menus_Game.AdvancedSettings;
@@ -135,7 +135,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationBuildingComplete)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.BUILDING_COMPLETED);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.BuildingCompleted);
       }
     }
 
@@ -145,7 +145,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationLandmarkRestored)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.LANDMARK_RESTORED);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.LandmarkRestored);
       }
     }
 
@@ -155,7 +155,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationRentReady)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.RENT_CAN_BE_COLLECTED);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.RentReady);
       }
     }
 
@@ -165,7 +165,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationAwayAwhile)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.AWAY_AWHILE);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.AwayAwhile);
       }
     }
 
@@ -175,7 +175,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationSourceGoodReady)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.SOURCE_GOOD_READY);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.SourceGoodReady);
       }
     }
 
@@ -185,7 +185,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationAdvancedSourceGoodReady)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.ADVANCED_SOURCE_GOOD_READY);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.AdvancedSourceGoodReady);
       }
     }
 
@@ -195,7 +195,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationTrainArrived)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.TRAIN_ARRIVED);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.TrainArrived);
       }
     }
 
@@ -205,7 +205,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationAirportArrived)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.AIRPORT_ARRIVED);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.AirportArrived);
       }
     }
 
@@ -215,7 +215,7 @@ namespace Game
 
       if (!SettingsManager.Get.NotificationAirportDeparted)
       {
-        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)EventNotificationManager.LocalNotificationCategory.AIRPORT_DEPARTED);
+        RALREVANAppNotificationManager.Get.CancelLocalNotificationsForCategory((int)LocalNotificationCategory.AirportDeparted);
       }
     }
     #endregion

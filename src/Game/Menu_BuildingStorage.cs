@@ -6,6 +6,7 @@ using UnityEngine;
 using WB = RALREVAN.WB;
 using WB2 = RALREVAN.WB2D;
 using TK2D = RALREVAN.TK2D;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

@@ -9,6 +9,8 @@ using RALREVAN.Util;
 using System;
 using TK2D = RALREVAN.TK2D;
 using WB = RALREVAN.WB;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {

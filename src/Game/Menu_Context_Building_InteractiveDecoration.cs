@@ -5,6 +5,7 @@ using RALREVAN.WB;
 using RALREVAN.WB2D;
 using static RALREVAN.WB.JSON_Menus_WB;
 using RALREVAN.TK2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game {
 	public class Menu_Context_Building_InteractiveDecoration : RALREVAN.WB2D.Menu_Context_Building_InteractiveDecoration {

@@ -6,6 +6,7 @@ using RALREVAN.Util;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
 using RALREVAN.WB2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {

@@ -2,6 +2,7 @@ using System;
 using RALREVAN;
 using RALREVAN.Util;
 using RALREVAN.TK2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {

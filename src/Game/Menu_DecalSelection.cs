@@ -5,6 +5,7 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.Util;
 using RALREVAN.WB;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {

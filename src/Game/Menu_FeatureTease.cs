@@ -5,6 +5,7 @@ using RALREVAN;
 using RALREVAN.Util;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 namespace Game
 {
 	/// <summary>

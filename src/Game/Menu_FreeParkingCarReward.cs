@@ -4,6 +4,8 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using UnityEngine;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {

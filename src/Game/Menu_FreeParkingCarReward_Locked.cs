@@ -4,6 +4,10 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using UnityEngine;
+using DooberTransactionManager = RALREVAN.WB.DooberTransactionManager;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

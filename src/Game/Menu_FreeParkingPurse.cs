@@ -6,6 +6,7 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using UnityEngine;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {

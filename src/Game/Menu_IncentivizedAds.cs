@@ -4,6 +4,7 @@ using RALREVAN.TK2D;
 using UnityEngine;
 using JSON_AssetMap_TK2D = RALREVAN.TK2D.JSON_AssetMap_TK2D;
 using JSON_TextConfig = RALREVAN.TK2D.RALREVANText.JSON_TextConfig;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {

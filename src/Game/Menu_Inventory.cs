@@ -8,6 +8,7 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 namespace Game
 {
@@ -922,7 +923,7 @@ namespace Game
             {
                 MenuEntry_Base pEntry = lst_pMenuEntries[iIndex];
 
-                if (pScrollableMenu.Scroller.scrollAxes == ScrollAxes.Horizontal)
+                if (pScrollableMenu.Scroller.scrollAxes == ScrollableArea.Axes.XAxis)
                 {
                     fMinEntry = pEntry.RootTransform.GetPositionX();
                     fEntrySize = pScrollableMenu.ScrollableMenuConfig.GetAdjustedEntryBackgroundSize(pScrollableMenu.GetSize_EntryBackground(iIndex)).x;
@@ -938,7 +939,7 @@ namespace Game
                 MenuEntry_Base pEntry0 = lst_pMenuEntries[0];
                 MenuEntry_Base pEntry1 = lst_pMenuEntries[1];
 
-                if (pScrollableMenu.Scroller.scrollAxes == ScrollAxes.Horizontal)
+                if (pScrollableMenu.Scroller.scrollAxes == ScrollableArea.Axes.XAxis)
                 {
                     fMinEntry = (pEntry1.RootTransform.GetPositionX() - pEntry0.RootTransform.GetPositionX()) * iIndex;
                     fEntrySize = pScrollableMenu.ScrollableMenuConfig.GetAdjustedEntryBackgroundSize(pScrollableMenu.GetSize_EntryBackground(iIndex)).x;

@@ -12,6 +12,9 @@ using RALREVAN.Util;
 using RALREVAN.TK2D;
 
 using RALREVAN.WB;
+using AudioClipContexts = RALREVAN.WB.AudioClipContexts;
+using JSON = SimpleJSON.JSON;
+using Screen = UnityEngine.Screen;
 
 namespace Game
 {

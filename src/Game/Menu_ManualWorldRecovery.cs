@@ -5,6 +5,7 @@ using UnityEngine;
 using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.TK2D;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {

@@ -43,14 +43,14 @@ namespace Game
 		{
 			// Everything built in Create is drawn on this layer; the Pop at the end must stay
 			// paired with this Push.
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_CollectibleInfo);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 			CollectibleSpec pSpec = CollectibleSpecManager.Get.GetCollectibleSpec(strCollectibleID);
 			m_pConfig = JSONData.Get.Menus_Game.Museum.CollectibleInfo;
 
 			this.Create("Menu Museum Gallery",
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_MUSEUM_INFO_01_A,
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_MUSEUM_INFO_01_B,
+						(int)SpriteDepth.Menu_Museum_CollectibleInfo_MinDepth,
+						(int)SpriteDepth.Menu_Museum_CollectibleInfo_TouchInterceptor,
 						m_pConfig.MenuConfig);
 
 			this.SetText("Title", m_pConfig.TextConfig_Name, m_pConfig.TextKey_Name.LocalizeKey().Replace("<NAME>", pSpec.TextKey_DisplayName.LocalizeKey()));
@@ -58,7 +58,7 @@ namespace Game
 			this.SetText("Description", m_pConfig.TextConfig_Description, m_pConfig.TextKey_Description.LocalizeKey().Replace("<DESCRIPTION>", pSpec.TextKey_Description.LocalizeKey()));
 			// The icon is parented to PositionParent but tracked separately so Destroy can release
 			// it.
-			this.m_pSprite_Icon = TK2DFactory.Get.CreateSprite(null, CollectibleSpecManager.Get.GetCollectibleSpec(strCollectibleID).Asset_MuseumCollectibleInfoIcon, (int)LayerSpecificDepth.Menu_Museum_CollectibleInfo_Icon, this.PositionParent.transform);
+			this.m_pSprite_Icon = TK2DFactory.Get.CreateSprite(null, CollectibleSpecManager.Get.GetCollectibleSpec(strCollectibleID).Asset_MuseumCollectibleInfoIcon, (int)LocalSpriteDepth.Rectangle_Front, this.PositionParent.transform);
 			this.m_pSprite_Icon.SetPositionXY(m_pConfig.Pos_CollectibleIcon.V2);
 
 			// Collected counts every one ever obtained, so it adds the spent ones back to the held

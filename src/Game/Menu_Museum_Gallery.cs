@@ -45,19 +45,19 @@ namespace Game
 			// Create can be called again while open, so any earlier widgets are torn down first.
 			Destroy();
 
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_Gallery);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 			m_pConfig = JSONData.Get.Menus_Game.Museum.Gallery;
 
 			this.Create("Menu Museum Gallery",
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_MUSEUM_GALLERY_01_A,
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_MUSEUM_GALLERY_01_B,
+						(int)SpriteDepth.Menu_Museum_Gallery_MinDepth,
+						(int)SpriteDepth.Menu_Museum_Gallery_TouchInterceptor,
 						m_pConfig.MenuConfig);
 			
 			this.SetText("Title", m_pConfig.TextConfig_Title, m_pConfig.TextKey_Title.LocalizeKey());
 			
 			this.m_pButton_Sets = StandardWidgets.Get.CreateSlicedButton(	m_pConfig.TextKey_Button_Sets.LocalizeKey(),
-																			(int)LayerSpecificDepth.Menu_Common_Text,
+																			(int)LocalSpriteDepth.Text,
 																			null,
 																			OnClick_Sets,
 																			this.PositionParent.transform,
@@ -119,7 +119,7 @@ namespace Game
 			// Entries never obtained open nothing when tapped.
 			if (bHaveOrSpent)
 			{
-				MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_CollectibleInfo);
+				MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 				Menu_Museum_CollectibleInfo.Get.Create(strID);
 
@@ -150,7 +150,7 @@ namespace Game
 
 		private void CreateCollectibleEntry(ScrollableMenu pScrollableMenu, int iEntryIndex)
 		{
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_Gallery_Entry);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 			new MenuEntry_Museum_Gallery_Collectible(pScrollableMenu, CollectibleSpecManager.Get.GetCollectibleSpec(iEntryIndex));
 

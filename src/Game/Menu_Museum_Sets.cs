@@ -33,11 +33,11 @@ namespace Game
 
 		public void Create()
 		{
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_Sets);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 			this.Create("Menu Museum Sets",
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_MUSEUM_SETS_01_A,
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_MUSEUM_SETS_01_B,
+						(int)SpriteDepth.Menu_Museum_Sets_MinDepth,
+						(int)SpriteDepth.Menu_Museum_Sets_TouchInterceptor,
 						JSONData.Get.Menus_Game.Museum.Sets.MenuConfig);
 
 			this.SetText("Title", JSONData.Get.Menus_Game.Museum.Sets.TextConfig_Title, JSONData.Get.Menus_Game.Museum.Sets.TextKey_Title.LocalizeKey());
@@ -54,7 +54,7 @@ namespace Game
 		{
 			// Refreshed entries may rebuild sprites, so they are drawn on the same layer used when
 			// they were created.
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_Sets_Entry);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 			foreach (MenuEntry_Base pEntry in this.GetScrollableMenu("ScrollableMenu").Entries)
 			{
@@ -71,7 +71,7 @@ namespace Game
 
 		private void CreateSetEntry(ScrollableMenu pScrollableMenu, int iEntryIndex)
 		{
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_Museum_Sets_Entry);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 
 			new MenuEntry_Museum_Sets_Set(pScrollableMenu, CollectibleSpecManager.Get.GetCollectibleSetSpec(iEntryIndex));
 

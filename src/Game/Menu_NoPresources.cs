@@ -9,6 +9,8 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 using static Game.JSON_Menus_Game;
 
@@ -121,11 +123,11 @@ namespace Game
 			UtilityStructureSpec utilSpec = UtilitiesManager.Get.GetSpec(m_pSpec.ProductionStructureID);
 			this.m_pBuildingSpec = WorldObjectSpecManager.Get.GetBuildingSpec(utilSpec.WorldObjectID);
 			
-			MTLTK2D.Get.PushRenderLayer(LayerSpecificDepth.Menu_NoPresources);
+			MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.Menu);
 			
 			this.Create("Menu No Presources",
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_NO_PRESOURCES_01_A,
-						(int)JOBZD.Assets.kASM.kATLS_ID.COMMON_NO_PRESOURCES_01_B,
+						(int)SpriteDepth.Menu_NoPresources_MinDepth,
+						(int)SpriteDepth.Menu_NoPresources_TouchInterceptor,
 						pConfig.MenuConfig);
 			
 			//Close
@@ -178,14 +180,14 @@ namespace Game
 			foreach (string strCode in pMissingResources.GetResourceCodes())
 			{
 				// Icons and counts are tracked in lists so Destroy can release every one created.
-				tk2dSprite pWidget = TK2DFactory.Get.CreateSprite(null, ResourceSpecManager.Get.GetAsset(strCode, "Missing Resource Icon"), (int)LayerSpecificDepth.Menu_Common_Text, this.PositionParent.transform);
+				tk2dSprite pWidget = TK2DFactory.Get.CreateSprite(null, ResourceSpecManager.Get.GetAsset(strCode, "Missing Resource Icon"), (int)LocalSpriteDepth.Text, this.PositionParent.transform);
 				pWidget.SetPositionXY(v2Pos + pConfig.Offset_MissingResources_Icon.V2);
 				pWidget.SetScaleXY(pConfig.Scale_MissingResource_Icon.Float);
 
 				long lValue = pMissingResources.GetResourceCount(strCode);
 
 				RALREVANText pText = new RALREVANText(pConfig.TextConfig_Count, 
-											(int)LayerSpecificDepth.Menu_Common_Text,
+											(int)LocalSpriteDepth.Text,
 											this.PositionParent.transform,
 											MTLTK2D.Get.CurrentRenderLayer,
 											lValue.ToString());

@@ -5,6 +5,7 @@ using System;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 using static Game.JSON_Menus_Game;
 

@@ -5,6 +5,8 @@ using RALREVAN;
 using RALREVAN.Util;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {
@@ -99,8 +101,8 @@ namespace Game
         {
             m_jConfig = JSONData.Get.Menus_Game.Penny_ChooseSearchItem;
 
-            MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Overlay);
-            Create("Menu Penny Choose Search Item", SoundIndex.Penny_ChooseSearchItem_Open, SoundIndex.Penny_ChooseSearchItem_Close, m_jConfig.MenuConfig);
+            MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.UI_Overlay);
+            Create("Menu Penny Choose Search Item", (int)SpriteDepth.Menu_Penny_ChooseSearchItem_MinDepth, (int)SpriteDepth.Menu_Penny_ChooseSearchItem_TouchInterceptor, m_jConfig.MenuConfig);
             
             // -1 marks "no tab chosen yet" so the loop below can adopt the first tab it sees.
             m_iCurrentInventoryID = -1;
@@ -211,7 +213,7 @@ namespace Game
             {
                 m_strCurrentlySelectedResourceCode = strResourceCode;
                 
-                MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Overlay);
+                MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.UI_Overlay);
 
                 // The previous icon is removed before a new one is made, so at most one selected
                 // icon exists.
@@ -237,7 +239,7 @@ namespace Game
             
             m_lst_strResourceCodes = GameUtility.GetResourcesForPennysParcels(iInventoryID);
 
-            MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.UI_Overlay);
             ScrollableMenu pScroller = CreateScrollableMenu("Resources", m_jConfig.ScrollableMenuConfig, OnClick_Resource);
             MTLTK2D.Get.PopRenderLayer();
 
@@ -256,7 +258,7 @@ namespace Game
 
         private void CreateEntry(ScrollableMenu pScrollableMenu, int iEntryIndex)
         {
-            MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Overlay);
+            MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.UI_Overlay);
 
             string strResourceCode = m_lst_strResourceCodes[iEntryIndex];
             new MenuEntry_CreateSaleInventory(pScrollableMenu, strResourceCode, ResourceManager.Get.GetResourceCount(strResourceCode));

@@ -84,8 +84,8 @@ namespace Game
         {
             m_jConfig = JSONData.Get.Menus_Game.Penny_HireServices;
 
-            MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Overlay);
-            Create("Menu Penny Hire Services", SoundIndex.Penny_HireServices_Open, SoundIndex.Penny_HireServices_Close, m_jConfig.MenuConfig);
+            MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.UI_Overlay);
+            Create("Menu Penny Hire Services", (int)SpriteDepth.Menu_Penny_HireServices_MinDepth, (int)SpriteDepth.Menu_Penny_HireServices_TouchInterceptor, m_jConfig.MenuConfig);
 
             // The number of entries comes from EntryPositions; entry i for i below Length-1 uses
             // service index i.

@@ -32,8 +32,8 @@ namespace Game
         {
             m_jConfig = JSONData.Get.Menus_Game.Penny_PurchaseItem;
 
-            MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Overlay);
-            Create("Menu Penny Purchase Item", SoundIndex.Penny_PurchaseItem_Open, SoundIndex.Penny_PurchaseItem_Close, m_jConfig.MenuConfig);
+            MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.UI_Overlay);
+            Create("Menu Penny Purchase Item", (int)SpriteDepth.Menu_Penny_PurchaseItem_MinDepth, (int)SpriteDepth.Menu_Penny_PurchaseItem_TouchInterceptor, m_jConfig.MenuConfig);
             
             Button pButton = CreateButton("Purchase_1", m_jConfig.ButtonConfig_PurchaseQuantity_1, OnClick_Purchase);
             // ButtonInfo 0 to 2 is the quantity option index passed to Notify_ItemPurchased.

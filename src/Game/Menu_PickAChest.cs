@@ -5,6 +5,7 @@ using Dalvatia;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {
@@ -65,7 +66,7 @@ namespace Game
             // Tracked through TrackCoroutine so the wait is tied to this menu.
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ResourceLoadingManager.Get.WaitForAssetToLoad(m_lBackgroundAssetHandle)));
             
-            MTLTK2D.Get.PushRenderLayer(RenderLayerIndex.Popup);
+            MTLTK2D.Get.PushRenderLayer((int)MTLTK2D.RenderLayer.PopUpMenu);
             
             Texture2D pTexture = ResourceLoadingManager.Get.GetAssetIfLoaded(m_lBackgroundAssetHandle) as Texture2D;
             m_pSprite_Background = TK2DFactory.Get.CreateSpriteFromTexture(pTexture, 42, PositionParent.transform);

@@ -2,6 +2,7 @@ using UnityEngine;
 using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {

@@ -5,6 +5,8 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
+using UserInfoCache = RALREVAN.WB.UserInfoCache;
 
 namespace Game
 {

@@ -3,6 +3,7 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using System.Collections;
 using UnityEngine;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game
 {
@@ -42,8 +43,8 @@ namespace Game
 
             // The layer range is widened by one on each side of the configured scene layers.
             Create("Menu Reconnect", 
-                pJSON.MenuConfig.RenderLayer_Scene_Back - 1, 
-                pJSON.MenuConfig.RenderLayer_Scene_Front + 1, 
+                (int)SpriteDepth.Menu_Reconnect_MinDepth, 
+                (int)SpriteDepth.Menu_Reconnect_TouchInterceptor, 
                 pJSON.MenuConfig);
 
             // An opaque white interceptor hides and blocks everything behind the menu.
@@ -54,7 +55,7 @@ namespace Game
                 null, 
                 pJSON.SpriteConfig_TitleBackground.Asset, 
                 pJSON.SpriteConfig_TitleBackground.Borders, 
-                PositionRenderLayer.Scene_9, 
+                (int)LocalSpriteDepth.Rectangle_Back, 
                 PositionParent.transform
                 );
 
@@ -66,7 +67,7 @@ namespace Game
                 null, 
                 pJSON.SpriteConfig_CenterBackground.Asset, 
                 pJSON.SpriteConfig_CenterBackground.Borders, 
-                PositionRenderLayer.Scene_9, 
+                (int)LocalSpriteDepth.Rectangle_Back, 
                 PositionParent.transform
                 );
 
@@ -91,7 +92,7 @@ namespace Game
                 m_pSprite_ConnectionLostIcon = TK2DFactory.Get.CreateSprite(
                     null, 
                     pJSON.SpriteConfig_ConnectionLostIcon.Asset, 
-                    PositionRenderLayer.Scene_9_Projector, 
+                    (int)LocalSpriteDepth.Rectangle_Front, 
                     PositionParent.transform
                     );
 

@@ -6,6 +6,7 @@ using RALREVAN.Social;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using UnityEngine;
+using IdentityManager = RALREVAN.WB.IdentityManager;
 
 namespace Game
 {

@@ -9,6 +9,7 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using UnityEngine;
+using IdentityManager = RALREVAN.WB.IdentityManager;
 
 namespace Game
 {

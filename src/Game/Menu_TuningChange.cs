@@ -3,6 +3,8 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using System;
 using System.Collections;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using ResourceLoadingManager = RALREVAN.WB.ResourceLoadingManager;
 
 namespace Game {
     /// <summary>

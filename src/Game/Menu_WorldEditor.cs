@@ -6,6 +6,7 @@ namespace Game {
   using System.Collections;
   using System.Collections.Generic;
   using UnityEngine;
+  using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
   /// <summary>
   /// The world editor menu for this game: mode radio buttons for Move, Road and Surface, a sub menu

@@ -51,7 +51,7 @@ namespace Game
 		/// </summary>
 		public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == (int)GameSaver.SaveType.LocalFile)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			// The message must be a GameForeignWorldContextData, because the result of "as" is
@@ -76,7 +76,7 @@ namespace Game
 		}
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == (int)GameSaver.SaveType.LocalFile)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			GameForeignWorldContextData pForeignWorldContextData = pMessage as GameForeignWorldContextData;
@@ -129,7 +129,7 @@ namespace Game
 					lst_pParties.RemoveAt(i);
 
 					// Save the game.
-					GameSaver.Get.RequestSave(GameSaver.PrimaryType.PartyManager);
+					GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 				}
 			}
 			// End i loop.
@@ -141,7 +141,7 @@ namespace Game
 					GetPersistentData(false).m_bWaitingToHost = false;
 
 					// Save the game.
-					GameSaver.Get.RequestSave(GameSaver.PrimaryType.PartyManager);
+					GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 				}
 			}
 		}
@@ -175,7 +175,7 @@ namespace Game
 				GetPersistentData(true).m_lst_pJoinedParties.Add(pEventInfo);
 
 				// Save the game.
-				GameSaver.Get.RequestSave(GameSaver.PrimaryType.PartyManager);
+				GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 
 				EventHandler.Get.Notify_SocialUserEventChanged(pEventInfo.BuildingID);
 			}
@@ -208,7 +208,7 @@ namespace Game
 			LogEvent_PartyCompleted(pBuildingObject);
 
 			// Save the game.
-			GameSaver.Get.RequestSave(GameSaver.PrimaryType.PartyManager);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 		}
 
 		public HotelMenu_PartyState GetMenuState(BuildingObject_Game pBuildingObject)

@@ -47,7 +47,7 @@ namespace Game
 
 		public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == (int)GameSaver.SaveType.LocalFile)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			GameContextData pContextData = pMessage as GameContextData;
@@ -87,7 +87,7 @@ namespace Game
 		}
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == (int)GameSaver.SaveType.LocalFile)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			GameContextData pContextData = pMessage as GameContextData;
@@ -389,7 +389,7 @@ namespace Game
 
 		private void RequestSave()
 		{
-			GameSaver.Get.RequestSave(GameSaver.PrimaryType.PennySParcelsManager);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		/// <summary>

@@ -5,6 +5,8 @@ using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using RALREVAN.TK2D;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
+using VFXManager = RALREVAN.WB2D.VFXManager;
 
 namespace Game
 {
@@ -98,7 +100,7 @@ namespace Game
 			{
 				if (pBubbleInfo.BubbleView == pBubbleView)
 				{
-					if (pBubbleInfo.BubbleType == BubbleType.RentTap)
+					if (pBubbleInfo.BubbleType == (int)BubbleType.StarterPerson_Award)
 					{
 						// The collection runs as a tracked coroutine, so this returns true before
 						// the animation and reward finish.

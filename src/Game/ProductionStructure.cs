@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using WB = RALREVAN.WB;
 using WB2D = RALREVAN.WB2D;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

@@ -5,6 +5,7 @@ namespace Game
     using RALREVAN.WB;
     using System.Collections;
     using UnityEngine;
+    using Util = RALREVAN.Util;
 
     public class ProductionStructure_RecyclingLot : ProductionStructure
     {

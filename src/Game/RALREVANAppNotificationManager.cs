@@ -31,11 +31,11 @@ namespace Game
 
 		private bool m_bNotificationsEnabled = false;
 		
-        public void WriteToRestoreCode(IMessage pMessage, R3.Data.DataManager.RestoreCodeModes iMode)
+        public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            // In SaveForLoadOnDevice mode the opt-in is neither written nor read, so it is carried
+            // In Lean mode the opt-in is neither written nor read, so it is carried
             // only by the other restore modes.
-            if (iMode == R3.Data.DataManager.RestoreCodeModes.SaveForLoadOnDevice)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             GameContextData pGameContextData = pMessage as GameContextData;
@@ -49,9 +49,9 @@ namespace Game
 
 
 
-        public void ReadFromRestoreCode(IMessage pMessage, R3.Data.DataManager.RestoreCodeModes iMode)
+        public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == R3.Data.DataManager.RestoreCodeModes.SaveForLoadOnDevice)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             GameContextData pGameContextData = pMessage as GameContextData;

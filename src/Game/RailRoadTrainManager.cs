@@ -177,16 +177,16 @@ namespace Game
 				{
 					// The bubble and the HUD collect event are added together and removed
 					// together, so they stay in step.
-					if (!pRailroad.IsShowingBubbleOfType(BubbleType.BUBBLE_TYPE_RAILROAD_COLLECTIBLE))
+					if (!pRailroad.IsShowingBubbleOfType((int)BubbleType.RailroadTrainCollectible))
 					{
-						pRailroad.AddBubble(BubbleFactory.Get.CreateBubble_GenericBouncing(BubbleType.BUBBLE_TYPE_RAILROAD_COLLECTIBLE, pRailroad, new BubbleView.del_Action(pRailroad.OnClick_RailroadTrainCollectible)), false);
-						HUDEventManager.Get.EnableEvent(HUDEventType.HET_RAILROAD_COLLECT, pRailroad);
+						pRailroad.AddBubble(BubbleFactory.Get.CreateBubble_GenericBouncing((int)BubbleType.RailroadTrainCollectible, pRailroad, new BubbleView.del_Action(pRailroad.OnClick_RailroadTrainCollectible)), false);
+						HUDEventManager.Get.EnableEvent((int)HUDEventManager.EventType.RailroadTrainCollectible, pRailroad);
 					}
 				}
-				else if (pRailroad.IsShowingBubbleOfType(BubbleType.BUBBLE_TYPE_RAILROAD_COLLECTIBLE))
+				else if (pRailroad.IsShowingBubbleOfType((int)BubbleType.RailroadTrainCollectible))
 				{
-					pRailroad.DestroyFirstBubbleOfType(BubbleType.BUBBLE_TYPE_RAILROAD_COLLECTIBLE);
-					HUDEventManager.Get.DisableEvent(HUDEventType.HET_RAILROAD_COLLECT, pRailroad);
+					pRailroad.DestroyFirstBubbleOfType((int)BubbleType.RailroadTrainCollectible);
+					HUDEventManager.Get.DisableEvent((int)HUDEventManager.EventType.RailroadTrainCollectible, pRailroad);
 				}
 			}
 		}
@@ -375,7 +375,7 @@ namespace Game
 			if(SettingsManager.Get.NotificationTrainArrived)
 			{
 				// This ID must match the one built in LocalNotification_CancelTrainArriving.
-				RALREVANAppNotificationManager.Get.LocalNotification( tNotificationData, "Train_<ID>".Replace("<ID>", iSlot.ToString()), (int)LocalNotificationType.TRAIN_ARRIVED);
+				RALREVANAppNotificationManager.Get.LocalNotification( tNotificationData, "Train_<ID>".Replace("<ID>", iSlot.ToString()), (int)LocalNotificationCategory.TrainArrived, false);
 			}
 
 		}

@@ -397,7 +397,7 @@ namespace Game
                     // Attempt to Cancel HUD Event (The order is already complete).
                     if (m_bResourcesCollected)
                     {
-                        HUDEventManager.Get.FlagEventTypeAsSeenIfShowing(HUDNotificationType.RailroadResourcesCollected);
+                        HUDEventManager.Get.FlagEventTypeAsSeenIfShowing((int)HUDEventManager.EventType.RailroadTrainCollectible);
                         // A queued state, if any, wins over Disappearing; with an empty queue the
                         // train always disappears after collection.
                         if (m_que_eStates.Count == 0)

@@ -62,7 +62,7 @@ namespace Game
 		{
 			// Emergency restores skip both writing and reading, so the flags keep their current
 			// values.
-			if (iMode == (int)RestoreData.Mode.EMERGENCY)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 			
 			GameContextData pGameContext = pMessage as GameContextData;
@@ -77,7 +77,7 @@ namespace Game
 		
 		public void ReadFromRestoreCode( Google.Protobuf.IMessage pMessage, int iMode )
 		{
-			if (iMode == (int)RestoreData.Mode.EMERGENCY)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 			
 			GameContextData pGameContext = pMessage as GameContextData;
@@ -157,7 +157,7 @@ namespace Game
 		
 		private void RequestSave()
 		{
-			GameSaver.Get.RequestSave(SaveReason.SR_RATINGS_PROMPT);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		private void LogEvent_RatingPrompt(string strStatus)

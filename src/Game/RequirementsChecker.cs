@@ -1,5 +1,6 @@
 using RALREVAN;
 using RALREVAN.WB2D;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

@@ -316,7 +316,7 @@ namespace Game {
 		/// <param name="strHelpTaskID">Task ID to complete.</param>
 		public void MarkAsHelpable(string strHelpTaskID) {
 			m_strHelpTaskID = strHelpTaskID;
-			GameSaver.Get.RequestSave(GameSaveTarget.User);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		/// <summary>
@@ -324,7 +324,7 @@ namespace Game {
 		/// </summary>
 		public void MarkAsUnhelpable() {
 			m_strHelpTaskID = null;
-			GameSaver.Get.RequestSave(GameSaveTarget.User);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		/// <returns>True, if the ship can be helped</returns>

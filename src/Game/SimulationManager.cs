@@ -5,6 +5,8 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using UnityEngine;
+using LevelManager = RALREVAN.WB.LevelManager;
+using WorldMapExpansionManager = RALREVAN.WB2D.WorldMapExpansionManager;
 
 namespace Game
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using RALREVAN.WB;
 using RALREVAN;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

@@ -58,11 +58,11 @@ namespace Game
 				    
 				    // The bubble check keeps repeated calls from stacking bubbles or enabling the
 				    // HUD event twice.
-				    if(pMailbox.IsShowingBubbleOfType(BubbleType.NewMessages) == false)
+				    if(pMailbox.IsShowingBubbleOfType((int)RALREVAN.WB.BubbleType.UnreadMessages) == false)
 				    {
-						pMailbox.AddBubble(BubbleFactory.Get.CreateBubble_GenericBouncing(BubbleType.NewMessages, pMailbox, new BubbleView.del_Action(pMailbox.OnClick_UnreadMessages)), false);
+						pMailbox.AddBubble(BubbleFactory.Get.CreateBubble_GenericBouncing((int)RALREVAN.WB.BubbleType.UnreadMessages, pMailbox, new BubbleView.del_Action(pMailbox.OnClick_UnreadMessages)), false);
 						
-						HUDEventManager.Get.EnableEvent((int)HUDEventType.Mail, pMailbox);
+						HUDEventManager.Get.EnableEvent((int)RALREVAN.WB.HUDEventManager.EventType.UnreadMail, pMailbox);
 				    }
 				}
 			}
@@ -84,11 +84,11 @@ namespace Game
 					
 					// The HUD event is only disabled together with the bubble, keeping the two in
 					// step.
-					if(pMailbox.IsShowingBubbleOfType(BubbleType.NewMessages) == true)
+					if(pMailbox.IsShowingBubbleOfType((int)RALREVAN.WB.BubbleType.UnreadMessages) == true)
 				    {
-						pMailbox.DestroyFirstBubbleOfType(BubbleType.NewMessages);
+						pMailbox.DestroyFirstBubbleOfType((int)RALREVAN.WB.BubbleType.UnreadMessages);
 						
-						HUDEventManager.Get.DisableEvent((int)HUDEventType.Mail, pMailbox);
+						HUDEventManager.Get.DisableEvent((int)RALREVAN.WB.HUDEventManager.EventType.UnreadMail, pMailbox);
 				    }
 				}
 			}		

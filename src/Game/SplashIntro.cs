@@ -3,6 +3,7 @@ using Prime31;
 using RALREVAN.Social;
 using RALREVAN;
 using System.Collections;
+using AudioClipContexts = RALREVAN.WB.AudioClipContexts;
 
 namespace Game
 {

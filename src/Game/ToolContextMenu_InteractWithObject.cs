@@ -4,6 +4,7 @@ using RALREVAN.WB;
 using RALREVAN.WB2D;
 using RALREVAN.Util;
 using RALREVAN.TK2D;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {

@@ -5,6 +5,8 @@ namespace Game
     using RALREVAN.WB2D;
     using RALREVAN.TK2D;
 	using UnityEngine;
+	using LevelManager = RALREVAN.WB.LevelManager;
+	using Util = RALREVAN.Util;
 
 	/* \cond DOXYGEN_EXCLUDE */
 	public class Tool_ObjectClicker : RALREVAN.WB2D.Tool_ObjectClicker

@@ -4,6 +4,7 @@ using RALREVAN.WB;
 using RALREVAN.WB2D;
 using RALREVAN.TK2D;
 using UnityEngine;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 namespace Game
 {

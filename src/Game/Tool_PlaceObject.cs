@@ -6,6 +6,8 @@ namespace Game
     using RALREVAN.WB;
     using RALREVAN.WB2D;
     using UnityEngine;
+    using LevelManager = RALREVAN.WB.LevelManager;
+    using Util = RALREVAN.Util;
 
     /* \cond DOXYGEN_EXCLUDE */
     public class Tool_PlaceObject : RALREVAN.WB2D.Tool_PlaceObject

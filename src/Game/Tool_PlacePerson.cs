@@ -275,7 +275,7 @@ namespace Game
 				// pWalkableObject is null when dropped on open ground.
 				Person pPerson=PersonFactory.Get.CreatePerson(pPersonSpec,pWalkableObject,pPoint);
 				
-				PersonManager.Get.RegisterPerson(pPerson,pPersonSpec.PersonType);
+				PersonManager.Get.RegisterPerson(pPerson,(int)pPersonSpec.PersonType);
 
 				// We placed it on the ground
 				if (pWalkableObject == null)

@@ -6,6 +6,7 @@ using RALREVAN.WB;
 using Google.Protobuf;
 using UnityEngine;
 using RALREVAN;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Game
 {
@@ -190,7 +191,7 @@ namespace Game
 		/// </summary>
 		public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == GameSaver.eMode.BattleMode)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -228,7 +229,7 @@ namespace Game
 		
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == GameSaver.eMode.BattleMode)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -503,7 +504,7 @@ namespace Game
 		private void RequestSave()
 		{
 			// The fact that we have read-in code to restore everything should protect us from an immediate save of crap (bc of the prior item above).
-			GameSaver.Get.RequestSave(GameSaver.eMode.TuningChangeManager);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		#endregion // Methods

@@ -3,6 +3,8 @@ using RALREVAN;
 using RALREVAN.WB;
 using UnityEngine;
 using WB2D = RALREVAN.WB2D;
+using LevelManager = RALREVAN.WB.LevelManager;
+using Util = RALREVAN.Util;
 
 namespace Game
 {

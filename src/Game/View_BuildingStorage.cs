@@ -4,6 +4,7 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using UnityEngine;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 namespace Game
 {

@@ -3,6 +3,8 @@ using RALREVAN.WB;
 using UnityEngine;
 using RALREVAN.TK2D;
 using System;
+using LevelManager = RALREVAN.WB.LevelManager;
+using ResourceSpecManager = RALREVAN.TK2D.ResourceSpecManager;
 
 namespace Game
 {
@@ -173,7 +175,7 @@ namespace Game
 					pPlacingCost = pPersonSpec.PlacingCost;
 				}
 
-				if (this.CardSpec.InventoryType == InventoryType.Property) {
+				if (this.CardSpec.InventoryType == CardInventoryType.Rent) {
 					// Only the text style differs by inventory type; the string is the same.
 					SetText ("Text_ObjectName", pDeedConfig.TextConfig_ColoredBuilding, sObjectName ?? string.Empty);
 				} else {

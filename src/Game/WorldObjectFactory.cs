@@ -4,6 +4,8 @@ using RALREVAN;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using Proto.Structure;
+using BorderObject = RALREVAN.WB2D.BorderObject;
+using WorldObjectSpecManager = RALREVAN.WB2D.WorldObjectSpecManager;
 
 namespace Game
 {

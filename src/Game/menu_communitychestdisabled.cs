@@ -6,6 +6,8 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
+using LevelManager = RALREVAN.WB.LevelManager;
+using ResourceDooberManager = RALREVAN.WB.ResourceDooberManager;
 using static Game.JSON_Menus_Game;
 
 namespace Game
