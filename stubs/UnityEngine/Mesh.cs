@@ -11,6 +11,12 @@ namespace UnityEngine
         public Vector2[] uv = new Vector2[0];
         public Color[] colors = new Color[0];
 
+        public Color32[] colors32
+        {
+            get { return System.Array.ConvertAll(colors, c => (Color32)c); }
+            set { colors = System.Array.ConvertAll(value, c => (Color)c); }
+        }
+
         public int subMeshCount
         {
             get { return m_lst_ary_iTriangles.Count; }
