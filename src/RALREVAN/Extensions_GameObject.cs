@@ -50,5 +50,10 @@ namespace RALREVAN
 		{
 			return pObject.activeSelf;
 		}
+
+		public static bool IsHidden(this GameObject pObject)
+		{
+			return !pObject.IsShowing();
+		}
 	}
 }
