@@ -3,6 +3,7 @@ using System.Collections;
 using UnityEngine;
 using TK2D = RALREVAN.TK2D;
 using Util = RALREVAN.Util;
+using RALREVAN.TK2D;
 
 namespace Dalvatia
 {

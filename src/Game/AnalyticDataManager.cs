@@ -137,7 +137,7 @@ namespace Game
 
         protected override void LocalNotification_AwayAwhile()
         {
-            List<JSON_Tuning_Base.JSON_AppNotificatioNData.JSON_AppNotificationTimeData> timeDatas = JSONData.Get.Tuning_Base.AppNotificationData.TimeAway;
+            List<JSON_Tuning_Base.JSON_AppNotificatioNData.JSON_AppNotificationTimeData> timeDatas = RALREVAN.JSONData.Get.Tuning_Base.AppNotificationData.TimeAway;
             for(int i = 0; i < timeDatas.Count; i++)
             {
                 JSON_Tuning_Base.JSON_AppNotificatioNData.JSON_AppNotificationTimeData data = timeDatas[i];

@@ -1,6 +1,7 @@
 using RALREVAN.WB;
 using System.Collections.Generic;
 using UnityEngine;
+using RALREVAN.Analytics;
 
 namespace Game
 {

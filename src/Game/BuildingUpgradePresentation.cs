@@ -71,12 +71,12 @@ namespace Game
         /// During the tutorial, XP doobers are lifted to a fixed global depth so they draw in front
         /// of the building.
         /// </summary>
-        protected override void ConfigureRewardDoobers( List<ResourceDoober> lst_pRewardDoobers )
+        protected override void ConfigureRewardDoobers( List<RALREVAN.TK2D.ResourceDoober> lst_pRewardDoobers )
         {
             // Bring XP Doobers (from staff performance bonus) to the front over the building during the tutorial.
             if ( TutorialManager.Get.ShouldPresentXPDooberBehindHUDBackplate() )
             {
-                foreach ( ResourceDoober pDoober in lst_pRewardDoobers )
+                foreach ( RALREVAN.TK2D.ResourceDoober pDoober in lst_pRewardDoobers )
                 {
                     if ( pDoober.ResourceCode == "xp" )
                     {
@@ -226,7 +226,7 @@ namespace Game
             do
             {
                 pProg.Update( RALREVANEngine.Get.DeltaTime );
-                float fScale_Multiplier = RALREVAN.WB.InspectorTuning.Get.GetCurve( "Building_DecalSelect_InitialBounce" ).Evaluate( pProg.Progress );
+                float fScale_Multiplier = RALREVAN.InspectorTuning.Get.GetCurve( "Building_DecalSelect_InitialBounce" ).Evaluate( pProg.Progress );
 
                 Vector2 vCurrentScale = vStartScale_Bounce * fScale_Multiplier;
 

@@ -689,7 +689,7 @@ public class CinematicSystem : GameComponent
       m_fFadeTimer = 0;
     }
 
-    if (pScenePresentation.FadeOutProperty.FadeProperty == JSON_Tuning_Game.JSON_Cinematic.JSON_Cinematic_ScenePresentation.JSON_Cinematic_ShaderProperty.Alpha)
+    if (pScenePresentation.FadeOutProperty.FadeProperty == JSON_Tuning_Game.JSON_Cinematic.JSON_Cinematic_ScenePresentationFadeOutConfig.FadeType.FadeOut)
     {
       if (pScenePresentation.ImagePresentations != null)
       {
@@ -731,7 +731,7 @@ public class CinematicSystem : GameComponent
       m_bFinishedFadingIn = true;
     }
 
-    if (pScenePresentation.FadeInProperty.FadeProperty == JSON_Tuning_Game.JSON_Cinematic.JSON_Cinematic_ScenePresentation.JSON_Cinematic_ShaderProperty.Alpha)
+    if (pScenePresentation.FadeInProperty.FadeProperty == JSON_Tuning_Game.JSON_Cinematic.JSON_Cinematic_ScenePresentationFadeInConfig.FadeType.FadeIn)
     {
       if (pScenePresentation.ImagePresentations != null)
       {

@@ -133,7 +133,7 @@ namespace Game
 		{
 			this.m_set_strCollectibleSetsCompleted.Add(strCollectibleSetID);
 			CollectibleSetSpec collectibleSetSpec = CollectibleSpecManager.Get.GetCollectibleSetSpec(strCollectibleSetID);
-			using (List<string>.Enumerator enumerator = collectibleSetSpec.RequiredCollectibles.GetEnumerator())
+			using (List<string>.Enumerator enumerator = new List<string>(collectibleSetSpec.RequiredCollectibles).GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{

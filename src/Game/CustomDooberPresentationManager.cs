@@ -34,7 +34,7 @@ namespace Game
 		/// The coin count follows the "sc" amount along an inverted exponential through the tuned
 		/// min, mid and max rent points, so larger rent gives more coins but with shrinking growth.
 		/// </summary>
-		public List<ResourceDoober> CreatePresentation_RentCollection(ResourceCollection pResources, Vector2 vPos_Spawn)
+		public List<RALREVAN.TK2D.ResourceDoober> CreatePresentation_RentCollection(ResourceCollection pResources, Vector2 vPos_Spawn)
 		{
 			long resourceCount = pResources.GetResourceCount("sc");
 			int numDoobers = (int)RALREVAN.Util.Math.PositionOnInvertedExponential(resourceCount, JSONData.Get.Tuning_Game.CustomDooberPresentation_RentCollection.RentForMinCoins, JSONData.Get.Tuning_Game.CustomDooberPresentation_RentCollection.MinCoins, JSONData.Get.Tuning_Game.CustomDooberPresentation_RentCollection.RentForMidCoins, JSONData.Get.Tuning_Game.CustomDooberPresentation_RentCollection.MidCoins, JSONData.Get.Tuning_Game.CustomDooberPresentation_RentCollection.RentForMaxCoins, JSONData.Get.Tuning_Game.CustomDooberPresentation_RentCollection.MaxCoins);
@@ -44,7 +44,7 @@ namespace Game
 			{
 				numDoobers = 1;
 			}
-			List<ResourceDoober> list = this.CreatePresentation_Explode_Float_Seek("sc", resourceCount, numDoobers, "PeriodicBuildingResourceCollection", JSONData.Get.Tuning_WB.CustomDooberPresentation_Explode_Float_Seek_Default, vPos_Spawn);
+			List<RALREVAN.TK2D.ResourceDoober> list = this.CreatePresentation_Explode_Float_Seek("sc", resourceCount, numDoobers, "PeriodicBuildingResourceCollection", JSONData.Get.Tuning_WB.CustomDooberPresentation_Explode_Float_Seek_Default, vPos_Spawn);
 			// The coins are registered so the limiter can count the flying coins currently on
 			// screen.
 			EffectLimiter.Get.RegisterDoobers_FlyingCoins(list);

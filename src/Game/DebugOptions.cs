@@ -20,6 +20,8 @@ namespace Game
 
         public bool AlwaysGiveTuningChangeRewards = false;
 
+        public bool DesignMode = false;
+
         public static DebugOptions Get { get { return s_instance; } }
 
         protected override void Awake()

@@ -478,8 +478,8 @@ namespace Game
 
         protected override RALREVAN.TK2D.CharacterDialog CreateDialog()
         {
-            // Dialogs are always created with the Full type.
-            return new CharacterDialog((int)CharacterDialog.Type.Full);
+            // Dialogs are always created on the menu render layer.
+            return new CharacterDialog((int)MTLTK2D.RenderLayer.Menu);
         }
 
         protected override bool OpenMenu(string strMenu)
@@ -981,7 +981,7 @@ namespace Game
             }
             else
             {
-                iFilterType = (int)CardFilterType_Rent.All;
+                iFilterType = (int)CardFilterType_Rent.ALL;
             }
 
             // The vault is set to open on this card's inventory and filter. The closing lines
@@ -1582,11 +1582,11 @@ namespace Game
             string strDelay = GetParameter(parameters, "Delay");
             float fDelay = (strDelay == null) ? 0 : float.Parse(strDelay);
 
-            List<ProductionStructure> lst_pStructures = ProductionStructureManager.Get.GetProductionStructures(strProductionStructureID);
+            List<RALREVAN.WB.ProductionStructure> lst_pStructures = ProductionStructureManager.Get.GetProductionStructures(strProductionStructureID);
 
             for (int iter = 0; iter < lst_pStructures.Count; ++iter)
             {
-                ProductionStructure pStructure = lst_pStructures[iter];
+                RALREVAN.WB.ProductionStructure pStructure = lst_pStructures[iter];
                 BuildingObject_Game pBuilding = pStructure.BuildingObject as BuildingObject_Game;
                 
                 // Only the first structure in list order that is both built and able to queue gets
@@ -1607,11 +1607,11 @@ namespace Game
             string strDelay = GetParameter(parameters, "Delay");
             float fDelay = (strDelay == null) ? 0 : float.Parse(strDelay);
 
-            List<ProductionStructure> lst_pStructures = ProductionStructureManager.Get.GetProductionStructures(strProductionStructureID);
+            List<RALREVAN.WB.ProductionStructure> lst_pStructures = ProductionStructureManager.Get.GetProductionStructures(strProductionStructureID);
 
             for (int iter = 0; iter < lst_pStructures.Count; ++iter)
             {
-                ProductionStructure pStructure = lst_pStructures[iter];
+                RALREVAN.WB.ProductionStructure pStructure = lst_pStructures[iter];
                 BuildingObject_Game pBuilding = pStructure.BuildingObject as BuildingObject_Game;
 
                 // The first structure in list order that is built and has an action ready to
@@ -1748,7 +1748,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ShowRatingsPrompt(Dictionary<byte, string> parameters,
                                                                  string strFileAndScript)
         {
-            RatingsPromptManager.Get.ShowRatingsPrompt();
+            RatingsPromptManager.Get.ShowRatingsPrompt(false);
 
             // The script stays on this command until the rating flow returns to the game.
             while(RatingsPromptManager.Get.WaitingForRatingReturn)
@@ -1879,7 +1879,7 @@ namespace Game
             {
                 // Without exact placement, the spot moves to the nearest grid cell that is not
                 // blocked, so the person is not hidden behind objects.
-                vLocation = vLocation.GetClosestUnoccludedGridLocation();
+                vLocation = GameUtility.GetClosestUnoccludedGridLocation(vLocation);
             }
 
             PersonSpec_Game pPersonSpec = PersonSpecManager.Get.GetPersonSpec("StarterPerson") as PersonSpec_Game;

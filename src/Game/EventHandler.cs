@@ -427,7 +427,7 @@ namespace Game
                                     if (HouseHotelProgressionManager.Get.ShouldShowProgressionDisplay(strWorldObjectID))
                                     {
                                         HouseHotelProgressionDisplay pProgressionDisplay = HouseHotelProgressionDisplay.Get;
-                                        HouseHotelProgressionDisplay.Context eContext = (HouseHotelProgressionManager.Get.IsWorldObjectIDAHouse(strWorldObjectID) == true ? HouseHotelProgressionDisplay.Context.House : HouseHotelProgressionDisplay.Context.Hotel);
+                                        HouseHotelProgressionDisplay.Context eContext = (HouseHotelProgressionManager.Get.IsWorldObjectIDAHouse(strWorldObjectID) == true ? HouseHotelProgressionDisplay.Context.HouseFullyBuilt : HouseHotelProgressionDisplay.Context.HotelFullyBuilt);
                                         string strID = (HouseHotelProgressionManager.Get.IsWorldObjectIDAHouse(strWorldObjectID) == true ?
                                             HouseHotelProgressionManager.Get.GetProgressionIDForHouseID(strWorldObjectID) :
                                             HouseHotelProgressionManager.Get.GetProgressionIDForHotelID(strWorldObjectID));
@@ -508,7 +508,7 @@ namespace Game
             // presource check below applies to every collected good.
             if (pBuilding.HasProductionStructure())
             {
-                ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuilding.UniqueProductionStructureInstanceID);
+                ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuilding.UniqueProductionStructureInstanceID) as ProductionStructure;
                 string strProductionStructureID = pProductionStructure.Spec.ProductionStructureID;
 
                 if (strProductionStructureID == "Shipyard")
@@ -746,7 +746,7 @@ namespace Game
             FreeParkingCarManager.Get.Notify_WorldEditCompleted();
             JailbirdJakeManager.Get.Notify_WorldEditCompleted();
             TutorialManager.Get.Notify_WorldEditCompleted();
-            GameTimeManager.Get.DisableGameTimeOfDayOverride(JSONData.Get.Menus_Game.WorldEditor.TerrainGridMaxAlpha);
+            GameTimeManager.Get.DisableGameTimeOfDayOverride(JSONData.Get.Menus_Game.WorldEditor.TerrainGridMaxAlpha, true);
 
             // The grid fade runs independently, not awaited, so it overlaps the HUD transition.
             RALREVANEngine.Get.StartCoroutine(TrackCoroutine(TransitionTerrainGridOff(), string.Empty));

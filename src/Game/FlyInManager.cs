@@ -142,7 +142,7 @@ namespace Game
                 else if (
                            (
                                 eRestartReason == RALREVAN.GameLogic.RestartReason.SuspendThenResume ||
-                                eRestartReason == RALREVAN.GameLogic.RestartReason.Normal
+                                eRestartReason == RALREVAN.GameLogic.RestartReason.NotApplicable
                            )
                            &&
                            bReturningHomeFromForeignWorld == false

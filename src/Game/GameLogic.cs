@@ -7,6 +7,7 @@ using RALREVAN.WB2D;
 using BuildingOrderHelpManager = RALREVAN.WB2D.BuildingOrderHelpManager;
 using IdentityManager = RALREVAN.WB.IdentityManager;
 using WorldMapExpansionManager = RALREVAN.WB2D.WorldMapExpansionManager;
+using RALREVAN.Analytics;
 
 
 namespace Game
@@ -646,7 +647,7 @@ namespace Game
             
             AudioManager.Get.StartAmbientAudio();
 
-            if (!AudioManager.Get.IsLoopedAudioPlaying(AudioClipContext.WorldMusic))
+            if (!AudioManager.Get.IsLoopedAudioPlaying((int)AudioClipContext.WorldMusic))
             {
                 AudioManager.Get.PlayLoopedAudio_FadeIn(AudioClipContext.WorldMusic, JSONData.Get.Tuning_Game.Audio.FadeInTime_WorldMusic_Startup);
             }

@@ -536,7 +536,7 @@ namespace Game
 			}
 		}
 
-		public void Notify_SCDooberDestroyed(ResourceDoober pDoober)
+		public void Notify_SCDooberDestroyed(RALREVAN.TK2D.ResourceDoober pDoober)
 		{
 			if (GameLogic.Get.IsInHomeWorld() && pDoober.Behavior.AwardResourcesOnSpawn)
 			{
@@ -565,7 +565,7 @@ namespace Game
 			}
 		}
 
-		public void Notify_HCDooberDestroyed(ResourceDoober pDoober)
+		public void Notify_HCDooberDestroyed(RALREVAN.TK2D.ResourceDoober pDoober)
 		{
 			if (GameLogic.Get.IsInHomeWorld() && pDoober.Behavior.AwardResourcesOnSpawn)
 			{
@@ -1548,7 +1548,7 @@ namespace Game
 			m_pLevelBar.Create(
 				PositionParent,
 				bShowDisplayLevel: false,
-				bShowXpRatio: false,
+				bShowUserXPTextOnBar: false,
                 bShowRemaining: true);
 		}
 

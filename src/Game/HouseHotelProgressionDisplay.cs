@@ -85,7 +85,7 @@ namespace Game
 
     private           Context                             m_eContext;
     private           string                              m_strProgressionID;
-    private           ResourceDoober                      m_pHouseDoober;
+    private           RALREVAN.TK2D.ResourceDoober                      m_pHouseDoober;
 
     private           State                               m_PreState      = new State();
     private           State                               m_PostState     = new State();
@@ -108,7 +108,7 @@ namespace Game
 
     public void       GatherPreInfo()               { GatherInfo(true); }
     public int        GetNumPlacedHouseIconsInPreState()  { return m_PreState.iHousesBuilt_Icons; }
-    public void       GatherPostInfo(ResourceDoober pHouseDoober)
+    public void       GatherPostInfo(RALREVAN.TK2D.ResourceDoober pHouseDoober)
     {
       GatherInfo(false);
       m_pHouseDoober = pHouseDoober;
@@ -287,7 +287,7 @@ namespace Game
       }
     }
 
-    public void       SwitchToPostState(ResourceDoober pHouseDoober)
+    public void       SwitchToPostState(RALREVAN.TK2D.ResourceDoober pHouseDoober)
     {
       // Only the doober captured in GatherPostInfo triggers the switch, and nothing starts once a
       // close has begun.

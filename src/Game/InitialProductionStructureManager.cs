@@ -101,7 +101,7 @@ namespace Game
 			{
 				// The first good is queued with a finish moment of int.MaxValue and updates turned
 				// off, so it never completes on its own.
-				pProductionStructure.QueueGood(0);
+				pProductionStructure.QueueGood(0, 0);
 				pProductionStructure.ActionQueue.SetQueueSlotToCompleteAtMoment(0, int.MaxValue);
 				pProductionStructure.DisableUpdate();
 

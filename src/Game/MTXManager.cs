@@ -63,9 +63,9 @@ namespace Game
 
 		public bool IsHandlingATransaction()
 		{
-			// Idle, WaitingOnProducts, WaitingOnStartup and Ready count as not handling; every
+			// Initializing, WaitingOnProducts, WaitingOnStartup and Ready count as not handling; every
 			// other state counts as an active transaction.
-			return TransactionState != RALREVAN.MTXManager.MTXTransactionStatus.Idle && 
+			return TransactionState != RALREVAN.MTXManager.MTXTransactionStatus.Initializing && 
 					(TransactionState != RALREVAN.MTXManager.MTXTransactionStatus.WaitingOnProducts) &&
 					(TransactionState != RALREVAN.MTXManager.MTXTransactionStatus.WaitingOnStartup) &&
 					TransactionState != RALREVAN.MTXManager.MTXTransactionStatus.Ready;

@@ -158,7 +158,7 @@ namespace Game
             Menu_Main.Get.Close();
             // The editor always opens at the first configured time-of-day toggle time.
             int iTime = Util.Text.GetSecondsFromTimeText(JSONData.Get.Menus_Game.WorldEditor.TimeOfDayToggleTimes[0], Util.Text.TimeFormat.HH_MM_SS);
-            GameTimeManager.Get.EnableGameTimeOfDayOverride(iTime, JSONData.Get.Menus_Game.WorldEditor.TerrainGridMaxAlpha);
+            GameTimeManager.Get.EnableGameTimeOfDayOverride(iTime, JSONData.Get.Menus_Game.WorldEditor.TerrainGridMaxAlpha, true);
             
             // The current zoom is stored before zooming out so leaving the editor can restore it.
             Menu_WorldEditor.Get.SavedZoomLevel = WorldView.Get.GetWorldScale();

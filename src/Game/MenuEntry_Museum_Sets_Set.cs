@@ -36,13 +36,11 @@ public class MenuEntry_Museum_Sets_Set : MenuEntry_Base
 		
 		// Create Reward UI List
 		m_pUIReward = new UIResourceCostList(
-			pCost: m_pSetSpec.Reward, 
+			pResourceCollection: m_pSetSpec.Reward, 
 			pConfig: JSONData.Get.Menus_Game.Museum.Sets.EntryConfig.ResourceListConfig_Reward, 
-			iDepth: 3, 
-			strTransactionLogContext: "Museum Set Reward", 
-			pParentTransform: ParentTransform, 
-			bShowItemDescription: false,
-			bQueryItemCount: false);
+			iDepth_Local: 3, 
+			strIconContext: "Museum Set Reward", 
+			pParentTransform: ParentTransform);
 			
 		// Create Interface
 		CreateInterface();

@@ -18,7 +18,7 @@ namespace Game
 		public MenuEntry_Social_FacebookConnect(ScrollableMenu pScrollableMenu)	
 		{
 			// Construct
-			base.Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, iDepth: 2);
+			base.Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, iDepth_Min: 2);
 			
 			// Custom Appearance
 			SetBackgroundAsset(null, null, MenuEntry_Base.State.ALL);			

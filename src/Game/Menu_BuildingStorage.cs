@@ -518,7 +518,7 @@ namespace Game
         // same index.
         WB.BuildingObject pBuilding_Restored = WB.BuildingStorageManager.Get.CreateBuildingFromManualStorage(iIndex);
         ToolManager.Get.DeactivateActiveTools();
-        ToolManager.Get.GetTool<WB2.Tool_RestoreBuilding>().Configure(pBuilding_Restored, vStartingSquare, iIndex);
+        ToolManager.Get.GetTool<WB2.Tool_RestoreBuilding>().Configure(pBuilding_Restored, vStartingSquare, iIndex, false);
         ToolManager.Get.ActivateTool<WB2.Tool_RestoreBuilding>();
 
         // Simulate touches
@@ -551,7 +551,7 @@ namespace Game
       // The following method handles everything for us - transaction attempt with alert, tutorial updates, etc.
       yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pCost, "Default", pResult, "Building Storage Capacity", false)));
 
-      if (pResult.State == WB.ResourceTransactionManager.ResourceTransactionResult.ResultState.SUCCEEDED)
+      if (pResult.State == WB.ResourceTransactionManager.TransactionResults.Success)
       {
         // The purchase effect starts at the increase button's position relative to the menu.
         Vector2 vPosition = PositionParent.transform.GetLocalPositionXY() + m_pButton_IncreaseStorage.GetPositionXY();

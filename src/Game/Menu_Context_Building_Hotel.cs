@@ -247,7 +247,7 @@ namespace Game
                 if( pResourceGenerator != null && m_pMaxGeneratedResources != null ) {
                     // The count shown is the cached maximum of "sc", not the amount generated so
                     // far.
-                    int iMaxSC = m_pMaxGeneratedResources.GetResourceCount( "sc" );
+                    long iMaxSC = m_pMaxGeneratedResources.GetResourceCount( "sc" );
                     string strMaxGeneratedSC = iMaxSC.ToString();
 
                     if( pResourceGenerator.AreResourcesCollectible( ) ) {
@@ -458,7 +458,7 @@ namespace Game
 
             // Parties
             if( FeaturesManager.Get.IsFeatureEnabled( "Parties" ) ) {
-                CreateButton( "Button_ThrowParty", m_pConfig.ButtonConfig_Party );
+                CreateButton( "Button_ThrowParty", m_pConfig.ButtonConfig_Party, OnClick_HostParty );
             }
         }
 
@@ -950,7 +950,7 @@ namespace Game
             yield return RALREVANEngine.Get.StartCoroutine( TrackCoroutine( ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pPartyCost, "Default", pResult, "Party") ) );
             // The celebration sound plays and the party is hosted only when the transaction
             // succeeded.
-            if (pResult.State == ResourceTransactionManager.ResourceTransactionState.Success)
+            if (pResult.State == ResourceTransactionManager.TransactionResults.Success)
             {
                 AudioManager.Get.PlayAudio(AudioClipContext.Building_PartyCelebration);
                 PartyManager.Get.HostPartyAtBuilding( m_pBuildingObject );

@@ -77,7 +77,7 @@ namespace Game {
 		}
 
 		protected override UIQueueSlotList_Building_Production CreateUIQueueSlotList() {
-			return new UIQueueSlotList_Building_MarinaProduction(Structure, QueueParent.transform, 51);
+			return new UIQueueSlotList_Building_MarinaProduction(Structure as ProductionStructure, QueueParent.transform, 51);
 		}
 
 		void CreateUsesDisplay() {

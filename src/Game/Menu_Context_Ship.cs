@@ -65,7 +65,7 @@ namespace Game
 		#endregion
 		
 		#region Factory
-		public void Create( RALREVAN.WB2D.Ship pShip )
+		public void Create( Ship pShip )
 		{	
 			// Set up base class components:
 			CreateContextMenu( "Menu Context Ship",

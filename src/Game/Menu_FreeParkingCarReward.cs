@@ -26,7 +26,7 @@ namespace Game
         private bool m_bWaitingForDoobers = false;
         private Vector2 m_vRewardSpawnLocation;
 
-        private List<ResourceDoober> m_lst_pRewardDoobers = new List<ResourceDoober>();
+        private List<RALREVAN.TK2D.ResourceDoober> m_lst_pRewardDoobers = new List<RALREVAN.TK2D.ResourceDoober>();
 
         private UIResourceCostList m_pResourceGrid_Reward;
         private tk2dSpriteFromTexture m_pSprite_Background;
@@ -141,7 +141,7 @@ namespace Game
         }
 
 
-        public void Notify_DooberDestroyed(ResourceDoober pDoober)
+        public void Notify_DooberDestroyed(RALREVAN.TK2D.ResourceDoober pDoober)
         {
         }
 

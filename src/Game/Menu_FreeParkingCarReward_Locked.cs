@@ -31,7 +31,7 @@ namespace Game
 
         private bool m_bWaitingForDoobers = false;
 
-        private List<ResourceDoober> m_lst_pRewardDoobers = new List<ResourceDoober>();
+        private List<RALREVAN.TK2D.ResourceDoober> m_lst_pRewardDoobers = new List<RALREVAN.TK2D.ResourceDoober>();
 
         private bool m_bCanCloseEarly = false;
 
@@ -153,7 +153,7 @@ namespace Game
         }
 
 
-        public void Notify_DooberDestroyed(ResourceDoober pDoober)
+        public void Notify_DooberDestroyed(RALREVAN.TK2D.ResourceDoober pDoober)
         {
             // Doobers that are not in the list are ignored; when the last one is gone the reward
             // counts as accepted and the menu closes, so this runs at most once per batch.
@@ -297,7 +297,7 @@ namespace Game
 
             // With no doobers left, a click just closes the menu; otherwise further clicks are
             // blocked until Notify_DooberDestroyed closes it.
-            foreach(ResourceDoober pDoober in m_lst_pRewardDoobers)
+            foreach(RALREVAN.TK2D.ResourceDoober pDoober in m_lst_pRewardDoobers)
             {
                 pDoober.ExpeditePostEjectSettleDelay();
             }

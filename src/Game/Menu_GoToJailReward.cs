@@ -120,7 +120,7 @@ namespace Game
         /// Pickups that are not in this menu's list are ignored; once the last tracked one is gone
         /// the menu closes.
         /// </summary>
-        public void Notify_DooberDestroyed(ResourceDoober pDoober)
+        public void Notify_DooberDestroyed(RALREVAN.TK2D.ResourceDoober pDoober)
         {
             if (m_lst_pRewardDoobers.Contains(pDoober))
             {
@@ -194,7 +194,7 @@ namespace Game
         Vector2 m_vRewardSpawnLocation;
         UIResourceCostList m_pResourceGrid_Reward;
 
-        List<ResourceDoober> m_lst_pRewardDoobers = new List<ResourceDoober>();
+        List<RALREVAN.TK2D.ResourceDoober> m_lst_pRewardDoobers = new List<RALREVAN.TK2D.ResourceDoober>();
         bool m_bWaitingForDoobers;
 
         #endregion

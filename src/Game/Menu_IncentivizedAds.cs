@@ -205,10 +205,10 @@ namespace Game
       m_pSprite_RandomReward.SetPositionXY(m_pConfig.Pos_RandomRewardIcon.V2);
       #endregion
 
-      // Three states matter below: AdIsNotAvailable means no adverts are left, AdIsNotLoaded means
+      // Three states matter below: NoAdsRemaining means no adverts are left, AdIsNotLoaded means
       // one must be preloaded first, and only AdIsReady lets the play button show at once.
       IncentivizedAdsManager.AdAvailabilityState eAdAvailabilityState = IncentivizedAdsManager.Get.AdIsAvailable();
-      if (eAdAvailabilityState != IncentivizedAdsManager.AdAvailabilityState.AdIsNotAvailable)
+      if (eAdAvailabilityState != IncentivizedAdsManager.AdAvailabilityState.NoAdsRemaining)
       {
         SetText("Title", m_pConfig.TextConfig_Title_NewMenu, m_pConfig.TextKey_Title_NewMenu.LocalizeKey());
         DisplayOrText(false);
@@ -412,7 +412,7 @@ namespace Game
     {
       // The preload can finish after the menu is closed or after adverts ran out; in both cases
       // the menu is left as it is.
-      if (Showing == false || IncentivizedAdsManager.Get.AdIsAvailable() == IncentivizedAdsManager.AdAvailabilityState.AdIsNotAvailable)
+      if (Showing == false || IncentivizedAdsManager.Get.AdIsAvailable() == IncentivizedAdsManager.AdAvailabilityState.NoAdsRemaining)
       {
         return;
       }
@@ -459,7 +459,7 @@ namespace Game
         pDetailConfig = m_pConfig.TextConfig_NoMoreAds;
         strDetailKey = m_pConfig.TextKey_NoMoreAds.LocalizeKey();
       }
-      else if (IncentivizedAdsManager.Get.AdIsAvailable() != IncentivizedAdsManager.AdAvailabilityState.AdIsNotAvailable)
+      else if (IncentivizedAdsManager.Get.AdIsAvailable() != IncentivizedAdsManager.AdAvailabilityState.NoAdsRemaining)
       {
         if (IncentivizedAdsManager.Get.FirstAdOfDay)
         {
@@ -498,7 +498,7 @@ namespace Game
     {
       // The state can change after the button was shown, so availability is checked again on
       // click.
-      if (IncentivizedAdsManager.Get.AdIsAvailable() == IncentivizedAdsManager.AdAvailabilityState.AdIsNotAvailable)
+      if (IncentivizedAdsManager.Get.AdIsAvailable() == IncentivizedAdsManager.AdAvailabilityState.NoAdsRemaining)
       {
         return;
       }
@@ -615,7 +615,7 @@ namespace Game
       m_pButton_Close.EnableCollider();
 
       IncentivizedAdsManager.AdAvailabilityState eAdAvailabilityState = IncentivizedAdsManager.Get.AdIsAvailable();
-      if (eAdAvailabilityState != IncentivizedAdsManager.AdAvailabilityState.AdIsNotAvailable)
+      if (eAdAvailabilityState != IncentivizedAdsManager.AdAvailabilityState.NoAdsRemaining)
       {
         StopAllTrackedCoroutinesForContext("ScaleRewardsOptions");
         m_pSecondReward = IncentivizedAdsManager.Get.GenerateRandomReward();

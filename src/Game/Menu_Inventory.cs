@@ -551,10 +551,10 @@ namespace Game
                         // building already exists.
                         if (bAutoStored)
                         {
-                            BuildingObject pBuildingObject = BuildingStorageManager.Get.CreateBuildingFromAutoStorage(pBuildingSpec.UniqueWorldObjectID);
+                            BuildingObject pBuildingObject = BuildingStorageManager.Get.CreateBuildingFromAutoStorage(pBuildingSpec.UniqueWorldObjectID, 0);
 
                             ToolManager.Get.DeactivateActiveTools();
-                            ToolManager.Get.GetTool<Tool_RestoreBuilding>().Configure(pBuildingObject, vDesiredGridLocation);
+                            ToolManager.Get.GetTool<Tool_RestoreBuilding>().Configure(pBuildingObject, vDesiredGridLocation, 0, true);
                             ToolManager.Get.ActivateTool<Tool_RestoreBuilding>();
                         }
                         else if (HouseHotelProgressionManager.Get.IsHotelUpgradeID(pBuildingSpec.UniqueWorldObjectID))
@@ -627,7 +627,7 @@ namespace Game
 
             CardSpec pCardSpec = m_lst_pCardSpecs[iIndex];
 
-            View_Card pCardView = View_Card.CreateCard(pCardSpec, context: View_Card.AppearanceContext.PopupFromInventory);
+            View_Card pCardView = View_Card.CreateCard(pCardSpec, 0, View_Card.AppearanceContext.PopupFromInventory);
             m_pCardView = pCardView;
 
             ScrollableMenu pScrollableMenu = GetScrollableMenu("Cards");

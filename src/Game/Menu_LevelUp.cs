@@ -33,7 +33,7 @@ namespace Game
                    !TutorialManager.Get.ShouldDelayLevelUpPresentation() && base.IsReady(strXPResourceCode);
         }
 
-        protected override void ModifyDoober(ResourceDoober pDoober)
+        protected override void ModifyDoober(RALREVAN.WB.ResourceDoober pDoober)
         {
             base.ModifyDoober(pDoober);
 

@@ -58,7 +58,7 @@ namespace Game
 
             m_pConfig                                       = JSONData.Get.Menus_Game.Main;
 
-            Create( "Main Menu", SpriteDepths.Get.Menu, SpriteDepths.Get.MenuWindowHelp, m_pConfig.MenuConfig );
+            Create( "Main Menu", (int)SpriteDepth.Menu_Main_MinDepth, (int)SpriteDepth.Menu_Main_TouchInterceptor, m_pConfig.MenuConfig );
 
             AudioManager.Get.PlayAudio( AudioClipContext.MainMenu_Open );
 

@@ -1,5 +1,6 @@
 using RALREVAN.TK2D;
 using UnityEngine;
+using RALREVAN;
 
 namespace Game
 {

@@ -33,7 +33,7 @@ namespace Game
 			base.Create(eType, pAmountToAddToFreeParking);
 			// Create and Destroy both test RewardType, so the layer change and its reset always
 			// happen in pairs.
-			if (base.RewardType == Dalvatia.Menu_SimpleTaxRewardTile.TaxRewardType.Coins)
+			if (base.RewardType == Dalvatia.Menu_SimpleTaxRewardTile.TaxRewardType.FreeParking)
 			{
 				HUD.Get.SetResourceDisplayRenderLayer(10);
 			}
@@ -41,7 +41,7 @@ namespace Game
 
 		public override void Destroy()
 		{
-			if (base.RewardType == Dalvatia.Menu_SimpleTaxRewardTile.TaxRewardType.Coins)
+			if (base.RewardType == Dalvatia.Menu_SimpleTaxRewardTile.TaxRewardType.FreeParking)
 			{
 				HUD.Get.ResetResourceDisplayRenderLayer();
 			}

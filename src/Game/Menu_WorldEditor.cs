@@ -934,7 +934,7 @@ namespace Game {
       yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pCost, "Default", pResult, "Road Or Surface"), string.Empty));
 
       // Nothing changes unless the transaction succeeds.
-      if (pResult.State == RALREVAN.WB.ResourceTransactionManager.ResourceTransactionState.Success) {
+      if (pResult.State == RALREVAN.WB.ResourceTransactionManager.TransactionResults.Success) {
         // Play the purchased item being dooberized.
         Vector2 vPosition = this.GetLocalPosition() + m_lst_pButtons_ModeSubMenuTypes[iItemIndex].GetPositionXY();
 

@@ -167,7 +167,7 @@ namespace Game
 			// The response object is filled by the inner coroutine, so it may only be read after
 			// the yield finishes.
 			yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialUserEventManager.Get.Handle_JoinUserEvent(pBuildingObject, pResult), string.Empty));
-			if (pResult.responseCode == (int)RALREVAN.ServerCommunication.ResponseCode.Success)
+			if (pResult.responseCode == (int)RALREVAN.ServerCommunication.ResponseCode.success)
 			{
 				UserEventInfo pEventInfo = SocialUserEventManager.Get.GetEventInfoForBuilding(pBuildingObject);
 				// The event info comes from the building's current event, and it is always stored

@@ -38,7 +38,7 @@ namespace Game
 		//------------------------------------------------------------------------------------------------------------
 		#region Methods
 
-		public override RALREVAN.TK2D.ResourceDoober CreateResourceDooberAtGridLocation(Vector2 vGridLocation_Spawn, string strResourceCode, long iResourceValue, string strDooberContext,
+		public override RALREVAN.WB2D.ResourceDoober CreateResourceDooberAtGridLocation(Vector2 vGridLocation_Spawn, string strResourceCode, long iResourceValue, string strDooberContext,
 																			float fHeightOverride = float.MinValue,  float fEjectAngleOverride = float.MinValue, float fEjectionDelayOverride = -1.0f)
 		{
 			// The screen location is passed as null here, and the grid location as null in the
@@ -46,7 +46,7 @@ namespace Game
 			return new ResourceDoober(vGridLocation_Spawn, null, strResourceCode, iResourceValue, strDooberContext, fHeightOverride, fEjectAngleOverride, fEjectionDelayOverride);
 		}
 
-		public override RALREVAN.TK2D.ResourceDoober CreateResourceDooberAtScreenLocation(Vector2 vScreenLocation_Spawn, string strResourceCode, long iResourceValue, string strDooberContext, float fEjectionDelayOverride = -1.0f)
+		public override RALREVAN.WB2D.ResourceDoober CreateResourceDooberAtScreenLocation(Vector2 vScreenLocation_Spawn, string strResourceCode, long iResourceValue, string strDooberContext, float fEjectionDelayOverride = -1.0f)
 		{
 			// A screen spawn takes no height or eject-angle override.
 			return new ResourceDoober(null, vScreenLocation_Spawn, strResourceCode, iResourceValue, strDooberContext, fEjectionDelayOverride);

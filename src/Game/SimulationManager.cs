@@ -216,7 +216,7 @@ namespace Game
 
 				if (pBuilding.HasProductionStructure() && pBuilding.IsConstructed())
 				{
-					ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuilding.UniqueProductionStructureInstanceID);
+					ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuilding.UniqueProductionStructureInstanceID) as ProductionStructure;
 					// The check skips structures that are idle and structures that already have
 					// output ready. Only a running action contributes its completion moment, read
 					// from queue slot 0.
@@ -958,7 +958,7 @@ namespace Game
 			if (IsProductionStructureBuilding(pBuildingObject) && !m_lst_pProductionStructureBuildings.Contains(pBuildingObject))
 			{
 				m_lst_pProductionStructureBuildings.Add(pBuildingObject);
-				ProductionStructure pPS = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID);
+				ProductionStructure pPS = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID) as ProductionStructure;
 				Extensions_Containers.TryGetValueOrInsertAndReturnNew(m_dct_strProductionStructureID_to_lst_strWorldObjectIDs, pPS.Spec.ProductionStructureID).Add(pBuildingObject.Spec.UniqueWorldObjectID);
 			}
 		}
@@ -1568,7 +1568,7 @@ namespace Game
 			for (int iProductionStructureIndex = 0; iProductionStructureIndex < m_lst_pProductionStructureBuildings.Count; ++iProductionStructureIndex)
 			{
 				BuildingObject pBuildingObject = m_lst_pProductionStructureBuildings[iProductionStructureIndex];
-				ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID);
+				ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID) as ProductionStructure;
 
 				List<BubbleInfo> lst_pBubbles = pBuildingObject.GetAllProductionGoodBubbles();
 
@@ -1627,7 +1627,7 @@ namespace Game
 		/// </summary>
 		private ResourceCollection HarvestFromProductionStructure(BuildingObject pBuildingObject)
 		{
-			ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID);
+			ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID) as ProductionStructure;
 
 			if (pProductionStructure.ActionQueue.HasActionReadyToComplete())
 			{
@@ -1861,7 +1861,7 @@ namespace Game
 		/// </summary>
 		private string QueueBestProductionGood(BuildingObject pBuildingObject, ProductionGoodSpec pBestProductionGoodSpec)
 		{
-			ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID);
+			ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID) as ProductionStructure;
 
 			List<ProductionGoodSpec> lstGoodSpecs = new List<ProductionGoodSpec>(pProductionStructure.Spec.GoodSpecs);
 			int iIndex = lstGoodSpecs.IndexOf(pBestProductionGoodSpec);

@@ -219,7 +219,7 @@ namespace Game
 					for(int iObject = 0; iObject < lst_pObjects.Count; iObject++)
 					{
 						BuildingObject pBuildingObject = lst_pObjects[iObject] as BuildingObject;
-						ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID);
+						ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pBuildingObject.UniqueProductionStructureInstanceID) as ProductionStructure;
 
 						//Only trigger a building if we have an empty slot for it and we can afford the ingredients to make it
 						int iNextOpenSlot = pProductionStructure.ActionQueue.GetNextAvailableQueueSlot();
@@ -278,7 +278,7 @@ namespace Game
 			for(int i = 0; i < lst_pProductionStructures.Count; i++)
 			{
 				BuildingObject pProductionBuilding = lst_pProductionStructures[i];
-				ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pProductionBuilding.UniqueProductionStructureInstanceID);
+				ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(pProductionBuilding.UniqueProductionStructureInstanceID) as ProductionStructure;
 
 				//Check for completed building's resources first
 				List<BubbleInfo> lst_pBubbles = pProductionBuilding.GetAllProductionGoodBubbles();

@@ -36,14 +36,14 @@ namespace Game
 			yield return RALREVANEngine.Get.StartCoroutine(this.TrackCoroutine(base.Handle_LoadingFinished(bNewGame), string.Empty));
 		
 			//Check and show IAP warning prompt on new game only
-			if(bNewGame && RALREVAN.FeaturesManager.Get.IsFeatureEnabled("IAP") && JSONData.Get.Tuning_Base.InAppPurchaseWarningPrompt != null)
+			if(bNewGame && RALREVAN.FeaturesManager.Get.IsFeatureEnabled("IAP") && RALREVAN.JSONData.Get.Tuning_Base.InAppPurchaseWarningPrompt != null)
 			{
 				//Fade out the audio, then play OS dialog
 				yield return RALREVANEngine.Get.StartCoroutine(this.TrackCoroutine(this.FadeSplashAudioOut(), string.Empty));
 
 				// Set before the alert is shown so a click arriving right away is not lost.
 				this.m_bWaitingToStartAudioFadeIn = true;
-				JSON_Tuning_Base.JSON_InAppPurchaseWarningPrompt pJsonKeys = JSONData.Get.Tuning_Base.InAppPurchaseWarningPrompt;
+				JSON_Tuning_Base.JSON_InAppPurchaseWarningPrompt pJsonKeys = RALREVAN.JSONData.Get.Tuning_Base.InAppPurchaseWarningPrompt;
 				EtceteraAndroid.showAlert(pJsonKeys.TextKey_Title.LocalizeKey(), pJsonKeys.TextKey_Message.LocalizeKey(), pJsonKeys.TextKey_ButtonAgree.LocalizeKey());
 				// The handler removes itself after one click, so each alert receives exactly one
 				// response.

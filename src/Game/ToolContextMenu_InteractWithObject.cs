@@ -110,7 +110,7 @@ namespace Game
 
 		protected override RALREVAN.WB2D.Menu_Context_Building_Production_Base CreateQueueProductionMenu(int iUniqueProductionStructureInstanceID)
 		{
-			ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(iUniqueProductionStructureInstanceID);
+			ProductionStructure pProductionStructure = ProductionStructureManager.Get.GetProductionStructure(iUniqueProductionStructureInstanceID) as ProductionStructure;
 			if(pProductionStructure is ProductionStructure_Marina) { return new Menu_Context_Building_MarinaProduction(); }
 			return new Menu_Context_Building_ProductionQueue();
 		}

@@ -256,7 +256,7 @@ namespace Game
 				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pPersonSpec.PlacingCost,"Default",stResult,"PersonPlacement",false),string.Empty));
 			}
 			
-			if (stResult.State == ResourceTransactionManager.ResourceTransactionResult.StateType.Succeeded || m_bFromStorage == true)
+			if (stResult.State == ResourceTransactionManager.TransactionResults.Success || m_bFromStorage == true)
 			{
 				// Create it
 				WorldObject_Walkable pWalkableObject = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(vDropLocation) as WorldObject_Walkable;

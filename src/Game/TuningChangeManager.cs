@@ -163,8 +163,8 @@ namespace Game
 			m_bProductionQueueContainsLockedGood
 				= ProductionStructureManager.Get.CheckForLockedGoodsInQueues(iNewLevel);
 
-			// XPChange_LevelUp does not match here, so in that case the bar is never overridden.
-			if (m_eContext_XP == Menu_TuningChange.Context.XPChange_Calculated
+			// Both XP changes that gathered XP info get the overridden bar; the unknown context does not.
+			if (m_eContext_XP == Menu_TuningChange.Context.XPChange_LevelUp
                     || m_eContext_XP == Menu_TuningChange.Context.XPChange_NoLevelUp)
 			{
 				HUD.Get.LevelBar.SetBarOverrideRatioFunction(GetOverriddenLevelBarRatio);
@@ -291,7 +291,7 @@ namespace Game
 		{
 			m_pTouchBlocker.BlockTouch();
 
-			if (m_eContext_XP == Menu_TuningChange.Context.XPChange_Calculated ||
+			if (m_eContext_XP == Menu_TuningChange.Context.XPChange_LevelUp ||
 			    m_eContext_XP == Menu_TuningChange.Context.XPChange_NoLevelUp ||
 			    m_eContext_XP == Menu_TuningChange.Context.XPChange_Unknown)
 			{
@@ -448,7 +448,7 @@ namespace Game
 		{
 			m_bReadyToAllowLevelUpPresentation = true;
 
-			if ((m_eContext_XP == Menu_TuningChange.Context.XPChange_Calculated)
+			if ((m_eContext_XP == Menu_TuningChange.Context.XPChange_LevelUp)
                     || (m_eContext_XP == Menu_TuningChange.Context.XPChange_NoLevelUp))
 			{
 				// Only the contexts that had a bar override write XP; the unknown context leaves
