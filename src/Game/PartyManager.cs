@@ -6,6 +6,7 @@ namespace Game
 	using RALREVAN.WB;
 	using System.Collections;
 	using System.Collections.Generic;
+	using Google.Protobuf;
 
 	/// <summary>
 	/// Tracks the player's party hosting cooldown and the parties they have joined, kept separately

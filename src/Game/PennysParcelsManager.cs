@@ -4,6 +4,7 @@ namespace Game
 	using RALREVAN.Util;
 	using RALREVAN.WB;
 	using System.Collections.Generic;
+	using Google.Protobuf;
 
 	/// <summary>
 	/// A hired helper is driven by a timed state machine, and every state change requests a save.

@@ -72,7 +72,7 @@ namespace Game
                 if (bHasSales && iCollectibleCount != iTotalCount)
                 {
                     pBuilding.ShowVisuals(strVisualToShowID);
-                    pView.PlayAnimationForVisuals(strVisualToShowID, JSONData.Get.Tuning_Game.AuctionHouse.BannerAnimation_Idle);
+                    pView.PlayAnimationForVisuals(strVisualToShowID, JSONData.Get.Tuning_Game.AuctionHouse.BannerAnimation_Idle, true);
                 }
                 else
                 {
@@ -83,11 +83,11 @@ namespace Game
                 // waiting to be collected.
                 if (bHasCollectible)
                 {
-                    pView.PlayAnimationForVisuals(strSignVisualID, JSONData.Get.Tuning_Game.AuctionHouse.FlagAnimation_Collectible);
+                    pView.PlayAnimationForVisuals(strSignVisualID, JSONData.Get.Tuning_Game.AuctionHouse.FlagAnimation_Collectible, true);
                 }
                 else
                 {
-                    pView.PlayAnimationForVisuals(strSignVisualID, JSONData.Get.Tuning_Game.AuctionHouse.FlagAnimation_Idle);
+                    pView.PlayAnimationForVisuals(strSignVisualID, JSONData.Get.Tuning_Game.AuctionHouse.FlagAnimation_Idle, true);
                 }
             }
         }

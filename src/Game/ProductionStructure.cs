@@ -192,13 +192,13 @@ namespace Game
                     {
                         if (SettingsManager.Get.NotificationSourceGoodReady)
                         {
-                            var pDataFF = new RALREVANAppNotificationManager.NotificationData(strNotification, iTimeUntilCompletion, -1f);
+                            var pDataFF = new RALREVANAppNotificationManager.NotificationData(strNotification, iTimeUntilCompletion, -1);
                             RALREVANAppNotificationManager.Get.LocalNotification(pDataFF, strLocalNotificationID, 5, false);
                         }
                     }
                     else if (SettingsManager.Get.NotificationAdvancedSourceGoodReady)
                     {
-                        var pData = new RALREVANAppNotificationManager.NotificationData(strNotification, iTimeUntilCompletion, -1f);
+                        var pData = new RALREVANAppNotificationManager.NotificationData(strNotification, iTimeUntilCompletion, -1);
                         RALREVANAppNotificationManager.Get.LocalNotification(pData, strLocalNotificationID, 6, false);
                     }
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 
 using RALREVAN;
 using RALREVAN.WB;
+using Google.Protobuf;
 
 namespace Game
 {
@@ -254,7 +255,7 @@ public class ResourceOrderGenerationManager : global::RALREVAN.WB.ResourceOrderG
 
     private void RequestSave()
     {
-        GameSaver.Get.RequestSave(GameContextData.Type.ResourceOrderGenerationManagerData);
+        GameSaver.Get.RequestSave((int)SaveGameContext.Game);
     }
 }
 

@@ -205,7 +205,7 @@ namespace Game
 				HotelMenu_PartyState menuState = PartyManager.Get.GetMenuState(pBuildingObject);
 				// When the party state is None, no hotel menu is made and the context menu stays
 				// empty.
-				if(menuState != HotelMenu_PartyState.None)
+				if(menuState != HotelMenu_PartyState.NONE)
 				{
 					Menu_Context_Building_Hotel pMenu = new Menu_Context_Building_Hotel();
 					pMenu.Create(pBuildingObject, menuState);

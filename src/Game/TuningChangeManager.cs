@@ -161,7 +161,7 @@ namespace Game
 			m_lst_pBuildingsWithInvalidOrders
 				= BuildingOrderManager.Get.GetBuildingsWithInvalidOrders(iNewLevel);
 			m_bProductionQueueContainsLockedGood
-				= ProductionStructureManager.Get.CheckForLockedGoodsInQueues(iNewLevel);
+				= ProductionStructureManager.Get.CheckForLockedGoodsInQueues(iNewLevel, false);
 
 			// Both XP changes that gathered XP info get the overridden bar; the unknown context does not.
 			if (m_eContext_XP == Menu_TuningChange.Context.XPChange_LevelUp

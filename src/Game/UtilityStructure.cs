@@ -56,12 +56,12 @@ namespace Game
             {
                 if (!m_pBuildingObject.ContainsSelectedDecal(pSpec.Main_VisualID))
                 {
-                    m_pBuildingObject.AddVisualId(pSpec.Main_VisualID);
+                    m_pBuildingObject.AddVisualId(pSpec.Main_VisualID, null);
                 }
 
                 if (!string.IsNullOrEmpty(pSpec.EveryTap_VisualID) && !m_pBuildingObject.ContainsSelectedDecal(pSpec.EveryTap_VisualID))
                 {
-                    m_pBuildingObject.AddVisualId(pSpec.EveryTap_VisualID);
+                    m_pBuildingObject.AddVisualId(pSpec.EveryTap_VisualID, null);
                 }
             }
 

@@ -4,6 +4,7 @@ using RALREVAN.WB;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using RALREVAN.TK2D;
 
 namespace Game
 {
