@@ -290,6 +290,41 @@ namespace Game
         }
 
         /// <summary>
+        /// A speech bubble over the person, laid out by the speech bubble config of strContext: the
+        /// background is sized to the text plus the config's extra size, and bFlipped uses the
+        /// flipped grid offset and anchor. rBoundingBox is the background's area on screen.
+        /// </summary>
+        public BubbleInfo CreateBubble_SpeechBubble( Person pPerson, string strContext, string strText, out Rect rBoundingBox, bool bFlipped = false )
+        {
+            JSON_Tuning_WB2D.JSON_SpeechBubbleConfig pConfig = JSONData.Get.Tuning_WB2D.SpeechBubbleConfigs[strContext];
+            float[] ary_fGridOffset = bFlipped ? pConfig.GridOffset_Flipped : pConfig.GridOffset;
+            Vector2 vGridOffset = new Vector2( ary_fGridOffset[0], ary_fGridOffset[1] );
+
+            BubbleView_SpeechBubble pView = new BubbleView_SpeechBubble( pPerson, vGridOffset );
+
+            RALREVANText pText = pView.CreateText( pConfig.TextConfig, strText );
+            Vector2 vSize_Background = new Vector2( pText.GetWidth(), pText.GetHeight() ) + pConfig.ExtraSize_Background.V2;
+            tk2dBaseSprite.Anchor eAnchor = bFlipped ? pConfig.Anchor_Background_Flipped : pConfig.SpriteConfig_Background.Anchor;
+            pView.CreateBackground( pConfig.SpriteConfig_Background, eAnchor, vSize_Background );
+
+            Vector2 vScale_ArrowPoint = new Vector2( ( bFlipped && pConfig.Flip_ArrowPoint ) ? -1.0f : 1.0f, 1.0f );
+            pView.CreateDecal( pConfig.SpriteConfig_ArrowPoint.Asset, pConfig.SpriteConfig_ArrowPoint.Pos.V2, vScale_ArrowPoint );
+
+            pView.Update( 0.0f );
+
+            // The anchor names where the background's position sits on it, e.g. UpperLeft puts the
+            // position on the top left corner.
+            string strAnchor = eAnchor.ToString();
+            Vector2 vPivot = new Vector2( strAnchor.EndsWith( "Left" ) ? 0.0f : ( strAnchor.EndsWith( "Right" ) ? 1.0f : 0.5f ),
+                                          strAnchor.StartsWith( "Lower" ) ? 0.0f : ( strAnchor.StartsWith( "Upper" ) ? 1.0f : 0.5f ) );
+            Vector2 vScreenPosition = WorldView.Get.GetScreenPositionFromGridLocation( pPerson.GridLocation + vGridOffset ) + pConfig.SpriteConfig_Background.Pos.V2;
+            rBoundingBox = new Rect( vScreenPosition.x - vPivot.x * vSize_Background.x, vScreenPosition.y - vPivot.y * vSize_Background.y, vSize_Background.x, vSize_Background.y );
+
+            BubbleInfo pInfo = new BubbleInfo( (int) RALREVAN.WB.BubbleType.SpeechBubble, null, pView );
+            return pInfo;
+        }
+
+        /// <summary>
         /// Only LandmarkRestorable gets a game-specific marker key; every other type falls through
         /// to the base mapping.
         /// </summary>
