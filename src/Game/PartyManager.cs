@@ -6,6 +6,7 @@ namespace Game
 	using RALREVAN.WB;
 	using System.Collections;
 	using System.Collections.Generic;
+	using Google.Protobuf;
 
 	/// <summary>
 	/// Tracks the player's party hosting cooldown and the parties they have joined, kept separately
@@ -167,7 +168,7 @@ namespace Game
 			// The response object is filled by the inner coroutine, so it may only be read after
 			// the yield finishes.
 			yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialUserEventManager.Get.Handle_JoinUserEvent(pBuildingObject, pResult), string.Empty));
-			if (pResult.responseCode == (int)RALREVAN.ServerCommunication.ResponseCode.Success)
+			if (pResult.responseCode == (int)RALREVAN.ServerCommunication.ResponseCode.success)
 			{
 				UserEventInfo pEventInfo = SocialUserEventManager.Get.GetEventInfoForBuilding(pBuildingObject);
 				// The event info comes from the building's current event, and it is always stored
