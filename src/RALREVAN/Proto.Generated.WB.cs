@@ -15,7 +15,12 @@ namespace RALREVAN.WB {
         /// COUNT is 11, the number of bubble types before it. It stays correct only while new types
         /// are added above it.
         /// </summary>
-        COUNT
+        COUNT,
+        /// <summary>
+        /// Read by BuildingObject.TryCollectBubble; no bubble is made with it yet. It stands past
+        /// COUNT and past Game.BubbleType (0xB to 0x11), so no other value moves.
+        /// </summary>
+        ProductionStructureBusy = 0x100
     }
     public enum BuildingState {
         Constructing,
@@ -210,7 +215,8 @@ namespace RALREVAN.WB {
         Land = 2,
         Water = 4,
         ConnectedRoad = 8,
-        FlippedStructure = 16
+        FlippedStructure = 16,
+        ConnectedNotRoad = 32
     }
     public interface WorldObjectView : IDestroyable {
         UnityEngine.GameObject GetParentObject();

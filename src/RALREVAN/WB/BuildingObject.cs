@@ -1106,7 +1106,7 @@ namespace RALREVAN.WB
 			{
 				foreach ( BubbleInfo pInfo in m_lst_pBubbleInfos )
 				{
-					if ( pInfo.BubbleType == (int)BubbleType.BuildingResourceOrder )
+					if ( pInfo.BubbleType == (int)BubbleType.BuildingUpgrade )
 					{
 						DestroyBubble( pInfo );
 						// Only the first order bubble is destroyed. The break also leaves the
@@ -1206,7 +1206,7 @@ namespace RALREVAN.WB
 
 			GameSaver.Get.RequestSave( Spec.WorldObjectSaveContext );
 
-			BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.BuildingResourceOrder );
+			BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.BuildingUpgrade );
 			// An existing order bubble is swapped for one showing the not-ready state.
 			if ( pBubbleInfo != null )
 			{
@@ -1598,7 +1598,7 @@ namespace RALREVAN.WB
 								}
 							}
 						}
-						else if ( pBubbleInfo.BubbleType == (int)BubbleType.BuildingGenericResource )
+						else if ( pBubbleInfo.BubbleType == (int)BubbleType.PeriodicResourceCollection )
 						{
 							ResourceCollection pResources = GetGeneratedResources();
 							bool bHasSomeResources = false;
@@ -1625,7 +1625,7 @@ namespace RALREVAN.WB
 							m_bIsCollectingResources = true;
 							}
 						}
-						else if ( pBubbleInfo.BubbleType == (int)BubbleType.BuildingResourceOrder )
+						else if ( pBubbleInfo.BubbleType == (int)BubbleType.BuildingUpgrade )
 						{
 							return false;
 						}
@@ -1727,8 +1727,8 @@ namespace RALREVAN.WB
 			if ( !IsShowingBubbleOfType( (int)BubbleType.BuildingHelpReceived_Order ) )
 				AddBubble( BubbleFactory.Get.CreateBubble_HelpReceived( this, BubbleType.BuildingHelpReceived_Order ) );
 
-			DestroyFirstBubbleOfType( (int)BubbleType.BuildingGenericResource );
-			DestroyFirstBubbleOfType( (int)BubbleType.BuildingResourceOrder );
+			DestroyFirstBubbleOfType( (int)BubbleType.PeriodicResourceCollection );
+			DestroyFirstBubbleOfType( (int)BubbleType.BuildingUpgrade );
 		}
 
 		//-------------------------
@@ -1738,8 +1738,8 @@ namespace RALREVAN.WB
 			if ( !IsShowingBubbleOfType( (int)BubbleType.BuildingHelpReceived_Construction ) )
 				AddBubble( BubbleFactory.Get.CreateBubble_HelpReceived( this, BubbleType.BuildingHelpReceived_Construction ) );
 
-			DestroyFirstBubbleOfType( (int)BubbleType.BuildingGenericResource );
-			DestroyFirstBubbleOfType( (int)BubbleType.BuildingResourceOrder );
+			DestroyFirstBubbleOfType( (int)BubbleType.PeriodicResourceCollection );
+			DestroyFirstBubbleOfType( (int)BubbleType.BuildingUpgrade );
 		}
 
 		//-------------------------
@@ -2048,7 +2048,7 @@ namespace RALREVAN.WB
 					if ( IsShowingBubbleOfType( (int)BubbleType.BuildingHelpReceived_Construction ) || IsShowingBubbleOfType( (int)BubbleType.BuildingHelpReceived_Order ) )
 						return;
 
-					if ( m_pResourceGenerator != null && !m_bIsCollectingResources && !IsShowingBubbleOfType( (int)BubbleType.BuildingGenericResource ) && m_pResourceGenerator.AreResourcesCollectible() )
+					if ( m_pResourceGenerator != null && !m_bIsCollectingResources && !IsShowingBubbleOfType( (int)BubbleType.PeriodicResourceCollection ) && m_pResourceGenerator.AreResourcesCollectible() )
 					{
 						// The bubble icon uses the first generated resource other than xp. At
 						// least one such code is expected.
@@ -2065,14 +2065,14 @@ namespace RALREVAN.WB
 					// existing order bubble stays visible.
 					if ( CanUpgrade() && string.IsNullOrEmpty( Spec.LandmarkStructure ) )
 					{
-						if ( !IsShowingBubbleOfType( (int)BubbleType.BuildingResourceOrder ) && m_pUpgradeCost != null )
+						if ( !IsShowingBubbleOfType( (int)BubbleType.BuildingUpgrade ) && m_pUpgradeCost != null )
 						{
 							if ( BuildingUpgradeManager.Get.ShouldShowBuildingUpgradeBubble( this ) )
 								AddBubble( BubbleFactory.Get.CreateBubble_BuildingUpgrade( this, UpgradeReady() ) );
 						}
-						else if ( IsShowingBubbleOfType( (int)BubbleType.BuildingResourceOrder ) )
+						else if ( IsShowingBubbleOfType( (int)BubbleType.BuildingUpgrade ) )
 						{
-							BubbleInfo pOrderBubble = GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.BuildingResourceOrder );
+							BubbleInfo pOrderBubble = GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.BuildingUpgrade );
 							if ( !BuildingUpgradeManager.Get.ShouldShowBuildingUpgradeBubble( this ) )
 								DestroyBubble( pOrderBubble );
 						}
@@ -2759,12 +2759,12 @@ namespace RALREVAN.WB
 				string strLocationID;
 				if ( set_strUnvisitedLocationIDs.Count > 0 )
 				{
-					strLocationID = Extensions_Randomization.GetRandomMember( set_strUnvisitedLocationIDs );
+					strLocationID = Extensions_Randomization.GetRandomMember( new List<string>( set_strUnvisitedLocationIDs ) );
 					set_strUnvisitedLocationIDs.Remove( strLocationID );
 				}
 				else
 				{
-					strLocationID = Extensions_Randomization.GetRandomKey( dct_strLocationID_to_lstVisualIDs );
+					strLocationID = Extensions_Randomization.GetRandomMember( new List<string>( dct_strLocationID_to_lstVisualIDs.Keys ) );
 				}
 
 				List<string> lst_strVisualIDs = dct_strLocationID_to_lstVisualIDs[strLocationID];
@@ -2844,7 +2844,7 @@ namespace RALREVAN.WB
 			// bubble.
 			m_bWaitingOnUpgradeReady = false;
 
-			BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.BuildingResourceOrder );
+			BubbleInfo pBubbleInfo = GetBubbleInfoForFirstBubbleOfType( (int)BubbleType.BuildingUpgrade );
 
 			if ( pBubbleInfo != null )
 			{

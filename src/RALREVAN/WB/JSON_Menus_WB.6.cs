@@ -28,7 +28,7 @@ namespace RALREVAN.WB
                     foreach(KeyValuePair< string, JSONNode> pair in posTabs)
                     {
                         SocialManager.SocialType eType = (SocialManager.SocialType)System.Enum.Parse( typeof( SocialManager.SocialType ), pair.Key );
-                        ScreenVector2 screenVectorPos = new ScreenVector2( skipInit: false );
+                        ScreenVector2 screenVectorPos = new ScreenVector2( false );
                         screenVectorPos.Deserialize( pair.Value );
                         // Dictionary.Add throws if one enum value shows up twice, for example
                         // through a numeric key that parses to the same member as a named one.
@@ -39,7 +39,7 @@ namespace RALREVAN.WB
                     foreach(KeyValuePair< string, JSONNode> pair in sizeTabs)
                     {
                         SocialManager.SocialType eType = (SocialManager.SocialType)System.Enum.Parse( typeof( SocialManager.SocialType ), pair.Key );
-                        ScreenVector2 screenVectorSize = new ScreenVector2( skipInit: false );
+                        ScreenVector2 screenVectorSize = new ScreenVector2( false );
                         screenVectorSize.Deserialize( pair.Value );
                         Size_Tabs.Add( eType, screenVectorSize );
                     }
@@ -58,7 +58,7 @@ namespace RALREVAN.WB
                     foreach(KeyValuePair< string, JSONNode> pair in posIconTabs)
                     {
                         SocialManager.SocialType eType = (SocialManager.SocialType)System.Enum.Parse( typeof( SocialManager.SocialType ), pair.Key );
-                        ScreenVector2 screenVectorPos = new ScreenVector2( skipInit: false );
+                        ScreenVector2 screenVectorPos = new ScreenVector2( false );
                         screenVectorPos.Deserialize( pair.Value );
                         Pos_Icon_Tabs.Add( eType, screenVectorPos );
                     }
@@ -125,21 +125,21 @@ namespace RALREVAN.WB
             /// </summary>
             public override void Deserialize(JSONNode pNode)
             {
-                MenuConfig = new TK2D.JSON_AssetMap_TK2D.JSON_MenuConfig( skipInit: false );
-                ButtonConfig_Close = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
-                ButtonConfig_Back = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
-                ScrollableMenuConfig_WorldRecovery = new TK2D.JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig( skipInit: false );
-                TextConfig_Title = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
-                TextConfig_MenuDetail = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                MenuConfig = new TK2D.JSON_AssetMap_TK2D.JSON_MenuConfig( false );
+                ButtonConfig_Close = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
+                ButtonConfig_Back = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
+                ScrollableMenuConfig_WorldRecovery = new TK2D.JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig( false );
+                TextConfig_Title = new TK2D.RALREVANText.JSON_TextConfig( false );
+                TextConfig_MenuDetail = new TK2D.RALREVANText.JSON_TextConfig( false );
                 
                 // The entry config has its own Deserialize, which allocates its own parts, so the
                 // parameterless constructor is enough here.
                 EntryConfig = new JSON_WorldRecoveryEntryConfig();
 
-                Pos_TitleBackground = new ScreenVector2( skipInit: false );
-                Size_TitleBackground = new ScreenVector2( skipInit: false );
-                Size_IconClose = new ScreenVector2( skipInit: false );
-                Size_IconBack = new ScreenVector2( skipInit: false );
+                Pos_TitleBackground = new ScreenVector2( false );
+                Size_TitleBackground = new ScreenVector2( false );
+                Size_IconClose = new ScreenVector2( false );
+                Size_IconBack = new ScreenVector2( false );
 
                 MenuConfig.Deserialize( pNode["MenuConfig"] );
                 ButtonConfig_Close.Deserialize( pNode["ButtonConfig_Close"] );
@@ -229,22 +229,22 @@ namespace RALREVAN.WB
 
                     // All positions, sizes and text configs are created fresh before reading, so a
                     // key missing from the JSON leaves an initialized object, not null.
-                    Pos_Background = new ScreenVector2(skipInit: false);
-                    Pos_ConfirmButton = new ScreenVector2(skipInit: false);
-                    Offset_ConfirmOverlay = new ScreenVector2(skipInit: false);
-                    Offset_NetWorthIcon = new ScreenVector2(skipInit: false);
-                    Offset_SCIcon = new ScreenVector2(skipInit: false);
-                    Offset_HCIcon = new ScreenVector2(skipInit: false);
-                    Size_Background = new ScreenVector2(skipInit: false);
-                    Size_NetWorth = new ScreenVector2(skipInit: false);
-                    Size_SC = new ScreenVector2(skipInit: false);
-                    Size_HC = new ScreenVector2(skipInit: false);
-                    TextConfig_Title = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
-                    TextConfig_LastPlayed = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
-                    TextConfig_NetWorth = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
-                    TextConfig_SC = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
-                    TextConfig_HC = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
-                    TextConfig_LastPlayedTime = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                    Pos_Background = new ScreenVector2(false);
+                    Pos_ConfirmButton = new ScreenVector2(false);
+                    Offset_ConfirmOverlay = new ScreenVector2(false);
+                    Offset_NetWorthIcon = new ScreenVector2(false);
+                    Offset_SCIcon = new ScreenVector2(false);
+                    Offset_HCIcon = new ScreenVector2(false);
+                    Size_Background = new ScreenVector2(false);
+                    Size_NetWorth = new ScreenVector2(false);
+                    Size_SC = new ScreenVector2(false);
+                    Size_HC = new ScreenVector2(false);
+                    TextConfig_Title = new TK2D.RALREVANText.JSON_TextConfig( false );
+                    TextConfig_LastPlayed = new TK2D.RALREVANText.JSON_TextConfig( false );
+                    TextConfig_NetWorth = new TK2D.RALREVANText.JSON_TextConfig( false );
+                    TextConfig_SC = new TK2D.RALREVANText.JSON_TextConfig( false );
+                    TextConfig_HC = new TK2D.RALREVANText.JSON_TextConfig( false );
+                    TextConfig_LastPlayedTime = new TK2D.RALREVANText.JSON_TextConfig( false );
 
                     Pos_Background.Deserialize( pNode["Pos_Background"] );
                     Pos_ConfirmButton.Deserialize( pNode["Pos_ConfirmButton"] );
@@ -360,85 +360,85 @@ namespace RALREVAN.WB
                 // Each part is created and filled right away. A part later in the list may use a
                 // different JSON key from the one above it, so keep each key paired with its own
                 // field.
-                MenuConfig = new TK2D.JSON_AssetMap_TK2D.JSON_MenuConfig( skipInit: false );
+                MenuConfig = new TK2D.JSON_AssetMap_TK2D.JSON_MenuConfig( false );
                 MenuConfig.Deserialize( pNode["MenuConfig"] );
 
-                ButtonConfig_Close = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_Close = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_Close.Deserialize( pNode["ButtonConfig_Close"] );
 
-                SpriteConfig_SelectedBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( skipInit: false );
+                SpriteConfig_SelectedBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( false );
                 SpriteConfig_SelectedBackground.Deserialize( pNode["SpriteConfig_SelectedBackground"] );
 
-                Pos_SelectedResource_Icon = new ScreenVector2( skipInit: false );
+                Pos_SelectedResource_Icon = new ScreenVector2( false );
                 Pos_SelectedResource_Icon.Deserialize( pNode["Pos_SelectedResource_Icon"] );
 
-                SpriteConfig_NeedleGuageBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( skipInit: false );
+                SpriteConfig_NeedleGuageBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( false );
                 SpriteConfig_NeedleGuageBackground.Deserialize( pNode["SpriteConfig_NeedleGuageBackground"] );
 
-                NeedleGuageConfig = new TK2D.NeedleGuage.ConfigData( skipInit: false );
+                NeedleGuageConfig = new TK2D.NeedleGuage.ConfigData( false );
                 NeedleGuageConfig.Deserialize( pNode["NeedleGuageConfig"] );
 
-                TextConfig_Storage = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_Storage = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_Storage.Deserialize( pNode["TextConfig_Storage"] );
 
-                SpriteConfig_ScrollableBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( skipInit: false );
+                SpriteConfig_ScrollableBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( false );
                 SpriteConfig_ScrollableBackground.Deserialize( pNode["SpriteConfig_ScrollableBackground"] );
 
-                ScrollableMenuConfig = new TK2D.JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig( skipInit: false );
+                ScrollableMenuConfig = new TK2D.JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig( false );
                 ScrollableMenuConfig.Deserialize( pNode["ScrollableMenuConfig"] );
 
-                Entry_ResourceGrid = new TK2D.JSON_ScreenPositions_TK2D.ScreenPositions_ResourceCostGrid( skipInit: false );
+                Entry_ResourceGrid = new TK2D.JSON_ScreenPositions_TK2D.ScreenPositions_ResourceCostGrid( false );
                 Entry_ResourceGrid.Deserialize( pNode["Entry_ResourceGrid"] );
 
-                ButtonConfig_MinusQuantity = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_MinusQuantity = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_MinusQuantity.Deserialize( pNode["ButtonConfig_MinusQuantity"] );
 
-                ButtonConfig_PlusQuantity = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_PlusQuantity = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_PlusQuantity.Deserialize( pNode["ButtonConfig_PlusQuantity"] );
 
-                SpriteConfig_QuantityBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( skipInit: false );
+                SpriteConfig_QuantityBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( false );
                 SpriteConfig_QuantityBackground.Deserialize( pNode["SpriteConfig_QuantityBackground"] );
 
-                TextConfig_ResourceQuantity = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_ResourceQuantity = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_ResourceQuantity.Deserialize( pNode["TextConfig_ResourceQuantity"] );
 
-                TextConfig_SellTitle = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_SellTitle = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_SellTitle.Deserialize( pNode["TextConfig_SellTitle"] );
 
-                ButtonConfig_MinusPrice = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_MinusPrice = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_MinusPrice.Deserialize( pNode["ButtonConfig_MinusPrice"] );
 
-                ButtonConfig_PlusPrice = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_PlusPrice = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_PlusPrice.Deserialize( pNode["ButtonConfig_PlusPrice"] );
 
-                SpriteConfig_PriceBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( skipInit: false );
+                SpriteConfig_PriceBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( false );
                 SpriteConfig_PriceBackground.Deserialize( pNode["SpriteConfig_PriceBackground"] );
 
-                TextConfig_ResourcePrice = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_ResourcePrice = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_ResourcePrice.Deserialize( pNode["TextConfig_ResourcePrice"] );
 
-                Pos_PriceIcon = new ScreenVector2( skipInit: false );
+                Pos_PriceIcon = new ScreenVector2( false );
                 Pos_PriceIcon.Deserialize( pNode["Pos_PriceIcon"] );
 
-                TextConfig_AdDescription = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_AdDescription = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_AdDescription.Deserialize( pNode["TextConfig_AdDescription"] );
 
-                ButtonConfig_Advertise = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_Advertise = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_Advertise.Deserialize( pNode["ButtonConfig_Advertise"] );
 
-                ButtonConfig_CreateSale = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_CreateSale = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_CreateSale.Deserialize( pNode["ButtonConfig_CreateSale"] );
 
                 Asset_Checkmark = pNode["Asset_Checkmark"].Value;
 
-                Pos_Checkmark = new ScreenVector2( skipInit: false );
+                Pos_Checkmark = new ScreenVector2( false );
                 Pos_Checkmark.Deserialize( pNode["Pos_Checkmark"] );
 
-                ButtonWithCostConfig_Hurry = new RALREVAN.TK2D.JSON_AssetMap_TK2D.JSON_ButtonWithCostConfig( skipInit: false );
+                ButtonWithCostConfig_Hurry = new RALREVAN.TK2D.JSON_AssetMap_TK2D.JSON_ButtonWithCostConfig( false );
                 ButtonWithCostConfig_Hurry.Deserialize( pNode["ButtonWithCostConfig_Hurry"] );
-                TextConfig_HurryAd = new RALREVAN.TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_HurryAd = new RALREVAN.TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_HurryAd.Deserialize( pNode["TextConfig_HurryAd"] );
-                TextConfig_AdTimer = new RALREVAN.TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_AdTimer = new RALREVAN.TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_AdTimer.Deserialize( pNode["TextConfig_AdTimer"] );
 
                 InventoryTabs = new Dictionary<string, TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig>();
@@ -449,7 +449,7 @@ namespace RALREVAN.WB
                 {
                     // Adding a key twice throws, and the entry is created before the Deserialize
                     // call that fills it.
-                    InventoryTabs.Add( inventoryTab.Key, new RALREVAN.TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false ) );
+                    InventoryTabs.Add( inventoryTab.Key, new RALREVAN.TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false ) );
                     InventoryTabs[inventoryTab.Key].Deserialize( inventoryTab.Value );
                 }
 
@@ -549,47 +549,47 @@ namespace RALREVAN.WB
 
             public override void Deserialize(JSONNode pNode)
             {
-                MenuConfig = new TK2D.JSON_AssetMap_TK2D.JSON_MenuConfig( skipInit: false );
+                MenuConfig = new TK2D.JSON_AssetMap_TK2D.JSON_MenuConfig( false );
                 MenuConfig.Deserialize( pNode["MenuConfig"] );
 
-                ButtonConfig_Close = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_Close = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_Close.Deserialize( pNode["ButtonConfig_Close"] );
 
-                ButtonConfig_Ad = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( skipInit: false );
+                ButtonConfig_Ad = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonConfig( false );
                 ButtonConfig_Ad.Deserialize( pNode["ButtonConfig_Ad"] );
-                Pos_AdvertiseCheckmark = new ScreenVector2( skipInit: false );
+                Pos_AdvertiseCheckmark = new ScreenVector2( false );
                 Pos_AdvertiseCheckmark.Deserialize( pNode["Pos_AdvertiseCheckmark"] );
                 // The implicit string conversion is used here, the same as reading .Value.
                 Asset_AdvertiseCheckmark = pNode["Asset_AdvertiseCheckmark"];
 
-                SpriteConfig_OfferingBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( skipInit: false );
+                SpriteConfig_OfferingBackground = new TK2D.JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig( false );
                 SpriteConfig_OfferingBackground.Deserialize( pNode["SpriteConfig_OfferingBackground"] );
 
-                Pos_OfferingResourceIcon = new ScreenVector2( skipInit: false );
+                Pos_OfferingResourceIcon = new ScreenVector2( false );
                 Pos_OfferingResourceIcon.Deserialize( pNode["Pos_OfferingResourceIcon"] );
 
-                TextConfig_OfferingCount = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_OfferingCount = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_OfferingCount.Deserialize( pNode["TextConfig_OfferingCount"] );
 
-                Pos_OfferingCostIcon = new ScreenVector2( skipInit: false );
+                Pos_OfferingCostIcon = new ScreenVector2( false );
                 Pos_OfferingCostIcon.Deserialize( pNode["Pos_OfferingCostIcon"] );
 
-                TextConfig_CostAmount = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_CostAmount = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_CostAmount.Deserialize( pNode["TextConfig_CostAmount"] );
 
-                TextConfig_Ad = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_Ad = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_Ad.Deserialize( pNode["TextConfig_Ad"] );
 
-                TextConfig_HurryAd = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_HurryAd = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_HurryAd.Deserialize( pNode["TextConfig_HurryAd"] );
 
-                TextConfig_AdTimer = new TK2D.RALREVANText.JSON_TextConfig( skipInit: false );
+                TextConfig_AdTimer = new TK2D.RALREVANText.JSON_TextConfig( false );
                 TextConfig_AdTimer.Deserialize( pNode["TextConfig_AdTimer"] );
 
-                ButtonWithCostConfig_Trash = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonWithCostConfig( skipInit: false );
+                ButtonWithCostConfig_Trash = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonWithCostConfig( false );
                 ButtonWithCostConfig_Trash.Deserialize( pNode["ButtonWithCostConfig_Trash"] );
 
-                ButtonWithCostConfig_HurryAd = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonWithCostConfig( skipInit: false );
+                ButtonWithCostConfig_HurryAd = new TK2D.JSON_AssetMap_TK2D.JSON_ButtonWithCostConfig( false );
                 ButtonWithCostConfig_HurryAd.Deserialize( pNode["ButtonWithCostConfig_HurryAd"] );
 
                 TextKey_Ad = pNode["TextKey_Ad"].Value;

@@ -26,10 +26,10 @@ namespace RALREVAN.WB
 			m_iLevelUnlocked = properties.GetInt("Level Unlocked");
 			m_bRestorable = properties.GetBool("Restorable");
 			m_strLandmarkDependentOn = properties.GetString_Optional("Landmark Dependent On");
-			m_pRestoreCost = properties.GetResourceCollection_Optional("Restore Cost");
+			m_pRestoreCost = properties.GetResourceCollection_Optional("Restore Cost", true);
 			m_iRestoreTime = properties.GetSecondsFromTimeText_Optional("Restore Time");
-			// The extra false argument is passed only for the reward, so it is read differently
-			// from the restore cost.
+			// The reward is read with false and the restore cost with true, so only the cost is
+			// stored negated.
 			m_pRestoreReward = properties.GetResourceCollection_Optional("Restore Reward", false);
 			m_strLevelIcon = properties.GetString_Optional("Level Icon");
 			m_bAllowFlyInFocus = properties.GetBool_Optional("Allow FlyIn Focus");

@@ -71,9 +71,9 @@ namespace RALREVAN.WB {
             m_pAchievement = pAchievement;
             // Passing the current entry count as the index puts this row after every row already
             // in the menu; AddEntry at the end of the constructor then registers it.
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
 
-            this.SetBackgroundAsset((string)null);
+            this.SetBackgroundAsset((string)null, null);
 
             //----------------------------------------
             // Bg
@@ -90,10 +90,10 @@ namespace RALREVAN.WB {
             // Title
             {
                 m_pText_Title = new RALREVANText(
-                    pTextConfig       : json.TextConfig_Name,
-                    fDepthOffset      : (float) LocalSpriteDepth.Text,
-                    pParentTransform  : this.ParentTransform,
-                    iDefaultRenderLayer: MTLTK2D.Get.CurrentRenderLayer,                                           
+                    jTextConfig       : json.TextConfig_Name,
+                    fLocalDepth      : (float) LocalSpriteDepth.Text,
+                    pParent  : this.ParentTransform,
+                    iRenderLayer: MTLTK2D.Get.CurrentRenderLayer,                                           
                     strText           : pAchievement.GetLocalizedNameForCurrentStep());
             }
 
@@ -101,10 +101,10 @@ namespace RALREVAN.WB {
             // Description
             {
                 m_pText_Description = new RALREVANText(
-                    pTextConfig       : json.TextConfig_Description,
-                    fDepthOffset      : (float) LocalSpriteDepth.Text,
-                    pParentTransform  : this.ParentTransform,
-                    iDefaultRenderLayer: MTLTK2D.Get.CurrentRenderLayer,                                           
+                    jTextConfig       : json.TextConfig_Description,
+                    fLocalDepth      : (float) LocalSpriteDepth.Text,
+                    pParent  : this.ParentTransform,
+                    iRenderLayer: MTLTK2D.Get.CurrentRenderLayer,                                           
                     strText           : pAchievement.GetLocalizedDescriptionForCurrentStep());
             }
 
@@ -168,10 +168,10 @@ namespace RALREVAN.WB {
             if (pReward != null)
             {
                 m_pResourceGrid_Reward = new UIResourceCostList(
-                    pCost            : pReward,
-                    pJSONDisplayConfig: JSONData.Get.Menus_WB.Achievements.ResourceGrid_Reward,
-                    fSpriteDepth     : (int) LocalSpriteDepth.Icons,
-                    strDisplayName   : "Achievement Reward Icon",
+                    pResourceCollection: pReward,
+                    pConfig          : JSONData.Get.Menus_WB.Achievements.ResourceGrid_Reward,
+                    iDepth_Local     : (int) LocalSpriteDepth.Icons,
+                    strIconContext   : "Achievement Reward Icon",
                     pParentTransform : this.ParentTransform
                     );
             }
@@ -298,10 +298,10 @@ namespace RALREVAN.WB {
             if (pReward != null)
             {
                 m_pResourceGrid_Reward = new UIResourceCostList(
-                    pCost            : pReward,
-                    pJSONDisplayConfig: JSONData.Get.Menus_WB.Achievements.ResourceGrid_Reward,
-                    fSpriteDepth     : (int) LocalSpriteDepth.Icons,
-                    strDisplayName   : "Achievement Reward Icon",
+                    pResourceCollection: pReward,
+                    pConfig          : JSONData.Get.Menus_WB.Achievements.ResourceGrid_Reward,
+                    iDepth_Local     : (int) LocalSpriteDepth.Icons,
+                    strIconContext   : "Achievement Reward Icon",
                     pParentTransform : this.ParentTransform
                     );
             }
@@ -462,10 +462,10 @@ namespace RALREVAN.WB {
 
 
                     m_pText_Progress = new RALREVANText(
-                        pTextConfig       : json.TextConfig_Progress,
-                        fDepthOffset      : (float) LocalSpriteDepth.Text,
-                        pParentTransform  : this.ParentTransform,
-                        iDefaultRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
+                        jTextConfig       : json.TextConfig_Progress,
+                        fLocalDepth      : (float) LocalSpriteDepth.Text,
+                        pParent  : this.ParentTransform,
+                        iRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
                         strText           : strText);
 
 
@@ -478,10 +478,10 @@ namespace RALREVAN.WB {
 
                     // Text
                     m_pText_Reward = new RALREVANText(
-                        pTextConfig       : json.TextConfig_RewardsLabel,
-                        fDepthOffset      : (float) LocalSpriteDepth.Text,
-                        pParentTransform  : this.ParentTransform,
-                        iDefaultRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
+                        jTextConfig       : json.TextConfig_RewardsLabel,
+                        fLocalDepth      : (float) LocalSpriteDepth.Text,
+                        pParent  : this.ParentTransform,
+                        iRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
                         strText           : null);
                         
                 }
@@ -517,29 +517,31 @@ namespace RALREVAN.WB {
                     var pButtonConfig = json.ButtonConfig_Collect;
 
                     m_pButton_Collect = TK2DFactory.Get.CreateSlicedButton
-                    (strName             : null,
-                     strAsset_Normal     : pButtonConfig.Asset_Normal,
-                     strAsset_Pressed    : pButtonConfig.Asset_Pressed,
-                     kBorders            : json.Border_Collect,
-                     eAnchor             : json.Anchor_Collect,
-                     fDepth              : (float)LocalSpriteDepth.Icons,
-                     fnonClick_Normal    : null,
-                     fnonRelease_Normal  : null,
-                     fnonClick_Pressed   : null,
-                     fnonRelease_Pressed : null,
-                     fnCallback_OnClick  : OnClick_Collect,
-                     pParentTransform    : this.ParentTransform,
-                     bIgnoreFlags        : false);
+                    (strAtlasName           : null,
+                     strTextureName_Normal  : pButtonConfig.Asset_Normal,
+                     strTextureName_Pressed : pButtonConfig.Asset_Pressed,
+                     borders                : json.Border_Collect,
+                     eAnchor                : json.Anchor_Collect,
+                     jTextConfig            : null,
+                     strText                : null,
+                     fDepth                 : (float)LocalSpriteDepth.Icons,
+                     action_onTouchDown     : null,
+                     action_onTouchMove     : null,
+                     action_onTouchDragOver : null,
+                     action_onTouchUp       : null,
+                     action_onTouchClick    : OnClick_Collect,
+                     pParentTransform       : this.ParentTransform,
+                     bDisableAudioClip_OnClick: false);
                     
 
                     m_pButton_Collect.SetDimensions(json.Size_Collect.V2);
                     m_pButton_Collect.SetPositionXY(pButtonConfig.Pos.V2);
                     
                     m_pText_Collect = new RALREVANText
-                    (pTextConfig        : json.TextConfig_Collect,
-                     fDepthOffset       : (float)LocalSpriteDepth.Text,
-                     pParentTransform   : this.ParentTransform,
-                     iDefaultRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
+                    (jTextConfig        : json.TextConfig_Collect,
+                     fLocalDepth       : (float)LocalSpriteDepth.Text,
+                     pParent   : this.ParentTransform,
+                     iRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
                      strText            : null);
 
                     // Registers the label under the button's "Default" animation, so presses move

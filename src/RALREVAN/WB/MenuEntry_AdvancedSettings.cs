@@ -58,9 +58,9 @@ namespace RALREVAN.WB
         /// </summary>
         public MenuEntry_AdvancedSettings(ScrollableMenu pScrollableMenu, string strText, int iButtonType, bool bCheckmarkStatus)
         {
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
 
-            this.SetBackgroundAsset((string)null);
+            this.SetBackgroundAsset((string)null, null);
             
             var json = JSONData.Get.Menus_WB.AdvancedSettings;
             
@@ -78,10 +78,10 @@ namespace RALREVAN.WB
                 if (!string.IsNullOrEmpty(strText))
                 {
                     m_pText_Description = new RALREVANText(
-                    pTextConfig       : json.TextConfig_EntryDetail,
-                    fDepthOffset      : (float) LocalSpriteDepth.Text - (float) LocalSpriteDepth.EntryBackground,
-                    pParentTransform  : m_pSprite_Background.transform,
-                    iDefaultRenderLayer: MTLTK2D.Get.CurrentRenderLayer,
+                    jTextConfig       : json.TextConfig_EntryDetail,
+                    fLocalDepth       : (float) LocalSpriteDepth.Text - (float) LocalSpriteDepth.EntryBackground,
+                    pParent           : m_pSprite_Background.transform,
+                    iRenderLayer      : MTLTK2D.Get.CurrentRenderLayer,
                     strText           : strText);
                 }
             }
@@ -125,9 +125,9 @@ namespace RALREVAN.WB
                                           RALREVANText.JSON_TextConfig pTitleConfig,
                                           string        strTitle)
         {
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
 
-            this.SetBackgroundAsset((string)null);
+            this.SetBackgroundAsset((string)null, null);
 
             // Title
             this.SetText("Title", pTitleConfig, strTitle ?? string.Empty);

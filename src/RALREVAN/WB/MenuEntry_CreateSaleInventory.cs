@@ -12,18 +12,18 @@ namespace RALREVAN.WB {
             // match this Push.
             MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AlwaysOnTop);
 
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
 
-            this.SetBackgroundAsset((string)null);
+            this.SetBackgroundAsset((string)null, null);
 
             ResourceCollection pCost = new ResourceCollection();
             pCost.AddResourceCount(strResourceCode, iCount);
 
             UIResourceCostList pResourceGrid = new UIResourceCostList(
-                pCost              : pCost,
-                pJSONDisplayConfig : JSONData.Get.Menus_WB.PlayerMarket_CreateSale.Entry_ResourceGrid,
-                fSpriteDepth       : 3,
-                strDisplayName     : "Inventory Icon",
+                pResourceCollection: pCost,
+                pConfig            : JSONData.Get.Menus_WB.PlayerMarket_CreateSale.Entry_ResourceGrid,
+                iDepth_Local       : 3,
+                strIconContext     : "Inventory Icon",
                 pParentTransform   : this.ParentTransform);
 
             // The grid is handed to the base class through SetResourceDisplay; Destroy only calls

@@ -1,5 +1,6 @@
 #pragma warning disable 114, 108
 using UnityEngine;
+using RALREVAN.TK2D;
 
 namespace RALREVAN.WB
 {
@@ -122,7 +123,7 @@ namespace RALREVAN.WB
 
             // Drives the confirm button's pressed and released visuals; EntryDown and EntryMoved
             // call into it so touches on the whole entry look like presses of the button.
-            m_pHelper_Background = new RALREVAN.TK2D.AnimatedButtonHelper(m_pButton_Confirm, m_pButton_Confirm.transform, RALREVAN.TK2D.JSONData.Get.Tuning_TK2D.AnimatedButtonConfigs["Default"], RALREVAN.TK2D.TK2DFactory.Get, false);
+            m_pHelper_Background = new RALREVAN.TK2D.AnimatedButtonHelper(m_pButton_Confirm, new System.Collections.Generic.Dictionary<string, Transform> { { "Decal", m_pButton_Confirm.transform } }, RALREVAN.TK2D.JSONData.Get.Tuning_TK2D.AnimatedButtonConfigs["Default"], RALREVAN.TK2D.TK2DFactory.Get, false);
             // The "Default" animation acts on the overlay's transform, so pressing the button
             // animates the overlay on top of the button.
             m_pButton_Confirm.RegisterAnimation("Default", m_pSprite_ConfirmOverlay.transform, false, false);

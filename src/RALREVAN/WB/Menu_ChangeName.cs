@@ -147,25 +147,25 @@ namespace RALREVAN.WB
 			m_pButton_Erase = CreateButton("Button_Erase",
 										  m_pConfig.ButtonConfig_Erase,
 										  OnClick_Erase,
-										  nDepthOverride: (int)LocalSpriteDepth.ButtonErase);
+										  fLocalDepth: (int)LocalSpriteDepth.ButtonErase);
 
 			JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig configSprite = m_pConfig.SpriteConfig_TextBox;
-			m_pSprite_TextBox = TK2DFactory.Get.CreateSlicedSprite(sMapping: null,
-																   sAssetName: configSprite.Asset,
-																   v4Borders: configSprite.Borders,
-																   nDepth: (int)LocalSpriteDepth.Rectangle_Back,
-																   pParent: PositionParent.transform);
+			m_pSprite_TextBox = TK2DFactory.Get.CreateSlicedSprite(strAtlasName: null,
+																   strTextureName: configSprite.Asset,
+																   borders: configSprite.Borders,
+																   fDepth: (int)LocalSpriteDepth.Rectangle_Back,
+																   pParentTransform: PositionParent.transform);
 			m_pSprite_TextBox.anchor = configSprite.Anchor;
 			m_pSprite_TextBox.SetPositionXY(configSprite.Pos.V2);
 			m_pSprite_TextBox.SetDimensions(configSprite.Size.V2);
 			m_pSprite_TextBox.SetColor(configSprite.Color.ToColor());
 
 			JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig configSprite2 = m_pConfig.SpriteConfig_TitleBackground;
-			m_pSprite_TitleBackground = TK2DFactory.Get.CreateSlicedSprite(sMapping: null,
-																		   sAssetName: configSprite2.Asset,
-																		   v4Borders: configSprite2.Borders,
-																		   nDepth: (int)LocalSpriteDepth.TitleBackground,
-																		   pParent: PositionParent.transform);
+			m_pSprite_TitleBackground = TK2DFactory.Get.CreateSlicedSprite(strAtlasName: null,
+																		   strTextureName: configSprite2.Asset,
+																		   borders: configSprite2.Borders,
+																		   fDepth: (int)LocalSpriteDepth.TitleBackground,
+																		   pParentTransform: PositionParent.transform);
 			m_pSprite_TitleBackground.anchor = configSprite2.Anchor;
 			m_pSprite_TitleBackground.SetPositionXY(configSprite2.Pos.V2);
 			m_pSprite_TitleBackground.SetDimensions(configSprite2.Size.V2);

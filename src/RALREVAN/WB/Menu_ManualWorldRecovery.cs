@@ -129,7 +129,7 @@ namespace RALREVAN.WB {
       }
 
       // Create the text input field.
-      m_pTextInputBox = new TextInputBox(PositionParent, 17, m_pConfig.TextInputBoxConfig, SubmitRecoveryCode, false);
+      m_pTextInputBox = new TextInputBox(PositionParent, 17, m_pConfig.TextInputBoxConfig, SubmitRecoveryCode, false, string.Empty);
       m_pTextInputBox.SetFormatTextAction(FormatRecoveryCode);
 
       // Restore the render layer.

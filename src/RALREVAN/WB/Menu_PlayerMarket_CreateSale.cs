@@ -103,7 +103,7 @@ namespace RALREVAN.WB
             switch (eLocalSpriteDepth)
             {
                 default:
-                case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Min:
+                case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Scroller_Min:
                     return 0;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Scroller_Max:
@@ -1036,7 +1036,7 @@ namespace RALREVAN.WB
             
             ScrollableMenu pScrollableMenu = CreateScrollableMenu("Resources",
                                                                   m_pConfig.ScrollableMenuConfig,
-				                                                  OnClick_Resource);
+				                                                  OnClick_Resource, null, null);
             
 			MTLTK2D.Get.PopRenderLayer();
 

@@ -132,7 +132,7 @@ public class Menu_PlayerMarket_Listings : RALREVAN.TK2D.Menu_Base
 				tk2dSprite pDiamond = pFactory.CreateSprite (
 					null,
 					pConfig.DiamondDecorationAsset,
-					(float)LocalSpriteDepth.UpValue_Front,
+					(float)LocalSpriteDepth.Rectangle_Front,
 					PositionParent.transform
 					);
 				pDiamond.SetPositionXY ( ary_vDiamondPositions[i].V2 );

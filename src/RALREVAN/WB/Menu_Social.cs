@@ -4,6 +4,7 @@ namespace RALREVAN.WB
     using System.Collections;
     using System.Collections.Generic;
     using UnityEngine;
+    using RALREVAN.TK2D;
 
     public class Menu_Social : RALREVAN.TK2D.Menu_ScriptedPresentation, RALREVAN.ServerCommunication.StatusListener
     {

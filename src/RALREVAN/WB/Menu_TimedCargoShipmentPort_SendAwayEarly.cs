@@ -94,12 +94,12 @@ namespace RALREVAN.WB
 
 
 			//==== Buttons
-			m_pButton_SendAwayEarly = TK2DFactory.Get.CreateButton(parent:PositionParent.transform, asset_normal:m_pConfig.Asset_Button_SendAwayNow_Normal, asset_pressed:m_pConfig.Asset_Button_SendAwayNow_Pressed,
-				local_depth_button:16, action_clicked:OnClick_SendAwayEarly);
+			m_pButton_SendAwayEarly = TK2DFactory.Get.CreateButton(null, m_pConfig.Asset_Button_SendAwayNow_Normal, m_pConfig.Asset_Button_SendAwayNow_Pressed,
+				null, null, 16, null, null, null, null, OnClick_SendAwayEarly, PositionParent.transform);
 			m_pButton_SendAwayEarly.SetPositionXY(m_pConfig.Pos_Button_SendAwayNow.V2);
 
-			m_pButton_NoKeepLoading = TK2DFactory.Get.CreateButton(parent:PositionParent.transform, asset_normal:m_pConfig.Asset_Button_NoKeepLoading_Normal, 
-				asset_pressed:m_pConfig.Asset_Button_NoKeepLoading_Pressed, local_depth_button:16, action_clicked:OnClick_NoKeepLoading);
+			m_pButton_NoKeepLoading = TK2DFactory.Get.CreateButton(null, m_pConfig.Asset_Button_NoKeepLoading_Normal, 
+				m_pConfig.Asset_Button_NoKeepLoading_Pressed, null, null, 16, null, null, null, null, OnClick_NoKeepLoading, PositionParent.transform);
 			m_pButton_NoKeepLoading.SetPositionXY(m_pConfig.Pos_Button_NoKeepLoading.V2);
 
 			

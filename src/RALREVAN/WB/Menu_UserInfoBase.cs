@@ -353,8 +353,8 @@ namespace RALREVAN.WB
 
 
 				//=========== Create Button
-				RALREVAN.TK2D.Button pButton = RALREVAN.TK2D.TK2DFactory.Get.CreateButton(parent:PositionParent.transform, asset_normal:pTabData.Asset_Tab, asset_pressed:pTabData.Asset_Tab, 
-					local_depth_button:(int)eTabDepth, action_clicked:OnClick_Tab);
+				RALREVAN.TK2D.Button pButton = RALREVAN.TK2D.TK2DFactory.Get.CreateButton(null, pTabData.Asset_Tab, pTabData.Asset_Tab, null, null,
+					(int)eTabDepth, null, null, null, null, OnClick_Tab, PositionParent.transform);
 				// The tab enum is stored on the button so the shared click handler can tell which
 				// tab was pressed.
 				pButton.ButtonInfo = (int)eTab;
@@ -594,8 +594,9 @@ namespace RALREVAN.WB
 		private RALREVAN.TK2D.ScrollableMenu CreateScrollableForTab(RALREVAN.TK2D.JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig pConfig)
 		{			
 			//***************************************** The scrollable itself
-			RALREVAN.TK2D.ScrollableMenu pRet = CreateScrollableMenu(strViewName:"Info_Scrollable", pConfig:pConfig, action_selectedEntry:OnClick_ScrollableEntry, 
-				pTypeOfScrollableMenu:typeof(ScrollableMenu_UserInfoBase), bCanDrag:false);
+			RALREVAN.TK2D.ScrollableMenu pRet = CreateScrollableMenu(strID:"Info_Scrollable", pScrollableMenuConfig:pConfig, action_onClick_Entry:OnClick_ScrollableEntry, action_onMove:null, action_onUp:null,
+				tScrollableMenu:typeof(ScrollableMenu_UserInfoBase));
+			pRet.LockScrollMovement();
 
 
 			//***************************************** The background

@@ -162,29 +162,29 @@ namespace RALREVAN.WB
             m_pSprite_TitleBackground.anchor = config.Anchor_TitleBackground;
 
             m_pButton_Close = TK2DFactory.Get.CreateButton(
-                name: null,
-                asset_up: config.ButtonConfig_Close.Asset_Normal,
-                asset_pressed: config.ButtonConfig_Close.Asset_Pressed,
-                depth: (float)LocalSpriteDepth.Button,
-                onClick: OnClick_CloseAllMenus,
-                transformParent: PositionParent.transform);
+                null,
+                config.ButtonConfig_Close.Asset_Normal,
+                config.ButtonConfig_Close.Asset_Pressed,
+                null, null, (float)LocalSpriteDepth.Button,
+                null, null, null, null, OnClick_CloseAllMenus,
+                PositionParent.transform);
 
             m_pButton_Close.SetPositionXY(config.ButtonConfig_Close.Pos.V2);
-            m_pDecal_Close = TK2DFactory.Get.CreateSprite(null, config.ButtonConfig_Close.Asset_Decal, transformParent: m_pButton_Close.transform);
+            m_pDecal_Close = TK2DFactory.Get.CreateSprite(null, config.ButtonConfig_Close.Asset_Decal, -1, m_pButton_Close.transform);
             m_pDecal_Close.SetPositionXY(config.ButtonConfig_Close.Offset_Decal.V2);
             m_pDecal_Close.SetScaleForSize(config.Size_IconClose.V2);
             m_pButton_Close.RegisterAnimation(config.ButtonConfig_Close.AnimationContext, m_pDecal_Close.transform, false);
 
             m_pButton_Back = TK2DFactory.Get.CreateButton(
-                name: null,
-                asset_up: config.ButtonConfig_Back.Asset_Normal,
-                asset_pressed: config.ButtonConfig_Back.Asset_Pressed,
-                depth: (float)LocalSpriteDepth.Button,
-                onClick: OnClick_Back,
-                transformParent: PositionParent.transform);
+                null,
+                config.ButtonConfig_Back.Asset_Normal,
+                config.ButtonConfig_Back.Asset_Pressed,
+                null, null, (float)LocalSpriteDepth.Button,
+                null, null, null, null, OnClick_Back,
+                PositionParent.transform);
 
             m_pButton_Back.SetPositionXY(config.ButtonConfig_Back.Pos.V2);
-            m_pSprite_Back = TK2DFactory.Get.CreateSprite(null, config.ButtonConfig_Back.Asset_Decal, transformParent: m_pButton_Back.transform);
+            m_pSprite_Back = TK2DFactory.Get.CreateSprite(null, config.ButtonConfig_Back.Asset_Decal, -1, m_pButton_Back.transform);
             m_pSprite_Back.SetPositionXY(config.ButtonConfig_Back.Offset_Decal.V2);
             m_pSprite_Back.SetScaleForSize(config.Size_IconBack.V2);
             m_pButton_Back.RegisterAnimation(config.ButtonConfig_Back.AnimationContext, m_pSprite_Back.transform, false);
@@ -192,7 +192,7 @@ namespace RALREVAN.WB
 
             // Removes a leftover scroller of the same name before creating it again.
             DestroyScrollableMenu("WorldRecovery");
-            global::RALREVAN.TK2D.ScrollableMenu eventsScrollableMenu = CreateScrollableMenu("WorldRecovery", config.ScrollableMenuConfig_WorldRecovery, OnClick_Entry, OnMove_Entry, onDown: OnDown_Entry, typeScrollable: typeof(Menu_WorldRecovery.ScrollableMenu_WorldRecovery));
+            global::RALREVAN.TK2D.ScrollableMenu eventsScrollableMenu = CreateScrollableMenu("WorldRecovery", config.ScrollableMenuConfig_WorldRecovery, OnClick_Entry, OnMove_Entry, null, action_onDown: OnDown_Entry, tScrollableMenu: typeof(Menu_WorldRecovery.ScrollableMenu_WorldRecovery));
             m_pSprite_ScrollerBackground = TK2DFactory.Get.CreateSlicedSprite(null, config.ScrollableMenuConfig_WorldRecovery.Asset_ScrollerBorder,
                 config.ScrollableMenuConfig_WorldRecovery.Border_ScrollBorder, (float)LocalSpriteDepth.ScrollerBackground,
                 PositionParent.transform);

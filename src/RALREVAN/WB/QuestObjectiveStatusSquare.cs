@@ -68,15 +68,13 @@ namespace RALREVAN.WB
 																JSONData.Get.Menus_WB.QuestDetails.StatusSquare.Background,
 																null,
 																null,
-																depth: (int)LocalSpriteDepth.Background,
-                                                                onDown: OnDown,
-                                                                onRelease: null,
-                                                                onMove: null,
-                                                                onHoverOver: null,
-                                                                onHoverOut: null,
-                                                                onClick: OnClick,
-																pParent: m_pGameObject_Parent.transform,
-																depthIncrement: false);
+																(int)LocalSpriteDepth.Background,
+                                                                OnDown,
+                                                                null,
+                                                                null,
+                                                                null,
+                                                                OnClick,
+																m_pGameObject_Parent.transform);
 																
 			// Centred on the root so the icon sprites, also placed at zero, sit exactly over the
 			// background.

@@ -76,7 +76,8 @@ public class TimerBarView : IDestroyable
 		m_pProgressBar = new ProgressBar(m_pRoot,
 										 pProgressBarConfig,
 										 (int)LocalSpriteDepth.ProgressBar_Min,
-										 ProgressBar.Orientation.Right);
+										 ProgressBar.Orientation.Right,
+										 0.0f);
 										 
 		// The mapping must be set before the first SetProgress so progress 0 already shows the
 		// configured minimum fill.
@@ -99,8 +100,9 @@ public class TimerBarView : IDestroyable
 
 		m_pSprite_TimerTextBackground = TK2DFactory.Get.CreateSlicedSprite(null,
 																		   m_pConfig.Asset_TimerTextBackground,
-																		   depth: (int)LocalSpriteDepth.Text_Background,
-																		   parent: m_pRoot.transform);
+																		   null,
+																		   (int)LocalSpriteDepth.Text_Background,
+																		   m_pRoot.transform);
 		
 		// Middle-centre anchor makes Pos_TimerTextBackground the centre of the box, not a corner.
 		m_pSprite_TimerTextBackground.anchor = tk2dBaseSprite.Anchor.MiddleCenter;

@@ -210,7 +210,7 @@ namespace RALREVAN.WB
 					{
 						case "L":																						//..............................	land
 						{
-							m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Unlocked;
+							m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Land;
 							m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Buildable;
 						}
 						break;
@@ -219,14 +219,14 @@ namespace RALREVAN.WB
 							m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Water;
 						}
 						break;
-						// An empty base gives no Unlocked or Buildable flag. Any other unknown
+						// An empty base gives no Land or Buildable flag. Any other unknown
 						// text is taken as a structure name on buildable land.
 						default:
 						{
 							string strBuilding = ary_strCellOptions[0];
 							if (string.IsNullOrEmpty (strBuilding) == false)
 							{
-								m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Unlocked;
+								m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Land;
 								m_aryFlags[iLoopX, iLoopY] |= (byte)WorldMapFlag.Buildable;
 								m_aryStructures[iLoopX, iLoopY] = strBuilding;
 							}

@@ -117,8 +117,8 @@ namespace RALREVAN.WB
 								// token keeps only the last value.
 								if ( str == "r" )
 								{
-									// Vegetation
-									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.VEGETATION;
+									// Road, the same flag that the world map sets for "r"
+									m_aryFlags[iMapX, iMapY] |= (byte)WorldMapFlag.ConnectedRoad;
 									RegisterLocationWithData( ref flagBounds, iMapX, iMapY );
 								}
 								else if ( str == "c" )

@@ -451,7 +451,7 @@ namespace RALREVAN.WB
         public WorldObject_Walkable GetRandomWalkableObject_CanSpawnPed()
         {
             // Returns null on an empty set rather than calling GetRandomMember on it.
-            return ((m_set_pWalkableObjects_CanSpawnPeds.Count > 0) ? m_set_pWalkableObjects_CanSpawnPeds.GetRandomMember() : null);
+            return ((m_set_pWalkableObjects_CanSpawnPeds.Count > 0) ? new List<WorldObject_Walkable>(m_set_pWalkableObjects_CanSpawnPeds).GetRandomMember() : null);
         }
 
         /*************************************************************************************************************************/

@@ -380,7 +380,7 @@ namespace RALREVAN.WB
             {
                 //remove from open and into closed set
                 HashSet<WorldObjectPedFlowPointSpec> pPointSpecClosest = lst_fFScore_to_PointSpec.Values[0];
-                WorldObjectPedFlowPointSpec pPointSpecCurrent = pPointSpecClosest.GetRandomMember();
+                WorldObjectPedFlowPointSpec pPointSpecCurrent = new List<WorldObjectPedFlowPointSpec>(pPointSpecClosest).GetRandomMember();
                 
                 //check for goal, return route
                 if (pPointSpecCurrent == pPointSpec_Goal)

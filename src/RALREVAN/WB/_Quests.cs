@@ -83,7 +83,7 @@ namespace RALREVAN.WB
 			// it stays null.
 			if( m_eRequirementType == QuestObjectiveRequirementType.ExtraCredit )
 			{
-				m_pExtraCreditReward	= properties.GetResourceCollection( "Extra Credit Reward" );
+				m_pExtraCreditReward	= properties.GetResourceCollection( "Extra Credit Reward", false );
 			}
 
 			// Each goal type reads only its own columns, so fields for other goal types keep their
@@ -420,7 +420,7 @@ namespace RALREVAN.WB
 			m_strID							=	properties.GetString( "Quest ID" );
 			m_strName						=	properties.GetString( "Quest Display Name" );
 			m_strDescription				=	properties.GetString( "Quest Description" );
-			m_pFixedReward					=	properties.GetResourceCollection( "Fixed Reward" );
+			m_pFixedReward					=	properties.GetResourceCollection( "Fixed Reward", false );
 			m_lst_pOptionalRewards			=	properties.GetListOfResourceCollections( "Optional Rewards" );
 
 			// Logic
