@@ -334,7 +334,7 @@ namespace RALREVAN.TK2D
 		/// State.ALL writes all four concrete states. A single state only overrides that one entry.
 		/// Changes show at once only after Create.
 		/// </summary>
-		public void SetBackgroundAsset(string strAsset, ScreenNineGridBorders borders, State eState = State.ALL)
+		public void SetBackgroundAsset(string strAsset, ScreenNineGridBorders borders = null, State eState = State.ALL)
 		{
 			if (eState == State.ALL)
 			{

@@ -1067,9 +1067,9 @@ namespace RALREVAN.TK2D
 
         protected ScrollableMenu CreateScrollableMenu(string strID,
                                                       JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig pScrollableMenuConfig,
-                                                      Action<int> action_onClick_Entry,
-                                                      Action<int, bool> action_onMove,
-                                                      Action<int> action_onUp,
+                                                      Action<int> action_onClick_Entry                 = null,
+                                                      Action<int, bool> action_onMove                  = null,
+                                                      Action<int> action_onUp                          = null,
                                                       Action<int> action_onDown                        = null,
                                                       string strMaskAsset_LeftOrTop                    = null,
                                                       string strMaskAsset_RightOrBottom                = null,
