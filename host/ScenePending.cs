@@ -13,6 +13,10 @@ namespace Host
 
             Game.AppFlow pAppFlow = Serialized(pEngineObject.AddComponent<Game.AppFlow>());
             pAppFlow.DebugOptions_Base = DebugOptionsPrefab<RALREVAN.DebugOptions>("DebugOptions_Base");
+            // The asset bundles are read from the project's folder (src/Resources/AssetBundles/<compression>/),
+            // through the override the base switches offer for an asset server of one's own.
+            pAppFlow.DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>().AssetBundleServerOverride =
+                new System.Uri(System.IO.Path.Combine(HostLoop.ResourcesRoot, "AssetBundles", "DXT") + "/").AbsoluteUri;
             pAppFlow.DebugOptions_TK2D = DebugOptionsPrefab<RALREVAN.TK2D.DebugOptions>("DebugOptions_TK2D");
             pAppFlow.DebugOptions_Game = DebugOptionsPrefab<Game.DebugOptions>("DebugOptions_Game");
             pAppFlow.DebugOptions_Monopoly = DebugOptionsPrefab<Dalvatia.DebugOptions>("DebugOptions_Monopoly");
