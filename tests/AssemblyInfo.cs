@@ -1,0 +1,5 @@
+using Xunit;
+
+// The engine stand-in holds one scene and one frame loop, as Unity does: tests that use it run one
+// at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
