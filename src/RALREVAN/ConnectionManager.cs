@@ -836,6 +836,11 @@ namespace RALREVAN {
             }
 
             public override int Read(byte[] pBuffer, int iOffset, int iCount) {
+                // Nothing is asked of the stream beneath once the frame is read: a socket read of
+                // no bytes waits for the next frame.
+                if (m_iBytesLeft == 0) {
+                    return 0;
+                }
                 int iRead = m_pStream.Read(pBuffer, iOffset, Math.Min(iCount, m_iBytesLeft));
                 m_iBytesLeft -= iRead;
                 return iRead;

@@ -19,21 +19,35 @@ namespace GameServer
 
         public static void Main(string[] ary_strArgs)
         {
-            ushort iPort = ary_strArgs.Length > 0 ? ushort.Parse(ary_strArgs[0]) : iDefaultPort;
+            Start(ary_strArgs.Length > 0 ? ushort.Parse(ary_strArgs[0]) : iDefaultPort);
+            Thread.Sleep(Timeout.Infinite);
+        }
+
+        /// <summary>
+        /// Listens on 127.0.0.1 at iPort (0 takes a free port) and accepts clients on a background
+        /// thread; returns the port listened on.
+        /// </summary>
+        public static int Start(ushort iPort)
+        {
             RSA pKey = RSA.Create();
             pKey.ImportFromPem(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "ServerKey.pem")));
             Console.WriteLine("Key modulus (ServerURLs.Keys): " + Convert.ToBase64String(pKey.ExportParameters(false).Modulus));
 
             TcpListener pListener = new TcpListener(IPAddress.Loopback, iPort);
             pListener.Start();
-            Console.WriteLine("Game server stand-in listening on 127.0.0.1:" + iPort);
+            int iListening = ((IPEndPoint)pListener.LocalEndpoint).Port;
+            Console.WriteLine("Game server stand-in listening on 127.0.0.1:" + iListening);
             World.Get.StartTimer();
-            while (true)
+            new Thread(() =>
             {
-                Socket pSocket = pListener.AcceptSocket();
-                Connection pConnection = new Connection(pSocket, pKey);
-                new Thread(pConnection.Run) { IsBackground = true }.Start();
-            }
+                while (true)
+                {
+                    Socket pSocket = pListener.AcceptSocket();
+                    Connection pConnection = new Connection(pSocket, pKey);
+                    new Thread(pConnection.Run) { IsBackground = true }.Start();
+                }
+            }) { IsBackground = true }.Start();
+            return iListening;
         }
     }
 

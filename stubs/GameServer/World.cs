@@ -1140,6 +1140,7 @@ namespace GameServer
             pInfo.Price = pOffering.Data.Price;
             pInfo.SoldToName = pOffering.SoldToName;
             pInfo.Advertised = pOffering.AdvertisedUntil > DateTime.UtcNow;
+            pInfo.Slot = pOffering.Data.Slot;
             return pInfo;
         }
 
@@ -1177,6 +1178,7 @@ namespace GameServer
             pOffering.SoldToName = strBuyerName;
             PurchasedData pBroadcast = new PurchasedData();
             pBroadcast.OfferingId = pOffering.Id;
+            pBroadcast.BuyerName = strBuyerName;
             BroadcastWorld(pBuyer, pOffering.Seller, WorldMessage.OfferingBought, pBroadcast);
         }
 

@@ -81,6 +81,17 @@ namespace RALREVAN.Util
 			}
 
 			int iTotal = 0;
+			// The tuning writes durations as D:HH:MM:SS; the last field is the seconds.
+			if (strTimeText.IndexOf(':') >= 0)
+			{
+				int[] ary_iUnitSeconds = { k_iSecondsPerDay, k_iSecondsPerHour, k_iSecondsPerMinute, 1 };
+				string[] ary_strFields = strTimeText.Split(':');
+				for (int i = 0; i < ary_strFields.Length; ++i)
+				{
+					iTotal += int.Parse(ary_strFields[i], CultureInfo.InvariantCulture) * ary_iUnitSeconds[4 - ary_strFields.Length + i];
+				}
+				return iTotal;
+			}
 			foreach (string strToken in strTimeText.Split(new char[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries))
 			{
 				char cUnit = char.ToLowerInvariant(strToken[strToken.Length - 1]);

@@ -488,7 +488,8 @@ namespace RALREVAN.WB
         #region World broadcasts
         public void OnOfferingAdded(UserOffering pOffering)
         {
-            int iSlot = PlaceOffering(new PlayerMarketSaleInfo(pOffering));
+            int iSlot = (int)pOffering.Slot;
+            SetSlot(iSlot, new PlayerMarketSaleInfo(pOffering));
             StorefrontChangeHandler(iSlot);
         }
 
@@ -498,8 +499,7 @@ namespace RALREVAN.WB
             if (iSlot < 0)
                 return;
 
-            // The broadcast names no buyer; any name marks the sale as sold.
-            m_lst_pSaleInfos_Storefront[iSlot].SoldToName = "x";
+            m_lst_pSaleInfos_Storefront[iSlot].SoldToName = pPurchasedData.BuyerName;
             StorefrontChangeHandler(iSlot);
         }
 
@@ -534,32 +534,19 @@ namespace RALREVAN.WB
                 yield break;
             }
 
-            // A sale the server still holds stays in its slot; the others fill the empty slots in
-            // the server's order.
-            List<PlayerMarketSaleInfo> lst_pKnownSales = new List<PlayerMarketSaleInfo>(m_lst_pSaleInfos_Storefront);
             m_lst_pSaleInfos_Storefront.Clear();
             if (GameLogic.Get.IsInHomeWorld())
             {
                 UpdateSocialSlots();
             }
 
-            List<PlayerMarketSaleInfo> lst_pNewSales = new List<PlayerMarketSaleInfo>();
+            int iSlotToAnimate = -1;
             foreach (UserOffering pOffering in pResponse.data.Offerings)
             {
                 PlayerMarketSaleInfo pSaleInfo = new PlayerMarketSaleInfo(pOffering);
-                int iKnownSlot = lst_pKnownSales.FindIndex(pKnown => pKnown != null && pKnown.SaleID == pSaleInfo.SaleID);
-                if (iKnownSlot >= 0)
-                    SetSlot(iKnownSlot, pSaleInfo);
-                else
-                    lst_pNewSales.Add(pSaleInfo);
-            }
-
-            int iSlotToAnimate = -1;
-            foreach (PlayerMarketSaleInfo pSaleInfo in lst_pNewSales)
-            {
-                int iSlot = PlaceOffering(pSaleInfo);
+                SetSlot((int)pOffering.Slot, pSaleInfo);
                 if (m_pVisitedSaleID.HasValue && m_pVisitedSaleID.Value == pSaleInfo.SaleID)
-                    iSlotToAnimate = iSlot;
+                    iSlotToAnimate = (int)pOffering.Slot;
             }
             m_pVisitedSaleID = null;
 
@@ -593,21 +580,6 @@ namespace RALREVAN.WB
 
             m_lst_pSaleInfos_Storefront[iSlot] = pSaleInfo;
             RefreshSlotCount();
-        }
-
-        /// <summary>
-        /// Puts a sale into the slot that already holds it, or else into the first empty one.
-        /// </summary>
-        private int PlaceOffering(PlayerMarketSaleInfo pSaleInfo)
-        {
-            int iSlot = FindSlot(pSaleInfo.SaleID);
-            if (iSlot < 0)
-                iSlot = m_lst_pSaleInfos_Storefront.IndexOf(null);
-            if (iSlot < 0)
-                iSlot = m_lst_pSaleInfos_Storefront.Count;
-
-            SetSlot(iSlot, pSaleInfo);
-            return iSlot;
         }
 
         private int FindSlot(OfferingId pOfferingId)

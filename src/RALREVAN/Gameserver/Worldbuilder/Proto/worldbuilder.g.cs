@@ -55,72 +55,73 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
             "Bml0ZW1JZBgBIAEoDRIQCghpdGVtRGF0YRgCIAEoCRIMCgRzbG90GAMgASgN",
             "EhAKCHF1YW50aXR5GAQgASgNEg0KBXByaWNlGAUgASgNEhMKC211c3RCdXlU",
             "aW1lGAYgASgNEhEKCWl0ZW1MZXZlbBgHIAEoDRI2ChNhZHZlcnRpc2VtZW50",
-            "TGVuZ3RoGAggASgLMhkuZ29vZ2xlLnByb3RvYnVmLkR1cmF0aW9uIoUBCgxV",
+            "TGVuZ3RoGAggASgLMhkuZ29vZ2xlLnByb3RvYnVmLkR1cmF0aW9uIpMBCgxV",
             "c2VyT2ZmZXJpbmcSCgoCaWQYASABKAwSDgoGaXRlbUlkGAIgASgNEhAKCGl0",
             "ZW1EYXRhGAMgASgJEhAKCHF1YW50aXR5GAQgASgNEg0KBXByaWNlGAUgASgN",
-            "EhIKCnNvbGRUb05hbWUYBiABKAkSEgoKYWR2ZXJ0aXNlZBgHIAEoCCJVCgpN",
-            "YXJrZXRMaXN0EkcKCW9mZmVyaW5ncxgBIAMoCzI0LnJhbHJldmFuLmdhbWVz",
-            "ZXJ2ZXIud29ybGRidWlsZGVyLnByb3RvLlVzZXJPZmZlcmluZyLKAgoRQWR2",
-            "ZXJ0aXNlbWVudExpc3QSWwoJb2ZmZXJpbmdzGAEgAygLMkgucmFscmV2YW4u",
-            "Z2FtZXNlcnZlci53b3JsZGJ1aWxkZXIucHJvdG8uQWR2ZXJ0aXNlbWVudExp",
-            "c3QuTWFya2V0T2ZmZXJpbmca1wEKDk1hcmtldE9mZmVyaW5nEgoKAmlkGAEg",
-            "ASgMEg4KBml0ZW1JZBgCIAEoDRIQCghpdGVtRGF0YRgDIAEoCRIQCghxdWFu",
-            "dGl0eRgEIAEoDRINCgVwcmljZRgFIAEoDRIQCghzZWxsZXJJZBgGIAEoDBIS",
-            "CgpzZWxsZXJOYW1lGAcgASgJEhAKCHNlbGxlclhwGAggASgDEhIKCmZhY2Vi",
-            "b29rSWQYCSABKAkSFAoMZ2FtZUNlbnRlcklkGAogASgJEhQKDGdvb2dsZVBs",
-            "YXlJZBgLIAEoCSI2CgxSYW5kb21BZERhdGESFAoMbnVtT2ZmZXJpbmdzGAEg",
-            "ASgNEhAKCG1heExldmVsGAIgASgNIjgKEFJhbmRvbUl0ZW1BZERhdGESFAoM",
-            "bnVtT2ZmZXJpbmdzGAEgASgNEg4KBml0ZW1JZBgCIAEoDSJLCgZBZERhdGES",
-            "EgoKb2ZmZXJpbmdJZBgBIAEoDBItCgphZExpZmV0aW1lGAIgASgLMhkuZ29v",
-            "Z2xlLnByb3RvYnVmLkR1cmF0aW9uIj8KFENvbGxlY3RQdXJjaGFzZWREYXRh",
-            "EhIKCm9mZmVyaW5nSWQYASABKAwSEwoLY2hlY2tJZlNvbGQYAiABKAgiIwoN",
-            "UHVyY2hhc2VkRGF0YRISCgpvZmZlcmluZ0lkGAEgASgMIh4KDEhlbHBUYXNr",
-            "RGF0YRIOCgZ0YXNrSWQYASABKAkiUQoSQ3JlYXRlSGVscFRhc2tEYXRhEg4K",
-            "BnRhc2tJZBgBIAEoCRIrCghkdXJhdGlvbhgCIAEoCzIZLmdvb2dsZS5wcm90",
-            "b2J1Zi5EdXJhdGlvbiI2ChRDb21wbGV0ZUhlbHBUYXNrRGF0YRIOCgZ1c2Vy",
-            "SWQYASABKAwSDgoGdGFza0lkGAIgASgJIksKF0NvbXBsZXRlSGVscFRhc2tN",
-            "ZXNzYWdlEg4KBnRhc2tJZBgBIAEoCRIOCgZ1c2VySWQYAiABKAwSEAoIdXNl",
-            "cm5hbWUYAyABKAkiJwoURGVzdHJveUhlbHBUYXNrc0RhdGESDwoHdGFza0lk",
-            "cxgBIAMoCSKBAQoTQ3JlYXRlVXNlckV2ZW50RGF0YRIRCglldmVudFR5cGUY",
-            "ASABKAUSEAoIY2FwYWNpdHkYAiABKA0SGAoQZnJpZW5kc09ubHlTbG90cxgD",
-            "IAEoDRIrCghkdXJhdGlvbhgEIAEoCzIZLmdvb2dsZS5wcm90b2J1Zi5EdXJh",
-            "dGlvbiJGCg1Kb2luRXZlbnREYXRhEg4KBnVzZXJJZBgBIAEoDBIRCglldmVu",
-            "dFR5cGUYAiABKAUSEgoKaXNTdHJhbmdlchgDIAEoCCIuCglFdmVudERhdGES",
-            "DgoGdXNlcklkGAEgASgMEhEKCWV2ZW50VHlwZRgCIAEoBSJnCiRHZXRVc2Vy",
-            "RXZlbnRQYXJ0aWNpcGFudHNSZXNwb25zZURhdGESPwoFdXNlcnMYASADKAsy",
-            "MC5yYWxyZXZhbi5nYW1lc2VydmVyLndvcmxkYnVpbGRlci5wcm90by5Vc2Vy",
-            "SW5mbyKFAgogR2V0VXNlckV2ZW50c0ZvclVzZXJSZXNwb25zZURhdGESYQoF",
-            "dXNlcnMYASADKAsyUi5yYWxyZXZhbi5nYW1lc2VydmVyLndvcmxkYnVpbGRl",
-            "ci5wcm90by5HZXRVc2VyRXZlbnRzRm9yVXNlclJlc3BvbnNlRGF0YS5Vc2Vy",
-            "RXZlbnQafgoJVXNlckV2ZW50EhEKCWV2ZW50VHlwZRgBIAEoBRIrCghkdXJh",
-            "dGlvbhgCIAEoCzIZLmdvb2dsZS5wcm90b2J1Zi5EdXJhdGlvbhIXCg9udW1Q",
-            "YXJ0aWNpcGFudHMYAyABKA0SGAoQZnJpZW5kc09ubHlTbG90cxgEIAEoDSJR",
-            "Cg9TZXRGYXZvcml0ZURhdGESFgoOZmF2b3JpdGVVc2VySWQYASABKAwSEAoI",
-            "ZmF2b3JpdGUYAiABKAgSFAoMbWF4RmF2b3JpdGVzGAMgASgNIlMKEEFkZFZp",
-            "c2l0b3JQYXJhbXMSEQoJdmlzaXRlZElkGAEgASgMEhMKC21heFZpc2l0b3Jz",
-            "GAIgASgFEhcKD21heFZpc2l0ZWRUb3ducxgDIAEoBSI9ChFHZXRWaXNpdG9y",
-            "c1BhcmFtcxITCgttYXhWaXNpdG9ycxgBIAEoBRITCgtvbmx5SGVscGVycxgC",
-            "IAEoCCKyAQoLVmlzaXRvckxpc3QSUQoIdmlzaXRvcnMYASADKAsyPy5yYWxy",
-            "ZXZhbi5nYW1lc2VydmVyLndvcmxkYnVpbGRlci5wcm90by5WaXNpdG9yTGlz",
-            "dC5WaXNpdG9yRGF0YRpQCgtWaXNpdG9yRGF0YRIKCgJpZBgBIAEoDBInCgJ4",
-            "cBgCIAEoCzIbLmdvb2dsZS5wcm90b2J1Zi5JbnQ2NFZhbHVlEgwKBG5hbWUY",
-            "AyABKAkiKgoSR2V0TG9jYXRpb25zUGFyYW1zEhQKDG1heExvY2F0aW9ucxgB",
-            "IAEoBSInChVDaGVja0lzRmF2b3JpdGVQYXJhbXMSDgoGdXNlcklkGAEgASgM",
-            "IiUKD0NoZWNrSXNGYXZvcml0ZRISCgppc0Zhdm9yaXRlGAEgASgIIicKFUNo",
-            "ZWNrSXNGb2xsb3dlclBhcmFtcxIOCgZ1c2VySWQYASABKAwiJQoPQ2hlY2tJ",
-            "c0ZvbGxvd2VyEhIKCmlzRm9sbG93ZXIYASABKAgiKgobR2V0TnVtRm9sbG93",
-            "ZXJzUmVzcG9uc2VEYXRhEgsKA251bRgBIAEoDSJGChpHZXROdW1SZWNlbnRW",
-            "aXNpdG9yc1BhcmFtcxIOCgZ1c2VySWQYASABKAwSGAoQbWluVGltZUluU2Vj",
-            "b25kcxgCIAEoBCIoChFOdW1SZWNlbnRWaXNpdG9ycxITCgtudW1WaXNpdG9y",
-            "cxgBIAEoDSIgCg5MaWtlVXNlclBhcmFtcxIOCgZ1c2VySWQYASABKAwiKQoU",
-            "TGlrZVVzZXJSZXNwb25zZURhdGESEQoJaXNOZXdMaWtlGAEgASgIIiMKEUdl",
-            "dE51bUxpa2VzUGFyYW1zEg4KBnVzZXJJZBgBIAEoDCImChdHZXROdW1MaWtl",
-            "c1Jlc3BvbnNlRGF0YRILCgNudW0YASABKA0iHwoLTnVtTlBDTGlrZXMSEAoI",
-            "bnVtTGlrZXMYASABKAUiJAoSQ2hlY2tJc0xpa2VkUGFyYW1zEg4KBnVzZXJJ",
-            "ZBgBIAEoDCIfCgxDaGVja0lzTGlrZWQSDwoHaXNMaWtlZBgBIAEoCCJDChBV",
-            "cGRhdGVHcm91cFNjb3JlEg8KB2dyb3VwSWQYASABKAkSDwoHbGV2ZWxJZBgC",
-            "IAEoCRINCgVzY29yZRgDIAEoA0IpqgImUmFscmV2YW4uR2FtZXNlcnZlci5X",
-            "b3JsZGJ1aWxkZXIuUHJvdG9iBnByb3RvMw=="));
+            "EhIKCnNvbGRUb05hbWUYBiABKAkSEgoKYWR2ZXJ0aXNlZBgHIAEoCBIMCgRz",
+            "bG90GAggASgNIlUKCk1hcmtldExpc3QSRwoJb2ZmZXJpbmdzGAEgAygLMjQu",
+            "cmFscmV2YW4uZ2FtZXNlcnZlci53b3JsZGJ1aWxkZXIucHJvdG8uVXNlck9m",
+            "ZmVyaW5nIsoCChFBZHZlcnRpc2VtZW50TGlzdBJbCglvZmZlcmluZ3MYASAD",
+            "KAsySC5yYWxyZXZhbi5nYW1lc2VydmVyLndvcmxkYnVpbGRlci5wcm90by5B",
+            "ZHZlcnRpc2VtZW50TGlzdC5NYXJrZXRPZmZlcmluZxrXAQoOTWFya2V0T2Zm",
+            "ZXJpbmcSCgoCaWQYASABKAwSDgoGaXRlbUlkGAIgASgNEhAKCGl0ZW1EYXRh",
+            "GAMgASgJEhAKCHF1YW50aXR5GAQgASgNEg0KBXByaWNlGAUgASgNEhAKCHNl",
+            "bGxlcklkGAYgASgMEhIKCnNlbGxlck5hbWUYByABKAkSEAoIc2VsbGVyWHAY",
+            "CCABKAMSEgoKZmFjZWJvb2tJZBgJIAEoCRIUCgxnYW1lQ2VudGVySWQYCiAB",
+            "KAkSFAoMZ29vZ2xlUGxheUlkGAsgASgJIjYKDFJhbmRvbUFkRGF0YRIUCgxu",
+            "dW1PZmZlcmluZ3MYASABKA0SEAoIbWF4TGV2ZWwYAiABKA0iOAoQUmFuZG9t",
+            "SXRlbUFkRGF0YRIUCgxudW1PZmZlcmluZ3MYASABKA0SDgoGaXRlbUlkGAIg",
+            "ASgNIksKBkFkRGF0YRISCgpvZmZlcmluZ0lkGAEgASgMEi0KCmFkTGlmZXRp",
+            "bWUYAiABKAsyGS5nb29nbGUucHJvdG9idWYuRHVyYXRpb24iPwoUQ29sbGVj",
+            "dFB1cmNoYXNlZERhdGESEgoKb2ZmZXJpbmdJZBgBIAEoDBITCgtjaGVja0lm",
+            "U29sZBgCIAEoCCI2Cg1QdXJjaGFzZWREYXRhEhIKCm9mZmVyaW5nSWQYASAB",
+            "KAwSEQoJYnV5ZXJOYW1lGAIgASgJIh4KDEhlbHBUYXNrRGF0YRIOCgZ0YXNr",
+            "SWQYASABKAkiUQoSQ3JlYXRlSGVscFRhc2tEYXRhEg4KBnRhc2tJZBgBIAEo",
+            "CRIrCghkdXJhdGlvbhgCIAEoCzIZLmdvb2dsZS5wcm90b2J1Zi5EdXJhdGlv",
+            "biI2ChRDb21wbGV0ZUhlbHBUYXNrRGF0YRIOCgZ1c2VySWQYASABKAwSDgoG",
+            "dGFza0lkGAIgASgJIksKF0NvbXBsZXRlSGVscFRhc2tNZXNzYWdlEg4KBnRh",
+            "c2tJZBgBIAEoCRIOCgZ1c2VySWQYAiABKAwSEAoIdXNlcm5hbWUYAyABKAki",
+            "JwoURGVzdHJveUhlbHBUYXNrc0RhdGESDwoHdGFza0lkcxgBIAMoCSKBAQoT",
+            "Q3JlYXRlVXNlckV2ZW50RGF0YRIRCglldmVudFR5cGUYASABKAUSEAoIY2Fw",
+            "YWNpdHkYAiABKA0SGAoQZnJpZW5kc09ubHlTbG90cxgDIAEoDRIrCghkdXJh",
+            "dGlvbhgEIAEoCzIZLmdvb2dsZS5wcm90b2J1Zi5EdXJhdGlvbiJGCg1Kb2lu",
+            "RXZlbnREYXRhEg4KBnVzZXJJZBgBIAEoDBIRCglldmVudFR5cGUYAiABKAUS",
+            "EgoKaXNTdHJhbmdlchgDIAEoCCIuCglFdmVudERhdGESDgoGdXNlcklkGAEg",
+            "ASgMEhEKCWV2ZW50VHlwZRgCIAEoBSJnCiRHZXRVc2VyRXZlbnRQYXJ0aWNp",
+            "cGFudHNSZXNwb25zZURhdGESPwoFdXNlcnMYASADKAsyMC5yYWxyZXZhbi5n",
+            "YW1lc2VydmVyLndvcmxkYnVpbGRlci5wcm90by5Vc2VySW5mbyKFAgogR2V0",
+            "VXNlckV2ZW50c0ZvclVzZXJSZXNwb25zZURhdGESYQoFdXNlcnMYASADKAsy",
+            "Ui5yYWxyZXZhbi5nYW1lc2VydmVyLndvcmxkYnVpbGRlci5wcm90by5HZXRV",
+            "c2VyRXZlbnRzRm9yVXNlclJlc3BvbnNlRGF0YS5Vc2VyRXZlbnQafgoJVXNl",
+            "ckV2ZW50EhEKCWV2ZW50VHlwZRgBIAEoBRIrCghkdXJhdGlvbhgCIAEoCzIZ",
+            "Lmdvb2dsZS5wcm90b2J1Zi5EdXJhdGlvbhIXCg9udW1QYXJ0aWNpcGFudHMY",
+            "AyABKA0SGAoQZnJpZW5kc09ubHlTbG90cxgEIAEoDSJRCg9TZXRGYXZvcml0",
+            "ZURhdGESFgoOZmF2b3JpdGVVc2VySWQYASABKAwSEAoIZmF2b3JpdGUYAiAB",
+            "KAgSFAoMbWF4RmF2b3JpdGVzGAMgASgNIlMKEEFkZFZpc2l0b3JQYXJhbXMS",
+            "EQoJdmlzaXRlZElkGAEgASgMEhMKC21heFZpc2l0b3JzGAIgASgFEhcKD21h",
+            "eFZpc2l0ZWRUb3ducxgDIAEoBSI9ChFHZXRWaXNpdG9yc1BhcmFtcxITCgtt",
+            "YXhWaXNpdG9ycxgBIAEoBRITCgtvbmx5SGVscGVycxgCIAEoCCKyAQoLVmlz",
+            "aXRvckxpc3QSUQoIdmlzaXRvcnMYASADKAsyPy5yYWxyZXZhbi5nYW1lc2Vy",
+            "dmVyLndvcmxkYnVpbGRlci5wcm90by5WaXNpdG9yTGlzdC5WaXNpdG9yRGF0",
+            "YRpQCgtWaXNpdG9yRGF0YRIKCgJpZBgBIAEoDBInCgJ4cBgCIAEoCzIbLmdv",
+            "b2dsZS5wcm90b2J1Zi5JbnQ2NFZhbHVlEgwKBG5hbWUYAyABKAkiKgoSR2V0",
+            "TG9jYXRpb25zUGFyYW1zEhQKDG1heExvY2F0aW9ucxgBIAEoBSInChVDaGVj",
+            "a0lzRmF2b3JpdGVQYXJhbXMSDgoGdXNlcklkGAEgASgMIiUKD0NoZWNrSXNG",
+            "YXZvcml0ZRISCgppc0Zhdm9yaXRlGAEgASgIIicKFUNoZWNrSXNGb2xsb3dl",
+            "clBhcmFtcxIOCgZ1c2VySWQYASABKAwiJQoPQ2hlY2tJc0ZvbGxvd2VyEhIK",
+            "CmlzRm9sbG93ZXIYASABKAgiKgobR2V0TnVtRm9sbG93ZXJzUmVzcG9uc2VE",
+            "YXRhEgsKA251bRgBIAEoDSJGChpHZXROdW1SZWNlbnRWaXNpdG9yc1BhcmFt",
+            "cxIOCgZ1c2VySWQYASABKAwSGAoQbWluVGltZUluU2Vjb25kcxgCIAEoBCIo",
+            "ChFOdW1SZWNlbnRWaXNpdG9ycxITCgtudW1WaXNpdG9ycxgBIAEoDSIgCg5M",
+            "aWtlVXNlclBhcmFtcxIOCgZ1c2VySWQYASABKAwiKQoUTGlrZVVzZXJSZXNw",
+            "b25zZURhdGESEQoJaXNOZXdMaWtlGAEgASgIIiMKEUdldE51bUxpa2VzUGFy",
+            "YW1zEg4KBnVzZXJJZBgBIAEoDCImChdHZXROdW1MaWtlc1Jlc3BvbnNlRGF0",
+            "YRILCgNudW0YASABKA0iHwoLTnVtTlBDTGlrZXMSEAoIbnVtTGlrZXMYASAB",
+            "KAUiJAoSQ2hlY2tJc0xpa2VkUGFyYW1zEg4KBnVzZXJJZBgBIAEoDCIfCgxD",
+            "aGVja0lzTGlrZWQSDwoHaXNMaWtlZBgBIAEoCCJDChBVcGRhdGVHcm91cFNj",
+            "b3JlEg8KB2dyb3VwSWQYASABKAkSDwoHbGV2ZWxJZBgCIAEoCRINCgVzY29y",
+            "ZRgDIAEoA0IpqgImUmFscmV2YW4uR2FtZXNlcnZlci5Xb3JsZGJ1aWxkZXIu",
+            "UHJvdG9iBnByb3RvMw=="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.DurationReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.TimestampReflection.Descriptor, global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, global::Ralrevan.Gameserver.Worldbuilder.Proto.UsersReflection.Descriptor, },
           new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
@@ -135,14 +136,14 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.RecoverGameData), global::Ralrevan.Gameserver.Worldbuilder.Proto.RecoverGameData.Parser, new[]{ "UserId", "RecoveryCode" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.OfferingIdData), global::Ralrevan.Gameserver.Worldbuilder.Proto.OfferingIdData.Parser, new[]{ "OfferingId" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.OfferingData), global::Ralrevan.Gameserver.Worldbuilder.Proto.OfferingData.Parser, new[]{ "ItemId", "ItemData", "Slot", "Quantity", "Price", "MustBuyTime", "ItemLevel", "AdvertisementLength" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.UserOffering), global::Ralrevan.Gameserver.Worldbuilder.Proto.UserOffering.Parser, new[]{ "Id", "ItemId", "ItemData", "Quantity", "Price", "SoldToName", "Advertised" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.UserOffering), global::Ralrevan.Gameserver.Worldbuilder.Proto.UserOffering.Parser, new[]{ "Id", "ItemId", "ItemData", "Quantity", "Price", "SoldToName", "Advertised", "Slot" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.MarketList), global::Ralrevan.Gameserver.Worldbuilder.Proto.MarketList.Parser, new[]{ "Offerings" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.AdvertisementList), global::Ralrevan.Gameserver.Worldbuilder.Proto.AdvertisementList.Parser, new[]{ "Offerings" }, null, null, null, new pbr::GeneratedClrTypeInfo[] { new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.AdvertisementList.Types.MarketOffering), global::Ralrevan.Gameserver.Worldbuilder.Proto.AdvertisementList.Types.MarketOffering.Parser, new[]{ "Id", "ItemId", "ItemData", "Quantity", "Price", "SellerId", "SellerName", "SellerXp", "FacebookId", "GameCenterId", "GooglePlayId" }, null, null, null, null)}),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.RandomAdData), global::Ralrevan.Gameserver.Worldbuilder.Proto.RandomAdData.Parser, new[]{ "NumOfferings", "MaxLevel" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.RandomItemAdData), global::Ralrevan.Gameserver.Worldbuilder.Proto.RandomItemAdData.Parser, new[]{ "NumOfferings", "ItemId" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.AdData), global::Ralrevan.Gameserver.Worldbuilder.Proto.AdData.Parser, new[]{ "OfferingId", "AdLifetime" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.CollectPurchasedData), global::Ralrevan.Gameserver.Worldbuilder.Proto.CollectPurchasedData.Parser, new[]{ "OfferingId", "CheckIfSold" }, null, null, null, null),
-            new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.PurchasedData), global::Ralrevan.Gameserver.Worldbuilder.Proto.PurchasedData.Parser, new[]{ "OfferingId" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.PurchasedData), global::Ralrevan.Gameserver.Worldbuilder.Proto.PurchasedData.Parser, new[]{ "OfferingId", "BuyerName" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.HelpTaskData), global::Ralrevan.Gameserver.Worldbuilder.Proto.HelpTaskData.Parser, new[]{ "TaskId" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.CreateHelpTaskData), global::Ralrevan.Gameserver.Worldbuilder.Proto.CreateHelpTaskData.Parser, new[]{ "TaskId", "Duration" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Ralrevan.Gameserver.Worldbuilder.Proto.CompleteHelpTaskData), global::Ralrevan.Gameserver.Worldbuilder.Proto.CompleteHelpTaskData.Parser, new[]{ "UserId", "TaskId" }, null, null, null, null),
@@ -3457,6 +3458,7 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       price_ = other.price_;
       soldToName_ = other.soldToName_;
       advertised_ = other.advertised_;
+      slot_ = other.slot_;
       _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
     }
 
@@ -3550,6 +3552,18 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       }
     }
 
+    /// <summary>Field number for the "slot" field.</summary>
+    public const int SlotFieldNumber = 8;
+    private uint slot_;
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public uint Slot {
+      get { return slot_; }
+      set {
+        slot_ = value;
+      }
+    }
+
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public override bool Equals(object other) {
@@ -3572,6 +3586,7 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       if (Price != other.Price) return false;
       if (SoldToName != other.SoldToName) return false;
       if (Advertised != other.Advertised) return false;
+      if (Slot != other.Slot) return false;
       return Equals(_unknownFields, other._unknownFields);
     }
 
@@ -3586,6 +3601,7 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       if (Price != 0) hash ^= Price.GetHashCode();
       if (SoldToName.Length != 0) hash ^= SoldToName.GetHashCode();
       if (Advertised != false) hash ^= Advertised.GetHashCode();
+      if (Slot != 0) hash ^= Slot.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -3632,6 +3648,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
         output.WriteRawTag(56);
         output.WriteBool(Advertised);
       }
+      if (Slot != 0) {
+        output.WriteRawTag(64);
+        output.WriteUInt32(Slot);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(output);
       }
@@ -3670,6 +3690,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
         output.WriteRawTag(56);
         output.WriteBool(Advertised);
       }
+      if (Slot != 0) {
+        output.WriteRawTag(64);
+        output.WriteUInt32(Slot);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(ref output);
       }
@@ -3700,6 +3724,9 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       }
       if (Advertised != false) {
         size += 1 + 1;
+      }
+      if (Slot != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeUInt32Size(Slot);
       }
       if (_unknownFields != null) {
         size += _unknownFields.CalculateSize();
@@ -3733,6 +3760,9 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       }
       if (other.Advertised != false) {
         Advertised = other.Advertised;
+      }
+      if (other.Slot != 0) {
+        Slot = other.Slot;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
@@ -3781,6 +3811,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
             Advertised = input.ReadBool();
             break;
           }
+          case 64: {
+            Slot = input.ReadUInt32();
+            break;
+          }
         }
       }
     #endif
@@ -3826,6 +3860,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
           }
           case 56: {
             Advertised = input.ReadBool();
+            break;
+          }
+          case 64: {
+            Slot = input.ReadUInt32();
             break;
           }
         }
@@ -5770,6 +5808,7 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public PurchasedData(PurchasedData other) : this() {
       offeringId_ = other.offeringId_;
+      buyerName_ = other.buyerName_;
       _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
     }
 
@@ -5791,6 +5830,18 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       }
     }
 
+    /// <summary>Field number for the "buyerName" field.</summary>
+    public const int BuyerNameFieldNumber = 2;
+    private string buyerName_ = "";
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public string BuyerName {
+      get { return buyerName_; }
+      set {
+        buyerName_ = pb::ProtoPreconditions.CheckNotNull(value, "value");
+      }
+    }
+
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public override bool Equals(object other) {
@@ -5807,6 +5858,7 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
         return true;
       }
       if (OfferingId != other.OfferingId) return false;
+      if (BuyerName != other.BuyerName) return false;
       return Equals(_unknownFields, other._unknownFields);
     }
 
@@ -5815,6 +5867,7 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
     public override int GetHashCode() {
       int hash = 1;
       if (OfferingId.Length != 0) hash ^= OfferingId.GetHashCode();
+      if (BuyerName.Length != 0) hash ^= BuyerName.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -5837,6 +5890,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
         output.WriteRawTag(10);
         output.WriteBytes(OfferingId);
       }
+      if (BuyerName.Length != 0) {
+        output.WriteRawTag(18);
+        output.WriteString(BuyerName);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(output);
       }
@@ -5851,6 +5908,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
         output.WriteRawTag(10);
         output.WriteBytes(OfferingId);
       }
+      if (BuyerName.Length != 0) {
+        output.WriteRawTag(18);
+        output.WriteString(BuyerName);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(ref output);
       }
@@ -5863,6 +5924,9 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       int size = 0;
       if (OfferingId.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeBytesSize(OfferingId);
+      }
+      if (BuyerName.Length != 0) {
+        size += 1 + pb::CodedOutputStream.ComputeStringSize(BuyerName);
       }
       if (_unknownFields != null) {
         size += _unknownFields.CalculateSize();
@@ -5878,6 +5942,9 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
       }
       if (other.OfferingId.Length != 0) {
         OfferingId = other.OfferingId;
+      }
+      if (other.BuyerName.Length != 0) {
+        BuyerName = other.BuyerName;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
@@ -5902,6 +5969,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
             OfferingId = input.ReadBytes();
             break;
           }
+          case 18: {
+            BuyerName = input.ReadString();
+            break;
+          }
         }
       }
     #endif
@@ -5923,6 +5994,10 @@ namespace Ralrevan.Gameserver.Worldbuilder.Proto {
             break;
           case 10: {
             OfferingId = input.ReadBytes();
+            break;
+          }
+          case 18: {
+            BuyerName = input.ReadString();
             break;
           }
         }
