@@ -57,6 +57,9 @@ namespace Tests.Server
             Assert.Equal(0, pSignUp.responseCode);
             string strUserId = ConnectionManager.Get.UserId;
             Assert.NotNull(strUserId);
+            ServerCommunication.Response<TimeResponseData> pTime = new ServerCommunication.Response<TimeResponseData>();
+            Run(TimeManager.Get.FetchTimeFromServer(pTime));
+            Assert.Equal(0, pTime.responseCode);
             NameTown("Town of the first start");
             PutUpSale(1, 4, 25);
             GameSaver.Get.RequestSave(RALREVAN.WB.SaveGameContexts_WB.Get.PlayerMarket);
@@ -132,8 +135,8 @@ namespace Tests.Server
             return strFolder;
         }
 
-        // What the create-sale menu sends for a sale of wood in a slot of the storefront; the sale
-        // then shows in that slot of the storefront read back from the server.
+        // What the create-sale menu sends for a sale in a slot of the storefront; the sale then
+        // shows in that slot of the storefront read back from the server.
         private ServerCommunication.OfferingId PutUpSale(int iSlot, uint uiQuantity, uint uiPrice)
         {
             ServerCommunication.Response<OfferingIdData> pResult = new ServerCommunication.Response<OfferingIdData>();
@@ -247,14 +250,18 @@ namespace Tests.Server
             Frames(() => bDone);
         }
 
-        // The game logs what goes wrong in a frame (an exception, an error it handles): none may.
+        // Frames last as long as they take, so the client's timeouts count real time. The game
+        // logs what goes wrong in a frame (an exception, an error it handles): none may.
         private void Frames(Func<bool> fnDone)
         {
-            for (int i = 0; !fnDone(); ++i)
+            System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
+            TimeSpan pLastFrame = TimeSpan.Zero;
+            while (!fnDone())
             {
-                Assert.True(i < 1000, "Still waiting after 1000 frames");
-                HostLoop.Step(1.0f / 60.0f);
+                Assert.True(pClock.Elapsed.TotalSeconds < 20, "Still waiting after 20 seconds");
                 Thread.Sleep(1);
+                HostLoop.Step((float)(pClock.Elapsed - pLastFrame).TotalSeconds);
+                pLastFrame = pClock.Elapsed;
                 Assert.DoesNotContain("Error: ", m_pLog.ToString());
             }
         }
