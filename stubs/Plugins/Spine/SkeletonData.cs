@@ -14,8 +14,6 @@ namespace Spine
 		private List<Skin> m_lst_pSkins = new List<Skin>();
 
 		public string Name { get; set; }
-		public List<Animation> Animations { get { return m_lst_pAnimations; } }
-		public List<Skin> Skins { get { return m_lst_pSkins; } }
 
 		/// <summary>
 		/// Reads the "skins" (object or array form) and "animations" sections. An animation lasts

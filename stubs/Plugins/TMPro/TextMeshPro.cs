@@ -15,12 +15,12 @@ namespace TMPro
 
 	public enum TextOverflowModes
 	{
-		Overflow, Ellipsis, Masking, Truncate, ScrollRect, Page
+		Overflow
 	}
 
 	public enum TextContainerAnchors
 	{
-		TopLeft, Top, TopRight, Left, Middle, Right, BottomLeft, Bottom, BottomRight, Custom
+		TopLeft, Top, TopRight, Left, Middle, Right, BottomLeft, Bottom, BottomRight
 	}
 
 	/// <summary>
@@ -36,7 +36,6 @@ namespace TMPro
 
 	public class TMP_Glyph
 	{
-		public int id;
 		public float xAdvance;
 	}
 

@@ -14,7 +14,6 @@ public class tk2dSpriteAnimationClip
 		Loop, Once, PingPong, Single
 	}
 
-	public string name;
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
 	public float fps = 30f;
 	public WrapMode wrapMode = WrapMode.Loop;

@@ -21,7 +21,6 @@ public class tk2dStaticSpriteBatcher : MonoBehaviour
 	[Flags]
 	public enum Flags
 	{
-		None = 0,
 		GenerateCollider = 1
 	}
 

@@ -51,7 +51,6 @@ public class tk2dUIItem : MonoBehaviour
 	/// The touch that last pressed the item, as it was last seen.
 	/// </summary>
 	public tk2dUITouch Touch { get { return m_touch; } }
-	public bool IsPressed { get { return m_bPressed; } }
 
 	internal void Press(tk2dUITouch touch)
 	{
