@@ -5,7 +5,6 @@ namespace GooglePlayGames.BasicApi
 {
 	public enum CommonStatusCodes
 	{
-		Success,
 		SignInRequired,
 	}
 
