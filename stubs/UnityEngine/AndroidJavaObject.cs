@@ -12,10 +12,6 @@ namespace UnityEngine
             m_strClassName = className;
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-        }
-
         public ReturnType Call<ReturnType>(string methodName, params object[] args)
         {
             return default(ReturnType);
@@ -23,11 +19,6 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
-        }
-
-        public ReturnType CallStatic<ReturnType>(string methodName, params object[] args)
-        {
-            return default(ReturnType);
         }
 
         public FieldType GetStatic<FieldType>(string fieldName)

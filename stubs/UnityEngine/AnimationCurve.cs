@@ -31,31 +31,6 @@ namespace UnityEngine
             }
         }
 
-        public int length { get { return m_lst_Keys.Count; } }
-
-        public Keyframe this[int index] { get { return m_lst_Keys[index]; } }
-
-        /// Adds the key in time order and returns its index, or -1 when a key already stands at that time.
-        public int AddKey(Keyframe key)
-        {
-            int iIndex = 0;
-            while (iIndex < m_lst_Keys.Count && m_lst_Keys[iIndex].time < key.time)
-            {
-                iIndex++;
-            }
-            if (iIndex < m_lst_Keys.Count && m_lst_Keys[iIndex].time == key.time)
-            {
-                return -1;
-            }
-            m_lst_Keys.Insert(iIndex, key);
-            return iIndex;
-        }
-
-        public int AddKey(float time, float value)
-        {
-            return AddKey(new Keyframe(time, value));
-        }
-
         public float Evaluate(float time)
         {
             int iCount = m_lst_Keys.Count;
@@ -123,20 +98,9 @@ namespace UnityEngine
             return fH00 * pKey0.value + fH10 * fM0 + fH01 * pKey1.value + fH11 * fM1;
         }
 
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            float fTangent = timeEnd == timeStart ? 0f : (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, fTangent), new Keyframe(timeEnd, valueEnd, fTangent, 0f));
-        }
-
         public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
         {
             return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value)
-        {
-            return new AnimationCurve(new Keyframe(timeStart, value, 0f, 0f), new Keyframe(timeEnd, value, 0f, 0f));
         }
     }
 }

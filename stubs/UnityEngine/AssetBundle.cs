@@ -78,11 +78,6 @@ namespace UnityEngine
             }
         }
 
-        public static AssetBundle LoadFromFile(string path)
-        {
-            return File.Exists(path) ? LoadFromMemory(File.ReadAllBytes(path)) : null;
-        }
-
         public T LoadAsset<T>(string name) where T : Object
         {
             return (T)LoadAsset(name, typeof(T));

@@ -27,12 +27,6 @@ namespace UnityEngine
             set { m_Extents = value * 0.5f; }
         }
 
-        public Vector3 extents
-        {
-            get { return m_Extents; }
-            set { m_Extents = value; }
-        }
-
         public Vector3 min { get { return m_Center - m_Extents; } }
         public Vector3 max { get { return m_Center + m_Extents; } }
 

@@ -34,12 +34,6 @@ namespace UnityEngine
             return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
         }
 
-        public static Color32 Lerp(Color32 a, Color32 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color32((byte)(a.r + (b.r - a.r) * t), (byte)(a.g + (b.g - a.g) * t), (byte)(a.b + (b.b - a.b) * t), (byte)(a.a + (b.a - a.a) * t));
-        }
-
         public override string ToString()
         {
             return string.Format("RGBA({0}, {1}, {2}, {3})", r, g, b, a);

@@ -27,16 +27,10 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_bIsDone;
-        internal float m_fProgress;
 
         public bool isDone
         {
             get { return m_bIsDone; }
-        }
-
-        public float progress
-        {
-            get { return m_bIsDone ? 1f : m_fProgress; }
         }
 
         internal void Complete()

@@ -3,16 +3,8 @@ namespace UnityEngine
 {
     public enum EventType
     {
-        MouseDown = 0,
-        MouseUp = 1,
-        MouseMove = 2,
-        MouseDrag = 3,
         KeyDown = 4,
-        KeyUp = 5,
-        ScrollWheel = 6,
-        Repaint = 7,
-        Layout = 8,
-        Used = 12
+        Layout = 8
     }
 
     public class Event
@@ -27,12 +19,5 @@ namespace UnityEngine
 
         public EventType type = EventType.Layout;
         public KeyCode keyCode = KeyCode.None;
-        public char character;
-        public Vector2 mousePosition;
-
-        public void Use()
-        {
-            type = EventType.Used;
-        }
     }
 }

@@ -29,12 +29,6 @@ namespace UnityEngine
             HostLoop.RegisterGameObject(this);
         }
 
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type pType in components)
-                AddComponent(pType);
-        }
-
         public Transform transform
         {
             get { return m_pTransform; }
@@ -54,11 +48,6 @@ namespace UnityEngine
         public bool CompareTag(string tag)
         {
             return m_strTag == tag;
-        }
-
-        public UnityEngine.SceneManagement.Scene scene
-        {
-            get { return new UnityEngine.SceneManagement.Scene(m_pTransform.root.gameObject.m_iSceneHandle); }
         }
 
         #region Active
@@ -155,44 +144,6 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            foreach (Component pComponent in m_lst_pComponents)
-            {
-                if (pComponent.GetType().Name == type && !pComponent.m_bDestroyed)
-                    return pComponent;
-            }
-            return null;
-        }
-
-        public T[] GetComponents<T>()
-        {
-            List<T> lst_pResult = new List<T>();
-            GetComponents(lst_pResult);
-            return lst_pResult.ToArray();
-        }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            foreach (Component pComponent in m_lst_pComponents)
-            {
-                if (pComponent is T && !pComponent.m_bDestroyed)
-                    results.Add((T)(object)pComponent);
-            }
-        }
-
-        public Component[] GetComponents(Type type)
-        {
-            List<Component> lst_pResult = new List<Component>();
-            foreach (Component pComponent in m_lst_pComponents)
-            {
-                if (type.IsInstanceOfType(pComponent) && !pComponent.m_bDestroyed)
-                    lst_pResult.Add(pComponent);
-            }
-            return lst_pResult.ToArray();
-        }
-
         public T GetComponentInChildren<T>()
         {
             return GetComponentInChildren<T>(false);
@@ -229,35 +180,6 @@ namespace UnityEngine
             foreach (Transform pChild in pGameObject.m_pTransform.m_lst_pChildren)
                 CollectInChildren(pChild.m_pGameObject, bIncludeInactive, lst_pResult);
         }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform pTransform = m_pTransform; pTransform != null; pTransform = pTransform.m_pParent)
-            {
-                if (!pTransform.m_pGameObject.activeInHierarchy)
-                    continue;
-                T pFound = pTransform.m_pGameObject.GetComponent<T>();
-                if (pFound != null)
-                    return pFound;
-            }
-            return default(T);
-        }
-
-        public T[] GetComponentsInParent<T>(bool includeInactive = false)
-        {
-            List<T> lst_pResult = new List<T>();
-            for (Transform pTransform = m_pTransform; pTransform != null; pTransform = pTransform.m_pParent)
-            {
-                if (!includeInactive && !pTransform.m_pGameObject.activeInHierarchy)
-                    continue;
-                foreach (Component pComponent in pTransform.m_pGameObject.m_lst_pComponents)
-                {
-                    if (pComponent is T && !pComponent.m_bDestroyed)
-                        lst_pResult.Add((T)(object)pComponent);
-                }
-            }
-            return lst_pResult.ToArray();
-        }
         #endregion
 
         #region Find
@@ -283,28 +205,6 @@ namespace UnityEngine
                     return pFound.gameObject;
             }
             return null;
-        }
-
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            GameObject[] ary_pFound = FindGameObjectsWithTag(tag);
-            return ary_pFound.Length > 0 ? ary_pFound[0] : null;
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            List<GameObject> lst_pFound = new List<GameObject>();
-            foreach (GameObject pGameObject in HostLoop.SceneObjects())
-            {
-                if (pGameObject.m_strTag == tag && pGameObject.activeInHierarchy)
-                    lst_pFound.Add(pGameObject);
-            }
-            return lst_pFound.ToArray();
         }
         #endregion
     }

@@ -10,14 +10,6 @@ namespace UnityEngine
         private ulong m_u64_0;
         private ulong m_u64_1;
 
-        public Hash128(uint u32_0, uint u32_1, uint u32_2, uint u32_3)
-        {
-            m_u64_0 = ((ulong)u32_1 << 32) | u32_0;
-            m_u64_1 = ((ulong)u32_3 << 32) | u32_2;
-        }
-
-        public bool isValid { get { return m_u64_0 != 0 || m_u64_1 != 0; } }
-
         /// Reads the 32 hex digits that ToString writes.
         public static Hash128 Parse(string hashString)
         {
@@ -32,9 +24,6 @@ namespace UnityEngine
         {
             return m_u64_0.ToString("x16") + m_u64_1.ToString("x16");
         }
-
-        public static bool operator ==(Hash128 a, Hash128 b) { return a.Equals(b); }
-        public static bool operator !=(Hash128 a, Hash128 b) { return !a.Equals(b); }
 
         public bool Equals(Hash128 other) { return m_u64_0 == other.m_u64_0 && m_u64_1 == other.m_u64_1; }
         public override bool Equals(object obj) { return obj is Hash128 && Equals((Hash128)obj); }

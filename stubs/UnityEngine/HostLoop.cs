@@ -87,18 +87,6 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationPause(paused) to the active behaviours.</summary>
-        public static void SendApplicationPause(bool paused)
-        {
-            Broadcast("OnApplicationPause", new object[] { paused });
-        }
-
-        /// <summary>Sends OnApplicationFocus(focused) to the active behaviours.</summary>
-        public static void SendApplicationFocus(bool focused)
-        {
-            Broadcast("OnApplicationFocus", new object[] { focused });
-        }
-
         /// <summary>Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy).</summary>
         public static void Quit()
         {
@@ -586,12 +574,6 @@ namespace UnityEngine
         {
             SceneData pScene;
             return s_dct_iHandle_to_pScene.TryGetValue(iHandle, out pScene) && pScene.m_bIsLoaded;
-        }
-
-        internal static string SceneName(int iHandle)
-        {
-            SceneData pScene;
-            return s_dct_iHandle_to_pScene.TryGetValue(iHandle, out pScene) ? pScene.m_strName : null;
         }
 
         internal static int FindScene(string strName)

@@ -10,10 +10,6 @@ namespace UnityEngine
         private static List<Touch> s_lst_Touches = new List<Touch>();
         private static Vector3 s_vMousePosition = Vector3.zero;
 
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return true; } }
-
         //========================================================================
         // The host's side: once a frame, BeginFrame, then what the player does in that frame.
 
@@ -57,21 +53,11 @@ namespace UnityEngine
         //========================================================================
         // The game's side.
 
-        public static bool GetKey(KeyCode key) { return s_set_eKeysHeld.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return s_set_eKeysHeld.Contains(key) && !s_set_eKeysHeld_LastFrame.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !s_set_eKeysHeld.Contains(key) && s_set_eKeysHeld_LastFrame.Contains(key); }
-
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-
-        public static bool anyKey { get { return s_set_eKeysHeld.Count > 0; } }
 
         public static Vector3 mousePosition { get { return s_vMousePosition; } }
 
         public static int touchCount { get { return s_lst_Touches.Count; } }
-
-        public static Touch[] touches { get { return s_lst_Touches.ToArray(); } }
 
         public static Touch GetTouch(int index)
         {

@@ -6,16 +6,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class HideInInspector : Attribute
     {
     }
 
@@ -52,17 +46,10 @@ namespace UnityEngine
     public sealed class AddComponentMenu : Attribute
     {
         public readonly string componentMenu;
-        public readonly int componentOrder;
 
         public AddComponentMenu(string menuName)
         {
             componentMenu = menuName;
-        }
-
-        public AddComponentMenu(string menuName, int order)
-        {
-            componentMenu = menuName;
-            componentOrder = order;
         }
     }
 

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: LayerMask and the table of the 32 layer names (built-in ones, then user layers as named).
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -22,14 +21,6 @@ namespace UnityEngine
             ary_strNames[5] = "UI";
             return ary_strNames;
         }
-
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
         public static implicit operator LayerMask(int intVal)
         {
@@ -63,29 +54,6 @@ namespace UnityEngine
                 }
             }
             return -1;
-        }
-
-        public static string LayerToName(int layer)
-        {
-            if (layer < 0 || layer >= 32)
-            {
-                return string.Empty;
-            }
-            return s_ary_strLayerNames[layer] ?? string.Empty;
-        }
-
-        public static int GetMask(params string[] layerNames)
-        {
-            int iMask = 0;
-            foreach (string strName in layerNames)
-            {
-                int iLayer = NameToLayer(strName);
-                if (iLayer != -1)
-                {
-                    iMask |= 1 << iLayer;
-                }
-            }
-            return iMask;
         }
     }
 }

@@ -46,17 +46,6 @@ namespace UnityEngine
             return m_dct_strName_to_Color.TryGetValue(name, out cValue) ? cValue : Color.white;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            m_dct_strName_to_fValue[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float fValue;
-            return m_dct_strName_to_fValue.TryGetValue(name, out fValue) ? fValue : 0f;
-        }
-
         public void SetTexture(string name, Texture value)
         {
             m_dct_strName_to_pTexture[name] = value;

@@ -43,10 +43,5 @@ namespace UnityEngine
             foreach (Coroutine pCoroutine in m_lst_pCoroutines.ToArray())
                 HostLoop.StopCoroutine(pCoroutine);
         }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
-        }
     }
 }

@@ -23,11 +23,6 @@ namespace UnityEngine
             set { m_strName = value; }
         }
 
-        public int GetInstanceID()
-        {
-            return m_iInstanceID;
-        }
-
         public override string ToString()
         {
             return IsNull(this) ? "null" : name + " (" + GetType().FullName + ")";
@@ -86,44 +81,9 @@ namespace UnityEngine
             return Cloner.Clone(original, null, false, null, null);
         }
 
-        public static Object Instantiate(Object original, Transform parent)
-        {
-            return Cloner.Clone(original, parent, false, null, null);
-        }
-
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace)
-        {
-            return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Cloner.Clone(original, parent, true, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Instantiate((Object)original);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent);
-        }
-
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Instantiate((Object)original, parent, worldPositionStays);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Instantiate((Object)original, position, rotation);
         }
         #endregion
 
@@ -141,26 +101,9 @@ namespace UnityEngine
             Destroy(obj, 0f);
         }
 
-        public static void DestroyObject(Object obj, float t)
-        {
-            Destroy(obj, t);
-        }
-
         public static void DestroyObject(Object obj)
         {
             Destroy(obj, 0f);
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            if (IsNull(obj))
-                return;
-            HostLoop.DestroyNow(obj);
-        }
-
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
-        {
-            DestroyImmediate(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -174,17 +117,6 @@ namespace UnityEngine
         #endregion
 
         #region Find
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
-            Object[] ary_pFound = FindObjectsOfType(type);
-            return ary_pFound.Length > 0 ? ary_pFound[0] : null;
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             Object[] ary_pFound = FindObjectsOfType(typeof(T));

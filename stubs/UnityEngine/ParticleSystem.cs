@@ -17,11 +17,6 @@ namespace UnityEngine
         public float startSize = 1f;
         public bool loop = true;
 
-        public bool isPlaying
-        {
-            get { return m_bPlaying && !m_bPaused; }
-        }
-
         public int particleCount
         {
             get { return m_ary_pParticles.Length; }

@@ -64,28 +64,7 @@ namespace UnityEngine
             return v + t * q.w + Vector3.Cross(u, t);
         }
 
-        public static bool operator ==(Quaternion lhs, Quaternion rhs) { return Dot(lhs, rhs) > 0.999999f; }
-        public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
-
         public static float Dot(Quaternion a, Quaternion b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-
-        public static Quaternion Inverse(Quaternion rotation)
-        {
-            float fSqr = Dot(rotation, rotation);
-            if (fSqr < 1E-20f)
-            {
-                return identity;
-            }
-            return new Quaternion(-rotation.x / fSqr, -rotation.y / fSqr, -rotation.z / fSqr, rotation.w / fSqr);
-        }
-
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
-        {
-            Vector3 vAxis = axis.normalized;
-            float fHalf = angle * Mathf.Deg2Rad * 0.5f;
-            float fSin = (float)Math.Sin(fHalf);
-            return new Quaternion(vAxis.x * fSin, vAxis.y * fSin, vAxis.z * fSin, (float)Math.Cos(fHalf));
-        }
 
         /// Rotation of z degrees about z, then x about x, then y about y.
         public static Quaternion Euler(float x, float y, float z)
@@ -177,16 +156,6 @@ namespace UnityEngine
             return Normalize(q);
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            if (Dot(a, b) < 0f)
-            {
-                b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-            }
-            return Normalize(new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
         public static Quaternion Normalize(Quaternion q)
         {
             float fMag = (float)Math.Sqrt(Dot(q, q));
@@ -195,12 +164,6 @@ namespace UnityEngine
                 return identity;
             }
             return new Quaternion(q.x / fMag, q.y / fMag, q.z / fMag, q.w / fMag);
-        }
-
-        public static float Angle(Quaternion a, Quaternion b)
-        {
-            float fDot = Math.Min(Math.Abs(Dot(a, b)), 1f);
-            return fDot > 0.999999f ? 0f : (float)Math.Acos(fDot) * 2f * Mathf.Rad2Deg;
         }
 
         public override bool Equals(object other) { return other is Quaternion && Equals((Quaternion)other); }

@@ -11,8 +11,6 @@ namespace UnityEngine
         public bool enabled = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public Material sharedMaterial
         {

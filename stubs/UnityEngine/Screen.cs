@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Screen, a fixed-size screen the host may resize.
+// Stand-in for the Unity engine: Screen, a fixed-size screen.
 namespace UnityEngine
 {
     public enum ScreenOrientation
@@ -7,9 +7,7 @@ namespace UnityEngine
         Portrait = 1,
         PortraitUpsideDown = 2,
         LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-        Landscape = 3
+        AutoRotation = 5
     }
 
     public struct Resolution
@@ -34,8 +32,6 @@ namespace UnityEngine
         public static int height { get { return s_iHeight; } }
 
         public static float dpi { get; set; } = 160f;
-
-        public static bool fullScreen { get; set; } = true;
 
         public static ScreenOrientation orientation
         {
@@ -68,15 +64,6 @@ namespace UnityEngine
                 pResolution.refreshRate = 60;
                 return pResolution;
             }
-        }
-
-        /// The host sets the screen size here; the orientation follows the longer side.
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_iWidth = width;
-            s_iHeight = height;
-            fullScreen = fullscreen;
-            s_eOrientation = height > width ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft;
         }
     }
 }

@@ -6,9 +6,6 @@ namespace UnityEngine
 {
     public enum DeviceType
     {
-        Unknown = 0,
-        Handheld = 1,
-        Console = 2,
         Desktop = 3
     }
 

@@ -11,23 +11,14 @@ namespace UnityEngine
         RGB565 = 7,
         DXT1 = 10,
         DXT5 = 12,
-        PVRTC_RGB2 = 30,
-        PVRTC_RGBA2 = 31,
-        PVRTC_RGB4 = 32,
         PVRTC_RGBA4 = 33,
-        ETC_RGB4 = 34,
-        ATC_RGB4 = 35,
         ATC_RGBA8 = 36,
-        ETC2_RGB = 45,
-        ETC2_RGBA1 = 46,
         ETC2_RGBA8 = 47,
-        ASTC_RGB_4x4 = 48,
         ASTC_RGBA_4x4 = 54
     }
 
     public enum TextureWrapMode
     {
-        Repeat = 0,
         Clamp = 1
     }
 }

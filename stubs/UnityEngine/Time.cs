@@ -10,7 +10,6 @@ namespace UnityEngine
         internal static float s_fDeltaTime;
         internal static float s_fUnscaledDeltaTime;
         internal static float s_fTime;
-        internal static float s_fUnscaledTime;
         internal static int s_iFrameCount;
         private static float s_fTimeScale = 1f;
 
@@ -28,11 +27,6 @@ namespace UnityEngine
         public static float time
         {
             get { return s_fTime; }
-        }
-
-        public static float unscaledTime
-        {
-            get { return s_fUnscaledTime; }
         }
 
         /// <summary>Real seconds since the start (the wall clock, not the frame steps).</summary>
@@ -58,7 +52,6 @@ namespace UnityEngine
             s_iFrameCount++;
             s_fUnscaledDeltaTime = fUnscaledDelta;
             s_fDeltaTime = fUnscaledDelta * s_fTimeScale;
-            s_fUnscaledTime += fUnscaledDelta;
             s_fTime += s_fDeltaTime;
         }
     }

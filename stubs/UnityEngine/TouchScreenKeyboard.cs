@@ -1,16 +1,9 @@
-// Stand-in for the Unity engine: TouchScreenKeyboard, the device's on-screen keyboard; the host types into the open one.
+// Stand-in for the Unity engine: TouchScreenKeyboard, the device's on-screen keyboard; nobody types into it, so it keeps the text it opened with.
 namespace UnityEngine
 {
     public enum TouchScreenKeyboardType
     {
-        Default = 0,
-        ASCIICapable = 1,
-        NumbersAndPunctuation = 2,
-        URL = 3,
-        NumberPad = 4,
-        PhonePad = 5,
-        NamePhonePad = 6,
-        EmailAddress = 7
+        Default = 0
     }
 
     public class TouchScreenKeyboard
@@ -22,15 +15,11 @@ namespace UnityEngine
         /// True while a keyboard is open.
         public static bool visible { get { return s_pOpen != null && s_pOpen.m_bActive; } }
 
-        /// The keyboard that is open, for the host to type into; null when none is.
-        public static TouchScreenKeyboard opened { get { return visible ? s_pOpen : null; } }
-
         private bool m_bActive = true;
 
         public string text { get; set; }
         public TouchScreenKeyboardType type { get; private set; }
 
-        /// The host sets done when the player confirms the text, wasCanceled when the player backs out.
         public bool done { get; set; }
         public bool wasCanceled { get; set; }
 
@@ -57,16 +46,6 @@ namespace UnityEngine
         {
             s_pOpen = new TouchScreenKeyboard(text, keyboardType);
             return s_pOpen;
-        }
-
-        public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
-        {
-            return Open(text, keyboardType, true);
-        }
-
-        public static TouchScreenKeyboard Open(string text)
-        {
-            return Open(text, TouchScreenKeyboardType.Default, true);
         }
     }
 }

@@ -53,29 +53,6 @@ namespace UnityEngine
             return new List<Transform>(m_lst_pChildren).GetEnumerator();
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_pParent == null ? 0 : m_pParent.m_lst_pChildren.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (m_pParent == null)
-                return;
-            m_pParent.m_lst_pChildren.Remove(this);
-            m_pParent.m_lst_pChildren.Insert(Math.Max(0, Math.Min(index, m_pParent.m_lst_pChildren.Count)), this);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
         public bool IsChildOf(Transform parent)
         {
             for (Transform pTransform = this; pTransform != null; pTransform = pTransform.m_pParent)
@@ -125,12 +102,6 @@ namespace UnityEngine
                 HostLoop.OnHierarchyActiveChanged(m_pGameObject, true);
         }
 
-        public void DetachChildren()
-        {
-            foreach (Transform pChild in new List<Transform>(m_lst_pChildren))
-                pChild.SetParent(null, true);
-        }
-
         /// <summary>A child by name, or by a path of names such as "a/b".</summary>
         public Transform Find(string n)
         {
@@ -153,11 +124,6 @@ namespace UnityEngine
                 pCurrent = pNext;
             }
             return pCurrent;
-        }
-
-        public Transform FindChild(string n)
-        {
-            return Find(n);
         }
 
         // Hands the place in the hierarchy and the local values to a RectTransform that replaces this one.
@@ -224,12 +190,6 @@ namespace UnityEngine
             set { m_qLocalRotation = m_pParent == null ? value : TransformMath.Multiply(TransformMath.Inverse(m_pParent.rotation), value); }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return TransformMath.ToEuler(rotation); }
-            set { rotation = TransformMath.FromEuler(value); }
-        }
-
         /// <summary>The product of the scales up the hierarchy (rotation skew is not taken into account).</summary>
         public Vector3 lossyScale
         {
@@ -267,11 +227,6 @@ namespace UnityEngine
             return m_pParent == null ? vLocal : m_pParent.TransformPoint(vLocal);
         }
 
-        public Vector3 TransformPoint(float x, float y, float z)
-        {
-            return TransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 InverseTransformPoint(Vector3 position)
         {
             Vector3 vInParent = m_pParent == null ? position : m_pParent.InverseTransformPoint(position);
@@ -280,19 +235,9 @@ namespace UnityEngine
             return new Vector3(SafeDivide(vUnrotated.x, m_vLocalScale.x), SafeDivide(vUnrotated.y, m_vLocalScale.y), SafeDivide(vUnrotated.z, m_vLocalScale.z));
         }
 
-        public Vector3 InverseTransformPoint(float x, float y, float z)
-        {
-            return InverseTransformPoint(new Vector3(x, y, z));
-        }
-
         public Vector3 TransformDirection(Vector3 direction)
         {
             return TransformMath.Rotate(rotation, direction);
-        }
-
-        public Vector3 InverseTransformDirection(Vector3 direction)
-        {
-            return TransformMath.Rotate(TransformMath.Inverse(rotation), direction);
         }
 
         private static float SafeDivide(float fValue, float fBy)
@@ -302,11 +247,6 @@ namespace UnityEngine
         #endregion
 
         #region Movement
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
         public void Translate(Vector3 translation, Space relativeTo)
         {
             Vector3 vDelta = relativeTo == Space.World ? translation : TransformDirection(translation);
@@ -319,46 +259,12 @@ namespace UnityEngine
             Translate(new Vector3(x, y, z), Space.Self);
         }
 
-        public void Translate(float x, float y, float z, Space relativeTo)
-        {
-            Translate(new Vector3(x, y, z), relativeTo);
-        }
-
-        public void Rotate(Vector3 eulers, Space relativeTo)
-        {
-            Quaternion qDelta = TransformMath.FromEuler(eulers);
-            if (relativeTo == Space.Self)
-                m_qLocalRotation = TransformMath.Multiply(m_qLocalRotation, qDelta);
-            else
-                rotation = TransformMath.Multiply(qDelta, rotation);
-        }
-
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), Space.Self);
-        }
-
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
-        {
-            Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
-        }
-
         public void Rotate(Vector3 axis, float angle, Space relativeTo)
         {
             if (relativeTo == Space.Self)
                 m_qLocalRotation = TransformMath.Multiply(m_qLocalRotation, TransformMath.AngleAxis(angle, axis));
             else
                 rotation = TransformMath.Multiply(TransformMath.AngleAxis(angle, axis), rotation);
-        }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            Rotate(axis, angle, Space.Self);
         }
         #endregion
     }

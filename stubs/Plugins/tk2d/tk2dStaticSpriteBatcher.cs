@@ -1,6 +1,5 @@
 // Stands in for 2D Toolkit's static sprite batcher (tk2dStaticSpriteBatcher, tk2dBatchedSprite): builds one mesh of a quad per batched sprite, with their colours; nothing draws it.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>

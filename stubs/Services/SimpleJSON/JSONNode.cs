@@ -1,5 +1,4 @@
 // Stands in for the SimpleJSON library: a tree of JSON nodes read by key and index, parsed with System.Text.Json.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;

@@ -21,31 +21,6 @@ namespace UnityEngine.SceneManagement
             get { return m_iHandle; }
         }
 
-        public string name
-        {
-            get { return HostLoop.SceneName(m_iHandle); }
-        }
-
-        public bool isLoaded
-        {
-            get { return HostLoop.IsSceneLoaded(m_iHandle); }
-        }
-
-        public bool IsValid()
-        {
-            return HostLoop.SceneName(m_iHandle) != null;
-        }
-
-        public static bool operator ==(Scene a, Scene b)
-        {
-            return a.m_iHandle == b.m_iHandle;
-        }
-
-        public static bool operator !=(Scene a, Scene b)
-        {
-            return a.m_iHandle != b.m_iHandle;
-        }
-
         public override bool Equals(object other)
         {
             return other is Scene && ((Scene)other).m_iHandle == m_iHandle;
