@@ -26,18 +26,14 @@ namespace UnityEngine
     {
         private byte[] m_ary_byImage;
 
-        public TextureFormat format { get; private set; }
-
         public Texture2D(int width, int height)
         {
             m_iWidth = width;
             m_iHeight = height;
-            format = TextureFormat.RGBA32;
         }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
         {
-            this.format = format;
         }
 
         /// <summary>Takes a PNG image (its size is read, its bytes kept); false for other data.</summary>

@@ -18,7 +18,6 @@ namespace UnityEngine
         private bool m_bActive = true;
 
         public string text { get; set; }
-        public TouchScreenKeyboardType type { get; private set; }
 
         public bool done { get; set; }
         public bool wasCanceled { get; set; }
@@ -36,15 +35,14 @@ namespace UnityEngine
             }
         }
 
-        private TouchScreenKeyboard(string strText, TouchScreenKeyboardType eType)
+        private TouchScreenKeyboard(string strText)
         {
             text = strText ?? string.Empty;
-            type = eType;
         }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection)
         {
-            s_pOpen = new TouchScreenKeyboard(text, keyboardType);
+            s_pOpen = new TouchScreenKeyboard(text);
             return s_pOpen;
         }
     }

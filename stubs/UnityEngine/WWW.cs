@@ -21,32 +21,26 @@ namespace UnityEngine
             public string strError;
         }
 
-        public string url { get; private set; }
-
         /// Sends a GET request.
         public WWW(string url)
         {
-            this.url = url;
             m_pTask = Send(url, null, null);
         }
 
         /// Sends the data as the body of a POST request.
         public WWW(string url, byte[] postData)
         {
-            this.url = url;
             m_pTask = Send(url, postData, null);
         }
 
         /// Sends the data as the body of a POST request with the given headers.
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             m_pTask = Send(url, postData, headers);
         }
 
         private WWW(string url, Hash128 hash)
         {
-            this.url = url;
             m_pTask = Send(url, null, null).ContinueWith(t =>
             {
                 if (t.Result.strError == null)

@@ -25,7 +25,7 @@ namespace Spine.Unity
 					Debug.LogError("Skeleton JSON file not set for SkeletonData asset: " + name);
 				return null;
 			}
-			m_pSkeletonData = SkeletonData.FromJson(skeletonJSON.text, name);
+			m_pSkeletonData = SkeletonData.FromJson(skeletonJSON.text);
 			return m_pSkeletonData;
 		}
 	}

@@ -13,16 +13,13 @@ namespace Spine
 		private List<Animation> m_lst_pAnimations = new List<Animation>();
 		private List<Skin> m_lst_pSkins = new List<Skin>();
 
-		public string Name { get; set; }
-
 		/// <summary>
 		/// Reads the "skins" (object or array form) and "animations" sections. An animation lasts
 		/// until its last key: the largest "time" found anywhere in its timelines.
 		/// </summary>
-		public static SkeletonData FromJson(string strJson, string strName)
+		public static SkeletonData FromJson(string strJson)
 		{
 			SkeletonData pData = new SkeletonData();
-			pData.Name = strName;
 			using (JsonDocument pDoc = JsonDocument.Parse(strJson))
 			{
 				JsonElement pRoot = pDoc.RootElement;

@@ -154,7 +154,6 @@ public class tk2dSlicedSprite : tk2dBaseSprite
 {
 	[SerializeField] private Vector2 m_vDimensions;
 	[SerializeField] private Anchor m_eAnchor = Anchor.LowerLeft;
-	public float borderLeft, borderBottom, borderRight, borderTop;
 
 	public Vector2 dimensions
 	{
@@ -170,10 +169,6 @@ public class tk2dSlicedSprite : tk2dBaseSprite
 
 	public void SetBorders(float fLeft, float fBottom, float fRight, float fTop)
 	{
-		borderLeft = fLeft;
-		borderBottom = fBottom;
-		borderRight = fRight;
-		borderTop = fTop;
 		Build();
 	}
 

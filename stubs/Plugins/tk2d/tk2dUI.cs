@@ -8,16 +8,12 @@ public struct tk2dUITouch
 	public TouchPhase phase;
 	public int fingerId;
 	public Vector2 position;		//	Screen pixels, y up.
-	public Vector2 deltaPosition;
-	public float deltaTime;
 
 	public tk2dUITouch(TouchPhase ePhase, int iFingerId, Vector2 vPosition, Vector2 vDeltaPosition, float fDeltaTime)
 	{
 		phase = ePhase;
 		fingerId = iFingerId;
 		position = vPosition;
-		deltaPosition = vDeltaPosition;
-		deltaTime = fDeltaTime;
 	}
 
 	public Vector2 GetPosition()
@@ -174,11 +170,8 @@ public class tk2dUIManager : MonoBehaviour
 
 public class tk2dUICamera : MonoBehaviour
 {
-	public LayerMask raycastLayerMask = -1;
-
 	public void AssignRaycastLayerMask(LayerMask mask)
 	{
-		raycastLayerMask = mask;
 	}
 }
 

@@ -8,16 +8,12 @@ namespace Prime31
 	{
 		public long secondsFromNow;
 		public string title;
-		public string subtitle;
-		public string tickerText;
 		public bool sound;
 
 		public AndroidNotificationConfiguration(long secondsFromNow, string title, string subtitle, string tickerText)
 		{
 			this.secondsFromNow = secondsFromNow;
 			this.title = title;
-			this.subtitle = subtitle;
-			this.tickerText = tickerText;
 		}
 	}
 
