@@ -22,6 +22,7 @@ namespace UnityEngine
 
             public void LoadFriends(Action<bool> callback)
             {
+                Debug.Log("Social: friends requested; not signed in");
                 callback(false);
             }
         }
@@ -32,6 +33,7 @@ namespace UnityEngine
 
         public static void LoadUsers(string[] userIDs, Action<IUserProfile[]> callback)
         {
+            Debug.Log("Social: profiles of " + string.Join(", ", userIDs) + " requested; no social platform");
             callback(new IUserProfile[0]);
         }
 
