@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private Dictionary<string, Color> m_dct_strName_to_Color = new Dictionary<string, Color>();
-        private Dictionary<string, float> m_dct_strName_to_fValue = new Dictionary<string, float>();
         private Dictionary<string, Texture> m_dct_strName_to_pTexture = new Dictionary<string, Texture>();
 
         public Shader shader;
@@ -61,7 +60,6 @@ namespace UnityEngine
         {
             shader = mat.shader;
             m_dct_strName_to_Color = new Dictionary<string, Color>(mat.m_dct_strName_to_Color);
-            m_dct_strName_to_fValue = new Dictionary<string, float>(mat.m_dct_strName_to_fValue);
             m_dct_strName_to_pTexture = new Dictionary<string, Texture>(mat.m_dct_strName_to_pTexture);
         }
 

@@ -12,7 +12,6 @@ namespace UnityEngine
 
         private Particle[] m_ary_pParticles = new Particle[0];
         private bool m_bPlaying;
-        private bool m_bPaused;
 
         public float startSize = 1f;
         public bool loop = true;
@@ -44,18 +43,16 @@ namespace UnityEngine
         public void Play()
         {
             m_bPlaying = true;
-            m_bPaused = false;
         }
 
+        // Nothing is simulated, so a pause changes nothing.
         public void Pause()
         {
-            m_bPaused = true;
         }
 
         public void Stop()
         {
             m_bPlaying = false;
-            m_bPaused = false;
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Texture and Texture2D, which keep their size and pixels and draw nothing.
+// Stand-in for the Unity engine: Texture and Texture2D, which keep their size and draw nothing.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -24,8 +24,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        private byte[] m_ary_byImage;
-
         public Texture2D(int width, int height)
         {
             m_iWidth = width;
@@ -36,7 +34,7 @@ namespace UnityEngine
         {
         }
 
-        /// <summary>Takes a PNG image (its size is read, its bytes kept); false for other data.</summary>
+        /// <summary>Takes a PNG image (its size is read); false for other data.</summary>
         public bool LoadImage(byte[] data)
         {
             Texture2D pRead = FromImageBytes(data);
@@ -44,7 +42,6 @@ namespace UnityEngine
                 return false;
             m_iWidth = pRead.m_iWidth;
             m_iHeight = pRead.m_iHeight;
-            m_ary_byImage = data;
             return true;
         }
 

@@ -15,13 +15,11 @@ namespace Spine
 	}
 
 	/// <summary>
-	/// One skeleton instance: its data, its skin and its alpha. No bones or slots are posed, so the
-	/// setup pose has nothing to restore.
+	/// One skeleton instance: its data and its alpha; a skin set must be one of the data's. No bones
+	/// or slots are posed, so the setup pose has nothing to restore.
 	/// </summary>
 	public class Skeleton
 	{
-		private Skin m_pSkin;
-
 		public Skeleton(SkeletonData pData)
 		{
 			Data = pData;
@@ -32,10 +30,8 @@ namespace Spine
 
 		public void SetSkin(string strSkinName)
 		{
-			Skin pSkin = Data.FindSkin(strSkinName);
-			if (pSkin == null)
+			if (Data.FindSkin(strSkinName) == null)
 				throw new ArgumentException("Skin not found: " + strSkinName, "strSkinName");
-			m_pSkin = pSkin;
 		}
 
 		public void SetToSetupPose()
