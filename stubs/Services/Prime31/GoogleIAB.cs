@@ -72,7 +72,7 @@ namespace Prime31
 
 		public static void purchaseProduct(string sku, string developerPayload)
 		{
-			ServiceLog.Report("GoogleIAB", "purchase " + sku + ": not paid");
+			ServiceLog.Report("GoogleIAB", "purchase " + sku + " (payload " + developerPayload + "): not paid");
 			P31Device.Answer(() => GoogleIABManager.RaisePurchaseFailed("Purchase of " + sku + " was not paid", c_iNotPaid));
 		}
 
