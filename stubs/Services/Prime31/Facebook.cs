@@ -12,12 +12,6 @@ namespace Prime31
 
 	public class P31Error
 	{
-		public string message;
-
-		public P31Error(string strMessage)
-		{
-			message = strMessage;
-		}
 	}
 
 	public class FacebookGameRequestContent
@@ -56,7 +50,7 @@ namespace Prime31
 		public static void loginWithReadPermissions(string[] permissions)
 		{
 			ServiceLog.Report("Facebook", "login asking for " + string.Join(", ", permissions) + ": no Facebook app");
-			P31Device.Answer(() => FacebookManager.RaiseLoginFailed(new P31Error("Facebook login is not available")));
+			P31Device.Answer(() => FacebookManager.RaiseLoginFailed(new P31Error()));
 		}
 
 		public static void logout()
@@ -67,7 +61,7 @@ namespace Prime31
 		public static void showGameRequestDialog(FacebookGameRequestContent content)
 		{
 			ServiceLog.Report("Facebook", "game request dialog \"" + content.message + "\": no Facebook app");
-			P31Device.Answer(() => FacebookManager.RaiseGameDialogFailed(new P31Error("Facebook dialogs are not available")));
+			P31Device.Answer(() => FacebookManager.RaiseGameDialogFailed(new P31Error()));
 		}
 	}
 
