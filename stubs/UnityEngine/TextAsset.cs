@@ -7,10 +7,6 @@ namespace UnityEngine
     {
         private byte[] m_ary_byBytes;
 
-        public TextAsset() : this(new byte[0])
-        {
-        }
-
         public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text ?? string.Empty))
         {
         }
