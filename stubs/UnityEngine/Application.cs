@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application, the app's folders and settings; the host sets the folders.
+// Stand-in for the Unity engine: Application, the app's folders and settings; the host sets the persistent data folder.
 using System;
 using System.IO;
 
@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         private static string s_strPersistentDataPath = Path.Combine(AppContext.BaseDirectory, "PersistentData");
         private static string s_strDataPath = AppContext.BaseDirectory.TrimEnd('/', '\\');
-        private static string s_strStreamingAssetsPath = null;
 
         /// Folder of the files the app keeps between runs; the host sets it.
         public static string persistentDataPath
@@ -21,17 +20,15 @@ namespace UnityEngine
             set { s_strPersistentDataPath = value.TrimEnd('/', '\\'); }
         }
 
-        /// Folder of the game data; the host sets it.
+        /// Folder of the game data: the program's folder.
         public static string dataPath
         {
             get { return s_strDataPath; }
-            set { s_strDataPath = value.TrimEnd('/', '\\'); }
         }
 
         public static string streamingAssetsPath
         {
-            get { return s_strStreamingAssetsPath ?? s_strDataPath + "/StreamingAssets"; }
-            set { s_strStreamingAssetsPath = value.TrimEnd('/', '\\'); }
+            get { return s_strDataPath + "/StreamingAssets"; }
         }
 
         public static string bundleIdentifier { get; set; } = string.Empty;

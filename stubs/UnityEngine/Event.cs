@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Event, the GUI event being handled; the host may set the current one.
+// Stand-in for the Unity engine: Event, the GUI event being handled; with no GUI input the current one stays a layout event.
 namespace UnityEngine
 {
     public enum EventType
@@ -14,7 +14,6 @@ namespace UnityEngine
         public static Event current
         {
             get { return s_pCurrent; }
-            set { s_pCurrent = value ?? new Event(); }
         }
 
         public EventType type = EventType.Layout;

@@ -5,7 +5,7 @@
 //   HostLoop.Step(deltaSeconds)      one frame: Time advances, pending scene loads, Start, Update, coroutines,
 //                                    LateUpdate, WaitForEndOfFrame coroutines, then the objects destroyed during the frame go.
 //   HostLoop.ResourcesRoot           the folder Resources.Load reads (default: the nearest src/Resources upward).
-//   HostLoop.SendApplicationPause/Focus, Quit, ClearScene  the application messages and teardown.
+//   HostLoop.Quit, ClearScene        the application's quit message and teardown.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,7 +32,6 @@ namespace UnityEngine
         public static string ResourcesRoot
         {
             get { return Resources.RootFolder; }
-            set { Resources.RootFolder = value; }
         }
 
         #region Frame

@@ -20,13 +20,6 @@ namespace UnityEngine
         public int subMeshCount
         {
             get { return m_lst_ary_iTriangles.Count; }
-            set
-            {
-                while (m_lst_ary_iTriangles.Count < value)
-                    m_lst_ary_iTriangles.Add(new int[0]);
-                if (value >= 0 && m_lst_ary_iTriangles.Count > value)
-                    m_lst_ary_iTriangles.RemoveRange(value, m_lst_ary_iTriangles.Count - value);
-            }
         }
 
         public int[] triangles

@@ -27,11 +27,6 @@ namespace UnityEngine
         public Material[] sharedMaterials
         {
             get { return (Material[])m_ary_pMaterials.Clone(); }
-            set
-            {
-                m_ary_pMaterials = value == null ? new Material[0] : (Material[])value.Clone();
-                m_bInstanced = false;
-            }
         }
 
         /// <summary>The renderer's own copy of its first material, made on first use as the engine does.</summary>

@@ -29,11 +29,6 @@ namespace UnityEngine
                     s_strRootFolder = FindDefaultRoot();
                 return s_strRootFolder;
             }
-            set
-            {
-                s_strRootFolder = value;
-                s_dct_strKey_to_pAsset.Clear();
-            }
         }
 
         // The nearest src/Resources upward from the current folder or from the program's folder.

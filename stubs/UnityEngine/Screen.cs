@@ -3,11 +3,7 @@ namespace UnityEngine
 {
     public enum ScreenOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        AutoRotation = 5
+        LandscapeLeft = 3
     }
 
     public struct Resolution
@@ -36,22 +32,6 @@ namespace UnityEngine
         public static ScreenOrientation orientation
         {
             get { return s_eOrientation; }
-            set
-            {
-                // Turning between portrait and landscape swaps the two sides.
-                bool bWasPortrait = s_iHeight > s_iWidth;
-                bool bPortrait = value == ScreenOrientation.Portrait || value == ScreenOrientation.PortraitUpsideDown;
-                if (value != ScreenOrientation.AutoRotation && value != ScreenOrientation.Unknown)
-                {
-                    if (bPortrait != bWasPortrait)
-                    {
-                        int iSwap = s_iWidth;
-                        s_iWidth = s_iHeight;
-                        s_iHeight = iSwap;
-                    }
-                    s_eOrientation = value;
-                }
-            }
         }
 
         public static Resolution currentResolution

@@ -12,13 +12,11 @@ namespace UnityEngine
         public virtual int width
         {
             get { return m_iWidth; }
-            set { m_iWidth = value; }
         }
 
         public virtual int height
         {
             get { return m_iHeight; }
-            set { m_iHeight = value; }
         }
     }
 
