@@ -5,7 +5,7 @@
 //   HostLoop.Step(deltaSeconds)      one frame: Time advances, pending scene loads, Start, Update, coroutines,
 //                                    LateUpdate, WaitForEndOfFrame coroutines, then the objects destroyed during the frame go.
 //   HostLoop.ResourcesRoot           the folder Resources.Load reads (default: the nearest src/Resources upward).
-//   HostLoop.SendApplicationPause/Focus, Quit, ClearScene  the application messages and teardown.
+//   HostLoop.Quit, ClearScene        the application's quit message and teardown.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,7 +32,6 @@ namespace UnityEngine
         public static string ResourcesRoot
         {
             get { return Resources.RootFolder; }
-            set { Resources.RootFolder = value; }
         }
 
         #region Frame
@@ -85,18 +84,6 @@ namespace UnityEngine
                         pBehaviour.StartCoroutine(pRoutine);
                 }
             }
-        }
-
-        /// <summary>Sends OnApplicationPause(paused) to the active behaviours.</summary>
-        public static void SendApplicationPause(bool paused)
-        {
-            Broadcast("OnApplicationPause", new object[] { paused });
-        }
-
-        /// <summary>Sends OnApplicationFocus(focused) to the active behaviours.</summary>
-        public static void SendApplicationFocus(bool focused)
-        {
-            Broadcast("OnApplicationFocus", new object[] { focused });
         }
 
         /// <summary>Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy).</summary>
@@ -586,12 +573,6 @@ namespace UnityEngine
         {
             SceneData pScene;
             return s_dct_iHandle_to_pScene.TryGetValue(iHandle, out pScene) && pScene.m_bIsLoaded;
-        }
-
-        internal static string SceneName(int iHandle)
-        {
-            SceneData pScene;
-            return s_dct_iHandle_to_pScene.TryGetValue(iHandle, out pScene) ? pScene.m_strName : null;
         }
 
         internal static int FindScene(string strName)

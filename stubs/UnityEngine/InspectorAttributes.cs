@@ -6,16 +6,10 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public abstract class PropertyAttribute : Attribute
     {
-        public int order { get; set; }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class SerializeField : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
-    public sealed class HideInInspector : Attribute
     {
     }
 
@@ -52,36 +46,23 @@ namespace UnityEngine
     public sealed class AddComponentMenu : Attribute
     {
         public readonly string componentMenu;
-        public readonly int componentOrder;
 
         public AddComponentMenu(string menuName)
         {
             componentMenu = menuName;
         }
-
-        public AddComponentMenu(string menuName, int order)
-        {
-            componentMenu = menuName;
-            componentOrder = order;
-        }
     }
 
     public enum RuntimeInitializeLoadType
     {
-        AfterSceneLoad = 0,
         BeforeSceneLoad = 1
     }
 
-    /// The host calls the static methods marked with this attribute when it starts the scene.
+    /// Marks a static method for the engine to call at start; the frame loop here calls none of them.
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeLoadType loadType { get; private set; }
-
-        public RuntimeInitializeOnLoadMethodAttribute()
-        {
-            loadType = RuntimeInitializeLoadType.AfterSceneLoad;
-        }
 
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType)
         {

@@ -1,15 +1,9 @@
-// Stand-in for the Unity engine: Screen, a fixed-size screen the host may resize.
+// Stand-in for the Unity engine: Screen, a fixed-size screen.
 namespace UnityEngine
 {
     public enum ScreenOrientation
     {
-        Unknown = 0,
-        Portrait = 1,
-        PortraitUpsideDown = 2,
-        LandscapeLeft = 3,
-        LandscapeRight = 4,
-        AutoRotation = 5,
-        Landscape = 3
+        LandscapeLeft = 3
     }
 
     public struct Resolution
@@ -35,27 +29,9 @@ namespace UnityEngine
 
         public static float dpi { get; set; } = 160f;
 
-        public static bool fullScreen { get; set; } = true;
-
         public static ScreenOrientation orientation
         {
             get { return s_eOrientation; }
-            set
-            {
-                // Turning between portrait and landscape swaps the two sides.
-                bool bWasPortrait = s_iHeight > s_iWidth;
-                bool bPortrait = value == ScreenOrientation.Portrait || value == ScreenOrientation.PortraitUpsideDown;
-                if (value != ScreenOrientation.AutoRotation && value != ScreenOrientation.Unknown)
-                {
-                    if (bPortrait != bWasPortrait)
-                    {
-                        int iSwap = s_iWidth;
-                        s_iWidth = s_iHeight;
-                        s_iHeight = iSwap;
-                    }
-                    s_eOrientation = value;
-                }
-            }
         }
 
         public static Resolution currentResolution
@@ -68,15 +44,6 @@ namespace UnityEngine
                 pResolution.refreshRate = 60;
                 return pResolution;
             }
-        }
-
-        /// The host sets the screen size here; the orientation follows the longer side.
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            s_iWidth = width;
-            s_iHeight = height;
-            fullScreen = fullscreen;
-            s_eOrientation = height > width ? ScreenOrientation.Portrait : ScreenOrientation.LandscapeLeft;
         }
     }
 }

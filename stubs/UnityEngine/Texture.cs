@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Texture and Texture2D, which keep their size and pixels and draw nothing.
+// Stand-in for the Unity engine: Texture and Texture2D, which keep their size and draw nothing.
 namespace UnityEngine
 {
     public class Texture : Object
@@ -12,35 +12,27 @@ namespace UnityEngine
         public virtual int width
         {
             get { return m_iWidth; }
-            set { m_iWidth = value; }
         }
 
         public virtual int height
         {
             get { return m_iHeight; }
-            set { m_iHeight = value; }
         }
     }
 
     public class Texture2D : Texture
     {
-        private byte[] m_ary_byImage;
-
-        public TextureFormat format { get; private set; }
-
         public Texture2D(int width, int height)
         {
             m_iWidth = width;
             m_iHeight = height;
-            format = TextureFormat.RGBA32;
         }
 
         public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height)
         {
-            this.format = format;
         }
 
-        /// <summary>Takes a PNG image (its size is read, its bytes kept); false for other data.</summary>
+        /// <summary>Takes a PNG image (its size is read); false for other data.</summary>
         public bool LoadImage(byte[] data)
         {
             Texture2D pRead = FromImageBytes(data);
@@ -48,7 +40,6 @@ namespace UnityEngine
                 return false;
             m_iWidth = pRead.m_iWidth;
             m_iHeight = pRead.m_iHeight;
-            m_ary_byImage = data;
             return true;
         }
 
