@@ -1,18 +1,10 @@
-// Stand-in for the Unity engine: Event, the GUI event being handled; the host may set the current one.
+// Stand-in for the Unity engine: Event, the GUI event being handled; with no GUI input the current one stays a layout event.
 namespace UnityEngine
 {
     public enum EventType
     {
-        MouseDown = 0,
-        MouseUp = 1,
-        MouseMove = 2,
-        MouseDrag = 3,
         KeyDown = 4,
-        KeyUp = 5,
-        ScrollWheel = 6,
-        Repaint = 7,
-        Layout = 8,
-        Used = 12
+        Layout = 8
     }
 
     public class Event
@@ -22,17 +14,9 @@ namespace UnityEngine
         public static Event current
         {
             get { return s_pCurrent; }
-            set { s_pCurrent = value ?? new Event(); }
         }
 
         public EventType type = EventType.Layout;
         public KeyCode keyCode = KeyCode.None;
-        public char character;
-        public Vector2 mousePosition;
-
-        public void Use()
-        {
-            type = EventType.Used;
-        }
     }
 }

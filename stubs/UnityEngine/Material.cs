@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Material : Object
     {
         private Dictionary<string, Color> m_dct_strName_to_Color = new Dictionary<string, Color>();
-        private Dictionary<string, float> m_dct_strName_to_fValue = new Dictionary<string, float>();
         private Dictionary<string, Texture> m_dct_strName_to_pTexture = new Dictionary<string, Texture>();
 
         public Shader shader;
@@ -46,17 +45,6 @@ namespace UnityEngine
             return m_dct_strName_to_Color.TryGetValue(name, out cValue) ? cValue : Color.white;
         }
 
-        public void SetFloat(string name, float value)
-        {
-            m_dct_strName_to_fValue[name] = value;
-        }
-
-        public float GetFloat(string name)
-        {
-            float fValue;
-            return m_dct_strName_to_fValue.TryGetValue(name, out fValue) ? fValue : 0f;
-        }
-
         public void SetTexture(string name, Texture value)
         {
             m_dct_strName_to_pTexture[name] = value;
@@ -72,7 +60,6 @@ namespace UnityEngine
         {
             shader = mat.shader;
             m_dct_strName_to_Color = new Dictionary<string, Color>(mat.m_dct_strName_to_Color);
-            m_dct_strName_to_fValue = new Dictionary<string, float>(mat.m_dct_strName_to_fValue);
             m_dct_strName_to_pTexture = new Dictionary<string, Texture>(mat.m_dct_strName_to_pTexture);
         }
 

@@ -11,8 +11,6 @@ namespace UnityEngine
         public bool enabled = true;
         public ShadowCastingMode shadowCastingMode = ShadowCastingMode.On;
         public bool receiveShadows = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
 
         public Material sharedMaterial
         {
@@ -29,11 +27,6 @@ namespace UnityEngine
         public Material[] sharedMaterials
         {
             get { return (Material[])m_ary_pMaterials.Clone(); }
-            set
-            {
-                m_ary_pMaterials = value == null ? new Material[0] : (Material[])value.Clone();
-                m_bInstanced = false;
-            }
         }
 
         /// <summary>The renderer's own copy of its first material, made on first use as the engine does.</summary>

@@ -8,16 +8,12 @@ public struct tk2dUITouch
 	public TouchPhase phase;
 	public int fingerId;
 	public Vector2 position;		//	Screen pixels, y up.
-	public Vector2 deltaPosition;
-	public float deltaTime;
 
 	public tk2dUITouch(TouchPhase ePhase, int iFingerId, Vector2 vPosition, Vector2 vDeltaPosition, float fDeltaTime)
 	{
 		phase = ePhase;
 		fingerId = iFingerId;
 		position = vPosition;
-		deltaPosition = vDeltaPosition;
-		deltaTime = fDeltaTime;
 	}
 
 	public Vector2 GetPosition()
@@ -51,7 +47,6 @@ public class tk2dUIItem : MonoBehaviour
 	/// The touch that last pressed the item, as it was last seen.
 	/// </summary>
 	public tk2dUITouch Touch { get { return m_touch; } }
-	public bool IsPressed { get { return m_bPressed; } }
 
 	internal void Press(tk2dUITouch touch)
 	{
@@ -175,11 +170,8 @@ public class tk2dUIManager : MonoBehaviour
 
 public class tk2dUICamera : MonoBehaviour
 {
-	public LayerMask raycastLayerMask = -1;
-
 	public void AssignRaycastLayerMask(LayerMask mask)
 	{
-		raycastLayerMask = mask;
 	}
 }
 
