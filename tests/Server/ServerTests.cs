@@ -178,22 +178,14 @@ namespace Tests.Server
                 pInputFiles.JSON_SaveGame = Resources.Load<TextAsset>("Scene/SaveGame");
                 pInputFiles.JSON_Server = Resources.Load<TextAsset>("Scene/Server");
                 pInputFiles.JSON_ServerSettings = Resources.Load<TextAsset>("Scene/ServerSettings");
-                pInputFiles.JSON_SceneLoadData = Resources.Load<TextAsset>("Scene/SceneLoadData");
                 RALREVAN.DebugOptions pDebugOptions = pEngine.AddComponent<RALREVAN.DebugOptions>();
                 pDebugOptions.ServerErrors = new RALREVAN.DebugOptions._ServerErrors();
-                pDebugOptions.ScreenResolutionOverrides = new RALREVAN.DebugOptions.ScreenResolutionOverride[0];
                 pDebugOptions.SplitRegionOverride = "US";
+                pDebugOptions.ScreenResolutionOverrides = new RALREVAN.DebugOptions.ScreenResolutionOverride[0];
                 pEngine.AddComponent<RALREVAN.TK2D.DebugOptions>();
                 pEngine.AddComponent<Game.DebugOptions>();
                 pEngine.AddComponent<Dalvatia.DebugOptions>();
-
-                GameObject pCamera = new GameObject("Main Camera");
-                pCamera.AddComponent<Camera>().orthographic = true;
-                pCamera.AddComponent<tk2dUICamera>();
-                new GameObject("tk2dUIManager").AddComponent<tk2dUIManager>();
-                RALREVAN.TK2D.MTLTK2D pMTLTK2D = new GameObject("TK2D").AddComponent<RALREVAN.TK2D.MTLTK2D>();
-                pMTLTK2D.ConfigurationFile = Resources.Load<TextAsset>("TK2D/Configuration");
-                pMTLTK2D.m_Cameras.Add(pCamera.GetComponent<Camera>());
+                new GameObject("TK2D").AddComponent<RALREVAN.TK2D.MTLTK2D>().ConfigurationFile = Resources.Load<TextAsset>("TK2D/Configuration");
             });
             RALREVAN.GameComponentRegistrar.RegisterGameComponentTypes();
             RALREVAN.TK2D.GameComponentRegistrar.RegisterGameComponentTypes();
