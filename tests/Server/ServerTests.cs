@@ -32,16 +32,19 @@ namespace Tests.Server
         private readonly List<string> m_lst_strFolders = new List<string>();
         private readonly TextWriter m_pConsole = Console.Out;
         private readonly StringWriter m_pLog = new StringWriter();
+        // The server writes its log from its own threads; the synchronized writer locks itself.
+        private readonly TextWriter m_pSyncLog;
 
         public ServerTests()
         {
-            Console.SetOut(m_pLog);
+            m_pSyncLog = TextWriter.Synchronized(m_pLog);
+            Console.SetOut(m_pSyncLog);
         }
 
         public void Dispose()
         {
             Console.SetOut(m_pConsole);
-            m_pConsole.Write(m_pLog.ToString());
+            m_pConsole.Write(Log());
             HostLoop.ClearScene();
             foreach (string strFolder in m_lst_strFolders)
                 Directory.Delete(strFolder, true);
@@ -254,7 +257,15 @@ namespace Tests.Server
                 Thread.Sleep(1);
                 HostLoop.Step((float)(pClock.Elapsed - pLastFrame).TotalSeconds);
                 pLastFrame = pClock.Elapsed;
-                Assert.DoesNotContain("Error: ", m_pLog.ToString());
+                Assert.DoesNotContain("Error: ", Log());
+            }
+        }
+
+        private string Log()
+        {
+            lock (m_pSyncLog)
+            {
+                return m_pLog.ToString();
             }
         }
 
