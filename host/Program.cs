@@ -55,7 +55,9 @@ namespace Host
                 Run(ary_strWords, strLine.Trim());
             }
 
+            // The player's process ends with the game: threads the game left running end with it.
             HostLoop.Quit();
+            Environment.Exit(0);
             return 0;
         }
 

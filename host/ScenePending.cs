@@ -17,6 +17,9 @@ namespace Host
             // through the override the base switches offer for an asset server of one's own.
             pAppFlow.DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>().AssetBundleServerOverride =
                 new System.Uri(System.IO.Path.Combine(HostLoop.ResourcesRoot, "AssetBundles", "DXT") + "/").AbsoluteUri;
+            // No device reports a store country here (Device.GetCountryCode has only Android's):
+            // the split region is set as in the editor, and the split config falls back to its default.
+            pAppFlow.DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>().SplitRegionOverride = "US";
             pAppFlow.DebugOptions_TK2D = DebugOptionsPrefab<RALREVAN.TK2D.DebugOptions>("DebugOptions_TK2D");
             pAppFlow.DebugOptions_Game = DebugOptionsPrefab<Game.DebugOptions>("DebugOptions_Game");
             pAppFlow.DebugOptions_Monopoly = DebugOptionsPrefab<Dalvatia.DebugOptions>("DebugOptions_Monopoly");
@@ -43,6 +46,7 @@ namespace Host
             Serialized(pEngineObject.AddComponent<RALREVAN.AudioData_Base>());
             Serialized(pEngineObject.AddComponent<RALREVAN.WB.AudioData_WB>());
             Serialized(pEngineObject.AddComponent<Game.AudioData_Game>());
+            Serialized(pEngineObject.AddComponent<Dalvatia.AudioData_Monopoly>());
 
             // The 2D Toolkit root: the menus hang under it; its prefabs, configuration, cameras and fonts.
             GameObject pTK2DObject = new GameObject("TK2D");

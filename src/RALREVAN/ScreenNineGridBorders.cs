@@ -89,6 +89,8 @@ namespace RALREVAN
             }
 
             ScreenMap = null;
+            // Organized once: the source data is dropped, so the owner's walk passes this by.
+            DisableBasePostReadOrganize();
         }
 
         public new ScreenNineGridBorders Clone()

@@ -118,6 +118,8 @@ namespace RALREVAN {
             ScreenMap = null;
             Landscape = null;
             Portrait = null;
+            // Organized once: the source data is dropped, so the owner's walk passes this by.
+            DisableBasePostReadOrganize();
         }
 
         public ScreenString Clone()

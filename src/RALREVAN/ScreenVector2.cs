@@ -256,6 +256,8 @@ namespace RALREVAN
             Type = null;
             Context = null;
             ContainerContext = null;
+            // Organized once: the source data is dropped, so the owner's walk passes this by.
+            DisableBasePostReadOrganize();
         }
 
 		/// <summary>

@@ -107,6 +107,11 @@ namespace UnityEngine
                 m_pTransform = pRect;
                 return pRect;
             }
+            foreach (RequireComponent pRequired in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+            {
+                if (GetComponent(pRequired.m_Type0) == null)
+                    AddComponent(pRequired.m_Type0);
+            }
             Component pComponent = (Component)Activator.CreateInstance(componentType, true);
             pComponent.m_pGameObject = this;
             m_lst_pComponents.Add(pComponent);

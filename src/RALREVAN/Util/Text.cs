@@ -256,15 +256,16 @@ namespace RALREVAN.Util
 		}
 
 		/// <summary>
-		/// The non-blank lines, trimmed.
+		/// The non-blank lines, trimmed at their end only: a line keeps its indentation (the debug
+		/// menu's tree is read from it).
 		/// </summary>
 		public static List<string> GetLines(string strText)
 		{
 			List<string> lst_strLines = new List<string>();
 			foreach (string strLine in strText.Split('\n'))
 			{
-				string strTrimmed = strLine.Trim();
-				if (strTrimmed.Length > 0)
+				string strTrimmed = strLine.TrimEnd();
+				if (strTrimmed.Trim().Length > 0)
 				{
 					lst_strLines.Add(strTrimmed);
 				}

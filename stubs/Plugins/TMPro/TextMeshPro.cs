@@ -344,6 +344,7 @@ namespace TMPro
 		}
 	}
 
+	[RequireComponent(typeof(TextContainer))]
 	public class TextMeshPro : TMP_Text
 	{
 	}

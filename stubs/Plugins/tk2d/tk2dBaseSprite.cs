@@ -4,6 +4,7 @@ using UnityEngine;
 /// <summary>
 /// A sprite of a collection. Its bounds are the sprite definition's, scaled.
 /// </summary>
+[RequireComponent(typeof(MeshRenderer))]
 public class tk2dBaseSprite : MonoBehaviour
 {
 	public enum Anchor
