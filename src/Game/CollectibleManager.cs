@@ -7,7 +7,6 @@ using System;
 using System.Collections.Generic;
 using Google.Protobuf;
 using RALREVAN.Util;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 namespace Game
 {

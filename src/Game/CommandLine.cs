@@ -6,7 +6,6 @@ using RALREVAN.WB;
 using RALREVAN.WB2D;
 using System;
 using System.Collections.Generic;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 using DebugCommandHandler = RALREVAN.WB.DebugCommandHandler;
 

@@ -4,7 +4,6 @@ using RALREVAN.Util;
 using RALREVAN.WB;
 using RALREVAN.WB2D;
 using System.Collections;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 
 namespace Game

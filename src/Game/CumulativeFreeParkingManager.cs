@@ -5,7 +5,6 @@ using RALREVAN.WB;
 using RALREVAN.WB2D;
 using System.Collections.Generic;
 using Google.Protobuf;
-using tk2dRuntime.TileMap;
 using UnityEngine;
 using LevelManager = RALREVAN.WB.LevelManager;
 

@@ -10,7 +10,6 @@ using static RALREVAN.TK2D.RALREVANText;
 using static RALREVAN.TK2D.JSON_AssetMap_TK2D;
 using static RALREVAN.TK2D.JSON_ScreenPositions_TK2D;
 
-using tk2dRuntime;
 
 namespace Game
 {

@@ -1,4 +1,3 @@
-using I2.Loc;
 using Prime31;
 using UnityEngine;
 

@@ -6,7 +6,6 @@ using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.Util;
 
-using tk2dUI;
 
 namespace RALREVAN.WB
 {

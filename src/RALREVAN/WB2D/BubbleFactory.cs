@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using TouchScript.Hit;
-using TouchScript.Gestures;
 
 using RALREVAN.TK2D;
 using RALREVAN.Util;

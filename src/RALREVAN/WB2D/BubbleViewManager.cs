@@ -4,8 +4,6 @@ using System.Linq;
 
 using UnityEngine;
 
-using TouchScript.Hit;
-using TouchScript.Gestures;
 
 using RALREVAN.TK2D;
 using RALREVAN.Util;

@@ -4,7 +4,6 @@ using RALREVAN;
 using RALREVAN.TK2D;
 using RALREVAN.WB;
 using RALREVAN.Util;
-using org.critterai.nav;
 
 namespace RALREVAN.WB2D
 {

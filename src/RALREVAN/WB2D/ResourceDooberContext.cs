@@ -1,5 +1,4 @@
 using UnityEngine;
-using I2.Loc;
 using RALREVAN.WB;
 
 namespace RALREVAN.WB2D
