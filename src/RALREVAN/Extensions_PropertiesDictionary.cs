@@ -119,9 +119,10 @@ namespace RALREVAN
 			return Text.GetStringArray(properties[strName]);
 		}
 
+		// An absent column reads as no items, as an empty cell does: the callers go through the array.
 		public static string[] GetStringArray_Optional(this Dictionary<string, string> properties, string strName)
 		{
-			return properties.ContainsKey(strName) ? properties.GetStringArray(strName) : null;
+			return properties.ContainsKey(strName) ? properties.GetStringArray(strName) : new string[0];
 		}
 
 		public static string[] GetArrayOfStrings(this Dictionary<string, string> properties, string strName)
