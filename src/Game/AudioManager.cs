@@ -65,10 +65,11 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.LevelUp_WidenedEffect, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.LevelUp_COUNTING, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Map, AudioGroupContexts.Get.SFX);
-            // The two music tracks go into the Music group so the music volume setting controls
+            // The music tracks go into the Music group so the music volume setting controls
             // them instead of the SFX one.
             RegisterAudioClip((int)AudioClipContext.BoardGameMusic, AudioGroupContexts.Get.Music);
             RegisterAudioClip((int)AudioClipContext.InGameMusic, AudioGroupContexts.Get.Music);
+            RegisterAudioClip((int)AudioClipContext.IntroMusic, AudioGroupContexts.Get.Music);
             RegisterAudioClip((int)AudioClipContext.Store_Open, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_Close, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_ClickTab, AudioGroupContexts.Get.SFX);

@@ -104,6 +104,7 @@ namespace TMPro
 	/// <summary>
 	/// The text's box: its size is the RectTransform's, placed about the origin by the anchor.
 	/// </summary>
+	[RequireComponent(typeof(RectTransform))]
 	public class TextContainer : MonoBehaviour
 	{
 		public TextContainerAnchors anchorPosition = TextContainerAnchors.Middle;
