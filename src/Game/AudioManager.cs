@@ -65,6 +65,10 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.LevelUp_WidenedEffect, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.LevelUp_COUNTING, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Map, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnSC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.SpendSC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Rent_TapToCollect, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Rent_Collection, AudioGroupContexts.Get.SFX);
             // The music tracks go into the Music group so the music volume setting controls
             // them instead of the SFX one.
             RegisterAudioClip((int)AudioClipContext.BoardGameMusic, AudioGroupContexts.Get.Music);

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.Reflection;
+using RALREVAN;
+using RALREVAN.WB;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using GameToolPlaceObject = Game.Tool_PlaceObject;
+using ResourceManager = RALREVAN.ResourceManager;
+using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
+
+namespace Tests.WB
+{
+    /// <summary>
+    /// The city's jobs as the player does them, in the whole game brought up by the start
+    /// program's scene (offline, in a save folder of its own) from the shipped data: a house on
+    /// the map (House_01 at 8,12), 1000 sc to start with, a house's rent of 10 sc a minute.
+    /// </summary>
+    public class CityJobsTests : IDisposable
+    {
+        private const float c_fFrame = 1.0f / 30.0f;
+
+        private readonly TextWriter m_pConsole = Console.Out;
+        private readonly StringWriter m_pLog = new StringWriter();
+        private readonly ITestOutputHelper m_pOutput;
+        private readonly string m_strFolder;
+
+        public CityJobsTests(ITestOutputHelper pOutput)
+        {
+            m_pOutput = pOutput;
+            m_strFolder = Path.Combine(Path.GetTempPath(), "CityJobsTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_strFolder);
+            Console.SetOut(m_pLog);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(m_pConsole);
+            m_pOutput.WriteLine(m_pLog.ToString());
+            KeepComponentsFromFinalizing();
+            HostLoop.ClearScene();
+            Directory.Delete(m_strFolder, true);
+        }
+
+        [Fact]
+        public void AHousePlacedWithThePlaceToolPaysItsBuildCost()
+        {
+            StartGame();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            GameToolPlaceObject pTool = StartPlacing("House_01", new Vector2i(14, 3));
+
+            Assert.True(tk2dUIManager.Press(ConfirmButton(pTool)));
+            Frames(10);
+
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(14, 3)) as BuildingObject;
+            Assert.NotNull(pHouse);
+            Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
+            Assert.Equal(WorldObject.Phase.CS, pHouse.GetCurrentGameplayPhase());
+            Assert.Equal(lSC - 100, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.False(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
+        }
+
+        [Fact]
+        public void AHouseIsNotPlacedWithoutItsBuildCost()
+        {
+            StartGame();
+            ResourceManager.Get.SetResourceCount("sc", 50);
+            int iObjects = WorldObjectManager.Get.AllWorldObjects.Count;
+            GameToolPlaceObject pTool = StartPlacing("House_01", new Vector2i(14, 3));
+
+            WorldObject pPlaced;
+            bool bRelocation;
+            bool bImmediate;
+            Assert.False(pTool.ConfirmPlacement(false, 0, out pPlaced, out bRelocation, out bImmediate));
+
+            Assert.Null(pPlaced);
+            Assert.Equal(iObjects, WorldObjectManager.Get.AllWorldObjects.Count);
+            Assert.Equal(50, ResourceManager.Get.GetResourceCount("sc"));
+        }
+
+        [Fact]
+        public void AHouseProducesRentOverTimeAndThePlayerCollectsIt()
+        {
+            StartGame();
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(8, 12)) as BuildingObject;
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            // Half the minute: the rent is not ready and nothing shows to collect.
+            TimeManager.Get.AdvanceDebugTimeOffset(30);
+            Frames(10);
+            Assert.Null(RentBubble(pHouse));
+
+            // The whole minute: the rent bubble shows, and a tap on it pays the minute's rent.
+            TimeManager.Get.AdvanceDebugTimeOffset(31);
+            Frames(10);
+            BubbleInfo pBubble = RentBubble(pHouse);
+            Assert.NotNull(pBubble);
+            Assert.True(tk2dUIManager.Press(((RALREVAN.WB2D.BubbleView_2D)pBubble.BubbleView).Button.GetComponent<tk2dUIItem>()));
+            Frames(60);
+
+            Assert.Equal(lSC + 10, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Null(RentBubble(pHouse));
+            // The next rent starts from the collection.
+            Assert.False(pHouse.GetResourceGeneration().AreResourcesCollectible());
+        }
+
+        #region Game
+        // The start program's scene, offline, until the world stands and the splash waits for the
+        // player's tap.
+        private void StartGame()
+        {
+            Application.persistentDataPath = m_strFolder;
+            // A component's finalizer clears its singleton, whichever instance that holds: the
+            // components of earlier starts in this process are finalized now, and the ones the
+            // new start replaces are kept from it.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            KeepComponentsFromFinalizing();
+            RALREVAN.WB.GameLogic pPrevious = RALREVAN.WB.GameLogic.Get;
+            // Each start of the program is a process of its own: the HUD's static cache of text
+            // widths starts empty.
+            ClearStatic(typeof(Game.HUD), "s_dct_iNumDigitsOrCommas_to_iTextWidth");
+            HostLoop.LoadScene("Main", () =>
+            {
+                Host.Scene.Build();
+                // The developer switches: no server, and the loading batch on the main thread, so
+                // that every start loads in the same order.
+                RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
+                pDebugOptions.OfflineMode = true;
+                pDebugOptions.DisableMultithreadedLoading = true;
+            });
+            // The game's components are made anew by the scene's start; the previous start's stay
+            // reachable until then.
+            for (int i = 0; i < 1800 && (RALREVAN.WB.GameLogic.Get == pPrevious || !RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete()); ++i)
+                Frames(1);
+            Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
+            Frames(30);
+        }
+
+        // What a card taken from the vault does: the place tool holds the building at a spot.
+        private static GameToolPlaceObject StartPlacing(string strBuildingID, Vector2i vGridLocation)
+        {
+            GameToolPlaceObject pTool = ToolManager.Get.GetTool<GameToolPlaceObject>();
+            pTool.Configure(WorldObjectSpecManager.Get.GetBuildingSpec(strBuildingID), vGridLocation, true);
+            ToolManager.Get.ActivateTool<GameToolPlaceObject>();
+            Frames(5);
+            Assert.True(pTool.CanObjectBePlacedAtCurrentLocation());
+            return pTool;
+        }
+
+        // The confirm button of the place tool's menu.
+        private static tk2dUIItem ConfirmButton(GameToolPlaceObject pTool)
+        {
+            RALREVAN.TK2D.Button pButton = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.ToolContextMenu_PlaceObject)
+                .GetField("m_pButton_Confirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ToolView.ContextMenu);
+            return pButton.GetComponent<tk2dUIItem>();
+        }
+
+        private static BubbleInfo RentBubble(BuildingObject pBuilding)
+        {
+            return pBuilding.GetBubbleInfoForFirstBubbleOfType((int)BubbleType.PeriodicResourceCollection);
+        }
+
+        private static void KeepComponentsFromFinalizing()
+        {
+            if (RALREVANEngine.Get == null)
+                return;
+            foreach (GameComponent pComponent in (System.Collections.IList)typeof(RALREVANEngine).GetField("m_lst_pComponents", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RALREVANEngine.Get))
+                GC.SuppressFinalize(pComponent);
+        }
+
+        private static void ClearStatic(Type pType, string strField)
+        {
+            ((System.Collections.IDictionary)pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        private static void Frames(int iCount)
+        {
+            for (int i = 0; i < iCount; ++i)
+                HostLoop.Step(c_fFrame);
+        }
+        #endregion
+    }
+}
