@@ -881,7 +881,7 @@ namespace RALREVAN.TK2D
 				pParentObject = this.ParentObject;
 			}
 
-			GameObject pGameObject = new GameObject();
+			GameObject pGameObject = new GameObject(strName);
 			// Destroy is deferred to the end of the frame, so the Transform still exists while
 			// RectTransform is added on the next line.
 			GameObject.Destroy(pGameObject.GetComponent<Transform>());

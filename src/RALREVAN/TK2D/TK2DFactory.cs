@@ -713,6 +713,8 @@ namespace RALREVAN.TK2D
             pGameObject.transform.SetLocalDepth(fDepth);
             // Centers the object on its parent's origin in X and Y. Depth is left as just set.
             pGameObject.transform.SetPositionXY(Vector2.zero);
+            // The prefab's name is followed by the texture's (or the part's) name.
+            pGameObject.name += " " + strAppendName;
 
             // Passing true includes inactive children, so hidden parts such as pressed sprites
             // also move to the current render layer.
