@@ -7,18 +7,23 @@
 //   items                  lists the UI items that can be pressed now, by path
 //   quit                   ends the program; the end of the input does too
 // Options: --data <folder> the persistent data folder (default: PersistentData under the working
-// directory), --fps <n> the frame rate of the loop (default 30).
+// directory), --fps <n> the frame rate of the loop (default 30). As in a player, a frame lasts at
+// least its frame time, so the game's clock keeps pace with the world's (the server's answers and
+// the timeouts that wait for them).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Threading;
 using UnityEngine;
+using Stopwatch = System.Diagnostics.Stopwatch;
 
 namespace Host
 {
     public static class Program
     {
         private static float s_fDeltaTime = 1.0f / 30.0f;
+        private static readonly Stopwatch s_pClock = Stopwatch.StartNew();
 
         public static int Main(string[] args)
         {
@@ -101,8 +106,17 @@ namespace Host
             for (int i = 0; i < iCount; ++i)
             {
                 Input.BeginFrame();
-                HostLoop.Step(s_fDeltaTime);
+                Step();
             }
+        }
+
+        private static void Step()
+        {
+            double dFrameEnd = s_pClock.Elapsed.TotalSeconds + s_fDeltaTime;
+            HostLoop.Step(s_fDeltaTime);
+            int iRestMilliseconds = (int)((dFrameEnd - s_pClock.Elapsed.TotalSeconds) * 1000.0);
+            if (iRestMilliseconds > 0)
+                Thread.Sleep(iRestMilliseconds);
         }
 
         // The item of the GameObject found by path (as GameObject.Find takes it) or else by name
@@ -149,7 +163,7 @@ namespace Host
                 Input.SetMousePosition(vScreen);
                 Input.SetMouseButton(0, ePhase == TouchPhase.Began);
                 Input.AddTouch(new Touch { fingerId = 0, position = vPosition, rawPosition = vPosition, phase = ePhase, tapCount = 1 });
-                HostLoop.Step(s_fDeltaTime);
+                Step();
             }
         }
 

@@ -1,0 +1,110 @@
+extern alias GameServer;
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace Tests.Start
+{
+    /// <summary>
+    /// The start program as the player runs it: a process of its own, in a folder of its own, with
+    /// typed lines; the server stand-in listens in this process on a free port.
+    /// </summary>
+    public class StartTests : IDisposable
+    {
+        private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "StartTests_" + Guid.NewGuid().ToString("N"));
+
+        public void Dispose()
+        {
+            Directory.Delete(m_strFolder, true);
+        }
+
+        [Fact]
+        public void TheWorldStartsToTheHUDAndItsMainButtonOpensTheMainMenu()
+        {
+            int iPort = GameServer::GameServer.Program.Start(0);
+            string strOutput = RunStart(iPort,
+                "frames 300",
+                "press TouchBlocker",
+                "frames 60",
+                "items",
+                "press Button Asset_Button_MainMenu_Normal",
+                "frames 30",
+                "items",
+                "quit");
+
+            string strHUDButton = "> TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_MainMenu_Normal";
+            int iPress = strOutput.IndexOf("> press " + strHUDButton.Substring(2), StringComparison.Ordinal);
+            Assert.True(iPress > 0, strOutput);
+            Assert.Contains(strHUDButton + "\n", strOutput.Substring(0, iPress));
+            Assert.Contains("> TK2D/Parent Object/Main Menu/", strOutput.Substring(iPress));
+            Assert.DoesNotContain("Exception", strOutput);
+            Assert.DoesNotContain("Error:", strOutput);
+        }
+
+        // The game's data in the program's folder (the resources are read from the nearest
+        // src/Resources), its tuning pointed at the server's port; returns what the program wrote.
+        private string RunStart(int iPort, params string[] ary_strLines)
+        {
+            string strResources = Path.Combine(m_strFolder, "src", "Resources");
+            CopyFolder(FindResources(), strResources);
+            foreach (string strTuning in Directory.GetFiles(Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning")))
+                File.WriteAllText(strTuning, Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": *[0-9]+", "\"ApiPort\": " + iPort));
+
+            ProcessStartInfo pStart = new ProcessStartInfo("dotnet")
+            {
+                WorkingDirectory = m_strFolder,
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+            };
+            pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            pStart.ArgumentList.Add("--data");
+            pStart.ArgumentList.Add(Path.Combine(m_strFolder, "PersistentData"));
+
+            StringBuilder pOutput = new StringBuilder();
+            using (Process pProcess = new Process { StartInfo = pStart })
+            {
+                pProcess.OutputDataReceived += (pSender, pLine) => { lock (pOutput) { pOutput.Append(pLine.Data).Append('\n'); } };
+                pProcess.ErrorDataReceived += (pSender, pLine) => { lock (pOutput) { pOutput.Append(pLine.Data).Append('\n'); } };
+                pProcess.Start();
+                pProcess.BeginOutputReadLine();
+                pProcess.BeginErrorReadLine();
+                foreach (string strLine in ary_strLines)
+                    pProcess.StandardInput.WriteLine(strLine);
+                pProcess.StandardInput.Close();
+                if (!pProcess.WaitForExit(90000))
+                    pProcess.Kill(true);
+                pProcess.WaitForExit();
+                lock (pOutput)
+                {
+                    Assert.True(pProcess.ExitCode == 0, pOutput.ToString());
+                    return pOutput.ToString();
+                }
+            }
+        }
+
+        private static string FindResources()
+        {
+            for (DirectoryInfo pDir = new DirectoryInfo(AppContext.BaseDirectory); pDir != null; pDir = pDir.Parent)
+            {
+                string strCandidate = Path.Combine(pDir.FullName, "src", "Resources");
+                if (Directory.Exists(strCandidate))
+                    return strCandidate;
+            }
+            throw new DirectoryNotFoundException("src/Resources");
+        }
+
+        private static void CopyFolder(string strFrom, string strTo)
+        {
+            Directory.CreateDirectory(strTo);
+            foreach (string strFile in Directory.GetFiles(strFrom))
+                File.Copy(strFile, Path.Combine(strTo, Path.GetFileName(strFile)));
+            foreach (string strDir in Directory.GetDirectories(strFrom))
+                CopyFolder(strDir, Path.Combine(strTo, Path.GetFileName(strDir)));
+        }
+    }
+}
