@@ -125,6 +125,9 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.BoardGame_Token_Disappear, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_Token_TransitionInBuilding, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_Token_TransitionOutBuilding, AudioGroupContexts.Get.SFX);
+            // The board game's cues (AudioClipContexts_Monopoly), GeneralReward to TileTrackMarkerMoving_12.
+            for (int iContext = (int)AudioClipContext.GeneralReward; iContext <= (int)AudioClipContext.TileTrackMarkerMoving_12; ++iContext)
+                RegisterAudioClip(iContext, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.DoobersAndNotifications_GeneralReward, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.DoobersAndNotifications_GeneralRewardSlush, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.DoobersAndNotifications_MiniPack, AudioGroupContexts.Get.SFX);
