@@ -2,13 +2,13 @@ extern alias GameServer;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using Ralrevan.Gameserver.Base.Proto;
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
-using JSON_Tuning_WB = RALREVAN.WB.JSON_Tuning_WB;
 using PlayerMarketSaleInfo = RALREVAN.WB.PlayerMarketSaleInfo;
 using ServerCommunication = RALREVAN.WB.ServerCommunication;
 using VisitManager = RALREVAN.WB.VisitManager;
@@ -129,6 +129,62 @@ namespace Tests.Server
             Assert.Equal("Buyer town", WatchStorefront()[2].SoldToName);
         }
 
+        [Fact]
+        public void TheProgramSignsUpSavesAndOnItsSecondStartLoadsTheSave()
+        {
+            // The program reads the resources beside its working folder: a copy whose tuning
+            // names the stand-in's port.
+            string strFolder = NewFolder();
+            string strResources = Path.Combine(strFolder, "src", "Resources");
+            foreach (string strFile in Directory.GetFiles(HostLoop.ResourcesRoot, "*", SearchOption.AllDirectories))
+            {
+                string strCopy = Path.Combine(strResources, Path.GetRelativePath(HostLoop.ResourcesRoot, strFile));
+                Directory.CreateDirectory(Path.GetDirectoryName(strCopy));
+                File.Copy(strFile, strCopy);
+            }
+            string strTuning = Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning", "Tuning_Packaged_Standard_001.txt");
+            File.WriteAllText(strTuning, File.ReadAllText(strTuning).Replace("\"ApiPort\": " + GameServer::GameServer.Program.iDefaultPort, "\"ApiPort\": " + s_iPort.Value));
+
+            // First start: the new town is signed up and saved once the player taps to continue.
+            string strFirst = RunProgram(strFolder);
+            string strSaveGame = File.ReadAllText(Path.Combine(strFolder, "PersistentData", "SaveGame.json"));
+            Assert.Contains("\"AnonymousPlayerId\":\"", System.Text.Json.JsonDocument.Parse(strSaveGame).RootElement.GetProperty("strData").GetString());
+            Assert.Contains("createUser -> 0", strFirst);
+            Assert.Contains("setGameState -> 0", strFirst);
+
+            // Second start: the kept id signs the same user in and its save comes back.
+            string strSecond = RunProgram(strFolder);
+            Assert.Contains("authenticate -> 0", strSecond);
+            Assert.Contains("getGameState -> 0", strSecond);
+            Assert.DoesNotContain("createUser", strSecond);
+        }
+
+        // Runs the start program in the folder with its typed lines (the loading, a tap on the
+        // tap-to-continue screen, the world's first frames) and returns what the program and the
+        // server logged meanwhile.
+        private string RunProgram(string strFolder)
+        {
+            int iLogStart = Log().Length;
+            ProcessStartInfo pStart = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+            pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            pStart.WorkingDirectory = strFolder;
+            pStart.RedirectStandardInput = true;
+            pStart.RedirectStandardOutput = true;
+            using (Process pProgram = Process.Start(pStart))
+            {
+                pProgram.OutputDataReceived += (pSender, pLine) => m_pSyncLog.WriteLine(pLine.Data);
+                pProgram.BeginOutputReadLine();
+                pProgram.StandardInput.Write("frames 3000\npress TouchBlocker\nframes 300\nquit\n");
+                pProgram.StandardInput.Close();
+                if (!pProgram.WaitForExit(120000))
+                {
+                    pProgram.Kill();
+                }
+                pProgram.WaitForExit();
+            }
+            return Log().Substring(iLogStart);
+        }
+
         #region Client
         private string NewFolder()
         {
@@ -211,8 +267,7 @@ namespace Tests.Server
             yield return RALREVANEngine.Get.StartCoroutine(SplitSettings.Get.Initialize());
             yield return RALREVANEngine.Get.StartCoroutine(InputFileManager.Get.LoadAllFiles());
             RALREVAN.JSONData.Get.LoadAllJSONs("English");
-            // The world layer's other data files don't load yet; the market and visits read its tuning.
-            SetField(typeof(RALREVAN.WB.JSONData), RALREVAN.WB.JSONData.Get, "m_Tuning_WB", InputFileManager.Get.GetJSONData<JSON_Tuning_WB>("JSON/WB/Tuning.txt"));
+            RALREVAN.WB.JSONData.Get.LoadAllJSONs();
             GameSaver.Get.Initialize();
             GameRestorer.Get.Initialize();
             RALREVAN.IdentityManager.Get.Initialize(PersistentDataManager.Get.Data.AnonymousPlayerId);
