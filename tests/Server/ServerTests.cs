@@ -100,15 +100,17 @@ namespace Tests.Server
             Run(RALREVAN.IdentityManager.Get.CreateAnonymousPlayerId(new ServerCommunication.Response<AuthData>()));
             string strSellerAnonymousId = RALREVAN.IdentityManager.Get.AnonymousIdString;
             NameTown("Seller town");
-            ServerCommunication.Response<UserInfo> pSeller = new ServerCommunication.Response<UserInfo>();
-            Run(ServerCommunication.Get.QueryUser(pSeller));
-            ServerCommunication.UserId pSellerId = pSeller.data.Id;
             ServerCommunication.OfferingId pSaleId = PutUpSale(2, 3, 40);
 
-            // The buyer signs up, visits the seller's town and buys from its storefront.
+            // The buyer signs up, finds the sale's ad in the listings (as the newsstand shows
+            // them), visits the seller's town and buys from its storefront.
             StartClient(NewFolder());
             Run(RALREVAN.IdentityManager.Get.CreateAnonymousPlayerId(new ServerCommunication.Response<AuthData>()));
             NameTown("Buyer town");
+            Run(RALREVAN.WB.PlayerMarketManager.Get.RequestSaleInfos_Listings());
+            PlayerMarketSaleInfo pListing = RALREVAN.WB.PlayerMarketManager.Get.GetSaleInfos_Listings().Find(pSale => pSale.SaleID == pSaleId);
+            Assert.NotNull(pListing);
+            ServerCommunication.UserId pSellerId = pListing.SellerId.Value;
             Run(VisitManager.Get.GatherInfoForVisit(pSellerId));
             ServerCommunication.Response<GetTownInfoResponseData> pTownInfo = VisitManager.Get.GetResult_Foreign_GetTownInfo();
             Assert.Equal(0, pTownInfo.responseCode);
@@ -143,7 +145,7 @@ namespace Tests.Server
                 File.Copy(strFile, strCopy);
             }
             string strTuning = Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning", "Tuning_Packaged_Standard_001.txt");
-            File.WriteAllText(strTuning, File.ReadAllText(strTuning).Replace("\"ApiPort\": " + GameServer::GameServer.Program.iDefaultPort, "\"ApiPort\": " + s_iPort.Value));
+            File.WriteAllText(strTuning, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": [0-9]+", "\"ApiPort\": " + s_iPort.Value));
 
             // First start: the new town is signed up and saved once the player taps to continue.
             string strFirst = RunProgram(strFolder);
@@ -194,12 +196,12 @@ namespace Tests.Server
             return strFolder;
         }
 
-        // What the create-sale menu sends for a sale in a slot of the storefront; the sale then
+        // What the create-sale menu sends for an advertised sale in a slot of the storefront; the sale then
         // shows in that slot of the storefront read back from the server.
         private ServerCommunication.OfferingId PutUpSale(int iSlot, uint uiQuantity, uint uiPrice)
         {
             ServerCommunication.Response<OfferingIdData> pResult = new ServerCommunication.Response<OfferingIdData>();
-            Run(ServerCommunication.Get.AddOffering(MarketId, null, (uint)iSlot, uiQuantity, uiPrice, 3600, 1, 0, pResult));
+            Run(ServerCommunication.Get.AddOffering(MarketId, null, (uint)iSlot, uiQuantity, uiPrice, 3600, 1, 3600, pResult));
             Assert.Equal(0, pResult.responseCode);
             Assert.True(WatchStorefront()[iSlot].SaleID == pResult.data.OfferingId);
             return pResult.data.OfferingId;
