@@ -70,6 +70,7 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.BoardGameMusic, AudioGroupContexts.Get.Music);
             RegisterAudioClip((int)AudioClipContext.InGameMusic, AudioGroupContexts.Get.Music);
             RegisterAudioClip((int)AudioClipContext.IntroMusic, AudioGroupContexts.Get.Music);
+            RegisterAudioClip((int)AudioClipContext.LoadingScreen, AudioGroupContexts.Get.Music);
             RegisterAudioClip((int)AudioClipContext.MainMenu_Open, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.MainMenu_Close, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_Open, AudioGroupContexts.Get.SFX);
