@@ -288,14 +288,17 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// The view is moved before borders under the new footprint are cleared, using the size
-        /// after the flip.
+        /// The view, if one exists (a border has none), is moved before borders under the new
+        /// footprint are cleared, using the size after the flip.
         /// </summary>
         virtual public void SetGridLocationAndFlipStatus( Vector2i vGridLocation, bool bFlipped )
         {
             m_vGridLocation = vGridLocation;
             m_bFlipped = bFlipped;
-            m_pView.SetViewPositionFromGridLocationAndFlipStatus( vGridLocation, m_bFlipped );
+            if (m_pView != null)
+            {
+                m_pView.SetViewPositionFromGridLocationAndFlipStatus( vGridLocation, m_bFlipped );
+            }
             WorldObjectManager.Get.ClearBordersUnderObject( vGridLocation, GetCurrentSize() );
         }
 
