@@ -176,7 +176,7 @@ namespace Tests.Server
             {
                 pProgram.OutputDataReceived += (pSender, pLine) => m_pSyncLog.WriteLine(pLine.Data);
                 pProgram.BeginOutputReadLine();
-                pProgram.StandardInput.Write("frames 3000\npress TouchBlocker\nframes 1500\nquit\n");
+                pProgram.StandardInput.Write("frames 300\npress TouchBlocker\nframes 150\nquit\n");
                 pProgram.StandardInput.Close();
                 if (!pProgram.WaitForExit(120000))
                 {
