@@ -83,13 +83,14 @@ namespace Tests.WB
         public void AHouseProducesRentOverTimeAndThePlayerCollectsIt()
         {
             StartGame();
-            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(8, 12)) as BuildingObject;
+            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             // Half the minute: the rent is not ready and nothing shows to collect.
             TimeManager.Get.AdvanceDebugTimeOffset(30);
             Frames(10);
             Assert.Null(RentBubble(pHouse));
+            Assert.False(pHouse.GetResourceGeneration().AreResourcesCollectible());
 
             // The whole minute: the rent bubble shows, and a tap on it pays the minute's rent.
             TimeManager.Get.AdvanceDebugTimeOffset(31);
@@ -138,6 +139,23 @@ namespace Tests.WB
             Frames(30);
         }
 
+        // A house placed and paid for, its build time passed and the player's tap on it that
+        // finishes the construction.
+        private static BuildingObject BuildHouse(Vector2i vGridLocation)
+        {
+            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing("House_01", vGridLocation))));
+            Frames(10);
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(vGridLocation) as BuildingObject;
+            TimeManager.Get.AdvanceDebugTimeOffset(60);
+            Frames(10);
+            ToolManager.Get.DeactivateActiveTools();
+            bool bSelected;
+            pHouse.HandleInput_TouchDown(out bSelected);
+            Frames(30);
+            Assert.True(pHouse.IsConstructed());
+            return pHouse;
+        }
+
         // What a card taken from the vault does: the place tool holds the building at a spot.
         private static GameToolPlaceObject StartPlacing(string strBuildingID, Vector2i vGridLocation)
         {
@@ -162,12 +180,17 @@ namespace Tests.WB
             return pBuilding.GetBubbleInfoForFirstBubbleOfType((int)BubbleType.PeriodicResourceCollection);
         }
 
+        // The singletons the game holds now (each class's s_instance); the next start replaces
+        // them.
         private static void KeepComponentsFromFinalizing()
         {
-            if (RALREVANEngine.Get == null)
-                return;
-            foreach (GameComponent pComponent in (System.Collections.IList)typeof(RALREVANEngine).GetField("m_lst_pComponents", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RALREVANEngine.Get))
-                GC.SuppressFinalize(pComponent);
+            foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
+            {
+                FieldInfo pField = pType.ContainsGenericParameters ? null : pType.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                object pInstance = pField != null && !pField.FieldType.IsValueType ? pField.GetValue(null) : null;
+                if (pInstance != null)
+                    GC.SuppressFinalize(pInstance);
+            }
         }
 
         private static void ClearStatic(Type pType, string strField)

@@ -148,10 +148,13 @@ namespace RALREVAN.TK2D
         }
 
         /// <summary>
-        /// Changes only the alpha; the colour is kept.
+        /// Changes only the alpha; the colour is kept. A list of sprites may hold null for a slot
+        /// that shows nothing, which is left alone.
         /// </summary>
         public static void SetAlpha(this tk2dBaseSprite pObject, float fAlpha)
         {
+            if (pObject == null)
+                return;
             Color color = pObject.color;
             color.a = fAlpha;
             pObject.color = color;
