@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using RALREVAN;
 using RALREVAN.WB;
@@ -7,6 +8,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 using GameToolPlaceObject = Game.Tool_PlaceObject;
+using ResourceCollection = RALREVAN.ResourceCollection;
 using ResourceManager = RALREVAN.ResourceManager;
 using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
 
@@ -104,6 +106,38 @@ namespace Tests.WB
             Assert.Null(RentBubble(pHouse));
             // The next rent starts from the collection.
             Assert.False(pHouse.GetResourceGeneration().AreResourcesCollectible());
+        }
+
+        [Fact]
+        public void AHouseOrderIsGeneratedAndFilledForItsReward()
+        {
+            StartGame();
+            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+
+            // The built house orders the goods of its order categories (a Wheat), paying their base
+            // reward (5 sc a Wheat, within the tuned variance of a tenth).
+            ResourceCollection pOrder = pHouse.GetResourceRequirementForUpgrade();
+            Assert.Equal(new[] { "Wheat" }, pOrder.GetResourceCodes().ToArray());
+            Assert.Equal(-1, pOrder.GetResourceCount("Wheat"));
+            long lReward = pHouse.GetBuildingUpgradeReward().GetResourceCount("sc");
+            Assert.InRange(lReward, 4, 6);
+
+            // The player has the Wheat, opens the house and fills the order.
+            ResourceManager.Get.AddResourceCount("Wheat", 1);
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            float fProgress = pHouse.GetSubLevelProgress();
+            RALREVAN.WB2D.Tool_InteractWithObject pTool = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            pTool.Configure(pHouse);
+            ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            Frames(10);
+            object pMenu = typeof(RALREVAN.WB2D.ToolContextMenu_InteractWithObject).GetField("m_pMenu_Context_Building", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ContextMenu);
+            RALREVAN.TK2D.Button pUpgrade = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.Menu_Context_Building_Upgrade).GetField("m_pButton_Upgrade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
+            Assert.True(tk2dUIManager.Press(pUpgrade.GetComponent<tk2dUIItem>()));
+            Frames(300);
+
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
+            Assert.Equal(lSC + lReward, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.True(pHouse.GetSubLevelProgress() > fProgress);
         }
 
         #region Game
