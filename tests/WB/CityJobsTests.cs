@@ -126,18 +126,36 @@ namespace Tests.WB
             ResourceManager.Get.AddResourceCount("Wheat", 1);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
             float fProgress = pHouse.GetSubLevelProgress();
-            RALREVAN.WB2D.Tool_InteractWithObject pTool = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>();
-            pTool.Configure(pHouse);
-            ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
-            Frames(10);
-            object pMenu = typeof(RALREVAN.WB2D.ToolContextMenu_InteractWithObject).GetField("m_pMenu_Context_Building", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ContextMenu);
-            RALREVAN.TK2D.Button pUpgrade = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.Menu_Context_Building_Upgrade).GetField("m_pButton_Upgrade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
-            Assert.True(tk2dUIManager.Press(pUpgrade.GetComponent<tk2dUIItem>()));
+            Assert.True(tk2dUIManager.Press(UpgradeButton(pHouse)));
             Frames(300);
 
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
             Assert.Equal(lSC + lReward, ResourceManager.Get.GetResourceCount("sc"));
             Assert.True(pHouse.GetSubLevelProgress() > fProgress);
+        }
+
+        [Fact]
+        public void AHouseOrderIsNotFilledWithoutItsGoods()
+        {
+            StartGame();
+            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+            ResourceCollection pOrder = pHouse.GetResourceRequirementForUpgrade();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            float fProgress = pHouse.GetSubLevelProgress();
+
+            // The menu for the missing goods offers them for hard currency; the player closes it.
+            Assert.True(tk2dUIManager.Press(UpgradeButton(pHouse)));
+            Frames(30);
+            RALREVAN.WB.Menu_NotEnoughResources pMenu = RALREVAN.WB.Menu_NotEnoughResources.Get;
+            Assert.True(pMenu.Showing);
+            RALREVAN.TK2D.Button pClose = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB.Menu_NotEnoughResources).GetField("m_pButton_Close", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
+            Assert.True(tk2dUIManager.Press(pClose.GetComponent<tk2dUIItem>()));
+            Frames(60);
+
+            Assert.False(pMenu.Showing);
+            Assert.Same(pOrder, pHouse.GetResourceRequirementForUpgrade());
+            Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(fProgress, pHouse.GetSubLevelProgress());
         }
 
         #region Game
@@ -187,6 +205,9 @@ namespace Tests.WB
             pHouse.HandleInput_TouchDown(out bSelected);
             Frames(30);
             Assert.True(pHouse.IsConstructed());
+            // The house's menus moved the view to fit them; the player looks back at the house.
+            RALREVAN.WB2D.WorldView.Get.CenterView(pHouse.GridLocation.ToV2());
+            Frames(5);
             return pHouse;
         }
 
@@ -207,6 +228,18 @@ namespace Tests.WB
             RALREVAN.TK2D.Button pButton = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.ToolContextMenu_PlaceObject)
                 .GetField("m_pButton_Confirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ToolView.ContextMenu);
             return pButton.GetComponent<tk2dUIItem>();
+        }
+
+        // The player's tap on the house opens its upgrade menu: its upgrade button.
+        private static tk2dUIItem UpgradeButton(BuildingObject pHouse)
+        {
+            RALREVAN.WB2D.Tool_InteractWithObject pTool = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            pTool.Configure(pHouse);
+            ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            Frames(10);
+            object pMenu = typeof(RALREVAN.WB2D.ToolContextMenu_InteractWithObject).GetField("m_pMenu_Context_Building", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ContextMenu);
+            RALREVAN.TK2D.Button pUpgrade = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.Menu_Context_Building_Upgrade).GetField("m_pButton_Upgrade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
+            return pUpgrade.GetComponent<tk2dUIItem>();
         }
 
         private static BubbleInfo RentBubble(BuildingObject pBuilding)
