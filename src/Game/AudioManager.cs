@@ -81,6 +81,8 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.Store_Reject, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_Refresh, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_Reset, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Inventory_Open, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Inventory_Close, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_Pick_1, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_Drop_1, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_TokenAttachment, AudioGroupContexts.Get.SFX);
