@@ -93,6 +93,7 @@ namespace Host
         private static GameObject ScrollableAreaPrefab()
         {
             GameObject pPrefab = HostLoop.CreatePrefab("ScrollableArea");
+            pPrefab.AddComponent<BoxCollider>();
             RALREVAN.TK2D.ScrollableArea pArea = Serialized(pPrefab.AddComponent<RALREVAN.TK2D.ScrollableArea>());
             pArea.contentContainer = new GameObject("Content");
             pArea.contentContainer.transform.SetParent(pPrefab.transform);
