@@ -49,6 +49,9 @@ namespace Game
             // Registering a clip ties its enum number to a volume group. A clip that is never
             // registered here has no group to play under.
             RegisterAudioClip((int)AudioClipContext.CashCounting, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.SpendHC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnHC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnSC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_ClearResource, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_SilverMineral, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_Wood, AudioGroupContexts.Get.SFX);

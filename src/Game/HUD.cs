@@ -2057,7 +2057,7 @@ namespace Game
                     // text configs with the same font metrics, or one wallet gets the other's
                     // width. A width that rounds to 0 is never treated as cached and is measured
                     // again each time.
-                    s_dct_iNumDigitsOrCommas_to_iTextWidth.Add(iNumCharsToDisplay, iTextWidth);
+                    s_dct_iNumDigitsOrCommas_to_iTextWidth[iNumCharsToDisplay] = iTextWidth;
                     // The real text is set back after the measuring pass. Without this line the
                     // counter would show the '8' pattern.
                     pText.SetText(strText);

@@ -3,34 +3,46 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
 using Dalvatia;
 using RALREVAN;
 using RALREVAN.TK2D;
 using UnityEngine;
+using Google.Protobuf;
 using Xunit;
 using BoardGamePresentation = Dalvatia.BoardGamePresentation;
 using BoardManager = Dalvatia.BoardManager;
 using DiceRollManager = Dalvatia.DiceRollManager;
 
+// The game's start runs once a process and before any other scene: its statics stand for one start.
+[assembly: TestCollectionOrderer("Tests.Board.BoardGameFirst", "Tests")]
+
 namespace Tests.Board
 {
     /// <summary>
-    /// The board game as the player plays it: the program's scene starts a new game (offline, past the
-    /// tap to continue), a turn begins where the game begins it (the roll click) and each menu the
-    /// turn opens is tapped as the player taps it. The board is the one the data ships.
+    /// Runs the board's tests first, the others after them in their own order.
     /// </summary>
-    public class BoardTests : IDisposable
+    public class BoardGameFirst : ITestCollectionOrderer
+    {
+        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> lst_pCollections)
+        {
+            return System.Linq.Enumerable.OrderBy(lst_pCollections, pCollection => pCollection.DisplayName.Contains("Tests.Board.") ? 0 : 1);
+        }
+    }
+
+    /// <summary>
+    /// The program's scene with a new game started in it (offline, past the tap to continue), once
+    /// for the board's tests: the game's statics stand for one start a process.
+    /// </summary>
+    public sealed class BoardGame : IDisposable
     {
         private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "BoardTests_" + Guid.NewGuid().ToString("N"));
         private readonly TextWriter m_pConsole = Console.Out;
-        private readonly StringWriter m_pLog = new StringWriter();
-        private readonly List<string> m_lst_strMenusTapped = new List<string>();
-        private int m_iCheckLogFrom = int.MaxValue;
 
-        public BoardTests()
+        public readonly StringWriter Log = new StringWriter();
+
+        public BoardGame()
         {
-            Console.SetOut(m_pLog);
+            Console.SetOut(Log);
             Directory.CreateDirectory(m_strFolder);
             Application.persistentDataPath = m_strFolder;
             HostLoop.LoadScene("Main", () =>
@@ -40,17 +52,62 @@ namespace Tests.Board
                 pAppFlow.DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>().OfflineMode = true;
                 pAppFlow.DebugOptions_TK2D.GetComponent<RALREVAN.TK2D.DebugOptions>().SkipTapToContinue = true;
             });
-            Frames(() => RALREVAN.GameLogic.Get != null && !RALREVAN.GameLogic.Get.IsInitializing);
-            // From here on the board is played: what goes wrong in a frame is logged, and nothing may.
-            m_iCheckLogFrom = m_pLog.ToString().Length;
+            System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
+            while (!(Game.GameLogic.Get != null && !Game.GameLogic.Get.IsInitializing) && pClock.Elapsed.TotalSeconds < 20)
+                HostLoop.Step(1.0f / 30.0f);
         }
 
         public void Dispose()
         {
             Console.SetOut(m_pConsole);
-            m_pConsole.Write(m_pLog.ToString());
+            m_pConsole.Write(Log.ToString());
             HostLoop.ClearScene();
             Directory.Delete(m_strFolder, true);
+        }
+    }
+
+    /// <summary>
+    /// The board game as the player plays it: a turn begins where the game begins it (the roll
+    /// click) and each menu the turn opens is tapped as the player taps it. The board is the one the
+    /// data ships. Each test puts the token on its tile with the day's roll ready through the
+    /// game's own restore, so the tests stand in any order.
+    /// </summary>
+    public class BoardTests : IClassFixture<BoardGame>
+    {
+        private readonly BoardGame m_pGame;
+        private readonly StringWriter m_pLog;
+        private readonly List<string> m_lst_strMenusTapped = new List<string>();
+        private readonly int m_iCheckLogFrom;
+        // Whether the player buys the roll that the purchase menu offers.
+        private bool m_bBuyRoll;
+
+        public BoardTests(BoardGame pGame)
+        {
+            m_pGame = pGame;
+            m_pLog = pGame.Log;
+            Assert.True(Game.GameLogic.Get != null && !Game.GameLogic.Get.IsInitializing, "The game did not start:\n" + m_pLog);
+            // A turn an earlier test left unfinished ends as the game ends it on shutdown.
+            BoardGamePresentation.Get.Destroy();
+            RestoreBoard(0);
+            // From here on the board is played: what goes wrong in a frame is logged, and nothing may.
+            m_iCheckLogFrom = m_pLog.ToString().Length;
+        }
+
+        // The token on the tile, no move made yet and the day's roll ready, as a restored game has them.
+        private static void RestoreBoard(int iTile)
+        {
+            Game.GameContextData pContext = new Game.GameContextData();
+            pContext.BoardManagerData = new BoardManager_MonopolyData { CurrentBoardTileIndex = iTile }.ToByteString();
+            using (MemoryStream pStream = new MemoryStream())
+            {
+                Google.Protobuf.CodedOutputStream pOutput = new Google.Protobuf.CodedOutputStream(pStream);
+                pOutput.WriteTag(1, Google.Protobuf.WireFormat.WireType.Varint);
+                pOutput.WriteInt32(-1);
+                pOutput.Flush();
+                pContext.DiceRollManagerData = Google.Protobuf.ByteString.CopyFrom(pStream.ToArray());
+            }
+            BoardManager.Get.ReadFromRestoreCode(pContext, 0);
+            DiceRollManager.Get.ReadFromRestoreCode(pContext, 0);
         }
 
         // Job: the day's roll moves the token as many tiles as the dice show.
@@ -59,8 +116,10 @@ namespace Tests.Board
         {
             Assert.Equal("Go", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
             Assert.True(DiceRollManager.Get.IsRollReady());
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
 
             PlayTurn("1", "3");
+            WaitForCoins(iCoins + 10);
 
             Assert.Equal(4, DiceManager.Get.GetValueOfCurrentRoll());
             Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
@@ -68,6 +127,76 @@ namespace Tests.Board
             Assert.Equal(1, BoardManager.Get.TotalMovesEver);
             // The day's roll is spent.
             Assert.False(DiceRollManager.Get.IsRollReady());
+        }
+
+        // Job: landing on a property tile pays the property's reward (no houses or hotels on its
+        // progression yet: the base amount), collected with the deed's tap.
+        [Fact]
+        public void APropertyLandedOnPaysItsReward()
+        {
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+
+            PlayTurn("1", "2");
+
+            Assert.True(BoardManager.Get.IsOnPropertyTile());
+            Assert.Equal("Prop_BmRt_2", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
+            Assert.Contains("Menu_PropertyTile", m_lst_strMenusTapped);
+            // The data's reward: 50, and 25 a house and 100 a hotel of the property's progression
+            // built in the town.
+            BoardManager.PropertyTileInfo pInfo = BoardManager.Get.GetPropertyTileInfo(3);
+            WaitForCoins(iCoins + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels);
+        }
+
+        // Job: once the day's roll is spent, a roll is bought for the hurry cost; the roll that goes
+        // past Go stops there for Go's reward, then goes on around the board.
+        [Fact]
+        public void ABoughtRollPastGoPaysGosRewardAndWrapsAroundTheBoard()
+        {
+            PlayTurn("3", "4");
+            Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+            long iCash = ResourceManager.Get.GetResourceCount("hc");
+
+            m_bBuyRoll = true;
+            PlayTurn("2", "4");
+
+            Assert.Equal(iCash - 5, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Contains("Menu_GOTile", m_lst_strMenusTapped);
+            // 7 + 6 on a board of 10 tiles.
+            Assert.Equal(3, BoardManager.Get.GetCurrentBoardTileIndex());
+            // The stop at Go is a move of its own.
+            Assert.Equal(3, BoardManager.Get.TotalMovesEver);
+            // Go's 200 and the property's reward.
+            BoardManager.PropertyTileInfo pInfo = BoardManager.Get.GetPropertyTileInfo(3);
+            WaitForCoins(iCoins + 200 + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels);
+        }
+
+        // Job: the Go To Jail tile shows its card and sends the token back to jail, which pays the
+        // going-to-jail reward; the next roll leaves jail like any other tile.
+        [Fact]
+        public void GoToJailSendsTheTokenToJailAndTheNextRollLeavesIt()
+        {
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+
+            PlayTurn("4", "4");
+
+            Assert.Contains("Menu_GoToJailTile", m_lst_strMenusTapped);
+            Assert.True(BoardManager.Get.IsOnJustVisiting());
+            Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
+            WaitForCoins(iCoins + 20);
+
+            m_bBuyRoll = true;
+            PlayTurn("1", "2");
+            Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
+        }
+
+        // The reward flies to the counter before it counts.
+        private void WaitForCoins(long iExpected)
+        {
+            System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
+            while (ResourceManager.Get.GetResourceCount("sc") != iExpected && pClock.Elapsed.TotalSeconds < 5)
+                Frames(() => true, 1);
+            Assert.Equal(iExpected, ResourceManager.Get.GetResourceCount("sc"));
         }
 
         private void PlayTurn(params string[] ary_strDice)
@@ -82,9 +211,15 @@ namespace Tests.Board
             });
         }
 
-        // The player taps each board menu that stands open.
+        // The player taps each board menu that stands open, and buys the roll offered.
         private void TapOpenMenus()
         {
+            if (m_bBuyRoll && Menu_PurchaseRoll.Get.Showing)
+            {
+                UIButtonWithCost pPurchase = (UIButtonWithCost)typeof(Menu_PurchaseRoll).GetField("m_pButtonWithCost_PurchaseRoll", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Menu_PurchaseRoll.Get);
+                if (tk2dUIManager.Press(pPurchase.ButtonObject.GetComponent<tk2dUIItem>()))
+                    m_lst_strMenusTapped.Add("Menu_PurchaseRoll");
+            }
             Tap(Menu_PropertyTile.Get);
             Tap(Menu_GOTile.Get);
             Tap(Menu_GoToJailTile.Get);
@@ -103,12 +238,12 @@ namespace Tests.Board
         }
 
         // Frames of a thirtieth of a second; the dice play back in real time meanwhile.
-        private void Frames(Func<bool> fnDone)
+        private void Frames(Func<bool> fnDone, int iAtLeast = 0)
         {
             System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
-            while (!fnDone())
+            for (int iFrame = 0; iFrame < iAtLeast || !fnDone(); ++iFrame)
             {
-                Assert.True(pClock.Elapsed.TotalSeconds < 30, "Still waiting after 30 seconds");
+                Assert.True(pClock.Elapsed.TotalSeconds < 15, "Still waiting after 15 seconds: " + string.Join(", ", m_lst_strMenusTapped) + "\n" + m_pLog.ToString().Substring(Math.Max(0, m_pLog.ToString().Length - 3000)));
                 HostLoop.Step(1.0f / 30.0f);
                 string strLog = m_pLog.ToString();
                 int iError = m_iCheckLogFrom < strLog.Length ? strLog.IndexOf("Error: ", m_iCheckLogFrom, StringComparison.Ordinal) : -1;
