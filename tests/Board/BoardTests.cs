@@ -171,6 +171,56 @@ namespace Tests.Board
             WaitForCoins(iCoins + 200 + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels);
         }
 
+        // Rule: without the hurry cost no roll is bought: the store opens and the token stays.
+        [Fact]
+        public void WithoutTheHurryCostNoRollIsBought()
+        {
+            PlayTurn("3", "4");
+            long iCash = ResourceManager.Get.GetResourceCount("hc");
+            ResourceManager.Get.ApplyTransaction(new ResourceCollection("hc", -iCash));
+            try
+            {
+                m_bBuyRoll = true;
+                PlayTurn("1", "1");
+
+                Assert.Equal(0, ResourceManager.Get.GetResourceCount("hc"));
+                Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
+                Assert.Equal(1, BoardManager.Get.TotalMovesEver);
+                Assert.True(Game.Menu_ResourceStore.Get.Showing);
+            }
+            finally
+            {
+                Game.Menu_ResourceStore.Get.Close();
+                ResourceManager.Get.ApplyTransaction(new ResourceCollection("hc", iCash));
+            }
+        }
+
+        // Job: the chance tile deals its card: three hidden rewards (the data's bad, fair and good
+        // ones, shuffled), kept in the turn's state so that a restart deals the same card.
+        [Fact]
+        public void AChanceTileDealsItsCard()
+        {
+            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "1" });
+            RALREVANEngine.Get.StartCoroutine(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll());
+            try
+            {
+                Frames(() => Menu_TakeAChance.Get.Showing);
+
+                Assert.True(BoardManager.Get.IsOnChanceTile());
+                Assert.True(BoardGamePresentation.Get.IsInTakeAChance());
+                List<long> lst_iRewards = new List<long>();
+                foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetTakeAChanceState().Rewards)
+                    lst_iRewards.Add(pReward.GetResourceCount("sc"));
+                lst_iRewards.Sort();
+                Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
+            }
+            finally
+            {
+                // The card is scratched by dragging over it, which the touch stand-in doesn't do.
+                Menu_TakeAChance.Get.Close();
+            }
+        }
+
         // Job: the Go To Jail tile shows its card and sends the token back to jail, which pays the
         // going-to-jail reward; the next roll leaves jail like any other tile.
         [Fact]
