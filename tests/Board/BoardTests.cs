@@ -74,7 +74,6 @@ namespace Tests.Board
     /// </summary>
     public class BoardTests : IClassFixture<BoardGame>
     {
-        private readonly BoardGame m_pGame;
         private readonly StringWriter m_pLog;
         private readonly List<string> m_lst_strMenusTapped = new List<string>();
         private readonly int m_iCheckLogFrom;
@@ -83,28 +82,28 @@ namespace Tests.Board
 
         public BoardTests(BoardGame pGame)
         {
-            m_pGame = pGame;
             m_pLog = pGame.Log;
             Assert.True(Game.GameLogic.Get != null && !Game.GameLogic.Get.IsInitializing, "The game did not start:\n" + m_pLog);
             // A turn an earlier test left unfinished ends as the game ends it on shutdown.
             BoardGamePresentation.Get.Destroy();
-            RestoreBoard(0);
+            RestoreBoard();
             // From here on the board is played: what goes wrong in a frame is logged, and nothing may.
             m_iCheckLogFrom = m_pLog.ToString().Length;
         }
 
-        // The token on the tile, no move made yet and the day's roll ready, as a restored game has them.
-        private static void RestoreBoard(int iTile)
+        // The token on Go, no move made yet and the day's roll ready (no day of a last roll), as a
+        // restored game has them.
+        private static void RestoreBoard()
         {
             Game.GameContextData pContext = new Game.GameContextData();
-            pContext.BoardManagerData = new BoardManager_MonopolyData { CurrentBoardTileIndex = iTile }.ToByteString();
+            pContext.BoardManagerData = new BoardManager_MonopolyData().ToByteString();
             using (MemoryStream pStream = new MemoryStream())
             {
-                Google.Protobuf.CodedOutputStream pOutput = new Google.Protobuf.CodedOutputStream(pStream);
-                pOutput.WriteTag(1, Google.Protobuf.WireFormat.WireType.Varint);
+                CodedOutputStream pOutput = new CodedOutputStream(pStream);
+                pOutput.WriteTag(1, WireFormat.WireType.Varint);
                 pOutput.WriteInt32(-1);
                 pOutput.Flush();
-                pContext.DiceRollManagerData = Google.Protobuf.ByteString.CopyFrom(pStream.ToArray());
+                pContext.DiceRollManagerData = ByteString.CopyFrom(pStream.ToArray());
             }
             BoardManager.Get.ReadFromRestoreCode(pContext, 0);
             DiceRollManager.Get.ReadFromRestoreCode(pContext, 0);
@@ -129,8 +128,8 @@ namespace Tests.Board
             Assert.False(DiceRollManager.Get.IsRollReady());
         }
 
-        // Job: landing on a property tile pays the property's reward (no houses or hotels on its
-        // progression yet: the base amount), collected with the deed's tap.
+        // Job: landing on a property tile shows its deed and pays the property's reward, which grows
+        // with the houses and hotel of its progression that the town holds.
         [Fact]
         public void APropertyLandedOnPaysItsReward()
         {
