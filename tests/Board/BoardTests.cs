@@ -265,9 +265,7 @@ namespace Tests.Board
         {
             if (m_bBuyRoll && Menu_PurchaseRoll.Get.Showing)
             {
-                UIButtonWithCost pPurchase = (UIButtonWithCost)typeof(Menu_PurchaseRoll).GetField("m_pButtonWithCost_PurchaseRoll", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Menu_PurchaseRoll.Get);
-                if (tk2dUIManager.Press(pPurchase.ButtonObject.GetComponent<tk2dUIItem>()))
-                    m_lst_strMenusTapped.Add("Menu_PurchaseRoll");
+                Press(Field<UIButtonWithCost>(Menu_PurchaseRoll.Get, typeof(Menu_PurchaseRoll), "m_pButtonWithCost_PurchaseRoll").ButtonObject, "Menu_PurchaseRoll");
             }
             Tap(Menu_PropertyTile.Get);
             Tap(Menu_GOTile.Get);
@@ -279,11 +277,20 @@ namespace Tests.Board
 
         private void Tap(Menu_Base pMenu)
         {
-            if (pMenu == null || !pMenu.Showing)
-                return;
-            Button pInterceptor = (Button)typeof(Menu_Base).GetField("m_pButton_TouchInterceptor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pMenu);
-            if (pInterceptor != null && tk2dUIManager.Press(pInterceptor.GetComponent<tk2dUIItem>()))
-                m_lst_strMenusTapped.Add(pMenu.GetType().Name);
+            if (pMenu != null && pMenu.Showing)
+                Press(Field<Button>(pMenu, typeof(Menu_Base), "m_pButton_TouchInterceptor"), pMenu.GetType().Name);
+        }
+
+        // A touch reaches a button whose collider is on.
+        private void Press(Button pButton, string strTapped)
+        {
+            if (pButton != null && pButton.GetComponent<BoxCollider>().enabled && tk2dUIManager.Press(pButton.GetComponent<tk2dUIItem>()))
+                m_lst_strMenusTapped.Add(strTapped);
+        }
+
+        private static T Field<T>(object pObject, Type pType, string strField)
+        {
+            return (T)pType.GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pObject);
         }
 
         // Frames of a thirtieth of a second; the dice play back in real time meanwhile.
