@@ -27,13 +27,14 @@ namespace Tests.HUD
         }
 
         [Fact]
-        public void TheCurrencyButtonsOpenTheirStoresAndTheInventoryButtonTheCardInventory()
+        public void TheCurrencyButtonsOpenTheirStoresAndTheInventoryButtonOpensAndClosesTheCardInventory()
         {
             string[] ary_strItems = RunStart(
                 "press SC Parent/Button Asset_Normal",
                 "press Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Normal",
                 "press HC Parent/Button Asset_Normal",
                 "press Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Normal",
+                "press Button Asset_Button_CardInventory_Normal",
                 "press Button Asset_Button_CardInventory_Normal");
 
             Assert.Contains("> " + c_strHUD + "SC Parent/Button Asset_Normal\n", ary_strItems[0]);
@@ -46,6 +47,8 @@ namespace Tests.HUD
             Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Rent_Normal\n", ary_strItems[5]);
             Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Decorations_Normal\n", ary_strItems[5]);
             Assert.Contains("> " + c_strInventory + "Button Asset_Button_Filter_Rent_0_Normal\n", ary_strItems[5]);
+            // The same button closes it again.
+            Assert.DoesNotContain("> TK2D/Parent Object/Menu CardInventory/", ary_strItems[6]);
         }
 
         [Fact]
