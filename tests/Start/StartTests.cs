@@ -22,10 +22,9 @@ namespace Tests.Start
         }
 
         [Fact]
-        public void TheWorldStartsToTheHUDAndItsMainButtonOpensTheMainMenu()
+        public void TheWorldStartsToTheHUDAndItsMainButtonOpensTheMainMenuAndItsSettings()
         {
-            int iPort = GameServer::GameServer.Program.Start(0);
-            string strOutput = RunStart(iPort,
+            string strOutput = RunStart(m_strFolder,
                 "frames 300",
                 "press TouchBlocker",
                 "frames 60",
@@ -33,29 +32,38 @@ namespace Tests.Start
                 "press Button Asset_Button_MainMenu_Normal",
                 "frames 30",
                 "items",
+                "press SlicedButton Asset_Button_Settings_Normal",
+                "frames 10",
+                "items",
                 "quit");
 
             string strHUDButton = "> TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_MainMenu_Normal";
             int iPress = strOutput.IndexOf("> press " + strHUDButton.Substring(2), StringComparison.Ordinal);
-            Assert.True(iPress > 0, strOutput);
+            int iSettings = strOutput.IndexOf("> press TK2D/Parent Object/Main Menu/", StringComparison.Ordinal);
+            Assert.True(iPress > 0 && iSettings > iPress, strOutput);
             Assert.Contains(strHUDButton + "\n", strOutput.Substring(0, iPress));
-            Assert.Contains("> TK2D/Parent Object/Main Menu/", strOutput.Substring(iPress));
+            string strMainMenu = strOutput.Substring(iPress, iSettings - iPress);
+            foreach (string strButton in new[] { "Social", "WorldEditor", "Settings" })
+                Assert.Contains("> TK2D/Parent Object/Main Menu/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_" + strButton + "_Normal\n", strMainMenu);
+            Assert.Contains("> TK2D/Parent Object/Menu Settings/", strOutput.Substring(iSettings));
+            Assert.DoesNotContain("> TK2D/Parent Object/Main Menu/", strOutput.Substring(iSettings));
             Assert.DoesNotContain("Exception", strOutput);
             Assert.DoesNotContain("Error:", strOutput);
         }
 
         // The game's data in the program's folder (the resources are read from the nearest
         // src/Resources), its tuning pointed at the server's port; returns what the program wrote.
-        private string RunStart(int iPort, params string[] ary_strLines)
+        internal static string RunStart(string strFolder, params string[] ary_strLines)
         {
-            string strResources = Path.Combine(m_strFolder, "src", "Resources");
+            int iPort = GameServer::GameServer.Program.Start(0);
+            string strResources = Path.Combine(strFolder, "src", "Resources");
             CopyFolder(FindResources(), strResources);
             foreach (string strTuning in Directory.GetFiles(Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning")))
                 File.WriteAllText(strTuning, Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": *[0-9]+", "\"ApiPort\": " + iPort));
 
             ProcessStartInfo pStart = new ProcessStartInfo("dotnet")
             {
-                WorkingDirectory = m_strFolder,
+                WorkingDirectory = strFolder,
                 RedirectStandardInput = true,
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
@@ -63,7 +71,7 @@ namespace Tests.Start
             };
             pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
             pStart.ArgumentList.Add("--data");
-            pStart.ArgumentList.Add(Path.Combine(m_strFolder, "PersistentData"));
+            pStart.ArgumentList.Add(Path.Combine(strFolder, "PersistentData"));
 
             StringBuilder pOutput = new StringBuilder();
             using (Process pProcess = new Process { StartInfo = pStart })
