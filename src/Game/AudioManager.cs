@@ -68,7 +68,6 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.LevelUp_WidenedEffect, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.LevelUp_COUNTING, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Map, AudioGroupContexts.Get.SFX);
-            RegisterAudioClip((int)AudioClipContext.EarnSC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.SpendSC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Rent_TapToCollect, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Rent_Collection, AudioGroupContexts.Get.SFX);
