@@ -2,6 +2,9 @@
 // stand-in's frame loop, prints the game's log (the engine's Debug writes to the console) and takes
 // the player's touches as typed lines on standard input:
 //   press <name or path>   taps the UI item (tk2dUIItem) of that GameObject, then one frame passes
+//   drag <name or path> <dx> <dy>
+//                          holds a touch on that UI item and moves it by dx, dy screen pixels over
+//                          ten frames, then lifts it (a click only where it lifts over the item)
 //   tap <x> <y>            touches the world at that position (down one frame, up the next)
 //   frames <n>             lets n frames pass (a bare number does the same)
 //   items                  lists the UI items that can be pressed now, by path
@@ -74,6 +77,14 @@ namespace Host
                 case "press":
                     Press(strLine.Substring("press".Length).Trim());
                     break;
+                case "drag":
+                    if (ary_strWords.Length < 4)
+                    {
+                        Console.WriteLine("> drag needs an item and a screen offset: drag <name or path> <dx> <dy>");
+                        break;
+                    }
+                    Drag(string.Join(" ", ary_strWords, 1, ary_strWords.Length - 3), new Vector2(float.Parse(ary_strWords[ary_strWords.Length - 2], CultureInfo.InvariantCulture), float.Parse(ary_strWords[ary_strWords.Length - 1], CultureInfo.InvariantCulture)));
+                    break;
                 case "tap":
                     if (ary_strWords.Length < 3)
                     {
@@ -96,7 +107,7 @@ namespace Host
                     if (int.TryParse(ary_strWords[0], out iFrames))
                         Frames(iFrames);
                     else
-                        Console.WriteLine("> unknown command: " + strLine + " (press, tap, frames, items, quit)");
+                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, frames, items, quit)");
                     break;
             }
         }
@@ -119,9 +130,36 @@ namespace Host
                 Thread.Sleep(iRestMilliseconds);
         }
 
+        // A tap on the item found by name or path.
+        private static void Press(string strNameOrPath)
+        {
+            tk2dUIItem pFound = Find(strNameOrPath);
+            if (pFound == null)
+                return;
+            Console.WriteLine("> press " + PathOf(pFound.transform) + (tk2dUIManager.Press(pFound) ? string.Empty : " (took no press)"));
+            Frames(1);
+        }
+
+        // A touch held on the item, moved by the screen offset in ten steps, one a frame, then lifted.
+        private static void Drag(string strNameOrPath, Vector2 vOffset)
+        {
+            tk2dUIItem pFound = Find(strNameOrPath);
+            if (pFound == null)
+                return;
+            Console.WriteLine("> drag " + PathOf(pFound.transform) + (tk2dUIManager.Down(pFound) ? string.Empty : " (took no touch)"));
+            Frames(1);
+            for (int iStep = 0; iStep < 10; ++iStep)
+            {
+                tk2dUIManager.Move(vOffset / 10.0f);
+                Frames(1);
+            }
+            tk2dUIManager.Up();
+            Frames(1);
+        }
+
         // The item of the GameObject found by path (as GameObject.Find takes it) or else by name
         // anywhere in the scene.
-        private static void Press(string strNameOrPath)
+        private static tk2dUIItem Find(string strNameOrPath)
         {
             tk2dUIItem pFound = null;
             GameObject pGameObject = GameObject.Find(strNameOrPath);
@@ -139,12 +177,8 @@ namespace Host
                 }
             }
             if (pFound == null)
-            {
                 Console.WriteLine("> no UI item named " + strNameOrPath);
-                return;
-            }
-            Console.WriteLine("> press " + PathOf(pFound.transform) + (tk2dUIManager.Press(pFound) ? string.Empty : " (took no press)"));
-            Frames(1);
+            return pFound;
         }
 
         // A touch at the screen point of a world position, through the main camera (the first

@@ -79,6 +79,8 @@ namespace Tests.Board
         private readonly int m_iCheckLogFrom;
         // Whether the player buys the roll that the purchase menu offers.
         private bool m_bBuyRoll;
+        // The chance card's rewards as the turn's state holds them when the card is dealt.
+        private List<ResourceCollection> m_lst_pChanceRewards;
 
         public BoardTests(BoardGame pGame)
         {
@@ -195,29 +197,26 @@ namespace Tests.Board
         }
 
         // Job: the chance tile deals its card: three hidden rewards (the data's bad, fair and good
-        // ones, shuffled), kept in the turn's state so that a restart deals the same card.
+        // ones, shuffled), kept in the turn's state so that a restart deals the same card. The
+        // player scratches a card open by dragging over it, taps its reward, which is paid, and
+        // closes the card.
         [Fact]
-        public void AChanceTileDealsItsCard()
+        public void AChanceTileDealsItsCardAndTheScratchedRewardIsPaid()
         {
-            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "1" });
-            RALREVANEngine.Get.StartCoroutine(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll());
-            try
-            {
-                Frames(() => Menu_TakeAChance.Get.Showing);
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
 
-                Assert.True(BoardManager.Get.IsOnChanceTile());
-                Assert.True(BoardGamePresentation.Get.IsInTakeAChance());
-                List<long> lst_iRewards = new List<long>();
-                foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetTakeAChanceState().Rewards)
-                    lst_iRewards.Add(pReward.GetResourceCount("sc"));
-                lst_iRewards.Sort();
-                Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
-            }
-            finally
-            {
-                // The card is scratched by dragging over it, which the touch stand-in doesn't do.
-                Menu_TakeAChance.Get.Close();
-            }
+            PlayTurn("1", "1");
+
+            Assert.True(BoardManager.Get.IsOnChanceTile());
+            Assert.Contains("Scratched", m_lst_strMenusTapped);
+            Assert.False(Menu_TakeAChance.Get.Showing);
+            List<long> lst_iRewards = new List<long>();
+            foreach (ResourceCollection pReward in m_lst_pChanceRewards)
+                lst_iRewards.Add(pReward.GetResourceCount("sc"));
+            // The first card is the one scratched.
+            WaitForCoins(iCoins + lst_iRewards[0]);
+            lst_iRewards.Sort();
+            Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
         }
 
         // Job: the Go To Jail tile shows its card and sends the token back to jail, which pays the
@@ -273,6 +272,30 @@ namespace Tests.Board
             Tap(Menu_SimpleBoardTile.Get);
             Tap(Menu_RailroadTile.Get);
             Tap(Menu_BoardTileReward.Get);
+            if (Menu_TakeAChance.Get != null && Menu_TakeAChance.Get.Showing)
+                PlayChanceCard();
+        }
+
+        // The player scratches the card's first card open by dragging across it, then taps the
+        // reward and the close button as each comes up.
+        private void PlayChanceCard()
+        {
+            Menu_TakeAChance pMenu = Menu_TakeAChance.Get;
+            if (m_lst_pChanceRewards == null)
+                m_lst_pChanceRewards = new List<ResourceCollection>(BoardGamePresentation.Get.GetTakeAChanceState().Rewards);
+            Button pCard = Field<Button>(Field<List<View_ScratchableEntry>>(pMenu, typeof(Menu_TakeAChance), "m_lst_pScratchables")[0], typeof(View_ScratchableEntry), "m_pButton");
+            if (pCard != null && pCard.GetComponent<BoxCollider>().enabled && tk2dUIManager.Down(pCard.GetComponent<tk2dUIItem>()))
+            {
+                m_lst_strMenusTapped.Add("Scratched");
+                foreach (float fStep in new[] { 2.0f, 2.0f, 2.0f, 2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f })
+                {
+                    tk2dUIManager.Move(new Vector2(fStep, 0.0f));
+                    Frames(() => true, 1);
+                }
+                tk2dUIManager.Up();
+            }
+            Press(Field<Button>(pMenu, typeof(Menu_TakeAChance), "m_pButton_MenuFader"), "Menu_TakeAChance reward");
+            Press(Field<Button>(pMenu, typeof(Menu_TakeAChance), "m_pButton_Close"), "Menu_TakeAChance close");
         }
 
         private void Tap(Menu_Base pMenu)

@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press.
+// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -59,6 +59,18 @@ public class tk2dUIItem : MonoBehaviour
 	}
 
 	/// <summary>
+	/// The held touch moved: the item sees it at its new place and raises move.
+	/// </summary>
+	internal void Move(tk2dUITouch touch)
+	{
+		if (!m_bPressed)
+			return;
+		m_touch = touch;
+		if (OnMove != null)
+			OnMove();
+	}
+
+	/// <summary>
 	/// Ends the press: up always, then click when the touch ended on the item, then release.
 	/// </summary>
 	internal void Release(tk2dUITouch touch, bool bClick)
@@ -93,6 +105,8 @@ public class tk2dUIManager : MonoBehaviour
 {
 	private static tk2dUIManager s_pInstance;
 	private static List<tk2dUIItem> s_lst_pPressedItems = new List<tk2dUIItem>();
+	private static tk2dUIItem s_pHeldItem;
+	private static Vector2 s_vHeldPosition;
 
 	public static tk2dUIManager Instance { get { return s_pInstance; } }
 
@@ -157,6 +171,61 @@ public class tk2dUIManager : MonoBehaviour
 		if (s_lst_pPressedItems.Remove(pItem))
 			pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, vScreenPosition, Vector2.zero, Time.deltaTime), true);
 		return true;
+	}
+
+	/// <summary>
+	/// The host's touch that goes down on an item at its place on the screen and is held there:
+	/// the item raises down and keeps the touch until Up. A touch still held is lifted first.
+	/// </summary>
+	public static bool Down(tk2dUIItem pItem)
+	{
+		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+			return false;
+		Up();
+		Vector2 vScreenPosition = ScreenPositionOf(pItem);
+		s_pHeldItem = pItem;
+		s_vHeldPosition = vScreenPosition;
+		s_lst_pPressedItems.Add(pItem);
+		pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
+		return true;
+	}
+
+	/// <summary>
+	/// The held touch moves by a screen offset (pixels, y up); the item it went down on follows it.
+	/// </summary>
+	public static void Move(Vector2 vDelta)
+	{
+		if (s_pHeldItem == null || !s_lst_pPressedItems.Contains(s_pHeldItem))
+			return;
+		s_vHeldPosition += vDelta;
+		s_pHeldItem.Move(new tk2dUITouch(TouchPhase.Moved, 0, s_vHeldPosition, vDelta, Time.deltaTime));
+	}
+
+	/// <summary>
+	/// The held touch lifts: the item raises up, click when the touch lifts over its collider, and
+	/// release.
+	/// </summary>
+	public static void Up()
+	{
+		tk2dUIItem pItem = s_pHeldItem;
+		s_pHeldItem = null;
+		if (pItem != null && s_lst_pPressedItems.Remove(pItem))
+			pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, s_vHeldPosition, Vector2.zero, Time.deltaTime), IsOver(pItem, s_vHeldPosition));
+	}
+
+	/// <summary>
+	/// The screen position, seen through the main camera at the item's depth, lies inside the
+	/// item's box collider.
+	/// </summary>
+	private static bool IsOver(tk2dUIItem pItem, Vector2 vScreenPosition)
+	{
+		BoxCollider pCollider = pItem.GetComponent<BoxCollider>();
+		Camera pCamera = Camera.main;
+		if (pCollider == null || pCamera == null)
+			return true;
+		Vector3 vWorld = pCamera.ScreenToWorldPoint(new Vector3(vScreenPosition.x, vScreenPosition.y, pItem.transform.position.z - pCamera.transform.position.z));
+		Vector3 vLocal = pItem.transform.InverseTransformPoint(vWorld) - pCollider.center;
+		return Mathf.Abs(vLocal.x) <= 0.5f * pCollider.size.x && Mathf.Abs(vLocal.y) <= 0.5f * pCollider.size.y;
 	}
 
 	private static Vector2 ScreenPositionOf(tk2dUIItem pItem)
