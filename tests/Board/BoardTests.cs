@@ -219,6 +219,33 @@ namespace Tests.Board
             Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
         }
 
+        // Job: the community chest tile opens the Pick A Chest menu on its background from the
+        // runtime bundle, with three rewards (the data's bad, fair and good ones, shuffled) dealt
+        // to its chests and kept in the turn's state.
+        [Fact]
+        public void TheCommunityChestTileDealsItsChests()
+        {
+            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "3", "3" });
+            RALREVANEngine.Get.StartCoroutine(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll());
+            try
+            {
+                Frames(() => Menu_PickAChest.Get != null && Menu_PickAChest.Get.Showing && Field<tk2dSpriteFromTexture>(Menu_PickAChest.Get, typeof(Game.Menu_PickAChest), "m_pSprite_Background") != null);
+
+                Assert.Equal("Chest_1", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
+                Assert.True(BoardGamePresentation.Get.IsInPickAChest());
+                List<long> lst_iRewards = new List<long>();
+                foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetPickAChestState().Rewards)
+                    lst_iRewards.Add(pReward.GetResourceCount("sc"));
+                lst_iRewards.Sort();
+                Assert.Equal(new long[] { 20, 60, 120 }, lst_iRewards);
+            }
+            finally
+            {
+                // A chest is a Spine skeleton from the spine bundle, which nothing loads here.
+                Menu_PickAChest.Get.Close();
+            }
+        }
+
         // Job: the Go To Jail tile shows its card and sends the token back to jail, which pays the
         // going-to-jail reward; the next roll leaves jail like any other tile.
         [Fact]
