@@ -94,6 +94,7 @@ namespace Host
         {
             GameObject pPrefab = HostLoop.CreatePrefab("ScrollableArea");
             RALREVAN.TK2D.ScrollableArea pArea = Serialized(pPrefab.AddComponent<RALREVAN.TK2D.ScrollableArea>());
+            pPrefab.AddComponent<BoxCollider>();
             pArea.contentContainer = new GameObject("Content");
             pArea.contentContainer.transform.SetParent(pPrefab.transform);
             GameObject pBackground = Child<tk2dUIItem>(pPrefab, "Background");
