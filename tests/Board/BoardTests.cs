@@ -111,21 +111,27 @@ namespace Tests.Board
             DiceRollManager.Get.ReadFromRestoreCode(pContext, 0);
         }
 
-        // Job: the day's roll moves the token as many tiles as the dice show.
+        // Job: a tap on the board building in the town starts the day's roll, which moves the
+        // token as many tiles as the dice show.
         [Fact]
-        public void TheDaysRollMovesTheTokenByTheDice()
+        public void TheDaysRollStartedFromTheBoardBuildingMovesTheTokenByTheDice()
         {
             Assert.Equal("Go", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
             Assert.True(DiceRollManager.Get.IsRollReady());
             long iCoins = ResourceManager.Get.GetResourceCount("sc");
 
-            PlayTurn("1", "3");
-            WaitForCoins(iCoins + 10);
+            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "3" });
+            RALREVAN.WB.BuildingObject pBoard = RALREVAN.WB.WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "DiceRoll_01");
+            TapTheWorldAt(RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)));
+            Frames(() =>
+            {
+                TapOpenMenus();
+                return BoardManager.Get.TotalMovesEver == 1 && ResourceManager.Get.GetResourceCount("sc") == iCoins + 10;
+            });
 
             Assert.Equal(4, DiceManager.Get.GetValueOfCurrentRoll());
             Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
             Assert.True(BoardManager.Get.IsOnJustVisiting());
-            Assert.Equal(1, BoardManager.Get.TotalMovesEver);
             // The day's roll is spent.
             Assert.False(DiceRollManager.Get.IsRollReady());
         }
@@ -336,6 +342,23 @@ namespace Tests.Board
         {
             if (pButton != null && pButton.GetComponent<BoxCollider>().enabled && tk2dUIManager.Press(pButton.GetComponent<tk2dUIItem>()))
                 m_lst_strMenusTapped.Add(strTapped);
+        }
+
+        // A touch on the device's screen where the world view shows a point of its screen space
+        // (the touch converter's inverse): down in one frame, up in the next.
+        private void TapTheWorldAt(Vector2 vViewPosition)
+        {
+            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(vViewPosition);
+            Vector2 vScreen = new Vector2(vPixels.x, Screen.height - vPixels.y);
+            foreach (TouchPhase ePhase in new[] { TouchPhase.Began, TouchPhase.Ended })
+            {
+                Input.BeginFrame();
+                Input.SetMousePosition(vScreen);
+                Input.SetMouseButton(0, ePhase == TouchPhase.Began);
+                Input.AddTouch(new Touch { fingerId = 0, position = vScreen, rawPosition = vScreen, phase = ePhase, tapCount = 1 });
+                Frames(() => true, 1);
+            }
+            Input.BeginFrame();
         }
 
         private static T Field<T>(object pObject, Type pType, string strField)
