@@ -95,6 +95,7 @@ namespace Host
             GameObject pPrefab = HostLoop.CreatePrefab("ScrollableArea");
             pPrefab.AddComponent<BoxCollider>();
             RALREVAN.TK2D.ScrollableArea pArea = Serialized(pPrefab.AddComponent<RALREVAN.TK2D.ScrollableArea>());
+            pPrefab.AddComponent<BoxCollider>();
             pArea.contentContainer = new GameObject("Content");
             pArea.contentContainer.transform.SetParent(pPrefab.transform);
             GameObject pBackground = Child<tk2dUIItem>(pPrefab, "Background");
