@@ -1,0 +1,122 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using RALREVAN;
+using RALREVAN.WB;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using ResourceManager = RALREVAN.ResourceManager;
+using TimedCargoShipmentPortManager = RALREVAN.WB.TimedCargoShipmentPortManager;
+
+namespace Tests.Ships
+{
+    /// <summary>
+    /// The harbour's timed cargo shipments in the whole game brought up by the start program's
+    /// scene (offline, in a save folder of its own) from the shipped data: a shipment of two
+    /// parcels of Wheat (3 each, for the harbour's 3 minutes of production), available for an hour,
+    /// the next one ten minutes after it leaves.
+    /// </summary>
+    public class TimedCargoShipmentTests : IDisposable
+    {
+        private const float c_fFrame = 1.0f / 30.0f;
+        private const string c_strPort = "Harbor";
+
+        private readonly TextWriter m_pConsole = Console.Out;
+        private readonly StringWriter m_pLog = new StringWriter();
+        private readonly ITestOutputHelper m_pOutput;
+        private readonly string m_strFolder;
+
+        public TimedCargoShipmentTests(ITestOutputHelper pOutput)
+        {
+            m_pOutput = pOutput;
+            m_strFolder = Path.Combine(Path.GetTempPath(), "TimedCargoShipmentTests_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_strFolder);
+            Console.SetOut(m_pLog);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(m_pConsole);
+            m_pOutput.WriteLine(m_pLog.ToString());
+            KeepComponentsFromFinalizing();
+            HostLoop.ClearScene();
+            Directory.Delete(m_strFolder, true);
+        }
+
+        [Fact]
+        public void AShipmentLeavesAfterItsTimeAndTheNextOneComes()
+        {
+            StartGame();
+            TimedCargoShipmentPortManager.Get.CreateShipmentPort(c_strPort);
+            Frames(5);
+
+            TimedCargoShipment pShipment = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
+            Assert.True(pShipment.IsAvailable());
+            Assert.Equal(new[] { "Wheat", "Wheat" }, pShipment.Parcels.Select(pParcel => pParcel.ResourceCode).ToArray());
+            Assert.All(pShipment.Parcels, pParcel => Assert.Equal(3, pParcel.Quantity));
+            Assert.Equal(30, pShipment.Parcels[0].Reward.GetResourceCount("sc"));
+            Assert.Equal(50, pShipment.Reward.GetResourceCount("sc"));
+
+            TimeManager.Get.AdvanceDebugTimeOffset(3601);
+            Frames(5);
+            TimedCargoShipment pNext = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
+            Assert.NotSame(pShipment, pNext);
+            Assert.False(pNext.IsAvailable());
+
+            TimeManager.Get.AdvanceDebugTimeOffset(600);
+            Frames(5);
+            Assert.True(pNext.IsAvailable());
+        }
+
+        #region Game
+        // The start program's scene, offline, until the world stands and the splash waits for the
+        // player's tap.
+        private void StartGame()
+        {
+            Application.persistentDataPath = m_strFolder;
+            // A component's finalizer clears its singleton, whichever instance that holds: the
+            // components of earlier starts in this process are finalized now, and the ones the
+            // new start replaces are kept from it.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            KeepComponentsFromFinalizing();
+            RALREVAN.WB.GameLogic pPrevious = RALREVAN.WB.GameLogic.Get;
+            // Each start of the program is a process of its own: the HUD's static cache of text
+            // widths starts empty.
+            ((System.Collections.IDictionary)typeof(Game.HUD).GetField("s_dct_iNumDigitsOrCommas_to_iTextWidth", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+            HostLoop.LoadScene("Main", () =>
+            {
+                Host.Scene.Build();
+                RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
+                pDebugOptions.OfflineMode = true;
+                pDebugOptions.DisableMultithreadedLoading = true;
+            });
+            for (int i = 0; i < 1800 && (RALREVAN.WB.GameLogic.Get == pPrevious || !RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete()); ++i)
+                Frames(1);
+            Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
+            Frames(30);
+        }
+
+        // The singletons the game holds now (each class's s_instance); the next start replaces
+        // them.
+        private static void KeepComponentsFromFinalizing()
+        {
+            foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
+            {
+                FieldInfo pField = pType.ContainsGenericParameters ? null : pType.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                object pInstance = pField != null && !pField.FieldType.IsValueType ? pField.GetValue(null) : null;
+                if (pInstance != null)
+                    GC.SuppressFinalize(pInstance);
+            }
+        }
+
+        private static void Frames(int iCount)
+        {
+            for (int i = 0; i < iCount; ++i)
+                HostLoop.Step(c_fFrame);
+        }
+        #endregion
+    }
+}
