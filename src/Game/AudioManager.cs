@@ -52,6 +52,7 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.SpendHC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.EarnHC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.EarnSC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnXP, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_ClearResource, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_SilverMineral, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_Wood, AudioGroupContexts.Get.SFX);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using RALREVAN;
+using RALREVAN.TK2D;
 using RALREVAN.WB;
 using UnityEngine;
 using Xunit;
@@ -68,6 +69,58 @@ namespace Tests.Ships
             TimeManager.Get.AdvanceDebugTimeOffset(600);
             Frames(5);
             Assert.True(pNext.IsAvailable());
+        }
+
+        [Fact]
+        public void AFilledShipmentIsShippedForItsReward()
+        {
+            StartGame();
+            TimedCargoShipmentPortManager.Get.CreateShipmentPort(c_strPort);
+            Frames(5);
+            TimedCargoShipment pShipment = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
+            ResourceManager.Get.AddResourceCount("Wheat", 6);
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lXP = ResourceManager.Get.GetResourceCount("xp");
+
+            // The port's menu: each parcel opened and filled with its Wheat (30 sc and 3 xp each).
+            Menu_TimedCargoShipmentPort.Get.Create(c_strPort);
+            Frames(10);
+            for (int i = 0; i < pShipment.Parcels.Length; ++i)
+            {
+                Assert.True(tk2dUIManager.Press(ParcelButton(i)));
+                Frames(5);
+                object pDetails = Field(Menu_TimedCargoShipmentPort.Get, "m_pParcelDetailsView");
+                Assert.True(tk2dUIManager.Press(((View_TimedCargoParcelDetails)pDetails).FillButton.GetComponent<tk2dUIItem>()));
+                Frames(60);
+                Assert.True(pShipment.Parcels[i].Filled);
+            }
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
+            Assert.Equal(lSC + 60, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(lXP + 6, ResourceManager.Get.GetResourceCount("xp"));
+
+            // The full shipment is sent for its reward (50 sc); the port's next shipment comes
+            // after the time between shipments.
+            Button pShip = (Button)Field(Menu_TimedCargoShipmentPort.Get, "m_pButton_ShipShipment");
+            Assert.True(tk2dUIManager.Press(pShip.GetComponent<tk2dUIItem>()));
+            Frames(150);
+            Assert.Equal(lSC + 110, ResourceManager.Get.GetResourceCount("sc"));
+            TimedCargoShipment pNext = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
+            Assert.NotSame(pShipment, pNext);
+            Assert.False(pNext.IsAvailable());
+        }
+
+        private static tk2dUIItem ParcelButton(int iIndex)
+        {
+            System.Collections.IList lst_pViews = (System.Collections.IList)Field(Menu_TimedCargoShipmentPort.Get, "m_lst_pParcelViews");
+            return ((Button)Field(lst_pViews[iIndex], "m_pButton")).GetComponent<tk2dUIItem>();
+        }
+
+        private static object Field(object pObject, string strField)
+        {
+            Type pType = pObject.GetType();
+            while (pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance) == null)
+                pType = pType.BaseType;
+            return pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pObject);
         }
 
         #region Game
