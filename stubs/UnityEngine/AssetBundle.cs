@@ -1,11 +1,15 @@
 // Stand-in for the Unity engine: AssetBundle, AssetBundleRequest and AssetBundleManifest.
 // A bundle here is a zip archive whose entries are asset files, read as Resources reads its folder (text files
 // give TextAssets, other known kinds blank placeholders). A manifest bundle holds an entry named AssetBundleManifest
-// (any extension) of plain lines "<bundle name> <32 hex digit hash>".
+// (any extension) of plain lines "<bundle name> <32 hex digit hash>". A ".asset" entry is a script-defined asset:
+// JSON naming its class ("m_Script") and setting its public fields; a field holding an engine object names another
+// entry of the bundle (a Spine SkeletonDataAsset: { "m_Script": "Spine.Unity.SkeletonDataAsset", "skeletonJSON": "Chest" }).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
+using System.Text.Json;
 
 namespace UnityEngine
 {
@@ -98,6 +102,8 @@ namespace UnityEngine
                 Object pAsset;
                 if (Path.GetFileNameWithoutExtension(pEntry.Key) == "AssetBundleManifest")
                     pAsset = new AssetBundleManifest(System.Text.Encoding.UTF8.GetString(pEntry.Value));
+                else if (string.Equals(Path.GetExtension(pEntry.Key), ".asset", StringComparison.OrdinalIgnoreCase))
+                    pAsset = LoadScriptableObject(pEntry.Value);
                 else
                     pAsset = Resources.AssetFromBytes(pEntry.Key, pEntry.Value);
                 if (pAsset != null && type.IsInstanceOfType(pAsset))
@@ -107,6 +113,34 @@ namespace UnityEngine
                 }
             }
             return null;
+        }
+
+        // The script-defined asset an entry describes; null, with an error, when its class is not loaded.
+        private Object LoadScriptableObject(byte[] ary_byData)
+        {
+            using (JsonDocument pDoc = JsonDocument.Parse(ary_byData))
+            {
+                string strScript = pDoc.RootElement.GetProperty("m_Script").GetString();
+                Type pType = null;
+                foreach (Assembly pAssembly in AppDomain.CurrentDomain.GetAssemblies())
+                    pType = pType ?? pAssembly.GetType(strScript);
+                if (pType == null || !typeof(ScriptableObject).IsAssignableFrom(pType))
+                {
+                    Debug.LogError("The referenced script (" + strScript + ") of the asset is missing.");
+                    return null;
+                }
+                Object pAsset = (Object)Activator.CreateInstance(pType, true);
+                foreach (JsonProperty pProperty in pDoc.RootElement.EnumerateObject())
+                {
+                    FieldInfo pField = pType.GetField(pProperty.Name);
+                    if (pField == null)
+                        continue;
+                    pField.SetValue(pAsset, typeof(Object).IsAssignableFrom(pField.FieldType)
+                        ? LoadAsset(pProperty.Value.GetString(), pField.FieldType)
+                        : pProperty.Value.Deserialize(pField.FieldType));
+                }
+                return pAsset;
+            }
         }
 
         /// <summary>Loads at once; the request is done when returned.</summary>

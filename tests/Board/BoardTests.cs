@@ -227,12 +227,15 @@ namespace Tests.Board
 
         // Job: the community chest tile opens the Pick A Chest menu on its background from the
         // runtime bundle, with three rewards (the data's bad, fair and good ones, shuffled) dealt
-        // to its chests and kept in the turn's state.
+        // to its chests and kept in the turn's state. The chest the player taps opens, the
+        // player taps its reward, which is paid, and closes the menu.
         [Fact]
         public void TheCommunityChestTileDealsItsChests()
         {
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
             BoardGamePresentation.Get.Debug_ForceRoll(new[] { "3", "3" });
-            RALREVANEngine.Get.StartCoroutine(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll());
+            bool bTurnDone = false;
+            RALREVANEngine.Get.StartCoroutine(Then(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll(), () => bTurnDone = true));
             try
             {
                 Frames(() => Menu_PickAChest.Get != null && Menu_PickAChest.Get.Showing && Field<tk2dSpriteFromTexture>(Menu_PickAChest.Get, typeof(Game.Menu_PickAChest), "m_pSprite_Background") != null);
@@ -242,13 +245,35 @@ namespace Tests.Board
                 List<long> lst_iRewards = new List<long>();
                 foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetPickAChestState().Rewards)
                     lst_iRewards.Add(pReward.GetResourceCount("sc"));
+                long iSecondChestsReward = lst_iRewards[1];
                 lst_iRewards.Sort();
                 Assert.Equal(new long[] { 20, 60, 120 }, lst_iRewards);
+
+                Menu_PickAChest pMenu = Menu_PickAChest.Get;
+                View_DiceRollChest pChest = Field<List<View_DiceRollChest>>(pMenu, typeof(Menu_PickAChest), "m_lst_pChests")[1];
+                Press(Field<Button>(pChest, typeof(View_DiceRollChest), "m_pButton"), "Chest");
+                Assert.Contains("Chest", m_lst_strMenusTapped);
+                Frames(() =>
+                {
+                    Press(Field<Button>(pMenu, typeof(Menu_PickAChest), "m_pButton_MenuFader"), "Reward");
+                    return m_lst_strMenusTapped.Contains("Reward");
+                });
+                Assert.True(pChest.IsFinishedOpening());
+                WaitForCoins(iCoins + iSecondChestsReward);
+                Frames(() =>
+                {
+                    Button pClose;
+                    Field<Dictionary<string, Button>>(pMenu, typeof(Menu_Base), "m_dct_strName_to_pButton").TryGetValue("Close", out pClose);
+                    Press(pClose, "Close");
+                    return bTurnDone;
+                });
+                Assert.False(pMenu.Showing);
+                Assert.False(BoardGamePresentation.Get.IsInPickAChest());
             }
             finally
             {
-                // A chest is a Spine skeleton from the spine bundle, which nothing loads here.
-                Menu_PickAChest.Get.Close();
+                if (Menu_PickAChest.Get.Showing)
+                    Menu_PickAChest.Get.Close();
             }
         }
 
