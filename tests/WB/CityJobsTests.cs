@@ -16,8 +16,9 @@ namespace Tests.WB
 {
     /// <summary>
     /// The city's jobs as the player does them, in the whole game brought up by the start
-    /// program's scene (offline, in a save folder of its own) from the shipped data: a house on
-    /// the map (House_01 at 8,12), 1000 sc to start with, a house's rent of 10 sc a minute.
+    /// program's scene (offline, in a save folder of its own) from the shipped data: 1000 sc to
+    /// start with, a house (House_01) that costs 100 sc and builds in a minute, a rent of 10 sc a
+    /// minute, and house orders for the Wheat of the food category.
     /// </summary>
     public class CityJobsTests : IDisposable
     {
