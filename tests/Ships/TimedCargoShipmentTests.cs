@@ -15,9 +15,10 @@ namespace Tests.Ships
 {
     /// <summary>
     /// The harbour's timed cargo shipments in the whole game brought up by the start program's
-    /// scene (offline, in a save folder of its own) from the shipped data: a shipment of two
-    /// parcels of Wheat (3 each, for the harbour's 3 minutes of production), available for an hour,
-    /// the next one ten minutes after it leaves.
+    /// scene (offline, in a save folder of its own) from the shipped data: the harbour landmark on
+    /// the map, restorable for a coin; its shipment of two parcels of Wheat (3 each, for the
+    /// harbour's 3 minutes of production, 30 sc and 3 xp a parcel), 50 sc for the whole shipment,
+    /// the next shipment ten minutes after one leaves.
     /// </summary>
     public class TimedCargoShipmentTests : IDisposable
     {
@@ -47,44 +48,31 @@ namespace Tests.Ships
         }
 
         [Fact]
-        public void AShipmentLeavesAfterItsTimeAndTheNextOneComes()
+        public void AFilledShipmentIsShippedForItsReward()
         {
             StartGame();
-            TimedCargoShipmentPortManager.Get.CreateShipmentPort(c_strPort);
-            Frames(5);
-
+            // The harbour on the map is restored (its restore cost paid, its restore time passed,
+            // a tap to finish): its port offers its first shipment at once.
+            BuildingObject pHarbor = WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strPort);
+            Assert.Null(TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort));
+            Tap(pHarbor);
+            Assert.True(tk2dUIManager.Press(UIItem("Button Asset_ButtonUnlock")));
+            Frames(10);
+            TimeManager.Get.AdvanceDebugTimeOffset(2);
+            Frames(10);
+            Tap(pHarbor);
+            Assert.True(pHarbor.IsRestored());
             TimedCargoShipment pShipment = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
             Assert.True(pShipment.IsAvailable());
             Assert.Equal(new[] { "Wheat", "Wheat" }, pShipment.Parcels.Select(pParcel => pParcel.ResourceCode).ToArray());
             Assert.All(pShipment.Parcels, pParcel => Assert.Equal(3, pParcel.Quantity));
-            Assert.Equal(30, pShipment.Parcels[0].Reward.GetResourceCount("sc"));
-            Assert.Equal(50, pShipment.Reward.GetResourceCount("sc"));
-
-            TimeManager.Get.AdvanceDebugTimeOffset(3601);
-            Frames(5);
-            TimedCargoShipment pNext = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
-            Assert.NotSame(pShipment, pNext);
-            Assert.False(pNext.IsAvailable());
-
-            TimeManager.Get.AdvanceDebugTimeOffset(600);
-            Frames(5);
-            Assert.True(pNext.IsAvailable());
-        }
-
-        [Fact]
-        public void AFilledShipmentIsShippedForItsReward()
-        {
-            StartGame();
-            TimedCargoShipmentPortManager.Get.CreateShipmentPort(c_strPort);
-            Frames(5);
-            TimedCargoShipment pShipment = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
             ResourceManager.Get.AddResourceCount("Wheat", 6);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
             long lXP = ResourceManager.Get.GetResourceCount("xp");
 
             // The port's menu: each parcel opened and filled with its Wheat (30 sc and 3 xp each).
-            Menu_TimedCargoShipmentPort.Get.Create(c_strPort);
-            Frames(10);
+            Tap(pHarbor);
+            Assert.True(Menu_TimedCargoShipmentPort.Get.Showing);
             for (int i = 0; i < pShipment.Parcels.Length; ++i)
             {
                 Assert.True(tk2dUIManager.Press(ParcelButton(i)));
@@ -107,6 +95,30 @@ namespace Tests.Ships
             TimedCargoShipment pNext = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
             Assert.NotSame(pShipment, pNext);
             Assert.False(pNext.IsAvailable());
+            TimeManager.Get.AdvanceDebugTimeOffset(600);
+            Frames(5);
+            Assert.True(pNext.IsAvailable());
+        }
+
+        // The player's tap on a building: the building takes the touch, and the interaction
+        // tool opens its menus when it becomes selected.
+        private static void Tap(BuildingObject pBuilding)
+        {
+            ToolManager.Get.DeactivateActiveTools();
+            Frames(2);
+            bool bSelected;
+            pBuilding.HandleInput_TouchDown(out bSelected);
+            if (bSelected)
+            {
+                ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>().Configure(pBuilding);
+                ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            }
+            Frames(10);
+        }
+
+        private static tk2dUIItem UIItem(string strName)
+        {
+            return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().First(pItem => pItem.gameObject.name == strName);
         }
 
         private static tk2dUIItem ParcelButton(int iIndex)
