@@ -605,6 +605,8 @@ public abstract class GameLogic : RALREVAN.GameLogic
 		LevelRequirementsManager.Get.Initialize(LevelsData);
 		LevelRewardsManager.Get.Initialize(LevelsData);
 		DirectorScriptCharacterSpecManager.Get.Initialize(InputFileManager.Get.GetCSVData("CSV/DirectorScriptCharacters.csv"));
+		// The scripts are read into the script runner's command indices, and the worker's task above initializes that runner.
+		yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(m_pWorkerThread.WaitUntilEmptyCoroutine(), string.Empty));
 		DirectorScriptManager.Get.LoadScripts();
 
 		GameSaver.Get.Initialize();
