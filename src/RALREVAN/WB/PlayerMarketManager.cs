@@ -534,7 +534,9 @@ namespace RALREVAN.WB
                 yield break;
             }
 
-            m_lst_pSaleInfos_Storefront.Clear();
+            // The slots stay as many as the world's save holds; the server's answer fills them.
+            for (int i = 0; i < m_lst_pSaleInfos_Storefront.Count; i++)
+                m_lst_pSaleInfos_Storefront[i] = null;
             if (GameLogic.Get.IsInHomeWorld())
             {
                 UpdateSocialSlots();
