@@ -49,6 +49,9 @@ namespace Game
             // Registering a clip ties its enum number to a volume group. A clip that is never
             // registered here has no group to play under.
             RegisterAudioClip((int)AudioClipContext.CashCounting, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.SpendHC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnHC, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnSC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_ClearResource, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_SilverMineral, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Pickup_Wood, AudioGroupContexts.Get.SFX);
@@ -65,7 +68,6 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.LevelUp_WidenedEffect, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.LevelUp_COUNTING, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Map, AudioGroupContexts.Get.SFX);
-            RegisterAudioClip((int)AudioClipContext.EarnSC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.SpendSC, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Rent_TapToCollect, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Rent_Collection, AudioGroupContexts.Get.SFX);
@@ -85,6 +87,8 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.Store_Reject, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_Refresh, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Store_Reset, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Inventory_Open, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Inventory_Close, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_Pick_1, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_Drop_1, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BoardGame_TokenAttachment, AudioGroupContexts.Get.SFX);

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using RALREVAN;
 using RALREVAN.WB;
@@ -7,6 +8,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 using GameToolPlaceObject = Game.Tool_PlaceObject;
+using ResourceCollection = RALREVAN.ResourceCollection;
 using ResourceManager = RALREVAN.ResourceManager;
 using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
 
@@ -106,6 +108,56 @@ namespace Tests.WB
             Assert.False(pHouse.GetResourceGeneration().AreResourcesCollectible());
         }
 
+        [Fact]
+        public void AHouseOrderIsGeneratedAndFilledForItsReward()
+        {
+            StartGame();
+            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+
+            // The built house orders the goods of its order categories (a Wheat), paying their base
+            // reward (5 sc a Wheat, within the tuned variance of a tenth).
+            ResourceCollection pOrder = pHouse.GetResourceRequirementForUpgrade();
+            Assert.Equal(new[] { "Wheat" }, pOrder.GetResourceCodes().ToArray());
+            Assert.Equal(-1, pOrder.GetResourceCount("Wheat"));
+            long lReward = pHouse.GetBuildingUpgradeReward().GetResourceCount("sc");
+            Assert.InRange(lReward, 4, 6);
+
+            // The player has the Wheat, opens the house and fills the order.
+            ResourceManager.Get.AddResourceCount("Wheat", 1);
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            float fProgress = pHouse.GetSubLevelProgress();
+            Assert.True(tk2dUIManager.Press(UpgradeButton(pHouse)));
+            Frames(300);
+
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
+            Assert.Equal(lSC + lReward, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.True(pHouse.GetSubLevelProgress() > fProgress);
+        }
+
+        [Fact]
+        public void AHouseOrderIsNotFilledWithoutItsGoods()
+        {
+            StartGame();
+            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+            ResourceCollection pOrder = pHouse.GetResourceRequirementForUpgrade();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            float fProgress = pHouse.GetSubLevelProgress();
+
+            // The menu for the missing goods offers them for hard currency; the player closes it.
+            Assert.True(tk2dUIManager.Press(UpgradeButton(pHouse)));
+            Frames(30);
+            RALREVAN.WB.Menu_NotEnoughResources pMenu = RALREVAN.WB.Menu_NotEnoughResources.Get;
+            Assert.True(pMenu.Showing);
+            RALREVAN.TK2D.Button pClose = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB.Menu_NotEnoughResources).GetField("m_pButton_Close", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
+            Assert.True(tk2dUIManager.Press(pClose.GetComponent<tk2dUIItem>()));
+            Frames(60);
+
+            Assert.False(pMenu.Showing);
+            Assert.Same(pOrder, pHouse.GetResourceRequirementForUpgrade());
+            Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(fProgress, pHouse.GetSubLevelProgress());
+        }
+
         #region Game
         // The start program's scene, offline, until the world stands and the splash waits for the
         // player's tap.
@@ -153,6 +205,9 @@ namespace Tests.WB
             pHouse.HandleInput_TouchDown(out bSelected);
             Frames(30);
             Assert.True(pHouse.IsConstructed());
+            // The house's menus moved the view to fit them; the player looks back at the house.
+            RALREVAN.WB2D.WorldView.Get.CenterView(pHouse.GridLocation.ToV2());
+            Frames(5);
             return pHouse;
         }
 
@@ -173,6 +228,18 @@ namespace Tests.WB
             RALREVAN.TK2D.Button pButton = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.ToolContextMenu_PlaceObject)
                 .GetField("m_pButton_Confirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ToolView.ContextMenu);
             return pButton.GetComponent<tk2dUIItem>();
+        }
+
+        // The player's tap on the house opens its upgrade menu: its upgrade button.
+        private static tk2dUIItem UpgradeButton(BuildingObject pHouse)
+        {
+            RALREVAN.WB2D.Tool_InteractWithObject pTool = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            pTool.Configure(pHouse);
+            ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
+            Frames(10);
+            object pMenu = typeof(RALREVAN.WB2D.ToolContextMenu_InteractWithObject).GetField("m_pMenu_Context_Building", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ContextMenu);
+            RALREVAN.TK2D.Button pUpgrade = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.Menu_Context_Building_Upgrade).GetField("m_pButton_Upgrade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
+            return pUpgrade.GetComponent<tk2dUIItem>();
         }
 
         private static BubbleInfo RentBubble(BuildingObject pBuilding)
