@@ -79,6 +79,8 @@ namespace Tests.Board
         private readonly int m_iCheckLogFrom;
         // Whether the player buys the roll that the purchase menu offers.
         private bool m_bBuyRoll;
+        // The chance card's rewards as the turn's state holds them when the card is dealt.
+        private List<ResourceCollection> m_lst_pChanceRewards;
 
         public BoardTests(BoardGame pGame)
         {
@@ -109,21 +111,27 @@ namespace Tests.Board
             DiceRollManager.Get.ReadFromRestoreCode(pContext, 0);
         }
 
-        // Job: the day's roll moves the token as many tiles as the dice show.
+        // Job: a tap on the board building in the town starts the day's roll, which moves the
+        // token as many tiles as the dice show.
         [Fact]
-        public void TheDaysRollMovesTheTokenByTheDice()
+        public void TheDaysRollStartedFromTheBoardBuildingMovesTheTokenByTheDice()
         {
             Assert.Equal("Go", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
             Assert.True(DiceRollManager.Get.IsRollReady());
             long iCoins = ResourceManager.Get.GetResourceCount("sc");
 
-            PlayTurn("1", "3");
-            WaitForCoins(iCoins + 10);
+            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "3" });
+            RALREVAN.WB.BuildingObject pBoard = RALREVAN.WB.WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "DiceRoll_01");
+            TapTheWorldAt(RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)));
+            Frames(() =>
+            {
+                TapOpenMenus();
+                return BoardManager.Get.TotalMovesEver == 1 && ResourceManager.Get.GetResourceCount("sc") == iCoins + 10;
+            });
 
             Assert.Equal(4, DiceManager.Get.GetValueOfCurrentRoll());
             Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
             Assert.True(BoardManager.Get.IsOnJustVisiting());
-            Assert.Equal(1, BoardManager.Get.TotalMovesEver);
             // The day's roll is spent.
             Assert.False(DiceRollManager.Get.IsRollReady());
         }
@@ -195,28 +203,52 @@ namespace Tests.Board
         }
 
         // Job: the chance tile deals its card: three hidden rewards (the data's bad, fair and good
-        // ones, shuffled), kept in the turn's state so that a restart deals the same card.
+        // ones, shuffled), kept in the turn's state so that a restart deals the same card. The
+        // player scratches a card open by dragging over it, taps its reward, which is paid, and
+        // closes the card.
         [Fact]
-        public void AChanceTileDealsItsCard()
+        public void AChanceTileDealsItsCardAndTheScratchedRewardIsPaid()
         {
-            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "1" });
+            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+
+            PlayTurn("1", "1");
+
+            Assert.True(BoardManager.Get.IsOnChanceTile());
+            Assert.Contains("Scratched", m_lst_strMenusTapped);
+            Assert.False(Menu_TakeAChance.Get.Showing);
+            List<long> lst_iRewards = new List<long>();
+            foreach (ResourceCollection pReward in m_lst_pChanceRewards)
+                lst_iRewards.Add(pReward.GetResourceCount("sc"));
+            // The first card is the one scratched.
+            WaitForCoins(iCoins + lst_iRewards[0]);
+            lst_iRewards.Sort();
+            Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
+        }
+
+        // Job: the community chest tile opens the Pick A Chest menu on its background from the
+        // runtime bundle, with three rewards (the data's bad, fair and good ones, shuffled) dealt
+        // to its chests and kept in the turn's state.
+        [Fact]
+        public void TheCommunityChestTileDealsItsChests()
+        {
+            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "3", "3" });
             RALREVANEngine.Get.StartCoroutine(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll());
             try
             {
-                Frames(() => Menu_TakeAChance.Get.Showing);
+                Frames(() => Menu_PickAChest.Get != null && Menu_PickAChest.Get.Showing && Field<tk2dSpriteFromTexture>(Menu_PickAChest.Get, typeof(Game.Menu_PickAChest), "m_pSprite_Background") != null);
 
-                Assert.True(BoardManager.Get.IsOnChanceTile());
-                Assert.True(BoardGamePresentation.Get.IsInTakeAChance());
+                Assert.Equal("Chest_1", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
+                Assert.True(BoardGamePresentation.Get.IsInPickAChest());
                 List<long> lst_iRewards = new List<long>();
-                foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetTakeAChanceState().Rewards)
+                foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetPickAChestState().Rewards)
                     lst_iRewards.Add(pReward.GetResourceCount("sc"));
                 lst_iRewards.Sort();
-                Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
+                Assert.Equal(new long[] { 20, 60, 120 }, lst_iRewards);
             }
             finally
             {
-                // The card is scratched by dragging over it, which the touch stand-in doesn't do.
-                Menu_TakeAChance.Get.Close();
+                // A chest is a Spine skeleton from the spine bundle, which nothing loads here.
+                Menu_PickAChest.Get.Close();
             }
         }
 
@@ -273,6 +305,30 @@ namespace Tests.Board
             Tap(Menu_SimpleBoardTile.Get);
             Tap(Menu_RailroadTile.Get);
             Tap(Menu_BoardTileReward.Get);
+            if (Menu_TakeAChance.Get != null && Menu_TakeAChance.Get.Showing)
+                PlayChanceCard();
+        }
+
+        // The player scratches the card's first card open by dragging across it, then taps the
+        // reward and the close button as each comes up.
+        private void PlayChanceCard()
+        {
+            Menu_TakeAChance pMenu = Menu_TakeAChance.Get;
+            if (m_lst_pChanceRewards == null)
+                m_lst_pChanceRewards = new List<ResourceCollection>(BoardGamePresentation.Get.GetTakeAChanceState().Rewards);
+            Button pCard = Field<Button>(Field<List<View_ScratchableEntry>>(pMenu, typeof(Menu_TakeAChance), "m_lst_pScratchables")[0], typeof(View_ScratchableEntry), "m_pButton");
+            if (pCard != null && pCard.GetComponent<BoxCollider>().enabled && tk2dUIManager.Down(pCard.GetComponent<tk2dUIItem>()))
+            {
+                m_lst_strMenusTapped.Add("Scratched");
+                foreach (float fStep in new[] { 2.0f, 2.0f, 2.0f, 2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f })
+                {
+                    tk2dUIManager.Move(new Vector2(fStep, 0.0f));
+                    Frames(() => true, 1);
+                }
+                tk2dUIManager.Up();
+            }
+            Press(Field<Button>(pMenu, typeof(Menu_TakeAChance), "m_pButton_MenuFader"), "Menu_TakeAChance reward");
+            Press(Field<Button>(pMenu, typeof(Menu_TakeAChance), "m_pButton_Close"), "Menu_TakeAChance close");
         }
 
         private void Tap(Menu_Base pMenu)
@@ -286,6 +342,23 @@ namespace Tests.Board
         {
             if (pButton != null && pButton.GetComponent<BoxCollider>().enabled && tk2dUIManager.Press(pButton.GetComponent<tk2dUIItem>()))
                 m_lst_strMenusTapped.Add(strTapped);
+        }
+
+        // A touch on the device's screen where the world view shows a point of its screen space
+        // (the touch converter's inverse): down in one frame, up in the next.
+        private void TapTheWorldAt(Vector2 vViewPosition)
+        {
+            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(vViewPosition);
+            Vector2 vScreen = new Vector2(vPixels.x, Screen.height - vPixels.y);
+            foreach (TouchPhase ePhase in new[] { TouchPhase.Began, TouchPhase.Ended })
+            {
+                Input.BeginFrame();
+                Input.SetMousePosition(vScreen);
+                Input.SetMouseButton(0, ePhase == TouchPhase.Began);
+                Input.AddTouch(new Touch { fingerId = 0, position = vScreen, rawPosition = vScreen, phase = ePhase, tapCount = 1 });
+                Frames(() => true, 1);
+            }
+            Input.BeginFrame();
         }
 
         private static T Field<T>(object pObject, Type pType, string strField)
