@@ -271,6 +271,8 @@ namespace Game
         /// </summary>
         private void InitializeWorldObjectAudioClips()
         {
+            RegisterAudioClip((int)AudioClipContext.Train_Arriving, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Train_Departing, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Bakehouse_Completion, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Bakehouse_Dispense, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.BatterySmall_Ready, AudioGroupContexts.Get.SFX);

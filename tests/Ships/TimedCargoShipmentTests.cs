@@ -50,7 +50,7 @@ namespace Tests.Ships
         [Fact]
         public void AFilledShipmentIsShippedForItsReward()
         {
-            StartGame();
+            StartGame(m_strFolder);
             // The harbour on the map is restored (its restore cost paid, its restore time passed,
             // a tap to finish): its port offers its first shipment at once.
             BuildingObject pHarbor = WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strPort);
@@ -102,7 +102,7 @@ namespace Tests.Ships
 
         // The player's tap on a building: the building takes the touch, and the interaction
         // tool opens its menus when it becomes selected.
-        private static void Tap(BuildingObject pBuilding)
+        internal static void Tap(BuildingObject pBuilding)
         {
             ToolManager.Get.DeactivateActiveTools();
             Frames(2);
@@ -116,7 +116,7 @@ namespace Tests.Ships
             Frames(10);
         }
 
-        private static tk2dUIItem UIItem(string strName)
+        internal static tk2dUIItem UIItem(string strName)
         {
             return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().First(pItem => pItem.gameObject.name == strName);
         }
@@ -127,7 +127,7 @@ namespace Tests.Ships
             return ((Button)Field(lst_pViews[iIndex], "m_pButton")).GetComponent<tk2dUIItem>();
         }
 
-        private static object Field(object pObject, string strField)
+        internal static object Field(object pObject, string strField)
         {
             Type pType = pObject.GetType();
             while (pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance) == null)
@@ -138,9 +138,9 @@ namespace Tests.Ships
         #region Game
         // The start program's scene, offline, until the world stands and the splash waits for the
         // player's tap.
-        private void StartGame()
+        internal static void StartGame(string strFolder)
         {
-            Application.persistentDataPath = m_strFolder;
+            Application.persistentDataPath = strFolder;
             // A component's finalizer clears its singleton, whichever instance that holds: the
             // components of earlier starts in this process are finalized now, and the ones the
             // new start replaces are kept from it.
@@ -166,7 +166,7 @@ namespace Tests.Ships
 
         // The singletons the game holds now (each class's s_instance); the next start replaces
         // them.
-        private static void KeepComponentsFromFinalizing()
+        internal static void KeepComponentsFromFinalizing()
         {
             foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
             {
@@ -177,7 +177,7 @@ namespace Tests.Ships
             }
         }
 
-        private static void Frames(int iCount)
+        internal static void Frames(int iCount)
         {
             for (int i = 0; i < iCount; ++i)
                 HostLoop.Step(c_fFrame);
