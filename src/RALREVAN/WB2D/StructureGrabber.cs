@@ -46,11 +46,12 @@ namespace RALREVAN.WB2D
             // stay in step if nothing else toggles a grabber between calls.
             m_dct_iCategory_to_bGrabbable[iCategory] = !m_dct_iCategory_to_bGrabbable[iCategory];
 
-            // Every building whose spec matches the category is toggled. Its BaseView is assumed
-            // to be a BuildingView_2D; any other view type gives null and throws.
+            // Every movable building (the only ones whose view holds a grabber) whose spec matches
+            // the category is toggled. Its BaseView is assumed to be a BuildingView_2D; any other
+            // view type gives null and throws.
             foreach (BuildingObject building in WorldObjectOrganizer.Get.Buildings)
             {
-                if (building.Spec.StructureGrabberCategory == iCategory)
+                if (building.Spec.StructureGrabberCategory == iCategory && building.CanMove())
                     (building.BaseView as BuildingView_2D).ToggleShowGrabber();
             }
         }
@@ -61,7 +62,8 @@ namespace RALREVAN.WB2D
             // views are both off afterwards.
             foreach (BuildingObject building in WorldObjectOrganizer.Get.Buildings)
             {
-                 (building.BaseView as BuildingView_2D).HideGrabber();
+                if (building.CanMove())
+                    (building.BaseView as BuildingView_2D).HideGrabber();
             }
 
             for (int i = 0, len = JSONData.Get.Tuning_WB.WorldEditor.StructureGrabberCategories.Count; i < len; i++)
