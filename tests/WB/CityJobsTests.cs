@@ -164,7 +164,12 @@ namespace Tests.WB
         // player's tap.
         private void StartGame()
         {
-            Application.persistentDataPath = m_strFolder;
+            StartGame(m_strFolder);
+        }
+
+        internal static void StartGame(string strFolder)
+        {
+            Application.persistentDataPath = strFolder;
             // A component's finalizer clears its singleton, whichever instance that holds: the
             // components of earlier starts in this process are finalized now, and the ones the
             // new start replaces are kept from it.
@@ -194,9 +199,9 @@ namespace Tests.WB
 
         // A house placed and paid for, its build time passed and the player's tap on it that
         // finishes the construction.
-        private static BuildingObject BuildHouse(Vector2i vGridLocation)
+        internal static BuildingObject BuildHouse(Vector2i vGridLocation, string strBuildingID = "House_01")
         {
-            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing("House_01", vGridLocation))));
+            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing(strBuildingID, vGridLocation))));
             Frames(10);
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(vGridLocation) as BuildingObject;
             TimeManager.Get.AdvanceDebugTimeOffset(60);
@@ -250,7 +255,7 @@ namespace Tests.WB
 
         // The singletons the game holds now (each class's s_instance); the next start replaces
         // them.
-        private static void KeepComponentsFromFinalizing()
+        internal static void KeepComponentsFromFinalizing()
         {
             foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
             {
@@ -266,7 +271,7 @@ namespace Tests.WB
             ((System.Collections.IDictionary)pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
-        private static void Frames(int iCount)
+        internal static void Frames(int iCount)
         {
             for (int i = 0; i < iCount; ++i)
                 HostLoop.Step(c_fFrame);
