@@ -199,9 +199,9 @@ namespace Tests.WB
 
         // A house placed and paid for, its build time passed and the player's tap on it that
         // finishes the construction.
-        private static BuildingObject BuildHouse(Vector2i vGridLocation)
+        internal static BuildingObject BuildHouse(Vector2i vGridLocation, string strBuildingID = "House_01")
         {
-            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing("House_01", vGridLocation))));
+            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing(strBuildingID, vGridLocation))));
             Frames(10);
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(vGridLocation) as BuildingObject;
             TimeManager.Get.AdvanceDebugTimeOffset(60);
