@@ -8,6 +8,7 @@ using RALREVAN.WB;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
+using static Tests.WB.CityJobsTests;
 using ResourceManager = RALREVAN.ResourceManager;
 using TimedCargoShipmentPortManager = RALREVAN.WB.TimedCargoShipmentPortManager;
 
@@ -22,7 +23,6 @@ namespace Tests.Ships
     /// </summary>
     public class TimedCargoShipmentTests : IDisposable
     {
-        private const float c_fFrame = 1.0f / 30.0f;
         private const string c_strPort = "Harbor";
 
         private readonly TextWriter m_pConsole = Console.Out;
@@ -134,54 +134,5 @@ namespace Tests.Ships
                 pType = pType.BaseType;
             return pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pObject);
         }
-
-        #region Game
-        // The start program's scene, offline, until the world stands and the splash waits for the
-        // player's tap.
-        internal static void StartGame(string strFolder)
-        {
-            Application.persistentDataPath = strFolder;
-            // A component's finalizer clears its singleton, whichever instance that holds: the
-            // components of earlier starts in this process are finalized now, and the ones the
-            // new start replaces are kept from it.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            KeepComponentsFromFinalizing();
-            RALREVAN.WB.GameLogic pPrevious = RALREVAN.WB.GameLogic.Get;
-            // Each start of the program is a process of its own: the HUD's static cache of text
-            // widths starts empty.
-            ((System.Collections.IDictionary)typeof(Game.HUD).GetField("s_dct_iNumDigitsOrCommas_to_iTextWidth", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-            HostLoop.LoadScene("Main", () =>
-            {
-                Host.Scene.Build();
-                RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
-                pDebugOptions.OfflineMode = true;
-                pDebugOptions.DisableMultithreadedLoading = true;
-            });
-            for (int i = 0; i < 1800 && (RALREVAN.WB.GameLogic.Get == pPrevious || !RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete()); ++i)
-                Frames(1);
-            Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
-            Frames(30);
-        }
-
-        // The singletons the game holds now (each class's s_instance); the next start replaces
-        // them.
-        internal static void KeepComponentsFromFinalizing()
-        {
-            foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
-            {
-                FieldInfo pField = pType.ContainsGenericParameters ? null : pType.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                object pInstance = pField != null && !pField.FieldType.IsValueType ? pField.GetValue(null) : null;
-                if (pInstance != null)
-                    GC.SuppressFinalize(pInstance);
-            }
-        }
-
-        internal static void Frames(int iCount)
-        {
-            for (int i = 0; i < iCount; ++i)
-                HostLoop.Step(c_fFrame);
-        }
-        #endregion
     }
 }

@@ -9,6 +9,7 @@ using Xunit.Abstractions;
 using ResourceManager = RALREVAN.ResourceManager;
 using UnityEngine;
 using Cargo = Tests.Ships.TimedCargoShipmentTests;
+using City = Tests.WB.CityJobsTests;
 
 namespace Tests.Trains
 {
@@ -40,7 +41,7 @@ namespace Tests.Trains
         {
             Console.SetOut(m_pConsole);
             m_pOutput.WriteLine(m_pLog.ToString());
-            Cargo.KeepComponentsFromFinalizing();
+            City.KeepComponentsFromFinalizing();
             HostLoop.ClearScene();
             Directory.Delete(m_strFolder, true);
         }
@@ -48,15 +49,15 @@ namespace Tests.Trains
         [Fact]
         public void AFilledOrderRidesTheTrainAndItsRewardIsCollected()
         {
-            Cargo.StartGame(m_strFolder);
+            City.StartGame(m_strFolder);
             // The railroad on the map is restored (its cost paid, its time passed, a tap to
             // finish): its board gets its order.
             BuildingObject pRailroad = RALREVAN.WB.WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strRailroad);
             Cargo.Tap(pRailroad);
             Assert.True(tk2dUIManager.Press(Cargo.UIItem("Button Asset_ButtonUnlock")));
-            Cargo.Frames(10);
+            City.Frames(10);
             TimeManager.Get.AdvanceDebugTimeOffset(2);
-            Cargo.Frames(10);
+            City.Frames(10);
             Cargo.Tap(pRailroad);
             Assert.True(pRailroad.IsRestored());
             ResourceOrderBoard pBoard = ResourceOrderBoardManager.Get.GetOrderBoard(c_strRailroad);
@@ -73,17 +74,17 @@ namespace Tests.Trains
             pBoard.CompleteOrder(0);
             Game.EventHandler.Get.Notify_ResourceOrderDeparting(0, c_strRailroad);
             RailroadTrain pTrain = RailroadTrainManager.Get.GetRailroadTrain(0);
-            Cargo.Frames(10);
+            City.Frames(10);
             Assert.True(pTrain.CurrentlyDeparting());
-            Cargo.Frames(450);
+            City.Frames(450);
             Assert.False(pTrain.CurrentlyDeparting());
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
 
             // The order's last minute comes: the train comes back and waits at the station.
             TimeManager.Get.AdvanceDebugTimeOffset(570);
-            Cargo.Frames(450);
+            City.Frames(450);
             TimeManager.Get.AdvanceDebugTimeOffset(30);
-            Cargo.Frames(10);
+            City.Frames(10);
             Assert.True(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
 
@@ -91,7 +92,7 @@ namespace Tests.Trains
             BubbleInfo pBubble = pRailroad.GetBubbleInfoForFirstBubbleOfType((int)Game.BubbleType.RailroadTrainCollectible);
             Assert.NotNull(pBubble);
             Assert.True(tk2dUIManager.Press(((RALREVAN.WB2D.BubbleView_2D)pBubble.BubbleView).Button.GetComponent<tk2dUIItem>()));
-            Cargo.Frames(150);
+            City.Frames(150);
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
         }
