@@ -134,18 +134,8 @@ namespace Tests.Server
         [Fact]
         public void TheProgramSignsUpSavesAndOnItsSecondStartLoadsTheSave()
         {
-            // The program reads the resources beside its working folder: a copy whose tuning
-            // names the stand-in's port.
             string strFolder = NewFolder();
-            string strResources = Path.Combine(strFolder, "src", "Resources");
-            foreach (string strFile in Directory.GetFiles(HostLoop.ResourcesRoot, "*", SearchOption.AllDirectories))
-            {
-                string strCopy = Path.Combine(strResources, Path.GetRelativePath(HostLoop.ResourcesRoot, strFile));
-                Directory.CreateDirectory(Path.GetDirectoryName(strCopy));
-                File.Copy(strFile, strCopy);
-            }
-            string strTuning = Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning", "Tuning_Packaged_Standard_001.txt");
-            File.WriteAllText(strTuning, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": [0-9]+", "\"ApiPort\": " + s_iPort.Value));
+            Tests.Start.StartTests.CopyResources(strFolder, s_iPort.Value);
 
             // First start: the new town is signed up and saved once the player taps to continue.
             string strFirst = RunProgram(strFolder);

@@ -8,7 +8,7 @@ using RALREVAN.WB;
 using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
-using static Tests.WB.CityJobsTests;
+using Tests.WB;
 using ResourceManager = RALREVAN.ResourceManager;
 using TimedCargoShipmentPortManager = RALREVAN.WB.TimedCargoShipmentPortManager;
 
@@ -21,36 +21,18 @@ namespace Tests.Ships
     /// harbour's 3 minutes of production, 30 sc and 3 xp a parcel), 50 sc for the whole shipment,
     /// the next shipment ten minutes after one leaves.
     /// </summary>
-    public class TimedCargoShipmentTests : IDisposable
+    public class TimedCargoShipmentTests : GameTest
     {
         private const string c_strPort = "Harbor";
 
-        private readonly TextWriter m_pConsole = Console.Out;
-        private readonly StringWriter m_pLog = new StringWriter();
-        private readonly ITestOutputHelper m_pOutput;
-        private readonly string m_strFolder;
-
-        public TimedCargoShipmentTests(ITestOutputHelper pOutput)
+        public TimedCargoShipmentTests(ITestOutputHelper pOutput) : base(pOutput)
         {
-            m_pOutput = pOutput;
-            m_strFolder = Path.Combine(Path.GetTempPath(), "TimedCargoShipmentTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_strFolder);
-            Console.SetOut(m_pLog);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(m_pConsole);
-            m_pOutput.WriteLine(m_pLog.ToString());
-            KeepComponentsFromFinalizing();
-            HostLoop.ClearScene();
-            Directory.Delete(m_strFolder, true);
         }
 
         [Fact]
         public void AFilledShipmentIsShippedForItsReward()
         {
-            StartGame(m_strFolder);
+            StartGame();
             // The harbour on the map is restored (its restore cost paid, its restore time passed,
             // a tap to finish): its port offers its first shipment at once.
             BuildingObject pHarbor = WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strPort);

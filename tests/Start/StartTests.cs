@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 namespace Tests.Start
@@ -51,15 +52,12 @@ namespace Tests.Start
             Assert.DoesNotContain("Error:", strOutput);
         }
 
-        // The game's data in the program's folder (the resources are read from the nearest
-        // src/Resources), its tuning pointed at the server's port; returns what the program wrote.
+        // Runs the program in the folder, on a copy of the game's data pointed at a server of its
+        // own, with the typed lines; returns what the program wrote.
         internal static string RunStart(string strFolder, params string[] ary_strLines)
         {
             int iPort = GameServer::GameServer.Program.Start(0);
-            string strResources = Path.Combine(strFolder, "src", "Resources");
-            CopyFolder(FindResources(), strResources);
-            foreach (string strTuning in Directory.GetFiles(Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning")))
-                File.WriteAllText(strTuning, Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": *[0-9]+", "\"ApiPort\": " + iPort));
+            CopyResources(strFolder, iPort);
 
             ProcessStartInfo pStart = new ProcessStartInfo("dotnet")
             {
@@ -95,24 +93,19 @@ namespace Tests.Start
             }
         }
 
-        private static string FindResources()
+        // The program reads the resources beside its working folder: a copy whose tuning names
+        // the server's port.
+        internal static void CopyResources(string strFolder, int iPort)
         {
-            for (DirectoryInfo pDir = new DirectoryInfo(AppContext.BaseDirectory); pDir != null; pDir = pDir.Parent)
+            string strResources = Path.Combine(strFolder, "src", "Resources");
+            foreach (string strFile in Directory.GetFiles(HostLoop.ResourcesRoot, "*", SearchOption.AllDirectories))
             {
-                string strCandidate = Path.Combine(pDir.FullName, "src", "Resources");
-                if (Directory.Exists(strCandidate))
-                    return strCandidate;
+                string strCopy = Path.Combine(strResources, Path.GetRelativePath(HostLoop.ResourcesRoot, strFile));
+                Directory.CreateDirectory(Path.GetDirectoryName(strCopy));
+                File.Copy(strFile, strCopy);
             }
-            throw new DirectoryNotFoundException("src/Resources");
-        }
-
-        private static void CopyFolder(string strFrom, string strTo)
-        {
-            Directory.CreateDirectory(strTo);
-            foreach (string strFile in Directory.GetFiles(strFrom))
-                File.Copy(strFile, Path.Combine(strTo, Path.GetFileName(strFile)));
-            foreach (string strDir in Directory.GetDirectories(strFrom))
-                CopyFolder(strDir, Path.Combine(strTo, Path.GetFileName(strDir)));
+            string strTuning = Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning", "Tuning_Packaged_Standard_001.txt");
+            File.WriteAllText(strTuning, Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": [0-9]+", "\"ApiPort\": " + iPort));
         }
     }
 }

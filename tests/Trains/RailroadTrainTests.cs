@@ -9,7 +9,7 @@ using Xunit.Abstractions;
 using ResourceManager = RALREVAN.ResourceManager;
 using UnityEngine;
 using Cargo = Tests.Ships.TimedCargoShipmentTests;
-using City = Tests.WB.CityJobsTests;
+using Tests.WB;
 
 namespace Tests.Trains
 {
@@ -20,44 +20,26 @@ namespace Tests.Trains
     /// train, which comes back when the order's ten minutes have passed and waits at the station
     /// until the player taps its bubble over the railroad to collect the reward.
     /// </summary>
-    public class RailroadTrainTests : IDisposable
+    public class RailroadTrainTests : GameTest
     {
         private const string c_strRailroad = "Railroad";
 
-        private readonly TextWriter m_pConsole = Console.Out;
-        private readonly StringWriter m_pLog = new StringWriter();
-        private readonly ITestOutputHelper m_pOutput;
-        private readonly string m_strFolder;
-
-        public RailroadTrainTests(ITestOutputHelper pOutput)
+        public RailroadTrainTests(ITestOutputHelper pOutput) : base(pOutput)
         {
-            m_pOutput = pOutput;
-            m_strFolder = Path.Combine(Path.GetTempPath(), "RailroadTrainTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_strFolder);
-            Console.SetOut(m_pLog);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(m_pConsole);
-            m_pOutput.WriteLine(m_pLog.ToString());
-            City.KeepComponentsFromFinalizing();
-            HostLoop.ClearScene();
-            Directory.Delete(m_strFolder, true);
         }
 
         [Fact]
         public void AFilledOrderRidesTheTrainAndItsRewardIsCollected()
         {
-            City.StartGame(m_strFolder);
+            StartGame();
             // The railroad on the map is restored (its cost paid, its time passed, a tap to
             // finish): its board gets its order.
             BuildingObject pRailroad = RALREVAN.WB.WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strRailroad);
             Cargo.Tap(pRailroad);
             Assert.True(tk2dUIManager.Press(Cargo.UIItem("Button Asset_ButtonUnlock")));
-            City.Frames(10);
+            Frames(10);
             TimeManager.Get.AdvanceDebugTimeOffset(2);
-            City.Frames(10);
+            Frames(10);
             Cargo.Tap(pRailroad);
             Assert.True(pRailroad.IsRestored());
             ResourceOrderBoard pBoard = ResourceOrderBoardManager.Get.GetOrderBoard(c_strRailroad);
@@ -74,17 +56,17 @@ namespace Tests.Trains
             pBoard.CompleteOrder(0);
             Game.EventHandler.Get.Notify_ResourceOrderDeparting(0, c_strRailroad);
             RailroadTrain pTrain = RailroadTrainManager.Get.GetRailroadTrain(0);
-            City.Frames(10);
+            Frames(10);
             Assert.True(pTrain.CurrentlyDeparting());
-            City.Frames(450);
+            Frames(450);
             Assert.False(pTrain.CurrentlyDeparting());
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
 
             // The order's last minute comes: the train comes back and waits at the station.
             TimeManager.Get.AdvanceDebugTimeOffset(570);
-            City.Frames(450);
+            Frames(450);
             TimeManager.Get.AdvanceDebugTimeOffset(30);
-            City.Frames(10);
+            Frames(10);
             Assert.True(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
 
@@ -92,7 +74,7 @@ namespace Tests.Trains
             BubbleInfo pBubble = pRailroad.GetBubbleInfoForFirstBubbleOfType((int)Game.BubbleType.RailroadTrainCollectible);
             Assert.NotNull(pBubble);
             Assert.True(tk2dUIManager.Press(((RALREVAN.WB2D.BubbleView_2D)pBubble.BubbleView).Button.GetComponent<tk2dUIItem>()));
-            City.Frames(150);
+            Frames(150);
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
         }

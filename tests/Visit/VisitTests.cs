@@ -44,7 +44,7 @@ namespace Tests.Visit
         {
             int iPort = StartServer();
             foreach (string strPlayer in new[] { "A", "B" })
-                CopyResources(Path.Combine(m_strFolder, strPlayer), iPort);
+                Tests.Start.StartTests.CopyResources(Path.Combine(m_strFolder, strPlayer), iPort);
 
             // The seller: restore the auction house (tap, invest, tap when done), open its
             // storefront, pick the first slot and put up the first good, advertised as offered.
@@ -85,21 +85,6 @@ namespace Tests.Visit
                     lock (m_pServerLog) m_pServerLog.AppendLine(strLine);
             }) { IsBackground = true }.Start();
             return int.Parse(pListening.Groups[1].Value);
-        }
-
-        // The program reads the resources beside its working folder: a copy whose tuning names
-        // the server's port.
-        private static void CopyResources(string strFolder, int iPort)
-        {
-            string strResources = Path.Combine(strFolder, "src", "Resources");
-            foreach (string strFile in Directory.GetFiles(HostLoop.ResourcesRoot, "*", SearchOption.AllDirectories))
-            {
-                string strCopy = Path.Combine(strResources, Path.GetRelativePath(HostLoop.ResourcesRoot, strFile));
-                Directory.CreateDirectory(Path.GetDirectoryName(strCopy));
-                File.Copy(strFile, strCopy);
-            }
-            string strTuning = Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning", "Tuning_Packaged_Standard_001.txt");
-            File.WriteAllText(strTuning, Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": [0-9]+", "\"ApiPort\": " + iPort));
         }
 
         // Runs the start program in the player's folder with the typed lines and returns what the

@@ -20,30 +20,10 @@ namespace Tests.WB
     /// start with, a house (House_01) that costs 100 sc and builds in a minute, a rent of 10 sc a
     /// minute, and house orders for the Wheat of the food category.
     /// </summary>
-    public class CityJobsTests : IDisposable
+    public class CityJobsTests : GameTest
     {
-        private const float c_fFrame = 1.0f / 30.0f;
-
-        private readonly TextWriter m_pConsole = Console.Out;
-        private readonly StringWriter m_pLog = new StringWriter();
-        private readonly ITestOutputHelper m_pOutput;
-        private readonly string m_strFolder;
-
-        public CityJobsTests(ITestOutputHelper pOutput)
+        public CityJobsTests(ITestOutputHelper pOutput) : base(pOutput)
         {
-            m_pOutput = pOutput;
-            m_strFolder = Path.Combine(Path.GetTempPath(), "CityJobsTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_strFolder);
-            Console.SetOut(m_pLog);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(m_pConsole);
-            m_pOutput.WriteLine(m_pLog.ToString());
-            KeepComponentsFromFinalizing();
-            HostLoop.ClearScene();
-            Directory.Delete(m_strFolder, true);
         }
 
         [Fact]
@@ -160,48 +140,11 @@ namespace Tests.WB
         }
 
         #region Game
-        // The start program's scene, offline, until the world stands and the splash waits for the
-        // player's tap.
-        private void StartGame()
-        {
-            StartGame(m_strFolder);
-        }
-
-        internal static void StartGame(string strFolder)
-        {
-            Application.persistentDataPath = strFolder;
-            // A component's finalizer clears its singleton, whichever instance that holds: the
-            // components of earlier starts in this process are finalized now, and the ones the
-            // new start replaces are kept from it.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            KeepComponentsFromFinalizing();
-            RALREVAN.WB.GameLogic pPrevious = RALREVAN.WB.GameLogic.Get;
-            // Each start of the program is a process of its own: the HUD's static cache of text
-            // widths starts empty.
-            ClearStatic(typeof(Game.HUD), "s_dct_iNumDigitsOrCommas_to_iTextWidth");
-            HostLoop.LoadScene("Main", () =>
-            {
-                Host.Scene.Build();
-                // The developer switches: no server, and the loading batch on the main thread, so
-                // that every start loads in the same order.
-                RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
-                pDebugOptions.OfflineMode = true;
-                pDebugOptions.DisableMultithreadedLoading = true;
-            });
-            // The game's components are made anew by the scene's start; the previous start's stay
-            // reachable until then.
-            for (int i = 0; i < 1800 && (RALREVAN.WB.GameLogic.Get == pPrevious || !RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete()); ++i)
-                Frames(1);
-            Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
-            Frames(30);
-        }
-
         // A house placed and paid for, its build time passed and the player's tap on it that
         // finishes the construction.
-        internal static BuildingObject BuildHouse(Vector2i vGridLocation, string strBuildingID = "House_01")
+        private static BuildingObject BuildHouse(Vector2i vGridLocation)
         {
-            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing(strBuildingID, vGridLocation))));
+            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing("House_01", vGridLocation))));
             Frames(10);
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(vGridLocation) as BuildingObject;
             TimeManager.Get.AdvanceDebugTimeOffset(60);
@@ -253,29 +196,6 @@ namespace Tests.WB
             return pBuilding.GetBubbleInfoForFirstBubbleOfType((int)BubbleType.PeriodicResourceCollection);
         }
 
-        // The singletons the game holds now (each class's s_instance); the next start replaces
-        // them.
-        internal static void KeepComponentsFromFinalizing()
-        {
-            foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
-            {
-                FieldInfo pField = pType.ContainsGenericParameters ? null : pType.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                object pInstance = pField != null && !pField.FieldType.IsValueType ? pField.GetValue(null) : null;
-                if (pInstance != null)
-                    GC.SuppressFinalize(pInstance);
-            }
-        }
-
-        private static void ClearStatic(Type pType, string strField)
-        {
-            ((System.Collections.IDictionary)pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
-        }
-
-        internal static void Frames(int iCount)
-        {
-            for (int i = 0; i < iCount; ++i)
-                HostLoop.Step(c_fFrame);
-        }
         #endregion
     }
 }

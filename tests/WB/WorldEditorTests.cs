@@ -17,66 +17,48 @@ namespace Tests.WB
     /// (offline): opened from the main menu, a road laid with a tap on an empty cell and
     /// confirmed, then closed with its back button.
     /// </summary>
-    public class WorldEditorTests : IDisposable
+    public class WorldEditorTests : GameTest
     {
-        private readonly TextWriter m_pConsole = Console.Out;
-        private readonly StringWriter m_pLog = new StringWriter();
-        private readonly ITestOutputHelper m_pOutput;
-        private readonly string m_strFolder;
-
-        public WorldEditorTests(ITestOutputHelper pOutput)
+        public WorldEditorTests(ITestOutputHelper pOutput) : base(pOutput)
         {
-            m_pOutput = pOutput;
-            m_strFolder = Path.Combine(Path.GetTempPath(), "WorldEditorTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(m_strFolder);
-            Console.SetOut(m_pLog);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(m_pConsole);
-            m_pOutput.WriteLine(m_pLog.ToString());
-            CityJobsTests.KeepComponentsFromFinalizing();
-            HostLoop.ClearScene();
-            Directory.Delete(m_strFolder, true);
         }
 
         [Fact]
         public void ARoadTappedOnAnEmptyCellIsLaidAndTheEditorCloses()
         {
-            CityJobsTests.StartGame(m_strFolder);
+            StartGame();
             Vector2i vCell = new Vector2i(16, 4);
             Assert.Null(RoadManager.Get.GetRoadAtLocation(vCell));
 
             // The HUD's main menu button, then the main menu's world editor button.
             Press(typeof(Game.HUD), "m_pButton_MainMenu", Game.HUD.Get);
-            CityJobsTests.Frames(30);
+            Frames(30);
             Press(typeof(Game.Menu_Main), "m_pButton_WorldEditor", Game.Menu_Main.Get);
-            CityJobsTests.Frames(60);
+            Frames(60);
             Assert.True(Menu_WorldEditor.Get.Showing);
 
             // The road mode's radio button selects the first road of the tuning.
             List<RALREVAN.TK2D.Button> lst_pModes = (List<RALREVAN.TK2D.Button>)Field(typeof(Menu_WorldEditor), "m_lst_pRadioButtons_Modes", Menu_WorldEditor.Get);
             Assert.True(tk2dUIManager.Press(lst_pModes[1].GetComponent<tk2dUIItem>()));
-            CityJobsTests.Frames(5);
+            Frames(5);
             Tool_WorldEditor pTool = ToolManager.Get.GetTool<Tool_WorldEditor>();
             Assert.Equal(RALREVAN.WB2D.Tool_WorldEditor.Mode.DrawRoad, pTool.GetMode());
 
             // A quick tap on the cell, then the confirm button of the tool's menu.
             Vector2 vTap = new Vector2(vCell.x + 0.5f, vCell.y + 0.5f);
             Assert.True(pTool.Handle_TouchDownAtGridLocation_WhenActive(vTap, vTap));
-            CityJobsTests.Frames(1);
+            Frames(1);
             pTool.Handle_TouchUpAtGridLocation_WhenActive(vTap, vTap);
-            CityJobsTests.Frames(5);
+            Frames(5);
             Press(typeof(RALREVAN.WB2D.ToolContextMenu_WorldEditor), "m_pButton_Confirm", Field(typeof(RALREVAN.WB2D.Tool_WorldEditor), "m_pContextMenu", pTool));
-            CityJobsTests.Frames(10);
+            Frames(10);
 
             RoadObject pRoad = RoadManager.Get.GetRoadAtLocation(vCell);
             Assert.NotNull(pRoad);
             Assert.Equal("Road", pRoad.Spec.UniqueWorldObjectID_Prefix);
 
             Press(typeof(Menu_WorldEditor), "m_pButton_Back", Menu_WorldEditor.Get);
-            CityJobsTests.Frames(60);
+            Frames(60);
             Assert.False(Menu_WorldEditor.Get.Showing);
             Assert.Same(pRoad, RoadManager.Get.GetRoadAtLocation(vCell));
             Assert.DoesNotContain("Error:", m_pLog.ToString());

@@ -1,0 +1,97 @@
+using System;
+using System.IO;
+using System.Reflection;
+using RALREVAN;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Tests.WB
+{
+    /// <summary>
+    /// A test of the whole game brought up in this process by the start program's scene (offline,
+    /// in a save folder of its own) from the shipped data; the game's log goes with the test's output.
+    /// </summary>
+    public abstract class GameTest : IDisposable
+    {
+        private const float c_fFrame = 1.0f / 30.0f;
+
+        private readonly TextWriter m_pConsole = Console.Out;
+        protected readonly StringWriter m_pLog = new StringWriter();
+        private readonly ITestOutputHelper m_pOutput;
+        protected readonly string m_strFolder;
+
+        protected GameTest(ITestOutputHelper pOutput)
+        {
+            m_pOutput = pOutput;
+            m_strFolder = Path.Combine(Path.GetTempPath(), GetType().Name + "_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(m_strFolder);
+            Console.SetOut(m_pLog);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(m_pConsole);
+            m_pOutput.WriteLine(m_pLog.ToString());
+            KeepComponentsFromFinalizing();
+            HostLoop.ClearScene();
+            Directory.Delete(m_strFolder, true);
+        }
+
+        // The start program's scene, offline, until the world stands and the splash waits for the
+        // player's tap.
+        protected void StartGame()
+        {
+            Application.persistentDataPath = m_strFolder;
+            // A component's finalizer clears its singleton, whichever instance that holds: the
+            // components of earlier starts in this process are finalized now, and the ones the
+            // new start replaces are kept from it.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            KeepComponentsFromFinalizing();
+            RALREVAN.WB.GameLogic pPrevious = RALREVAN.WB.GameLogic.Get;
+            // Each start of the program is a process of its own: the HUD's static cache of text
+            // widths starts empty.
+            ClearStatic(typeof(Game.HUD), "s_dct_iNumDigitsOrCommas_to_iTextWidth");
+            HostLoop.LoadScene("Main", () =>
+            {
+                Host.Scene.Build();
+                // The developer switches: no server, and the loading batch on the main thread, so
+                // that every start loads in the same order.
+                RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
+                pDebugOptions.OfflineMode = true;
+                pDebugOptions.DisableMultithreadedLoading = true;
+            });
+            // The game's components are made anew by the scene's start; the previous start's stay
+            // reachable until then.
+            for (int i = 0; i < 1800 && (RALREVAN.WB.GameLogic.Get == pPrevious || !RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete()); ++i)
+                Frames(1);
+            Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
+            Frames(30);
+        }
+
+        // The singletons the game holds now (each class's s_instance); the next start replaces
+        // them.
+        private static void KeepComponentsFromFinalizing()
+        {
+            foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
+            {
+                FieldInfo pField = pType.ContainsGenericParameters ? null : pType.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                object pInstance = pField != null && !pField.FieldType.IsValueType ? pField.GetValue(null) : null;
+                if (pInstance != null)
+                    GC.SuppressFinalize(pInstance);
+            }
+        }
+
+        private static void ClearStatic(Type pType, string strField)
+        {
+            ((System.Collections.IDictionary)pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        protected static void Frames(int iCount)
+        {
+            for (int i = 0; i < iCount; ++i)
+                HostLoop.Step(c_fFrame);
+        }
+    }
+}
