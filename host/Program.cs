@@ -26,6 +26,9 @@ namespace Host
     public static class Program
     {
         private static float s_fDeltaTime = 1.0f / 30.0f;
+        // A frame lasts at least its frame time; a test that runs the game in its own process
+        // lets the frames pass at once.
+        public static bool RealTime = true;
         private static readonly Stopwatch s_pClock = Stopwatch.StartNew();
 
         public static int Main(string[] args)
@@ -53,20 +56,26 @@ namespace Host
             HostLoop.LoadScene("Main", Scene.Build);
 
             string strLine;
-            while ((strLine = Console.In.ReadLine()) != null)
+            while ((strLine = Console.In.ReadLine()) != null && Type(strLine))
             {
-                string[] ary_strWords = strLine.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-                if (ary_strWords.Length == 0 || ary_strWords[0].StartsWith("#"))
-                    continue;
-                if (ary_strWords[0] == "quit")
-                    break;
-                Run(ary_strWords, strLine.Trim());
             }
 
             // The player's process ends with the game: threads the game left running end with it.
             HostLoop.Quit();
             Environment.Exit(0);
             return 0;
+        }
+
+        // Runs one typed line; false when it ends the program.
+        public static bool Type(string strLine)
+        {
+            string[] ary_strWords = strLine.Trim().Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+            if (ary_strWords.Length == 0 || ary_strWords[0].StartsWith("#"))
+                return true;
+            if (ary_strWords[0] == "quit")
+                return false;
+            Run(ary_strWords, strLine.Trim());
+            return true;
         }
 
         private static void Run(string[] ary_strWords, string strLine)
@@ -126,7 +135,7 @@ namespace Host
             double dFrameEnd = s_pClock.Elapsed.TotalSeconds + s_fDeltaTime;
             HostLoop.Step(s_fDeltaTime);
             int iRestMilliseconds = (int)((dFrameEnd - s_pClock.Elapsed.TotalSeconds) * 1000.0);
-            if (iRestMilliseconds > 0)
+            if (RealTime && iRestMilliseconds > 0)
                 Thread.Sleep(iRestMilliseconds);
         }
 

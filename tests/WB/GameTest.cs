@@ -88,6 +88,18 @@ namespace Tests.WB
             ((System.Collections.IDictionary)pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
+        // The player's typed lines, run by the start program's own reader as it runs them from
+        // standard input (the frames pass at once); returns what the program and the game printed
+        // meanwhile.
+        protected string Type(params string[] ary_strLines)
+        {
+            int iStart = m_pLog.GetStringBuilder().Length;
+            Host.Program.RealTime = false;
+            foreach (string strLine in ary_strLines)
+                Host.Program.Type(strLine);
+            return m_pLog.GetStringBuilder().ToString(iStart, m_pLog.GetStringBuilder().Length - iStart);
+        }
+
         protected static void Frames(int iCount)
         {
             for (int i = 0; i < iCount; ++i)
