@@ -1,0 +1,100 @@
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text;
+using System.Text.Json;
+using Google.Protobuf;
+using RALREVAN;
+using Xunit;
+
+namespace Tests.Visit
+{
+    /// <summary>
+    /// Players that run the start program, each in a folder of its own, against one server stand-in
+    /// loaded in a context of its own, so that its world holds only these players' towns; the asserts
+    /// read the towns' saves the server keeps.
+    /// </summary>
+    public abstract class TownsTest : IDisposable
+    {
+        protected readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "TownsTest_" + Guid.NewGuid().ToString("N"));
+        private readonly TextWriter m_pConsole = Console.Out;
+        private readonly StringWriter m_pLog = new StringWriter();
+        // The server writes its log from its own threads; the synchronized writer locks itself.
+        private readonly TextWriter m_pServerLog;
+        private readonly object m_pWorld;
+        private readonly int m_iPort;
+
+        protected TownsTest()
+        {
+            m_pServerLog = TextWriter.Synchronized(m_pLog);
+            Console.SetOut(m_pServerLog);
+            Assembly pServer = new AssemblyLoadContext(GetType().Name).LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+            m_iPort = (int)pServer.GetType("GameServer.Program").GetMethod("Start").Invoke(null, new object[] { (ushort)0 });
+            m_pWorld = pServer.GetType("GameServer.World").GetProperty("Get").GetValue(null);
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(m_pConsole);
+            if (Directory.Exists(m_strFolder))
+                Directory.Delete(m_strFolder, true);
+        }
+
+        // Runs the start program in the player's folder with the typed lines and returns what the
+        // server logged meanwhile; the game logs no error.
+        protected string RunProgram(string strPlayer, params string[] ary_strLines)
+        {
+            string strFolder = Path.Combine(m_strFolder, strPlayer);
+            if (!Directory.Exists(strFolder))
+                Tests.Start.StartTests.CopyResources(strFolder, m_iPort);
+            int iLogStart = ServerLog().Length;
+            StringBuilder pOutput = new StringBuilder();
+            ProcessStartInfo pStart = new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet");
+            pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
+            pStart.WorkingDirectory = strFolder;
+            pStart.RedirectStandardInput = true;
+            pStart.RedirectStandardOutput = true;
+            using (Process pProgram = Process.Start(pStart))
+            {
+                pProgram.OutputDataReceived += (pSender, pLine) => { lock (pOutput) pOutput.AppendLine(pLine.Data); };
+                pProgram.BeginOutputReadLine();
+                pProgram.StandardInput.Write(string.Join("\n", ary_strLines) + "\nquit\n");
+                pProgram.StandardInput.Close();
+                if (!pProgram.WaitForExit(120000))
+                    pProgram.Kill();
+                pProgram.WaitForExit();
+            }
+            lock (pOutput)
+                Assert.False(pOutput.ToString().Contains("Error:"), pOutput.ToString());
+            return ServerLog().Substring(iLogStart);
+        }
+
+        private string ServerLog()
+        {
+            lock (m_pServerLog)
+                return m_pLog.ToString();
+        }
+
+        // How many of the resource the player's town holds in its last save on the server: the
+        // player is found by the id its program keeps, the count read from the resources context.
+        protected long Count(string strPlayer, string strResourceCode)
+        {
+            string strSaveGame = File.ReadAllText(Path.Combine(m_strFolder, strPlayer, "PersistentData", "SaveGame.json"));
+            string strData = JsonDocument.Parse(strSaveGame).RootElement.GetProperty("strData").GetString();
+            ByteString pSecret = ByteString.FromBase64(JsonDocument.Parse(strData).RootElement.GetProperty("Data").GetProperty("AnonymousPlayerId").GetString());
+            object pPlayer = ((IDictionary)Field(m_pWorld, "m_dct_pSecret_to_pPlayer"))[pSecret];
+            IDictionary dct_iType_to_pState = (IDictionary)Field(Field(pPlayer, "Current"), "dct_iType_to_pState");
+            // The resources context is 1 (Game.SaveGameContexts).
+            ResourcesContextData pContext = new RestoreCode(((ByteString)dct_iType_to_pState[1]).ToByteArray(), 0).GetMessage<ResourcesContextData>();
+            return new ResourceCollection(0, ResourceManagerData.Parser.ParseFrom(pContext.ResourceManagerData).ResourceCollection).GetResourceCount(strResourceCode);
+        }
+
+        private static object Field(object pObject, string strField)
+        {
+            return pObject.GetType().GetField(strField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(pObject);
+        }
+    }
+}
