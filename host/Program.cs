@@ -1,14 +1,21 @@
 // The start program: does the Unity player's part. It builds the scene (Scene.cs), runs the engine
 // stand-in's frame loop, prints the game's log (the engine's Debug writes to the console) and takes
 // the player's touches as typed lines on standard input:
-//   press <name or path>   taps the UI item (tk2dUIItem) of that GameObject, then one frame passes
-//   drag <name or path> <dx> <dy>
-//                          holds a touch on that UI item and moves it by dx, dy screen pixels over
+//   press <item>           taps the UI item (tk2dUIItem) of that GameObject, then one frame passes
+//   drag <item> <dx> <dy>  holds a touch on that UI item and moves it by dx, dy screen pixels over
 //                          ten frames, then lifts it (a click only where it lifts over the item)
 //   tap <x> <y>            touches the world at that position (down one frame, up the next)
+//   hold <x> <y> <dx> <dy> touches the world at that position, moves the touch by dx, dy screen
+//                          pixels over ten frames, then lifts it
+//   type <text>            types the text (the rest of the line) into the open on-screen keyboard
+//                          and closes it as done, then one frame passes
 //   frames <n>             lets n frames pass (a bare number does the same)
-//   items                  lists the UI items that can be pressed now, by path
+//   items                  lists, numbered, the UI items that can be pressed now, by path
 //   quit                   ends the program; the end of the input does too
+// An <item> is a GameObject's path (as GameObject.Find takes it), its name, or the number that
+// the last `items` gave it. A UI item whose collider is switched off takes no touch. World positions
+// are those of the main camera, whose unit is a screen pixel. An exception in the game's handlers
+// is logged, and the next line runs.
 // Options: --data <folder> the persistent data folder (default: PersistentData under the working
 // directory), --fps <n> the frame rate of the loop (default 30). As in a player, a frame lasts at
 // least its frame time, so the game's clock keeps pace with the world's (the server's answers and
@@ -30,6 +37,8 @@ namespace Host
         // lets the frames pass at once.
         public static bool RealTime = true;
         private static readonly Stopwatch s_pClock = Stopwatch.StartNew();
+        // The UI items as the last `items` numbered them.
+        private static List<tk2dUIItem> s_lst_pListed;
 
         public static int Main(string[] args)
         {
@@ -46,9 +55,7 @@ namespace Host
                 }
             }
 
-            // The saves stay out of git: the folder ignores itself.
             Directory.CreateDirectory(strDataFolder);
-            File.WriteAllText(Path.Combine(strDataFolder, ".gitignore"), "*\n");
             Application.persistentDataPath = strDataFolder;
             Debug.Log("Resources: " + HostLoop.ResourcesRoot);
             Debug.Log("Persistent data: " + strDataFolder);
@@ -74,7 +81,14 @@ namespace Host
                 return true;
             if (ary_strWords[0] == "quit")
                 return false;
-            Run(ary_strWords, strLine.Trim());
+            try
+            {
+                Run(ary_strWords, strLine.Trim());
+            }
+            catch (FormatException)
+            {
+                Console.WriteLine("> not a number in: " + strLine.Trim());
+            }
             return true;
         }
 
@@ -89,10 +103,10 @@ namespace Host
                 case "drag":
                     if (ary_strWords.Length < 4)
                     {
-                        Console.WriteLine("> drag needs an item and a screen offset: drag <name or path> <dx> <dy>");
+                        Console.WriteLine("> drag needs an item and a screen offset: drag <item> <dx> <dy>");
                         break;
                     }
-                    Drag(string.Join(" ", ary_strWords, 1, ary_strWords.Length - 3), new Vector2(float.Parse(ary_strWords[ary_strWords.Length - 2], CultureInfo.InvariantCulture), float.Parse(ary_strWords[ary_strWords.Length - 1], CultureInfo.InvariantCulture)));
+                    Drag(string.Join(" ", ary_strWords, 1, ary_strWords.Length - 3), new Vector2(Number(ary_strWords[ary_strWords.Length - 2]), Number(ary_strWords[ary_strWords.Length - 1])));
                     break;
                 case "tap":
                     if (ary_strWords.Length < 3)
@@ -100,25 +114,48 @@ namespace Host
                         Console.WriteLine("> tap needs a world position: tap <x> <y>");
                         break;
                     }
-                    Tap(new Vector3(float.Parse(ary_strWords[1], CultureInfo.InvariantCulture), float.Parse(ary_strWords[2], CultureInfo.InvariantCulture), 0.0f));
+                    Tap(new Vector3(Number(ary_strWords[1]), Number(ary_strWords[2]), 0.0f));
+                    break;
+                case "hold":
+                    if (ary_strWords.Length < 5)
+                    {
+                        Console.WriteLine("> hold needs a world position and a screen offset: hold <x> <y> <dx> <dy>");
+                        break;
+                    }
+                    Hold(new Vector3(Number(ary_strWords[1]), Number(ary_strWords[2]), 0.0f), new Vector2(Number(ary_strWords[3]), Number(ary_strWords[4])));
+                    break;
+                case "type":
+                    // The rest of the line after "type " is the text, spaces and all.
+                    string strText = strLine.Length > "type ".Length ? strLine.Substring("type ".Length) : string.Empty;
+                    Console.WriteLine(TouchScreenKeyboard.Finish(strText) ? "> type " + strText : "> type: no keyboard is open");
+                    Frames(1);
                     break;
                 case "frames":
                     Frames(ary_strWords.Length > 1 ? int.Parse(ary_strWords[1]) : 1);
                     break;
                 case "items":
-                    foreach (tk2dUIItem pItem in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
-                    {
-                        if (pItem.enabled && pItem.gameObject.activeInHierarchy)
-                            Console.WriteLine("> " + PathOf(pItem.transform));
-                    }
+                    s_lst_pListed = Items();
+                    for (int i = 0; i < s_lst_pListed.Count; ++i)
+                        Console.WriteLine("> " + (i + 1) + " " + PathOf(s_lst_pListed[i].transform));
                     break;
                 default:
                     if (int.TryParse(ary_strWords[0], out iFrames))
                         Frames(iFrames);
                     else
-                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, frames, items, quit)");
+                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, hold, type, frames, items, quit)");
                     break;
             }
+        }
+
+        private static float Number(string strWord)
+        {
+            return float.Parse(strWord, CultureInfo.InvariantCulture);
+        }
+
+        // The UI items that a touch can reach now, as `items` numbers them from 1.
+        private static List<tk2dUIItem> Items()
+        {
+            return new List<tk2dUIItem>(Array.FindAll(UnityEngine.Object.FindObjectsOfType<tk2dUIItem>(), tk2dUIManager.TakesTouch));
         }
 
         private static void Frames(int iCount)
@@ -166,11 +203,21 @@ namespace Host
             Frames(1);
         }
 
-        // The item of the GameObject found by path (as GameObject.Find takes it) or else by name
-        // anywhere in the scene.
+        // The item of that number in the last `items` list (before any, in the list it would
+        // print now), or of the GameObject found by path (as GameObject.Find takes it), or else by
+        // name anywhere in the scene.
         private static tk2dUIItem Find(string strNameOrPath)
         {
             tk2dUIItem pFound = null;
+            int iNumber;
+            if (int.TryParse(strNameOrPath, out iNumber))
+            {
+                List<tk2dUIItem> lst_pItems = s_lst_pListed ?? Items();
+                if (iNumber >= 1 && iNumber <= lst_pItems.Count && lst_pItems[iNumber - 1] != null)
+                    return lst_pItems[iNumber - 1];
+                Console.WriteLine("> no UI item numbered " + iNumber);
+                return null;
+            }
             GameObject pGameObject = GameObject.Find(strNameOrPath);
             if (pGameObject != null)
                 pFound = pGameObject.GetComponent<tk2dUIItem>() ?? pGameObject.GetComponentInChildren<tk2dUIItem>();
@@ -178,7 +225,7 @@ namespace Host
             {
                 foreach (tk2dUIItem pItem in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
                 {
-                    if (pItem.gameObject.name == strNameOrPath && pItem.enabled && pItem.gameObject.activeInHierarchy)
+                    if (pItem.gameObject.name == strNameOrPath && tk2dUIManager.TakesTouch(pItem))
                     {
                         pFound = pItem;
                         break;
@@ -194,20 +241,44 @@ namespace Host
         // camera when none is tagged MainCamera): down in one frame, up in the next.
         private static void Tap(Vector3 vWorld)
         {
+            Vector2 vPosition = ScreenPointOf(vWorld);
+            Console.WriteLine("> tap " + vWorld.x + " " + vWorld.y + " at screen " + vPosition.x + " " + vPosition.y);
+            Finger(TouchPhase.Began, vPosition);
+            Finger(TouchPhase.Ended, vPosition);
+        }
+
+        // A touch held down at a world position, moved by the screen offset in ten steps, one a
+        // frame, then lifted.
+        private static void Hold(Vector3 vWorld, Vector2 vOffset)
+        {
+            Vector2 vPosition = ScreenPointOf(vWorld);
+            Console.WriteLine("> hold " + vWorld.x + " " + vWorld.y + " at screen " + vPosition.x + " " + vPosition.y + " moved by " + vOffset.x + " " + vOffset.y);
+            Finger(TouchPhase.Began, vPosition);
+            for (int iStep = 0; iStep < 10; ++iStep)
+            {
+                vPosition += vOffset / 10.0f;
+                Finger(TouchPhase.Moved, vPosition);
+            }
+            Finger(TouchPhase.Ended, vPosition);
+        }
+
+        private static Vector2 ScreenPointOf(Vector3 vWorld)
+        {
             Camera pCamera = Camera.main;
             if (pCamera == null && Camera.allCamerasCount > 0)
                 pCamera = Camera.allCameras[0];
             Vector3 vScreen = pCamera != null ? pCamera.WorldToScreenPoint(vWorld) : vWorld;
-            Vector2 vPosition = new Vector2(vScreen.x, vScreen.y);
-            Console.WriteLine("> tap " + vWorld.x + " " + vWorld.y + " at screen " + vPosition.x + " " + vPosition.y);
-            foreach (TouchPhase ePhase in new[] { TouchPhase.Began, TouchPhase.Ended })
-            {
-                Input.BeginFrame();
-                Input.SetMousePosition(vScreen);
-                Input.SetMouseButton(0, ePhase == TouchPhase.Began);
-                Input.AddTouch(new Touch { fingerId = 0, position = vPosition, rawPosition = vPosition, phase = ePhase, tapCount = 1 });
-                Step();
-            }
+            return new Vector2(vScreen.x, vScreen.y);
+        }
+
+        // One frame in which the finger is at the screen position in the phase.
+        private static void Finger(TouchPhase ePhase, Vector2 vPosition)
+        {
+            Input.BeginFrame();
+            Input.SetMousePosition(new Vector3(vPosition.x, vPosition.y, 0.0f));
+            Input.SetMouseButton(0, ePhase != TouchPhase.Ended);
+            Input.AddTouch(new Touch { fingerId = 0, position = vPosition, rawPosition = vPosition, phase = ePhase, tapCount = 1 });
+            Step();
         }
 
         private static string PathOf(Transform pTransform)

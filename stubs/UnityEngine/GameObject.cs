@@ -188,26 +188,37 @@ namespace UnityEngine
         #endregion
 
         #region Find
-        /// <summary>An active object by name, or by a path such as "Root/Child".</summary>
+        /// <summary>An active object by name, or by a path such as "Root/Child" through active objects only.</summary>
         public static GameObject Find(string name)
         {
             if (string.IsNullOrEmpty(name))
                 return null;
             bool bFromRoot = name[0] == '/';
-            string strPath = bFromRoot ? name.Substring(1) : name;
-            int iSlash = strPath.IndexOf('/');
-            string strFirst = iSlash < 0 ? strPath : strPath.Substring(0, iSlash);
+            string[] ary_strNames = (bFromRoot ? name.Substring(1) : name).Split('/');
             foreach (GameObject pGameObject in HostLoop.SceneObjects())
             {
-                if (pGameObject.name != strFirst || !pGameObject.activeInHierarchy)
+                if (pGameObject.name != ary_strNames[0] || !pGameObject.activeInHierarchy)
                     continue;
                 if (bFromRoot && pGameObject.m_pTransform.m_pParent != null)
                     continue;
-                if (iSlash < 0)
-                    return pGameObject;
-                Transform pFound = pGameObject.m_pTransform.Find(strPath.Substring(iSlash + 1));
-                if (pFound != null && pFound.gameObject.activeInHierarchy)
-                    return pFound.gameObject;
+                GameObject pFound = FindActive(pGameObject, ary_strNames, 1);
+                if (pFound != null)
+                    return pFound;
+            }
+            return null;
+        }
+
+        // The rest of the path from an active object, through whichever active child of each name
+        // leads on.
+        private static GameObject FindActive(GameObject pGameObject, string[] ary_strNames, int iNext)
+        {
+            if (iNext == ary_strNames.Length)
+                return pGameObject;
+            foreach (Transform pChild in pGameObject.m_pTransform.m_lst_pChildren)
+            {
+                GameObject pFound = pChild.m_pGameObject.name == ary_strNames[iNext] && pChild.m_pGameObject.activeInHierarchy ? FindActive(pChild.m_pGameObject, ary_strNames, iNext + 1) : null;
+                if (pFound != null)
+                    return pFound;
             }
             return null;
         }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: TouchScreenKeyboard, the device's on-screen keyboard; nobody types into it, so it keeps the text it opened with.
+// Stand-in for the Unity engine: TouchScreenKeyboard, the device's on-screen keyboard; the host types the player's text into the open one and closes it as done (Finish).
 namespace UnityEngine
 {
     public enum TouchScreenKeyboardType
@@ -38,6 +38,16 @@ namespace UnityEngine
         private TouchScreenKeyboard(string strText)
         {
             text = strText ?? string.Empty;
+        }
+
+        /// The host's side: the player types the text into the open keyboard and presses done; false when none is open.
+        public static bool Finish(string strText)
+        {
+            if (!visible)
+                return false;
+            s_pOpen.text = strText;
+            s_pOpen.done = true;
+            return true;
         }
 
         public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType, bool autocorrection)

@@ -34,18 +34,18 @@ namespace Tests.HUD
                 "press Button Asset_Button_CardInventory_Normal",
                 "press Button Asset_Button_CardInventory_Normal");
 
-            Assert.Contains("> " + c_strHUD + "SC Parent/Button Asset_Normal\n", ary_strItems[0]);
+            Assert.Matches("> [0-9]+ " + c_strHUD + "SC Parent/Button Asset_Normal\n", ary_strItems[0]);
             // The soft currency's store, with its close button; no product is listed, since the
             // billing stand-in knows none.
-            Assert.Contains("> " + c_strStore + "Button Asset_Normal\n", ary_strItems[1]);
-            Assert.DoesNotContain("> TK2D/Parent Object/Menu Resource Store/", ary_strItems[2]);
-            Assert.Contains("> " + c_strStore + "Button Asset_Normal\n", ary_strItems[3]);
-            Assert.DoesNotContain("> TK2D/Parent Object/Menu Resource Store/", ary_strItems[4]);
-            Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Rent_Normal\n", ary_strItems[5]);
-            Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Decorations_Normal\n", ary_strItems[5]);
-            Assert.Contains("> " + c_strInventory + "Button Asset_Button_Filter_Rent_0_Normal\n", ary_strItems[5]);
+            Assert.Matches("> [0-9]+ " + c_strStore + "Button Asset_Normal\n", ary_strItems[1]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu Resource Store/", ary_strItems[2]);
+            Assert.Matches("> [0-9]+ " + c_strStore + "Button Asset_Normal\n", ary_strItems[3]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu Resource Store/", ary_strItems[4]);
+            Assert.Matches("> [0-9]+ " + c_strInventory + "SlicedButton Asset_Button_Tab_Rent_Normal\n", ary_strItems[5]);
+            Assert.Matches("> [0-9]+ " + c_strInventory + "SlicedButton Asset_Button_Tab_Decorations_Normal\n", ary_strItems[5]);
+            Assert.Matches("> [0-9]+ " + c_strInventory + "Button Asset_Button_Filter_Rent_0_Normal\n", ary_strItems[5]);
             // The same button closes it again.
-            Assert.DoesNotContain("> TK2D/Parent Object/Menu CardInventory/", ary_strItems[6]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu CardInventory/", ary_strItems[6]);
         }
 
         // Starts the program to the HUD, then presses each line's item and lists the items after

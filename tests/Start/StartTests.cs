@@ -38,16 +38,16 @@ namespace Tests.Start
                 "items",
                 "quit");
 
-            string strHUDButton = "> TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_MainMenu_Normal";
-            int iPress = strOutput.IndexOf("> press " + strHUDButton.Substring(2), StringComparison.Ordinal);
+            string strHUDButton = "TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_MainMenu_Normal";
+            int iPress = strOutput.IndexOf("> press " + strHUDButton, StringComparison.Ordinal);
             int iSettings = strOutput.IndexOf("> press TK2D/Parent Object/Main Menu/", StringComparison.Ordinal);
             Assert.True(iPress > 0 && iSettings > iPress, strOutput);
-            Assert.Contains(strHUDButton + "\n", strOutput.Substring(0, iPress));
+            Assert.Matches("> [0-9]+ " + strHUDButton + "\n", strOutput.Substring(0, iPress));
             string strMainMenu = strOutput.Substring(iPress, iSettings - iPress);
             foreach (string strButton in new[] { "Social", "WorldEditor", "Settings" })
-                Assert.Contains("> TK2D/Parent Object/Main Menu/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_" + strButton + "_Normal\n", strMainMenu);
-            Assert.Contains("> TK2D/Parent Object/Menu Settings/", strOutput.Substring(iSettings));
-            Assert.DoesNotContain("> TK2D/Parent Object/Main Menu/", strOutput.Substring(iSettings));
+                Assert.Matches("> [0-9]+ TK2D/Parent Object/Main Menu/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_" + strButton + "_Normal\n", strMainMenu);
+            Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu Settings/", strOutput.Substring(iSettings));
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Main Menu/", strOutput.Substring(iSettings));
             Assert.DoesNotContain("Exception", strOutput);
             Assert.DoesNotContain("Error:", strOutput);
         }

@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up.
+// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up; an item whose collider is switched off takes no touch, and an exception in a handler is logged, as the engine logs a callback's.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -158,19 +158,48 @@ public class tk2dUIManager : MonoBehaviour
 
 	/// <summary>
 	/// The host's tap on an item at a screen position (pixels, y up): the item is pressed and
-	/// released by one touch, raising down, up, click and release. An item that is disabled or
-	/// not active takes no press, and the result is false.
+	/// released by one touch, raising down, up, click and release. An item that takes no touch
+	/// (TakesTouch) takes no press, and the result is false.
 	/// </summary>
 	public static bool Press(tk2dUIItem pItem, Vector2 vScreenPosition)
 	{
-		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+		if (!TakesTouch(pItem))
 			return false;
 		s_lst_pPressedItems.Add(pItem);
-		pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
-		// A down handler may have ended the press already.
-		if (s_lst_pPressedItems.Remove(pItem))
-			pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, vScreenPosition, Vector2.zero, Time.deltaTime), true);
+		Raise(pItem, () =>
+		{
+			pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
+			// A down handler may have ended the press already.
+			if (s_lst_pPressedItems.Remove(pItem))
+				pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, vScreenPosition, Vector2.zero, Time.deltaTime), true);
+		});
 		return true;
+	}
+
+	/// <summary>
+	/// The item is enabled, active and has its collider, if any, switched on: a touch can reach it.
+	/// </summary>
+	public static bool TakesTouch(tk2dUIItem pItem)
+	{
+		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+			return false;
+		Collider pCollider = pItem.GetComponent<Collider>();
+		return pCollider == null || pCollider.enabled;
+	}
+
+	// Raises an item's events; an exception in a handler is logged, as the engine logs a
+	// callback's, and ends the item's press.
+	private static void Raise(tk2dUIItem pItem, Action pRaise)
+	{
+		try
+		{
+			pRaise();
+		}
+		catch (Exception e)
+		{
+			s_lst_pPressedItems.Remove(pItem);
+			Debug.LogError(e.GetType().FullName + ": " + e.Message + "\n" + e.StackTrace);
+		}
 	}
 
 	/// <summary>
@@ -179,14 +208,14 @@ public class tk2dUIManager : MonoBehaviour
 	/// </summary>
 	public static bool Down(tk2dUIItem pItem)
 	{
-		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+		if (!TakesTouch(pItem))
 			return false;
 		Up();
 		Vector2 vScreenPosition = ScreenPositionOf(pItem);
 		s_pHeldItem = pItem;
 		s_vHeldPosition = vScreenPosition;
 		s_lst_pPressedItems.Add(pItem);
-		pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
+		Raise(pItem, () => pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f)));
 		return true;
 	}
 
@@ -198,7 +227,8 @@ public class tk2dUIManager : MonoBehaviour
 		if (s_pHeldItem == null || !s_lst_pPressedItems.Contains(s_pHeldItem))
 			return;
 		s_vHeldPosition += vDelta;
-		s_pHeldItem.Move(new tk2dUITouch(TouchPhase.Moved, 0, s_vHeldPosition, vDelta, Time.deltaTime));
+		tk2dUIItem pItem = s_pHeldItem;
+		Raise(pItem, () => pItem.Move(new tk2dUITouch(TouchPhase.Moved, 0, s_vHeldPosition, vDelta, Time.deltaTime)));
 	}
 
 	/// <summary>
@@ -210,7 +240,7 @@ public class tk2dUIManager : MonoBehaviour
 		tk2dUIItem pItem = s_pHeldItem;
 		s_pHeldItem = null;
 		if (pItem != null && s_lst_pPressedItems.Remove(pItem))
-			pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, s_vHeldPosition, Vector2.zero, Time.deltaTime), IsOver(pItem, s_vHeldPosition));
+			Raise(pItem, () => pItem.Release(new tk2dUITouch(TouchPhase.Ended, 0, s_vHeldPosition, Vector2.zero, Time.deltaTime), IsOver(pItem, s_vHeldPosition)));
 	}
 
 	/// <summary>
