@@ -27,6 +27,29 @@ namespace Tests.Visit
         private readonly object m_pWorld;
         private readonly int m_iPort;
 
+        // A start of the program: the loading, and the tap that continues into the town.
+        protected static readonly string[] Start = { "frames 300", "press TouchBlocker", "frames 150" };
+        // A new town restores its auction house (tap, invest, then tap where the restore's menu
+        // has moved it, once to finish and once to open it), picks its storefront's first slot
+        // and puts up its first good, advertised.
+        protected static readonly string[] PutUpASale =
+        {
+            "tap 384 392", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 768 34", "frames 10", "tap 768 34", "frames 10",
+            "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 10",
+            "press TK2D/Parent Object/Menu PlayerMarket CreateSale/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 5",
+            "press SlicedButton Asset_Button_CreateSale", "frames 30"
+        };
+        // A new town restores its newsstand the same way, picks the first listing and visits its
+        // seller, whose storefront opens on arrival and is closed.
+        protected static readonly string[] VisitTheSeller =
+        {
+            "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 1024 162", "frames 10", "tap 1024 162", "frames 30",
+            "press SlicedButton Asset_Listing_Entry", "frames 150", "press SlicedButton Asset_Button_Close_Normal", "frames 10"
+        };
+
+        // What the program printed in its last run.
+        protected string m_strOutput;
+
         protected TownsTest()
         {
             m_pServerLog = TextWriter.Synchronized(m_pLog);
@@ -68,7 +91,8 @@ namespace Tests.Visit
                 pProgram.WaitForExit();
             }
             lock (pOutput)
-                Assert.False(pOutput.ToString().Contains("Error:"), pOutput.ToString());
+                m_strOutput = pOutput.ToString();
+            Assert.False(m_strOutput.Contains("Error:"), m_strOutput);
             return ServerLog().Substring(iLogStart);
         }
 

@@ -1,0 +1,55 @@
+using Xunit;
+
+namespace Tests.Social
+{
+    /// <summary>
+    /// The social menu and the town-info menus, two players through the start program on one
+    /// server: the second visits the first from its sale's listing, looks at its town info, makes
+    /// it a favourite, then finds it in the social menu's friends beside the computer-run town and
+    /// visits both from there; the first finds the second among its visitors and its followers.
+    /// </summary>
+    public class SocialTests : Tests.Visit.TownsTest
+    {
+        private const string Social = "press SlicedButton Asset_Button_Social_Normal";
+        private const string TheList = "TK2D/Parent Object/Menu Social/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background";
+        private const string CloseSocial = "press Button Asset_SocialCloseNormal";
+        private const string Home = "press Button Asset_Home_Normal";
+        private const string MainMenu = "press Button Asset_Button_MainMenu_Normal";
+
+        [Fact]
+        public void TheSocialMenuListsTheComputerRunTownAFavouriteVisitorsAndFollowersAndVisitsThem()
+        {
+            // The first town puts up a sale for the second to find, and opens its own town info
+            // from the level bar, on both tabs.
+            string strFirst = RunProgram("A", [.. Start, .. PutUpASale,
+                "press TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal", "frames 30",
+                "press Button Asset_Button_Tab_TownInfo", "frames 10"]);
+            Assert.Contains("getNumRecentVisitors -> 0", strFirst);
+            Assert.Contains("> press TK2D/Parent Object/View Visitor/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Tab_TownInfo", m_strOutput);
+
+            // The second visits it, opens its town info from the visiting HUD's picture, makes it
+            // a favourite, likes it and goes home. In the social menu's friends, the computer-run
+            // town comes first and the favourite after it: a drag scrolls the list to the
+            // favourite, a tap visits it; back home, a tap on the first entry visits the
+            // computer-run town, whose town info opens too.
+            string strSecond = RunProgram("B", [.. Start, .. VisitTheSeller,
+                "press TK2D/Parent Object/Visiting HUD/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal", "frames 30",
+                "press Button Asset_Button_Tab_TownInfo", "frames 10", "press TK2D/Parent Object/View Visitee/SlicedButton Button_Normal", "frames 10",
+                "press Button Asset_FavoriteButtonNormal", "frames 10", "press Button Asset_LikeButtonNormal", "frames 30", Home, "frames 150",
+                MainMenu, "frames 30", Social, "frames 60", "drag " + TheList + " -400 0", "frames 30", "press " + TheList, "frames 150", CloseSocial, "frames 10", Home, "frames 150",
+                MainMenu, "frames 30", Social, "frames 60", "press " + TheList, "frames 150", CloseSocial, "frames 10",
+                "press TK2D/Parent Object/Visiting HUD/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal", "frames 30",
+                "press TK2D/Parent Object/View NPC/SlicedButton Button_Normal", "frames 10", Home, "frames 150"]);
+            Assert.Matches("getTownInfo -> 0[\\s\\S]*setFavorite -> 0[\\s\\S]*likeUser -> 0[\\s\\S]*getFavorites -> 0[\\s\\S]*getTownInfo -> 0[\\s\\S]*getLikes_NPC -> 0[\\s\\S]*getGameState -> 0", strSecond);
+            Assert.Contains("> press TK2D/Parent Object/View Visitee/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Tab_TownInfo", m_strOutput);
+            Assert.Contains("> press TK2D/Parent Object/View NPC/SlicedButton Button_Normal", m_strOutput);
+
+            // The first, on its next start, finds the second in its guestbook (the first tab) and
+            // visits it, then in its followers (the second tab, by its number) and visits it again.
+            string strThird = RunProgram("A", [.. Start,
+                MainMenu, "frames 30", Social, "frames 60", "press SlicedButton Asset_Button_Tab_Social_Normal", "frames 60", "press " + TheList, "frames 150", CloseSocial, "frames 10", Home, "frames 150",
+                MainMenu, "frames 30", Social, "frames 60", "items", "press 14", "frames 60", "press " + TheList, "frames 150"]);
+            Assert.Matches("getVisitors -> 0[\\s\\S]*getTownInfo -> 0[\\s\\S]*getFollowers -> 0[\\s\\S]*getTownInfo -> 0", strThird);
+        }
+    }
+}
