@@ -17,8 +17,9 @@ namespace Tests.WB
     /// <summary>
     /// The city's jobs as the player does them, in the whole game brought up by the start
     /// program's scene (offline, in a save folder of its own) from the shipped data: 1000 sc to
-    /// start with, a house (House_01) that costs 100 sc and builds in a minute, a rent of 10 sc a
-    /// minute, and house orders for the Wheat of the food category.
+    /// start with, the first level's cards in the vault (a house and a farm), a house (House_01)
+    /// that costs 100 sc and builds in a minute, a farm (Farm_01) that costs 50 sc, a rent of 10 sc
+    /// a minute, and house orders for the Wheat of the food category.
     /// </summary>
     public class CityJobsTests : GameTest
     {
@@ -26,22 +27,31 @@ namespace Tests.WB
         {
         }
 
+        // The player's lines: past the splash, the HUD's vault, the first card dragged out of the
+        // vault (a moving touch is hit-tested against the cards from the screen's foot, so the
+        // card is pulled down to where the vault's scroller places it), a tap on the map that
+        // moves the building to the cell (14, 6), snapped to (12, 4), and the place tool's confirm
+        // button, the first of its buttons.
+        internal const string Splash = "press TouchBlocker";
+        internal const string Vault = "press Button Asset_Button_CardInventory_Normal";
+        internal const string FirstCard = "drag Menu CardInventory/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480";
+        internal const string Cell_14_6 = "tap 896 296";
+        internal const string Confirm = "press Place Object Tool Menu/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Normal";
+
         [Fact]
         public void AHousePlacedWithThePlaceToolPaysItsBuildCost()
         {
             StartGame();
             long lSC = ResourceManager.Get.GetResourceCount("sc");
-            GameToolPlaceObject pTool = StartPlacing("House_01", new Vector2i(14, 3));
 
-            Assert.True(tk2dUIManager.Press(ConfirmButton(pTool)));
-            Frames(10);
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10");
 
-            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(14, 3)) as BuildingObject;
-            Assert.NotNull(pHouse);
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
             Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
             Assert.Equal(WorldObject.Phase.CS, pHouse.GetCurrentGameplayPhase());
             Assert.Equal(lSC - 100, ResourceManager.Get.GetResourceCount("sc"));
             Assert.False(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
         [Fact]
