@@ -60,14 +60,12 @@ namespace Tests.WB
             StartGame();
             ResourceManager.Get.SetResourceCount("sc", 50);
             int iObjects = WorldObjectManager.Get.AllWorldObjects.Count;
-            GameToolPlaceObject pTool = StartPlacing("House_01", new Vector2i(14, 3));
 
-            WorldObject pPlaced;
-            bool bRelocation;
-            bool bImmediate;
-            Assert.False(pTool.ConfirmPlacement(false, 0, out pPlaced, out bRelocation, out bImmediate));
+            // The confirm opens the menu of the missing coins, and the house stays in the tool.
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 30");
 
-            Assert.Null(pPlaced);
+            Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
+            Assert.True(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
             Assert.Equal(iObjects, WorldObjectManager.Get.AllWorldObjects.Count);
             Assert.Equal(50, ResourceManager.Get.GetResourceCount("sc"));
         }
