@@ -98,8 +98,9 @@ namespace RALREVAN
 		}
 
 		/// <summary>
-		/// True when rect lies inside rectBounds. Otherwise vOverlap is how far it sticks out on
-		/// each axis; subtracting it moves the rect back inside.
+		/// True when rect lies inside rectBounds. Otherwise vOverlap is how far the bounds' edge
+		/// lies from the rect's on each axis; adding it moves the rect back inside, and subtracting
+		/// it moves a view onto the rect.
 		/// </summary>
 		public static bool IsWithinBounds(this Rect rect, Rect rectBounds, out Vector2 vOverlap)
 		{
@@ -111,11 +112,11 @@ namespace RALREVAN
 		{
 			if (fMax > fBoundsMax)
 			{
-				return fMax - fBoundsMax;
+				return fBoundsMax - fMax;
 			}
 			if (fMin < fBoundsMin)
 			{
-				return fMin - fBoundsMin;
+				return fBoundsMin - fMin;
 			}
 			return 0.0f;
 		}

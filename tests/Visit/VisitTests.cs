@@ -16,12 +16,9 @@ namespace Tests.Visit
     /// </summary>
     public class VisitTests : IDisposable
     {
-        // The landmarks' world positions on the map (the auction house, the newsstand), and where
-        // they stand once the restore's menu has moved the view.
+        // The landmarks' world positions on the map (the auction house, the newsstand).
         private const string AuctionHouse = "tap 384 392";
-        private const string AuctionHouseRestoring = "tap 768 34";
         private const string Newsstand = "tap 512 456";
-        private const string NewsstandRestoring = "tap 1024 162";
         private const string Storefront = "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background";
 
         private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "VisitTests_" + Guid.NewGuid().ToString("N"));
@@ -50,7 +47,7 @@ namespace Tests.Visit
             // storefront, pick the first slot and put up the first good, advertised as offered.
             string strSeller = RunProgram("A",
                 "frames 300", "press TouchBlocker", "frames 150",
-                AuctionHouse, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", AuctionHouseRestoring, "frames 10", AuctionHouseRestoring, "frames 10",
+                AuctionHouse, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", AuctionHouse, "frames 10", AuctionHouse, "frames 10",
                 Storefront, "frames 10",
                 "press TK2D/Parent Object/Menu PlayerMarket CreateSale/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 5",
                 "press SlicedButton Asset_Button_CreateSale", "frames 30");
@@ -60,7 +57,7 @@ namespace Tests.Visit
             // that opens on arrival, then go home.
             string strBuyer = RunProgram("B",
                 "frames 300", "press TouchBlocker", "frames 150",
-                Newsstand, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", NewsstandRestoring, "frames 10", NewsstandRestoring, "frames 30",
+                Newsstand, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", Newsstand, "frames 10", Newsstand, "frames 30",
                 "press SlicedButton Asset_Listing_Entry", "frames 150",
                 Storefront, "frames 30",
                 "press Button Asset_Home_Normal", "frames 120");

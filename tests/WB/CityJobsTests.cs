@@ -39,17 +39,22 @@ namespace Tests.WB
         internal const string Confirm = "press Place Object Tool Menu/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Normal";
 
         [Fact]
-        public void AHousePlacedWithThePlaceToolPaysItsBuildCost()
+        public void AHouseAndAFarmPlacedFromTheVaultPayTheirBuildCosts()
         {
             StartGame();
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
-            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10");
+            // The house card of the vault's first tab, then the farm card of its production tab,
+            // dropped on (18, 6), snapped to (16, 4).
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10",
+                 Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", FirstCard, "tap 1024 360", "frames 5", Confirm, "frames 10");
 
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
             Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
             Assert.Equal(WorldObject.Phase.CS, pHouse.GetCurrentGameplayPhase());
-            Assert.Equal(lSC - 100, ResourceManager.Get.GetResourceCount("sc"));
+            BuildingObject pFarm = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            Assert.Equal("Farm_01", pFarm.Spec.UniqueWorldObjectID);
+            Assert.Equal(lSC - 100 - 50, ResourceManager.Get.GetResourceCount("sc"));
             Assert.False(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
@@ -162,9 +167,6 @@ namespace Tests.WB
             pHouse.HandleInput_TouchDown(out bSelected);
             Frames(30);
             Assert.True(pHouse.IsConstructed());
-            // The house's menus moved the view to fit them; the player looks back at the house.
-            RALREVAN.WB2D.WorldView.Get.CenterView(pHouse.GridLocation.ToV2());
-            Frames(5);
             return pHouse;
         }
 
