@@ -160,6 +160,11 @@ namespace RALREVAN.WB2D
                 CreateButton(out m_pButton_Sell, out m_pSprite_Decal_Sell, OnClick_Sell, JSONData.Get.Menus_WB.Context_PlaceObject.Asset_Button_Decal_Sell, JSONData.Get.Menus_WB.Context_PlaceObject.Scale_SellIcon);
             }
 
+            if (bAllowStore)
+            {
+                CreateButton(out m_pButton_Store, out m_pSprite_Store, OnClick_Store, pContext.Asset_Button_Decal_Stash);
+            }
+
             SetButtonPositions();
         }
 
