@@ -13,7 +13,7 @@
 //   items                  lists, numbered, the UI items that can be pressed now, by path
 //   quit                   ends the program; the end of the input does too
 // An <item> is a GameObject's path (as GameObject.Find takes it), its name, or the number that
-// the last `items` gave it. A UI item whose collider is switched off takes no touch. World positions
+// the last `items` gave it; a GameObject that lies on a UI item (a button's decal) names that item. A UI item whose collider is switched off takes no touch. World positions
 // are those of the main camera, whose unit is a screen pixel. An exception in the game's handlers
 // is logged, and the next line runs.
 // Options: --data <folder> the persistent data folder (default: PersistentData under the working
@@ -221,6 +221,9 @@ namespace Host
             GameObject pGameObject = GameObject.Find(strNameOrPath);
             if (pGameObject != null)
                 pFound = pGameObject.GetComponent<tk2dUIItem>() ?? pGameObject.GetComponentInChildren<tk2dUIItem>();
+            // A decal or overlay that lies on a button: the touch lands on that button.
+            for (Transform pLevel = pGameObject != null ? pGameObject.transform.parent : null; pFound == null && pLevel != null; pLevel = pLevel.parent)
+                pFound = pLevel.GetComponent<tk2dUIItem>();
             if (pFound == null)
             {
                 foreach (tk2dUIItem pItem in UnityEngine.Object.FindObjectsOfType<tk2dUIItem>())
