@@ -31,12 +31,12 @@ namespace Tests.WB
         // vault (a moving touch is hit-tested against the cards from the screen's foot, so the
         // card is pulled down to where the vault's scroller places it), a tap on the map that
         // moves the building to the cell (14, 6), snapped to (12, 4), and the place tool's confirm
-        // button, the first of its buttons.
+        // button (by its decal).
         internal const string Splash = "press TouchBlocker";
         internal const string Vault = "press Button Asset_Button_CardInventory_Normal";
         internal const string FirstCard = "drag Menu CardInventory/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480";
         internal const string Cell_14_6 = "tap 896 296";
-        internal const string Confirm = "press Place Object Tool Menu/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Normal";
+        internal const string Confirm = "press Sprite Asset_Button_Decal_Confirm";
 
         [Fact]
         public void AHouseAndAFarmPlacedFromTheVaultPayTheirBuildCosts()

@@ -1,0 +1,94 @@
+using RALREVAN;
+using RALREVAN.WB;
+using Xunit;
+using Xunit.Abstractions;
+using static Tests.WB.CityJobsTests;
+using ResourceManager = RALREVAN.ResourceManager;
+using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
+
+namespace Tests.WB
+{
+    /// <summary>
+    /// A building of the town as the player handles it once it stands, in the whole game of the
+    /// start program's scene (offline): a house from the vault on (12, 4), picked up by a held
+    /// touch, moved, sold for half its cost, or stored and taken back from the world editor's
+    /// storage.
+    /// </summary>
+    public class BuildingJobsTests : GameTest
+    {
+        // A tap on the house at (12, 4), on empty ground, and a held touch on the house that picks
+        // it up into the place tool.
+        private const string House = "tap 896 296";
+        private const string Ground = "tap 640 152";
+        private const string PickUp = "hold 896 296 0 0";
+
+        public BuildingJobsTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        [Fact]
+        public void AHousePickedUpIsMovedToAnotherCell()
+        {
+            StartGame();
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10");
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            // Dropped on (18, 6), snapped to (16, 4).
+            Type(Ground, "frames 5", PickUp, "frames 5", "tap 1024 360", "frames 5", Confirm, "frames 10");
+
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
+            Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ABuiltHouseIsSoldForHalfItsCost()
+        {
+            StartGame();
+            BuildHouse();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Type(PickUp, "frames 5", "press Sprite Asset_Button_Decal_Sell", "frames 10", "press SlicedButton Asset_Button_SellConfirm_Normal", "frames 90");
+
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ABuiltHouseIsStoredAndTakenBackFromTheWorldEditor()
+        {
+            StartGame();
+            BuildHouse();
+
+            Type(PickUp, "frames 5", "press Sprite Asset_Button_Decal_Stash", "frames 10");
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            Assert.Single(BuildingStorageManager.Get.ManuallyStoredBuildingData);
+
+            // The storage's card dragged out as the vault's, where it lands on (13, 27) off the
+            // map, then held and moved onto (20, 8) (its footprint on (16, 4)), and confirmed.
+            Type("press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60",
+                 "press SlicedButton Asset_Button_WorldEditor_Storage", "frames 30",
+                 "drag Menu_Storage/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480",
+                 "hold 190 700 834 -276", "frames 5", Confirm, "frames 10");
+
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
+            Assert.True(pHouse.IsConstructed());
+            Assert.Empty(BuildingStorageManager.Get.ManuallyStoredBuildingData);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // A house from the vault on (12, 4), its build time passed on the game's clock and the
+        // player's tap on it that finishes it, then a tap on empty ground.
+        private void BuildHouse()
+        {
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", Ground, "frames 5");
+            TimeManager.Get.AdvanceDebugTimeOffset(61);
+            Type("frames 10", House, "frames 30", Ground, "frames 5");
+            Assert.True((WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject).IsConstructed());
+        }
+    }
+}
