@@ -323,6 +323,7 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.ChickenCoop_ItemCollection_Bopper, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.ChickenCoop_PickedUpEgg, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.ChickenEgg_AchievementPlus, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Clear_Bush, AudioGroupContexts.Get.SFX);
         }
     }
 }

@@ -12,7 +12,7 @@ namespace Tests.WB
     /// A building of the town as the player handles it once it stands, in the whole game of the
     /// start program's scene (offline): a house from the vault on (12, 4), picked up by a held
     /// touch, moved, sold for half its cost, or stored and taken back from the world editor's
-    /// storage.
+    /// storage; and the bush on (2, 20) cleared with one of the new player's three axes for 20 sc.
     /// </summary>
     public class BuildingJobsTests : GameTest
     {
@@ -78,6 +78,23 @@ namespace Tests.WB
             Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
             Assert.True(pHouse.IsConstructed());
             Assert.Empty(BuildingStorageManager.Get.ManuallyStoredBuildingData);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ABushIsClearedWithAnAxeDraggedOntoIt()
+        {
+            StartGame();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lAxes = ResourceManager.Get.GetResourceCount("Axe");
+
+            // A tap on the bush at (2, 20) opens its menu; its axe is carried over the bush (its
+            // menu sees the drag at the step before the touch lifts).
+            Type(Splash, "frames 60", "tap 64 344", "frames 30", "drag Button Axe_Icon 0 -818", "frames 60");
+
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(2, 20)));
+            Assert.Equal(lAxes - 1, ResourceManager.Get.GetResourceCount("Axe"));
+            Assert.Equal(lSC + 20, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
