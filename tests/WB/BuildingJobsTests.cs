@@ -5,6 +5,7 @@ using Xunit.Abstractions;
 using static Tests.WB.CityJobsTests;
 using ResourceManager = RALREVAN.ResourceManager;
 using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
+using LevelManager = RALREVAN.WB.LevelManager;
 
 namespace Tests.WB
 {
@@ -12,7 +13,8 @@ namespace Tests.WB
     /// A building of the town as the player handles it once it stands, in the whole game of the
     /// start program's scene (offline): a house from the vault on (12, 4), picked up by a held
     /// touch, moved, sold for half its cost, or stored and taken back from the world editor's
-    /// storage; and the bush on (2, 20) cleared with one of the new player's three axes for 20 sc.
+    /// storage; the bush on (2, 20) cleared with one of the new player's three axes for 20 sc; and
+    /// the locked zone expanded for the new player's 1000 sc, its 10 xp the way to level 2.
     /// </summary>
     public class BuildingJobsTests : GameTest
     {
@@ -78,6 +80,23 @@ namespace Tests.WB
             Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
             Assert.True(pHouse.IsConstructed());
             Assert.Empty(BuildingStorageManager.Get.ManuallyStoredBuildingData);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ALockedZoneIsExpandedForItsCostAndItsXPTakesThePlayerToLevel2()
+        {
+            StartGame();
+            Assert.False(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
+            Assert.Equal(1, LevelManager.Get.GetLevel("xp", false));
+
+            // A tap past the map's edge finds no zone; the tap on the zone opens its menu.
+            Type(Splash, "frames 60", "tap 100 100", "frames 5", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 60");
+
+            Assert.True(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(10, ResourceManager.Get.GetResourceCount("xp"));
+            Assert.Equal(2, LevelManager.Get.GetLevel("xp", false));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 

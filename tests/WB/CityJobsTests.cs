@@ -37,6 +37,9 @@ namespace Tests.WB
         internal const string FirstCard = "drag Menu CardInventory/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480";
         internal const string Cell_14_6 = "tap 896 296";
         internal const string Confirm = "press Sprite Asset_Button_Decal_Confirm";
+        // A tap on the locked zone (the land from (2, 2) to (9, 5)) at (6, 4), which opens its
+        // expansion menu.
+        internal const string ExpandZone = "tap 704 136";
 
         [Fact]
         public void AHouseAndAFarmPlacedFromTheVaultPayTheirBuildCosts()
@@ -63,16 +66,18 @@ namespace Tests.WB
         public void AHouseIsNotPlacedWithoutItsBuildCost()
         {
             StartGame();
-            ResourceManager.Get.SetResourceCount("sc", 50);
             int iObjects = WorldObjectManager.Get.AllWorldObjects.Count;
 
-            // The confirm opens the menu of the missing coins, and the house stays in the tool.
-            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 30");
+            // The new player's 1000 sc go on the zone at (6, 4); then the house's confirm opens
+            // the menu of the missing coins, and the house stays in the tool.
+            Type(Splash, "frames 60", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 30");
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
+            Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 30");
 
             Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
             Assert.True(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
             Assert.Equal(iObjects, WorldObjectManager.Get.AllWorldObjects.Count);
-            Assert.Equal(50, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
         }
 
         [Fact]

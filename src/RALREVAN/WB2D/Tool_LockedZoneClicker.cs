@@ -32,7 +32,11 @@ namespace RALREVAN.WB2D
             }
 
             // Only zones known to the expansion manager and still locked consume the tap; anything
-            // else returns false so other tools can handle it.
+            // else, a tap off the map included, returns false so other tools can handle it.
+            if (!WorldMap.Get.IsTileOnMap(vPreciseGridLocation.ToV2I()))
+            {
+                return (false);
+            }
             int iZoneID = WorldMap.Get.GetZoneID(vPreciseGridLocation.ToV2I());
             if (WorldMapExpansionManager.Get.AllZoneIDs.Contains(iZoneID))
             {
