@@ -40,7 +40,7 @@ namespace Game
 		{
 			get
 			{
-				// Context indices run from 0 up to but not including SaveGameContext.COUNT, so Num
+				// Context indices run from 0 up to but not including SaveGameContext.COUNT, so COUNT
 				// has to stay the last enum member.
 				return (int)SaveGameContext.COUNT;
 			}
@@ -66,10 +66,10 @@ namespace Game
 			// write method is read from it at registration.
 			RegisterSaveFunction((int)SaveGameContext.SaveUpgradeVersion, RALREVAN.GameRestorer.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Resources, ResourceManager.Get.WriteToRestoreCode);
-			// Several managers share one context, so each writer registered for SessionState fills
-			// part of the same message. The same holds for TimeManager, WorldState,
-			// QueueableActions, ResourceOrders, Misc, Misc_ForeignWorldState, GameContext and
-			// GameForeignWorldContext.
+			// Several managers share one context, so each writer registered for Resources fills
+			// part of the same message. The same holds for Time, WorldState,
+			// QueueableActions, ResourceOrders, Misc, Misc_ForeignWorld, Game and
+			// Game_ForeignWorld.
 			RegisterSaveFunction((int)SaveGameContext.Resources, LevelManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Time, TimeManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Time, PeriodicEvents.Get.WriteToRestoreCode);
@@ -109,7 +109,7 @@ namespace Game
 			RegisterSaveFunction((int)SaveGameContext.Misc, BuildingConstructionHelpManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Misc, ProductionPipelineManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Misc, HUDEventManager.Get.WriteToRestoreCode);
-			// These three writers go into Misc_ForeignWorldState, one of the contexts that can
+			// These three writers go into Misc_ForeignWorld, one of the contexts that can
 			// still be saved outside the home world.
 			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorld, NPCWorldManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Misc_ForeignWorld, SocialHelpManager.Get.WriteToRestoreCode);
@@ -133,16 +133,14 @@ namespace Game
 			RegisterSaveFunction((int)SaveGameContext.Game, InitialProductionStructureManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Game, FlyInManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Game, RALREVANAppNotificationManager.Get.WriteToRestoreCode);
-			// GameForeignWorldContext can also be saved outside the home world, unlike the
-			// GameContext writers above.
+			// Game_ForeignWorld can also be saved outside the home world, unlike the
+			// Game writers above.
 			RegisterSaveFunction((int)SaveGameContext.Game_ForeignWorld, FreeParkingCarManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Game_ForeignWorld, JailbirdJakeManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.Game_ForeignWorld, PartyManager.Get.WriteToRestoreCode);
 			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Roads, WorldObjectManager.Get.WriteToRestoreCode_Roads);
 			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Static, WorldObjectManager.Get.WriteToRestoreCode_Static);
 			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Clearables, WorldObjectManager.Get.WriteToRestoreCode_Clearables);
-			// The enum member is spelled WorlfObjectsSorted, and the same spelling must be used in
-			// CreateNewMessageForSaveGameContext.
 			RegisterSaveFunction((int)SaveGameContext.WorldObjects_Sorted, WorldObjectManager.Get.WriteToRestoreCode_Sorted);
 			RegisterSaveFunction((int)SaveGameContext.Metrics, GameMetricsManager.Get.WriteToRestoreCode);
 		}
@@ -167,8 +165,8 @@ namespace Game
 					&& iContext != (int)SaveGameContext.Social
 				)
 				{
-					// Away from the home world, only ActionHistory, SessionState,
-					// Misc_ForeignWorldState, GameForeignWorldContext and SocialMessageManager may
+					// Away from the home world, only Base_TrackedActions, Resources,
+					// Misc_ForeignWorld, Game_ForeignWorld and Social may
 					// still be written. Every other context is refused, so home-world sections
 					// keep their last saved state until the player is back home.
 					return false;

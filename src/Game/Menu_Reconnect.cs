@@ -41,7 +41,7 @@ namespace Game
 
             JSON_Menus_Game.JSON_Reconnect pJSON = JSONData.Get.Menus_Game.Reconnect;
 
-            // The layer range is widened by one on each side of the configured scene layers.
+            // The depth range is the reconnect menu's own in SpriteDepth.
             Create("Menu Reconnect", 
                 (int)SpriteDepth.Menu_Reconnect_MinDepth, 
                 (int)SpriteDepth.Menu_Reconnect_TouchInterceptor, 

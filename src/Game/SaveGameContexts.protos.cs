@@ -38,7 +38,7 @@ namespace Game {
             "RGF0YRgCIAEoDBIYChBwYXJ0eU1hbmFnZXJEYXRhGAMgASgMIjAKEk1ldHJp",
             "Y3NDb250ZXh0RGF0YRIaChJtZXRyaWNzTWFuYWdlckRhdGEYASABKAxiBnBy",
             "b3RvMw=="));
-      // The three GeneratedCodeInfo entries must follow the order the messages are declared in the
+      // The three GeneratedClrTypeInfo entries must follow the order the messages are declared in the
       // encoded schema: GameContextData, then GameForeignWorldContextData, then
       // MetricsContextData. Each name list must likewise match that message's fields in count and
       // order, or descriptor construction fails. No dependency array is given, so the schema

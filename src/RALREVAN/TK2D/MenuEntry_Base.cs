@@ -197,7 +197,7 @@ namespace RALREVAN.TK2D
 		/// position, Scale the scale and its origin, PositionOffset cancels the origin shift, and
 		/// all visuals hang off Parent.
 		/// </summary>
-		public virtual void Create(ScrollableMenu pScrollableMenu, JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig pConfig, GameObject pParentObject, int iViewIndex, int iDepth_Min)
+		public virtual void Create(ScrollableMenu pScrollableMenu, JSON_ScreenPositions_TK2D.JSON_ScrollableMenuConfig pConfig, GameObject pParentObject, int iViewIndex, int iDepth_Min = 0)
 		{	
 			m_pScrollableMenu	=	pScrollableMenu;
 			m_pConfig			=	pConfig;

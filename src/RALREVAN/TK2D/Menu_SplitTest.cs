@@ -178,7 +178,7 @@ namespace RALREVAN.TK2D
 
 			JSON_Menus_TK2D.JSON_SplitTest pData = JSONData.Get.Menus_TK2D.SplitTest;
 			DestroyScrollableMenu( "Default" );
-			ScrollableMenu pScrollableMenu = base.CreateScrollableMenu( "Default", pData.ScrollableMenuConfig, null, null, null );
+			ScrollableMenu pScrollableMenu = base.CreateScrollableMenu( "Default", pData.ScrollableMenuConfig );
 			foreach ( InputFileManager.FileInfo pFileInfo in InputFileManager.Get.AllFileInfo )
 			{
 				new MenuEntry_SplitTest( pScrollableMenu, pFileInfo );

@@ -110,7 +110,7 @@ public class BuildingStorageManager : GameComponent
 
     #region Restore Codes
     /// <summary>
-    /// Nothing is written in GameSave mode; the data is only serialised for the other restore-code
+    /// Nothing is written in Lean mode; the data is only serialised for the other restore-code
     /// modes.
     /// </summary>
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {

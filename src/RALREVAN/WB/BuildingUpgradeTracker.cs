@@ -43,7 +43,7 @@ public class BuildingUpgradeTracker : GameComponent {
 
     #region Restore Codes
     /// <summary>
-    /// Like the other managers, this is skipped in GameSave mode.
+    /// Like the other managers, this is skipped in Lean mode.
     /// </summary>
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode) {
         if(iMode == (int)RestoreCodeMode.Lean)

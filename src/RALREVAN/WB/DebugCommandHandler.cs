@@ -115,7 +115,7 @@ namespace RALREVAN.WB
                     strDebugDescription: ref strOrderLevelKey,
                     bCommandLine: true);
                 // Reports the order as generated with index -1, the same placeholder passed as
-                // iNextOrderIndex above.
+                // iUniqueBuildingInstanceID above.
                 ProductionPipelineManager.Get.Notify_BuildingOrderGenerated(-1, pOrder);
                 // The count is negated after generation and before the ETPT and structure details
                 // are read from it.

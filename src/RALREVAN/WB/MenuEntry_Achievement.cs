@@ -71,9 +71,9 @@ namespace RALREVAN.WB {
             m_pAchievement = pAchievement;
             // Passing the current entry count as the index puts this row after every row already
             // in the menu; AddEntry at the end of the constructor then registers it.
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
 
-            this.SetBackgroundAsset((string)null, null);
+            this.SetBackgroundAsset((string)null);
 
             //----------------------------------------
             // Bg
@@ -365,7 +365,7 @@ namespace RALREVAN.WB {
 
         #region Events
         /// <summary>
-        /// Collect handler. The reward doobers are spawned on the DOOBERS render layer, and the Pop
+        /// Collect handler. The reward doobers are spawned on the AlwaysOnTop render layer, and the Pop
         /// at the end must match the Push here.
         /// </summary>
         private void OnClick_Collect(tk2dUIItem pItem)

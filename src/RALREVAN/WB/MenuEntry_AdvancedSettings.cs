@@ -58,9 +58,9 @@ namespace RALREVAN.WB
         /// </summary>
         public MenuEntry_AdvancedSettings(ScrollableMenu pScrollableMenu, string strText, int iButtonType, bool bCheckmarkStatus)
         {
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
 
-            this.SetBackgroundAsset((string)null, null);
+            this.SetBackgroundAsset((string)null);
             
             var json = JSONData.Get.Menus_WB.AdvancedSettings;
             
@@ -125,9 +125,9 @@ namespace RALREVAN.WB
                                           RALREVANText.JSON_TextConfig pTitleConfig,
                                           string        strTitle)
         {
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
 
-            this.SetBackgroundAsset((string)null, null);
+            this.SetBackgroundAsset((string)null);
 
             // Title
             this.SetText("Title", pTitleConfig, strTitle ?? string.Empty);

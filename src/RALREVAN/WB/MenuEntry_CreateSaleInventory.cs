@@ -8,13 +8,13 @@ namespace RALREVAN.WB {
     public class MenuEntry_CreateSaleInventory : MenuEntry_Base {
         #region Constructor
         public MenuEntry_CreateSaleInventory(ScrollableMenu pScrollableMenu, string strResourceCode, long iCount) {
-            // Everything built here goes on the DOOBERS render layer; the Pop at the end must
+            // Everything built here goes on the AlwaysOnTop render layer; the Pop at the end must
             // match this Push.
             MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AlwaysOnTop);
 
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
 
-            this.SetBackgroundAsset((string)null, null);
+            this.SetBackgroundAsset((string)null);
 
             ResourceCollection pCost = new ResourceCollection();
             pCost.AddResourceCount(strResourceCode, iCount);

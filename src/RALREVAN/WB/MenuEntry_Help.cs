@@ -13,12 +13,12 @@ namespace RALREVAN.WB
 
         public MenuEntry_Help(ScrollableMenu pScrollableMenu)
         {
-            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count, 0);
+            Create(pScrollableMenu, pScrollableMenu.ScrollableMenuConfig, pScrollableMenu.ContentObject, pScrollableMenu.Entries.Count);
 
             // Register
             pScrollableMenu.AddEntry(this);
 
-            this.SetBackgroundAsset((string)null, null);
+            this.SetBackgroundAsset((string)null);
 
             // Both texts start empty (null); their contents are set somewhere else.
             this.SetText("Top", JSONData.Get.Menus_WB.Help.EntryConfig.TextConfig_Top, null);

@@ -41,7 +41,7 @@ namespace RALREVAN.WB
             // Title text
             SetText("Title", pConfig.Title, "Quests");
 
-            CreateScrollableMenu("Default", pConfig.ScrollableMenuConfig, OnClick_Entry, null, null);
+            CreateScrollableMenu("Default", pConfig.ScrollableMenuConfig, OnClick_Entry);
 
 
             // Add quest entries, and enable/disable them as appropriate

@@ -18,7 +18,7 @@ namespace RALREVAN.WB {
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
       // Index 0 ties this class to the first message type registered in NPCWorldManagerReflection;
-      // the order of GeneratedCodeInfo entries there must stay in step with this index.
+      // the order of GeneratedClrTypeInfo entries there must stay in step with this index.
       get { return global::RALREVAN.WB.NPCWorldManagerReflection.Descriptor.MessageTypes[0]; }
     }
   }
@@ -34,7 +34,7 @@ namespace RALREVAN.WB {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
-      // Index 1 must match the second GeneratedCodeInfo entry in NPCWorldManagerReflection, or
+      // Index 1 must match the second GeneratedClrTypeInfo entry in NPCWorldManagerReflection, or
       // reflection would pair this class with another message's fields.
       get { return global::RALREVAN.WB.NPCWorldManagerReflection.Descriptor.MessageTypes[1]; }
     }

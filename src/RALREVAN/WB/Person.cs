@@ -17,7 +17,7 @@ namespace RALREVAN.WB {
 
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     pbr::MessageDescriptor pb::IMessage.Descriptor {
-      // Index 0 must match the first GeneratedCodeInfo entry in PersonReflection; all six classes
+      // Index 0 must match the first GeneratedClrTypeInfo entry in PersonReflection; all six classes
       // in this file depend on that ordering.
       get { return global::RALREVAN.WB.PersonReflection.Descriptor.MessageTypes[0]; }
     }

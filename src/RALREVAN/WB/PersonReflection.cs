@@ -40,7 +40,7 @@ namespace RALREVAN.WB {
             "RGF0YRIQCghhY3Rpb25JZBgBIAEoBRIVCg1hY3Rpb25FbmRUaW1lGAIgASgF",
             "YgZwcm90bzM="));
       // The wrappers descriptor is listed as a dependency because CurrentNodeIDInt uses a
-      // well-known wrapper type; each GeneratedCodeInfo's property names must follow the field
+      // well-known wrapper type; each GeneratedClrTypeInfo's property names must follow the field
       // order of its message, and the entry order sets the MessageTypes indexes used above.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { global::Google.Protobuf.WellKnownTypes.WrappersReflection.Descriptor, },

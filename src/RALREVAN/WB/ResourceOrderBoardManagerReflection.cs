@@ -49,7 +49,7 @@ namespace RALREVAN.WB {
             "ZXBhcnRpbmcYBiABKAgSEAoIYXJyaXZpbmcYByABKAgSEwoLcmVhZHlUb0Zp",
             "bGwYCCABKAgSEQoJY29sbGVjdGVkGAkgASgIYgZwcm90bzM="));
       // The dependency array must list every file this schema imports, in import order, or
-      // building the descriptor fails. Each GeneratedCodeInfo entry must match the message order
+      // building the descriptor fails. Each GeneratedClrTypeInfo entry must match the message order
       // in the schema, and each name list must match field order, because reflection binds
       // properties by position.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,

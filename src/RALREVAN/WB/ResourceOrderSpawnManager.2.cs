@@ -29,7 +29,7 @@ namespace RALREVAN.WB {
             "Eh4KFmtleV9PcmRlckJvYXJkQ29udGV4dHMYASADKAkSHQoVdmFsdWVfbnVt",
             "VGltZXNTcGF3bmVkGAIgAygFYgZwcm90bzM="));
       // The empty array means this layout depends on no other layout files. The single
-      // GeneratedCodeInfo entry ties the message class, its parser and its property names to the
+      // GeneratedClrTypeInfo entry ties the message class, its parser and its property names to the
       // descriptor. The name list must match the descriptor's field order, or reflection maps
       // values to the wrong properties.
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,

@@ -91,7 +91,14 @@ namespace RALREVAN.WB2D {
             m_pBuildingObject   = pBuildingObject;
             m_pConfig       = JSONData.Get.Menus_WB.Context_Building_Hurry;
 
-            CreateContextMenu("Menu Context Building Hurry", SpriteDepths.Get.Menu_HurryContextMenu_MinDepth, SpriteDepths.Get.Menu_HurryContextMenu_TouchInterceptor, m_pBuildingObject.GridLocation.ToV2(), Vector2.zero, m_pConfig.MenuContextBuildingConfig);
+            CreateContextMenu(
+                strName        : "Menu Context Building Hurry", 
+                iMinDepth       : SpriteDepths.Get.Menu_HurryContextMenu_MinDepth, 
+                iDepth_Global_TouchInterceptor : SpriteDepths.Get.Menu_HurryContextMenu_TouchInterceptor, 
+                vGridPosition    : m_pBuildingObject.GridLocation.ToV2(), 
+                vOffset_MenuGridPosition  : Vector2.zero, 
+                pMenuContextConfig       : m_pConfig.MenuContextBuildingConfig 
+            );
 
             Background.Hide();
 
@@ -246,7 +253,19 @@ namespace RALREVAN.WB2D {
             // When hard currency confirmation is on, the first tap only shows a "tap again"
             // message and returns, so nothing is spent until a second tap.
             if ( ( SettingsManager.Get.HardCurrencyConfirmation ) && pButton.IsFirstClick() ) {
-                FloatingTextPresentationManager.Get.PresentText(JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(), JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext, pItem.transform.gameObject, 0, null);
+                FloatingTextPresentationManager.Get.PresentText(
+                    strID                       : JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext,
+                    strText                     : JSONData.Get.Tuning_WB.TapAgainToConfirm.TextKey.LocalizeKey(),
+                    strTextContext              : JSONData.Get.Tuning_WB.TapAgainToConfirm.FloatingTextContext,
+                    pParentObject               : pItem.transform.gameObject,
+                    iMin_Depth                  : 0,
+                    strResourceCode             : null,
+                    func_OnDown                 : null,
+                    func_OnMove                 : null,
+                    func_OnUp                   : null,
+                    func_OnOver                 : null,
+                    func_OnClick                : null
+                );
                 return;
             }
 
@@ -312,9 +331,33 @@ namespace RALREVAN.WB2D {
 
                     // With purchases switched off, two messages are shown: the high priority one
                     // for the missing resource and a detail line coloured with the "hc" key.
-                    FloatingTextPresentationManager.Get.PresentText(pConfig.IAPDisabled_FloatTextKey, pConfig.IAPDisabled_NoResourceMessage.LocalizeKey(), pConfig.IAPDisabled_FloatTextKey, pItem.transform.gameObject, 10, null);
+                    FloatingTextPresentationManager.Get.PresentText(
+                        strID                       : pConfig.IAPDisabled_FloatTextKey,
+                        strText                     : pConfig.IAPDisabled_NoResourceMessage.LocalizeKey(),
+                        strTextContext              : pConfig.IAPDisabled_FloatTextKey,
+                        pParentObject               : pItem.transform.gameObject,
+                        iMin_Depth                  : 10,
+                        strResourceCode             : null,
+                        func_OnDown                 : null,
+                        func_OnMove                 : null,
+                        func_OnUp                   : null,
+                        func_OnOver                 : null,
+                        func_OnClick                : null
+                        );
 
-                    FloatingTextPresentationManager.Get.PresentText(pConfig.IAPDisabled_ResourceDetail_FloatTextKey, pConfig.IAPDisabled_ResourceDetailMessage.LocalizeKey(), pConfig.IAPDisabled_ResourceDetail_FloatTextKey, pItem.transform.gameObject, 0, "hc");
+                    FloatingTextPresentationManager.Get.PresentText(
+                        strID                       : pConfig.IAPDisabled_ResourceDetail_FloatTextKey,
+                        strText                     : pConfig.IAPDisabled_ResourceDetailMessage.LocalizeKey(),
+                        strTextContext              : pConfig.IAPDisabled_ResourceDetail_FloatTextKey,
+                        pParentObject               : pItem.transform.gameObject,
+                        iMin_Depth                  : 0,
+                        strResourceCode             : "hc",
+                        func_OnDown                 : null,
+                        func_OnMove                 : null,
+                        func_OnUp                   : null,
+                        func_OnOver                 : null,
+                        func_OnClick                : null
+                        );
                 }
             }
         }
@@ -506,7 +549,11 @@ namespace RALREVAN.WB2D {
         |
         +=================================================================*/
         private void CreateAssistDisplay() {
-            CreateButton("Button_Assist", m_pConfig.AssistDisplay.ButtonConfig_Assist, OnClick_Assist);
+            CreateButton( 
+                strName           : "Button_Assist", 
+                pButtonConfig        : m_pConfig.AssistDisplay.ButtonConfig_Assist, 
+                onClick     : OnClick_Assist                                               
+            );
         }
 
         /*==================================================================

@@ -79,7 +79,14 @@ namespace RALREVAN.WB2D {
             // until Create runs again.
             m_bHasEmptyFullfillmentSlots    = m_pStructure.HasPersonWaitingForFullfillment() && m_pStructure.AnyEmptyFulfillmentSlots();
 
-            CreateContextMenu("Menu Context Interactive Decoration", SpriteDepths.Get.Menu_Context_InteractiveDecoration_MinDepth, SpriteDepths.Get.Menu_Context_InteractiveDecoration_TouchInterceptor, m_pStructure.BuildingObject.GridLocation.ToV2(), UnityEngine.Vector2.zero, m_pConfig.MenuContextConfig);      
+            CreateContextMenu(
+                strName        : "Menu Context Interactive Decoration", 
+                iMinDepth       : SpriteDepths.Get.Menu_Context_InteractiveDecoration_MinDepth, 
+                iDepth_Global_TouchInterceptor : SpriteDepths.Get.Menu_Context_InteractiveDecoration_TouchInterceptor, 
+                vGridPosition    : m_pStructure.BuildingObject.GridLocation.ToV2(), 
+                vOffset_MenuGridPosition  : UnityEngine.Vector2.zero, 
+                pMenuContextConfig       : m_pConfig.MenuContextConfig 
+            );      
 
             m_pView_DraggableEntries    = new View_Paged_DraggableEntries_InteractiveDecoration();
 

@@ -378,14 +378,14 @@ namespace RALREVAN.WB2D
                                                                                                                                       pResult,
                                                                                                                                       "BuildingSocialOrderHelp",
                                                                                                                                       false), string.Empty));
-            // Any result other than Succeeded or Failed ends with no charge, no server call and no
+            // Any result other than Success or Failed ends with no charge, no server call and no
             // message; only the button is re-enabled.
             if (pResult.State == ResourceTransactionManager.TransactionResults.Success)
             {
                 // Hit the server
                 BuildingOrderHelpManager.Response pResponseResult = new BuildingOrderHelpManager.Response();
                 yield return RALREVANEngine.Get.StartCoroutine(BuildingOrderHelpManager.Get.TrackCoroutine(BuildingOrderHelpManager.Get.CompleteHelpTaskForBuilding(m_pBuildingObject, pResponseResult), string.Empty));
-                // Resources are applied only after the server returns OK. On any other code,
+                // Resources are applied only after the server returns Success. On any other code,
                 // nothing is charged and no reward is given.
                 if (pResponseResult.ResponseCode == BuildingOrderHelpManager.ResponseCode.Success)
                 {

@@ -93,7 +93,7 @@ public class Menu_Context_Building_RestoreLandmark : Menu_Context_Base
 																				   lTransactionResult,
 																				   "RestoreLandmark"), string.Empty));
 
-		// Any state other than SUCCESS leaves the landmark untouched and the menu open.
+		// Any state other than Success leaves the landmark untouched and the menu open.
 		if(lTransactionResult.State == RALREVAN.WB.ResourceTransactionManager.TransactionResults.Success) {
 
 			m_bRestoreAndDeactivate = true;
