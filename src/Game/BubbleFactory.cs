@@ -325,14 +325,18 @@ namespace Game
         }
 
         /// <summary>
-        /// Only LandmarkRestorable gets a game-specific marker key; every other type falls through
-        /// to the base mapping.
+        /// LandmarkRestorable and RailroadTrainCollectible get a game-specific marker key; every
+        /// other type falls through to the base mapping.
         /// </summary>
         protected override string GetMarkerForBubbleType_GenericBouncing( int iBubbleType )
         {
             if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable )
             {
                 return "Landmark Restorable";
+            }
+            if ( iBubbleType == (int) BubbleType.RailroadTrainCollectible )
+            {
+                return "Railroad Train Collectible";
             }
 
             return base.GetMarkerForBubbleType_GenericBouncing( iBubbleType );

@@ -34,9 +34,6 @@ namespace RALREVAN
     }
 
     /// <summary>
-    /// Stores the new value, so later lookups return the same instance.
-    /// </summary>
-    /// <summary>
     /// Destroys every member, then empties the list.
     /// </summary>
     public static void SafeDestroyAndClear<T>(this List<T> lst_pObjects) where T : IDestroyable
@@ -44,6 +41,9 @@ namespace RALREVAN
       RALREVANEngine.SafeDestroyAndClear(lst_pObjects);
     }
 
+    /// <summary>
+    /// Stores the new value, so later lookups return the same instance.
+    /// </summary>
     public static V TryGetValueOrInsertAndReturnNew<K,V>(this IDictionary<K,V> dct, K key) where V : new()
     {
       V value;

@@ -27,21 +27,6 @@ namespace RALREVAN
 
 			public GameObject GameObject { get { return m_pGameObject; } }
 
-			public bool IsLooping
-			{
-				get
-				{
-					foreach (ParticleSystem pSystem in m_ary_pParticleSystems)
-					{
-						if (pSystem.loop)
-						{
-							return true;
-						}
-					}
-					return false;
-				}
-			}
-
 			/// <summary>
 			/// True while any of its systems still emits or shows particles.
 			/// </summary>

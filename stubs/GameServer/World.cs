@@ -48,7 +48,6 @@ namespace GameServer
         public List<Visit> lst_pHelpers = new List<Visit>();
         public List<User> lst_pVisitedTowns = new List<User>();
         public Dictionary<int, UserEvent> dct_iType_to_pEvent = new Dictionary<int, UserEvent>();
-        public Dictionary<string, UpdateGroupScore> dct_strLevel_to_pScore = new Dictionary<string, UpdateGroupScore>();
     }
 
     public class Offering
@@ -864,11 +863,11 @@ namespace GameServer
                     return Ok(pNum);
                 }
 
-                // Group scores: the schema's score lists hold no fields, so only the update is kept.
+                // Group scores: the schema's score lists hold no fields, so the update is only
+                // passed on.
                 case WorldBuilderCommands.setUserLeaderboardScore:
                 {
                     UpdateGroupScore pScore = UpdateGroupScore.Parser.ParseFrom(pData);
-                    pMe.dct_strLevel_to_pScore[pScore.GroupId + "/" + pScore.LevelId] = pScore;
                     BroadcastStatus(pMe, StatusMessage.GroupScoreUpdated, pScore);
                     return Ok(null);
                 }

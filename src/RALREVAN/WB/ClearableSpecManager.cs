@@ -1,6 +1,7 @@
 using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
 using System.Collections.Generic;
+using UnityEngine.UI;
 
 namespace RALREVAN.WB
 {

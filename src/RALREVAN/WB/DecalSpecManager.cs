@@ -2,6 +2,7 @@ using Ralrevan.Gameserver.Worldbuilder.Proto;
 using RALREVAN;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace RALREVAN.WB
 {

@@ -81,7 +81,7 @@ namespace RALREVAN.WB
 							// Each landmark whose dependency is this building's landmark structure
 							// is switched to its inactive-available state.
 							if( LandmarkSpecManager.Get.GetLandmarkSpec(pOtherBuilding.Spec.LandmarkStructure).LandmarkDependentOn == pBuildingObject.Spec.LandmarkStructure )
-								pOtherBuilding.SwitchToLevelInstantly( 2, true, true );
+								pOtherBuilding.SwitchToLevelInstantly( WorldObject.State.LANDMARK_DEPENDENCY_INACTIVE_AVAILABLE, true, true );
 						}
 					}
 				}
@@ -189,7 +189,7 @@ namespace RALREVAN.WB
 
 				// Any response other than success is passed to the game's error handler with the
 				// server message.
-				if(updateUserResult.responseCode != 0)
+				if(updateUserResult.responseCode != (int)ServerCommunication.ResponseCode.success)
 					GameLogic.Get.HandleError(updateUserResult.message);
 			}
 		}

@@ -365,7 +365,7 @@ namespace RALREVAN.WB
         /// </summary>
         public static Vector2 GetBasePositionFromMarkerKey(BuildingObject pBuildingObject, string strMarkerKey, bool bFlipped)
         {
-            var pSpec = strMarkerKey == null ? null : pBuildingObject.GetArtSpec().AccessorySpecs.TryGetValueOrReturnDefault(strMarkerKey);
+            var pSpec = pBuildingObject.GetArtSpec().AccessorySpecs.TryGetValueOrReturnDefault(strMarkerKey);
             if (pSpec != null)
             {
                 return pSpec.GetPixelOffset(bFlipped).ToV2() *

@@ -27,7 +27,7 @@ namespace RALREVAN.WB
 
             // All widgets are made on the menu UI layer, and this push is matched by the pop at
             // the end of the constructor.
-            MTLTK2D.Get.PushRenderLayer(9);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             m_pButton_FillParcel    = TK2DFactory.Get.CreateButton(null, pConfig.AvailableShipment.ParcelDetailsView.Asset_Button_FillParcel_Normal, pConfig.AvailableShipment.ParcelDetailsView.Asset_Button_FillParcel_Pressed, null, null, iMinDepth + (int)LocalSpriteDepth.Buttons, null, null, null, null, this.OnClick_FillParcel, pParentTransform, false);
             m_pButton_FillParcel.SetPositionXY(pConfig.AvailableShipment.ParcelDetailsView.Pos_Button_FillParcel.V2);
             // The ask-for-help button exists only in the home world. Elsewhere it stays null, so
@@ -114,7 +114,7 @@ namespace RALREVAN.WB
         public void DisableHelpButton()
         {
             // If already requested or have no more left, then gray out the button.
-            MTLTK2D.Get.PushRenderLayer(9);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             m_pButton_AskForHelp.GetNormalSprite().SwitchToAlternateMaterial();
             m_pButton_AskForHelp.DisableCollider();
             MTLTK2D.Get.PopRenderLayer();
@@ -126,7 +126,7 @@ namespace RALREVAN.WB
         /// </summary>
         public void EnableHelpButton()
         {
-            MTLTK2D.Get.PushRenderLayer(9);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
             m_pButton_AskForHelp.GetNormalSprite().SwitchToBaseMaterial();
             m_pButton_AskForHelp.EnableCollider();
             MTLTK2D.Get.PopRenderLayer();
@@ -146,7 +146,7 @@ namespace RALREVAN.WB
 
         public void RefreshHelpButtonText(int iNumHelpsRemaining, int iNumHelpsTotal)
         {
-            MTLTK2D.Get.PushRenderLayer(9);
+            MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 
             // The text key is looked up by port context, and that context must exist in
             // TextKeysByContext. The used count is derived as total minus remaining.

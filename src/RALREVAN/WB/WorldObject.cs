@@ -55,6 +55,17 @@ namespace RALREVAN.WB
             R1Complete = UF2 - 1
         }
 
+        /// <summary>
+        /// Levels a building is switched to by name.
+        /// </summary>
+        public static class State
+        {
+            /// <summary>
+            /// A landmark whose dependency is restored: not yet restored, and available to restore.
+            /// </summary>
+            public const int LANDMARK_DEPENDENCY_INACTIVE_AVAILABLE = 2;
+        }
+
         public const string sc_DefaultPhase = "L1";
         public const string sc_PlacingPhase = "PL";
         public const string sc_ConstructionPhase = "CS";

@@ -85,8 +85,8 @@ namespace RALREVAN.WB2D
 
       m_pSpec = pSpec;
 
-      // When visuals are suppressed, m_pSprite_Main stays null until CreateVisuals is called;
-      // Show and Hide have nothing to show or hide until then, and Color would throw.
+      // When visuals are suppressed, m_pSprite_Main stays null, so Color, Show and Hide would
+      // throw until CreateVisuals is called.
       if (RALREVAN.WB.RoadView.SuppressVisuals == false)
       {
         CreateVisuals();
@@ -178,14 +178,12 @@ namespace RALREVAN.WB2D
 
     public void Show()
     {
-      if (m_pSprite_Main != null)
-        m_pSprite_Main.Show();
+      m_pSprite_Main.Show();
     }
 
     public void Hide()
     {
-      if (m_pSprite_Main != null)
-        m_pSprite_Main.Hide();
+      m_pSprite_Main.Hide();
     }
 
     /// <summary>
