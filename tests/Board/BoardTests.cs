@@ -13,22 +13,8 @@ using BoardGamePresentation = Dalvatia.BoardGamePresentation;
 using BoardManager = Dalvatia.BoardManager;
 using DiceRollManager = Dalvatia.DiceRollManager;
 
-// The game's start runs once a process and before any other scene: its statics stand for one start.
-[assembly: TestCollectionOrderer("Tests.Board.BoardGameFirst", "Tests")]
-
 namespace Tests.Board
 {
-    /// <summary>
-    /// Runs the board's tests first, the others after them in their own order.
-    /// </summary>
-    public class BoardGameFirst : ITestCollectionOrderer
-    {
-        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> lst_pCollections)
-        {
-            return System.Linq.Enumerable.OrderBy(lst_pCollections, pCollection => pCollection.DisplayName.Contains("Tests.Board.") ? 0 : 1);
-        }
-    }
-
     /// <summary>
     /// The program's scene with a new game started in it (offline, past the tap to continue), once
     /// for the board's tests: the game's statics stand for one start a process.

@@ -1,5 +1,6 @@
 extern alias GameServer;
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -22,34 +23,61 @@ namespace Tests.Start
             Directory.Delete(m_strFolder, true);
         }
 
-        [Fact]
-        public void TheWorldStartsToTheHUDAndItsMainButtonOpensTheMainMenuAndItsSettings()
-        {
-            string strOutput = RunStart(m_strFolder,
-                "frames 300",
-                "press TouchBlocker",
-                "frames 60",
-                "items",
-                "press Button Asset_Button_MainMenu_Normal",
-                "frames 30",
-                "items",
-                "press SlicedButton Asset_Button_Settings_Normal",
-                "frames 10",
-                "items",
-                "quit");
+        private const string c_strHUD = "TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/";
+        private const string c_strStore = "TK2D/Parent Object/Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/";
+        private const string c_strInventory = "TK2D/Parent Object/Menu CardInventory/Scale Parent/Position Offset Parent/Position Parent/";
+        private const string c_strMainMenu = "TK2D/Parent Object/Main Menu/Scale Parent/Position Offset Parent/Position Parent/";
 
-            string strHUDButton = "> TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_MainMenu_Normal";
-            int iPress = strOutput.IndexOf("> press " + strHUDButton.Substring(2), StringComparison.Ordinal);
-            int iSettings = strOutput.IndexOf("> press TK2D/Parent Object/Main Menu/", StringComparison.Ordinal);
-            Assert.True(iPress > 0 && iSettings > iPress, strOutput);
-            Assert.Contains(strHUDButton + "\n", strOutput.Substring(0, iPress));
-            string strMainMenu = strOutput.Substring(iPress, iSettings - iPress);
+        [Fact]
+        public void TheWorldStartsToTheHUDWhoseButtonsOpenTheStoresTheCardInventoryAndTheMainMenuWithItsSettings()
+        {
+            string[] ary_strItems = RunStartAndPress(
+                "press SC Parent/Button Asset_Normal",
+                "press Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Normal",
+                "press HC Parent/Button Asset_Normal",
+                "press Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Normal",
+                "press Button Asset_Button_CardInventory_Normal",
+                "press Button Asset_Button_CardInventory_Normal",
+                "press Button Asset_Button_MainMenu_Normal",
+                "press SlicedButton Asset_Button_Settings_Normal");
+
+            foreach (string strButton in new[] { "SC Parent/Button Asset_Normal", "HC Parent/Button Asset_Normal", "Button Asset_Button_CardInventory_Normal", "Button Asset_Button_MainMenu_Normal" })
+                Assert.Contains("> " + c_strHUD + strButton + "\n", ary_strItems[0]);
+            // Each currency's store, with its close button; no product is listed, since the billing
+            // stand-in knows none.
+            Assert.Contains("> " + c_strStore + "Button Asset_Normal\n", ary_strItems[1]);
+            Assert.DoesNotContain("> TK2D/Parent Object/Menu Resource Store/", ary_strItems[2]);
+            Assert.Contains("> " + c_strStore + "Button Asset_Normal\n", ary_strItems[3]);
+            Assert.DoesNotContain("> TK2D/Parent Object/Menu Resource Store/", ary_strItems[4]);
+            // The card inventory's tabs and filter; the same button closes it again.
+            Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Rent_Normal\n", ary_strItems[5]);
+            Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Decorations_Normal\n", ary_strItems[5]);
+            Assert.Contains("> " + c_strInventory + "Button Asset_Button_Filter_Rent_0_Normal\n", ary_strItems[5]);
+            Assert.DoesNotContain("> TK2D/Parent Object/Menu CardInventory/", ary_strItems[6]);
+            // The main menu, whose settings button opens the settings in its place.
             foreach (string strButton in new[] { "Social", "WorldEditor", "Settings" })
-                Assert.Contains("> TK2D/Parent Object/Main Menu/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_" + strButton + "_Normal\n", strMainMenu);
-            Assert.Contains("> TK2D/Parent Object/Menu Settings/", strOutput.Substring(iSettings));
-            Assert.DoesNotContain("> TK2D/Parent Object/Main Menu/", strOutput.Substring(iSettings));
+                Assert.Contains("> " + c_strMainMenu + "SlicedButton Asset_Button_" + strButton + "_Normal\n", ary_strItems[7]);
+            Assert.Contains("> TK2D/Parent Object/Menu Settings/", ary_strItems[8]);
+            Assert.DoesNotContain("> TK2D/Parent Object/Main Menu/", ary_strItems[8]);
+        }
+
+        // Starts the program to the HUD, then presses each line's item and lists the items after
+        // it; returns the listings: [0] the HUD's, then one a press. The log holds no exception.
+        private string[] RunStartAndPress(params string[] ary_strPresses)
+        {
+            List<string> lst_strLines = new List<string> { "frames 300", "press TouchBlocker", "frames 60", "items" };
+            foreach (string strPress in ary_strPresses)
+                lst_strLines.AddRange(new[] { strPress, "frames 30", "items" });
+            lst_strLines.Add("quit");
+            string strOutput = RunStart(m_strFolder, lst_strLines.ToArray());
             Assert.DoesNotContain("Exception", strOutput);
             Assert.DoesNotContain("Error:", strOutput);
+            // The items listed after each press, cut at the echo of the next press.
+            int iStart = strOutput.IndexOf("> press TK2D/Parent Object/TouchBlocker\n", StringComparison.Ordinal);
+            Assert.True(iStart >= 0, strOutput);
+            string[] ary_strListings = Regex.Split(strOutput.Substring(iStart).Replace("> press TK2D/Parent Object/TouchBlocker\n", ""), "(?<=\n)(?=> press )");
+            Assert.True(ary_strListings.Length == ary_strPresses.Length + 1, strOutput);
+            return ary_strListings;
         }
 
         // Runs the program in the folder, on a copy of the game's data pointed at a server of its

@@ -20,6 +20,9 @@ namespace Tests.WB
         protected readonly StringWriter m_pLog = new StringWriter();
         private readonly ITestOutputHelper m_pOutput;
         protected readonly string m_strFolder;
+        // Whether the typed lines' frames last their time, as the program's do (the dice play
+        // back in real time); else they pass at once.
+        protected bool m_bRealTime;
 
         protected GameTest(ITestOutputHelper pOutput)
         {
@@ -38,9 +41,9 @@ namespace Tests.WB
             Directory.Delete(m_strFolder, true);
         }
 
-        // The start program's scene, offline, until the world stands and the splash waits for the
-        // player's tap.
-        protected void StartGame()
+        // The start program's scene, offline or against the server stand-in listening on
+        // iServerPort, until the world stands and the splash waits for the player's tap.
+        protected void StartGame(int iServerPort = 0)
         {
             Application.persistentDataPath = m_strFolder;
             // A component's finalizer clears its singleton, whichever instance that holds: the
@@ -56,16 +59,22 @@ namespace Tests.WB
             HostLoop.LoadScene("Main", () =>
             {
                 Host.Scene.Build();
-                // The developer switches: no server, and the loading batch on the main thread, so
-                // that every start loads in the same order.
+                // The developer switches: no server unless a port is given, and the loading batch
+                // on the main thread, so that every start loads in the same order.
                 RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
-                pDebugOptions.OfflineMode = true;
+                pDebugOptions.OfflineMode = iServerPort == 0;
                 pDebugOptions.DisableMultithreadedLoading = true;
             });
             // The game's components are made anew by the scene's start; the previous start's stay
             // reachable until then.
             for (int i = 0; i < 1800 && (RALREVAN.WB.GameLogic.Get == pPrevious || !RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete()); ++i)
+            {
+                // The shipped tuning names the server's port: as the program tests' copy of the
+                // tuning does, the loaded tuning names the stand-in's before the game connects.
+                if (iServerPort != 0 && RALREVAN.JSONData.Get != null && RALREVAN.JSONData.Get.Tuning_Base != null)
+                    RALREVAN.JSONData.Get.Tuning_Base.ServerURLs.ApiPort = (ushort)iServerPort;
                 Frames(1);
+            }
             Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
             Frames(30);
         }
@@ -94,7 +103,7 @@ namespace Tests.WB
         protected string Type(params string[] ary_strLines)
         {
             int iStart = m_pLog.GetStringBuilder().Length;
-            Host.Program.RealTime = false;
+            Host.Program.RealTime = m_bRealTime;
             foreach (string strLine in ary_strLines)
                 Host.Program.Type(strLine);
             return m_pLog.GetStringBuilder().ToString(iStart, m_pLog.GetStringBuilder().Length - iStart);

@@ -398,7 +398,10 @@ namespace RALREVAN.WB2D
       // build world world map (initializes with all the world objects and contraptions)
       if (!(PersistentDataManager.Get.Data as RALREVAN.WB.SaveGameData).OptoTest_SuppressWorldObjects)
       {
+        // The roads are drawn once they all stand: no culling shows or hides them before that.
+        WorldCuller.Get.DisableCulling();
         yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(WorldMapInitializer.Get.InitializeForNewGame(), ""));
+        WorldCuller.Get.EnableCulling();
       }
 
       //Reenable Environment Condition(for now) to only do refresh conditions when 
