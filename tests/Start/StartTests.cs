@@ -42,23 +42,23 @@ namespace Tests.Start
                 "press SlicedButton Asset_Button_Settings_Normal");
 
             foreach (string strButton in new[] { "SC Parent/Button Asset_Normal", "HC Parent/Button Asset_Normal", "Button Asset_Button_CardInventory_Normal", "Button Asset_Button_MainMenu_Normal" })
-                Assert.Contains("> " + c_strHUD + strButton + "\n", ary_strItems[0]);
+                Assert.Matches("> [0-9]+ " + c_strHUD + strButton + "\n", ary_strItems[0]);
             // Each currency's store, with its close button; no product is listed, since the billing
             // stand-in knows none.
-            Assert.Contains("> " + c_strStore + "Button Asset_Normal\n", ary_strItems[1]);
-            Assert.DoesNotContain("> TK2D/Parent Object/Menu Resource Store/", ary_strItems[2]);
-            Assert.Contains("> " + c_strStore + "Button Asset_Normal\n", ary_strItems[3]);
-            Assert.DoesNotContain("> TK2D/Parent Object/Menu Resource Store/", ary_strItems[4]);
+            Assert.Matches("> [0-9]+ " + c_strStore + "Button Asset_Normal\n", ary_strItems[1]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu Resource Store/", ary_strItems[2]);
+            Assert.Matches("> [0-9]+ " + c_strStore + "Button Asset_Normal\n", ary_strItems[3]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu Resource Store/", ary_strItems[4]);
             // The card inventory's tabs and filter; the same button closes it again.
-            Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Rent_Normal\n", ary_strItems[5]);
-            Assert.Contains("> " + c_strInventory + "SlicedButton Asset_Button_Tab_Decorations_Normal\n", ary_strItems[5]);
-            Assert.Contains("> " + c_strInventory + "Button Asset_Button_Filter_Rent_0_Normal\n", ary_strItems[5]);
-            Assert.DoesNotContain("> TK2D/Parent Object/Menu CardInventory/", ary_strItems[6]);
+            Assert.Matches("> [0-9]+ " + c_strInventory + "SlicedButton Asset_Button_Tab_Rent_Normal\n", ary_strItems[5]);
+            Assert.Matches("> [0-9]+ " + c_strInventory + "SlicedButton Asset_Button_Tab_Decorations_Normal\n", ary_strItems[5]);
+            Assert.Matches("> [0-9]+ " + c_strInventory + "Button Asset_Button_Filter_Rent_0_Normal\n", ary_strItems[5]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu CardInventory/", ary_strItems[6]);
             // The main menu, whose settings button opens the settings in its place.
             foreach (string strButton in new[] { "Social", "WorldEditor", "Settings" })
-                Assert.Contains("> " + c_strMainMenu + "SlicedButton Asset_Button_" + strButton + "_Normal\n", ary_strItems[7]);
-            Assert.Contains("> TK2D/Parent Object/Menu Settings/", ary_strItems[8]);
-            Assert.DoesNotContain("> TK2D/Parent Object/Main Menu/", ary_strItems[8]);
+                Assert.Matches("> [0-9]+ " + c_strMainMenu + "SlicedButton Asset_Button_" + strButton + "_Normal\n", ary_strItems[7]);
+            Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu Settings/", ary_strItems[8]);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Main Menu/", ary_strItems[8]);
         }
 
         // Starts the program to the HUD, then presses each line's item and lists the items after
