@@ -1,0 +1,47 @@
+using Tests.WB;
+using Xunit;
+
+namespace Tests.Social
+{
+    /// <summary>
+    /// Help on a house order, two players through the start program on one server: the first asks
+    /// for help with its new house's order, the second helps on a visit (paying the good's hard
+    /// currency price), the first taps the helped house and so thanks the helper, and the helper
+    /// reads the thank-you in the inbox of its mailbox.
+    /// </summary>
+    public class HelpTests : Tests.Visit.TownsTest
+    {
+        // The house placed from the vault on (12, 4), and the mailbox landmark on (16, 12).
+        private const string House = "tap 896 264";
+        private const string Mailbox = "tap 768 456";
+
+        [Fact]
+        public void AHelperOnAVisitFillsAnAskedOrderAndReadsTheThankYouInTheInbox()
+        {
+            // The first puts up a sale for the second to find, places a house from the vault,
+            // hurries its building, opens its order, the order's good and asks for help with it.
+            Assert.Contains("createHelpTask -> 0", RunProgram("A", [.. Start, .. PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10",
+                CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 30",
+                House, "frames 30", "press Menu Context Building Hurry/Scale Parent/Position Offset Parent/Position Parent/Timer Bar/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60",
+                House, "frames 60", House, "frames 30", "press Button Wheat_Icon", "frames 10", "press SlicedButton Asset_Button_RequestHelp_Normal", "frames 60"]));
+
+            // The second invests in its mailbox, visits the first, taps the house and helps with
+            // the order, paying for the good it doesn't have.
+            Assert.Contains("completeHelpTask -> 0", RunProgram("B", [.. Start, Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60", .. VisitTheSeller,
+                House, "frames 30", "press Menu Context Building Social Help Upgrade/Scale Parent/Position Offset Parent/Position Parent/Button Button_Upgrade_Normal", "frames 30",
+                "press Menu Not Enough Resources/Scale Parent/Position Offset Parent/Position Parent/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60"]));
+
+            // The first, on its next start, finds the help done and taps the house: a thank-you
+            // goes to the helper.
+            Assert.Contains("sendMessage -> 0", RunProgram("A", [.. Start, House, "frames 60"]));
+
+            // The helper, on its next start, takes the message in and finishes its mailbox, whose
+            // unread-mail bubble opens the inbox; it reads the thank-you and deletes it.
+            string strLog = RunProgram("B", [.. Start, Mailbox, "frames 10", "press Button Bubble_Mail", "frames 30",
+                "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30",
+                "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30"]);
+            Assert.Contains("getMessages -> 0", strLog);
+            Assert.Contains("> press TK2D/Parent Object/Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", m_strOutput);
+        }
+    }
+}
