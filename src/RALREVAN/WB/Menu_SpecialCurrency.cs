@@ -44,8 +44,8 @@ namespace RALREVAN.WB
 
 			m_dct_strResourceCode_to_pCost = dct_strResourceCode_to_pCost;
 
-			// Everything built here goes to the FarUI layer; every push must be matched by the pop
-			// at the end of the method.
+			// Everything built here goes to the menus' layer above the blur; every push must be
+			// matched by the pop at the end of the method.
 			TK2D.MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
 			Create("Menu Special Currency", SpriteDepths.Get.Menu_SpecialCurrency_MinDepth, SpriteDepths.Get.Menu_SpecialCurrency_TouchInterceptor, JSONData.Get.Menus_WB.SpecialCurrency.MenuConfig);
 			CreateCloseButton();

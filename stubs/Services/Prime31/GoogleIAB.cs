@@ -42,8 +42,9 @@ namespace Prime31
 	}
 
 	/// <summary>
-	/// The store knows no products and takes no payment: a purchase fails as not paid, the catalog
-	/// is empty and nothing is owned. Answers come on a later frame through GoogleIABManager's events.
+	/// The store takes no payment: a purchase fails as not paid and nothing is owned; the catalog
+	/// lists the products asked for, by their ids, with no price. Answers come on a later frame
+	/// through GoogleIABManager's events.
 	/// </summary>
 	public static class GoogleIAB
 	{
@@ -62,12 +63,16 @@ namespace Prime31
 		}
 
 		/// <summary>
-		/// Answers that nothing is owned and that the store knows none of the products asked for.
+		/// Answers that nothing is owned, and lists each product asked for under its id (a listing
+		/// is no payment).
 		/// </summary>
 		public static void queryInventory(string[] skus)
 		{
 			ServiceLog.Report("GoogleIAB", "query inventory" + ((skus != null) ? " for " + string.Join(", ", skus) : string.Empty));
-			P31Device.Answer(() => GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(), new List<GoogleSkuInfo>()));
+			List<GoogleSkuInfo> lst_pSkus = new List<GoogleSkuInfo>();
+			foreach (string strSku in skus ?? new string[0])
+				lst_pSkus.Add(new GoogleSkuInfo { productId = strSku, title = strSku, description = string.Empty, price = string.Empty, priceCurrencyCode = string.Empty });
+			P31Device.Answer(() => GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(), lst_pSkus));
 		}
 
 		public static void purchaseProduct(string sku, string developerPayload)
