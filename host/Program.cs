@@ -67,7 +67,9 @@ namespace Host
             {
             }
 
-            // The player's process ends with the game: threads the game left running end with it.
+            // As the Android player does when the app closes, the game is paused before it quits;
+            // the player's process ends with the game: threads the game left running end with it.
+            HostLoop.Pause(true);
             HostLoop.Quit();
             Environment.Exit(0);
             return 0;

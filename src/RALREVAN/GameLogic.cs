@@ -215,8 +215,15 @@ namespace RALREVAN
 		}
 
 
+		/// <summary>
+		/// The player's pause suspends the game's components, and its end resumes them.
+		/// </summary>
 		protected virtual void HandlePause(bool bPaused)
 		{
+			if (bPaused)
+				RALREVANEngine.Get.OnApplicationSuspend();
+			else
+				RALREVANEngine.Get.OnApplicationResume();
 		}		
 		
 		protected virtual void HandleFocus(bool bFocused)

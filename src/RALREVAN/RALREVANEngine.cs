@@ -88,6 +88,22 @@ namespace RALREVAN
             }
         }
 	
+        public void OnApplicationSuspend()
+        {
+            foreach (GameComponent pComponent in m_lst_pComponents)
+            {
+                pComponent.OnApplicationSuspend();
+            }
+        }
+
+        public void OnApplicationResume()
+        {
+            foreach (GameComponent pComponent in m_lst_pComponents)
+            {
+                pComponent.OnApplicationResume();
+            }
+        }
+	
         public void LateUpdateGameComponents()
         {
             if (Resuming == false)

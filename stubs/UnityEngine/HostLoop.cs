@@ -86,6 +86,12 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Sends OnApplicationPause: the app goes to the background (true) or comes back (false).</summary>
+        public static void Pause(bool bPaused)
+        {
+            Broadcast("OnApplicationPause", new object[] { bPaused });
+        }
+
         /// <summary>Sends OnApplicationQuit, then destroys every object (OnDisable, OnDestroy).</summary>
         public static void Quit()
         {
