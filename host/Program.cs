@@ -11,7 +11,8 @@
 //                          and closes it as done, then one frame passes
 //   frames <n>             lets n frames pass (a bare number does the same)
 //   items                  lists, numbered, the UI items that can be pressed now, by path
-//   quit                   ends the program; the end of the input does too
+//   quit                   pauses the game, as a phone does with an app it closes, and ends the
+//                          program; the end of the input does too
 // An <item> is a GameObject's path (as GameObject.Find takes it), its name, or the number that
 // the last `items` gave it. A UI item whose collider is switched off takes no touch. World positions
 // are those of the main camera, whose unit is a screen pixel. An exception in the game's handlers
@@ -66,10 +67,11 @@ namespace Host
             while ((strLine = Console.In.ReadLine()) != null && Type(strLine))
             {
             }
+            // The end of the input quits as the quit line does.
+            if (strLine == null)
+                Type("quit");
 
-            // As the Android player does when the app closes, the game is paused before it quits;
-            // the player's process ends with the game: threads the game left running end with it.
-            HostLoop.Pause(true);
+            // The player's process ends with the game: threads the game left running end with it.
             HostLoop.Quit();
             Environment.Exit(0);
             return 0;
@@ -82,7 +84,12 @@ namespace Host
             if (ary_strWords.Length == 0 || ary_strWords[0].StartsWith("#"))
                 return true;
             if (ary_strWords[0] == "quit")
+            {
+                // As the Android player does when the app closes, the game is paused before it
+                // quits.
+                HostLoop.Pause(true);
                 return false;
+            }
             try
             {
                 Run(ary_strWords, strLine.Trim());

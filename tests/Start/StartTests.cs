@@ -43,8 +43,7 @@ namespace Tests.Start
 
             foreach (string strButton in new[] { "SC Parent/Button Asset_Normal", "HC Parent/Button Asset_Normal", "Button Asset_Button_CardInventory_Normal", "Button Asset_Button_MainMenu_Normal" })
                 Assert.Matches("> [0-9]+ " + c_strHUD + strButton + "\n", ary_strItems[0]);
-            // Each currency's store, with its close button; no product is listed, since the billing
-            // stand-in knows none.
+            // Each currency's store, with its close button.
             Assert.Matches("> [0-9]+ " + c_strStore + "Button Asset_Normal\n", ary_strItems[1]);
             Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu Resource Store/", ary_strItems[2]);
             Assert.Matches("> [0-9]+ " + c_strStore + "Button Asset_Normal\n", ary_strItems[3]);
@@ -86,7 +85,13 @@ namespace Tests.Start
         {
             int iPort = GameServer::GameServer.Program.Start(0);
             CopyResources(strFolder, iPort);
+            return RunProgram(strFolder, Path.Combine(strFolder, "PersistentData"), ary_strLines);
+        }
 
+        // Runs the program in the folder that holds its copy of the game's data, keeping its saves
+        // in the data folder, with the typed lines; returns what the program wrote.
+        internal static string RunProgram(string strFolder, string strDataFolder, params string[] ary_strLines)
+        {
             ProcessStartInfo pStart = new ProcessStartInfo("dotnet")
             {
                 WorkingDirectory = strFolder,
@@ -97,7 +102,7 @@ namespace Tests.Start
             };
             pStart.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Host.dll"));
             pStart.ArgumentList.Add("--data");
-            pStart.ArgumentList.Add(Path.Combine(strFolder, "PersistentData"));
+            pStart.ArgumentList.Add(strDataFolder);
 
             StringBuilder pOutput = new StringBuilder();
             using (Process pProcess = new Process { StartInfo = pStart })

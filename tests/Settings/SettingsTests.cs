@@ -1,0 +1,162 @@
+extern alias GameServer;
+using System.IO;
+using System.Text.RegularExpressions;
+using Game;
+using RALREVAN;
+using Tests.WB;
+using Xunit;
+using Xunit.Abstractions;
+using AudioManager = RALREVAN.AudioManager;
+using ResourceManager = RALREVAN.ResourceManager;
+using SettingsManager = Game.SettingsManager;
+using StartTests = Tests.Start.StartTests;
+
+namespace Tests.Settings
+{
+    /// <summary>
+    /// The stores, settings, theater, notifications and tuning-change notice in the start program's
+    /// scene, as the player reaches them with typed lines: offline, or against the server stand-in
+    /// in this process where a job needs the next start.
+    /// </summary>
+    public class SettingsTests : GameTest
+    {
+        private const string c_strStore = "TK2D/Parent Object/Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/";
+        private static readonly string[] c_ary_strToSettings = { "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_Settings_Normal", "frames 30", "items" };
+
+        public SettingsTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        [Fact]
+        public void BothStoresListTheirProductsAndAPurchaseIsRefusedAsUnpaid()
+        {
+            StartGame();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            // Each store lists its three products; the hard currency's first is bought.
+            string strStores = Type("press TouchBlocker", "frames 60", "press SC Parent/Button Asset_Normal", "frames 30", "items",
+                "press " + c_strStore + "Button Asset_Normal", "frames 30", "press HC Parent/Button Asset_Normal", "frames 30", "items");
+            Assert.Equal(6, Regex.Matches(strStores, "> [0-9]+ " + c_strStore + "Resource Store Entry/SlicedButton Asset_StoreEntry_Background\n").Count);
+            string strPurchase = Type("press " + c_strStore + "Resource Store Entry/SlicedButton Asset_StoreEntry_Background", "frames 30", "items");
+
+            // The store refuses it as unpaid and closes; the wallet is as it was.
+            Assert.Contains("[GoogleIAB] purchase com.example.citybuilder.hc_1", strPurchase);
+            Assert.Contains("Purchase request failed with result Fail_APIError", strPurchase);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Menu Resource Store/", strPurchase);
+            Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(lHC, ResourceManager.Get.GetResourceCount("hc"));
+        }
+
+        [Fact]
+        public void TheSettingsTogglesAndSoundVolumeAreKeptOnTheNextStart()
+        {
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bRealTime = true;
+            StartGame(iPort);
+            Type("frames 60", "press TouchBlocker", "frames 60");
+
+            // The sound slider is dragged down; the advanced settings' first check box (hard
+            // currency confirmation) and sixth (the away notice) are switched.
+            string strSettings = Type(c_ary_strToSettings);
+            string strAdvanced = Type("drag " + Item(strSettings, "Menu Settings", 7) + " 100 0", "frames 10",
+                "press " + Item(strSettings, "Menu Settings", 4), "frames 30", "items");
+            Type("press " + Item(strAdvanced, "Menu Advanced Settings", 5), "frames 10", "press " + Item(strAdvanced, "Menu Advanced Settings", 10), "frames 150");
+            float fVolume = AudioManager.Get.GetVolume(AudioGroupContexts.Get.SFX);
+            Assert.InRange(fVolume, 0.01f, 0.99f);
+            Assert.True(SettingsManager.Get.HardCurrencyConfirmation);
+            Assert.False(SettingsManager.Get.NotificationAwayAwhile);
+
+            // The next start has them as they were left.
+            StartGame(iPort);
+            Assert.Equal(fVolume, AudioManager.Get.GetVolume(AudioGroupContexts.Get.SFX));
+            Assert.True(SettingsManager.Get.HardCurrencyConfirmation);
+            Assert.False(SettingsManager.Get.NotificationAwayAwhile);
+        }
+
+        [Fact]
+        public void TheHelpButtonsHandTheAddressAndTheWebPageToTheirStandIns()
+        {
+            StartGame();
+            Type("press TouchBlocker", "frames 60");
+            string strSettings = Type(c_ary_strToSettings);
+
+            string strHelp = Type("press " + Item(strSettings, "Menu Settings", 5), "frames 30",
+                "press SlicedButton Asset_Button_ContactSupport_Normal", "frames 10", "press SlicedButton Asset_Button_SupportWebsite_Normal", "frames 10");
+
+            Assert.Contains("[Etcetera] e-mail to support@example.com \"Support request\": Town ", strHelp);
+            Assert.Contains("Application.OpenURL: https://support.example.com/", strHelp);
+        }
+
+        [Fact]
+        public void TheRestoredTheatersAdMenuShowsThatNoShowLoads()
+        {
+            StartGame();
+            // The theater is restored (its cost paid, its second passed, a tap to finish; the view
+            // panned back to it after the restore's menu moved it).
+            Type("press TouchBlocker", "frames 60", "tap 800 184", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "hold 800 700 -800 800", "frames 10");
+            TimeManager.Get.AdvanceDebugTimeOffset(2);
+            string strTheater = Type("frames 10", "tap 800 416", "frames 10", "tap 800 416", "frames 30", "items");
+
+            // Its ad menu asks for a show; the ad stand-in has none, so the menu says so and offers
+            // no play button.
+            Assert.True(Menu_IncentivizedAds.Get.Showing);
+            Assert.Contains("[GoogleMobileAds] load rewarded video for unit : no fill", strTheater);
+            Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu Incentived Ads/Scale Parent/Position Offset Parent/Position Parent/Button Asset_CloseButton_Normal\n", strTheater);
+            Assert.DoesNotContain("Button Asset_PlayAdNormal", strTheater);
+            Assert.Equal("No show right now", Menu_IncentivizedAds.Get.GetText("Title").GetText());
+            Assert.Equal("There is no show to watch: come back later.", Menu_IncentivizedAds.Get.GetText("Detail").GetText());
+        }
+
+        [Fact]
+        public void QuittingAfterARestoreSchedulesTheAwayNotice()
+        {
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bRealTime = true;
+            StartGame(iPort);
+            Type("frames 60", "press TouchBlocker", "frames 150");
+
+            // The next start restores the save; the player quits.
+            StartGame(iPort);
+            string strQuit = Type("frames 60", "press TouchBlocker", "frames 60", "quit");
+
+            Assert.Contains("getGameState -> 0", m_pLog.ToString());
+            Assert.Matches("\\[Etcetera\\] notification [0-9]+ in 86400 s: .* misses you", strQuit);
+        }
+
+        [Fact]
+        public void AChangedTuningShowsItsNoticeAndPaysItsReward()
+        {
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bRealTime = true;
+            StartGame(iPort);
+            Type("frames 60", "press TouchBlocker", "frames 150");
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            // The program's next start reads a tuning whose second level asks 20 xp instead of 10:
+            // its notice shows, and the player takes the reward.
+            string strProgram = Path.Combine(m_strFolder, "Program");
+            StartTests.CopyResources(strProgram, iPort);
+            string strLevels = Path.Combine(strProgram, "src", "Resources", "InputFiles", "CSV", "UserLevels", "UserLevels_Packaged_Standard_001.csv");
+            File.WriteAllText(strLevels, File.ReadAllText(strLevels).Replace("\n,2,10,", "\n,2,20,"));
+            string strOutput = StartTests.RunProgram(strProgram, m_strFolder, "frames 300", "press TouchBlocker", "frames 150", "items",
+                "press SlicedButton Asset_Button_TuningChange_OK_Normal", "frames 150", "items", "quit");
+            string[] ary_strListings = strOutput.Split("> press TK2D/Parent Object/Menu XP Transition/");
+            Assert.Equal(2, ary_strListings.Length);
+            Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu XP Transition/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_TuningChange_OK_Normal\n", ary_strListings[0]);
+            Assert.DoesNotContain("Menu XP Transition", ary_strListings[1].Substring(ary_strListings[1].IndexOf('\n')));
+            Assert.DoesNotContain("Error:", strOutput);
+
+            // The start after finds the reward (5 hc) in the wallet.
+            StartGame(iPort);
+            Assert.Equal(lHC + 5, ResourceManager.Get.GetResourceCount("hc"));
+        }
+
+        // The number that a listing gives the menu's item at that place among the menu's items,
+        // in the order the menu made them.
+        private static string Item(string strListing, string strMenu, int iPlace)
+        {
+            return Regex.Matches(strListing, "> ([0-9]+) TK2D/Parent Object/" + strMenu + "/")[iPlace].Groups[1].Value;
+        }
+    }
+}
