@@ -51,10 +51,7 @@ namespace Tests.Settings
         [Fact]
         public void TheSettingsTogglesAndSoundVolumeAreKeptOnTheNextStart()
         {
-            int iPort = GameServer::GameServer.Program.Start(0);
-            m_bRealTime = true;
-            StartGame(iPort);
-            Type("frames 60", "press TouchBlocker", "frames 60");
+            int iPort = StartNewPlayerOnline();
 
             // The sound slider is dragged down; the advanced settings' first check box (hard
             // currency confirmation) and sixth (the away notice) are switched.
@@ -111,10 +108,7 @@ namespace Tests.Settings
         [Fact]
         public void QuittingAfterARestoreSchedulesTheAwayNotice()
         {
-            int iPort = GameServer::GameServer.Program.Start(0);
-            m_bRealTime = true;
-            StartGame(iPort);
-            Type("frames 60", "press TouchBlocker", "frames 150");
+            int iPort = StartNewPlayerOnline();
 
             // The next start restores the save; the player quits.
             StartGame(iPort);
@@ -127,10 +121,7 @@ namespace Tests.Settings
         [Fact]
         public void AChangedTuningShowsItsNoticeAndPaysItsReward()
         {
-            int iPort = GameServer::GameServer.Program.Start(0);
-            m_bRealTime = true;
-            StartGame(iPort);
-            Type("frames 60", "press TouchBlocker", "frames 150");
+            int iPort = StartNewPlayerOnline();
             long lHC = ResourceManager.Get.GetResourceCount("hc");
 
             // The program's next start reads a tuning whose second level asks 20 xp instead of 10:
@@ -150,6 +141,17 @@ namespace Tests.Settings
             // The start after finds the reward (5 hc) in the wallet.
             StartGame(iPort);
             Assert.Equal(lHC + 5, ResourceManager.Get.GetResourceCount("hc"));
+        }
+
+        // A new player's first start against a server stand-in of the test's own, to the tap to
+        // continue and the save after it; returns the server's port for the next start.
+        private int StartNewPlayerOnline()
+        {
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bRealTime = true;
+            StartGame(iPort);
+            Type("frames 60", "press TouchBlocker", "frames 150");
+            return iPort;
         }
 
         // The number that a listing gives the menu's item at that place among the menu's items,
