@@ -21,6 +21,8 @@ namespace Tests.Settings
     public class SettingsTests : GameTest
     {
         private const string c_strStore = "TK2D/Parent Object/Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/";
+        // The theater's place on the map.
+        private const string c_strTheater = "tap 960 232";
         private static readonly string[] c_ary_strToSettings = { "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_Settings_Normal", "frames 30", "items" };
 
         public SettingsTests(ITestOutputHelper pOutput) : base(pOutput)
@@ -89,11 +91,11 @@ namespace Tests.Settings
         public void TheRestoredTheatersAdMenuShowsThatNoShowLoads()
         {
             StartGame();
-            // The theater is restored (its cost paid, its second passed, a tap to finish; the view
-            // panned back to it after the restore's menu moved it).
-            Type("press TouchBlocker", "frames 60", "tap 800 184", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "hold 800 700 -800 800", "frames 10");
+            // The theater is restored (its cost paid, its second passed, a tap to finish), and
+            // tapped.
+            Type("press TouchBlocker", "frames 60", c_strTheater, "frames 10", "press Button Asset_ButtonUnlock", "frames 90");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
-            string strTheater = Type("frames 10", "tap 800 416", "frames 10", "tap 800 416", "frames 30", "items");
+            string strTheater = Type("frames 10", c_strTheater, "frames 10", c_strTheater, "frames 30", "items");
 
             // Its ad menu asks for a show; the ad stand-in has none, so the menu says so and offers
             // no play button.
