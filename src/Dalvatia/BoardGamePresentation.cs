@@ -390,6 +390,11 @@ namespace Dalvatia
 
 			int iTilesToMove = DiceManager.Get.GetValueOfCurrentRoll();
 			int iTilesToGo = BoardManager.Get.GetNumTilesToBoardTile("Go");
+			// From Go itself the next Go is a whole lap away.
+			if (BoardManager.Get.IsOnGo())
+			{
+				iTilesToGo = JSONData.Get.BoardGame.BoardTiles.Length;
+			}
 			SetState(State.Moving);
 			if (iTilesToGo > 0 && iTilesToGo < iTilesToMove)
 			{
