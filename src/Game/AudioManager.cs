@@ -145,6 +145,8 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.DoobersAndNotifications_MiniPackItem, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Doobers_BonusTripleXP, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Doobers_BonusHCOneHole, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Tap_FreeParkingCar, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Tap_JailbirdJake, AudioGroupContexts.Get.SFX);
 
             // Register World Object Audio Clips
             InitializeWorldObjectAudioClips();
