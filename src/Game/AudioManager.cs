@@ -147,6 +147,7 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.Doobers_BonusHCOneHole, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Tap_FreeParkingCar, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Tap_JailbirdJake, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnCard, AudioGroupContexts.Get.SFX);
 
             // Register World Object Audio Clips
             InitializeWorldObjectAudioClips();
