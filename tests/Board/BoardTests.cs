@@ -1,17 +1,17 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.IO;
-using System.Reflection;
+using System.Diagnostics;
+using System.Globalization;
+using System.Threading;
 using Dalvatia;
 using RALREVAN;
-using RALREVAN.TK2D;
 using UnityEngine;
-using Google.Protobuf;
 using Xunit;
+using Xunit.Abstractions;
 using BoardGamePresentation = Dalvatia.BoardGamePresentation;
 using BoardManager = Dalvatia.BoardManager;
 using DiceRollManager = Dalvatia.DiceRollManager;
+using CumulativeFreeParkingManager = Dalvatia.CumulativeFreeParkingManager;
 
 // The game's start runs once a process and before any other scene: its statics stand for one start.
 [assembly: TestCollectionOrderer("Tests.Board.BoardGameFirst", "Tests")]
@@ -30,108 +30,39 @@ namespace Tests.Board
     }
 
     /// <summary>
-    /// The program's scene with a new game started in it (offline, past the tap to continue), once
-    /// for the board's tests: the game's statics stand for one start a process.
+    /// The board game as a new player plays it from the shipped data, in the start program's scene
+    /// (offline): each turn starts from the player's press of the HUD's roll button or tap on the
+    /// board building, typed as the program takes it, and each menu the turn opens is pressed as
+    /// the player presses it. The dice are forced with the game's own debug roll. The shipped board:
+    /// Go, a property, chance, a property, just visiting, a railroad, the community chest, the
+    /// electric company, go to jail, free parking and income tax; 1000 sc and 10 hc to start with,
+    /// a bought roll for 5 hc.
     /// </summary>
-    public sealed class BoardGame : IDisposable
+    public class BoardTests : Tests.WB.GameTest
     {
-        private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "BoardTests_" + Guid.NewGuid().ToString("N"));
-        private readonly TextWriter m_pConsole = Console.Out;
+        private const string c_strRoll = "press Button Asset_Button_Roll_Normal";
+        private const string c_strBuyRoll = "press Menu Purchase Roll/Scale Parent/Position Offset Parent/Position Parent/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
 
-        public readonly StringWriter Log = new StringWriter();
-
-        public BoardGame()
+        public BoardTests(ITestOutputHelper pOutput) : base(pOutput)
         {
-            Console.SetOut(Log);
-            Directory.CreateDirectory(m_strFolder);
-            Application.persistentDataPath = m_strFolder;
-            HostLoop.LoadScene("Main", () =>
-            {
-                Host.Scene.Build();
-                Game.AppFlow pAppFlow = UnityEngine.Object.FindObjectsOfType<Game.AppFlow>()[0];
-                pAppFlow.DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>().OfflineMode = true;
-                pAppFlow.DebugOptions_TK2D.GetComponent<RALREVAN.TK2D.DebugOptions>().SkipTapToContinue = true;
-            });
-            System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
-            while (!(Game.GameLogic.Get != null && !Game.GameLogic.Get.IsInitializing) && pClock.Elapsed.TotalSeconds < 20)
-                HostLoop.Step(1.0f / 30.0f);
-        }
-
-        public void Dispose()
-        {
-            Console.SetOut(m_pConsole);
-            m_pConsole.Write(Log.ToString());
-            HostLoop.ClearScene();
-            Directory.Delete(m_strFolder, true);
-        }
-    }
-
-    /// <summary>
-    /// The board game as the player plays it: a turn begins where the game begins it (the roll
-    /// click) and each menu the turn opens is tapped as the player taps it. The board is the one the
-    /// data ships. Each test puts the token on its tile with the day's roll ready through the
-    /// game's own restore, so the tests stand in any order.
-    /// </summary>
-    public class BoardTests : IClassFixture<BoardGame>
-    {
-        private readonly StringWriter m_pLog;
-        private readonly List<string> m_lst_strMenusTapped = new List<string>();
-        private readonly int m_iCheckLogFrom;
-        // Whether the player buys the roll that the purchase menu offers.
-        private bool m_bBuyRoll;
-        // The chance card's rewards as the turn's state holds them when the card is dealt.
-        private List<ResourceCollection> m_lst_pChanceRewards;
-
-        public BoardTests(BoardGame pGame)
-        {
-            m_pLog = pGame.Log;
-            Assert.True(Game.GameLogic.Get != null && !Game.GameLogic.Get.IsInitializing, "The game did not start:\n" + m_pLog);
-            // A turn an earlier test left unfinished ends as the game ends it on shutdown.
-            BoardGamePresentation.Get.Destroy();
-            RestoreBoard();
-            // From here on the board is played: what goes wrong in a frame is logged, and nothing may.
-            m_iCheckLogFrom = m_pLog.ToString().Length;
-        }
-
-        // The token on Go, no move made yet and the day's roll ready (no day of a last roll), as a
-        // restored game has them.
-        private static void RestoreBoard()
-        {
-            Game.GameContextData pContext = new Game.GameContextData();
-            pContext.BoardManagerData = new BoardManager_MonopolyData().ToByteString();
-            using (MemoryStream pStream = new MemoryStream())
-            {
-                CodedOutputStream pOutput = new CodedOutputStream(pStream);
-                pOutput.WriteTag(1, WireFormat.WireType.Varint);
-                pOutput.WriteInt32(-1);
-                pOutput.Flush();
-                pContext.DiceRollManagerData = ByteString.CopyFrom(pStream.ToArray());
-            }
-            BoardManager.Get.ReadFromRestoreCode(pContext, 0);
-            DiceRollManager.Get.ReadFromRestoreCode(pContext, 0);
         }
 
         // Job: a tap on the board building in the town starts the day's roll, which moves the
-        // token as many tiles as the dice show.
+        // token as many tiles as the dice show, to just visiting and its reward.
         [Fact]
         public void TheDaysRollStartedFromTheBoardBuildingMovesTheTokenByTheDice()
         {
-            Assert.Equal("Go", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
-            Assert.True(DiceRollManager.Get.IsRollReady());
-            long iCoins = ResourceManager.Get.GetResourceCount("sc");
-
-            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "3" });
+            StartTown();
             RALREVAN.WB.BuildingObject pBoard = RALREVAN.WB.WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "DiceRoll_01");
-            TapTheWorldAt(RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)));
-            Frames(() =>
-            {
-                TapOpenMenus();
-                return BoardManager.Get.TotalMovesEver == 1 && ResourceManager.Get.GetResourceCount("sc") == iCoins + 10;
-            });
+            Assert.True(DiceRollManager.Get.IsRollReady());
+
+            Turn("1 3", TapAt(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)));
+            Type("press JustVisiting/SlicedButton Button_Normal", "frames 100");
 
             Assert.Equal(4, DiceManager.Get.GetValueOfCurrentRoll());
             Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
             Assert.True(BoardManager.Get.IsOnJustVisiting());
+            Assert.Equal(1010, Coins());
             // The day's roll is spent.
             Assert.False(DiceRollManager.Get.IsRollReady());
         }
@@ -141,140 +72,168 @@ namespace Tests.Board
         [Fact]
         public void APropertyLandedOnPaysItsReward()
         {
-            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+            StartTown();
 
-            PlayTurn("1", "2");
+            string strOutput = Turn("1 2", c_strRoll);
+            Assert.Contains("PropertyTile/SlicedButton Button_Normal", strOutput);
+            Type("press PropertyTile/SlicedButton Button_Normal", "frames 100");
 
-            Assert.True(BoardManager.Get.IsOnPropertyTile());
-            Assert.Equal("Prop_BmRt_2", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
-            Assert.Contains("Menu_PropertyTile", m_lst_strMenusTapped);
+            Assert.Equal("Prop_BmRt_2", TileID());
             // The data's reward: 50, and 25 a house and 100 a hotel of the property's progression
             // built in the town.
             BoardManager.PropertyTileInfo pInfo = BoardManager.Get.GetPropertyTileInfo(3);
-            WaitForCoins(iCoins + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels);
+            Assert.Equal(1000 + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels, Coins());
         }
 
-        // Job: once the day's roll is spent, a roll is bought for the hurry cost; the roll that goes
-        // past Go stops there for Go's reward, then goes on around the board.
+        // Job: a roll from Go that goes round the whole board stops at Go for its reward (200 sc and
+        // 10 xp), then goes on to the tile past it.
         [Fact]
-        public void ABoughtRollPastGoPaysGosRewardAndWrapsAroundTheBoard()
+        public void ARollFromGoRoundTheBoardStopsAtGoForItsReward()
         {
-            PlayTurn("3", "4");
-            Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
-            long iCoins = ResourceManager.Get.GetResourceCount("sc");
-            long iCash = ResourceManager.Get.GetResourceCount("hc");
+            StartTown();
 
-            m_bBuyRoll = true;
-            PlayTurn("2", "4");
+            string strOutput = Turn("6 6", c_strRoll);
+            Assert.Equal(BoardGamePresentation.State.ShowingGORewardsWhilePassing, BoardGamePresentation.Get.GetState());
+            Assert.Contains("GOTile/SlicedButton Button_Normal", strOutput);
+            Type("press GOTile/SlicedButton Button_Normal", "frames 150", "press PropertyTile/SlicedButton Button_Normal", "frames 100");
 
-            Assert.Equal(iCash - 5, ResourceManager.Get.GetResourceCount("hc"));
-            Assert.Contains("Menu_GOTile", m_lst_strMenusTapped);
-            // 7 + 6 on a board of 10 tiles.
-            Assert.Equal(3, BoardManager.Get.GetCurrentBoardTileIndex());
-            // The stop at Go is a move of its own.
-            Assert.Equal(3, BoardManager.Get.TotalMovesEver);
-            // Go's 200 and the property's reward.
-            BoardManager.PropertyTileInfo pInfo = BoardManager.Get.GetPropertyTileInfo(3);
-            WaitForCoins(iCoins + 200 + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels);
+            // 12 on a board of 11 tiles; the stop at Go is a move of its own.
+            Assert.Equal("Prop_BmRt_1", TileID());
+            Assert.Equal(2, BoardManager.Get.TotalMovesEver);
+            Assert.Equal(10, ResourceManager.Get.GetResourceCount("xp"));
+            BoardManager.PropertyTileInfo pInfo = BoardManager.Get.GetPropertyTileInfo(1);
+            Assert.Equal(1000 + 200 + 50 + 25 * pInfo.NumHouses + 100 * pInfo.NumHotels, Coins());
+        }
+
+        // Job: the railroad pays its reward (100 sc) from its menu.
+        [Fact]
+        public void TheRailroadPaysItsReward()
+        {
+            StartTown();
+
+            string strOutput = Turn("2 3", c_strRoll);
+            Assert.True(BoardManager.Get.IsOnRailroadTile());
+            Assert.Contains("RailroadTile/SlicedButton Button_Normal", strOutput);
+            Type("press RailroadTile/SlicedButton Button_Normal", "frames 100");
+
+            Assert.Equal(1100, Coins());
+            Assert.False(BoardGamePresentation.Get.IsShowing);
+        }
+
+        // Job: the electric company pays its reward (30 sc) from its menu.
+        [Fact]
+        public void TheElectricCompanyPaysItsReward()
+        {
+            StartTown();
+
+            string strOutput = Turn("3 4", c_strRoll);
+            Assert.True(BoardManager.Get.IsOnElectricCompany());
+            Assert.Contains("Electric/SlicedButton Button_Normal", strOutput);
+            Type("press Electric/SlicedButton Button_Normal", "frames 100");
+
+            Assert.Equal(1030, Coins());
+        }
+
+        // Job: income tax puts its amount (40 sc) into the free parking purse, not into the
+        // player's coins.
+        [Fact]
+        public void IncomeTaxGoesIntoTheFreeParkingPurse()
+        {
+            StartTown();
+
+            string strOutput = Turn("4 6", c_strRoll);
+            Assert.True(BoardManager.Get.IsOnIncomeTax());
+            Assert.Contains("IncomeTax/SlicedButton Button_Normal", strOutput);
+            Type("press IncomeTax/SlicedButton Button_Normal", "frames 100");
+
+            Assert.Equal(40, Purse());
+            Assert.Equal(1000, Coins());
+        }
+
+        // Job: once the day's roll is spent a roll is bought for the hurry cost; free parking pays
+        // the purse the tax filled and empties it. The bought roll from income tax passes Go,
+        // which pays on the way.
+        [Fact]
+        public void FreeParkingPaysThePurseOnABoughtRollPastGo()
+        {
+            StartTown();
+            Turn("4 6", c_strRoll);
+            Type("press IncomeTax/SlicedButton Button_Normal", "frames 100");
+
+            string strOutput = Turn("5 5", c_strRoll, "frames 30", c_strBuyRoll);
+            Type("press GOTile/SlicedButton Button_Normal", "frames 150");
+            Assert.True(BoardManager.Get.IsOnFreeParking());
+            strOutput += Type("items");
+            Assert.Contains("FreeParking/SlicedButton Button_Normal", strOutput);
+            Type("press FreeParking/SlicedButton Button_Normal", "frames 100");
+
+            Assert.Equal(5, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Equal(0, Purse());
+            Assert.Equal(1000 + 200 + 40, Coins());
         }
 
         // Rule: without the hurry cost no roll is bought: the store opens and the token stays.
         [Fact]
         public void WithoutTheHurryCostNoRollIsBought()
         {
-            PlayTurn("3", "4");
-            long iCash = ResourceManager.Get.GetResourceCount("hc");
-            ResourceManager.Get.ApplyTransaction(new ResourceCollection("hc", -iCash));
-            try
-            {
-                m_bBuyRoll = true;
-                PlayTurn("1", "1");
+            StartTown();
+            Turn("1 3", c_strRoll);
+            Type("press JustVisiting/SlicedButton Button_Normal", "frames 100");
+            ResourceManager.Get.SetResourceCount("hc", 0);
 
-                Assert.Equal(0, ResourceManager.Get.GetResourceCount("hc"));
-                Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
-                Assert.Equal(1, BoardManager.Get.TotalMovesEver);
-                Assert.True(Game.Menu_ResourceStore.Get.Showing);
-            }
-            finally
-            {
-                Game.Menu_ResourceStore.Get.Close();
-                ResourceManager.Get.ApplyTransaction(new ResourceCollection("hc", iCash));
-            }
+            Type(c_strRoll, "frames 30", c_strBuyRoll, "frames 30");
+
+            Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
+            Assert.Equal(1, BoardManager.Get.TotalMovesEver);
+            Assert.True(Game.Menu_ResourceStore.Get.Showing);
         }
 
         // Job: the chance tile deals its card: three hidden rewards (the data's bad, fair and good
-        // ones, shuffled), kept in the turn's state so that a restart deals the same card. The
-        // player scratches a card open by dragging over it, taps its reward, which is paid, and
-        // closes the card.
+        // ones, shuffled). The player scratches a card open by dragging over it, taps its reward,
+        // which is paid, and closes the card.
         [Fact]
         public void AChanceTileDealsItsCardAndTheScratchedRewardIsPaid()
         {
-            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+            StartTown();
+            const string c_strMenu = "Menu Take A Chance/Scale Parent/Position Offset Parent/Position Parent/";
 
-            PlayTurn("1", "1");
-
-            Assert.True(BoardManager.Get.IsOnChanceTile());
-            Assert.Contains("Scratched", m_lst_strMenusTapped);
-            Assert.False(Menu_TakeAChance.Get.Showing);
+            Turn("1 1", c_strRoll);
             List<long> lst_iRewards = new List<long>();
-            foreach (ResourceCollection pReward in m_lst_pChanceRewards)
+            foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetTakeAChanceState().Rewards)
                 lst_iRewards.Add(pReward.GetResourceCount("sc"));
-            // The first card is the one scratched.
-            WaitForCoins(iCoins + lst_iRewards[0]);
+            Type("drag " + c_strMenu + "View Scratchable Entry/Button WhiteSquare_MiddleCenter 20 0", "frames 60");
+            int iScratched = BoardGamePresentation.Get.GetTakeAChanceState().ScratcherIndices[0];
+            Type("press " + c_strMenu + "Button WhiteSquare_MiddleCenter", "frames 60", "press " + c_strMenu + "Button Asset_CloseButton_Normal", "frames 100");
+
+            Assert.False(Menu_TakeAChance.Get.Showing);
+            Assert.Equal(1000 + lst_iRewards[iScratched], Coins());
             lst_iRewards.Sort();
             Assert.Equal(new long[] { 10, 50, 100 }, lst_iRewards);
         }
 
-        // Job: the community chest tile opens the Pick A Chest menu on its background from the
-        // runtime bundle, with three rewards (the data's bad, fair and good ones, shuffled) dealt
-        // to its chests and kept in the turn's state. The chest the player taps opens, the
-        // player taps its reward, which is paid, and closes the menu.
+        // Job: the community chest tile opens the Pick A Chest menu with three rewards (the data's
+        // bad, fair and good ones, shuffled) dealt to its chests. The chest the player taps opens,
+        // the player taps its reward, which is paid, and closes the menu.
         [Fact]
         public void TheCommunityChestTileDealsItsChests()
         {
-            long iCoins = ResourceManager.Get.GetResourceCount("sc");
-            BoardGamePresentation.Get.Debug_ForceRoll(new[] { "3", "3" });
-            bool bTurnDone = false;
-            RALREVANEngine.Get.StartCoroutine(Then(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll(), () => bTurnDone = true));
-            try
-            {
-                Frames(() => Menu_PickAChest.Get != null && Menu_PickAChest.Get.Showing && Field<tk2dSpriteFromTexture>(Menu_PickAChest.Get, typeof(Game.Menu_PickAChest), "m_pSprite_Background") != null);
+            StartTown();
+            const string c_strMenu = "Menu Pick A Chest/Scale Parent/Position Offset Parent/Position Parent/";
 
-                Assert.Equal("Chest_1", BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex()));
-                Assert.True(BoardGamePresentation.Get.IsInPickAChest());
-                List<long> lst_iRewards = new List<long>();
-                foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetPickAChestState().Rewards)
-                    lst_iRewards.Add(pReward.GetResourceCount("sc"));
-                long iSecondChestsReward = lst_iRewards[1];
-                lst_iRewards.Sort();
-                Assert.Equal(new long[] { 20, 60, 120 }, lst_iRewards);
+            Turn("3 3", c_strRoll);
+            Assert.Equal("Chest_1", TileID());
+            List<long> lst_iRewards = new List<long>();
+            foreach (ResourceCollection pReward in BoardGamePresentation.Get.GetPickAChestState().Rewards)
+                lst_iRewards.Add(pReward.GetResourceCount("sc"));
+            Type("press " + c_strMenu + "View Dice Roll Chest/Button WhiteSquare_MiddleCenter", "frames 90");
+            int iOpened = BoardGamePresentation.Get.GetPickAChestState().ChestIndices[0];
+            Type("press " + c_strMenu + "Button WhiteSquare_MiddleCenter", "frames 60", "press " + c_strMenu + "SlicedButton Asset_Normal", "frames 100");
 
-                Menu_PickAChest pMenu = Menu_PickAChest.Get;
-                View_DiceRollChest pChest = Field<List<View_DiceRollChest>>(pMenu, typeof(Menu_PickAChest), "m_lst_pChests")[1];
-                Press(Field<Button>(pChest, typeof(View_DiceRollChest), "m_pButton"), "Chest");
-                Assert.Contains("Chest", m_lst_strMenusTapped);
-                Frames(() =>
-                {
-                    Press(Field<Button>(pMenu, typeof(Menu_PickAChest), "m_pButton_MenuFader"), "Reward");
-                    return m_lst_strMenusTapped.Contains("Reward");
-                });
-                Assert.True(pChest.IsFinishedOpening());
-                WaitForCoins(iCoins + iSecondChestsReward);
-                Frames(() =>
-                {
-                    Button pClose;
-                    Field<Dictionary<string, Button>>(pMenu, typeof(Menu_Base), "m_dct_strName_to_pButton").TryGetValue("Close", out pClose);
-                    Press(pClose, "Close");
-                    return bTurnDone;
-                });
-                Assert.False(pMenu.Showing);
-                Assert.False(BoardGamePresentation.Get.IsInPickAChest());
-            }
-            finally
-            {
-                if (Menu_PickAChest.Get.Showing)
-                    Menu_PickAChest.Get.Close();
-            }
+            Assert.False(Menu_PickAChest.Get.Showing);
+            Assert.False(BoardGamePresentation.Get.IsInPickAChest());
+            Assert.Equal(1000 + lst_iRewards[iOpened], Coins());
+            lst_iRewards.Sort();
+            Assert.Equal(new long[] { 20, 60, 120 }, lst_iRewards);
         }
 
         // Job: the Go To Jail tile shows its card and sends the token back to jail, which pays the
@@ -282,133 +241,172 @@ namespace Tests.Board
         [Fact]
         public void GoToJailSendsTheTokenToJailAndTheNextRollLeavesIt()
         {
-            long iCoins = ResourceManager.Get.GetResourceCount("sc");
+            StartTown();
 
-            PlayTurn("4", "4");
-
-            Assert.Contains("Menu_GoToJailTile", m_lst_strMenusTapped);
+            Turn("4 4", c_strRoll);
+            Type("press GoToJail/SlicedButton Button_Normal", "frames 150", "press JustVisiting/SlicedButton Button_Normal", "frames 100");
             Assert.True(BoardManager.Get.IsOnJustVisiting());
-            Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
-            WaitForCoins(iCoins + 20);
+            Assert.Equal(1020, Coins());
 
-            m_bBuyRoll = true;
-            PlayTurn("1", "2");
+            Turn("1 2", c_strRoll, "frames 30", c_strBuyRoll);
             Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
         }
 
-        // The reward flies to the counter before it counts.
-        private void WaitForCoins(long iExpected)
+        // Job: jail's visitor walks the town a while after the start; the player's tap on him
+        // opens his reward (25 sc), collected with a tap, and he leaves.
+        [Fact]
+        public void JailsVisitorIsTappedForHisReward()
         {
-            System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
-            while (ResourceManager.Get.GetResourceCount("sc") != iExpected && pClock.Elapsed.TotalSeconds < 5)
-                Frames(() => true, 1);
-            Assert.Equal(iExpected, ResourceManager.Get.GetResourceCount("sc"));
+            StartTown();
+            TimeManager.Get.AdvanceDebugTimeOffset(11);
+            Type("frames 30");
+            RALREVAN.WB.Person pVisitor = RALREVAN.WB.PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
+            Assert.NotNull(pVisitor);
+
+            string strOutput = Type(TapAt(pVisitor.GridLocation), "frames 30", "items");
+            Assert.Contains("Menu GoToJail Reward/SlicedButton Button_Normal", strOutput);
+            Type("press Menu GoToJail Reward/SlicedButton Button_Normal", "frames 150");
+
+            Assert.Equal(1025, Coins());
+            Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
         }
 
-        private void PlayTurn(params string[] ary_strDice)
+        // Job: the next day the free parking purse shows the day's donation (50 sc a day of the
+        // streak), which the player's tap sends into the purse.
+        [Fact]
+        public void TheDailyPurseAddsTheDaysDonationToFreeParking()
         {
-            BoardGamePresentation.Get.Debug_ForceRoll(ary_strDice);
-            bool bDone = false;
-            RALREVANEngine.Get.StartCoroutine(Then(Game.MenuClickHandler.Get.Handle_Click_InGame_Roll(), () => bDone = true));
-            Frames(() =>
-            {
-                TapOpenMenus();
-                return bDone;
-            });
+            StartTown();
+
+            string strOutput = NextDays(1);
+            Assert.Contains("Menu Free Parking Purse/SlicedButton Button_Normal", strOutput);
+            Type("press Menu Free Parking Purse/SlicedButton Button_Normal", "frames 150");
+
+            Assert.False(Menu_FreeParkingPurse.Get.Showing);
+            Assert.Equal(50, Purse());
         }
 
-        // The player taps each board menu that stands open, and buys the roll offered.
-        private void TapOpenMenus()
+        // Job: after a missed day the purse offers to save the streak for the missed days' cost
+        // (1 hc a day); the player buys it and the streak goes on to its next day's donation.
+        [Fact]
+        public void AMissedDayOffersToSaveTheStreak()
         {
-            if (m_bBuyRoll && Menu_PurchaseRoll.Get.Showing)
+            StartTown();
+            NextDays(1);
+            Type("press Menu Free Parking Purse/SlicedButton Button_Normal", "frames 150");
+            const string c_strMenu = "Menu Save Your Streak/Scale Parent/Position Offset Parent/Position Parent/";
+
+            string strOutput = NextDays(2);
+            Assert.Contains(c_strMenu + "ButtonWithCost/Button_Parent/Button Asset_Button_Normal", strOutput);
+            Type("press " + c_strMenu + "ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60", "press Menu Free Parking Purse/SlicedButton Button_Normal", "frames 150");
+
+            Assert.Equal(8, ResourceManager.Get.GetResourceCount("hc"));
+            // The first day's 50 and the second day of the streak's 100.
+            Assert.Equal(150, Purse());
+            Assert.False(Menu_SaveYourStreak.Get.Showing);
+        }
+
+        // Job: the new player's script sends the free parking car into town; the player's tap on it
+        // opens its reward (30 sc), accepted with a tap, and the car drives away.
+        [Fact]
+        public void TheFreeParkingCarIsTappedForItsReward()
+        {
+            StartTown();
+            // The car comes once a second has passed since the script sent it.
+            TimeManager.Get.AdvanceDebugTimeOffset(2);
+            Type("frames 30");
+            RALREVAN.WB.Car pCar = RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+            Assert.NotNull(pCar);
+
+            string strOutput = Type(TapAt(pCar.CurrentLocation), "frames 30", "items");
+            Assert.Contains("Menu Free Parking Reward/SlicedButton Button_Normal", strOutput);
+            Type("press Menu Free Parking Reward/SlicedButton Button_Normal", "frames 100");
+
+            Assert.Equal(1030, Coins());
+            Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+        }
+
+        // Job: the xp that Go pays takes a new player to level 2, whose cards (the house and the
+        // hotel) land in the vault as the player accepts the level-up.
+        [Fact]
+        public void TheLevelGosRewardReachesPutsItsCardsInTheVault()
+        {
+            StartTown();
+            Game.CardSpec pHouse = Game.CardSpecManager.Get.GetCardSpec("C_House_01");
+            Assert.Equal(0, Game.CardInventory.Get.GetNumCardsInInventory(pHouse));
+
+            Turn("5 6", c_strRoll);
+            Assert.True(BoardManager.Get.IsOnGo());
+            string strOutput = Type("press GOTile/SlicedButton Button_Normal", "frames 150", "items");
+            Assert.Contains("Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/ResourceCostList/Root Offset/Button House_01", strOutput);
+            Type("press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 200");
+
+            Assert.Equal(2, RALREVAN.WB.LevelManager.Get.GetLevel("xp"));
+            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHouse));
+            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01")));
+        }
+
+        #region Game
+        // A new player's town: the splash's tap to continue, the frames until the start has
+        // finished (the first save made, the free parking car and jail's visitor allowed), and two
+        // seconds more.
+        private void StartTown()
+        {
+            StartGame();
+            Type("frames 300", "press TouchBlocker");
+            for (int i = 0; i < 600 && Game.GameLogic.Get.IsInitializing; ++i)
+                Type("frames 1");
+            Assert.False(Game.GameLogic.Get.IsInitializing, "The start did not finish:\n" + m_pLog);
+            Type("frames 60");
+        }
+
+        // The turn's typed lines with the dice forced to these values, then frames until the dice,
+        // which play back in real time, have settled and the token has moved; returns what was
+        // printed.
+        private string Turn(string strDice, params string[] ary_strLines)
+        {
+            BoardGamePresentation.Get.Debug_ForceRoll(strDice.Split(' '));
+            string strOutput = Type(ary_strLines);
+            Stopwatch pClock = Stopwatch.StartNew();
+            while (BoardGamePresentation.Get.IsShowing && pClock.Elapsed.TotalSeconds < 5 &&
+                   (BoardGamePresentation.Get.GetState() == BoardGamePresentation.State.Idle || BoardGamePresentation.Get.GetState() == BoardGamePresentation.State.Rolling))
             {
-                Press(Field<UIButtonWithCost>(Menu_PurchaseRoll.Get, typeof(Menu_PurchaseRoll), "m_pButtonWithCost_PurchaseRoll").ButtonObject, "Menu_PurchaseRoll");
+                Thread.Sleep(5);
+                strOutput += Type("frames 1");
             }
-            Tap(Menu_PropertyTile.Get);
-            Tap(Menu_GOTile.Get);
-            Tap(Menu_GoToJailTile.Get);
-            Tap(Menu_SimpleBoardTile.Get);
-            Tap(Menu_RailroadTile.Get);
-            Tap(Menu_BoardTileReward.Get);
-            if (Menu_TakeAChance.Get != null && Menu_TakeAChance.Get.Showing)
-                PlayChanceCard();
+            return strOutput + Type("frames 100", "items");
         }
 
-        // The player scratches the card's first card open by dragging across it, then taps the
-        // reward and the close button as each comes up.
-        private void PlayChanceCard()
+        // Days pass on the game's clock as its debug time offset moves it; the purse waits a few
+        // seconds before it shows.
+        private string NextDays(int iDays)
         {
-            Menu_TakeAChance pMenu = Menu_TakeAChance.Get;
-            if (m_lst_pChanceRewards == null)
-                m_lst_pChanceRewards = new List<ResourceCollection>(BoardGamePresentation.Get.GetTakeAChanceState().Rewards);
-            Button pCard = Field<Button>(Field<List<View_ScratchableEntry>>(pMenu, typeof(Menu_TakeAChance), "m_lst_pScratchables")[0], typeof(View_ScratchableEntry), "m_pButton");
-            if (pCard != null && pCard.GetComponent<BoxCollider>().enabled && tk2dUIManager.Down(pCard.GetComponent<tk2dUIItem>()))
-            {
-                m_lst_strMenusTapped.Add("Scratched");
-                foreach (float fStep in new[] { 2.0f, 2.0f, 2.0f, 2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f, -2.0f })
-                {
-                    tk2dUIManager.Move(new Vector2(fStep, 0.0f));
-                    Frames(() => true, 1);
-                }
-                tk2dUIManager.Up();
-            }
-            Press(Field<Button>(pMenu, typeof(Menu_TakeAChance), "m_pButton_MenuFader"), "Menu_TakeAChance reward");
-            Press(Field<Button>(pMenu, typeof(Menu_TakeAChance), "m_pButton_Close"), "Menu_TakeAChance close");
+            TimeManager.Get.AdvanceDebugTimeOffset(iDays * TimeManager.SECONDS_IN_ONE_DAY);
+            return Type("frames 150", "items");
         }
 
-        private void Tap(Menu_Base pMenu)
+        // The typed tap on the screen point where the town shows this grid location.
+        private static string TapAt(Vector2 vGridLocation)
         {
-            if (pMenu != null && pMenu.Showing)
-                Press(Field<Button>(pMenu, typeof(Menu_Base), "m_pButton_TouchInterceptor"), pMenu.GetType().Name);
+            Vector2 vView = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation);
+            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(vView);
+            return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", vPixels.x, Screen.height - vPixels.y);
         }
 
-        // A touch reaches a button whose collider is on.
-        private void Press(Button pButton, string strTapped)
+        private static long Coins()
         {
-            if (pButton != null && pButton.GetComponent<BoxCollider>().enabled && tk2dUIManager.Press(pButton.GetComponent<tk2dUIItem>()))
-                m_lst_strMenusTapped.Add(strTapped);
+            return ResourceManager.Get.GetResourceCount("sc");
         }
 
-        // A touch on the device's screen where the world view shows a point of its screen space
-        // (the touch converter's inverse): down in one frame, up in the next.
-        private void TapTheWorldAt(Vector2 vViewPosition)
+        private static long Purse()
         {
-            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(vViewPosition);
-            Vector2 vScreen = new Vector2(vPixels.x, Screen.height - vPixels.y);
-            foreach (TouchPhase ePhase in new[] { TouchPhase.Began, TouchPhase.Ended })
-            {
-                Input.BeginFrame();
-                Input.SetMousePosition(vScreen);
-                Input.SetMouseButton(0, ePhase == TouchPhase.Began);
-                Input.AddTouch(new Touch { fingerId = 0, position = vScreen, rawPosition = vScreen, phase = ePhase, tapCount = 1 });
-                Frames(() => true, 1);
-            }
-            Input.BeginFrame();
+            return CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCount("sc");
         }
 
-        private static T Field<T>(object pObject, Type pType, string strField)
+        private static string TileID()
         {
-            return (T)pType.GetField(strField, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(pObject);
+            return BoardManager.Get.GetBoardTileID(BoardManager.Get.GetCurrentBoardTileIndex());
         }
-
-        // Frames of a thirtieth of a second; the dice play back in real time meanwhile.
-        private void Frames(Func<bool> fnDone, int iAtLeast = 0)
-        {
-            System.Diagnostics.Stopwatch pClock = System.Diagnostics.Stopwatch.StartNew();
-            for (int iFrame = 0; iFrame < iAtLeast || !fnDone(); ++iFrame)
-            {
-                Assert.True(pClock.Elapsed.TotalSeconds < 15, "Still waiting after 15 seconds: " + string.Join(", ", m_lst_strMenusTapped) + "\n" + m_pLog.ToString().Substring(Math.Max(0, m_pLog.ToString().Length - 3000)));
-                HostLoop.Step(1.0f / 30.0f);
-                string strLog = m_pLog.ToString();
-                int iError = m_iCheckLogFrom < strLog.Length ? strLog.IndexOf("Error: ", m_iCheckLogFrom, StringComparison.Ordinal) : -1;
-                Assert.True(iError < 0, iError < 0 ? null : strLog.Substring(iError, Math.Min(3000, strLog.Length - iError)));
-            }
-        }
-
-        private static IEnumerator Then(IEnumerator pRoutine, Action fnDone)
-        {
-            yield return RALREVANEngine.Get.StartCoroutine(pRoutine);
-            fnDone();
-        }
+        #endregion
     }
 }
