@@ -13,22 +13,8 @@ using BoardManager = Dalvatia.BoardManager;
 using DiceRollManager = Dalvatia.DiceRollManager;
 using CumulativeFreeParkingManager = Dalvatia.CumulativeFreeParkingManager;
 
-// The game's start runs once a process and before any other scene: its statics stand for one start.
-[assembly: TestCollectionOrderer("Tests.Board.BoardGameFirst", "Tests")]
-
 namespace Tests.Board
 {
-    /// <summary>
-    /// Runs the board's tests first, the others after them in their own order.
-    /// </summary>
-    public class BoardGameFirst : ITestCollectionOrderer
-    {
-        public IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(IEnumerable<Xunit.Abstractions.ITestCollection> lst_pCollections)
-        {
-            return System.Linq.Enumerable.OrderBy(lst_pCollections, pCollection => pCollection.DisplayName.Contains("Tests.Board.") ? 0 : 1);
-        }
-    }
-
     /// <summary>
     /// The board game as a new player plays it from the shipped data, in the start program's scene
     /// (offline): each turn starts from the player's press of the HUD's roll button or tap on the
