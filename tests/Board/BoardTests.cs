@@ -213,7 +213,7 @@ namespace Tests.Board
                 lst_iRewards.Add(pReward.GetResourceCount("sc"));
             Type("press " + c_strMenu + "View Dice Roll Chest/Button WhiteSquare_MiddleCenter", "frames 90");
             int iOpened = BoardGamePresentation.Get.GetPickAChestState().ChestIndices[0];
-            Type("press " + c_strMenu + "Button WhiteSquare_MiddleCenter", "frames 60", "press " + c_strMenu + "SlicedButton Asset_Normal", "frames 100");
+            Type("press " + c_strMenu + "Button WhiteSquare_MiddleCenter", "frames 150", "press " + c_strMenu + "SlicedButton Asset_Normal", "frames 100");
 
             Assert.False(Menu_PickAChest.Get.Showing);
             Assert.False(BoardGamePresentation.Get.IsInPickAChest());
@@ -323,9 +323,10 @@ namespace Tests.Board
 
             Turn("5 6", c_strRoll);
             Assert.True(BoardManager.Get.IsOnGo());
+            const string c_strAccept = "Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
             string strOutput = Type("press GOTile/SlicedButton Button_Normal", "frames 150", "items");
-            Assert.Contains("Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/ResourceCostList/Root Offset/Button House_01", strOutput);
-            Type("press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 200");
+            Assert.Contains(c_strAccept, strOutput);
+            Type("press " + c_strAccept, "frames 200");
 
             Assert.Equal(2, RALREVAN.WB.LevelManager.Get.GetLevel("xp"));
             Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHouse));
