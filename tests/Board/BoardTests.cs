@@ -244,14 +244,11 @@ namespace Tests.Board
         public void JailsVisitorIsTappedForHisReward()
         {
             StartTown();
-            TimeManager.Get.AdvanceDebugTimeOffset(11);
-            Type("frames 30");
+            Later(11);
             RALREVAN.WB.Person pVisitor = RALREVAN.WB.PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
             Assert.NotNull(pVisitor);
 
-            string strOutput = Type(TapAt(pVisitor.GridLocation), "frames 30", "items");
-            Assert.Contains("Menu GoToJail Reward/SlicedButton Button_Normal", strOutput);
-            Type("press Menu GoToJail Reward/SlicedButton Button_Normal", "frames 150");
+            TapForReward(pVisitor.GridLocation, "Menu GoToJail Reward");
 
             Assert.Equal(1025, Coins());
             Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
@@ -299,14 +296,11 @@ namespace Tests.Board
         {
             StartTown();
             // The car comes once a second has passed since the script sent it.
-            TimeManager.Get.AdvanceDebugTimeOffset(2);
-            Type("frames 30");
+            Later(2);
             RALREVAN.WB.Car pCar = RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
             Assert.NotNull(pCar);
 
-            string strOutput = Type(TapAt(pCar.CurrentLocation), "frames 30", "items");
-            Assert.Contains("Menu Free Parking Reward/SlicedButton Button_Normal", strOutput);
-            Type("press Menu Free Parking Reward/SlicedButton Button_Normal", "frames 100");
+            TapForReward(pCar.CurrentLocation, "Menu Free Parking Reward");
 
             Assert.Equal(1030, Coins());
             Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
@@ -370,6 +364,22 @@ namespace Tests.Board
         {
             TimeManager.Get.AdvanceDebugTimeOffset(iDays * TimeManager.SECONDS_IN_ONE_DAY);
             return Type("frames 150", "items");
+        }
+
+        // Seconds pass on the game's clock.
+        private void Later(int iSeconds)
+        {
+            TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
+            Type("frames 30");
+        }
+
+        // The player's tap on what walks or drives in the town there opens its reward menu, whose
+        // tap collects the reward.
+        private void TapForReward(Vector2 vGridLocation, string strMenu)
+        {
+            string strOutput = Type(TapAt(vGridLocation), "frames 30", "items");
+            Assert.Contains(strMenu + "/SlicedButton Button_Normal", strOutput);
+            Type("press " + strMenu + "/SlicedButton Button_Normal", "frames 150");
         }
 
         // The typed tap on the screen point where the town shows this grid location.
