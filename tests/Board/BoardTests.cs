@@ -306,25 +306,24 @@ namespace Tests.Board
             Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
         }
 
-        // Job: the xp that Go pays takes a new player to level 2, whose cards (the house and the
-        // hotel) land in the vault as the player accepts the level-up.
+        // Job: the xp that Go pays takes a new player to level 2, whose card (the hotel) lands in
+        // the vault as the player accepts the level-up.
         [Fact]
-        public void TheLevelGosRewardReachesPutsItsCardsInTheVault()
+        public void TheLevelGosRewardReachesPutsItsCardInTheVault()
         {
             StartTown();
-            Game.CardSpec pHouse = Game.CardSpecManager.Get.GetCardSpec("C_House_01");
-            Assert.Equal(0, Game.CardInventory.Get.GetNumCardsInInventory(pHouse));
+            Game.CardSpec pHotel = Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01");
+            Assert.Equal(0, Game.CardInventory.Get.GetNumCardsInInventory(pHotel));
+            const string c_strAccept = "Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
 
             Turn("5 6", c_strRoll);
             Assert.True(BoardManager.Get.IsOnGo());
-            const string c_strAccept = "Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
             string strOutput = Type("press GOTile/SlicedButton Button_Normal", "frames 150", "items");
             Assert.Contains(c_strAccept, strOutput);
             Type("press " + c_strAccept, "frames 200");
 
             Assert.Equal(2, RALREVAN.WB.LevelManager.Get.GetLevel("xp"));
-            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHouse));
-            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01")));
+            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHotel));
         }
 
         #region Game
