@@ -22,7 +22,7 @@ namespace Tests.Settings
     {
         private const string c_strStore = "TK2D/Parent Object/Menu Resource Store/Scale Parent/Position Offset Parent/Position Parent/";
         // The theater's place on the map.
-        private const string c_strTheater = "tap 960 232";
+        private const string c_strTheater = "tap 224 344";
         private static readonly string[] c_ary_strToSettings = { "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_Settings_Normal", "frames 30", "items" };
 
         public SettingsTests(ITestOutputHelper pOutput) : base(pOutput)
