@@ -71,9 +71,20 @@ namespace Host
             foreach (string strFont in new[] { "Default", "Default_BG" })
             {
                 GameObject pFont = HostLoop.CreatePrefab("Font_" + strFont);
-                pFont.AddComponent<TMPro.TextMeshPro>();
+                pFont.AddComponent<TMPro.TextMeshPro>().font = PlaceholderFont();
                 pMTLTK2D.TMProFonts.Add(new RALREVAN.TK2D.MTLTK2D.TMProFontPrefab { Name = strFont, Prefab = pFont });
             }
+        }
+
+        // The fonts' art is a blank placeholder: the printable ASCII characters, each half an em
+        // wide, in an em box of 0.8 above and 0.2 below.
+        private static TMPro.TMP_FontAsset PlaceholderFont()
+        {
+            TMPro.TMP_FontAsset pFont = new TMPro.TMP_FontAsset();
+            pFont.fontInfo = new TMPro.FaceInfo { PointSize = 1.0f, LineHeight = 1.0f, Ascender = 0.8f, Descender = -0.2f };
+            for (int c = ' '; c <= '~'; ++c)
+                pFont.characterDictionary[c] = new TMPro.TMP_Glyph { xAdvance = 0.5f };
+            return pFont;
         }
 
         // A button: the root takes the touches, its children show the normal, pressed and dragged looks.

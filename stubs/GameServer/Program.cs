@@ -1,5 +1,6 @@
 // Stand-in for the game's own server: listens on 127.0.0.1 and answers ConnectionManager's requests from memory.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -17,9 +18,30 @@ namespace GameServer
         /// </summary>
         public const ushort iDefaultPort = 47610;
 
+        /// <summary>
+        /// The lines typed on standard input take the server down ("stop") and bring it back
+        /// ("start") on its port, with its users, towns and saves kept.
+        /// </summary>
         public static void Main(string[] ary_strArgs)
         {
-            Start(ary_strArgs.Length > 0 ? ushort.Parse(ary_strArgs[0]) : iDefaultPort);
+            int iPort = Start(ary_strArgs.Length > 0 ? ushort.Parse(ary_strArgs[0]) : iDefaultPort);
+            bool bRunning = true;
+            string strLine;
+            while ((strLine = Console.ReadLine()) != null)
+            {
+                if (strLine.Trim() == (bRunning ? "stop" : "start"))
+                {
+                    if (bRunning)
+                    {
+                        Stop(iPort);
+                    }
+                    else
+                    {
+                        Start((ushort)iPort);
+                    }
+                    bRunning = !bRunning;
+                }
+            }
             Thread.Sleep(Timeout.Infinite);
         }
 
@@ -38,17 +60,55 @@ namespace GameServer
             int iListening = ((IPEndPoint)pListener.LocalEndpoint).Port;
             Console.WriteLine("Game server stand-in listening on 127.0.0.1:" + iListening);
             World.Get.StartTimer();
+            List<Connection> lst_pConnections = new List<Connection>();
+            lock (s_dct_iPort_to_pConnections)
+            {
+                s_dct_iPort_to_pListener[iListening] = pListener;
+                s_dct_iPort_to_pConnections[iListening] = lst_pConnections;
+            }
             new Thread(() =>
             {
-                while (true)
+                try
                 {
-                    Socket pSocket = pListener.AcceptSocket();
-                    Connection pConnection = new Connection(pSocket, pKey);
-                    new Thread(pConnection.Run) { IsBackground = true }.Start();
+                    while (true)
+                    {
+                        Socket pSocket = pListener.AcceptSocket();
+                        Connection pConnection = new Connection(pSocket, pKey);
+                        lock (s_dct_iPort_to_pConnections)
+                        {
+                            lst_pConnections.Add(pConnection);
+                        }
+                        new Thread(pConnection.Run) { IsBackground = true }.Start();
+                    }
+                }
+                catch (SocketException)
+                {
+                    // Stop ended the listening.
                 }
             }) { IsBackground = true }.Start();
             return iListening;
         }
+
+        /// <summary>
+        /// Stops listening on iPort and closes its clients' sockets, as a server that goes down
+        /// does; the users, towns and saves stay, so a Start on the same port brings it back.
+        /// </summary>
+        public static void Stop(int iPort)
+        {
+            lock (s_dct_iPort_to_pConnections)
+            {
+                s_dct_iPort_to_pListener[iPort].Stop();
+                foreach (Connection pConnection in s_dct_iPort_to_pConnections[iPort])
+                {
+                    pConnection.Close();
+                }
+                s_dct_iPort_to_pListener.Remove(iPort);
+                s_dct_iPort_to_pConnections.Remove(iPort);
+            }
+        }
+
+        private static readonly Dictionary<int, TcpListener> s_dct_iPort_to_pListener = new Dictionary<int, TcpListener>();
+        private static readonly Dictionary<int, List<Connection>> s_dct_iPort_to_pConnections = new Dictionary<int, List<Connection>>();
     }
 
     /// <summary>
@@ -173,7 +233,7 @@ namespace GameServer
             lock (World.Lock)
             {
                 World.Reply pReply = World.Get.Login(this, (AuthCommands)pRequest.Command, ByteString.CopyFrom(ary_bySecret), iSessionId, m_iClientSequence);
-                Console.WriteLine(((AuthCommands)pRequest.Command) + " -> " + pReply.iCode + (pReply.strMessage != null ? " " + pReply.strMessage : ""));
+                Console.WriteLine(((AuthCommands)pRequest.Command) + " -> " + pReply.iCode + (pReply.strMessage != null ? " " + pReply.strMessage : "") + (pReply.iCode == 0 ? " (town recovery code " + World.RecoveryCode(Player.Current) + ")" : ""));
                 SendResponse(pReply.iCode, pReply.strMessage, pReply.pData);
                 return pReply.iCode == 0;
             }
@@ -202,6 +262,20 @@ namespace GameServer
                 m_pSocket.Shutdown(SocketShutdown.Both);
             }
             catch (Exception e) when (e is IOException || e is SocketException || e is ObjectDisposedException)
+            {
+            }
+        }
+
+        /// <summary>
+        /// Ends the connection from the server's side: the client reads the end of the stream.
+        /// </summary>
+        public void Close()
+        {
+            try
+            {
+                m_pSocket.Shutdown(SocketShutdown.Both);
+            }
+            catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
             {
             }
         }

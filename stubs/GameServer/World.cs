@@ -973,9 +973,14 @@ namespace GameServer
         /// <summary>
         /// A recovery code is the town's id as the help screen shows it (URL-safe base64).
         /// </summary>
+        public static string RecoveryCode(User pUser)
+        {
+            return pUser.Id.ToBase64().Replace('+', '-').Replace('/', '_');
+        }
+
         private User FindByRecoveryCode(string strCode)
         {
-            return m_dct_pId_to_pUser.Values.FirstOrDefault(pUser => pUser.Id.ToBase64().Replace('+', '-').Replace('/', '_') == strCode);
+            return m_dct_pId_to_pUser.Values.FirstOrDefault(pUser => RecoveryCode(pUser) == strCode);
         }
 
         private User FindByAuthId(UserAuthIdData.Types.Type eType, string strAuthId)

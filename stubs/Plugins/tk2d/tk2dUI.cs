@@ -159,11 +159,11 @@ public class tk2dUIManager : MonoBehaviour
 	/// <summary>
 	/// The host's tap on an item at a screen position (pixels, y up): the item is pressed and
 	/// released by one touch, raising down, up, click and release. An item that is disabled or
-	/// not active takes no press, and the result is false.
+	/// not active, or whose collider is disabled, takes no press, and the result is false.
 	/// </summary>
 	public static bool Press(tk2dUIItem pItem, Vector2 vScreenPosition)
 	{
-		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+		if (!Touchable(pItem))
 			return false;
 		s_lst_pPressedItems.Add(pItem);
 		pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
@@ -174,12 +174,23 @@ public class tk2dUIManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A touch reaches an item that is enabled and active, through its collider when it has one.
+	/// </summary>
+	private static bool Touchable(tk2dUIItem pItem)
+	{
+		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+			return false;
+		Collider pCollider = pItem.GetComponent<Collider>();
+		return pCollider == null || pCollider.enabled;
+	}
+
+	/// <summary>
 	/// The host's touch that goes down on an item at its place on the screen and is held there:
 	/// the item raises down and keeps the touch until Up. A touch still held is lifted first.
 	/// </summary>
 	public static bool Down(tk2dUIItem pItem)
 	{
-		if (pItem == null || !pItem.enabled || !pItem.gameObject.activeInHierarchy)
+		if (!Touchable(pItem))
 			return false;
 		Up();
 		Vector2 vScreenPosition = ScreenPositionOf(pItem);
