@@ -37,9 +37,8 @@ namespace Tests.Account
         [Fact]
         public void ARenamedTownIsListedAndItsRecoveryCodeGetsItBackOnASecondDataFolder()
         {
-            int iPort = StandIn.Program.Start(0);
             string strName = "Town" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            string strFirst = Run("A", iPort, ary_strToSettings.Concat(new[] {
+            string strFirst = Run("A", ary_strToSettings.Concat(new[] {
                 "press SlicedButton Asset_Button_ChangeName_Normal", "frames 10",
                 "press SlicedButton Asset_Button_ChangeName_Erase_Normal", "frames 5",
                 "press SlicedButton Asset_Button_ChangeName_Confirm_Normal", "frames 5",
@@ -50,7 +49,7 @@ namespace Tests.Account
             StandIn.User pTown = Towns().Single(pUser => pUser.Name == strName);
             StandIn.Player pFirst = pTown.Owner;
 
-            string strSecond = Run("B", iPort, ary_strToSettings.Concat(new[] {
+            string strSecond = Run("B", ary_strToSettings.Concat(new[] {
                 "press SlicedButton Asset_Button_WorldRecovery_Normal", "frames 30",
                 "press SlicedButton Asset_Button_WorldRecovery_Code_Normal", "frames 10",
                 "type " + StandIn.World.RecoveryCode(pTown), "frames 30",
@@ -94,13 +93,11 @@ namespace Tests.Account
             }
         }
 
-        private string Run(string strPlayer, int iPort, params string[] ary_strLines)
+        // The program in the player's folder, with the typed lines; each run has a server stand-in
+        // of its own, and all of them keep the same users and towns.
+        private string Run(string strPlayer, params string[] ary_strLines)
         {
-            using (StartProgram pProgram = new StartProgram(Path.Combine(m_strFolder, strPlayer), iPort))
-            {
-                pProgram.Type(ary_strLines);
-                return pProgram.Quit();
-            }
+            return Tests.Start.StartTests.RunStart(Path.Combine(m_strFolder, strPlayer), ary_strLines);
         }
 
         private static int Count(string strText, string strPart)
