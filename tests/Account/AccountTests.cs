@@ -17,7 +17,6 @@ namespace Tests.Account
     /// </summary>
     public class AccountTests : IDisposable
     {
-        private const string c_strSettings = "TK2D/Parent Object/Menu Settings/Scale Parent/Position Offset Parent/Position Parent/";
         private const string c_strRecovery = "TK2D/Parent Object/Menu_WorldRecovery/Scale Parent/Position Offset Parent/Position Parent/";
         private const string c_strEntry = c_strRecovery + "ScrollableMenu/ScrollableArea ScrollableArea/Content/Scale Parent/Scale Parent/Position Offset/Root/Button Asset_ConfirmButtonNormal";
         private static readonly string[] ary_strToSettings = { "frames 300", "press TouchBlocker", "frames 60", "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_Settings_Normal", "frames 10" };
@@ -45,7 +44,7 @@ namespace Tests.Account
                 "type " + strName, "frames 60",
                 "press SlicedButton Asset_Button_WorldRecovery_Normal", "frames 30", "items" }).ToArray());
             Assert.Contains("SlicedButton Asset_Button_ChangeName_Confirm_Normal (took no press)", strFirst);
-            Assert.Equal(1, Count(strFirst, "> " + c_strEntry + "\n"));
+            Assert.Equal(1, Count(strFirst, " " + c_strEntry + "\n"));
             StandIn.User pTown = Towns().Single(pUser => pUser.Name == strName);
             StandIn.Player pFirst = pTown.Owner;
 
@@ -60,14 +59,14 @@ namespace Tests.Account
                 "press ScrollableArea ScrollableArea/Background", "frames 300", "items" }).ToArray());
             Assert.DoesNotContain("Exception", strSecond);
             int iSwitch = strSecond.LastIndexOf("> press ", StringComparison.Ordinal);
-            Assert.Equal(2, Count(strSecond.Substring(0, iSwitch), "> " + c_strEntry + "\n"));
+            Assert.Equal(2, Count(strSecond.Substring(0, iSwitch), " " + c_strEntry + "\n"));
             lock (StandIn.World.Lock)
             {
                 Assert.NotSame(pFirst, pTown.Owner);
                 Assert.Equal(2, pTown.Owner.Towns.Count);
                 Assert.NotSame(pTown, pTown.Owner.Current);
             }
-            Assert.Contains("> TK2D/Parent Object/HUD/", strSecond.Substring(iSwitch));
+            Assert.Contains(" TK2D/Parent Object/HUD/", strSecond.Substring(iSwitch));
         }
 
         // Job: the server goes down while the player plays: the reconnect menu opens once the game
@@ -82,14 +81,16 @@ namespace Tests.Account
                 pProgram.WaitFor("Button Asset_Button_MainMenu_Normal\n");
                 StandIn.Program.Stop(iPort);
                 pProgram.Type("frames 1000", "items");
-                pProgram.WaitFor("> TK2D/Parent Object/Menu Reconnect/");
+                pProgram.WaitFor(" TK2D/Parent Object/Menu Reconnect/");
                 StandIn.Program.Start((ushort)iPort);
                 pProgram.Type("press SlicedButton Asset_Button_Reload_Normal", "frames 300", "items");
                 string strOutput = pProgram.Quit();
-                string strReload = strOutput.Substring(strOutput.IndexOf("> press TK2D/Parent Object/Menu Reconnect/", StringComparison.Ordinal));
+                int iPress = strOutput.IndexOf("> press TK2D/Parent Object/Menu Reconnect/", StringComparison.Ordinal);
+                Assert.True(iPress > 0, strOutput);
+                string strReload = strOutput.Substring(strOutput.IndexOf('\n', iPress));
                 Assert.DoesNotContain("NullReferenceException", strOutput);
                 Assert.Contains("Button Asset_Button_MainMenu_Normal\n", strReload);
-                Assert.DoesNotContain("> TK2D/Parent Object/Menu Reconnect/", strReload.Substring(1));
+                Assert.DoesNotContain("Menu Reconnect/", strReload);
             }
         }
 
