@@ -17,8 +17,9 @@ namespace Tests.WB
     /// <summary>
     /// The city's jobs as the player does them, in the whole game brought up by the start
     /// program's scene (offline, in a save folder of its own) from the shipped data: 1000 sc to
-    /// start with, a house (House_01) that costs 100 sc and builds in a minute, a rent of 10 sc a
-    /// minute, and house orders for the Wheat of the food category.
+    /// start with, the first level's cards in the vault (a house and a farm), a house (House_01)
+    /// that costs 100 sc and builds in a minute, a farm (Farm_01) that costs 50 sc, a rent of 10 sc
+    /// a minute, and house orders for the Wheat of the food category.
     /// </summary>
     public class CityJobsTests : GameTest
     {
@@ -26,40 +27,57 @@ namespace Tests.WB
         {
         }
 
+        // The player's lines: past the splash, the HUD's vault, the first card dragged out of the
+        // vault (a moving touch is hit-tested against the cards from the screen's foot, so the
+        // card is pulled down to where the vault's scroller places it), a tap on the map that
+        // moves the building to the cell (14, 6), snapped to (12, 4), and the place tool's confirm
+        // button (by its decal).
+        internal const string Splash = "press TouchBlocker";
+        internal const string Vault = "press Button Asset_Button_CardInventory_Normal";
+        internal const string FirstCard = "drag Menu CardInventory/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480";
+        internal const string Cell_14_6 = "tap 896 296";
+        internal const string Confirm = "press Sprite Asset_Button_Decal_Confirm";
+        // A tap on the locked zone (the land from (2, 2) to (9, 5)) at (6, 4), which opens its
+        // expansion menu.
+        internal const string ExpandZone = "tap 704 136";
+
         [Fact]
-        public void AHousePlacedWithThePlaceToolPaysItsBuildCost()
+        public void AHouseAndAFarmPlacedFromTheVaultPayTheirBuildCosts()
         {
             StartGame();
             long lSC = ResourceManager.Get.GetResourceCount("sc");
-            GameToolPlaceObject pTool = StartPlacing("House_01", new Vector2i(14, 3));
 
-            Assert.True(tk2dUIManager.Press(ConfirmButton(pTool)));
-            Frames(10);
+            // The house card of the vault's first tab, then the farm card of its production tab,
+            // dropped on (18, 6), snapped to (16, 4).
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10",
+                 Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", FirstCard, "tap 1024 360", "frames 5", Confirm, "frames 10");
 
-            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(14, 3)) as BuildingObject;
-            Assert.NotNull(pHouse);
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
             Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
             Assert.Equal(WorldObject.Phase.CS, pHouse.GetCurrentGameplayPhase());
-            Assert.Equal(lSC - 100, ResourceManager.Get.GetResourceCount("sc"));
+            BuildingObject pFarm = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            Assert.Equal("Farm_01", pFarm.Spec.UniqueWorldObjectID);
+            Assert.Equal(lSC - 100 - 50, ResourceManager.Get.GetResourceCount("sc"));
             Assert.False(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
         [Fact]
         public void AHouseIsNotPlacedWithoutItsBuildCost()
         {
             StartGame();
-            ResourceManager.Get.SetResourceCount("sc", 50);
             int iObjects = WorldObjectManager.Get.AllWorldObjects.Count;
-            GameToolPlaceObject pTool = StartPlacing("House_01", new Vector2i(14, 3));
 
-            WorldObject pPlaced;
-            bool bRelocation;
-            bool bImmediate;
-            Assert.False(pTool.ConfirmPlacement(false, 0, out pPlaced, out bRelocation, out bImmediate));
+            // The new player's 1000 sc go on the zone at (6, 4); then the house's confirm opens
+            // the menu of the missing coins, and the house stays in the tool.
+            Type(Splash, "frames 60", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 30");
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
+            Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 30");
 
-            Assert.Null(pPlaced);
+            Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
+            Assert.True(ToolManager.Get.IsToolActive<GameToolPlaceObject>());
             Assert.Equal(iObjects, WorldObjectManager.Get.AllWorldObjects.Count);
-            Assert.Equal(50, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
         }
 
         [Fact]
@@ -154,9 +172,6 @@ namespace Tests.WB
             pHouse.HandleInput_TouchDown(out bSelected);
             Frames(30);
             Assert.True(pHouse.IsConstructed());
-            // The house's menus moved the view to fit them; the player looks back at the house.
-            RALREVAN.WB2D.WorldView.Get.CenterView(pHouse.GridLocation.ToV2());
-            Frames(5);
             return pHouse;
         }
 

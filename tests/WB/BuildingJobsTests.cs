@@ -1,0 +1,130 @@
+using RALREVAN;
+using RALREVAN.WB;
+using Xunit;
+using Xunit.Abstractions;
+using static Tests.WB.CityJobsTests;
+using ResourceManager = RALREVAN.ResourceManager;
+using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
+using LevelManager = RALREVAN.WB.LevelManager;
+
+namespace Tests.WB
+{
+    /// <summary>
+    /// A building of the town as the player handles it once it stands, in the whole game of the
+    /// start program's scene (offline): a house from the vault on (12, 4), picked up by a held
+    /// touch, moved, sold for half its cost, or stored and taken back from the world editor's
+    /// storage; the bush on (2, 20) cleared with one of the new player's three axes for 20 sc; and
+    /// the locked zone expanded for the new player's 1000 sc, its 10 xp the way to level 2.
+    /// </summary>
+    public class BuildingJobsTests : GameTest
+    {
+        // A tap on the house at (12, 4), on empty ground, and a held touch on the house that picks
+        // it up into the place tool.
+        private const string House = "tap 896 296";
+        private const string Ground = "tap 640 152";
+        private const string PickUp = "hold 896 296 0 0";
+
+        public BuildingJobsTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        [Fact]
+        public void AHousePickedUpIsMovedToAnotherCell()
+        {
+            StartGame();
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10");
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            // Dropped on (18, 6), snapped to (16, 4).
+            Type(Ground, "frames 5", PickUp, "frames 5", "tap 1024 360", "frames 5", Confirm, "frames 10");
+
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
+            Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ABuiltHouseIsSoldForHalfItsCost()
+        {
+            StartGame();
+            BuildHouse();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Type(PickUp, "frames 5", "press Sprite Asset_Button_Decal_Sell", "frames 10", "press SlicedButton Asset_Button_SellConfirm_Normal", "frames 90");
+
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ABuiltHouseIsStoredAndTakenBackFromTheWorldEditor()
+        {
+            StartGame();
+            BuildHouse();
+
+            Type(PickUp, "frames 5", "press Sprite Asset_Button_Decal_Stash", "frames 10");
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            Assert.Single(BuildingStorageManager.Get.ManuallyStoredBuildingData);
+
+            // The storage's card dragged out as the vault's, where it lands on (13, 27) off the
+            // map, then held and moved onto (20, 8) (its footprint on (16, 4)), and confirmed.
+            Type("press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60",
+                 "press SlicedButton Asset_Button_WorldEditor_Storage", "frames 30",
+                 "drag Menu_Storage/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480",
+                 "hold 190 700 834 -276", "frames 5", Confirm, "frames 10");
+
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
+            Assert.True(pHouse.IsConstructed());
+            Assert.Empty(BuildingStorageManager.Get.ManuallyStoredBuildingData);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ALockedZoneIsExpandedForItsCostAndItsXPTakesThePlayerToLevel2()
+        {
+            StartGame();
+            Assert.False(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
+            Assert.Equal(1, LevelManager.Get.GetLevel("xp", false));
+
+            // A tap past the map's edge finds no zone; the tap on the zone opens its menu.
+            Type(Splash, "frames 60", "tap 100 100", "frames 5", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 60");
+
+            Assert.True(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(10, ResourceManager.Get.GetResourceCount("xp"));
+            Assert.Equal(2, LevelManager.Get.GetLevel("xp", false));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void ABushIsClearedWithAnAxeDraggedOntoIt()
+        {
+            StartGame();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lAxes = ResourceManager.Get.GetResourceCount("Axe");
+
+            // A tap on the bush at (2, 20) opens its menu; its axe is carried over the bush (its
+            // menu sees the drag at the step before the touch lifts).
+            Type(Splash, "frames 60", "tap 64 344", "frames 30", "drag Button Axe_Icon 0 -818", "frames 60");
+
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(2, 20)));
+            Assert.Equal(lAxes - 1, ResourceManager.Get.GetResourceCount("Axe"));
+            Assert.Equal(lSC + 20, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // A house from the vault on (12, 4), its build time passed on the game's clock and the
+        // player's tap on it that finishes it, then a tap on empty ground.
+        private void BuildHouse()
+        {
+            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", Ground, "frames 5");
+            TimeManager.Get.AdvanceDebugTimeOffset(61);
+            Type("frames 10", House, "frames 30", Ground, "frames 5");
+            Assert.True((WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject).IsConstructed());
+        }
+    }
+}
