@@ -59,7 +59,7 @@ namespace Tests.Settings
             // currency confirmation) and sixth (the away notice) are switched.
             string strSettings = Type(c_ary_strToSettings);
             string strAdvanced = Type("drag " + Item(strSettings, "Menu Settings", 7) + " 100 0", "frames 10",
-                "press " + Item(strSettings, "Menu Settings", 4), "frames 30", "items");
+                "press SlicedButton Asset_Button_Advanced_Normal", "frames 30", "items");
             Type("press " + Item(strAdvanced, "Menu Advanced Settings", 5), "frames 10", "press " + Item(strAdvanced, "Menu Advanced Settings", 10), "frames 150");
             float fVolume = AudioManager.Get.GetVolume(AudioGroupContexts.Get.SFX);
             Assert.InRange(fVolume, 0.01f, 0.99f);
@@ -78,9 +78,9 @@ namespace Tests.Settings
         {
             StartGame();
             Type("press TouchBlocker", "frames 60");
-            string strSettings = Type(c_ary_strToSettings);
+            Type(c_ary_strToSettings);
 
-            string strHelp = Type("press " + Item(strSettings, "Menu Settings", 5), "frames 30",
+            string strHelp = Type("press SlicedButton Asset_Button_Help_Normal", "frames 30",
                 "press SlicedButton Asset_Button_ContactSupport_Normal", "frames 10", "press SlicedButton Asset_Button_SupportWebsite_Normal", "frames 10");
 
             Assert.Contains("[Etcetera] e-mail to support@example.com \"Support request\": Town ", strHelp);
