@@ -45,10 +45,11 @@ namespace Tests.Social
             Assert.Contains("> press TK2D/Parent Object/View NPC/SlicedButton Button_Normal", m_strOutput);
 
             // The first, on its next start, finds the second in its guestbook (the first tab) and
-            // visits it, then in its followers (the second tab, by its number) and visits it again.
+            // visits it; there the social menu opens again, and its followers (the second tab, by
+            // its number: a visited town's bubbles aren't listed) hold the second too.
             string strThird = RunProgram("A", [.. Start,
-                MainMenu, "frames 30", Social, "frames 60", "press SlicedButton Asset_Button_Tab_Social_Normal", "frames 60", "press " + TheList, "frames 150", CloseSocial, "frames 10", Home, "frames 150",
-                MainMenu, "frames 30", Social, "frames 60", "items", "press 14", "frames 60", "press " + TheList, "frames 150"]);
+                MainMenu, "frames 30", Social, "frames 60", "press SlicedButton Asset_Button_Tab_Social_Normal", "frames 60", "press " + TheList, "frames 150",
+                "items", "press 9", "frames 60", "press " + TheList, "frames 150"]);
             Assert.Matches("getVisitors -> 0[\\s\\S]*getTownInfo -> 0[\\s\\S]*getFollowers -> 0[\\s\\S]*getTownInfo -> 0", strThird);
         }
     }
