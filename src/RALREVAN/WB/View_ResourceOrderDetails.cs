@@ -567,18 +567,17 @@ public class View_ResourceOrderDetails : View
 
 	void FinalizeOrder( int iOrderIndex )
 	{
-		// The order is completed before the board menu is destroyed. The departure notice is sent
-		// only when the simulation does not skip order presentation.
+		// The departure notice, sent only when the simulation does not skip order presentation,
+		// hands the filled order to its train before the board replaces it with the next order;
+		// the order is completed before the board menu is destroyed.
+		if ( !SimulationManager.Get.ShouldIgnoreResourceOrderPresentation() )
+		{
+			EventHandler.Get.Notify_ResourceOrderDeparting( iOrderIndex, m_strOrderBoardContext );
+		}
+
 		ResourceOrderBoardManager.Get.GetOrderBoard( m_strOrderBoardContext ).CompleteOrder( iOrderIndex );
 
 		Menu_ResourceOrderBoard.Get.Destroy();
-
-		if ( SimulationManager.Get.ShouldIgnoreResourceOrderPresentation() )
-		{
-			return;
-		}
-
-		EventHandler.Get.Notify_ResourceOrderDeparting( iOrderIndex, m_strOrderBoardContext );
 	}
 
 	/// <summary>
