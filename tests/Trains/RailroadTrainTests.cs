@@ -1,82 +1,79 @@
-using System;
-using System.IO;
 using Game;
 using RALREVAN;
-using RALREVAN.WB;
-using RALREVAN.TK2D;
+using Tests.WB;
 using Xunit;
 using Xunit.Abstractions;
+using static Tests.WB.CityJobsTests;
 using ResourceManager = RALREVAN.ResourceManager;
-using UnityEngine;
-using Cargo = Tests.Ships.TimedCargoShipmentTests;
-using Tests.WB;
 
 namespace Tests.Trains
 {
     /// <summary>
-    /// The railroad's train in the whole game brought up by the start program's scene (offline, in
-    /// a save folder of its own) from the shipped data: the railroad landmark on the map,
-    /// restorable for a coin, with one order (3 Wheat for 50 sc); a filled order leaves on the
-    /// train, which comes back when the order's ten minutes have passed and waits at the station
-    /// until the player taps its bubble over the railroad to collect the reward.
+    /// The railroad's order board and its train in the whole game brought up by the start
+    /// program's scene (offline, in a save folder of its own) from the shipped data: the railroad
+    /// landmark on (20, 14), restored for a coin, gives 6 Wheat; its board's two first orders take
+    /// 3 Wheat for 50 sc each; a filled order leaves on the train, which comes back when the next
+    /// order's ten minutes have passed and waits at the station (20, 14) until the player taps it
+    /// or its bubble over the railroad.
     /// </summary>
     public class RailroadTrainTests : GameTest
     {
-        private const string c_strRailroad = "Railroad";
+        // A tap on the railroad away from the train, a tap on the train at its station, the
+        // order's confirm button in the board's details and the train's bubble.
+        internal const string Railroad = "tap 832 576";
+        private const string Train = "tap 832 536";
+        private const string FillOrder = "press Button Asset_Button_OrderConfirm_Normal";
+        private const string TrainBubble = "press Button Asset_Bubble_TrainCollectible";
 
         public RailroadTrainTests(ITestOutputHelper pOutput) : base(pOutput)
         {
         }
 
         [Fact]
-        public void AFilledOrderRidesTheTrainAndItsRewardIsCollected()
+        public void TwoFilledOrdersRideTheTrainForTheirRewardsAndAThirdIsRefusedWithoutItsGoods()
         {
             StartGame();
-            // The railroad on the map is restored (its cost paid, its time passed, a tap to
-            // finish): its board gets its order.
-            BuildingObject pRailroad = RALREVAN.WB.WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strRailroad);
-            Cargo.Tap(pRailroad);
-            Assert.True(tk2dUIManager.Press(Cargo.UIItem("Button Asset_ButtonUnlock")));
-            Frames(10);
+            Type(Splash, "frames 60", Railroad, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
-            Frames(10);
-            Cargo.Tap(pRailroad);
-            Assert.True(pRailroad.IsRestored());
-            ResourceOrderBoard pBoard = ResourceOrderBoardManager.Get.GetOrderBoard(c_strRailroad);
-            ResourceOrder pOrder = pBoard.GetOrder(0);
-            Assert.Equal(-3, pOrder.ResourceCost.GetResourceCount("Wheat"));
-            Assert.Equal(50, pOrder.ResourceReward.GetResourceCount("sc"));
-
-            // The order is filled as the board's details view does once its cost is paid: the
-            // board completes it and the train leaves with it.
-            ResourceManager.Get.AddResourceCount("Wheat", 3);
-            Assert.True(ResourceManager.Get.CanAffordTransaction(pOrder.ResourceCost));
-            ResourceManager.Get.ApplyTransaction(pOrder.ResourceCost);
+            Type("frames 10", Railroad, "frames 10");
+            Assert.Equal(6, ResourceManager.Get.GetResourceCount("Wheat"));
             long lSC = ResourceManager.Get.GetResourceCount("sc");
-            pBoard.CompleteOrder(0);
-            Game.EventHandler.Get.Notify_ResourceOrderDeparting(0, c_strRailroad);
-            RailroadTrain pTrain = RailroadTrainManager.Get.GetRailroadTrain(0);
-            Frames(10);
-            Assert.True(pTrain.CurrentlyDeparting());
-            Frames(450);
-            Assert.False(pTrain.CurrentlyDeparting());
+
+            // The first order, filled from the board that a tap on the railroad opens; the train
+            // is back with its reward, collected by a tap on the train.
+            Type(Railroad, "frames 30", FillOrder, "frames 450");
+            Assert.Equal(3, ResourceManager.Get.GetResourceCount("Wheat"));
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
-
-            // The order's last minute comes: the train comes back and waits at the station.
-            TimeManager.Get.AdvanceDebugTimeOffset(570);
-            Frames(450);
-            TimeManager.Get.AdvanceDebugTimeOffset(30);
-            Frames(10);
-            Assert.True(RailroadTrainManager.Get.IsTrainCollectible());
+            TrainComesBack();
             Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
-
-            // The railroad shows the train's bubble; the player's tap on it collects the reward.
-            BubbleInfo pBubble = pRailroad.GetBubbleInfoForFirstBubbleOfType((int)Game.BubbleType.RailroadTrainCollectible);
-            Assert.NotNull(pBubble);
-            Assert.True(tk2dUIManager.Press(((RALREVAN.WB2D.BubbleView_2D)pBubble.BubbleView).Button.GetComponent<tk2dUIItem>()));
-            Frames(150);
+            Type(Train, "frames 150");
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
+
+            // The second, collected from the train's bubble.
+            Type(Railroad, "frames 30", FillOrder, "frames 450");
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
+            TrainComesBack();
+            Type(TrainBubble, "frames 150");
+            Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
+
+            // The third wants Wheat the player no longer has: the menu of the missing goods opens
+            // and the order stays on the board.
+            Type(Railroad, "frames 30", FillOrder, "frames 30");
+            Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
+            Assert.False(RALREVAN.WB.ResourceOrderBoardManager.Get.GetOrderBoard("Railroad").GetOrder(0).IsDeparting);
+            Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // The next order's ten minutes pass on the game's clock: the train comes back and waits.
+        private void TrainComesBack()
+        {
+            TimeManager.Get.AdvanceDebugTimeOffset(570);
+            Type("frames 450");
+            TimeManager.Get.AdvanceDebugTimeOffset(30);
+            Type("frames 10");
+            Assert.True(RailroadTrainManager.Get.IsTrainCollectible());
         }
     }
 }
