@@ -1,14 +1,10 @@
-using System;
-using System.IO;
 using System.Linq;
-using System.Reflection;
 using RALREVAN;
-using RALREVAN.TK2D;
 using RALREVAN.WB;
-using UnityEngine;
+using Tests.WB;
 using Xunit;
 using Xunit.Abstractions;
-using Tests.WB;
+using static Tests.WB.CityJobsTests;
 using ResourceManager = RALREVAN.ResourceManager;
 using TimedCargoShipmentPortManager = RALREVAN.WB.TimedCargoShipmentPortManager;
 
@@ -17,104 +13,66 @@ namespace Tests.Ships
     /// <summary>
     /// The harbour's timed cargo shipments in the whole game brought up by the start program's
     /// scene (offline, in a save folder of its own) from the shipped data: the harbour landmark on
-    /// the map, restorable for a coin; its shipment of two parcels of Wheat (3 each, for the
-    /// harbour's 3 minutes of production, 30 sc and 3 xp a parcel), 50 sc for the whole shipment,
-    /// the next shipment ten minutes after one leaves.
+    /// (4, 13), restored for a coin, gives 6 Wheat; its shipment of two parcels of Wheat (3 each,
+    /// for the harbour's 3 minutes of production, 30 sc and 3 xp a parcel), 50 sc for the whole
+    /// shipment, the next shipment ten minutes after one leaves unless the player hurries it.
     /// </summary>
     public class TimedCargoShipmentTests : GameTest
     {
         private const string c_strPort = "Harbor";
+        // A tap on the harbour; the port menu's parcels are told apart by the numbers `items`
+        // gives them: the first parcel still to fill is the 15th item (after the HUD's, the
+        // landmarks' bubbles and the menu's close button).
+        private const string Harbor = "tap 352 280";
+        private const string FirstOpenParcel = "press 15";
+        private const string FillParcel = "press Button Asset_Button_FillParcel_Normal";
+        private const string Ship = "press Button Asset_Button_ShipShipment_Normal";
 
         public TimedCargoShipmentTests(ITestOutputHelper pOutput) : base(pOutput)
         {
         }
 
         [Fact]
-        public void AFilledShipmentIsShippedForItsReward()
+        public void AShipmentFilledParcelByParcelIsShippedAndAHurriedOneIsSentAwayEarly()
         {
             StartGame();
-            // The harbour on the map is restored (its restore cost paid, its restore time passed,
-            // a tap to finish): its port offers its first shipment at once.
-            BuildingObject pHarbor = WorldObjectOrganizer.Get.GetLandmarkBuilding(c_strPort);
             Assert.Null(TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort));
-            Tap(pHarbor);
-            Assert.True(tk2dUIManager.Press(UIItem("Button Asset_ButtonUnlock")));
-            Frames(10);
+            Type(Splash, "frames 60", Harbor, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
-            Frames(10);
-            Tap(pHarbor);
-            Assert.True(pHarbor.IsRestored());
+            Type("frames 10", Harbor, "frames 10");
             TimedCargoShipment pShipment = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
             Assert.True(pShipment.IsAvailable());
             Assert.Equal(new[] { "Wheat", "Wheat" }, pShipment.Parcels.Select(pParcel => pParcel.ResourceCode).ToArray());
-            Assert.All(pShipment.Parcels, pParcel => Assert.Equal(3, pParcel.Quantity));
-            ResourceManager.Get.AddResourceCount("Wheat", 6);
+            Assert.Equal(6, ResourceManager.Get.GetResourceCount("Wheat"));
             long lSC = ResourceManager.Get.GetResourceCount("sc");
             long lXP = ResourceManager.Get.GetResourceCount("xp");
 
-            // The port's menu: each parcel opened and filled with its Wheat (30 sc and 3 xp each).
-            Tap(pHarbor);
-            Assert.True(Menu_TimedCargoShipmentPort.Get.Showing);
-            for (int i = 0; i < pShipment.Parcels.Length; ++i)
-            {
-                Assert.True(tk2dUIManager.Press(ParcelButton(i)));
-                Frames(5);
-                object pDetails = Field(Menu_TimedCargoShipmentPort.Get, "m_pParcelDetailsView");
-                Assert.True(tk2dUIManager.Press(((View_TimedCargoParcelDetails)pDetails).FillButton.GetComponent<tk2dUIItem>()));
-                Frames(60);
-                Assert.True(pShipment.Parcels[i].Filled);
-            }
+            // Each parcel opened from the port's menu and filled with its Wheat (30 sc and 3 xp
+            // each), then the full shipment shipped for its 50 sc.
+            Type(Harbor, "frames 30", "items", FirstOpenParcel, "frames 5", FillParcel, "frames 60");
+            Assert.True(pShipment.Parcels[0].Filled);
+            Assert.False(pShipment.Parcels[1].Filled);
+            Type("items", FirstOpenParcel, "frames 5", FillParcel, "frames 60");
+            Assert.True(pShipment.Parcels[1].Filled);
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
             Assert.Equal(lSC + 60, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal(lXP + 6, ResourceManager.Get.GetResourceCount("xp"));
-
-            // The full shipment is sent for its reward (50 sc); the port's next shipment comes
-            // after the time between shipments.
-            Button pShip = (Button)Field(Menu_TimedCargoShipmentPort.Get, "m_pButton_ShipShipment");
-            Assert.True(tk2dUIManager.Press(pShip.GetComponent<tk2dUIItem>()));
-            Frames(150);
+            Type(Ship, "frames 150");
             Assert.Equal(lSC + 110, ResourceManager.Get.GetResourceCount("sc"));
             TimedCargoShipment pNext = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
             Assert.NotSame(pShipment, pNext);
             Assert.False(pNext.IsAvailable());
-            TimeManager.Get.AdvanceDebugTimeOffset(600);
-            Frames(5);
+
+            // The next shipment hurried from the port's menu, then shipped with no parcel filled:
+            // the player confirms sending it away early, for no reward.
+            Type(Harbor, "frames 30", "press Button Asset_Button_HurryShipment_Normal", "frames 30");
             Assert.True(pNext.IsAvailable());
-        }
-
-        // The player's tap on a building: the building takes the touch, and the interaction
-        // tool opens its menus when it becomes selected.
-        internal static void Tap(BuildingObject pBuilding)
-        {
-            ToolManager.Get.DeactivateActiveTools();
-            Frames(2);
-            bool bSelected;
-            pBuilding.HandleInput_TouchDown(out bSelected);
-            if (bSelected)
-            {
-                ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>().Configure(pBuilding);
-                ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
-            }
-            Frames(10);
-        }
-
-        internal static tk2dUIItem UIItem(string strName)
-        {
-            return UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().First(pItem => pItem.gameObject.name == strName);
-        }
-
-        private static tk2dUIItem ParcelButton(int iIndex)
-        {
-            System.Collections.IList lst_pViews = (System.Collections.IList)Field(Menu_TimedCargoShipmentPort.Get, "m_lst_pParcelViews");
-            return ((Button)Field(lst_pViews[iIndex], "m_pButton")).GetComponent<tk2dUIItem>();
-        }
-
-        internal static object Field(object pObject, string strField)
-        {
-            Type pType = pObject.GetType();
-            while (pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance) == null)
-                pType = pType.BaseType;
-            return pType.GetField(strField, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pObject);
+            Type(Ship, "frames 30", "press Button Asset_Button_SendAwayNow_Normal", "frames 30");
+            TimedCargoShipment pAfter = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;
+            Assert.NotSame(pNext, pAfter);
+            Assert.False(pAfter.IsAvailable());
+            Assert.Equal(lSC + 110, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
     }
 }
