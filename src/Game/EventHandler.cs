@@ -410,6 +410,12 @@ namespace Game
                     UtilitiesManager.Get.Notify_WorldObjectFinishedBuilding(pObject);
                 }
 
+                // The parcel service opens, with its free services, once its building is built.
+                if (pBuilding.IsConstructed() && pBuilding.Spec.SpecialStructureCodes.Contains("PennysParcels") && (eOldPhase == RALREVAN.WB.WorldObject.Phase.CS || eOldPhase == RALREVAN.WB.WorldObject.Phase.BF))
+                {
+                    PennysParcelsManager.Get.Notify_PennysParcelsBuilt();
+                }
+
                 if (pBuilding.IsConstructed() == true)
                 {
                     if (pBuilding.IsRentStructure() == true)
