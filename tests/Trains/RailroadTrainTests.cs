@@ -18,10 +18,10 @@ namespace Tests.Trains
     /// </summary>
     public class RailroadTrainTests : GameTest
     {
-        // A tap on the railroad away from the train, a tap on the train at its station, the
-        // order's confirm button in the board's details and the train's bubble.
+        // A tap on the railroad away from the train (a tap on the train itself at 832 536 goes
+        // first to any passer-by under the finger), the order's confirm button in the board's
+        // details and the train's bubble.
         internal const string Railroad = "tap 832 576";
-        private const string Train = "tap 832 536";
         private const string FillOrder = "press Button Asset_Button_OrderConfirm_Normal";
         private const string TrainBubble = "press Button Asset_Bubble_TrainCollectible";
 
@@ -40,17 +40,17 @@ namespace Tests.Trains
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             // The first order, filled from the board that a tap on the railroad opens; the train
-            // is back with its reward, collected by a tap on the train.
+            // is back with its reward, collected from the train's bubble.
             Type(Railroad, "frames 30", FillOrder, "frames 450");
             Assert.Equal(3, ResourceManager.Get.GetResourceCount("Wheat"));
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
             TrainComesBack();
             Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
-            Type(Train, "frames 150");
+            Type(TrainBubble, "frames 150");
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
 
-            // The second, collected from the train's bubble.
+            // The second.
             Type(Railroad, "frames 30", FillOrder, "frames 450");
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
             TrainComesBack();
