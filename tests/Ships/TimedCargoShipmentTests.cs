@@ -20,11 +20,10 @@ namespace Tests.Ships
     public class TimedCargoShipmentTests : GameTest
     {
         private const string c_strPort = "Harbor";
-        // A tap on the harbour; the port menu's parcels are told apart by the numbers `items`
-        // gives them: the first parcel still to fill is the 15th item (after the HUD's, the
-        // landmarks' bubbles and the menu's close button).
+        // A tap on the harbour; the port menu's parcel buttons share one name, and the numbers
+        // `items` gives them tell them apart.
         private const string Harbor = "tap 352 280";
-        private const string FirstOpenParcel = "press 15";
+        private const string PortButton = "Menu Timed Cargo Shipment Port/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal";
         private const string FillParcel = "press Button Asset_Button_FillParcel_Normal";
         private const string Ship = "press Button Asset_Button_ShipShipment_Normal";
 
@@ -49,10 +48,11 @@ namespace Tests.Ships
 
             // Each parcel opened from the port's menu and filled with its Wheat (30 sc and 3 xp
             // each), then the full shipment shipped for its 50 sc.
-            Type(Harbor, "frames 30", "items", FirstOpenParcel, "frames 5", FillParcel, "frames 60");
+            Type(Harbor, "frames 30");
+            Type(FirstOpenParcel(), "frames 5", FillParcel, "frames 60");
             Assert.True(pShipment.Parcels[0].Filled);
             Assert.False(pShipment.Parcels[1].Filled);
-            Type("items", FirstOpenParcel, "frames 5", FillParcel, "frames 60");
+            Type(FirstOpenParcel(), "frames 5", FillParcel, "frames 60");
             Assert.True(pShipment.Parcels[1].Filled);
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
             Assert.Equal(lSC + 60, ResourceManager.Get.GetResourceCount("sc"));
@@ -73,6 +73,14 @@ namespace Tests.Ships
             Assert.False(pAfter.IsAvailable());
             Assert.Equal(lSC + 110, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // The player lists the items and presses the first open parcel: the menu's unnamed
+        // buttons come in order, its close button and then the parcels that still take a press.
+        private string FirstOpenParcel()
+        {
+            string[] ary_strNumbers = Type("items").Split('\n').Where(strLine => strLine.TrimEnd().EndsWith(PortButton)).Select(strLine => strLine.Trim().Split(' ')[1]).ToArray();
+            return "press " + ary_strNumbers[1];
         }
     }
 }
