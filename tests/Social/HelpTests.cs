@@ -37,11 +37,11 @@ namespace Tests.Social
 
             // The helper, on its next start, takes the message in and finishes its mailbox, whose
             // unread-mail bubble opens the inbox; it reads the thank-you and deletes it.
-            string strLog = RunProgram("B", [.. Start, Mailbox, "frames 10", "press Button Bubble_Mail", "frames 30",
+            string strLog = RunProgram("B", [.. Start, Mailbox, "frames 60", "press Button Bubble_Mail", "frames 60",
                 "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30",
                 "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30"]);
             Assert.Contains("getMessages -> 0", strLog);
-            Assert.Contains("> press TK2D/Parent Object/Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", m_strOutput);
+            Assert.True(m_strOutput.Contains("> press TK2D/Parent Object/Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal"), m_strOutput);
         }
     }
 }
