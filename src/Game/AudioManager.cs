@@ -324,6 +324,7 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.ChickenCoop_PickedUpEgg, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.ChickenEgg_AchievementPlus, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Clear_Bush, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnCard, AudioGroupContexts.Get.SFX);
         }
     }
 }
