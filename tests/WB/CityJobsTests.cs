@@ -40,6 +40,21 @@ namespace Tests.WB
         // A tap on the locked zone (the land from (2, 2) to (9, 5)) at (6, 4), which opens its
         // expansion menu.
         internal const string ExpandZone = "tap 704 136";
+        // Taps on the house on (12, 4), the farm on (16, 4) and open ground on (9, 13); a new
+        // player's start run to its end past the splash; the farm's hurried Wheat collected from
+        // its bubble (the farm's menu holds the goods, dragged onto the farm); the order menu's
+        // upgrade button.
+        internal const string House = Cell_14_6;
+        internal const string Farm = "tap 1024 360";
+        internal const string OpenGround = "tap 512 328";
+        internal static readonly string[] NewPlayer = { "frames 120", Splash, "frames 120" };
+        internal const string WheatToFarm = "drag Button Wheat_Icon 50 -968";
+        internal const string Hurry = "press Queue Slot 0/Button QueueSlot_Hurryable_Large/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
+        internal static readonly string[] OneWheat = { Farm, "frames 30", WheatToFarm, "frames 5", Hurry, "frames 30", OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30", OpenGround, "frames 5" };
+        internal const string FillOrder = "press Button Button_Upgrade_Normal";
+        internal static readonly string[] PlaceHouseAndFarm = { Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10",
+            Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", FirstCard, Farm, "frames 5", Confirm, "frames 10", OpenGround, "frames 5" };
+        internal static readonly string[] FinishHouseAndFarm = { House, "frames 30", Farm, "frames 30", OpenGround, "frames 5" };
 
         [Fact]
         public void AHouseAndAFarmPlacedFromTheVaultPayTheirBuildCosts()
@@ -84,22 +99,23 @@ namespace Tests.WB
         public void AHouseProducesRentOverTimeAndThePlayerCollectsIt()
         {
             StartGame();
-            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+            Type(NewPlayer);
+            Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
+            Wait(61);
+            Type(House, "frames 30", OpenGround, "frames 5");
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
+            Assert.True(pHouse.IsConstructed());
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             // Half the minute: the rent is not ready and nothing shows to collect.
-            TimeManager.Get.AdvanceDebugTimeOffset(30);
-            Frames(10);
+            Wait(30);
             Assert.Null(RentBubble(pHouse));
             Assert.False(pHouse.GetResourceGeneration().AreResourcesCollectible());
 
             // The whole minute: the rent bubble shows, and a tap on it pays the minute's rent.
-            TimeManager.Get.AdvanceDebugTimeOffset(31);
-            Frames(10);
-            BubbleInfo pBubble = RentBubble(pHouse);
-            Assert.NotNull(pBubble);
-            Assert.True(tk2dUIManager.Press(((RALREVAN.WB2D.BubbleView_2D)pBubble.BubbleView).Button.GetComponent<tk2dUIItem>()));
-            Frames(60);
+            Wait(31);
+            Assert.NotNull(RentBubble(pHouse));
+            Type("press Bubble Root/Button Icon_sc", "frames 60");
 
             Assert.Equal(lSC + 10, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Null(RentBubble(pHouse));
@@ -111,7 +127,9 @@ namespace Tests.WB
         public void AHouseOrderIsGeneratedAndFilledForItsReward()
         {
             StartGame();
-            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+            Type(NewPlayer);
+            BuildHouseAndFarm();
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
 
             // The built house orders the goods of its order categories (a Wheat), paying their base
             // reward (5 sc a Wheat, within the tuned variance of a tenth).
@@ -121,96 +139,55 @@ namespace Tests.WB
             long lReward = pHouse.GetBuildingUpgradeReward().GetResourceCount("sc");
             Assert.InRange(lReward, 4, 6);
 
-            // The player has the Wheat, opens the house and fills the order.
-            ResourceManager.Get.AddResourceCount("Wheat", 1);
+            // The farm's Wheat, then the house's order menu and its upgrade button.
+            Type(OneWheat);
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("Wheat"));
             long lSC = ResourceManager.Get.GetResourceCount("sc");
-            float fProgress = pHouse.GetSubLevelProgress();
-            Assert.True(tk2dUIManager.Press(UpgradeButton(pHouse)));
-            Frames(300);
+            Type(House, "frames 30", FillOrder, "frames 300");
 
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
             Assert.Equal(lSC + lReward, ResourceManager.Get.GetResourceCount("sc"));
-            Assert.True(pHouse.GetSubLevelProgress() > fProgress);
+            Assert.Equal(0.5f, pHouse.GetSubLevelProgress());
         }
 
         [Fact]
         public void AHouseOrderIsNotFilledWithoutItsGoods()
         {
             StartGame();
-            BuildingObject pHouse = BuildHouse(new Vector2i(14, 3));
+            Type(NewPlayer);
+            BuildHouseAndFarm();
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
             ResourceCollection pOrder = pHouse.GetResourceRequirementForUpgrade();
             long lSC = ResourceManager.Get.GetResourceCount("sc");
-            float fProgress = pHouse.GetSubLevelProgress();
 
-            // The menu for the missing goods offers them for hard currency; the player closes it.
-            Assert.True(tk2dUIManager.Press(UpgradeButton(pHouse)));
-            Frames(30);
-            RALREVAN.WB.Menu_NotEnoughResources pMenu = RALREVAN.WB.Menu_NotEnoughResources.Get;
-            Assert.True(pMenu.Showing);
-            RALREVAN.TK2D.Button pClose = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB.Menu_NotEnoughResources).GetField("m_pButton_Close", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
-            Assert.True(tk2dUIManager.Press(pClose.GetComponent<tk2dUIItem>()));
-            Frames(60);
+            // The menu of the missing goods offers them for hard currency, the order's good shows
+            // its details (and the way to its farm); the player closes the missing goods' menu.
+            Type(House, "frames 30", FillOrder, "frames 30");
+            Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
+            Type("press Menu Context Building Upgrade/Scale Parent/Position Offset Parent/Position Parent/ResourceCostList/Root Offset/Button Wheat_Icon", "frames 30");
+            Assert.True(RALREVAN.WB.Menu_ResourceDetails.Get.Showing);
+            Assert.Equal("Wheat", RALREVAN.WB.Menu_ResourceDetails.Get.ResourceCode);
+            Type("press Button Asset_Button_Close_Normal", "frames 60");
 
-            Assert.False(pMenu.Showing);
+            Assert.False(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
             Assert.Same(pOrder, pHouse.GetResourceRequirementForUpgrade());
             Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
-            Assert.Equal(fProgress, pHouse.GetSubLevelProgress());
+            Assert.Equal(0.0f, pHouse.GetSubLevelProgress());
+            Assert.DoesNotContain("Exception", m_pLog.ToString());
         }
 
-        #region Game
-        // A house placed and paid for, its build time passed and the player's tap on it that
-        // finishes the construction.
-        private static BuildingObject BuildHouse(Vector2i vGridLocation)
+        // The house from the vault on (12, 4) and the farm from its production tab on (16, 4),
+        // built once their minute has passed.
+        private void BuildHouseAndFarm()
         {
-            Assert.True(tk2dUIManager.Press(ConfirmButton(StartPlacing("House_01", vGridLocation))));
-            Frames(10);
-            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(vGridLocation) as BuildingObject;
-            TimeManager.Get.AdvanceDebugTimeOffset(60);
-            Frames(10);
-            ToolManager.Get.DeactivateActiveTools();
-            bool bSelected;
-            pHouse.HandleInput_TouchDown(out bSelected);
-            Frames(30);
-            Assert.True(pHouse.IsConstructed());
-            return pHouse;
-        }
-
-        // What a card taken from the vault does: the place tool holds the building at a spot.
-        private static GameToolPlaceObject StartPlacing(string strBuildingID, Vector2i vGridLocation)
-        {
-            GameToolPlaceObject pTool = ToolManager.Get.GetTool<GameToolPlaceObject>();
-            pTool.Configure(WorldObjectSpecManager.Get.GetBuildingSpec(strBuildingID), vGridLocation, true);
-            ToolManager.Get.ActivateTool<GameToolPlaceObject>();
-            Frames(5);
-            Assert.True(pTool.CanObjectBePlacedAtCurrentLocation());
-            return pTool;
-        }
-
-        // The confirm button of the place tool's menu.
-        private static tk2dUIItem ConfirmButton(GameToolPlaceObject pTool)
-        {
-            RALREVAN.TK2D.Button pButton = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.ToolContextMenu_PlaceObject)
-                .GetField("m_pButton_Confirm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ToolView.ContextMenu);
-            return pButton.GetComponent<tk2dUIItem>();
-        }
-
-        // The player's tap on the house opens its upgrade menu: its upgrade button.
-        private static tk2dUIItem UpgradeButton(BuildingObject pHouse)
-        {
-            RALREVAN.WB2D.Tool_InteractWithObject pTool = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>();
-            pTool.Configure(pHouse);
-            ToolManager.Get.ActivateTool<RALREVAN.WB2D.Tool_InteractWithObject>();
-            Frames(10);
-            object pMenu = typeof(RALREVAN.WB2D.ToolContextMenu_InteractWithObject).GetField("m_pMenu_Context_Building", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pTool.ContextMenu);
-            RALREVAN.TK2D.Button pUpgrade = (RALREVAN.TK2D.Button)typeof(RALREVAN.WB2D.Menu_Context_Building_Upgrade).GetField("m_pButton_Upgrade", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pMenu);
-            return pUpgrade.GetComponent<tk2dUIItem>();
+            Type(PlaceHouseAndFarm);
+            Wait(61);
+            Type(FinishHouseAndFarm);
         }
 
         private static BubbleInfo RentBubble(BuildingObject pBuilding)
         {
             return pBuilding.GetBubbleInfoForFirstBubbleOfType((int)BubbleType.PeriodicResourceCollection);
         }
-
-        #endregion
     }
 }

@@ -109,6 +109,14 @@ namespace Tests.WB
             return m_pLog.GetStringBuilder().ToString(iStart, m_pLog.GetStringBuilder().Length - iStart);
         }
 
+        // The game's clock moved on by that many seconds, as its debug time offset does, and ten
+        // frames.
+        protected void Wait(int iSeconds)
+        {
+            RALREVAN.TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
+            Type("frames 10");
+        }
+
         protected static void Frames(int iCount)
         {
             for (int i = 0; i < iCount; ++i)

@@ -1,0 +1,184 @@
+using System.Linq;
+using RALREVAN;
+using RALREVAN.WB;
+using Xunit;
+using Xunit.Abstractions;
+using static Tests.WB.CityJobsTests;
+using ResourceManager = RALREVAN.ResourceManager;
+using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
+using LevelManager = RALREVAN.WB.LevelManager;
+
+namespace Tests.WB
+{
+    /// <summary>
+    /// The farm's goods, the house's orders and upgrade, the level-up and the hotel, in the whole
+    /// game of the start program's scene (offline) from the shipped data: a house from the vault
+    /// on (12, 4) and a farm on (16, 4), the farm's Wheat (a minute) and Flour made of two Wheat
+    /// (two minutes) in a queue of two, house orders of one Wheat, two of them a level, and the
+    /// order that levels the house paying 10 xp, the way to the player's level 2 and its hotel card.
+    /// </summary>
+    public class ProductionJobsTests : GameTest
+    {
+        // The Flour held in the farm's menu and dropped on the farm; the first decal of the
+        // selection menu; the level-up menu's accept button.
+        private const string FlourToFarm = "drag Button Flour_Icon -50 -968";
+        private const string PickDecal = "press Menu Decal Selection/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
+        private const string AcceptLevelUp = "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
+
+        public ProductionJobsTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        [Fact]
+        public void TheFarmMakesWheatAndFlourFromItsWheatAndTheGoodsAreCollected()
+        {
+            BuildHouseAndFarm();
+
+            Type(Farm, "frames 30", WheatToFarm, "frames 5", WheatToFarm, "frames 5", OpenGround, "frames 5");
+            Wait(121);
+            Type(OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30", "press Button Wheat_Icon", "frames 30", OpenGround, "frames 5");
+            Assert.Equal(2, ResourceManager.Get.GetResourceCount("Wheat"));
+
+            // The Flour takes its two Wheat when it is queued.
+            Type(Farm, "frames 30", FlourToFarm, "frames 10", OpenGround, "frames 5");
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
+            Wait(121);
+            Type(OpenGround, "frames 5", "press Button Flour_Icon", "frames 30");
+
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("Flour"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void TheFarmRefusesFlourWithoutItsWheatAndAThirdGoodForAFullQueue()
+        {
+            BuildHouseAndFarm();
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            // Without Wheat the Flour opens the menu of the missing goods, which the player closes.
+            Type(Farm, "frames 30", FlourToFarm, "frames 10");
+            Assert.True(Menu_NotEnoughResources.Get.Showing);
+            Type("press Button Asset_Button_Close_Normal", "frames 30");
+            Assert.False(Menu_NotEnoughResources.Get.Showing);
+            Assert.Equal(0, QueuedGoods());
+
+            // Two Wheat fill the queue of two; the third is refused with the queue's full text.
+            Type(WheatToFarm, "frames 5", WheatToFarm, "frames 5", WheatToFarm, "frames 5");
+            Assert.Equal(2, QueuedGoods());
+            Assert.True(RALREVAN.TK2D.FloatingTextManager.Get.DoesTextExist("QueueFull"));
+            Assert.Equal(lHC, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void AProductionIsHurriedForHardCurrency()
+        {
+            BuildHouseAndFarm();
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            // No time passes: the hurried Wheat is ready at once.
+            Type(Farm, "frames 30", WheatToFarm, "frames 5", Hurry, "frames 30", OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30");
+
+            Assert.True(ResourceManager.Get.GetResourceCount("hc") < lHC);
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("Wheat"));
+            Assert.Equal(0, QueuedGoods());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void TwoFilledOrdersUpgradeTheHouseWhichOffersItsDecalsAndPaysItsReward()
+        {
+            BuildHouseAndFarm();
+            BuildingObject pHouse = House_12_4();
+            FillFirstOrder();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lReward = pHouse.GetBuildingUpgradeReward().GetResourceCount("sc");
+
+            // The second order levels the house: the decal menu offers its two decals, the player
+            // picks the first, the reward is paid and the house upgrades in a minute.
+            Type(House, "frames 30", FillOrder, "frames 60");
+            Assert.True(Game.Menu_DecalSelection.Get.Showing);
+            Assert.Equal(2, pHouse.NextSelectableDecals.Count);
+            string strFirstDecal = pHouse.NextSelectableDecals[0].BaseDecalSpec.VisualID;
+            Type(PickDecal, "frames 120");
+
+            Assert.True(pHouse.ContainsSelectedDecal(strFirstDecal));
+            Assert.Equal(lSC + lReward, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.True(pHouse.IsUpgrading());
+            Wait(61);
+            Assert.Equal(2, pHouse.Level);
+            Assert.DoesNotContain("Exception", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void TheOrdersXPReachLevel2WhoseMenuPaysItsCoinsAndShowsTheHotelCard()
+        {
+            BuildHouseAndFarm();
+            FillFirstOrder();
+            Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120");
+            Assert.Equal(2, LevelManager.Get.GetLevel("xp", false));
+            Assert.True(Menu_LevelUp.Get.Showing);
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Type(AcceptLevelUp, "frames 120");
+
+            Assert.False(Menu_LevelUp.Get.Showing);
+            Assert.Equal(lSC + 10, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01")));
+            Assert.DoesNotContain("Exception", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void TheHotelFromTheVaultOpensItsMenu()
+        {
+            BuildHouseAndFarm();
+            FillFirstOrder();
+            Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120", AcceptLevelUp, "frames 120");
+
+            // The hotel card leads the vault; the hotel on (16, 12) builds in five minutes, a tap
+            // finishes it and the next opens its menu.
+            Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 768 488", "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
+            Wait(301);
+            Type("tap 768 488", "frames 30", OpenGround, "frames 5", "tap 768 488", "frames 30");
+
+            BuildingObject pHotel = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)) as BuildingObject;
+            Assert.Equal("Hotel_01", pHotel.Spec.UniqueWorldObjectID);
+            Assert.True(pHotel.IsConstructed());
+            Assert.NotNull(UnityEngine.GameObject.Find("Menu Context Building Hotel/Scale Parent/Position Offset Parent/Position Parent/Button Asset_GuestIcon"));
+            Assert.DoesNotContain("Exception", m_pLog.ToString());
+        }
+
+        // A new player past the splash (the world's start finished), the house from the vault on
+        // (12, 4) and the farm from its production tab on (16, 4), both built.
+        private void BuildHouseAndFarm()
+        {
+            StartGame();
+            Type(NewPlayer);
+            Type(PlaceHouseAndFarm);
+            Wait(61);
+            Type(FinishHouseAndFarm);
+            Assert.True(House_12_4().IsConstructed());
+        }
+
+        // The farm's first Wheat taken by the house's first order, and its second Wheat.
+        private void FillFirstOrder()
+        {
+            Type(OneWheat);
+            Type(House, "frames 30", FillOrder, "frames 60", OpenGround, "frames 5");
+            Assert.Equal(0.5f, House_12_4().GetSubLevelProgress());
+            Type(OneWheat);
+        }
+
+        private static BuildingObject House_12_4()
+        {
+            return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
+        }
+
+        private static int QueuedGoods()
+        {
+            BuildingObject pFarm = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            ActionQueue pQueue = ProductionStructureManager.Get.GetProductionStructure(pFarm.UniqueProductionStructureInstanceID).ActionQueue;
+            return Enumerable.Range(0, pQueue.GetNumQueueSlots()).Count(i => pQueue.GetQueueSlot(i).QueueableAction != null);
+        }
+    }
+}
