@@ -145,6 +145,9 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.DoobersAndNotifications_MiniPackItem, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Doobers_BonusTripleXP, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Doobers_BonusHCOneHole, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Tap_FreeParkingCar, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Tap_JailbirdJake, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.EarnCard, AudioGroupContexts.Get.SFX);
 
             // Register World Object Audio Clips
             InitializeWorldObjectAudioClips();
@@ -324,7 +327,6 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.ChickenCoop_PickedUpEgg, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.ChickenEgg_AchievementPlus, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Clear_Bush, AudioGroupContexts.Get.SFX);
-            RegisterAudioClip((int)AudioClipContext.EarnCard, AudioGroupContexts.Get.SFX);
         }
     }
 }
