@@ -14,8 +14,9 @@ namespace Tests.WB
     /// The farm's goods, the house's orders and upgrade, the level-up and the hotel, in the whole
     /// game of the start program's scene (offline) from the shipped data: a house from the vault
     /// on (12, 4) and a farm on (16, 4), the farm's Wheat (a minute) and Flour made of two Wheat
-    /// (two minutes) in a queue of two, house orders of one Wheat, two of them a level, and the
-    /// order that levels the house paying 10 xp, the way to the player's level 2 and its hotel card.
+    /// (four minutes, so that the harbour asks for Wheat alone) in a queue of two, house orders of
+    /// one Wheat, two of them a level, and the order that levels the house paying 10 xp, the way
+    /// to the player's level 2 and its hotel card.
     /// </summary>
     public class ProductionJobsTests : GameTest
     {
@@ -42,7 +43,7 @@ namespace Tests.WB
             // The Flour takes its two Wheat when it is queued.
             Type(Farm, "frames 30", FlourToFarm, "frames 10", OpenGround, "frames 5");
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
-            Wait(121);
+            Wait(241);
             Type(OpenGround, "frames 5", "press Button Flour_Icon", "frames 30");
 
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Flour"));
