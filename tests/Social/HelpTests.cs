@@ -11,9 +11,9 @@ namespace Tests.Social
     /// </summary>
     public class HelpTests : Tests.Visit.TownsTest
     {
-        // The house placed from the vault on (12, 4), and the mailbox landmark on (16, 12).
+        // The house placed from the vault on (12, 4), and the mailbox landmark on (20, 18).
         private const string House = "tap 896 264";
-        private const string Mailbox = "tap 768 456";
+        private const string Mailbox = "tap 704 616";
 
         [Fact]
         public void AHelperOnAVisitFillsAnAskedOrderAndReadsTheThankYouInTheInbox()
