@@ -51,10 +51,12 @@ namespace Game
         }
 
         /// <summary>
-        /// Home is a free point on the decoration itself.
+        /// Home is a free point on the decoration itself, where the jogger takes its seat (freed
+        /// again when its reward is claimed).
         /// </summary>
         protected override void GetHomeDestination()
         {
+            GetInteractiveDecorationStructure().GetSlotForPerson(Person);
             SetFinalDestinationToPointOnStructure();
         }
 

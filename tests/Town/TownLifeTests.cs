@@ -1,0 +1,142 @@
+using System.Collections.Generic;
+using System.Globalization;
+using RALREVAN;
+using RALREVAN.WB;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using ResourceManager = RALREVAN.ResourceManager;
+
+namespace Tests.Town
+{
+    /// <summary>
+    /// The town's life as a new player sees it from the shipped data, in the start program's scene
+    /// (offline): a car (Car_01) drives and pedestrians (Pedestrian_01) walk on the roads; the vault's
+    /// decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger (jogger_01,
+    /// 10 sc) runs about it, sprints when tapped and, a minute after it was placed, comes back to be
+    /// fed a coin at the park, for a reward of 25 sc.
+    /// </summary>
+    public class TownLifeTests : Tests.WB.GameTest
+    {
+        private const string c_strDecorations = "press SlicedButton Asset_Button_Tab_Decorations_Normal";
+
+        public TownLifeTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        // Job: the town's car drives and its people walk, along the roads.
+        [Fact]
+        public void ACarDrivesAndPeopleWalkOnTheRoads()
+        {
+            StartTown();
+            Car pCar = CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "Car_01");
+            List<Person> lst_pWalkers = PersonManager.Get.AllPersons.FindAll(pPerson => pPerson.Spec.UniquePersonID == "Pedestrian_01");
+            Vector2 vCar = pCar.CurrentLocation;
+            List<Vector2> lst_vWalkers = lst_pWalkers.ConvertAll(pWalker => pWalker.GridLocation);
+
+            Type("frames 60");
+
+            Assert.NotEqual(vCar, pCar.CurrentLocation);
+            Assert.IsAssignableFrom<RoadObject>(ObjectAt(pCar.CurrentLocation));
+            Assert.NotEmpty(lst_pWalkers);
+            for (int i = 0; i < lst_pWalkers.Count; ++i)
+            {
+                Assert.NotEqual(lst_vWalkers[i], lst_pWalkers[i].GridLocation);
+                Assert.IsAssignableFrom<RoadObject>(lst_pWalkers[i].AI.CurrentWalkableObject);
+            }
+        }
+
+        // Job: the park and its jogger are placed from the vault for their costs; the player's
+        // tap on the jogger makes it sprint.
+        [Fact]
+        public void ATappedJoggerSprints()
+        {
+            StartTown();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Person pJogger = PlaceParkAndJogger();
+            Type(TapAt(pJogger.GridLocation), "frames 2");
+
+            Assert.Equal(lSC - 10 - 10, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal("Bursting", pJogger.AI.GetAIText());
+            Assert.Equal(pJogger.Spec.BurstSpeed, pJogger.CurrentSpeed);
+        }
+
+        // Job: a minute after it was placed the jogger waits at the park for a coin; the player
+        // drags the coin of the park's menu onto the park, the fed jogger's reward shows, and a tap
+        // on the jogger collects it.
+        [Fact]
+        public void AJoggerFedAtTheParkGivesItsReward()
+        {
+            StartTown();
+            Person pJogger = PlaceParkAndJogger();
+            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
+            for (int i = 0; i < 30 && pJogger.AI.GetAIText() != "Waiting_ToConsumeResource"; ++i)
+                Later(10);
+            Assert.Equal("Waiting_ToConsumeResource", pJogger.AI.GetAIText());
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Type(TapAt(GameUtility.GetWorldObjectCenterGridPosition(pPark)), "frames 30");
+            Type(DragOnto("Button Icon_sc", GameUtility.GetWorldObjectCenterGridPosition(pPark)), "frames 30");
+            Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
+            Type(TapAt(pJogger.GridLocation), "frames 90");
+
+            Assert.Equal(lSC - 1 + 25, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal("Wandering", pJogger.AI.GetAIText());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        #region Town
+        // A new player's town: past the splash, until the start has finished.
+        private void StartTown()
+        {
+            StartGame();
+            Type("frames 300", "press TouchBlocker");
+            for (int i = 0; i < 600 && Game.GameLogic.Get.IsInitializing; ++i)
+                Type("frames 1");
+            Type("frames 60");
+        }
+
+        // The park from the vault's decorations on the cell (14, 6), snapped to (12, 4), then the
+        // jogger from the tab's interactive filter, carried onto the ground beside it.
+        private Person PlaceParkAndJogger()
+        {
+            Type(Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", Tests.WB.CityJobsTests.FirstCard,
+                 Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
+                 Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_3_Normal", "frames 5",
+                 Tests.WB.CityJobsTests.FirstCard, "hold 1024 296 8 0", "frames 30");
+            Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
+            Assert.NotNull(pJogger);
+            return pJogger;
+        }
+
+        // Seconds pass on the game's clock.
+        private void Later(int iSeconds)
+        {
+            TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
+            Type("frames 30");
+        }
+
+        private static WorldObject ObjectAt(Vector2 vGridLocation)
+        {
+            return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i((int)vGridLocation.x, (int)vGridLocation.y));
+        }
+
+        // The typed tap on the screen point where the town shows this grid location.
+        private static string TapAt(Vector2 vGridLocation)
+        {
+            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation));
+            return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", vPixels.x, Screen.height - vPixels.y);
+        }
+
+        // The typed drag of a menu's item to where its menu reads the drop as this grid location
+        // (the screen position of the town's view, measured from the top).
+        private static string DragOnto(string strItem, Vector2 vGridLocation)
+        {
+            Vector2 vItem = Camera.main.WorldToScreenPoint(GameObject.Find(strItem).transform.position);
+            Vector2 vDrop = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation);
+            return string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2}", strItem, vDrop.x - vItem.x, vDrop.y - vItem.y);
+        }
+        #endregion
+    }
+}
