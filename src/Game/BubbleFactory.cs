@@ -325,12 +325,13 @@ namespace Game
         }
 
         /// <summary>
-        /// LandmarkRestorable and RailroadTrainCollectible get a game-specific marker key; every
-        /// other type falls through to the base mapping.
+        /// LandmarkRestorable and RailroadTrainCollectible get a game-specific marker key, and the
+        /// restored bank's AchievementCompleted bubble sits at its landmark marker; every other
+        /// type falls through to the base mapping.
         /// </summary>
         protected override string GetMarkerForBubbleType_GenericBouncing( int iBubbleType )
         {
-            if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable )
+            if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable || iBubbleType == (int) RALREVAN.WB.BubbleType.AchievementCompleted )
             {
                 return "Landmark Restorable";
             }

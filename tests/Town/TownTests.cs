@@ -16,11 +16,13 @@ namespace Tests.Town
     /// 10 sc) runs about it, sprints when tapped and, a minute after it was placed, comes back to be
     /// fed a coin at the park, for a reward of 25 sc.
     /// </summary>
-    public class TownLifeTests : Tests.WB.GameTest
+    public class TownTests : Tests.WB.GameTest
     {
         private const string c_strDecorations = "press SlicedButton Asset_Button_Tab_Decorations_Normal";
+        // The collect button of the achievements menu's first entry.
+        private const string c_strAchievement = "Menu Achievements/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Content/Scale Parent/Scale Parent/Position Offset/Root/SlicedButton Asset_Normal";
 
-        public TownLifeTests(ITestOutputHelper pOutput) : base(pOutput)
+        public TownTests(ITestOutputHelper pOutput) : base(pOutput)
         {
         }
 
@@ -86,6 +88,33 @@ namespace Tests.Town
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // Job: the bank on the map is restored (its unlock pressed, its restore time passed, a tap
+        // to finish it); the player's tap on the free parking car reaches the first step of its
+        // achievement, whose reward (2 hc) the bank's achievements menu collects.
+        [Fact]
+        public void AnAchievementStepReachedIsCollectedAtTheBank()
+        {
+            StartTown();
+            BuildingObject pBank = WorldObjectOrganizer.Get.GetLandmarkBuilding("Bank");
+            Restore(pBank);
+            Later(2);
+            Car pCar = CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+            Type(TapAt(pCar.CurrentLocation), "frames 30", "press Menu Free Parking Reward/SlicedButton Button_Normal", "frames 150");
+            Achievement pAchievement = AchievementManager.Get.AllAchievements.Find(pEntry => pEntry.Spec.Action == "ClickFreeParkingCar");
+            Assert.True(pAchievement.IsCollectible());
+            Assert.True(pBank.IsShowingBubbleOfType((int)BubbleType.AchievementCompleted));
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            string strOutput = Type(TapAt(GameUtility.GetWorldObjectCenterGridPosition(pBank)), "frames 30", "items");
+            Assert.Contains(c_strAchievement, strOutput);
+            Type("press " + c_strAchievement, "frames 60");
+
+            Assert.Equal(lHC + 2, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Equal(1, pAchievement.NumStepRewardsCollected);
+            Assert.False(pAchievement.IsCollectible());
+            Assert.False(pBank.IsShowingBubbleOfType((int)BubbleType.AchievementCompleted));
+        }
+
         #region Town
         // A new player's town: past the splash, until the start has finished.
         private void StartTown()
@@ -108,6 +137,17 @@ namespace Tests.Town
             Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
             Assert.NotNull(pJogger);
             return pJogger;
+        }
+
+        // A landmark of the map restored: its tap opens its restore menu, whose unlock pays the
+        // restore cost (1 sc); a tap once its restore time (a second) has passed finishes it.
+        private void Restore(BuildingObject pLandmark)
+        {
+            string strTap = TapAt(GameUtility.GetWorldObjectCenterGridPosition(pLandmark));
+            Type(strTap, "frames 10", "press Button Asset_ButtonUnlock", "frames 30");
+            Later(2);
+            Type(strTap, "frames 10");
+            Assert.True(pLandmark.IsRestored());
         }
 
         // Seconds pass on the game's clock.
