@@ -18,6 +18,7 @@ namespace Tests.Town
     /// </summary>
     public class TownTests : Tests.WB.GameTest
     {
+        private const string c_strGallery = "Menu Museum Gallery/Scale Parent/Position Offset Parent/Position Parent/";
         private const string c_strDecorations = "press SlicedButton Asset_Button_Tab_Decorations_Normal";
         // The collect button of the achievements menu's first entry.
         private const string c_strAchievement = "Menu Achievements/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Content/Scale Parent/Scale Parent/Position Offset/Root/SlicedButton Asset_Normal";
@@ -73,18 +74,46 @@ namespace Tests.Town
             StartTown();
             Person pJogger = PlaceParkAndJogger();
             BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
-            for (int i = 0; i < 30 && pJogger.AI.GetAIText() != "Waiting_ToConsumeResource"; ++i)
-                Later(10);
-            Assert.Equal("Waiting_ToConsumeResource", pJogger.AI.GetAIText());
+            WaitForCoin(pJogger);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
-            Type(TapAt(GameUtility.GetWorldObjectCenterGridPosition(pPark)), "frames 30");
-            Type(DragOnto("Button Icon_sc", GameUtility.GetWorldObjectCenterGridPosition(pPark)), "frames 30");
+            Feed(pPark);
             Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
             Type(TapAt(pJogger.GridLocation), "frames 90");
 
             Assert.Equal(lSC - 1 + 25, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal("Wandering", pJogger.AI.GetAIText());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: the fed jogger's reward brings a collectible (a thimble) too; the restored
+        // museum's gallery shows it found, and its sets menu completes the thimble's set for the
+        // set's reward (100 sc).
+        [Fact]
+        public void ACollectibleFoundCompletesItsSetAtTheMuseum()
+        {
+            StartTown();
+            Person pJogger = PlaceParkAndJogger();
+            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
+            WaitForCoin(pJogger);
+            Feed(pPark);
+            Type(TapAt(pJogger.GridLocation), "frames 90");
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
+            BuildingObject pMuseum = WorldObjectOrganizer.Get.GetLandmarkBuilding("Museum");
+            Restore(pMuseum);
+
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            string strOutput = Type(TapAt(GameUtility.GetWorldObjectCenterGridPosition(pMuseum)), "frames 30", "items");
+            Assert.True(Game.Menu_Museum_Gallery.Get.Showing);
+            Assert.Contains(c_strGallery + "SlicedButton Button_Normal", strOutput);
+            strOutput = Type("press " + c_strGallery + "SlicedButton Button_Normal", "frames 30", "items");
+            Assert.Contains("Button Asset_Button_Submit_Normal", strOutput);
+            Type("press Button Asset_Button_Submit_Normal", "frames 30");
+
+            Assert.True(Game.CollectibleManager.Get.HasCollectibleSetBeenCompleted("Set_Tokens"));
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
+            Assert.Equal(1, Game.CollectibleManager.Get.GetNumCollectiblesSpent("Collectible_Thimble"));
+            Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
@@ -148,6 +177,22 @@ namespace Tests.Town
             Later(2);
             Type(strTap, "frames 10");
             Assert.True(pLandmark.IsRestored());
+        }
+
+        // The jogger comes back to the park for a coin a minute after it was placed.
+        private void WaitForCoin(Person pJogger)
+        {
+            for (int i = 0; i < 90 && pJogger.AI.GetAIText() != "Waiting_ToConsumeResource"; ++i)
+                Later(10);
+            Assert.Equal("Waiting_ToConsumeResource", pJogger.AI.GetAIText());
+        }
+
+        // The player's tap on the park opens its menu, whose coin is dragged onto the park.
+        private void Feed(BuildingObject pPark)
+        {
+            Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(pPark);
+            Type(TapAt(vPark), "frames 30");
+            Type(DragOnto("Button Icon_sc", vPark), "frames 30");
         }
 
         // Seconds pass on the game's clock.
