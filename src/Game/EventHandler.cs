@@ -604,8 +604,13 @@ namespace Game
             base.Notify_ResourceOrderFinishedArriving(iResourceOrderIndex, strOrderBoardContext);
         }
 
+        /// <summary>
+        /// The tutorial's master script has ended, through its last step or the tour's skip: the
+        /// tutorial stops, releasing what it held back.
+        /// </summary>
         public void Notify_TutorialFinished()
         {
+            TutorialManager.Get.StopTutorial();
         }
 
         public void Notify_PersonAdded(RALREVAN.WB.Person pPerson)

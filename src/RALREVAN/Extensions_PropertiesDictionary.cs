@@ -18,9 +18,12 @@ namespace RALREVAN
 	{
 		private static readonly char[] sc_ary_cCollectionSeparators = { '|' };
 
+		/// <summary>
+		/// A column the row leaves empty has no entry, and reads as null.
+		/// </summary>
 		public static string GetString(this Dictionary<string, string> properties, string strName)
 		{
-			return properties[strName];
+			return properties.GetString_Optional(strName);
 		}
 
 		public static string GetString_Optional(this Dictionary<string, string> properties, string strName, string strDefault = null)
@@ -105,10 +108,12 @@ namespace RALREVAN
 			return ary_fValues == null ? (Vector2?)null : new Vector2(ary_fValues[0], ary_fValues[1]);
 		}
 
+		/// <summary>
+		/// A missing or empty value gives a tree of one empty condition, which is always met.
+		/// </summary>
 		public static ConditionTree GetConditionTree(this Dictionary<string, string> properties, string strName)
 		{
-			string strCondition = properties.GetString_Optional(strName);
-			return string.IsNullOrEmpty(strCondition) ? null : new ConditionTree(strCondition);
+			return new ConditionTree(properties.GetString_Optional(strName) ?? string.Empty);
 		}
 
 		// ----------------------------------------------------------------

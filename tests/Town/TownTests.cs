@@ -18,6 +18,21 @@ namespace Tests.Town
     /// </summary>
     public class TownTests : Tests.WB.GameTest
     {
+        // The intro's and the tour's skip button; the tutorial's tap to go on.
+        private const string c_strSkip = "TK2D/Parent Object/SlicedButton Asset_Normal";
+        private const string c_strBegin = "press Director User Input Waiting";
+        private const string c_strQuestButton = "Menu Quest Details/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal";
+        // The tutorial's tour: begun and gone on with taps, its presentations' OK buttons, the
+        // world editor's road tutorial and back.
+        private static readonly string[] TourToTheQuests =
+        {
+            c_strBegin, "frames 10", c_strBegin, "frames 10",
+            "press Menu Tutorial Harvest/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 30",
+            "press Menu Tutorial Water/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 30",
+            "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60",
+            "press Menu Road Tutorial/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 30",
+            "press Button Asset_Button_WorldEditor_Back", "frames 60",
+        };
         private const string c_strGallery = "Menu Museum Gallery/Scale Parent/Position Offset Parent/Position Parent/";
         private const string c_strDecorations = "press SlicedButton Asset_Button_Tab_Decorations_Normal";
         // The collect button of the achievements menu's first entry.
@@ -144,15 +159,109 @@ namespace Tests.Town
             Assert.False(pBank.IsShowingBubbleOfType((int)BubbleType.AchievementCompleted));
         }
 
+        // Job: a new player is led through the tutorial: a tap begins its tour and another goes on
+        // past the skip button; the harvesting and watering presentations are closed with their OK
+        // buttons; the world editor opened from the main menu shows the road tutorial, closed with
+        // its OK button; back from the editor, the quests open and the tutorial has ended.
+        [Fact]
+        public void ANewPlayerIsLedThroughTheTutorialToItsEnd()
+        {
+            StartTown();
+            Assert.False(Game.TutorialManager.Get.IsTutorialFinished());
+
+            Type(TourToTheQuests);
+
+            Assert.True(Game.TutorialManager.Get.IsTutorialFinished());
+            Assert.True(Menu_Quests.Get.Showing);
+            Assert.False(Game.DirectorScriptRunner.Get.IsRunningAnyScript);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: a second new player skips the intro's scenes with their skip button, taps to begin
+        // the tour and skips it too: the tutorial ends at once, without an error.
+        [Fact]
+        public void ASecondPlayerSkipsTheTutorial()
+        {
+            StartGame();
+            Type("frames 300", "press TouchBlocker");
+            for (int i = 0; i < 300 && !Game.SkipButtonManager.Get.DoesSkipButtonExist(); ++i)
+                Type("frames 1");
+            Type("press " + c_strSkip, "frames 60");
+            Assert.False(Game.SkipButtonManager.Get.DoesSkipButtonExist());
+            WaitForTheStart();
+
+            Type(c_strBegin, "frames 10", "press " + c_strSkip, "frames 30");
+
+            Assert.True(Game.TutorialManager.Get.IsTutorialFinished());
+            Assert.False(Game.Menu_Tutorial_Harvest.Get.Showing);
+            Assert.False(Game.SkipButtonManager.Get.DoesSkipButtonExist());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: the quest the tutorial's end shows is opened from the quests menu; its objective
+        // (a donation of 50 sc to the park) is paid with its button and the finished quest's
+        // reward (5 hc) collected with the next.
+        [Fact]
+        public void AQuestIsOpenedItsObjectiveDoneAndItsRewardCollected()
+        {
+            StartTown();
+            Type(TourToTheQuests);
+            Quest pQuest = QuestManager.Get.GetQuest("Quest_Park");
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            Type("press Menu Quests/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30");
+            Assert.Equal(QuestStatus.Revealed_Started, pQuest.Status);
+            PressLast(c_strQuestButton);
+            Assert.True(pQuest.Objectives[0].IsComplete());
+            Assert.Equal(lSC - 50, ResourceManager.Get.GetResourceCount("sc"));
+            PressLast(c_strQuestButton);
+
+            Assert.Equal(QuestStatus.Finished, pQuest.Status);
+            Assert.Equal(lHC + 5, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.False(Menu_QuestDetails.Get.Showing);
+            Assert.True(Menu_Quests.Get.Showing);
+        }
+
+        // Job: once the tutorial has ended, the HUD's event icon of the restorable landmarks
+        // shows, and its press opens the restore menu of the landmark it stands for.
+        [Fact]
+        public void AHUDEventIconShowsAndOpensItsMenu()
+        {
+            StartTown();
+            Type(c_strBegin, "frames 10", "press " + c_strSkip, "frames 30");
+
+            string strOutput = Type("frames 30", "items");
+            Assert.Contains("Root/Button HUDEvent_LandmarkRestorable", strOutput);
+            Type("press Button HUDEvent_LandmarkRestorable", "frames 30");
+
+            Assert.True(Menu_FeatureTease.Get.Showing);
+        }
+
         #region Town
         // A new player's town: past the splash, until the start has finished.
         private void StartTown()
         {
             StartGame();
             Type("frames 300", "press TouchBlocker");
+            WaitForTheStart();
+        }
+
+        // The start has finished (the intro played, the first save made).
+        private void WaitForTheStart()
+        {
             for (int i = 0; i < 600 && Game.GameLogic.Get.IsInitializing; ++i)
                 Type("frames 1");
             Type("frames 60");
+        }
+
+        // The item that the player's "items" lists last on this path pressed by its number (the
+        // quest details' buttons share one name).
+        private void PressLast(string strPath)
+        {
+            string[] ary_strListed = Type("items").Split('\n');
+            string strLine = System.Array.FindLast(ary_strListed, strListed => strListed.EndsWith(" TK2D/Parent Object/" + strPath));
+            Type("press " + strLine.Split(' ')[1], "frames 30");
         }
 
         // The park from the vault's decorations on the cell (14, 6), snapped to (12, 4), then the
