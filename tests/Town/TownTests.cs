@@ -10,11 +10,12 @@ using ResourceManager = RALREVAN.ResourceManager;
 namespace Tests.Town
 {
     /// <summary>
-    /// The town's life as a new player sees it from the shipped data, in the start program's scene
-    /// (offline): a car (Car_01) drives and pedestrians (Pedestrian_01) walk on the roads; the vault's
-    /// decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger (jogger_01,
-    /// 10 sc) runs about it, sprints when tapped and, a minute after it was placed, comes back to be
-    /// fed a coin at the park, for a reward of 25 sc.
+    /// The town's life and a new player's progress from the shipped data, in the start program's
+    /// scene (offline): a car (Car_01) drives and pedestrians (Pedestrian_01) walk on the roads; the
+    /// vault's decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger
+    /// (jogger_01, 10 sc) runs about it, sprints when tapped and, a minute after it was placed,
+    /// comes back to be fed a coin at the park for 25 sc and a thimble; the tutorial waits for the
+    /// player's tap; the bank and the museum on the map are restored for 1 sc in a second.
     /// </summary>
     public class TownTests : Tests.WB.GameTest
     {
