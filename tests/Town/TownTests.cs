@@ -265,11 +265,12 @@ namespace Tests.Town
             Type("press " + strLine.Split(' ')[1], "frames 30");
         }
 
-        // The park from the vault's decorations on the cell (14, 6), snapped to (12, 4), then the
-        // jogger from the tab's interactive filter, carried onto the ground beside it.
+        // The park from the vault's decorations (their bench filter) on the cell (14, 6), snapped to
+        // (12, 4), then the jogger from the tab's interactive filter, carried onto the ground beside
+        // it.
         private Person PlaceParkAndJogger()
         {
-            Type(Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", Tests.WB.CityJobsTests.FirstCard,
+            Type(Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_2_Normal", "frames 5", Tests.WB.CityJobsTests.FirstCard,
                  Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
                  Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_3_Normal", "frames 5",
                  Tests.WB.CityJobsTests.FirstCard, "hold 1024 296 8 0", "frames 30");
