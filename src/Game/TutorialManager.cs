@@ -593,10 +593,16 @@ namespace Game
             set { m_bConfirmOrCanceledRoadPlacement = value; }
         }
 
+        private int m_iNumWorldShutdowns = 0;
+
         #region Public API
         
         public void Shutdown()
         {
+            // A master script still waiting is ended by the world's shutdown (DirectorScriptRunner
+            // destroys its scripts); the new count tells ResumeTutorial not to finish the tutorial.
+            m_iNumWorldShutdowns++;
+
             // The starter person is destroyed as well as released, while the NPC person is only
             // released, not destroyed.
             RALREVANEngine.SafeDestroy(ref m_pStarterPerson);
@@ -909,7 +915,15 @@ namespace Game
 
                 // Blocks until the whole master director script finishes; everything after this
                 // point runs only once the script has ended.
+                int iNumWorldShutdowns = m_iNumWorldShutdowns;
                 yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(DirectorScriptRunner.Get.RunDirectorScriptForContext("TutorialMaster"), strContext));
+
+                // The world was shut down while the script waited: the tutorial is not finished,
+                // and resumes with the next world's startup.
+                if(iNumWorldShutdowns != m_iNumWorldShutdowns)
+                {
+                    yield break;
+                }
                 
                 HUD.Get.ShowVaultButton();
                 // This does not set m_eTutorialState; the finished state is expected to be set

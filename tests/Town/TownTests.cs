@@ -89,11 +89,10 @@ namespace Tests.Town
         {
             StartTown();
             Person pJogger = PlaceParkAndJogger();
-            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
             WaitForCoin(pJogger);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
-            Feed(pPark);
+            Feed();
             Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
             Type(TapAt(pJogger.GridLocation), "frames 90");
 
@@ -110,9 +109,8 @@ namespace Tests.Town
         {
             StartTown();
             Person pJogger = PlaceParkAndJogger();
-            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
             WaitForCoin(pJogger);
-            Feed(pPark);
+            Feed();
             Type(TapAt(pJogger.GridLocation), "frames 90");
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
             BuildingObject pMuseum = WorldObjectOrganizer.Get.GetLandmarkBuilding("Museum");
@@ -299,8 +297,9 @@ namespace Tests.Town
         }
 
         // The player's tap on the park opens its menu, whose coin is dragged onto the park.
-        private void Feed(BuildingObject pPark)
+        private void Feed()
         {
+            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
             Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(pPark);
             Type(TapAt(vPark), "frames 30");
             Type(DragOnto("Button Icon_sc", vPark), "frames 30");
