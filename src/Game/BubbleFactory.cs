@@ -326,12 +326,12 @@ namespace Game
 
         /// <summary>
         /// LandmarkRestorable and RailroadTrainCollectible get a game-specific marker key, and the
-        /// mailbox landmark's UnreadMessages takes the landmark's; every other type falls through
-        /// to the base mapping.
+        /// restored bank's AchievementCompleted bubble and the mailbox landmark's UnreadMessages sit
+        /// at their landmark marker; every other type falls through to the base mapping.
         /// </summary>
         protected override string GetMarkerForBubbleType_GenericBouncing( int iBubbleType )
         {
-            if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable || iBubbleType == (int) RALREVAN.WB.BubbleType.UnreadMessages )
+            if ( iBubbleType == (int) RALREVAN.WB.BubbleType.LandmarkRestorable || iBubbleType == (int) RALREVAN.WB.BubbleType.AchievementCompleted || iBubbleType == (int) RALREVAN.WB.BubbleType.UnreadMessages )
             {
                 return "Landmark Restorable";
             }

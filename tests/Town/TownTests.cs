@@ -1,0 +1,337 @@
+using System.Collections.Generic;
+using System.Globalization;
+using RALREVAN;
+using RALREVAN.WB;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using ResourceManager = RALREVAN.ResourceManager;
+
+namespace Tests.Town
+{
+    /// <summary>
+    /// The town's life and a new player's progress from the shipped data, in the start program's
+    /// scene (offline): a car (Car_01) drives and pedestrians (Pedestrian_01) walk on the roads; the
+    /// vault's decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger
+    /// (jogger_01, 10 sc) runs about it, sprints when tapped and, a minute after it was placed,
+    /// comes back to be fed a coin at the park for 25 sc and a thimble; the tutorial waits for the
+    /// player's tap; the bank and the museum on the map are restored for 1 sc in a second.
+    /// </summary>
+    public class TownTests : Tests.WB.GameTest
+    {
+        // The intro's and the tour's skip button; the tutorial's tap to go on.
+        private const string c_strSkip = "TK2D/Parent Object/SlicedButton Asset_Normal";
+        private const string c_strBegin = "press Director User Input Waiting";
+        private const string c_strQuestButton = "Menu Quest Details/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal";
+        // The tutorial's tour: begun and gone on with taps, its presentations' OK buttons, the
+        // world editor's road tutorial and back.
+        private static readonly string[] TourToTheQuests =
+        {
+            c_strBegin, "frames 10", c_strBegin, "frames 10",
+            "press Menu Tutorial Harvest/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 30",
+            "press Menu Tutorial Water/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 30",
+            "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60",
+            "press Menu Road Tutorial/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 30",
+            "press Button Asset_Button_WorldEditor_Back", "frames 60",
+        };
+        private const string c_strGallery = "Menu Museum Gallery/Scale Parent/Position Offset Parent/Position Parent/";
+        private const string c_strDecorations = "press SlicedButton Asset_Button_Tab_Decorations_Normal";
+        // The collect button of the achievements menu's first entry.
+        private const string c_strAchievement = "Menu Achievements/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Content/Scale Parent/Scale Parent/Position Offset/Root/SlicedButton Asset_Normal";
+
+        public TownTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        // Job: the town's car drives and its people walk, along the roads.
+        [Fact]
+        public void ACarDrivesAndPeopleWalkOnTheRoads()
+        {
+            StartTown();
+            Car pCar = CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "Car_01");
+            List<Person> lst_pWalkers = PersonManager.Get.AllPersons.FindAll(pPerson => pPerson.Spec.UniquePersonID == "Pedestrian_01");
+            Vector2 vCar = pCar.CurrentLocation;
+            List<Vector2> lst_vWalkers = lst_pWalkers.ConvertAll(pWalker => pWalker.GridLocation);
+
+            Type("frames 60");
+
+            Assert.NotEqual(vCar, pCar.CurrentLocation);
+            Assert.IsAssignableFrom<RoadObject>(ObjectAt(pCar.CurrentLocation));
+            Assert.NotEmpty(lst_pWalkers);
+            for (int i = 0; i < lst_pWalkers.Count; ++i)
+            {
+                Assert.NotEqual(lst_vWalkers[i], lst_pWalkers[i].GridLocation);
+                Assert.IsAssignableFrom<RoadObject>(lst_pWalkers[i].AI.CurrentWalkableObject);
+            }
+        }
+
+        // Job: the park and its jogger are placed from the vault for their costs; the player's
+        // tap on the jogger makes it sprint.
+        [Fact]
+        public void ATappedJoggerSprints()
+        {
+            StartTown();
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Person pJogger = PlaceParkAndJogger();
+            Type(TapAt(pJogger.GridLocation), "frames 2");
+
+            Assert.Equal(lSC - 10 - 10, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal("Bursting", pJogger.AI.GetAIText());
+            Assert.Equal(pJogger.Spec.BurstSpeed, pJogger.CurrentSpeed);
+        }
+
+        // Job: a minute after it was placed the jogger waits at the park for a coin; the player
+        // drags the coin of the park's menu onto the park, the fed jogger's reward shows, and a tap
+        // on the jogger collects it.
+        [Fact]
+        public void AJoggerFedAtTheParkGivesItsReward()
+        {
+            StartTown();
+            Person pJogger = PlaceParkAndJogger();
+            WaitForCoin(pJogger);
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Feed();
+            Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
+            Type(TapAt(pJogger.GridLocation), "frames 90");
+
+            Assert.Equal(lSC - 1 + 25, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal("Wandering", pJogger.AI.GetAIText());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: the fed jogger's reward brings a collectible (a thimble) too; the restored
+        // museum's gallery shows it found, and its sets menu completes the thimble's set for the
+        // set's reward (100 sc).
+        [Fact]
+        public void ACollectibleFoundCompletesItsSetAtTheMuseum()
+        {
+            StartTown();
+            Person pJogger = PlaceParkAndJogger();
+            WaitForCoin(pJogger);
+            Feed();
+            Type(TapAt(pJogger.GridLocation), "frames 90");
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
+            BuildingObject pMuseum = WorldObjectOrganizer.Get.GetLandmarkBuilding("Museum");
+            Restore(pMuseum);
+
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            string strOutput = Type(TapAt(GameUtility.GetWorldObjectCenterGridPosition(pMuseum)), "frames 30", "items");
+            Assert.True(Game.Menu_Museum_Gallery.Get.Showing);
+            Assert.Contains(c_strGallery + "SlicedButton Button_Normal", strOutput);
+            strOutput = Type("press " + c_strGallery + "SlicedButton Button_Normal", "frames 30", "items");
+            Assert.Contains("Button Asset_Button_Submit_Normal", strOutput);
+            Type("press Button Asset_Button_Submit_Normal", "frames 30");
+
+            Assert.True(Game.CollectibleManager.Get.HasCollectibleSetBeenCompleted("Set_Tokens"));
+            Assert.Equal(0, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
+            Assert.Equal(1, Game.CollectibleManager.Get.GetNumCollectiblesSpent("Collectible_Thimble"));
+            Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: the bank on the map is restored (its unlock pressed, its restore time passed, a tap
+        // to finish it); the player's tap on the free parking car reaches the first step of its
+        // achievement, whose reward (2 hc) the bank's achievements menu collects.
+        [Fact]
+        public void AnAchievementStepReachedIsCollectedAtTheBank()
+        {
+            StartTown();
+            BuildingObject pBank = WorldObjectOrganizer.Get.GetLandmarkBuilding("Bank");
+            Restore(pBank);
+            Later(2);
+            Car pCar = CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+            Type(TapAt(pCar.CurrentLocation), "frames 30", "press Menu Free Parking Reward/SlicedButton Button_Normal", "frames 150");
+            Achievement pAchievement = AchievementManager.Get.AllAchievements.Find(pEntry => pEntry.Spec.Action == "ClickFreeParkingCar");
+            Assert.True(pAchievement.IsCollectible());
+            Assert.True(pBank.IsShowingBubbleOfType((int)BubbleType.AchievementCompleted));
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            string strOutput = Type(TapAt(GameUtility.GetWorldObjectCenterGridPosition(pBank)), "frames 30", "items");
+            Assert.Contains(c_strAchievement, strOutput);
+            Type("press " + c_strAchievement, "frames 60");
+
+            Assert.Equal(lHC + 2, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Equal(1, pAchievement.NumStepRewardsCollected);
+            Assert.False(pAchievement.IsCollectible());
+            Assert.False(pBank.IsShowingBubbleOfType((int)BubbleType.AchievementCompleted));
+        }
+
+        // Job: a new player is led through the tutorial: a tap begins its tour and another goes on
+        // past the skip button; the harvesting and watering presentations are closed with their OK
+        // buttons; the world editor opened from the main menu shows the road tutorial, closed with
+        // its OK button; back from the editor, the quests open and the tutorial has ended.
+        [Fact]
+        public void ANewPlayerIsLedThroughTheTutorialToItsEnd()
+        {
+            StartTown();
+            Assert.False(Game.TutorialManager.Get.IsTutorialFinished());
+
+            Type(TourToTheQuests);
+
+            Assert.True(Game.TutorialManager.Get.IsTutorialFinished());
+            Assert.True(Menu_Quests.Get.Showing);
+            Assert.False(Game.DirectorScriptRunner.Get.IsRunningAnyScript);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: a second new player skips the intro's scenes with their skip button, taps to begin
+        // the tour and skips it too: the tutorial ends at once, without an error.
+        [Fact]
+        public void ASecondPlayerSkipsTheTutorial()
+        {
+            StartGame();
+            Type("frames 300", "press TouchBlocker");
+            for (int i = 0; i < 300 && !Game.SkipButtonManager.Get.DoesSkipButtonExist(); ++i)
+                Type("frames 1");
+            Type("press " + c_strSkip, "frames 60");
+            Assert.False(Game.SkipButtonManager.Get.DoesSkipButtonExist());
+            WaitForTheStart();
+
+            Type(c_strBegin, "frames 10", "press " + c_strSkip, "frames 30");
+
+            Assert.True(Game.TutorialManager.Get.IsTutorialFinished());
+            Assert.False(Game.Menu_Tutorial_Harvest.Get.Showing);
+            Assert.False(Game.SkipButtonManager.Get.DoesSkipButtonExist());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // Job: the quest the tutorial's end shows is opened from the quests menu; its objective
+        // (a donation of 50 sc to the park) is paid with its button and the finished quest's
+        // reward (5 hc) collected with the next.
+        [Fact]
+        public void AQuestIsOpenedItsObjectiveDoneAndItsRewardCollected()
+        {
+            StartTown();
+            Type(TourToTheQuests);
+            Quest pQuest = QuestManager.Get.GetQuest("Quest_Park");
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            Type("press Menu Quests/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30");
+            Assert.Equal(QuestStatus.Revealed_Started, pQuest.Status);
+            PressLast(c_strQuestButton);
+            Assert.True(pQuest.Objectives[0].IsComplete());
+            Assert.Equal(lSC - 50, ResourceManager.Get.GetResourceCount("sc"));
+            PressLast(c_strQuestButton);
+
+            Assert.Equal(QuestStatus.Finished, pQuest.Status);
+            Assert.Equal(lHC + 5, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.False(Menu_QuestDetails.Get.Showing);
+            Assert.True(Menu_Quests.Get.Showing);
+        }
+
+        // Job: once the tutorial has ended, the HUD's event icon of the restorable landmarks
+        // shows, and its press opens the restore menu of the landmark it stands for.
+        [Fact]
+        public void AHUDEventIconShowsAndOpensItsMenu()
+        {
+            StartTown();
+            Type(c_strBegin, "frames 10", "press " + c_strSkip, "frames 30");
+
+            string strOutput = Type("frames 30", "items");
+            Assert.Contains("Root/Button HUDEvent_LandmarkRestorable", strOutput);
+            Type("press Button HUDEvent_LandmarkRestorable", "frames 30");
+
+            Assert.True(Menu_FeatureTease.Get.Showing);
+        }
+
+        #region Town
+        // A new player's town: past the splash, until the start has finished.
+        private void StartTown()
+        {
+            StartGame();
+            Type("frames 300", "press TouchBlocker");
+            WaitForTheStart();
+        }
+
+        // The start has finished (the intro played, the first save made).
+        private void WaitForTheStart()
+        {
+            for (int i = 0; i < 600 && Game.GameLogic.Get.IsInitializing; ++i)
+                Type("frames 1");
+            Type("frames 60");
+        }
+
+        // The item that the player's "items" lists last on this path pressed by its number (the
+        // quest details' buttons share one name).
+        private void PressLast(string strPath)
+        {
+            string[] ary_strListed = Type("items").Split('\n');
+            string strLine = System.Array.FindLast(ary_strListed, strListed => strListed.EndsWith(" TK2D/Parent Object/" + strPath));
+            Type("press " + strLine.Split(' ')[1], "frames 30");
+        }
+
+        // The park from the vault's decorations (their bench filter) on the cell (14, 6), snapped to
+        // (12, 4), then the jogger from the tab's interactive filter, carried onto the ground beside
+        // it.
+        private Person PlaceParkAndJogger()
+        {
+            Type(Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_2_Normal", "frames 5", Tests.WB.CityJobsTests.FirstCard,
+                 Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
+                 Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_3_Normal", "frames 5",
+                 Tests.WB.CityJobsTests.FirstCard, "hold 1024 296 8 0", "frames 30");
+            Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
+            Assert.NotNull(pJogger);
+            return pJogger;
+        }
+
+        // A landmark of the map restored: its tap opens its restore menu, whose unlock pays the
+        // restore cost (1 sc); a tap once its restore time (a second) has passed finishes it.
+        private void Restore(BuildingObject pLandmark)
+        {
+            string strTap = TapAt(GameUtility.GetWorldObjectCenterGridPosition(pLandmark));
+            Type(strTap, "frames 10", "press Button Asset_ButtonUnlock", "frames 30");
+            Later(2);
+            Type(strTap, "frames 10");
+            Assert.True(pLandmark.IsRestored());
+        }
+
+        // The jogger comes back to the park for a coin a minute after it was placed.
+        private void WaitForCoin(Person pJogger)
+        {
+            for (int i = 0; i < 90 && pJogger.AI.GetAIText() != "Waiting_ToConsumeResource"; ++i)
+                Later(10);
+            Assert.Equal("Waiting_ToConsumeResource", pJogger.AI.GetAIText());
+        }
+
+        // The player's tap on the park opens its menu, whose coin is dragged onto the park.
+        private void Feed()
+        {
+            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
+            Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(pPark);
+            Type(TapAt(vPark), "frames 30");
+            Type(DragOnto("Button Icon_sc", vPark), "frames 30");
+        }
+
+        // Seconds pass on the game's clock.
+        private void Later(int iSeconds)
+        {
+            TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
+            Type("frames 30");
+        }
+
+        private static WorldObject ObjectAt(Vector2 vGridLocation)
+        {
+            return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i((int)vGridLocation.x, (int)vGridLocation.y));
+        }
+
+        // The typed tap on the screen point where the town shows this grid location.
+        private static string TapAt(Vector2 vGridLocation)
+        {
+            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation));
+            return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", vPixels.x, Screen.height - vPixels.y);
+        }
+
+        // The typed drag of a menu's item to where its menu reads the drop as this grid location
+        // (the screen position of the town's view, measured from the top).
+        private static string DragOnto(string strItem, Vector2 vGridLocation)
+        {
+            Vector2 vItem = Camera.main.WorldToScreenPoint(GameObject.Find(strItem).transform.position);
+            Vector2 vDrop = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation);
+            return string.Format(CultureInfo.InvariantCulture, "drag {0} {1} {2}", strItem, vDrop.x - vItem.x, vDrop.y - vItem.y);
+        }
+        #endregion
+    }
+}
