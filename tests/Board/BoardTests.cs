@@ -247,6 +247,12 @@ namespace Tests.Board
             Later(11);
             RALREVAN.WB.Person pVisitor = RALREVAN.WB.PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
             Assert.NotNull(pVisitor);
+            // A touch's down goes to the free parking car under it and its click to the visitor
+            // (two clickers of the game), so the player taps the visitor once the car, which
+            // drives the town's roads, is out of the tap's reach (two cells each way).
+            for (int i = 0; i < 900 && RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar.Spec.UniqueCarID == "FreeParkingCar" &&
+                 Mathf.Abs(pCar.CurrentLocation.x - pVisitor.GridLocation.x) < 3 && Mathf.Abs(pCar.CurrentLocation.y - pVisitor.GridLocation.y) < 3); ++i)
+                Type("frames 1");
 
             TapForReward(pVisitor.GridLocation, "Menu GoToJail Reward");
 
