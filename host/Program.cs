@@ -1,7 +1,8 @@
 // The start program: does the Unity player's part. It builds the scene (Scene.cs), runs the engine
 // stand-in's frame loop, prints the game's log (the engine's Debug writes to the console) and takes
 // the player's touches as typed lines on standard input:
-//   press <item>           taps the UI item (tk2dUIItem) of that GameObject, then one frame passes
+//   press <item>           taps the UI item (tk2dUIItem) of that GameObject, a touch down in one
+//                          frame and up in the next
 //   drag <item> <dx> <dy>  holds a touch on that UI item and moves it by dx, dy screen pixels over
 //                          ten frames, then lifts it (a click only where it lifts over the item)
 //   tap <x> <y>            touches the world at that position (down one frame, up the next)
@@ -185,14 +186,25 @@ namespace Host
                 Thread.Sleep(iRestMilliseconds);
         }
 
-        // A tap on the item found by name or path.
+        // A tap on the item found by name or path. The finger that presses it touches the screen
+        // at the item's place, so the touch is in the Input too (down in the press's frame, up in
+        // the next), where the world's views see it as in the player; the item's handlers decide
+        // whether the world takes it.
         private static void Press(string strNameOrPath)
         {
             tk2dUIItem pFound = Find(strNameOrPath);
             if (pFound == null)
                 return;
-            Console.WriteLine("> press " + PathOf(pFound.transform) + (tk2dUIManager.Press(pFound) ? string.Empty : " (took no press)"));
-            Frames(1);
+            Vector2 vPosition = tk2dUIManager.ScreenPositionOf(pFound);
+            bool bPressed = tk2dUIManager.Press(pFound, vPosition);
+            Console.WriteLine("> press " + PathOf(pFound.transform) + (bPressed ? string.Empty : " (took no press)"));
+            if (!bPressed)
+            {
+                Frames(1);
+                return;
+            }
+            Finger(TouchPhase.Began, vPosition);
+            Finger(TouchPhase.Ended, vPosition);
         }
 
         // A touch held on the item, moved by the screen offset in ten steps, one a frame, then lifted.

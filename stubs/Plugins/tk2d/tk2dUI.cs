@@ -258,7 +258,10 @@ public class tk2dUIManager : MonoBehaviour
 		return Mathf.Abs(vLocal.x) <= 0.5f * pCollider.size.x && Mathf.Abs(vLocal.y) <= 0.5f * pCollider.size.y;
 	}
 
-	private static Vector2 ScreenPositionOf(tk2dUIItem pItem)
+	/// <summary>
+	/// The item's place on the screen (pixels, y up), where the host's press touches it.
+	/// </summary>
+	public static Vector2 ScreenPositionOf(tk2dUIItem pItem)
 	{
 		Camera pCamera = Camera.main;
 		if (pCamera == null)
