@@ -50,7 +50,7 @@ namespace Tests.WB
         internal static readonly string[] NewPlayer = { "frames 120", Splash, "frames 120" };
         internal const string WheatToFarm = "drag Button Wheat_Icon 50 -968";
         internal const string Hurry = "press Queue Slot 0/Button QueueSlot_Hurryable_Large/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
-        internal static readonly string[] OneWheat = { Farm, "frames 30", WheatToFarm, "frames 5", Hurry, "frames 30", OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30", OpenGround, "frames 5" };
+        internal static readonly string[] OneWheat = { Farm, "frames 30", WheatToFarm, "frames 5", Hurry, "frames 30", OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30" };
         internal const string FillOrder = "press Button Button_Upgrade_Normal";
         internal static readonly string[] PlaceHouseAndFarm = { Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10",
             Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", FirstCard, Farm, "frames 5", Confirm, "frames 10", OpenGround, "frames 5" };

@@ -37,7 +37,7 @@ namespace Tests.WB
 
             Type(Farm, "frames 30", WheatToFarm, "frames 5", WheatToFarm, "frames 5", OpenGround, "frames 5");
             Wait(121);
-            Type(OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30", "press Button Wheat_Icon", "frames 30", OpenGround, "frames 5");
+            Type(OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30", "press Button Wheat_Icon", "frames 30");
             Assert.Equal(2, ResourceManager.Get.GetResourceCount("Wheat"));
 
             // The Flour takes its two Wheat when it is queued.
