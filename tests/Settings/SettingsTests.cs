@@ -87,6 +87,24 @@ namespace Tests.Settings
             Assert.Contains("Application.OpenURL: https://support.example.com/", strHelp);
         }
 
+        // Job: the first start's purchase notice and the settings' Facebook button speak plain
+        // words: no Facebook session opens (the stand-in), so the button's sign-in ends in the
+        // sign-in cancelled notice and the button offers to connect again.
+        [Fact]
+        public void TheFirstStartsNoticeAndTheFacebookButtonReadInPlainWords()
+        {
+            StartGame();
+            Type("press TouchBlocker", "frames 60");
+            Assert.Contains("[Etcetera] alert \"Purchases\": The game is free to play.", m_pLog.ToString());
+            Type(c_ary_strToSettings);
+
+            string strOutput = Type("press SlicedButton Asset_Button_Facebook_Normal", "frames 60", "items");
+
+            Assert.Equal("Connect to Facebook", Game.Menu_Settings.Get.GetText("Text_Facebook").GetText());
+            Assert.Equal("Not Connected", RALREVAN.WB.Menu_FacebookSignInCancelled.Get.GetText("Title").GetText());
+            Assert.Contains("TK2D/Parent Object/FacebookSignInCancelled/", strOutput);
+        }
+
         [Fact]
         public void TheRestoredTheatersAdMenuShowsThatNoShowLoads()
         {
