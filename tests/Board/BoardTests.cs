@@ -312,6 +312,30 @@ namespace Tests.Board
             Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
         }
 
+        // Job: ten seconds after the player has taken the free parking car's reward, a locked car
+        // comes (the next unlocked one is a minute away); its tap opens the locked reward, which
+        // the player unlocks for 2 hc, and its reward (30 sc) is paid.
+        [Fact]
+        public void ALockedFreeParkingCarIsUnlockedForHardCurrency()
+        {
+            const string c_strUnlock = "press FreeParkingCar_Locked/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_BackgroundDescription/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
+            StartTown();
+            Later(2);
+            TapForReward(RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar").CurrentLocation, "Menu Free Parking Reward");
+
+            Later(11);
+            RALREVAN.WB.Car pCar = RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+            Assert.NotNull(pCar);
+            string strOutput = Type(TapAt(pCar.CurrentLocation), "frames 30", "items");
+            Assert.Contains(c_strUnlock.Substring("press ".Length), strOutput);
+            Assert.Equal("A Locked Car", Game.Menu_FreeParkingCarReward_Locked.Get.GetText("Title").GetText());
+            Type(c_strUnlock, "frames 60", "press FreeParkingCar_Locked/SlicedButton Button_Normal", "frames 150");
+
+            Assert.Equal(8, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Equal(1060, Coins());
+            Assert.False(Game.Menu_FreeParkingCarReward_Locked.Get.Showing);
+        }
+
         // Job: the xp that Go pays takes a new player to level 2, whose card (the hotel) lands in
         // the vault as the player accepts the level-up.
         [Fact]
