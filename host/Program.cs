@@ -2,7 +2,7 @@
 // stand-in's frame loop, prints the game's log (the engine's Debug writes to the console) and takes
 // the player's touches as typed lines on standard input:
 //   press <item>           taps the UI item (tk2dUIItem) of that GameObject, a touch down in one
-//                          frame and up in the next
+//                          frame and up in the next; or the button of that text of an open alert
 //   drag <item> <dx> <dy>  holds a touch on that UI item and moves it by dx, dy screen pixels over
 //                          ten frames, then lifts it (a click only where it lifts over the item)
 //   tap <x> <y>            touches the world at that position (down one frame, up the next)
@@ -192,6 +192,13 @@ namespace Host
         // whether the world takes it.
         private static void Press(string strNameOrPath)
         {
+            // An open alert of the device lies over the game: the press is on its button.
+            if (Prime31.EtceteraAndroid.PressAlertButton(strNameOrPath))
+            {
+                Console.WriteLine("> press the alert's " + strNameOrPath);
+                Frames(1);
+                return;
+            }
             tk2dUIItem pFound = Find(strNameOrPath);
             if (pFound == null)
                 return;

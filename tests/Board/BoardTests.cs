@@ -356,6 +356,23 @@ namespace Tests.Board
             Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHotel));
         }
 
+        // Job: after the level-up to level 2 the ratings prompt asks for a rating; the player taps
+        // its rate button and the store's review page of the app opens.
+        [Fact]
+        public void TheRatingsPromptAfterLevel2OpensTheStoresReviewPage()
+        {
+            StartTown();
+            Turn("5 6", c_strRoll);
+            string strOutput = Type("press GOTile/SlicedButton Button_Normal", "frames 150",
+                "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 200");
+            Assert.Contains("[Etcetera] alert \"Rate the Game\": Enjoying your town? Tell others what you think with a rating in the store. [Rate Now / Not Now]", strOutput);
+            Assert.True(Game.RatingsPromptManager.Get.WaitingForRatingReturn);
+
+            strOutput = Type("press Rate Now", "frames 30");
+
+            Assert.Contains("[Etcetera] open the store's review page of com.example.citybuilder", strOutput);
+        }
+
         #region Game
         // A new player's town: the splash's tap to continue, the frames until the start has
         // finished (the first save made, the free parking car and jail's visitor allowed), and two

@@ -1,4 +1,4 @@
-// Stands in for Prime31's Etcetera plugin for Android: alerts, the e-mail composer, the store's review page and local notifications, written to the console.
+// Stands in for Prime31's Etcetera plugin for Android: alerts (one with a choice waits for the player's tap on a button), the e-mail composer, the store's review page and local notifications, written to the console.
 using System;
 using StandIns;
 
@@ -28,25 +28,42 @@ namespace Prime31
 	public static class EtceteraAndroid
 	{
 		private static int s_iLastNotificationId;
+		// The buttons of the alert that waits for the player's choice, if one is open.
+		private static string[] s_ary_strOpenAlertButtons;
 
 		/// <summary>
-		/// Nobody is there to read the alert: on the next frame it is answered with its last
-		/// button (the only one, or the negative one).
+		/// There is nothing to choose: on the next frame the alert is answered with its only
+		/// button.
 		/// </summary>
 		public static void showAlert(string title, string message, string positiveButton)
 		{
-			ShowAlert(title, message, positiveButton, positiveButton);
+			ServiceLog.Report("Etcetera", "alert \"" + title + "\": " + message + " [" + positiveButton + "] answered " + positiveButton);
+			P31Device.Answer(() => EtceteraAndroidManager.RaiseAlertButtonClicked(positiveButton));
 		}
 
+		/// <summary>
+		/// The alert stays open until the player taps one of its buttons (PressAlertButton).
+		/// </summary>
 		public static void showAlert(string title, string message, string positiveButton, string negativeButton)
 		{
-			ShowAlert(title, message, positiveButton + " / " + negativeButton, negativeButton);
+			s_ary_strOpenAlertButtons = new string[] { positiveButton, negativeButton };
+			ServiceLog.Report("Etcetera", "alert \"" + title + "\": " + message + " [" + positiveButton + " / " + negativeButton + "]");
 		}
 
-		private static void ShowAlert(string strTitle, string strMessage, string strButtons, string strAnswer)
+		/// <summary>
+		/// The device's side: the player taps the open alert's button of that text, which answers
+		/// the alert on the next frame; false when no open alert has such a button.
+		/// </summary>
+		public static bool PressAlertButton(string strButton)
 		{
-			ServiceLog.Report("Etcetera", "alert \"" + strTitle + "\": " + strMessage + " [" + strButtons + "] answered " + strAnswer);
-			P31Device.Answer(() => EtceteraAndroidManager.RaiseAlertButtonClicked(strAnswer));
+			if (s_ary_strOpenAlertButtons == null || Array.IndexOf(s_ary_strOpenAlertButtons, strButton) < 0)
+			{
+				return false;
+			}
+			s_ary_strOpenAlertButtons = null;
+			ServiceLog.Report("Etcetera", "alert answered " + strButton);
+			P31Device.Answer(() => EtceteraAndroidManager.RaiseAlertButtonClicked(strButton));
+			return true;
 		}
 
 		public static void showEmailComposer(string toAddress, string subject, string text, bool isHTML)
@@ -56,7 +73,7 @@ namespace Prime31
 
 		public static void openReviewPageInPlayStore(bool openInBrowser)
 		{
-			ServiceLog.Report("Etcetera", "open the store's review page");
+			ServiceLog.Report("Etcetera", "open the store's review page of " + UnityEngine.Application.bundleIdentifier);
 		}
 
 		/// <summary>
