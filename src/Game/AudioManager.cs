@@ -327,6 +327,10 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.ChickenCoop_PickedUpEgg, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.ChickenEgg_AchievementPlus, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Clear_Bush, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Ship_Arriving, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Ship_Departing, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Ship_Restored, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.Building_PartyCelebration, AudioGroupContexts.Get.SFX);
         }
     }
 }

@@ -23,8 +23,8 @@ namespace Tests.WB
         // The Flour held in the farm's menu and dropped on the farm; the first decal of the
         // selection menu; the level-up menu's accept button.
         private const string FlourToFarm = "drag Button Flour_Icon -50 -968";
-        private const string PickDecal = "press Menu Decal Selection/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
-        private const string AcceptLevelUp = "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
+        internal const string PickDecal = "press Menu Decal Selection/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
+        internal const string AcceptLevelUp = "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
 
         public ProductionJobsTests(ITestOutputHelper pOutput) : base(pOutput)
         {
