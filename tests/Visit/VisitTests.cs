@@ -23,14 +23,15 @@ namespace Tests.Visit
         public void ASecondUserVisitsTheFirstOnesTownAndBuysItsOffering()
         {
             // The seller: restore the auction house (tap, invest, tap when done), open its
-            // storefront and pick the first slot; the create button takes no sale of nothing.
-            // Then pick the first good, leave the ad out and put it up; open the sale's edit menu
+            // storefront and pick the first slot; the greyed create button takes no sale of nothing
+            // (the touch goes on to the town, which closes the menus). Then tap the auction house
+            // again, pick the slot and the first good, leave the ad out and put it up; open the sale's edit menu
             // and trash it; put it up again and advertise it from its edit menu.
             string strSeller = RunProgram("A",
                 "frames 300", "press TouchBlocker", "frames 150",
                 AuctionHouse, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", AuctionHouse, "frames 10", AuctionHouse, "frames 10",
                 Storefront, "frames 10", "press SlicedButton Asset_Button_CreateSale", "frames 10",
-                FirstGood, "frames 5", "press SlicedButton Asset_Button_Advertise", "press SlicedButton Asset_Button_CreateSale", "frames 30",
+                AuctionHouse, "frames 10", Storefront, "frames 10", FirstGood, "frames 5", "press SlicedButton Asset_Button_Advertise", "press SlicedButton Asset_Button_CreateSale", "frames 30",
                 Storefront, "frames 10", "press Button Button_Trash_Normal", "frames 30",
                 Storefront, "frames 10", FirstGood, "frames 5", "press SlicedButton Asset_Button_Advertise", "press SlicedButton Asset_Button_CreateSale", "frames 30",
                 Storefront, "frames 10", "press Button Asset_Button_Advertise", "frames 30");

@@ -44,9 +44,9 @@ namespace RALREVAN.WB
 
 			m_dct_strResourceCode_to_pCost = dct_strResourceCode_to_pCost;
 
-			// Everything built here goes to the AboveBlur layer; every push must be matched by the pop
+			// Everything built here goes to the FarUI layer; every push must be matched by the pop
 			// at the end of the method.
-			TK2D.MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
+			TK2D.MTLTK2D.Get.PushRenderLayer((int)WorldRenderLayerIndex.FarUI);
 			Create("Menu Special Currency", SpriteDepths.Get.Menu_SpecialCurrency_MinDepth, SpriteDepths.Get.Menu_SpecialCurrency_TouchInterceptor, JSONData.Get.Menus_WB.SpecialCurrency.MenuConfig);
 			CreateCloseButton();
 
@@ -162,7 +162,7 @@ namespace RALREVAN.WB
 
 		private void UpdateResourceCount(string strResource)
 		{
-			TK2D.MTLTK2D.Get.PushRenderLayer((int)RenderLayer.AboveBlur);
+			TK2D.MTLTK2D.Get.PushRenderLayer((int)WorldRenderLayerIndex.FarUI);
 			SetText("Text_Count_" + strResource, JSONData.Get.Menus_WB.SpecialCurrency.TextConfig_ResourceCount, ResourceManager.Get.GetResourceCount(strResource, true).ToString());
 			TK2D.MTLTK2D.Get.PopRenderLayer();
 		}
