@@ -373,6 +373,32 @@ namespace Tests.Board
             Assert.Contains("[Etcetera] open the store's review page of com.example.citybuilder", strOutput);
         }
 
+        // Job: at level 2 (the Airport's level) the HUD's special currency button opens the
+        // airline tickets' menu with each ticket's count; a ticket is bought for its hc and the
+        // menu closes with its close button.
+        [Fact]
+        public void TheSpecialCurrencyMenuSellsATicketForHc()
+        {
+            const string c_strMenu = "press Menu Special Currency/Scale Parent/Position Offset Parent/Position Parent/";
+            StartTown();
+            Turn("5 6", c_strRoll);
+            Type("press GOTile/SlicedButton Button_Normal", "frames 150",
+                "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 200",
+                "press Not Now", "frames 30", "press Button Asset_Button_SpecialCurrency_Normal", "frames 60");
+            RALREVAN.WB.Menu_SpecialCurrency pMenu = RALREVAN.WB.Menu_SpecialCurrency.Get;
+            Assert.True(pMenu.Showing);
+            Assert.Equal("Airline Tickets", pMenu.GetText("Title").GetText());
+            Assert.Equal("0", pMenu.GetText("Text_Count_AirlineTicket4").GetText());
+
+            Type(c_strMenu + "AirlineTicket1/Button Asset_Button_AddResource_Normal", "frames 10");
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("AirlineTicket1"));
+            Assert.Equal("1", pMenu.GetText("Text_Count_AirlineTicket1").GetText());
+            Assert.Equal(9, ResourceManager.Get.GetResourceCount("hc"));
+
+            Type(c_strMenu + "SlicedButton Button_Normal", "frames 60");
+            Assert.False(pMenu.Showing);
+        }
+
         #region Game
         // A new player's town: the splash's tap to continue, the frames until the start has
         // finished (the first save made, the free parking car and jail's visitor allowed), and two
