@@ -247,6 +247,12 @@ namespace Tests.Board
             Later(11);
             RALREVAN.WB.Person pVisitor = RALREVAN.WB.PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
             Assert.NotNull(pVisitor);
+            // A touch's down goes to the free parking car under it and its click to the visitor
+            // (two clickers of the game), so the player taps the visitor once the car, which
+            // drives the town's roads, is out of the tap's reach (two cells each way).
+            for (int i = 0; i < 900 && RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar.Spec.UniqueCarID == "FreeParkingCar" &&
+                 Mathf.Abs(pCar.CurrentLocation.x - pVisitor.GridLocation.x) < 3 && Mathf.Abs(pCar.CurrentLocation.y - pVisitor.GridLocation.y) < 3); ++i)
+                Type("frames 1");
 
             TapForReward(pVisitor.GridLocation, "Menu GoToJail Reward");
 
@@ -306,6 +312,30 @@ namespace Tests.Board
             Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
         }
 
+        // Job: ten seconds after the player has taken the free parking car's reward, a locked car
+        // comes (the next unlocked one is a minute away); its tap opens the locked reward, which
+        // the player unlocks for 2 hc, and its reward (30 sc) is paid.
+        [Fact]
+        public void ALockedFreeParkingCarIsUnlockedForHardCurrency()
+        {
+            const string c_strUnlock = "press FreeParkingCar_Locked/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_BackgroundDescription/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
+            StartTown();
+            Later(2);
+            TapForReward(RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar").CurrentLocation, "Menu Free Parking Reward");
+
+            Later(11);
+            RALREVAN.WB.Car pCar = RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+            Assert.NotNull(pCar);
+            string strOutput = Type(TapAt(pCar.CurrentLocation), "frames 30", "items");
+            Assert.Contains(c_strUnlock.Substring("press ".Length), strOutput);
+            Assert.Equal("A Locked Car", Game.Menu_FreeParkingCarReward_Locked.Get.GetText("Title").GetText());
+            Type(c_strUnlock, "frames 60", "press FreeParkingCar_Locked/SlicedButton Button_Normal", "frames 150");
+
+            Assert.Equal(8, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Equal(1060, Coins());
+            Assert.False(Game.Menu_FreeParkingCarReward_Locked.Get.Showing);
+        }
+
         // Job: the xp that Go pays takes a new player to level 2, whose card (the hotel) lands in
         // the vault as the player accepts the level-up.
         [Fact]
@@ -324,6 +354,23 @@ namespace Tests.Board
 
             Assert.Equal(2, RALREVAN.WB.LevelManager.Get.GetLevel("xp"));
             Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHotel));
+        }
+
+        // Job: after the level-up to level 2 the ratings prompt asks for a rating; the player taps
+        // its rate button and the store's review page of the app opens.
+        [Fact]
+        public void TheRatingsPromptAfterLevel2OpensTheStoresReviewPage()
+        {
+            StartTown();
+            Turn("5 6", c_strRoll);
+            string strOutput = Type("press GOTile/SlicedButton Button_Normal", "frames 150",
+                "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal", "frames 200");
+            Assert.Contains("[Etcetera] alert \"Rate the Game\": Enjoying your town? Tell others what you think with a rating in the store. [Rate Now / Not Now]", strOutput);
+            Assert.True(Game.RatingsPromptManager.Get.WaitingForRatingReturn);
+
+            strOutput = Type("press Rate Now", "frames 30");
+
+            Assert.Contains("[Etcetera] open the store's review page of com.example.citybuilder", strOutput);
         }
 
         #region Game
