@@ -1,0 +1,48 @@
+using RALREVAN;
+using RALREVAN.WB;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using static Tests.WB.CityJobsTests;
+
+namespace Tests.Landmarks
+{
+    /// <summary>
+    /// A landmark that waits on another, in the whole game of the start program's scene
+    /// (offline): the lighthouse on (12, 20) can't be restored until the harbour on (4, 13) is.
+    /// </summary>
+    public class DependentLandmarkTests : Tests.WB.GameTest
+    {
+        public DependentLandmarkTests(ITestOutputHelper pOutput) : base(pOutput)
+        {
+        }
+
+        [Fact]
+        public void TheLighthousesGoButtonTakesThePlayerToTheHarbourItWaitsOn()
+        {
+            StartGame();
+            BuildingObject pLighthouse = WorldObjectOrganizer.Get.GetLandmarkBuilding("Lighthouse");
+            BuildingObject pHarbour = WorldObjectOrganizer.Get.GetLandmarkBuilding("Harbor");
+
+            // A tap on the lighthouse opens the menu that names the landmark it waits on.
+            Type(Splash, "frames 60", "tap 384 488", "frames 30");
+            Assert.True(Menu_LandmarkRestore_Dependant.Get.Showing);
+            Assert.Contains("restore the harbour first", Menu_LandmarkRestore_Dependant.Get.GetText("Text_Description").GetText());
+
+            // Its Go button centres the view on the harbour and opens the harbour's restore offer,
+            // whose unlock restores it (the view's centre is now the harbour).
+            Type("press SlicedButton Asset_Button_GoToLandmark_Normal", "frames 60");
+            Assert.False(Menu_LandmarkRestore_Dependant.Get.Showing);
+            Assert.Equal(GameUtility.GetWorldObjectCenterGridPosition(pHarbour), WorldView.Get.GetPreciseGridLocationFromScreenPosition(new Vector2(Screen.width / 2, Screen.height / 2)));
+            Assert.True(Game.Menu_FeatureTease.Get.Showing);
+            Type("press Button Asset_ButtonUnlock", "frames 10");
+            Wait(2);
+            Type("tap 640 360", "frames 30");
+
+            // The harbour restored, the lighthouse waits no more.
+            Assert.True(pHarbour.IsRestored());
+            Assert.Equal(WorldObject.State.LANDMARK_DEPENDENCY_INACTIVE_AVAILABLE, pLighthouse.Level);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+    }
+}
