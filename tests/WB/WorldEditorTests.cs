@@ -4,13 +4,16 @@ using Xunit;
 using Xunit.Abstractions;
 using Menu_WorldEditor = Game.Menu_WorldEditor;
 using ResourceManager = RALREVAN.ResourceManager;
+using StructureGrabber = RALREVAN.WB2D.StructureGrabber;
+using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
 
 namespace Tests.WB
 {
     /// <summary>
     /// The world editor as the player uses it, in the whole game of the start program's scene
     /// (offline): opened from the main menu, its road mode and its surface mode (the grass bought
-    /// for 10 sc), a tap on an empty cell and the tool menu's confirm, then its back button.
+    /// for 10 sc), a tap on an empty cell and the tool menu's confirm, then its back button; its
+    /// move mode, where a house is carried by its grabber among the town's landmarks.
     /// </summary>
     public class WorldEditorTests : GameTest
     {
@@ -59,6 +62,28 @@ namespace Tests.WB
 
             Assert.Equal(lSC - 10, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal("Grass", WorldSurfaceManager.Get.GetSurfaceAtGridLocation(vCell).Spec.ID);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void AHouseIsCarriedByItsGrabberInTheMoveModeAndTheEditorCloses()
+        {
+            StartGame();
+            // A house from the vault on (12, 4), then the editor, which opens in its move mode with
+            // every building's grabber shown, the landmarks' too.
+            Type(Editor[0], Editor[1], CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", "tap 640 152", "frames 5");
+            Type(Editor[2..]);
+            Assert.True(StructureGrabber.Get.IsCategoryOn(0));
+            Assert.NotEmpty(WorldObjectOrganizer.Get.Buildings_Landmarks);
+
+            // The house's grabber, at its corner (16, 4), held and carried four cells on: the house
+            // is set down on (16, 4) as the touch lifts.
+            Type("hold 1024 296 128 80", "frames 5");
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
+            Assert.Equal("House_01", (WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject).Spec.UniqueWorldObjectID);
+
+            Type("press Button Asset_Button_WorldEditor_Back", "frames 60");
+            Assert.False(Menu_WorldEditor.Get.Showing);
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
     }

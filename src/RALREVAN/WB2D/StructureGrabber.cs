@@ -46,12 +46,11 @@ namespace RALREVAN.WB2D
             // stay in step if nothing else toggles a grabber between calls.
             m_dct_iCategory_to_bGrabbable[iCategory] = !m_dct_iCategory_to_bGrabbable[iCategory];
 
-            // Every movable building (the only ones whose view holds a grabber) whose spec matches
-            // the category is toggled. Its BaseView is assumed to be a BuildingView_2D; any other
-            // view type gives null and throws.
+            // Every building whose spec matches the category is toggled. Its BaseView is assumed
+            // to be a BuildingView_2D; any other view type gives null and throws.
             foreach (BuildingObject building in WorldObjectOrganizer.Get.Buildings)
             {
-                if (building.Spec.StructureGrabberCategory == iCategory && building.CanMove())
+                if (building.Spec.StructureGrabberCategory == iCategory)
                     (building.BaseView as BuildingView_2D).ToggleShowGrabber();
             }
         }
@@ -62,8 +61,7 @@ namespace RALREVAN.WB2D
             // views are both off afterwards.
             foreach (BuildingObject building in WorldObjectOrganizer.Get.Buildings)
             {
-                if (building.CanMove())
-                    (building.BaseView as BuildingView_2D).HideGrabber();
+                 (building.BaseView as BuildingView_2D).HideGrabber();
             }
 
             for (int i = 0, len = JSONData.Get.Tuning_WB.WorldEditor.StructureGrabberCategories.Count; i < len; i++)
