@@ -331,6 +331,7 @@ namespace Game
             RegisterAudioClip((int)AudioClipContext.Ship_Departing, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Ship_Restored, AudioGroupContexts.Get.SFX);
             RegisterAudioClip((int)AudioClipContext.Building_PartyCelebration, AudioGroupContexts.Get.SFX);
+            RegisterAudioClip((int)AudioClipContext.CollectElectricity, AudioGroupContexts.Get.SFX);
         }
     }
 }

@@ -50,7 +50,8 @@ namespace Spine.Unity
 		public static SkeletonAnimation NewSkeletonAnimationGameObject(SkeletonDataAsset pSkeletonDataAsset)
 		{
 			GameObject pGameObject = new GameObject("New Spine GameObject");
-			pGameObject.AddComponent<MeshRenderer>();
+			// The renderer holds the skeleton's material, as the runtime's renderer takes its atlas's.
+			pGameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
 			SkeletonAnimation pAnimation = pGameObject.AddComponent<SkeletonAnimation>();
 			pAnimation.skeletonDataAsset = pSkeletonDataAsset;
 			pAnimation.Initialize(false);
