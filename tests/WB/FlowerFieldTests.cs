@@ -18,11 +18,13 @@ namespace Tests.WB
     public class FlowerFieldTests : GameTest
     {
         // The field's goods held in its menu and dropped on the field (its first and second), the
-        // finished good's collection tool dropped on it; the vault's second, third and fourth
-        // production cards; taps on the field, the electric company's cell (19, 15) and its place.
+        // finished good's collection tool dropped on it, the hurry button of its timer; the vault's
+        // second, third and fourth production cards; taps on the field, the electric company's
+        // cell (19, 15) and its place.
         private const string FlowersToField = "drag Button Flowers_Icon 55 -1075";
         private const string SunflowersToField = "drag Button Sunflowers_Icon -55 -1075";
         private const string CollectFromField = "drag Button CollectionTool_FlowerField 0 -1075";
+        private const string Hurry = "press Timer Bar/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
         private const string Card = "drag Menu CardInventory/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background ";
         private const string Field = House;
         private const string ElectricCompany = "tap 768 520";
@@ -47,6 +49,20 @@ namespace Tests.WB
 
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Flowers"));
             Assert.False(FlowerField().ActionQueue.HasActionThatIsStarted());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void TheFlowersAreHurriedForHardCurrency()
+        {
+            BuildFieldAndSilo();
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            // No time passes: the hurried Flowers are ready at once.
+            Type(Field, "frames 30", FlowersToField, "frames 10", OpenGround, "frames 5", Field, "frames 30", Hurry, "frames 30", CollectFromField, "frames 30", OpenGround, "frames 5");
+
+            Assert.True(ResourceManager.Get.GetResourceCount("hc") < lHC);
+            Assert.Equal(1, ResourceManager.Get.GetResourceCount("Flowers"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
