@@ -12,7 +12,7 @@ namespace Tests.WB
     /// The flower field, a production structure of one slot, and the electric company, a utility
     /// whose taps make Electricity, in the whole game of the start program's scene (offline) from
     /// the shipped data: the field from the vault's production tab (its second card) on (12, 4)
-    /// and the silo that stores its goods (the third) on (16, 4), Flowers in a minute and
+    /// and the silo that stores its goods (the third) on (16, 4), Flowers in four minutes (longer than the harbour's parcels ask) and
     /// Sunflowers made of one Electricity, and the electric company on (16, 12).
     /// </summary>
     public class FlowerFieldTests : GameTest
@@ -44,7 +44,7 @@ namespace Tests.WB
             Assert.True(FlowerField().ActionQueue.HasActionThatIsStarted());
             Assert.Contains("took no touch", Type(Field, "frames 30", SunflowersToField, "frames 10", OpenGround, "frames 5"));
 
-            Wait(61);
+            Wait(241);
             Type(Field, "frames 30", CollectFromField, "frames 30", OpenGround, "frames 5");
 
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Flowers"));
