@@ -10,6 +10,9 @@
 //                          pixels over ten frames, then lifts it
 //   type <text>            types the text (the rest of the line) into the open on-screen keyboard
 //                          and closes it as done, then one frame passes
+//   command <text>         types the text (the rest of the line) into the GUI text field that has
+//                          the focus, the developer command line, and presses Return: key-down
+//                          events in one frame's OnGUI
 //   frames <n>             lets n frames pass (a bare number does the same)
 //   items                  lists, numbered, the UI items that can be pressed now, by path
 //   quit                   pauses the game, as a phone does with an app it closes, and ends the
@@ -19,7 +22,8 @@
 // are those of the main camera, whose unit is a screen pixel. An exception in the game's handlers
 // is logged, and the next line runs.
 // Options: --data <folder> the persistent data folder (default: PersistentData under the working
-// directory), --fps <n> the frame rate of the loop (default 30). As in a player, a frame lasts at
+// directory), --fps <n> the frame rate of the loop (default 30), --command-line the developer
+// command line shown at startup (DebugOptions_Base.ShowCommandLineAtStartup). As in a player, a frame lasts at
 // least its frame time, so the game's clock keeps pace with the world's (the server's answers and
 // the timeouts that wait for them).
 using System;
@@ -62,7 +66,8 @@ namespace Host
             Debug.Log("Resources: " + HostLoop.ResourcesRoot);
             Debug.Log("Persistent data: " + strDataFolder);
 
-            HostLoop.LoadScene("Main", Scene.Build);
+            bool bShowCommandLine = Array.IndexOf(args, "--command-line") >= 0;
+            HostLoop.LoadScene("Main", () => Scene.Build(bShowCommandLine));
 
             string strLine;
             while ((strLine = Console.In.ReadLine()) != null && Type(strLine))
@@ -140,6 +145,18 @@ namespace Host
                     Console.WriteLine(TouchScreenKeyboard.Finish(strText) ? "> type " + strText : "> type: no keyboard is open");
                     Frames(1);
                     break;
+                case "command":
+                    string strCommand = strLine.Length > "command ".Length ? strLine.Substring("command ".Length) : string.Empty;
+                    Event pFirst = null;
+                    foreach (char c in strCommand)
+                    {
+                        Event pKey = Event.KeyDown(KeyCode.None, c);
+                        pFirst = pFirst ?? pKey;
+                    }
+                    Event.KeyDown(KeyCode.Return);
+                    Frames(1);
+                    Console.WriteLine(pFirst == null || pFirst.type == EventType.Used ? "> command " + strCommand : "> command: no text field has the focus (the command line shows with --command-line)");
+                    break;
                 case "frames":
                     Frames(ary_strWords.Length > 1 ? int.Parse(ary_strWords[1]) : 1);
                     break;
@@ -152,7 +169,7 @@ namespace Host
                     if (int.TryParse(ary_strWords[0], out iFrames))
                         Frames(iFrames);
                     else
-                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, hold, type, frames, items, quit)");
+                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, hold, type, command, frames, items, quit)");
                     break;
             }
         }

@@ -70,7 +70,7 @@ namespace RALREVAN
         {
             // Drawing waits until the tuning data and the saved data exist, because the text box
             // position and the history both come from them.
-            if( m_bShow && JSONData.Get != null && PersistentDataManager.Get.Data != null )
+            if( m_bShow && JSONData.Get != null && JSONData.Get.Tuning_Base != null && PersistentDataManager.Get.Data != null )
             {
                 List< string > lst_strCommandHistory = PersistentDataManager.Get.Data.CommandLineHistory;
 

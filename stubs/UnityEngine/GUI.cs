@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: the immediate-mode GUI (GUI, GUIStyle, GUIUtility, TextEditor); it draws nothing.
+// The text field that has the keyboard focus takes the characters of the key-down events.
 using System;
 using System.Collections.Generic;
 
@@ -43,22 +44,35 @@ namespace UnityEngine
 
     public static class GUI
     {
+        private static string s_strNextControlName = string.Empty;
+        private static string s_strFocused;
+
         public static void Label(Rect position, string text, GUIStyle style)
         {
         }
 
-        /// Nothing is typed into it: the text comes back as it went in.
+        /// The text with the character of the current key-down event added, when the field has the focus.
         public static string TextField(Rect position, string text)
         {
+            string strName = s_strNextControlName;
+            s_strNextControlName = string.Empty;
+            Event pEvent = Event.current;
+            if (strName == s_strFocused && pEvent.type == EventType.KeyDown && pEvent.character != '\0')
+            {
+                text += pEvent.character;
+                pEvent.Use();
+            }
             return text;
         }
 
         public static void SetNextControlName(string name)
         {
+            s_strNextControlName = name;
         }
 
         public static void FocusControl(string name)
         {
+            s_strFocused = name;
         }
     }
 }

@@ -3,7 +3,7 @@
 //                                    (so inspector fields can be set first); SceneBuilder serves SceneManager loads.
 //   HostLoop.CreatePrefab(name)      a GameObject that is an asset: no lifecycle, not found by Find, copied by Instantiate.
 //   HostLoop.Step(deltaSeconds)      one frame: Time advances, pending scene loads, Start, Update, coroutines,
-//                                    LateUpdate, WaitForEndOfFrame coroutines, then the objects destroyed during the frame go.
+//                                    LateUpdate, OnGUI, WaitForEndOfFrame coroutines, then the objects destroyed during the frame go.
 //   HostLoop.ResourcesRoot           the folder Resources.Load reads (default: the nearest src/Resources upward).
 //   HostLoop.Quit, ClearScene        the application's quit message and teardown.
 using System;
@@ -55,6 +55,18 @@ namespace UnityEngine
             {
                 if (pBehaviour.m_bStarted && IsRunning(pBehaviour))
                     Send(pBehaviour, "LateUpdate");
+            }
+
+            // OnGUI once for each key event the host fed, then once for the layout.
+            bool bMore = true;
+            while (bMore)
+            {
+                bMore = Event.Next();
+                foreach (MonoBehaviour pBehaviour in s_lst_pBehaviours.ToArray())
+                {
+                    if (pBehaviour.m_bStarted && IsRunning(pBehaviour))
+                        Send(pBehaviour, "OnGUI");
+                }
             }
 
             ResumeCoroutines(true);
