@@ -19,7 +19,8 @@ namespace Tests.Board
     /// The board game as a new player plays it from the shipped data, in the start program's scene
     /// (offline): each turn starts from the player's press of the HUD's roll button or tap on the
     /// board building, typed as the program takes it, and each menu the turn opens is pressed as
-    /// the player presses it. The dice are forced with the game's own debug roll. The shipped board:
+    /// the player presses it. The dice are forced, and the clock moved on, with lines typed into the
+    /// developer command line (the program's --command-line and `command` lines). The shipped board:
     /// Go, a property, chance, a property, just visiting, a railroad, the community chest, the
     /// electric company, go to jail, free parking and income tax; 1000 sc and 10 hc to start with,
     /// a bought roll for 5 hc.
@@ -31,6 +32,7 @@ namespace Tests.Board
 
         public BoardTests(ITestOutputHelper pOutput) : base(pOutput)
         {
+            m_bCommandLine = true;
         }
 
         // Job: a tap on the board building in the town starts the day's roll, which moves the
@@ -418,8 +420,8 @@ namespace Tests.Board
         // printed.
         private string Turn(string strDice, params string[] ary_strLines)
         {
-            BoardGamePresentation.Get.Debug_ForceRoll(strDice.Split(' '));
-            string strOutput = Type(ary_strLines);
+            string strOutput = Type("command board force " + strDice);
+            strOutput += Type(ary_strLines);
             Stopwatch pClock = Stopwatch.StartNew();
             while (BoardGamePresentation.Get.IsShowing && pClock.Elapsed.TotalSeconds < 5 &&
                    (BoardGamePresentation.Get.GetState() == BoardGamePresentation.State.Idle || BoardGamePresentation.Get.GetState() == BoardGamePresentation.State.Rolling))
@@ -430,19 +432,17 @@ namespace Tests.Board
             return strOutput + Type("frames 100", "items");
         }
 
-        // Days pass on the game's clock as its debug time offset moves it; the purse waits a few
-        // seconds before it shows.
+        // Days pass on the game's clock as the command line's time set moves it from its mark; the
+        // purse waits a few seconds before it shows.
         private string NextDays(int iDays)
         {
-            TimeManager.Get.AdvanceDebugTimeOffset(iDays * TimeManager.SECONDS_IN_ONE_DAY);
-            return Type("frames 150", "items");
+            return Type("command time mark", "command time set " + iDays * 24 + ":00:00", "frames 150", "items");
         }
 
         // Seconds pass on the game's clock.
         private void Later(int iSeconds)
         {
-            TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
-            Type("frames 30");
+            Type("command time mark", "command time set 00:00:" + iSeconds, "frames 30");
         }
 
         // The player's tap on what walks or drives in the town there opens its reward menu, whose

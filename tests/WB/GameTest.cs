@@ -23,6 +23,8 @@ namespace Tests.WB
         // Whether the typed lines' frames last their time, as the program's do (the dice play
         // back in real time); else they pass at once.
         protected bool m_bRealTime;
+        // Whether the developer command line shows from the start (the program's --command-line).
+        protected bool m_bCommandLine;
 
         protected GameTest(ITestOutputHelper pOutput)
         {
@@ -58,7 +60,7 @@ namespace Tests.WB
             ClearStatic(typeof(Game.HUD), "s_dct_iNumDigitsOrCommas_to_iTextWidth");
             HostLoop.LoadScene("Main", () =>
             {
-                Host.Scene.Build();
+                Host.Scene.Build(m_bCommandLine);
                 // The developer switches: no server unless a port is given, and the loading batch
                 // on the main thread, so that every start loads in the same order.
                 RALREVAN.DebugOptions pDebugOptions = GameObject.Find("Engine").GetComponent<Game.AppFlow>().DebugOptions_Base.GetComponent<RALREVAN.DebugOptions>();
