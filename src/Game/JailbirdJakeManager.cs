@@ -60,7 +60,11 @@ namespace Game
 		}
 		public void AllowSpawnOfPerson()
 		{
-			m_bCheckForPersonSpawn = FeaturesManager.Get.IsFeatureEnabled("JailbirdJake");
+			// As after a world edit, only when no character is present.
+			if(m_pJailbirdJake == null)
+			{
+				m_bCheckForPersonSpawn = FeaturesManager.Get.IsFeatureEnabled("JailbirdJake");
+			}
 		}
 		public void Shutdown()
 		{

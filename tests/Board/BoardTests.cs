@@ -238,15 +238,15 @@ namespace Tests.Board
             Assert.Equal(7, BoardManager.Get.GetCurrentBoardTileIndex());
         }
 
-        // Job: jail's visitor walks the town a while after the start; the player's tap on him
-        // opens his reward (25 sc), collected with a tap, and he leaves.
+        // Job: jail's visitor walks the town a while after the start (here, past his time on the
+        // splash, before the tap to continue), one at a time; the player's tap on him opens his
+        // reward (25 sc), collected with a tap, and he leaves: a second tap there pays nothing.
         [Fact]
         public void JailsVisitorIsTappedForHisReward()
         {
-            StartTown();
-            Later(11);
+            StartTown(11);
+            Assert.Single(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
             RALREVAN.WB.Person pVisitor = RALREVAN.WB.PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
-            Assert.NotNull(pVisitor);
             // A touch's down goes to the free parking car under it and its click to the visitor
             // (two clickers of the game), so the player taps the visitor once the car, which
             // drives the town's roads, is out of the tap's reach (two cells each way).
@@ -258,6 +258,8 @@ namespace Tests.Board
 
             Assert.Equal(1025, Coins());
             Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
+            Type(TapAt(pVisitor.GridLocation), "frames 30");
+            Assert.Equal(1025, Coins());
         }
 
         // Job: the next day the free parking purse shows the day's donation (50 sc a day of the
@@ -400,13 +402,15 @@ namespace Tests.Board
         }
 
         #region Game
-        // A new player's town: the splash's tap to continue, the frames until the start has
-        // finished (the first save made, the free parking car and jail's visitor allowed), and two
-        // seconds more.
-        private void StartTown()
+        // A new player's town: the splash's tap to continue (after that many seconds more on the
+        // splash), the frames until the start has finished (the first save made, the free parking
+        // car and jail's visitor allowed), and two seconds more.
+        private void StartTown(int iSecondsOnSplash = 0)
         {
             StartGame();
-            Type("frames 300", "press TouchBlocker");
+            Type("frames 300");
+            Later(iSecondsOnSplash);
+            Type("press TouchBlocker");
             for (int i = 0; i < 600 && Game.GameLogic.Get.IsInitializing; ++i)
                 Type("frames 1");
             Assert.False(Game.GameLogic.Get.IsInitializing, "The start did not finish:\n" + m_pLog);
