@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using System.Collections.Generic;
 using Dalvatia;
 using RALREVAN;
@@ -152,8 +153,21 @@ namespace Game
         private void OnClick_Hire(tk2dUIItem pItem)
         {
             int iEntry = (int)pItem.GetComponent<Button>().ButtonInfo;
-            PennysParcelsManager.Get.Notify_PennyHired(iEntry);
+            // The manager tracks the charge, since this menu closes before the player may pay.
+            RALREVANEngine.Get.StartCoroutine(PennysParcelsManager.Get.TrackCoroutine(Handle_Hire(iEntry)));
             DisableButtonsAndClose();
+        }
+        private IEnumerator Handle_Hire(int iEntry)
+        {
+            // The price shows as positive; hiring removes it from the player.
+            ResourceCollection pCost = PennysParcelsManager.Get.GetPriceOfService(iEntry);
+            pCost.Negate();
+            ResourceTransactionManager.ResourceTransactionResult pResult = new ResourceTransactionManager.ResourceTransactionResult();
+            yield return RALREVANEngine.Get.StartCoroutine(PennysParcelsManager.Get.TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(pCost, "Default", pResult, "PennysParcels")));
+            if (pResult.State == ResourceTransactionManager.TransactionResults.Success)
+            {
+                PennysParcelsManager.Get.Notify_PennyHired(iEntry);
+            }
         }
         private void OnClick_DoNotHire(tk2dUIItem pItem) { DisableButtonsAndClose(); }
         private void OnClick_Close (tk2dUIItem pItem) { DisableButtonsAndClose(); }

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections;
 using Dalvatia;
 using RALREVAN;
 using RALREVAN.Util;
@@ -56,8 +57,18 @@ namespace Game
         private void OnClick_Purchase(tk2dUIItem pItem)
         {
             int iIndex = (int)pItem.GetComponent<Button>().ButtonInfo;
-            PennysParcelsManager.Get.Notify_ItemPurchased(iIndex);
+            // The manager tracks the charge, since this menu closes before the player may pay.
+            RALREVANEngine.Get.StartCoroutine(PennysParcelsManager.Get.TrackCoroutine(Handle_Purchase(iIndex)));
             DisableButtonsAndClose();
+        }
+        private IEnumerator Handle_Purchase(int iIndex)
+        {
+            ResourceTransactionManager.ResourceTransactionResult pResult = new ResourceTransactionManager.ResourceTransactionResult();
+            yield return RALREVANEngine.Get.StartCoroutine(PennysParcelsManager.Get.TrackCoroutine(ResourceTransactionManager.Get.AttemptResourceTransactionOrOfferAlternateTransaction(PennysParcelsManager.Get.GetPriceOfItems(iIndex), "Default", pResult, "PennysParcels")));
+            if (pResult.State == ResourceTransactionManager.TransactionResults.Success)
+            {
+                PennysParcelsManager.Get.Notify_ItemPurchased(iIndex);
+            }
         }
         /// <summary>
         /// Declining notifies the manager; closing with the close button sends no notification.

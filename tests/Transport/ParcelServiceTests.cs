@@ -34,18 +34,35 @@ namespace Tests.Transport
             long lLumber = ResourceManager.Get.GetResourceCount("Lumber");
 
             // The service's menu offers the goods of the first storage (the Lumber); the search
-            // takes its minute, then the found Lumber is bought in its smallest lot (one or two).
+            // takes its minute, then the found Lumber is bought in its smallest lot (one or two, at
+            // its market value of 20 sc each).
             Type(Service, "frames 30", "press SlicedButton Asset_Button_PennySearch_Normal", "frames 10");
             Assert.Equal("Lumber", Game.PennysParcelsManager.Get.GetResourcePurchased());
             TimeManager.Get.AdvanceDebugTimeOffset(61);
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
             Type("frames 10", Service, "frames 30", "press SlicedButton Asset_Button_PennyPurchase1_Normal", "frames 10");
             int iQuantity = Game.PennysParcelsManager.Get.GetQuantityPurchased();
             Assert.InRange(iQuantity, 1, 2);
+            Assert.Equal(lSC - 20 * iQuantity, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal(lLumber, ResourceManager.Get.GetResourceCount("Lumber"));
 
             // Delivered a minute later: a tap on the building collects it.
             TimeManager.Get.AdvanceDebugTimeOffset(61);
             Type("frames 10", Service, "frames 90");
+            Assert.Equal(lLumber + iQuantity, ResourceManager.Get.GetResourceCount("Lumber"));
+
+            // Past its free hour the service is hired for an hour (10 sc); the next find is
+            // refused without the coins, and the menu of the missing coins opens.
+            TimeManager.Get.AdvanceDebugTimeOffset(3600);
+            lSC = ResourceManager.Get.GetResourceCount("sc");
+            Type("frames 10", Service, "frames 30", "press Menu Penny Hire Services/Scale Parent/Position Offset Parent/Position Parent/Entry/SlicedButton Asset_Button_PennyHire_Normal", "frames 10", Service, "frames 30", "press SlicedButton Asset_Button_PennySearch_Normal", "frames 10");
+            Assert.Equal(lSC - 10, ResourceManager.Get.GetResourceCount("sc"));
+            TimeManager.Get.AdvanceDebugTimeOffset(61);
+            ResourceManager.Get.SetResourceCount("sc", 0);
+            Type("frames 10", Service, "frames 30", "press SlicedButton Asset_Button_PennyPurchase1_Normal", "frames 30");
+            Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
+            TimeManager.Get.AdvanceDebugTimeOffset(61);
+            Type("press Menu Not Enough Resources/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Close_Normal", "frames 10", Service, "frames 90");
             Assert.Equal(lLumber + iQuantity, ResourceManager.Get.GetResourceCount("Lumber"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
