@@ -30,18 +30,25 @@ namespace Tests.Social
             Assert.Contains("completeHelpTask -> 0", RunProgram("B", [.. Start, Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60", .. VisitTheSeller,
                 House, "frames 30", "press Menu Context Building Social Help Upgrade/Scale Parent/Position Offset Parent/Position Parent/Button Button_Upgrade_Normal", "frames 30",
                 "press Menu Not Enough Resources/Scale Parent/Position Offset Parent/Position Parent/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60"]));
+            // The help's Wheat cost the helper 1 of its 10 hc.
+            Assert.Equal(9, Count("B", "hc"));
 
             // The first, on its next start, finds the help done and taps the house: a thank-you
             // goes to the helper.
             Assert.Contains("sendMessage -> 0", RunProgram("A", [.. Start, House, "frames 60"]));
 
-            // The helper, on its next start, takes the message in and finishes its mailbox, whose
-            // unread-mail bubble opens the inbox; it reads the thank-you and deletes it.
+            // The helper, on its next start, finds its hc as the help left them, takes the message
+            // in and finishes its mailbox, whose unread-mail bubble opens the inbox; it reads the
+            // thank-you and deletes it.
             string strLog = RunProgram("B", [.. Start, Mailbox, "frames 60", "press Button Bubble_Mail", "frames 60",
                 "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30",
-                "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30"]);
+                "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30",
+                "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30", "items"]);
             Assert.Contains("getMessages -> 0", strLog);
             Assert.True(m_strOutput.Contains("> press TK2D/Parent Object/Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal"), m_strOutput);
+            // The trashed message's entry left the open inbox: a press where it stood opens nothing.
+            Assert.DoesNotContain("Menu Inbox Message/", m_strOutput.Substring(m_strOutput.LastIndexOf("> press ")));
+            Assert.Equal(9, Count("B", "hc"));
         }
     }
 }

@@ -303,6 +303,7 @@ namespace RALREVAN.WB
             pButton_Close.DisableResponse();
             Button pButton_Delete = GetButton(ButtonID.Delete.ToString());
             pButton_Delete.DisableResponse();
+            Menu_Inbox.Get.Notify_MessageDeleted(SocialMessageManager.Get.Messages.IndexOf(m_pMessage));
             SocialMessageManager.Get.DeleteMessage(m_pMessage);
             Close();
         }

@@ -447,8 +447,9 @@ namespace RALREVAN.WB2D
             RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec pDooberCreationSpec = new RALREVAN.WB.DooberTransactionManager.DooberTransactionCreationSpec(pSudoUpgradeCost, pBuildingObject.GridLocation.ToV2(), fBetweenDooberDelay, "Upgrade Doober End", "Upgrade Doober Shadow", strDooberContext, DooberTransaction.DooberPositionType.Grid);
             RALREVAN.WB.DooberTransactionManager.Get.CreateDooberTransaction(pDooberCreationSpec, null, null, null, null);
 
-            // The charge is applied right away, not when the doobers finish flying.
-            ResourceManager.Get.ApplyTransaction(pTransactionCost);
+            // The charge is applied right away, not when the doobers finish flying, to the home
+            // world that the check read.
+            ResourceManager.Get.ApplyTransaction(pTransactionCost, true);
 
             yield break;
         }
