@@ -135,8 +135,9 @@ namespace GameServer
                 pPlayer.Id = NewId();
                 m_dct_pSecret_to_pPlayer[pSecret] = pPlayer;
             }
-            else if (pPlayer == null)
+            else if (pPlayer == null || pPlayer.Current == null)
             {
+                // A player whose last town was recovered elsewhere signs up anew, as an unknown one.
                 return new Reply((int)ResponseCode.invalidAuthorization, "Unknown user", null);
             }
 

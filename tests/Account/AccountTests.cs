@@ -32,7 +32,7 @@ namespace Tests.Account
         // one and finds the town in world recovery. The second player, on a data folder of its own,
         // enters the town's recovery code, picks the recovered town and plays it; its world recovery
         // then lists both towns, the one played last first: scrolled to the end, the list's other
-        // town is tapped and played.
+        // town is tapped and played. The first player, left without a town, gets a new one.
         [Fact]
         public void ARenamedTownIsListedAndItsRecoveryCodeGetsItBackOnASecondDataFolder()
         {
@@ -67,6 +67,14 @@ namespace Tests.Account
                 Assert.NotSame(pTown, pTown.Owner.Current);
             }
             Assert.Contains(" TK2D/Parent Object/HUD/", strSecond.Substring(iSwitch));
+
+            // The first player, whose only town the second took, starts a new town on its next
+            // start, as a new player does.
+            int iTowns = Towns().Length;
+            string strThird = Run("A", "frames 300", "press TouchBlocker", "frames 60", "items");
+            Assert.DoesNotContain("Exception", strThird);
+            Assert.Contains(" TK2D/Parent Object/HUD/", strThird);
+            Assert.Equal(iTowns + 1, Towns().Length);
         }
 
         // Job: the server goes down while the player plays: the reconnect menu opens once the game

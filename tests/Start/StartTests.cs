@@ -135,7 +135,7 @@ namespace Tests.Start
             {
                 string strCopy = Path.Combine(strResources, Path.GetRelativePath(HostLoop.ResourcesRoot, strFile));
                 Directory.CreateDirectory(Path.GetDirectoryName(strCopy));
-                File.Copy(strFile, strCopy);
+                File.Copy(strFile, strCopy, true);
             }
             string strTuning = Path.Combine(strResources, "InputFiles", "JSON", "Base", "Tuning", "Tuning_Packaged_Standard_001.txt");
             File.WriteAllText(strTuning, Regex.Replace(File.ReadAllText(strTuning), "\"ApiPort\": [0-9]+", "\"ApiPort\": " + iPort));
