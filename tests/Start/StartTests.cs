@@ -60,6 +60,26 @@ namespace Tests.Start
             Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Main Menu/", ary_strItems[8]);
         }
 
+        // Job: a new player skips the tutorial (a tap begins its tour, the skip button ends it)
+        // and quits; a second start on the same folder reaches the HUD, with no exception in
+        // either.
+        [Fact]
+        public void AReturningPlayerWhoSkippedTheTutorialStartsToTheHUD()
+        {
+            string strFirst = RunStart(m_strFolder, "frames 300", "press TouchBlocker", "frames 600", "press TK2D/Parent Object/Director User Input Waiting", "frames 10",
+                "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 150", "quit");
+            string strSecond = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), "frames 300", "press TouchBlocker", "frames 60", "items", "quit");
+
+            Assert.Contains("> press TK2D/Parent Object/SlicedButton Asset_Normal\n", strFirst);
+            Assert.Matches("> [0-9]+ " + c_strHUD + "Button Asset_Button_MainMenu_Normal\n", strSecond);
+            Assert.DoesNotContain("Director User Input Waiting", strSecond);
+            foreach (string strOutput in new[] { strFirst, strSecond })
+            {
+                Assert.DoesNotContain("Exception", strOutput);
+                Assert.DoesNotContain("Error:", strOutput);
+            }
+        }
+
         // Starts the program to the HUD, then presses each line's item and lists the items after
         // it; returns the listings: [0] the HUD's, then one a press. The log holds no exception.
         private string[] RunStartAndPress(params string[] ary_strPresses)
