@@ -223,7 +223,8 @@ namespace Tests.Town
         }
 
         // Job: once the tutorial has ended, the HUD's event icon of the restorable landmarks
-        // shows, and its press opens the restore menu of the landmark it stands for.
+        // shows, and its press moves the view to the landmark it stands for and opens its
+        // restore menu.
         [Fact]
         public void AHUDEventIconShowsAndOpensItsMenu()
         {
@@ -232,9 +233,14 @@ namespace Tests.Town
 
             string strOutput = Type("frames 30", "items");
             Assert.Contains("Root/Button HUDEvent_LandmarkRestorable", strOutput);
-            Type("press Button HUDEvent_LandmarkRestorable", "frames 30");
+            Vector2 vBefore = RALREVAN.WB2D.WorldView.Get.GetPreciseGridLocationAtCenterOfView();
+            Type("press TK2D/Parent Object/Root/Button HUDEvent_LandmarkRestorable", "frames 30");
 
             Assert.True(Menu_FeatureTease.Get.Showing);
+            Vector2 vCenter = RALREVAN.WB2D.WorldView.Get.GetPreciseGridLocationAtCenterOfView();
+            Assert.NotEqual(vBefore, vCenter);
+            Assert.Contains(WorldObjectOrganizer.Get.Buildings, pBuilding => pBuilding.IsLandmark() && Vector2.Distance(pBuilding.GridLocation.ToV2() + 0.5f * pBuilding.GetCurrentSize().ToV2F(), vCenter) < 0.1f);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
         #region Town
