@@ -15,23 +15,29 @@ namespace Tests.Social
         private const string CloseSocial = "press Button Asset_SocialCloseNormal";
         private const string Home = "press Button Asset_Home_Normal";
         private const string MainMenu = "press Button Asset_Button_MainMenu_Normal";
+        private const string House = "tap 896 264";
 
         [Fact]
         public void TheSocialMenuListsTheComputerRunTownAFavouriteVisitorsAndFollowersAndVisitsThem()
         {
-            // The first town puts up a sale for the second to find, and opens its own town info
-            // from the level bar, on both tabs.
-            string strFirst = RunProgram("A", [.. Start, .. PutUpASale,
+            // The first town puts up a sale for the second to find, asks for help with the order
+            // of a house placed from the vault on (12, 4) (built at once, for hard currency), and
+            // opens its own town info from the level bar, on both tabs.
+            string strFirst = RunProgram("A", [.. Start, .. PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10",
+                Tests.WB.CityJobsTests.Vault, "frames 30", Tests.WB.CityJobsTests.FirstCard, Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
+                House, "frames 30", "press Menu Context Building Hurry/Scale Parent/Position Offset Parent/Position Parent/Timer Bar/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60",
+                House, "frames 60", House, "frames 30", "press Button Wheat_Icon", "frames 10", "press SlicedButton Asset_Button_RequestHelp_Normal", "frames 60",
                 "press TK2D/Parent Object/HUD/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal", "frames 30",
                 "press Button Asset_Button_Tab_TownInfo", "frames 10"]);
+            Assert.Contains("createHelpTask -> 0", strFirst);
             Assert.Contains("getNumRecentVisitors -> 0", strFirst);
             Assert.Contains("> press TK2D/Parent Object/View Visitor/Scale Parent/Position Offset Parent/Position Parent/Button Asset_Button_Tab_TownInfo", m_strOutput);
 
             // The second visits it, opens its town info from the visiting HUD's picture, makes it
             // a favourite, likes it and goes home. In the social menu's friends, the computer-run
-            // town comes first and the favourite after it: a drag scrolls the list to the
-            // favourite, a tap visits it; back home, a tap on the first entry visits the
-            // computer-run town, whose town info opens too.
+            // town comes first and the favourite, flagged as asking for help, after it: a drag
+            // scrolls the list to the favourite, a tap visits it; back home, a tap on the first
+            // entry visits the computer-run town, whose town info opens too.
             string strSecond = RunProgram("B", [.. Start, .. VisitTheSeller,
                 "press TK2D/Parent Object/Visiting HUD/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal", "frames 30",
                 "press Button Asset_Button_Tab_TownInfo", "frames 10", "press TK2D/Parent Object/View Visitee/SlicedButton Button_Normal", "frames 10",
