@@ -316,10 +316,12 @@ namespace RALREVAN
         }
 
         /// <summary>
-        /// Only the seen sets are cleared; counts and pending transactions stay.
+        /// The foreign world's counts and seen set are cleared, so that a world whose restore
+        /// carries no resources (a file world) holds none; pending transactions stay.
         /// </summary>
         public void Shutdown(bool bReturningToHomWorld)
         {
+            m_pData_ForeignWorld.m_pResourceCollection = new ResourceCollection();
             m_pData_ForeignWorld.m_set_strResourcesSeen.Clear();
 
             if (bReturningToHomWorld)
