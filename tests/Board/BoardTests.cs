@@ -249,12 +249,8 @@ namespace Tests.Board
             Assert.NotNull(pVisitor);
             // A touch's down goes to the free parking car under it and its click to the visitor
             // (two clickers of the game), so the player taps the visitor once the car, which
-            // drives the town's roads, is out of the tap's reach (two cells each way).
-            for (int i = 0; i < 900 && RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar.Spec.UniqueCarID == "FreeParkingCar" &&
-                 Mathf.Abs(pCar.CurrentLocation.x - pVisitor.GridLocation.x) < 3 && Mathf.Abs(pCar.CurrentLocation.y - pVisitor.GridLocation.y) < 3); ++i)
-                Type("frames 1");
-
-            TapForReward(pVisitor.GridLocation, "Menu GoToJail Reward");
+            // drives the town's roads, is out of the tap's reach.
+            TapForReward(pVisitor, "Menu GoToJail Reward");
 
             Assert.Equal(1025, Coins());
             Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
@@ -306,7 +302,7 @@ namespace Tests.Board
             RALREVAN.WB.Car pCar = RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
             Assert.NotNull(pCar);
 
-            TapForReward(pCar.CurrentLocation, "Menu Free Parking Reward");
+            TapForReward(pCar, "Menu Free Parking Reward");
 
             Assert.Equal(1030, Coins());
             Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
@@ -321,11 +317,12 @@ namespace Tests.Board
             const string c_strUnlock = "press FreeParkingCar_Locked/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_BackgroundDescription/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
             StartTown();
             Later(2);
-            TapForReward(RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar").CurrentLocation, "Menu Free Parking Reward");
+            TapForReward(RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar"), "Menu Free Parking Reward");
 
             Later(11);
             RALREVAN.WB.Car pCar = RALREVAN.WB.CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
             Assert.NotNull(pCar);
+            WaitUntilAlone(pCar);
             string strOutput = Type(TapAt(pCar.CurrentLocation), "frames 30", "items");
             Assert.Contains(c_strUnlock.Substring("press ".Length), strOutput);
             Assert.Equal("A Locked Car", Game.Menu_FreeParkingCarReward_Locked.Get.GetText("Title").GetText());
@@ -421,7 +418,7 @@ namespace Tests.Board
             BoardGamePresentation.Get.Debug_ForceRoll(strDice.Split(' '));
             string strOutput = Type(ary_strLines);
             Stopwatch pClock = Stopwatch.StartNew();
-            while (BoardGamePresentation.Get.IsShowing && pClock.Elapsed.TotalSeconds < 5 &&
+            while (BoardGamePresentation.Get.IsShowing && pClock.Elapsed.TotalSeconds < 60 &&
                    (BoardGamePresentation.Get.GetState() == BoardGamePresentation.State.Idle || BoardGamePresentation.Get.GetState() == BoardGamePresentation.State.Rolling))
             {
                 Thread.Sleep(5);
@@ -445,10 +442,12 @@ namespace Tests.Board
             Type("frames 30");
         }
 
-        // The player's tap on what walks or drives in the town there opens its reward menu, whose
-        // tap collects the reward.
-        private void TapForReward(Vector2 vGridLocation, string strMenu)
+        // The player's tap on what walks or drives in the town, where nothing else that takes a
+        // tap is near, opens its reward menu, whose tap collects the reward.
+        private void TapForReward(object pMover, string strMenu)
         {
+            WaitUntilAlone(pMover);
+            Vector2 vGridLocation = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : ((RALREVAN.WB.Person)pMover).GridLocation;
             string strOutput = Type(TapAt(vGridLocation), "frames 30", "items");
             Assert.Contains(strMenu + "/SlicedButton Button_Normal", strOutput);
             Type("press " + strMenu + "/SlicedButton Button_Normal", "frames 150");

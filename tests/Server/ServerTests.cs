@@ -32,8 +32,11 @@ namespace Tests.Server
             Assert.Contains("createUser -> 0", m_pLog.ToString());
             long iCoins = ResourceManager.Get.GetResourceCount("sc");
             BoardGamePresentation.Get.Debug_ForceRoll(new[] { "1", "3" });
-            string strFirst = Type("frames 60", "press TouchBlocker", "frames 60", "press Button Asset_Button_Roll_Normal", "frames 150",
-                "press JustVisiting/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Background", "frames 90");
+            string strFirst = Type("frames 60", "press TouchBlocker", "frames 60", "press Button Asset_Button_Roll_Normal", "frames 150");
+            int iPaid = m_pLog.GetStringBuilder().Length;
+            strFirst += Type("press JustVisiting/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Background");
+            // The save that follows is on the server once it answers.
+            WaitFor(() => LogSince(iPaid).Contains("setGameState -> 0"));
             Assert.Equal(4, BoardManager.Get.GetCurrentBoardTileIndex());
             Assert.Equal(iCoins + 10, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Contains("setGameState -> 0", strFirst);

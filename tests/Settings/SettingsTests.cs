@@ -170,7 +170,9 @@ namespace Tests.Settings
             int iPort = GameServer::GameServer.Program.Start(0);
             m_bRealTime = true;
             StartGame(iPort);
+            int iStart = m_pLog.GetStringBuilder().Length;
             Type("frames 60", "press TouchBlocker", "frames 150");
+            WaitFor(() => LogSince(iStart).Contains("setGameState -> 0"));
             return iPort;
         }
 

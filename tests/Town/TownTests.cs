@@ -74,6 +74,7 @@ namespace Tests.Town
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             Person pJogger = PlaceParkAndJogger();
+            WaitUntilAlone(pJogger);
             Type(TapAt(pJogger.GridLocation), "frames 2");
 
             Assert.Equal(lSC - 10 - 10, ResourceManager.Get.GetResourceCount("sc"));
@@ -94,6 +95,7 @@ namespace Tests.Town
 
             Feed();
             Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
+            WaitUntilAlone(pJogger);
             Type(TapAt(pJogger.GridLocation), "frames 90");
 
             Assert.Equal(lSC - 1 + 25, ResourceManager.Get.GetResourceCount("sc"));
@@ -111,6 +113,7 @@ namespace Tests.Town
             Person pJogger = PlaceParkAndJogger();
             WaitForCoin(pJogger);
             Feed();
+            WaitUntilAlone(pJogger);
             Type(TapAt(pJogger.GridLocation), "frames 90");
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
             BuildingObject pMuseum = WorldObjectOrganizer.Get.GetLandmarkBuilding("Museum");
@@ -142,6 +145,7 @@ namespace Tests.Town
             Restore(pBank);
             Later(2);
             Car pCar = CarManager.Get.AllCars.Find(pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
+            WaitUntilAlone(pCar);
             Type(TapAt(pCar.CurrentLocation), "frames 30", "press Menu Free Parking Reward/SlicedButton Button_Normal", "frames 150");
             Achievement pAchievement = AchievementManager.Get.AllAchievements.Find(pEntry => pEntry.Spec.Action == "ClickFreeParkingCar");
             Assert.True(pAchievement.IsCollectible());
@@ -302,7 +306,7 @@ namespace Tests.Town
             BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
             Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(pPark);
             Type(TapAt(vPark), "frames 30");
-            Type(DragOnto("Button Icon_sc", vPark), "frames 30");
+            Type(DragOnto("Menu Context Interactive Decoration/Scale Parent/Position Offset Parent/Position Parent/View Draggable Entries/Entry Root/Button Icon_sc", vPark), "frames 30");
         }
 
         // Seconds pass on the game's clock.

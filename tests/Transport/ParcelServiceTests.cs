@@ -17,7 +17,7 @@ namespace Tests.Transport
     {
         // A tap on the service's building at (12, 4) and one on empty ground.
         private const string Service = "tap 896 296";
-        private const string Ground = "tap 640 152";
+        private const string Ground = OpenGround;
 
         public ParcelServiceTests(ITestOutputHelper pOutput) : base(pOutput)
         {

@@ -46,13 +46,18 @@ namespace Tests.Transport
             // The hotel's menu throws the party, which the server takes as a user event; the
             // server's answers come in real time.
             m_bRealTime = true;
-            Assert.Contains("createUserEvent -> 0", Type(Hotel, "frames 30", "press SlicedButton Asset_Button_Party_Normal", "frames 90", OpenGround, "frames 5"));
-            Assert.True(PartyManager.Get.IsHostingActiveParty(pHotel));
+            int iParty = m_pLog.GetStringBuilder().Length;
+            Type(Hotel, "frames 30", "press SlicedButton Asset_Button_Party_Normal");
+            WaitFor(() => PartyManager.Get.IsHostingActiveParty(pHotel) && LogSince(iParty).Contains("createUserEvent -> 0"));
+            Type(OpenGround, "frames 5");
 
             // Once over, a tap on the hotel ends it: the server gives its guests and deletes it,
             // and the next party waits.
             Wait(11);
-            string strEnd = Type(Hotel, "frames 150");
+            int iEnd = m_pLog.GetStringBuilder().Length;
+            Type(Hotel);
+            WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel) == null && LogSince(iEnd).Contains("deleteUserEvent -> 0"));
+            string strEnd = LogSince(iEnd);
             Assert.Contains("getUserEventParticipants -> 0", strEnd);
             Assert.Contains("deleteUserEvent -> 0", strEnd);
             Assert.Null(SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel));

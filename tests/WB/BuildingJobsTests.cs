@@ -21,7 +21,7 @@ namespace Tests.WB
         // A tap on the house at (12, 4), on empty ground, and a held touch on the house that picks
         // it up into the place tool.
         private const string House = "tap 896 296";
-        private const string Ground = "tap 640 152";
+        private const string Ground = OpenGround;
         private const string PickUp = "hold 896 296 0 0";
 
         public BuildingJobsTests(ITestOutputHelper pOutput) : base(pOutput)

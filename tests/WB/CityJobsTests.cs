@@ -40,13 +40,14 @@ namespace Tests.WB
         // A tap on the locked zone (the land from (2, 2) to (9, 5)) at (6, 4), which opens its
         // expansion menu.
         internal const string ExpandZone = "tap 704 136";
-        // Taps on the house on (12, 4), the farm on (16, 4) and open ground on (9, 13); a new
+        // Taps on the house on (12, 4), the farm on (16, 4) and open ground on (14, 1), away from
+        // the roads (and the cars and people on them) and the locked zone; a new
         // player's start run to its end past the splash; the farm's hurried Wheat collected from
         // its bubble (the farm's menu holds the goods, dragged onto the farm); the order menu's
         // upgrade button.
         internal const string House = Cell_14_6;
         internal const string Farm = "tap 1024 360";
-        internal const string OpenGround = "tap 512 328";
+        internal const string OpenGround = "tap 1056 216";
         internal static readonly string[] NewPlayer = { "frames 120", Splash, "frames 120" };
         internal const string WheatToFarm = "drag Button Wheat_Icon 50 -968";
         internal const string Hurry = "press Queue Slot 0/Button QueueSlot_Hurryable_Large/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";

@@ -73,7 +73,18 @@ namespace Tests.WB
                 // tuning does, the loaded tuning names the stand-in's before the game connects.
                 if (iServerPort != 0 && RALREVAN.JSONData.Get != null && RALREVAN.JSONData.Get.Tuning_Base != null)
                     RALREVAN.JSONData.Get.Tuning_Base.ServerURLs.ApiPort = (ushort)iServerPort;
-                Frames(1);
+                // Online, the frames last their time, as the program's do: the server answers
+                // from its own thread in its own time, and the game's timeouts that wait for it
+                // run on the game's clock.
+                if (iServerPort == 0)
+                {
+                    Frames(1);
+                }
+                else
+                {
+                    Host.Program.RealTime = true;
+                    Host.Program.Type("frames 1");
+                }
             }
             Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
             Frames(30);
@@ -115,6 +126,44 @@ namespace Tests.WB
         {
             RALREVAN.TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
             Type("frames 10");
+        }
+
+        // Frames pass, ten at a time (900 at most), until the condition holds: a step that waits
+        // on another thread (the server's answers) waits for the state, not for a count of frames.
+        protected void WaitFor(Func<bool> pCondition)
+        {
+            for (int i = 0; i < 90 && !pCondition(); ++i)
+                Type("frames 10");
+            Assert.True(pCondition(), "The game did not reach the state in 900 frames");
+        }
+
+        // What the game and the server printed since that length of the log.
+        protected string LogSince(int iStart)
+        {
+            return m_pLog.GetStringBuilder().ToString(iStart, m_pLog.GetStringBuilder().Length - iStart);
+        }
+
+        // Frames pass (900 at most) until no other car or person that takes a tap is within the
+        // reach of a tap on this car or person, so that the player's tap reaches it alone.
+        protected void WaitUntilAlone(object pMover)
+        {
+            for (int i = 0; i < 900 && !IsAlone(pMover); ++i)
+                Type("frames 1");
+            Assert.True(IsAlone(pMover), "Another car or person stays within a tap's reach: " + string.Join(", ", RALREVAN.WB.PersonManager.Get.AllPersons.ConvertAll(pPerson => pPerson.Spec.UniquePersonID + " " + pPerson.GridLocation)) + "; " + string.Join(", ", RALREVAN.WB.CarManager.Get.AllCars.ConvertAll(pCar => pCar.Spec.UniqueCarID + " " + pCar.CurrentLocation)));
+        }
+
+        // A tap takes a clickable car within two cells of it each way, and a person that takes
+        // taps (an interactive person, an NPC or jail's visitor) whose test point (its place moved
+        // by half its size right and its size up) lies there; half a cell more for their moves.
+        private static readonly System.Collections.Generic.List<int> s_lst_iTappedPersonTypes = new System.Collections.Generic.List<int> { (int)Game.PersonType.Interactive, (int)Game.PersonType.NPCPerson, (int)Game.PersonType.JailbirdJake };
+
+        private static bool IsAlone(object pMover)
+        {
+            Vector2 vAt = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : ((RALREVAN.WB.Person)pMover).GridLocation;
+            Predicate<Vector2> pNear = vOther => Mathf.Abs(vOther.x - vAt.x) < 2.5f && Mathf.Abs(vOther.y - vAt.y) < 2.5f;
+            return !RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar != pMover && pCar.Spec.Clickable && pNear(pCar.CurrentLocation)) &&
+                   !RALREVAN.WB.PersonManager.Get.AllPersons.Exists(pPerson => pPerson != pMover && s_lst_iTappedPersonTypes.Contains(pPerson.PersonIdentity.PersonTypeId) &&
+                                                                    pNear(pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize));
         }
 
         protected static void Frames(int iCount)

@@ -71,7 +71,7 @@ namespace Tests.WB
             StartGame();
             // A house from the vault on (12, 4), then the editor, which opens in its move mode with
             // every building's grabber shown, the landmarks' too.
-            Type(Editor[0], Editor[1], CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", "tap 640 152", "frames 5");
+            Type(Editor[0], Editor[1], CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", CityJobsTests.OpenGround, "frames 5");
             Type(Editor[2..]);
             Assert.True(StructureGrabber.Get.IsCategoryOn(0));
             Assert.NotEmpty(WorldObjectOrganizer.Get.Buildings_Landmarks);
