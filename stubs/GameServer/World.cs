@@ -950,9 +950,14 @@ namespace GameServer
             return new Reply((int)ResponseCode.invalidParameter, "No such user", null);
         }
 
+        // An id never begins with 0xFF, the byte by which the game marks its own special senders'
+        // ids (SocialMessageManager).
         private static ByteString NewId()
         {
-            return ByteString.CopyFrom(RandomNumberGenerator.GetBytes(12));
+            byte[] ary_byId = RandomNumberGenerator.GetBytes(12);
+            if (ary_byId[0] == 0xFF)
+                ary_byId[0] = 0;
+            return ByteString.CopyFrom(ary_byId);
         }
 
         /// <summary>
