@@ -73,6 +73,23 @@ namespace Tests.Settings
             Assert.False(SettingsManager.Get.NotificationAwayAwhile);
         }
 
+        // Job: the advanced settings read in words, each check box's line its own.
+        [Fact]
+        public void TheAdvancedSettingsReadInWords()
+        {
+            StartGame();
+            Type("press TouchBlocker", "frames 60");
+            Type(c_ary_strToSettings);
+            Type("press SlicedButton Asset_Button_Advanced_Normal", "frames 30");
+
+            string[] ary_strTexts = System.Array.ConvertAll(UnityEngine.GameObject.Find("TK2D/Parent Object/Menu Advanced Settings")
+                .GetComponentsInChildren<TMPro.TextMeshPro>(), pText => pText.text);
+            Assert.Contains("Advanced Settings", ary_strTexts);
+            Assert.Contains("Notify me when a building is finished", ary_strTexts);
+            Assert.Equal(7, System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(ary_strTexts), strText => strText.StartsWith("Notify me when")));
+            Assert.All(ary_strTexts, strText => Assert.DoesNotMatch("^(TextKey|\\w+_\\w+)$", strText));
+        }
+
         [Fact]
         public void TheHelpButtonsHandTheAddressAndTheWebPageToTheirStandIns()
         {

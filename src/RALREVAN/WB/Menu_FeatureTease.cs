@@ -213,7 +213,7 @@ namespace RALREVAN.WB
 			m_pButton_Invest.SetScaleForSize(jsonData.Size_ButtonUnlock.V2);
 
 			//Unlock text
-			SetText("Invest", jsonData.TextConfig_Invest, jsonData.TextKey_Invest);
+			SetText("Invest", jsonData.TextConfig_Invest, jsonData.TextKey_Invest.LocalizeKey());
 			RALREVANText pInvestText = GetText("Invest");
 			// Reparented to the button so the text moves and scales with it. Scale and depth are
 			// then reset relative to the button: depth -1 draws in front of it.
