@@ -74,8 +74,8 @@ namespace Tests.Town
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             Person pJogger = PlaceParkAndJogger();
-            WaitUntilAlone(pJogger);
-            Type(TapAt(pJogger.GridLocation), "frames 2");
+            WaitUntilAlone(pJogger, false);
+            Type(TapAt(TestPoint(pJogger)), "frames 2");
 
             Assert.Equal(lSC - 10 - 10, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal("Bursting", pJogger.AI.GetAIText());
@@ -95,8 +95,8 @@ namespace Tests.Town
 
             Feed();
             Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
-            WaitUntilAlone(pJogger);
-            Type(TapAt(pJogger.GridLocation), "frames 90");
+            WaitUntilAlone(pJogger, false);
+            Type(TapAt(TestPoint(pJogger)), "frames 90");
 
             Assert.Equal(lSC - 1 + 25, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal("Wandering", pJogger.AI.GetAIText());
@@ -113,8 +113,8 @@ namespace Tests.Town
             Person pJogger = PlaceParkAndJogger();
             WaitForCoin(pJogger);
             Feed();
-            WaitUntilAlone(pJogger);
-            Type(TapAt(pJogger.GridLocation), "frames 90");
+            WaitUntilAlone(pJogger, false);
+            Type(TapAt(TestPoint(pJogger)), "frames 90");
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
             BuildingObject pMuseum = WorldObjectOrganizer.Get.GetLandmarkBuilding("Museum");
             Restore(pMuseum);
@@ -306,12 +306,17 @@ namespace Tests.Town
             Assert.Equal("Waiting_ToConsumeResource", pJogger.AI.GetAIText());
         }
 
-        // The player's tap on the park opens its menu, whose coin is dragged onto the park.
+        // The player's tap on the park's jogger opens the park's menu, whose coin is dragged onto
+        // the park.
         private void Feed()
         {
             BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
             Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(pPark);
-            Type(TapAt(vPark), "frames 30");
+            // The jogger waits at the park: a tap on it, where jail's visitor may stand near,
+            // opens the park's menu.
+            Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
+            WaitUntilAlone(pJogger, false);
+            Type(TapAt(TestPoint(pJogger)), "frames 30");
             Type(DragOnto("Menu Context Interactive Decoration/Scale Parent/Position Offset Parent/Position Parent/View Draggable Entries/Entry Root/Button Icon_sc", vPark), "frames 30");
         }
 
@@ -320,6 +325,12 @@ namespace Tests.Town
         {
             TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
             Type("frames 30");
+        }
+
+        // Where a tap takes a person: its place moved by half its size right and its size up.
+        private static Vector2 TestPoint(Person pPerson)
+        {
+            return pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize;
         }
 
         private static WorldObject ObjectAt(Vector2 vGridLocation)

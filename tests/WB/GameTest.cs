@@ -147,11 +147,13 @@ namespace Tests.WB
 
         // Frames pass (900 at most) until no other car or person that takes a tap is within the
         // reach of a tap on this car or person, so that the player's tap reaches it alone.
-        protected void WaitUntilAlone(object pMover)
+        // A tap on a person's own test point takes that person before any other person (the
+        // nearest wins), so only the cars are waited on for it (bPersonsToo false).
+        protected void WaitUntilAlone(object pMover, bool bPersonsToo = true)
         {
-            for (int i = 0; i < 900 && !IsAlone(pMover); ++i)
+            for (int i = 0; i < 900 && !IsAlone(pMover, bPersonsToo); ++i)
                 Type("frames 1");
-            Assert.True(IsAlone(pMover), "Another car or person stays within a tap's reach: " + string.Join(", ", RALREVAN.WB.PersonManager.Get.AllPersons.ConvertAll(pPerson => pPerson.Spec.UniquePersonID + " " + pPerson.GridLocation)) + "; " + string.Join(", ", RALREVAN.WB.CarManager.Get.AllCars.ConvertAll(pCar => pCar.Spec.UniqueCarID + " " + pCar.CurrentLocation)));
+            Assert.True(IsAlone(pMover, bPersonsToo), "Another car or person stays within a tap's reach: " + string.Join(", ", RALREVAN.WB.PersonManager.Get.AllPersons.ConvertAll(pPerson => pPerson.Spec.UniquePersonID + " " + pPerson.GridLocation)) + "; " + string.Join(", ", RALREVAN.WB.CarManager.Get.AllCars.ConvertAll(pCar => pCar.Spec.UniqueCarID + " " + pCar.CurrentLocation)));
         }
 
         // A tap takes a clickable car within two cells of it each way, and a person that takes
@@ -159,13 +161,13 @@ namespace Tests.WB
         // by half its size right and its size up) lies there; half a cell more for their moves.
         private static readonly System.Collections.Generic.List<int> s_lst_iTappedPersonTypes = new System.Collections.Generic.List<int> { (int)Game.PersonType.Interactive, (int)Game.PersonType.NPCPerson, (int)Game.PersonType.JailbirdJake };
 
-        private static bool IsAlone(object pMover)
+        private static bool IsAlone(object pMover, bool bPersonsToo)
         {
             Vector2 vAt = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : ((RALREVAN.WB.Person)pMover).GridLocation;
             Predicate<Vector2> pNear = vOther => Mathf.Abs(vOther.x - vAt.x) < 2.5f && Mathf.Abs(vOther.y - vAt.y) < 2.5f;
             return !RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar != pMover && pCar.Spec.Clickable && pNear(pCar.CurrentLocation)) &&
-                   !RALREVAN.WB.PersonManager.Get.AllPersons.Exists(pPerson => pPerson != pMover && s_lst_iTappedPersonTypes.Contains(pPerson.PersonIdentity.PersonTypeId) &&
-                                                                    pNear(pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize));
+                   (!bPersonsToo || !RALREVAN.WB.PersonManager.Get.AllPersons.Exists(pPerson => pPerson != pMover && s_lst_iTappedPersonTypes.Contains(pPerson.PersonIdentity.PersonTypeId) &&
+                                                                    pNear(pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize)));
         }
 
         protected static void Frames(int iCount)
