@@ -11,8 +11,9 @@
 //   type <text>            types the text (the rest of the line) into the open on-screen keyboard
 //                          and closes it as done, then one frame passes
 //   command <text>         types the text (the rest of the line) into the GUI text field that has
-//                          the focus, the developer command line, and presses Return: key-down
-//                          events in one frame's OnGUI
+//                          the focus, the developer command line, in place of what it holds
+//                          (Ctrl+A, then the text), and presses Return: key-down events in one
+//                          frame's OnGUI
 //   frames <n>             lets n frames pass (a bare number does the same)
 //   items                  lists, numbered, the UI items that can be pressed now, by path
 //   quit                   pauses the game, as a phone does with an app it closes, and ends the
@@ -147,15 +148,14 @@ namespace Host
                     break;
                 case "command":
                     string strCommand = strLine.Length > "command ".Length ? strLine.Substring("command ".Length) : string.Empty;
-                    Event pFirst = null;
+                    // The text goes in place of what the field holds: Ctrl+A selects it, and the
+                    // first character types over it.
+                    Event pFirst = Event.KeyDown(KeyCode.A, '\0', EventModifiers.Control);
                     foreach (char c in strCommand)
-                    {
-                        Event pKey = Event.KeyDown(KeyCode.None, c);
-                        pFirst = pFirst ?? pKey;
-                    }
+                        Event.KeyDown(KeyCode.None, c);
                     Event.KeyDown(KeyCode.Return);
                     Frames(1);
-                    Console.WriteLine(pFirst == null || pFirst.type == EventType.Used ? "> command " + strCommand : "> command: no text field has the focus (the command line shows with --command-line)");
+                    Console.WriteLine(pFirst.type == EventType.Used ? "> command " + strCommand : "> command: no text field has the focus (the command line shows with --command-line)");
                     break;
                 case "frames":
                     Frames(ary_strWords.Length > 1 ? int.Parse(ary_strWords[1]) : 1);

@@ -11,6 +11,12 @@ namespace UnityEngine
         Used = 12
     }
 
+    public enum EventModifiers
+    {
+        None = 0,
+        Control = 2
+    }
+
     public class Event
     {
         private static Event s_pCurrent = new Event();
@@ -25,6 +31,7 @@ namespace UnityEngine
         public KeyCode keyCode = KeyCode.None;
         // The character a key typed ('\0' for a key such as Return or the arrows).
         public char character;
+        public EventModifiers modifiers;
 
         public void Use()
         {
@@ -32,9 +39,9 @@ namespace UnityEngine
         }
 
         /// <summary>The host's key press: a key-down event in the next frame's OnGUI.</summary>
-        public static Event KeyDown(KeyCode keyCode, char character = '\0')
+        public static Event KeyDown(KeyCode keyCode, char character = '\0', EventModifiers modifiers = EventModifiers.None)
         {
-            Event pEvent = new Event { type = EventType.KeyDown, keyCode = keyCode, character = character };
+            Event pEvent = new Event { type = EventType.KeyDown, keyCode = keyCode, character = character, modifiers = modifiers };
             s_pFed.Enqueue(pEvent);
             return pEvent;
         }

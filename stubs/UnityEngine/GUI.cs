@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the immediate-mode GUI (GUI, GUIStyle, GUIUtility, TextEditor); it draws nothing.
-// The text field that has the keyboard focus takes the characters of the key-down events.
+// The text field that has the keyboard focus takes the characters of the key-down events; Ctrl+A
+// selects its text, which the next character replaces.
 using System;
 using System.Collections.Generic;
 
@@ -52,14 +53,28 @@ namespace UnityEngine
         }
 
         /// The text with the character of the current key-down event added, when the field has the focus.
+        /// Ctrl+A selects the whole text (in the focused field's TextEditor), and the next character
+        /// replaces the selection.
         public static string TextField(Rect position, string text)
         {
             string strName = s_strNextControlName;
             s_strNextControlName = string.Empty;
             Event pEvent = Event.current;
-            if (strName == s_strFocused && pEvent.type == EventType.KeyDown && pEvent.character != '\0')
+            if (strName != s_strFocused || pEvent.type != EventType.KeyDown)
+                return text;
+            TextEditor pEditor = (TextEditor)GUIUtility.GetStateObject(typeof(TextEditor), GUIUtility.keyboardControl);
+            if (pEvent.keyCode == KeyCode.A && pEvent.modifiers == EventModifiers.Control)
             {
+                pEditor.selectIndex = 0;
+                pEditor.cursorIndex = text.Length;
+                pEvent.Use();
+            }
+            else if (pEvent.character != '\0')
+            {
+                if (pEditor.selectIndex != pEditor.cursorIndex)
+                    text = string.Empty;
                 text += pEvent.character;
+                pEditor.selectIndex = pEditor.cursorIndex = text.Length;
                 pEvent.Use();
             }
             return text;

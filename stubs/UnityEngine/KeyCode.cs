@@ -14,6 +14,7 @@ namespace UnityEngine
         Alpha6 = 54,
         Alpha7 = 55,
         Alpha8 = 56,
+        A = 97,
         T = 116,
         Delete = 127,
         UpArrow = 273,

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Dalvatia;
 using RALREVAN;
@@ -108,12 +109,15 @@ namespace Tests.Board
             Assert.False(BoardGamePresentation.Get.IsShowing);
         }
 
-        // Job: the electric company pays its reward (30 sc) from its menu.
+        // Job: the electric company pays its reward (30 sc) from its menu; its dice are forced
+        // by a command typed over the text that a failed one left in the command line.
         [Fact]
         public void TheElectricCompanyPaysItsReward()
         {
             StartTown();
 
+            // A failed command's text, left in the command line, doesn't spoil the next.
+            Type("command board force x y");
             string strOutput = Turn("3 4", c_strRoll);
             Assert.True(BoardManager.Get.IsOnElectricCompany());
             Assert.Contains("Electric/SlicedButton Button_Normal", strOutput);
@@ -242,7 +246,8 @@ namespace Tests.Board
 
         // Job: jail's visitor walks the town a while after the start (here, past his time on the
         // splash, before the tap to continue), one at a time; the player's tap on him opens his
-        // reward (25 sc), collected with a tap, and he leaves: a second tap there pays nothing.
+        // reward (25 sc), collected with a tap (two quick taps open it once and pay once), and he
+        // leaves: a tap there later pays nothing.
         [Fact]
         public void JailsVisitorIsTappedForHisReward()
         {
@@ -251,8 +256,13 @@ namespace Tests.Board
             RALREVAN.WB.Person pVisitor = RALREVAN.WB.PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
             // A touch's down goes to the free parking car under it and its click to the visitor
             // (two clickers of the game), so the player taps the visitor once the car, which
-            // drives the town's roads, is out of the tap's reach.
-            TapForReward(pVisitor, "Menu GoToJail Reward");
+            // drives the town's roads, is out of the tap's reach. The menu that his first tap
+            // opens lies over the town and takes the second, which collects the reward.
+            WaitUntilAlone(pVisitor);
+            string strTap = TapAt(pVisitor.GridLocation);
+            string strOutput = Type(strTap, "frames 3", strTap, "items");
+            Assert.Single(Regex.Matches(strOutput, "Menu GoToJail Reward/SlicedButton Button_Normal\n"));
+            Type("frames 150");
 
             Assert.Equal(1025, Coins());
             Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
@@ -403,7 +413,7 @@ namespace Tests.Board
         #region Game
         // A new player's town: the splash's tap to continue (after that many seconds more on the
         // splash), the frames until the start has finished (the first save made, the free parking
-        // car and jail's visitor allowed), and two seconds more.
+        // car and jail's visitor allowed), two seconds more, and the tutorial skipped.
         private void StartTown(int iSecondsOnSplash = 0)
         {
             StartGame();
@@ -414,6 +424,7 @@ namespace Tests.Board
                 Type("frames 1");
             Assert.False(Game.GameLogic.Get.IsInitializing, "The start did not finish:\n" + m_pLog);
             Type("frames 60");
+            Type(Tests.WB.CityJobsTests.SkipTutorial);
         }
 
         // The turn's typed lines with the dice forced to these values, then frames until the dice,

@@ -25,7 +25,8 @@ namespace Tests.Landmarks
             BuildingObject pHarbour = WorldObjectOrganizer.Get.GetLandmarkBuilding("Harbor");
 
             // A tap on the lighthouse opens the menu that names the landmark it waits on.
-            Type(Splash, "frames 60", "tap 384 488", "frames 30");
+            StartPastTheTutorial();
+            Type("tap 384 488", "frames 30");
             Assert.True(Menu_LandmarkRestore_Dependant.Get.Showing);
             Assert.Contains("restore the harbour first", Menu_LandmarkRestore_Dependant.Get.GetText("Text_Description").GetText());
 

@@ -128,7 +128,8 @@ namespace Tests.Settings
             StartGame();
             // The theater is restored (its cost paid, its second passed, a tap to finish), and
             // tapped.
-            Type("press TouchBlocker", "frames 60", c_strTheater, "frames 10", "press Button Asset_ButtonUnlock", "frames 90");
+            StartPastTheTutorial();
+            Type(c_strTheater, "frames 10", "press Button Asset_ButtonUnlock", "frames 90");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
             string strTheater = Type("frames 10", c_strTheater, "frames 10", c_strTheater, "frames 30", "items");
 

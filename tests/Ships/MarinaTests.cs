@@ -31,7 +31,7 @@ namespace Tests.Ships
         public void ABoatSailsFromTheMarinaAndItsFishIsCollected()
         {
             StartGame();
-            Type(NewPlayer);
+            StartPastTheTutorial();
             Type(PlaceHouseAndFarm);
             Wait(61);
             Type(FinishHouseAndFarm);

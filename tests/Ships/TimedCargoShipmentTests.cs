@@ -36,7 +36,8 @@ namespace Tests.Ships
         {
             StartGame();
             Assert.Null(TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort));
-            Type(Splash, "frames 60", Harbor, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
+            StartPastTheTutorial();
+            Type(Harbor, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
             Type("frames 10", Harbor, "frames 10");
             TimedCargoShipment pShipment = TimedCargoShipmentPortManager.Get.GetShipmentPort(c_strPort).CurrentShipment;

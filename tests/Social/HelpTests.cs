@@ -20,14 +20,14 @@ namespace Tests.Social
         {
             // The first puts up a sale for the second to find, places a house from the vault,
             // hurries its building, opens its order, the order's good and asks for help with it.
-            Assert.Contains("createHelpTask -> 0", RunProgram("A", [.. Start, .. PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10",
+            Assert.Contains("createHelpTask -> 0", RunProgram("A", [.. NewTown, .. PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10",
                 CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 30",
                 House, "frames 30", "press Menu Context Building Hurry/Scale Parent/Position Offset Parent/Position Parent/Timer Bar/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60",
                 House, "frames 60", House, "frames 30", "press Button Wheat_Icon", "frames 10", "press SlicedButton Asset_Button_RequestHelp_Normal", "frames 60"]));
 
             // The second invests in its mailbox, visits the first, taps the house and helps with
             // the order, paying for the good it doesn't have.
-            Assert.Contains("completeHelpTask -> 0", RunProgram("B", [.. Start, Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60", .. VisitTheSeller,
+            Assert.Contains("completeHelpTask -> 0", RunProgram("B", [.. NewTown, Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60", .. VisitTheSeller,
                 House, "frames 30", "press Menu Context Building Social Help Upgrade/Scale Parent/Position Offset Parent/Position Parent/Button Button_Upgrade_Normal", "frames 30",
                 "press Menu Not Enough Resources/Scale Parent/Position Offset Parent/Position Parent/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60"]));
             // The help's Wheat cost the helper 1 of its 10 hc.

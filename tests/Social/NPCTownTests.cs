@@ -30,19 +30,19 @@ namespace Tests.Social
             int iPort = GameServer::GameServer.Program.Start(0);
             string strSeller = Path.Combine(m_strFolder, "Seller");
             StartTests.CopyResources(strSeller, iPort);
-            StartTests.RunProgram(strSeller, Path.Combine(strSeller, "PersistentData"), "frames 300", "press TouchBlocker", "frames 150",
+            StartTests.RunProgram(strSeller, Path.Combine(strSeller, "PersistentData"), ["frames 300", "press TouchBlocker", "frames 150", .. Tests.WB.CityJobsTests.SkipTutorial,
                 "tap 384 392", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 384 392", "frames 10", "tap 384 392", "frames 10",
                 "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 10",
                 "press TK2D/Parent Object/Menu PlayerMarket CreateSale/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 5",
-                "press SlicedButton Asset_Button_CreateSale", "frames 30", "quit");
+                "press SlicedButton Asset_Button_CreateSale", "frames 30", "quit"]);
 
             // The server's answers come in real time.
             StartGame(iPort);
             m_bRealTime = true;
             Type("frames 300", "press TouchBlocker");
             WaitUntil(() => !Game.GameLogic.Get.IsInitializing);
-            Type("tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30",
-                "press SlicedButton Asset_Listing_Entry");
+            Type([.. Tests.WB.CityJobsTests.SkipTutorial, "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30",
+                "press SlicedButton Asset_Listing_Entry"]);
             WaitUntil(() => !RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && !RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing);
             Assert.True(ResourceManager.Get.GetResourceCount("sc") > 0);
 

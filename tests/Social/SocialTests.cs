@@ -23,7 +23,7 @@ namespace Tests.Social
             // The first town puts up a sale for the second to find, asks for help with the order
             // of a house placed from the vault on (12, 4) (built at once, for hard currency), and
             // opens its own town info from the level bar, on both tabs.
-            string strFirst = RunProgram("A", [.. Start, .. PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10",
+            string strFirst = RunProgram("A", [.. NewTown, .. PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10",
                 Tests.WB.CityJobsTests.Vault, "frames 30", Tests.WB.CityJobsTests.FirstCard, Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
                 House, "frames 30", "press Menu Context Building Hurry/Scale Parent/Position Offset Parent/Position Parent/Timer Bar/ButtonWithCost/Button_Parent/Button Asset_Button_Normal", "frames 60",
                 House, "frames 60", House, "frames 30", "press Button Wheat_Icon", "frames 10", "press SlicedButton Asset_Button_RequestHelp_Normal", "frames 60",
@@ -38,7 +38,7 @@ namespace Tests.Social
             // town comes first and the favourite, flagged as asking for help, after it: a drag
             // scrolls the list to the favourite, a tap visits it; back home, a tap on the first
             // entry visits the computer-run town, whose town info opens too.
-            string strSecond = RunProgram("B", [.. Start, .. VisitTheSeller,
+            string strSecond = RunProgram("B", [.. NewTown, .. VisitTheSeller,
                 "press TK2D/Parent Object/Visiting HUD/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Normal", "frames 30",
                 "press Button Asset_Button_Tab_TownInfo", "frames 10", "press TK2D/Parent Object/View Visitee/SlicedButton Button_Normal", "frames 10",
                 "press Button Asset_FavoriteButtonNormal", "frames 10", "press Button Asset_LikeButtonNormal", "frames 30", Home, "frames 150",

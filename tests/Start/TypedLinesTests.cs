@@ -21,7 +21,7 @@ namespace Tests.Start
         public void AHeldTouchOnTheGroundPansTheView()
         {
             StartGame();
-            Type("press TouchBlocker", "frames 60");
+            StartPastTheTutorial();
             Vector2 vBefore = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(Vector2.zero);
 
             Type("hold 200 650 128 0", "frames 5");

@@ -141,6 +141,7 @@ namespace Tests.Town
         public void AnAchievementStepReachedIsCollectedAtTheBank()
         {
             StartTown();
+            Type(c_strBegin, "frames 10", "press " + c_strSkip, "frames 30");
             BuildingObject pBank = WorldObjectOrganizer.Get.GetLandmarkBuilding("Bank");
             Restore(pBank);
             Later(2);

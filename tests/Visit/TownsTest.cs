@@ -29,6 +29,8 @@ namespace Tests.Visit
 
         // A start of the program: the loading, and the tap that continues into the town.
         protected static readonly string[] Start = { "frames 300", "press TouchBlocker", "frames 150" };
+        // A new town's first start, on past the tutorial.
+        protected static readonly string[] NewTown = [.. Start, .. Tests.WB.CityJobsTests.SkipTutorial];
         // A new town restores its auction house (tap, invest, then tap it once to finish and once
         // to open it), picks its storefront's first slot and puts up its first good, advertised.
         protected static readonly string[] PutUpASale =

@@ -27,26 +27,24 @@ namespace Tests.Visit
             // (the touch goes on to the town, which closes the menus). Then tap the auction house
             // again, pick the slot and the first good, leave the ad out and put it up; open the sale's edit menu
             // and trash it; put it up again and advertise it from its edit menu.
-            string strSeller = RunProgram("A",
-                "frames 300", "press TouchBlocker", "frames 150",
+            string strSeller = RunProgram("A", [.. NewTown,
                 AuctionHouse, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", AuctionHouse, "frames 10", AuctionHouse, "frames 10",
                 Storefront, "frames 10", "press SlicedButton Asset_Button_CreateSale", "frames 10",
                 AuctionHouse, "frames 10", Storefront, "frames 10", FirstGood, "frames 5", "press SlicedButton Asset_Button_Advertise", "press SlicedButton Asset_Button_CreateSale", "frames 30",
                 Storefront, "frames 10", "press Button Button_Trash_Normal", "frames 30",
                 Storefront, "frames 10", FirstGood, "frames 5", "press SlicedButton Asset_Button_Advertise", "press SlicedButton Asset_Button_CreateSale", "frames 30",
-                Storefront, "frames 10", "press Button Asset_Button_Advertise", "frames 30");
+                Storefront, "frames 10", "press Button Asset_Button_Advertise", "frames 30"]);
             Assert.Equal(2, Regex.Matches(strSeller, "addOffering -> 0").Count);
             Assert.Matches("addOffering[\\s\\S]*cancelOffering -> 0[\\s\\S]*addOffering[\\s\\S]*createAdForOffering -> 0", strSeller);
             Assert.Equal(new long[] { 994, 3 }, new[] { Count("A", "sc"), Count("A", "Lumber") });
 
             // The buyer: restore the newsstand, pick the listing, visit, buy from the storefront
             // that opens on arrival, then go home.
-            string strBuyer = RunProgram("B",
-                "frames 300", "press TouchBlocker", "frames 150",
+            string strBuyer = RunProgram("B", [.. NewTown,
                 Newsstand, "frames 10", "press Button Asset_ButtonUnlock", "frames 90", Newsstand, "frames 10", Newsstand, "frames 30",
                 "press SlicedButton Asset_Listing_Entry", "frames 150",
                 Storefront, "frames 30",
-                "press Button Asset_Home_Normal", "frames 120");
+                "press Button Asset_Home_Normal", "frames 120"]);
             Assert.Matches("queryRandomAds -> 0[\\s\\S]*getTownInfo -> 0[\\s\\S]*buyOffering -> 0[\\s\\S]*getGameState -> 0", strBuyer);
             Assert.Equal(new long[] { 979, 7 }, new[] { Count("B", "sc"), Count("B", "Lumber") });
 

@@ -91,7 +91,8 @@ namespace Tests.WB
             Assert.Equal(1, LevelManager.Get.GetLevel("xp", false));
 
             // A tap past the map's edge finds no zone; the tap on the zone opens its menu.
-            Type(Splash, "frames 60", "tap 100 100", "frames 5", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 60");
+            StartPastTheTutorial();
+            Type("tap 100 100", "frames 5", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 60");
 
             Assert.True(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
@@ -109,7 +110,8 @@ namespace Tests.WB
 
             // A tap on the bush at (2, 20) opens its menu; its axe is carried over the bush (its
             // menu sees the drag at the step before the touch lifts).
-            Type(Splash, "frames 60", "tap 64 344", "frames 30", "drag Button Axe_Icon 0 -818", "frames 60");
+            StartPastTheTutorial();
+            Type("tap 64 344", "frames 30", "drag Button Axe_Icon 0 -818", "frames 60");
 
             Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(2, 20)));
             Assert.Equal(lAxes - 1, ResourceManager.Get.GetResourceCount("Axe"));
@@ -121,7 +123,8 @@ namespace Tests.WB
         // player's tap on it that finishes it, then a tap on empty ground.
         private void BuildHouse()
         {
-            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", Ground, "frames 5");
+            StartPastTheTutorial();
+            Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", Ground, "frames 5");
             TimeManager.Get.AdvanceDebugTimeOffset(61);
             Type("frames 10", House, "frames 30", Ground, "frames 5");
             Assert.True((WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject).IsConstructed());

@@ -49,6 +49,9 @@ namespace Tests.WB
         internal const string Farm = "tap 1024 360";
         internal const string OpenGround = "tap 1056 216";
         internal static readonly string[] NewPlayer = { "frames 120", Splash, "frames 120" };
+        // A new player's tutorial waits for a tap on its touch interceptor, which lies over the
+        // town: the tap begins its tour, and the tour's skip button ends it.
+        internal static readonly string[] SkipTutorial = { "press Director User Input Waiting", "frames 10", "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 30" };
         internal const string WheatToFarm = "drag Button Wheat_Icon 50 -968";
         internal const string Hurry = "press Queue Slot 0/Button QueueSlot_Hurryable_Large/ButtonWithCost/Button_Parent/Button Asset_Button_Normal";
         internal static readonly string[] OneWheat = { Farm, "frames 30", WheatToFarm, "frames 5", Hurry, "frames 30", OpenGround, "frames 5", "press Button Wheat_Icon", "frames 30" };
@@ -86,7 +89,8 @@ namespace Tests.WB
 
             // The new player's 1000 sc go on the zone at (6, 4); then the house's confirm opens
             // the menu of the missing coins, and the house stays in the tool.
-            Type(Splash, "frames 60", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 30");
+            StartPastTheTutorial();
+            Type(ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 30");
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
             Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 30");
 

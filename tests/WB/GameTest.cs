@@ -139,6 +139,16 @@ namespace Tests.WB
             Assert.True(pCondition(), "The game did not reach the state in 900 frames");
         }
 
+        // A new player's start past the splash until it has finished (until the intro has played a
+        // touch blocker lies over the town), and the tutorial skipped (it waits for a tap on a
+        // touch interceptor of its own over the town).
+        protected void StartPastTheTutorial()
+        {
+            Type(CityJobsTests.NewPlayer);
+            WaitFor(() => !Game.GameLogic.Get.IsInitializing);
+            Type(CityJobsTests.SkipTutorial);
+        }
+
         // What the game and the server printed since that length of the log.
         protected string LogSince(int iStart)
         {

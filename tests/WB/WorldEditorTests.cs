@@ -17,8 +17,8 @@ namespace Tests.WB
     /// </summary>
     public class WorldEditorTests : GameTest
     {
-        // Past the splash, the HUD's main menu button and the main menu's world editor button.
-        private static readonly string[] Editor = { "press TouchBlocker", "frames 60", "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60" };
+        // The HUD's main menu button and the main menu's world editor button.
+        private static readonly string[] Editor = { "press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60" };
         private const string Confirm = "press Button Asset_Button_WorldEditor_Confirm";
 
         public WorldEditorTests(ITestOutputHelper pOutput) : base(pOutput)
@@ -31,6 +31,7 @@ namespace Tests.WB
             StartGame();
             Vector2i vCell = new Vector2i(16, 4);
             Assert.Null(RoadManager.Get.GetRoadAtLocation(vCell));
+            StartPastTheTutorial();
             Type(Editor);
             Assert.True(Menu_WorldEditor.Get.Showing);
 
@@ -52,6 +53,7 @@ namespace Tests.WB
         {
             StartGame();
             Vector2i vCell = new Vector2i(14, 14);
+            StartPastTheTutorial();
             Type(Editor);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
@@ -71,8 +73,8 @@ namespace Tests.WB
             StartGame();
             // A house from the vault on (12, 4), then the editor, which opens in its move mode with
             // every building's grabber shown, the landmarks' too.
-            Type(Editor[0], Editor[1], CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", CityJobsTests.OpenGround, "frames 5");
-            Type(Editor[2..]);
+            Type(CityJobsTests.Splash, "frames 60", CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", CityJobsTests.OpenGround, "frames 5");
+            Type(Editor);
             Assert.True(StructureGrabber.Get.IsCategoryOn(0));
             Assert.NotEmpty(WorldObjectOrganizer.Get.Buildings_Landmarks);
 

@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up; an item whose collider is switched off takes no touch, and an exception in a handler is logged, as the engine logs a callback's.
+// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up; each touch of the Input that goes down is cast against the items' box colliders and the nearest item under it takes it; an item whose collider is switched off takes no touch, and an exception in a handler is logged, as the engine logs a callback's.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -98,13 +98,15 @@ public class tk2dUIItem : MonoBehaviour
 }
 
 /// <summary>
-/// The touch manager: raises OnInputUpdate every frame, and turns the host's presses into the
-/// items' events.
+/// The touch manager: every frame it hands the Input's touches to the items they land on, then
+/// raises OnInputUpdate; it turns the host's presses into the items' events.
 /// </summary>
 public class tk2dUIManager : MonoBehaviour
 {
 	private static tk2dUIManager s_pInstance;
 	private static List<tk2dUIItem> s_lst_pPressedItems = new List<tk2dUIItem>();
+	// The item that took each finger's touch when it went down, until the touch lifts.
+	private static Dictionary<int, tk2dUIItem> s_dct_iFingerID_to_pItem = new Dictionary<int, tk2dUIItem>();
 	private static tk2dUIItem s_pHeldItem;
 	private static Vector2 s_vHeldPosition;
 
@@ -128,8 +130,71 @@ public class tk2dUIManager : MonoBehaviour
 
 	void Update()
 	{
+		for (int i = 0; i < Input.touchCount; ++i)
+			HandleTouch(Input.GetTouch(i));
 		if (OnInputUpdate != null)
 			OnInputUpdate();
+	}
+
+	/// <summary>
+	/// A touch of the frame: one that goes down is cast against the items, and the nearest item
+	/// under it takes it, gets its moves and lifts it (with a click where it lifts over the item);
+	/// a touch that no item takes reaches nothing here (the town's views read it from the Input).
+	/// </summary>
+	private static void HandleTouch(Touch pTouch)
+	{
+		tk2dUITouch touch = new tk2dUITouch(pTouch.phase, pTouch.fingerId, pTouch.position, Vector2.zero, Time.deltaTime);
+		tk2dUIItem pItem;
+		if (pTouch.phase == TouchPhase.Began)
+		{
+			// A finger that an item holds already is the host's press of that item.
+			if (s_dct_iFingerID_to_pItem.ContainsKey(pTouch.fingerId))
+				return;
+			pItem = ItemAt(pTouch.position);
+			if (pItem == null)
+				return;
+			s_dct_iFingerID_to_pItem[pTouch.fingerId] = pItem;
+			s_lst_pPressedItems.Add(pItem);
+			Raise(pItem, () => pItem.Press(touch));
+		}
+		else if (s_dct_iFingerID_to_pItem.TryGetValue(pTouch.fingerId, out pItem))
+		{
+			if (pTouch.phase == TouchPhase.Moved)
+			{
+				if (s_lst_pPressedItems.Contains(pItem))
+					Raise(pItem, () => pItem.Move(touch));
+				return;
+			}
+			s_dct_iFingerID_to_pItem.Remove(pTouch.fingerId);
+			if (pItem != null && s_lst_pPressedItems.Remove(pItem))
+				Raise(pItem, () => pItem.Release(touch, IsOver(pItem, touch.position)));
+		}
+	}
+
+	/// <summary>
+	/// The item that a touch going down at the screen position lands on: of the items that take a
+	/// touch and have a box collider under it, the nearest to the camera that draws them (the
+	/// main camera draws every item here).
+	/// </summary>
+	private static tk2dUIItem ItemAt(Vector2 vScreenPosition)
+	{
+		Camera pCamera = Camera.main;
+		if (pCamera == null)
+			return null;
+		tk2dUIItem pNearest = null;
+		float fNearest = float.MaxValue;
+		foreach (tk2dUIItem pItem in FindObjectsOfType<tk2dUIItem>())
+		{
+			if (!TakesTouch(pItem) || pItem.GetComponent<BoxCollider>() == null || !IsOver(pItem, vScreenPosition))
+				continue;
+			float fDistance = pCamera.WorldToScreenPoint(pItem.transform.position).z;
+			if (fDistance < fNearest)
+			{
+				pNearest = pItem;
+				fNearest = fDistance;
+			}
+		}
+		return pNearest;
 	}
 
 	/// <summary>
@@ -166,6 +231,8 @@ public class tk2dUIManager : MonoBehaviour
 		if (!TakesTouch(pItem))
 			return false;
 		s_lst_pPressedItems.Add(pItem);
+		// The finger that presses it goes down and up in the Input next: the item has that touch.
+		s_dct_iFingerID_to_pItem[0] = pItem;
 		Raise(pItem, () =>
 		{
 			pItem.Press(new tk2dUITouch(TouchPhase.Began, 0, vScreenPosition, Vector2.zero, 0f));
