@@ -201,8 +201,8 @@ namespace Tests.Town
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
-        // Job: the quest the tutorial's end shows is opened from the quests menu; its objective
-        // (a donation of 50 sc to the park) is paid with its button and the finished quest's
+        // Job: the quest the tutorial's end shows is opened from the quests menu, whose details
+        // read in words; its objective (a donation of 50 sc to the park) is paid with its button and the finished quest's
         // reward (5 hc) collected with the next.
         [Fact]
         public void AQuestIsOpenedItsObjectiveDoneAndItsRewardCollected()
@@ -215,6 +215,9 @@ namespace Tests.Town
 
             Type("press Menu Quests/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30");
             Assert.Equal(QuestStatus.Revealed_Started, pQuest.Status);
+            Assert.Equal("Your Town", Menu_QuestDetails.Get.GetText("QuestLineName").GetText());
+            Assert.Equal("A Park for the Town", Menu_QuestDetails.Get.GetText("QuestName").GetText());
+            Assert.Equal("Feed the Park", Menu_QuestDetails.Get.GetText("ObjectivesPanel_ObjectiveName").GetText());
             PressLast(c_strQuestButton);
             Assert.True(pQuest.Objectives[0].IsComplete());
             Assert.Equal(lSC - 50, ResourceManager.Get.GetResourceCount("sc"));
