@@ -61,19 +61,25 @@ namespace Tests.Start
         }
 
         // Job: a new player skips the tutorial (a tap begins its tour, the skip button ends it)
-        // and quits; a second start on the same folder reaches the HUD, with no exception in
-        // either.
+        // and quits; a second start on the same folder reaches the HUD, its view on an unrestored
+        // landmark, whose restore menu a tap on the screen's centre opens; a third start, within
+        // the focus's cooldown, opens on the default view, where no landmark stands. No exception
+        // in any.
         [Fact]
-        public void AReturningPlayerWhoSkippedTheTutorialStartsToTheHUD()
+        public void AReturningPlayerWhoSkippedTheTutorialStartsToTheHUDOnAnUnrestoredLandmark()
         {
             string strFirst = RunStart(m_strFolder, "frames 300", "press TouchBlocker", "frames 600", "press TK2D/Parent Object/Director User Input Waiting", "frames 10",
                 "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 150", "quit");
-            string strSecond = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), "frames 300", "press TouchBlocker", "frames 60", "items", "quit");
+            string[] ary_strLater = { "frames 300", "press TouchBlocker", "frames 60", "items", "tap 640 360", "frames 30", "items", "quit" };
+            string strSecond = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), ary_strLater);
+            string strThird = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), ary_strLater);
 
             Assert.Contains("> press TK2D/Parent Object/SlicedButton Asset_Normal\n", strFirst);
             Assert.Matches("> [0-9]+ " + c_strHUD + "Button Asset_Button_MainMenu_Normal\n", strSecond);
             Assert.DoesNotContain("Director User Input Waiting", strSecond);
-            foreach (string strOutput in new[] { strFirst, strSecond })
+            Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu Feature Tease/.*/Button Asset_ButtonUnlock\n", strSecond);
+            Assert.DoesNotContain("Menu Feature Tease", strThird);
+            foreach (string strOutput in new[] { strFirst, strSecond, strThird })
             {
                 Assert.DoesNotContain("Exception", strOutput);
                 Assert.DoesNotContain("Error:", strOutput);
