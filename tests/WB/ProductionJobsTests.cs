@@ -130,14 +130,14 @@ namespace Tests.WB
         }
 
         [Fact]
-        public void TheHotelFromTheVaultOpensItsMenu()
+        public void TheHotelFromTheVaultOpensItsMenuAndIsSold()
         {
             BuildHouseAndFarm();
             FillFirstOrder();
             Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120", AcceptLevelUp, "frames 120");
 
             // The hotel card leads the vault; the hotel on (16, 12) builds in five minutes, a tap
-            // finishes it and the next opens its menu.
+            // finishes it and the next opens its menu, which shows its guests (0 or more).
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 768 488", "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
             Type("tap 768 488", "frames 30", OpenGround, "frames 5", "tap 768 488", "frames 30");
@@ -146,6 +146,14 @@ namespace Tests.WB
             Assert.Equal("Hotel_01", pHotel.Spec.UniqueWorldObjectID);
             Assert.True(pHotel.IsConstructed());
             Assert.NotNull(UnityEngine.GameObject.Find("Menu Context Building Hotel/Scale Parent/Position Offset Parent/Position Parent/Button Asset_GuestIcon"));
+            Game.Menu_Context_Building_Hotel pMenu = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>().ContextMenu.BaseMenu as Game.Menu_Context_Building_Hotel;
+            Assert.InRange(int.Parse(pMenu.GetText("Text_Guests").GetText()), 0, int.MaxValue);
+
+            // Its menu closed, the hotel picked up is sold for half its cost (250 sc).
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            Type(OpenGround, "frames 5", "hold 768 488 0 0", "frames 5", "press Sprite Asset_Button_Decal_Sell", "frames 10", "press SlicedButton Asset_Button_SellConfirm_Normal", "frames 90");
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)));
+            Assert.Equal(lSC + 250, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Exception", m_pLog.ToString());
         }
 
