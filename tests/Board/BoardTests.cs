@@ -256,7 +256,7 @@ namespace Tests.Board
 
             Assert.Equal(1025, Coins());
             Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
-            Type(TapAt(pVisitor.GridLocation), "frames 30");
+            Type(TapAt(TestPoint(pVisitor)), "frames 30");
             Assert.Equal(1025, Coins());
         }
 
@@ -446,12 +446,12 @@ namespace Tests.Board
             Type("command time mark", "command time set 00:00:" + iSeconds, "frames 30");
         }
 
-        // The player's tap on what walks or drives in the town, where nothing else that takes a
-        // tap is near, opens its reward menu, whose tap collects the reward.
+        // The player's tap on what walks (on its own point) or drives in the town, where nothing
+        // else that takes a tap is near, opens its reward menu, whose tap collects the reward.
         private void TapForReward(object pMover, string strMenu)
         {
             WaitUntilAlone(pMover);
-            Vector2 vGridLocation = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : ((RALREVAN.WB.Person)pMover).GridLocation;
+            Vector2 vGridLocation = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : TestPoint((RALREVAN.WB.Person)pMover);
             string strOutput = Type(TapAt(vGridLocation), "frames 30", "items");
             Assert.Contains(strMenu + "/SlicedButton Button_Normal", strOutput);
             Type("press " + strMenu + "/SlicedButton Button_Normal", "frames 150");

@@ -330,12 +330,6 @@ namespace Tests.Town
             Type("frames 30");
         }
 
-        // Where a tap takes a person: its place moved by half its size right and its size up.
-        private static Vector2 TestPoint(Person pPerson)
-        {
-            return pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize;
-        }
-
         private static WorldObject ObjectAt(Vector2 vGridLocation)
         {
             return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i((int)vGridLocation.x, (int)vGridLocation.y));

@@ -157,17 +157,23 @@ namespace Tests.WB
         }
 
         // A tap takes a clickable car within two cells of it each way, and a person that takes
-        // taps (an interactive person, an NPC or jail's visitor) whose test point (its place moved
-        // by half its size right and its size up) lies there; half a cell more for their moves.
+        // taps (an interactive person, an NPC or jail's visitor) whose test point lies within half
+        // a cell of it each way; half a cell more for their moves.
         private static readonly System.Collections.Generic.List<int> s_lst_iTappedPersonTypes = new System.Collections.Generic.List<int> { (int)Game.PersonType.Interactive, (int)Game.PersonType.NPCPerson, (int)Game.PersonType.JailbirdJake };
 
         private static bool IsAlone(object pMover, bool bPersonsToo)
         {
-            Vector2 vAt = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : ((RALREVAN.WB.Person)pMover).GridLocation;
-            Predicate<Vector2> pNear = vOther => Mathf.Abs(vOther.x - vAt.x) < 2.5f && Mathf.Abs(vOther.y - vAt.y) < 2.5f;
-            return !RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar != pMover && pCar.Spec.Clickable && pNear(pCar.CurrentLocation)) &&
+            Vector2 vAt = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : TestPoint((RALREVAN.WB.Person)pMover);
+            Func<Vector2, float, bool> pNear = (vOther, fReach) => Mathf.Abs(vOther.x - vAt.x) < fReach && Mathf.Abs(vOther.y - vAt.y) < fReach;
+            return !RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar != pMover && pCar.Spec.Clickable && pNear(pCar.CurrentLocation, 2.5f)) &&
                    (!bPersonsToo || !RALREVAN.WB.PersonManager.Get.AllPersons.Exists(pPerson => pPerson != pMover && s_lst_iTappedPersonTypes.Contains(pPerson.PersonIdentity.PersonTypeId) &&
-                                                                    pNear(pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize)));
+                                                                    pNear(TestPoint(pPerson), 1.0f)));
+        }
+
+        // Where a tap takes a person: its place moved by half its size right and its size up.
+        protected static Vector2 TestPoint(RALREVAN.WB.Person pPerson)
+        {
+            return pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize;
         }
 
         protected static void Frames(int iCount)

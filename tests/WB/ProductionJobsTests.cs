@@ -1,6 +1,7 @@
 using System.Linq;
 using RALREVAN;
 using RALREVAN.WB;
+using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 using static Tests.WB.CityJobsTests;
@@ -140,6 +141,11 @@ namespace Tests.WB
             // finishes it and the next opens its menu, which shows its guests (0 or more).
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 768 488", "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
+            // Jail's visitor comes and goes, five minutes a visit, until one stands beside the
+            // hotel, within two cells of the taps on it: they go to the hotel all the same.
+            for (int i = 0; i < 60 && !IsVisitorBesideTheHotel(); ++i)
+                Wait(311);
+            Assert.True(IsVisitorBesideTheHotel());
             Type("tap 768 488", "frames 30", OpenGround, "frames 5", "tap 768 488", "frames 30");
 
             BuildingObject pHotel = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)) as BuildingObject;
@@ -181,6 +187,15 @@ namespace Tests.WB
         private static BuildingObject House_12_4()
         {
             return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
+        }
+
+        // Jail's visitor's test point lies within two cells each way of the hotel's tapped point
+        // (18, 14), but off it.
+        private static bool IsVisitorBesideTheHotel()
+        {
+            Person pVisitor = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
+            Vector2 vOffset = pVisitor == null ? Vector2.zero : TestPoint(pVisitor) - new Vector2(18.0f, 14.0f);
+            return Mathf.Abs(vOffset.x) < 2.0f && Mathf.Abs(vOffset.y) < 2.0f && vOffset.magnitude > 1.0f;
         }
 
         private static int QueuedGoods()
