@@ -202,8 +202,8 @@ namespace Tests.Town
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
-        // Job: the quest the tutorial's end shows is opened from the quests menu; its objective
-        // (a donation of 50 sc to the park) is paid with its button and the finished quest's
+        // Job: the quest the tutorial's end shows is opened from the quests menu, whose details
+        // read in words; its objective (a donation of 50 sc to the park) is paid with its button and the finished quest's
         // reward (5 hc) collected with the next.
         [Fact]
         public void AQuestIsOpenedItsObjectiveDoneAndItsRewardCollected()
@@ -216,6 +216,9 @@ namespace Tests.Town
 
             Type("press Menu Quests/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30");
             Assert.Equal(QuestStatus.Revealed_Started, pQuest.Status);
+            Assert.Equal("Your Town", Menu_QuestDetails.Get.GetText("QuestLineName").GetText());
+            Assert.Equal("A Park for the Town", Menu_QuestDetails.Get.GetText("QuestName").GetText());
+            Assert.Equal("Feed the Park", Menu_QuestDetails.Get.GetText("ObjectivesPanel_ObjectiveName").GetText());
             PressLast(c_strQuestButton);
             Assert.True(pQuest.Objectives[0].IsComplete());
             Assert.Equal(lSC - 50, ResourceManager.Get.GetResourceCount("sc"));
@@ -326,12 +329,6 @@ namespace Tests.Town
         {
             TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
             Type("frames 30");
-        }
-
-        // Where a tap takes a person: its place moved by half its size right and its size up.
-        private static Vector2 TestPoint(Person pPerson)
-        {
-            return pPerson.GridLocation + new Vector2(0.5f, 1.0f) * pPerson.Spec.CullingGridSize;
         }
 
         private static WorldObject ObjectAt(Vector2 vGridLocation)

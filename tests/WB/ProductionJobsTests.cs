@@ -1,6 +1,7 @@
 using System.Linq;
 using RALREVAN;
 using RALREVAN.WB;
+using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 using static Tests.WB.CityJobsTests;
@@ -130,22 +131,35 @@ namespace Tests.WB
         }
 
         [Fact]
-        public void TheHotelFromTheVaultOpensItsMenu()
+        public void TheHotelFromTheVaultOpensItsMenuAndIsSold()
         {
             BuildHouseAndFarm();
             FillFirstOrder();
             Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120", AcceptLevelUp, "frames 120");
 
             // The hotel card leads the vault; the hotel on (16, 12) builds in five minutes, a tap
-            // finishes it and the next opens its menu.
+            // finishes it and the next opens its menu, which shows its guests (0 or more).
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 768 488", "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
+            // Jail's visitor comes and goes, five minutes a visit, until one stands beside the
+            // hotel, within two cells of the taps on it: they go to the hotel all the same.
+            for (int i = 0; i < 60 && !IsVisitorBesideTheHotel(); ++i)
+                Wait(311);
+            Assert.True(IsVisitorBesideTheHotel());
             Type("tap 768 488", "frames 30", OpenGround, "frames 5", "tap 768 488", "frames 30");
 
             BuildingObject pHotel = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)) as BuildingObject;
             Assert.Equal("Hotel_01", pHotel.Spec.UniqueWorldObjectID);
             Assert.True(pHotel.IsConstructed());
             Assert.NotNull(UnityEngine.GameObject.Find("Menu Context Building Hotel/Scale Parent/Position Offset Parent/Position Parent/Button Asset_GuestIcon"));
+            Game.Menu_Context_Building_Hotel pMenu = ToolManager.Get.GetTool<RALREVAN.WB2D.Tool_InteractWithObject>().ContextMenu.BaseMenu as Game.Menu_Context_Building_Hotel;
+            Assert.InRange(int.Parse(pMenu.GetText("Text_Guests").GetText()), 0, int.MaxValue);
+
+            // Its menu closed, the hotel picked up is sold for half its cost (250 sc).
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+            Type(OpenGround, "frames 5", "hold 768 488 0 0", "frames 5", "press Sprite Asset_Button_Decal_Sell", "frames 10", "press SlicedButton Asset_Button_SellConfirm_Normal", "frames 90");
+            Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)));
+            Assert.Equal(lSC + 250, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Exception", m_pLog.ToString());
         }
 
@@ -173,6 +187,15 @@ namespace Tests.WB
         private static BuildingObject House_12_4()
         {
             return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
+        }
+
+        // Jail's visitor's test point lies within two cells each way of the hotel's tapped point
+        // (18, 14), but off it.
+        private static bool IsVisitorBesideTheHotel()
+        {
+            Person pVisitor = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
+            Vector2 vOffset = pVisitor == null ? Vector2.zero : TestPoint(pVisitor) - new Vector2(18.0f, 14.0f);
+            return Mathf.Abs(vOffset.x) < 2.0f && Mathf.Abs(vOffset.y) < 2.0f && vOffset.magnitude > 1.0f;
         }
 
         private static int QueuedGoods()
