@@ -241,14 +241,16 @@ namespace Game
         /// After a selecting tap in the home world, a finished party is ended and selection is
         /// cancelled, while a party still running keeps the selection. Built utility structures
         /// forward the tap to UtilitiesManager instead of being selected. Outside the home and NPC
-        /// worlds, a building hosting an active party stays selectable.
+        /// worlds, a building hosting an active party is selected.
         /// </summary>
         public override void HandleInput_TouchDown(out bool bObjectShouldBecomeSelected)
         {
             BuildingSpec_Game pGenericBuildingSpec = Spec as BuildingSpec_Game;
             base.HandleInput_TouchDown(out bObjectShouldBecomeSelected);
 
-            if (bObjectShouldBecomeSelected)
+            // Visiting, the base selects only a building that needs help; one hosting an active
+            // party is selected too, below.
+            if (bObjectShouldBecomeSelected || (!GameLogic.Get.IsInHomeWorld() && PartyManager.Get.IsHostingActiveParty(this)))
             {
                 // Notify the script system that the player tapped on the building
                 DirectorScriptRunner.Get.Notify_ManualContinue();

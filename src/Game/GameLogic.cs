@@ -412,6 +412,13 @@ namespace Game
                 pCoroutine_HelpTasks = RALREVANEngine.Get.StartCoroutine(TrackCoroutine(SocialHelpManager.Get.CheckForHelpTasks()));
             }
 
+            // The parties of the town (the player's own or the visited one) come from the server;
+            // a computer-run town has none.
+            if (FeaturesManager.Get.IsFeatureEnabled("Parties") && !RALREVAN.DebugOptions.Get.OfflineMode && !IsInNPCWorld())
+            {
+                SocialUserEventManager.Get.FetchUserEvents();
+            }
+
             Resources.UnloadUnusedAssets();
             
             // m_bInitializing is only true during the first world startup after launch. Analytics

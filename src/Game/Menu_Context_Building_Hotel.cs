@@ -471,22 +471,22 @@ namespace Game
                 case HotelMenu_PartyState.NONE:
                 break;
 
+                // The Party button made by CreateStandardDisplay throws the party.
                 case HotelMenu_PartyState.CanHost:
                 break;
 
+                // No party can be thrown or joined: the Party button takes no press.
                 case HotelMenu_PartyState.CannotHost:
-                break;
-
                 case HotelMenu_PartyState.Hosting:
-                break;
-
                 case HotelMenu_PartyState.Joined:
-                break;
-
-                case HotelMenu_PartyState.Joinable:
-                break;
-
                 case HotelMenu_PartyState.Full:
+                    GetButton( "Button_ThrowParty" ).DisableCollider( );
+                break;
+
+                // The visited town's party: the Party button joins it.
+                case HotelMenu_PartyState.Joinable:
+                    DestroyButton( "Button_ThrowParty" );
+                    CreateButton( "Button_ThrowParty", m_pConfig.ButtonConfig_Party, OnClick_JoinParty );
                 break;
 
                 case HotelMenu_PartyState.COUNT:

@@ -14,21 +14,25 @@ namespace Tests.Transport
     /// <summary>
     /// A hotel's party in the whole game brought up by the start program's scene online, against
     /// the server stand-in listening in this process: the hotel card of level 2 (reached with the
-    /// house's orders) built on (16, 12); a party lasts ten seconds, one at a time, ten minutes
-    /// apart.
+    /// house's orders) built on (16, 12); a party lasts five minutes, one at a time, ten minutes
+    /// apart. A second player, through the start program, finds the town's sale at its newsstand,
+    /// visits it and joins the party.
     /// </summary>
     public class PartyTests : GameTest
     {
         private const string Hotel = "tap 768 488";
+        private const string Party = "press SlicedButton Asset_Button_Party_Normal";
 
         public PartyTests(ITestOutputHelper pOutput) : base(pOutput)
         {
         }
 
         [Fact]
-        public void AHotelHostsAPartyOnTheServerAndEndsIt()
+        public void AHotelHostsAPartyThatAVisitorJoinsAndEndsIt()
         {
-            StartGame(GameServer::GameServer.Program.Start(0));
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bCommandLine = true;
+            StartGame(iPort);
             Type(NewPlayer);
             Type(PlaceHouseAndFarm);
             Wait(61);
@@ -41,27 +45,35 @@ namespace Tests.Transport
             Wait(301);
             Type(Hotel, "frames 30", OpenGround, "frames 5");
             BuildingObject_Game pHotel = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)) as BuildingObject_Game;
-            Assert.Equal(HotelMenu_PartyState.CanHost, PartyManager.Get.GetMenuState(pHotel));
 
-            // The hotel's menu throws the party, which the server takes as a user event; the
-            // server's answers come in real time.
+            // A sale for the visitor to find; then the hotel's menu throws the party, which the
+            // server takes as a user event. The server's answers come in real time.
             m_bRealTime = true;
+            Type([.. Tests.Visit.TownsTest.PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10"]);
             int iParty = m_pLog.GetStringBuilder().Length;
-            Type(Hotel, "frames 30", "press SlicedButton Asset_Button_Party_Normal");
+            Type(Hotel, "frames 30", Party);
             WaitFor(() => PartyManager.Get.IsHostingActiveParty(pHotel) && LogSince(iParty).Contains("createUserEvent -> 0"));
-            Type(OpenGround, "frames 5");
+            // The menu, rebuilt for the party it hosts, takes no second one.
+            Assert.Contains("Asset_Button_Party_Normal (took no press)", Type(Party, "frames 30", OpenGround, "frames 5"));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(LogSince(iParty), "createUserEvent"));
 
-            // Once over, a tap on the hotel ends it: the server gives its guests and deletes it,
-            // and the next party waits.
-            Wait(11);
+            // The visitor, from its newsstand, visits the town, taps the hotel and joins: its
+            // menu offers the join no more.
+            string strVisitor = System.IO.Path.Combine(m_strFolder, "Visitor");
+            Tests.Start.StartTests.CopyResources(strVisitor, iPort);
+            string strVisit = Tests.Start.StartTests.RunProgram(strVisitor, System.IO.Path.Combine(strVisitor, "PersistentData"),
+                [.. Tests.Visit.TownsTest.Start, .. Tests.Visit.TownsTest.VisitTheSeller, Hotel, "frames 30", Party, "frames 60", "items"]);
+            string strJoin = "> press TK2D/Parent Object/Menu Context Building Hotel/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_Party_Normal\n";
+            Assert.Contains(strJoin, strVisit);
+            Assert.DoesNotContain("Asset_Button_Party_Normal", strVisit.Substring(strVisit.IndexOf(strJoin) + strJoin.Length));
+            Assert.Contains("joinUserEvent -> 0", LogSince(iParty));
+            WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel).NumParticipants == 1);
+
+            // Once over, a tap on the hotel ends it: the server lists its guest and deletes it.
             int iEnd = m_pLog.GetStringBuilder().Length;
-            Type(Hotel);
+            Type("command time mark", "command time set 00:05:00", "frames 30", Hotel);
             WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel) == null && LogSince(iEnd).Contains("deleteUserEvent -> 0"));
-            string strEnd = LogSince(iEnd);
-            Assert.Contains("getUserEventParticipants -> 0", strEnd);
-            Assert.Contains("deleteUserEvent -> 0", strEnd);
-            Assert.Null(SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel));
-            Assert.Equal(HotelMenu_PartyState.CannotHost, PartyManager.Get.GetMenuState(pHotel));
+            Assert.Contains("getUserEventParticipants -> 0", LogSince(iEnd));
             Assert.DoesNotContain("Exception", m_pLog.ToString());
         }
     }

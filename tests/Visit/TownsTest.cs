@@ -28,10 +28,10 @@ namespace Tests.Visit
         private readonly int m_iPort;
 
         // A start of the program: the loading, and the tap that continues into the town.
-        protected static readonly string[] Start = { "frames 300", "press TouchBlocker", "frames 150" };
+        internal static readonly string[] Start = { "frames 300", "press TouchBlocker", "frames 150" };
         // A new town restores its auction house (tap, invest, then tap it once to finish and once
         // to open it), picks its storefront's first slot and puts up its first good, advertised.
-        protected static readonly string[] PutUpASale =
+        internal static readonly string[] PutUpASale =
         {
             "tap 384 392", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 384 392", "frames 10", "tap 384 392", "frames 10",
             "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 10",
@@ -40,7 +40,7 @@ namespace Tests.Visit
         };
         // A new town restores its newsstand the same way, picks the first listing and visits its
         // seller, whose storefront opens on arrival and is closed.
-        protected static readonly string[] VisitTheSeller =
+        internal static readonly string[] VisitTheSeller =
         {
             "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30",
             "press SlicedButton Asset_Listing_Entry", "frames 150", "press SlicedButton Asset_Button_Close_Normal", "frames 10"
