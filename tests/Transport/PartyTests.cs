@@ -1,7 +1,11 @@
 extern alias GameServer;
+using System.IO;
+using System.Text.RegularExpressions;
 using Game;
 using RALREVAN;
 using RALREVAN.WB;
+using Tests.Start;
+using Tests.Visit;
 using Tests.WB;
 using Xunit;
 using Xunit.Abstractions;
@@ -20,7 +24,11 @@ namespace Tests.Transport
     /// </summary>
     public class PartyTests : GameTest
     {
-        private const string Hotel = "tap 768 488";
+        // The hotel's cell (16, 12), where its card is placed; a tap on the built hotel is on its
+        // far half, away from the sidewalk where the people (jail's visitor too) walk and take
+        // a tap.
+        private const string Cell_16_12 = "tap 768 488";
+        private const string Hotel = "tap 720 512";
         private const string Party = "press SlicedButton Asset_Button_Party_Normal";
 
         public PartyTests(ITestOutputHelper pOutput) : base(pOutput)
@@ -41,7 +49,7 @@ namespace Tests.Transport
             Type(House, "frames 30", FillOrder, "frames 60", OpenGround, "frames 5");
             Type(OneWheat);
             Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120", AcceptLevelUp, "frames 120");
-            Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, Hotel, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
+            Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, Cell_16_12, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
             Type(Hotel, "frames 30", OpenGround, "frames 5");
             BuildingObject_Game pHotel = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)) as BuildingObject_Game;
@@ -49,23 +57,24 @@ namespace Tests.Transport
             // A sale for the visitor to find; then the hotel's menu throws the party, which the
             // server takes as a user event. The server's answers come in real time.
             m_bRealTime = true;
-            Type([.. Tests.Visit.TownsTest.PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10"]);
+            Type([.. TownsTest.PutUpASale, "press SlicedButton Asset_Button_Close_Normal", "frames 10"]);
             int iParty = m_pLog.GetStringBuilder().Length;
             Type(Hotel, "frames 30", Party);
             WaitFor(() => PartyManager.Get.IsHostingActiveParty(pHotel) && LogSince(iParty).Contains("createUserEvent -> 0"));
             // The menu, rebuilt for the party it hosts, takes no second one.
             Assert.Contains("Asset_Button_Party_Normal (took no press)", Type(Party, "frames 30", OpenGround, "frames 5"));
-            Assert.Single(System.Text.RegularExpressions.Regex.Matches(LogSince(iParty), "createUserEvent"));
+            Assert.Single(Regex.Matches(LogSince(iParty), "createUserEvent"));
 
             // The visitor, from its newsstand, visits the town, taps the hotel and joins: its
             // menu offers the join no more.
-            string strVisitor = System.IO.Path.Combine(m_strFolder, "Visitor");
-            Tests.Start.StartTests.CopyResources(strVisitor, iPort);
-            string strVisit = Tests.Start.StartTests.RunProgram(strVisitor, System.IO.Path.Combine(strVisitor, "PersistentData"),
-                [.. Tests.Visit.TownsTest.Start, .. Tests.Visit.TownsTest.VisitTheSeller, Hotel, "frames 30", Party, "frames 60", "items"]);
+            string strVisitor = Path.Combine(m_strFolder, "Visitor");
+            StartTests.CopyResources(strVisitor, iPort);
+            string strVisit = StartTests.RunProgram(strVisitor, Path.Combine(strVisitor, "PersistentData"),
+                [.. TownsTest.Start, .. TownsTest.VisitTheSeller, Hotel, "frames 30", Party, "frames 60", "items"]);
             string strJoin = "> press TK2D/Parent Object/Menu Context Building Hotel/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_Party_Normal\n";
-            Assert.Contains(strJoin, strVisit);
+            Assert.True(strVisit.Contains(strJoin), strVisit);
             Assert.DoesNotContain("Asset_Button_Party_Normal", strVisit.Substring(strVisit.IndexOf(strJoin) + strJoin.Length));
+            // The server took the visitor as a guest and told the host.
             Assert.Contains("joinUserEvent -> 0", LogSince(iParty));
             WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel).NumParticipants == 1);
 
