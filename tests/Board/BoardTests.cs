@@ -259,7 +259,7 @@ namespace Tests.Board
             // drives the town's roads, is out of the tap's reach. The menu that his first tap
             // opens lies over the town and takes the second, which collects the reward.
             WaitUntilAlone(pVisitor);
-            string strTap = TapAt(pVisitor.GridLocation);
+            string strTap = TapAt(TestPoint(pVisitor));
             string strOutput = Type(strTap, "frames 3", strTap, "items");
             Assert.Single(Regex.Matches(strOutput, "Menu GoToJail Reward/SlicedButton Button_Normal\n"));
             Type("frames 150");
