@@ -41,7 +41,8 @@ namespace Tests.Transport
             int iPort = GameServer::GameServer.Program.Start(0);
             m_bCommandLine = true;
             StartGame(iPort);
-            Type(NewPlayer);
+            // The tutorial's touch interceptor lies over the town until it is skipped.
+            StartPastTheTutorial();
             Type(PlaceHouseAndFarm);
             Wait(61);
             Type(FinishHouseAndFarm);
@@ -78,9 +79,11 @@ namespace Tests.Transport
             Assert.Contains("joinUserEvent -> 0", LogSince(iParty));
             WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel).NumParticipants == 1);
 
-            // Once over, a tap on the hotel ends it: the server lists its guest and deletes it.
+            // Once over, the hotel's rent is ready too and a tap on the hotel would collect it: its
+            // bubble collects it first, then a tap on the hotel ends the party: the server lists
+            // its guest and deletes it.
             int iEnd = m_pLog.GetStringBuilder().Length;
-            Type("command time mark", "command time set 00:05:00", "frames 30", Hotel);
+            Type("command time mark", "command time set 00:05:00", "frames 30", "press Hotel_01/Bubble Root/Button Icon_sc", "frames 30", Hotel);
             WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel) == null && LogSince(iEnd).Contains("deleteUserEvent -> 0"));
             Assert.Contains("getUserEventParticipants -> 0", LogSince(iEnd));
             Assert.DoesNotContain("Exception", m_pLog.ToString());
