@@ -33,14 +33,14 @@ namespace Tests.Social
             // The help's Wheat cost the helper 1 of its 10 hc.
             Assert.Equal(9, Count("B", "hc"));
 
-            // The first, on its next start, finds the help done and taps the house: a thank-you
-            // goes to the helper.
-            Assert.Contains("sendMessage -> 0", RunProgram("A", [.. Start, House, "frames 60"]));
+            // The first, on its next start, pans the view from the newsstand back, finds the help
+            // done and taps the house: a thank-you goes to the helper.
+            Assert.Contains("sendMessage -> 0", RunProgram("A", [.. StartOnTheNewsstand, House, "frames 60"]));
 
-            // The helper, on its next start, finds its hc as the help left them, takes the message
-            // in and finishes its mailbox, whose unread-mail bubble opens the inbox; it reads the
-            // thank-you and deletes it.
-            string strLog = RunProgram("B", [.. Start, Mailbox, "frames 60", "press Button Bubble_Mail", "frames 60",
+            // The helper, on its next start, pans the view from the auction house back, finds its
+            // hc as the help left them, takes the message in and finishes its mailbox, whose
+            // unread-mail bubble opens the inbox; it reads the thank-you and deletes it.
+            string strLog = RunProgram("B", [.. StartOnTheAuctionHouse, Mailbox, "frames 60", "press Button Bubble_Mail", "frames 60",
                 "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30",
                 "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30",
                 "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30", "items"]);

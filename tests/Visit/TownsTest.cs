@@ -31,6 +31,12 @@ namespace Tests.Visit
         internal static readonly string[] Start = { "frames 300", "press TouchBlocker", "frames 150" };
         // A new town's first start, on past the tutorial.
         internal static readonly string[] NewTown = [.. Start, .. Tests.WB.CityJobsTests.SkipTutorial];
+        // A town's next start after the tutorial opens its view on its first unrestored landmark:
+        // the auction house's on (10, 18), or once it is restored the newsstand's on (14, 18); a
+        // touch held there pans the view back to the default one on (12, 12), where the tests' map
+        // positions lie.
+        internal static readonly string[] StartOnTheNewsstand = [.. Start, "hold 640 360 -128 128", "frames 5"];
+        internal static readonly string[] StartOnTheAuctionHouse = [.. Start, "hold 640 360 -256 64", "frames 5"];
         // A new town restores its auction house (tap, invest, then tap it once to finish and once
         // to open it), picks its storefront's first slot and puts up its first good, advertised.
         internal static readonly string[] PutUpASale =

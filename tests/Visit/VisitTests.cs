@@ -48,10 +48,10 @@ namespace Tests.Visit
             Assert.Matches("queryRandomAds -> 0[\\s\\S]*getTownInfo -> 0[\\s\\S]*buyOffering -> 0[\\s\\S]*getGameState -> 0", strBuyer);
             Assert.Equal(new long[] { 979, 7 }, new[] { Count("B", "sc"), Count("B", "Lumber") });
 
-            // The seller, on its next start, taps its auction house and collects the sold sale.
-            Assert.Contains("collectPurchasedOffering -> 0", RunProgram("A",
-                "frames 300", "press TouchBlocker", "frames 150",
-                AuctionHouse, "frames 10", Storefront, "frames 60"));
+            // The seller, on its next start, pans the view from the newsstand back, taps its
+            // auction house and collects the sold sale.
+            Assert.Contains("collectPurchasedOffering -> 0", RunProgram("A", [.. StartOnTheNewsstand,
+                AuctionHouse, "frames 10", Storefront, "frames 60"]));
             Assert.Equal(new long[] { 1014, 3 }, new[] { Count("A", "sc"), Count("A", "Lumber") });
         }
     }
