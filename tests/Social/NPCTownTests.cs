@@ -1,4 +1,3 @@
-extern alias GameServer;
 using System.IO;
 using RALREVAN;
 using Tests.Start;
@@ -27,7 +26,7 @@ namespace Tests.Social
         [Fact]
         public void TheComputerRunTownShowsItsOwnCoinsAfterAnotherTownsVisit()
         {
-            int iPort = GameServer::GameServer.Program.Start(0);
+            Tests.Visit.TownsTest.LoadServer(nameof(NPCTownTests), out int iPort);
             string strSeller = Path.Combine(m_strFolder, "Seller");
             StartTests.CopyResources(strSeller, iPort);
             StartTests.RunProgram(strSeller, Path.Combine(strSeller, "PersistentData"), ["frames 300", "press TouchBlocker", "frames 150", .. Tests.WB.CityJobsTests.SkipTutorial,

@@ -1,4 +1,3 @@
-extern alias GameServer;
 using System.IO;
 using System.Text.RegularExpressions;
 using Game;
@@ -38,7 +37,7 @@ namespace Tests.Transport
         [Fact]
         public void AHotelHostsAPartyThatAVisitorJoinsAndEndsIt()
         {
-            int iPort = GameServer::GameServer.Program.Start(0);
+            Tests.Visit.TownsTest.LoadServer(nameof(PartyTests), out int iPort);
             m_bCommandLine = true;
             StartGame(iPort);
             // The tutorial's touch interceptor lies over the town until it is skipped.

@@ -61,9 +61,17 @@ namespace Tests.Visit
         {
             m_pServerLog = TextWriter.Synchronized(m_pLog);
             Console.SetOut(m_pServerLog);
-            Assembly pServer = new AssemblyLoadContext(GetType().Name).LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
-            m_iPort = (int)pServer.GetType("GameServer.Program").GetMethod("Start").Invoke(null, new object[] { (ushort)0 });
+            Assembly pServer = LoadServer(GetType().Name, out m_iPort);
             m_pWorld = pServer.GetType("GameServer.World").GetProperty("Get").GetValue(null);
+        }
+
+        // A server stand-in of the test's own, listening on a free port, so that only the test's
+        // towns and sales are on it.
+        internal static Assembly LoadServer(string strName, out int iPort)
+        {
+            Assembly pServer = new AssemblyLoadContext(strName).LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
+            iPort = (int)pServer.GetType("GameServer.Program").GetMethod("Start").Invoke(null, new object[] { (ushort)0 });
+            return pServer;
         }
 
         public void Dispose()
