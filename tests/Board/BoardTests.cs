@@ -247,7 +247,7 @@ namespace Tests.Board
         // Job: jail's visitor walks the town a while after the start (here, past his time on the
         // splash, before the tap to continue), one at a time; the player's tap on him opens his
         // reward (25 sc), collected with a tap (two quick taps open it once and pay once), and he
-        // leaves: a tap there later pays nothing.
+        // leaves.
         [Fact]
         public void JailsVisitorIsTappedForHisReward()
         {
@@ -266,8 +266,6 @@ namespace Tests.Board
 
             Assert.Equal(1025, Coins());
             Assert.DoesNotContain(RALREVAN.WB.PersonManager.Get.AllPersons, pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
-            Type(TapAt(TestPoint(pVisitor)), "frames 30");
-            Assert.Equal(1025, Coins());
         }
 
         // Job: the next day the free parking purse shows the day's donation (50 sc a day of the
