@@ -49,6 +49,22 @@ namespace Tests.Start
             Assert.True(Game.Menu_WorldEditor.Get.Showing);
         }
 
+        // Job: a tap on the town while the main menu is open goes to the menu's touch interceptor,
+        // which closes the menu: the house being built under it opens no menu, the next tap does.
+        [Fact]
+        public void ATapOnTheTownUnderTheMainMenuOnlyClosesTheMenu()
+        {
+            StartGame();
+            StartPastTheTutorial();
+            Type(Tests.WB.CityJobsTests.Vault, "frames 30", Tests.WB.CityJobsTests.FirstCard, Tests.WB.CityJobsTests.House, "frames 5",
+                Tests.WB.CityJobsTests.Confirm, "frames 10", Tests.WB.CityJobsTests.OpenGround, "frames 5", "press Button Asset_Button_MainMenu_Normal", "frames 30");
+            Assert.True(Game.Menu_Main.Get.Showing);
+
+            Assert.DoesNotContain("Menu Context Building Hurry", Type(Tests.WB.CityJobsTests.House, "frames 30", "items"));
+            Assert.False(Game.Menu_Main.Get.Showing);
+            Assert.Contains("Menu Context Building Hurry", Type(Tests.WB.CityJobsTests.House, "frames 30", "items"));
+        }
+
         // Job: in the world editor, the road mode (the third of its same-named buttons, picked by
         // its number) and a held touch dragged from cell (16, 4) to (16, 7) lay a road along the
         // drag once the tool menu's confirm (its first button) is pressed.

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Game;
 using RALREVAN;
@@ -37,7 +39,7 @@ namespace Tests.Transport
         [Fact]
         public void AHotelHostsAPartyThatAVisitorJoinsAndEndsIt()
         {
-            Tests.Visit.TownsTest.LoadServer(nameof(PartyTests), out int iPort);
+            object pWorld = TownsTest.LoadServer(nameof(PartyTests), out int iPort).GetType("GameServer.World").GetProperty("Get").GetValue(null);
             m_bCommandLine = true;
             StartGame(iPort);
             // The tutorial's touch interceptor lies over the town until it is skipped.
@@ -74,13 +76,16 @@ namespace Tests.Transport
             string strJoin = "> press TK2D/Parent Object/Menu Context Building Hotel/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_Party_Normal\n";
             Assert.True(strVisit.Contains(strJoin), strVisit);
             Assert.DoesNotContain("Asset_Button_Party_Normal", strVisit.Substring(strVisit.IndexOf(strJoin) + strJoin.Length));
-            // The server took the visitor as a guest and told the host.
+            // The server took the visitor's town as the party's guest and told the host.
             Assert.Contains("joinUserEvent -> 0", LogSince(iParty));
+            object pHost = ((IDictionary)TownsTest.Field(pWorld, "m_dct_pId_to_pUser")).Values.Cast<object>().Single(p => ((IDictionary)TownsTest.Field(p, "dct_iType_to_pEvent")).Count == 1);
+            object pEvent = ((IDictionary)TownsTest.Field(pHost, "dct_iType_to_pEvent")).Values.Cast<object>().Single();
+            Assert.NotSame(pHost, Assert.Single((IList)TownsTest.Field(pEvent, "lst_pParticipants")));
             WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel).NumParticipants == 1);
 
             // Once over, the hotel's rent is ready too and a tap on the hotel would collect it: its
             // bubble collects it first, then a tap on the hotel ends the party: the server lists
-            // its guest and deletes it.
+            // its guest (the visitor's town, from the event it then deletes) and deletes it.
             int iEnd = m_pLog.GetStringBuilder().Length;
             Type("command time mark", "command time set 00:05:00", "frames 30", "press Hotel_01/Bubble Root/Button Icon_sc", "frames 30", Hotel);
             WaitFor(() => SocialUserEventManager.Get.GetEventInfoForBuilding(pHotel) == null && LogSince(iEnd).Contains("deleteUserEvent -> 0"));

@@ -131,7 +131,7 @@ namespace Tests.Visit
             return new ResourceCollection(0, ResourceManagerData.Parser.ParseFrom(pContext.ResourceManagerData).ResourceCollection).GetResourceCount(strResourceCode);
         }
 
-        private static object Field(object pObject, string strField)
+        internal static object Field(object pObject, string strField)
         {
             return pObject.GetType().GetField(strField, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(pObject);
         }
