@@ -29,38 +29,25 @@ namespace Tests.Social
             Tests.Visit.TownsTest.LoadServer(nameof(NPCTownTests), out int iPort);
             string strSeller = Path.Combine(m_strFolder, "Seller");
             StartTests.CopyResources(strSeller, iPort);
-            StartTests.RunProgram(strSeller, Path.Combine(strSeller, "PersistentData"), ["frames 300", "press TouchBlocker", "frames 150", .. Tests.WB.CityJobsTests.SkipTutorial,
-                "tap 384 392", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 384 392", "frames 10", "tap 384 392", "frames 10",
-                "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 10",
-                "press TK2D/Parent Object/Menu PlayerMarket CreateSale/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 5",
-                "press SlicedButton Asset_Button_CreateSale", "frames 30", "quit"]);
+            StartTests.RunProgram(strSeller, Path.Combine(strSeller, "PersistentData"), [.. Tests.Visit.TownsTest.NewTown, .. Tests.Visit.TownsTest.PutUpASale, "quit"]);
 
             // The server's answers come in real time.
             StartGame(iPort);
             m_bRealTime = true;
             Type("frames 300", "press TouchBlocker");
-            WaitUntil(() => !Game.GameLogic.Get.IsInitializing);
+            WaitFor(() => !Game.GameLogic.Get.IsInitializing, 2000);
             Type([.. Tests.WB.CityJobsTests.SkipTutorial, "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30",
                 "press SlicedButton Asset_Listing_Entry"]);
-            WaitUntil(() => !RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && !RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing);
+            WaitFor(() => !RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && !RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing, 2000);
             Assert.True(ResourceManager.Get.GetResourceCount("sc") > 0);
 
             Type("press SlicedButton Asset_Button_Close_Normal", "frames 10", "press Button Asset_Home_Normal");
-            WaitUntil(() => RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && Game.HUD.Get.Showing && !Game.Menu_Loading.Get.Showing);
+            WaitFor(() => RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && Game.HUD.Get.Showing && !Game.Menu_Loading.Get.Showing, 2000);
             Type("press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_Social_Normal", "frames 60", TheList);
-            WaitUntil(() => RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing);
+            WaitFor(() => RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing, 2000);
 
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
-        }
-
-        // A few frames at a time until the condition holds (the loading screen gone, where it is
-        // waited on), with a generous cap.
-        private void WaitUntil(System.Func<bool> pCondition)
-        {
-            for (int i = 0; i < 200 && !pCondition(); ++i)
-                Type("frames 10");
-            Assert.True(pCondition(), m_pLog.ToString());
         }
     }
 }

@@ -39,7 +39,7 @@ namespace Tests.Transport
         [Fact]
         public void AHotelHostsAPartyThatAVisitorJoinsAndEndsIt()
         {
-            object pWorld = TownsTest.LoadServer(nameof(PartyTests), out int iPort).GetType("GameServer.World").GetProperty("Get").GetValue(null);
+            object pWorld = TownsTest.LoadServer(nameof(PartyTests), out int iPort);
             m_bCommandLine = true;
             StartGame(iPort);
             // The tutorial's touch interceptor lies over the town until it is skipped.

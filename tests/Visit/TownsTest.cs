@@ -61,17 +61,16 @@ namespace Tests.Visit
         {
             m_pServerLog = TextWriter.Synchronized(m_pLog);
             Console.SetOut(m_pServerLog);
-            Assembly pServer = LoadServer(GetType().Name, out m_iPort);
-            m_pWorld = pServer.GetType("GameServer.World").GetProperty("Get").GetValue(null);
+            m_pWorld = LoadServer(GetType().Name, out m_iPort);
         }
 
         // A server stand-in of the test's own, listening on a free port, so that only the test's
-        // towns and sales are on it.
-        internal static Assembly LoadServer(string strName, out int iPort)
+        // towns and sales are on it; its world, which the asserts read.
+        internal static object LoadServer(string strName, out int iPort)
         {
             Assembly pServer = new AssemblyLoadContext(strName).LoadFromAssemblyPath(Path.Combine(AppContext.BaseDirectory, "GameServer.dll"));
             iPort = (int)pServer.GetType("GameServer.Program").GetMethod("Start").Invoke(null, new object[] { (ushort)0 });
-            return pServer;
+            return pServer.GetType("GameServer.World").GetProperty("Get").GetValue(null);
         }
 
         public void Dispose()

@@ -130,13 +130,14 @@ namespace Tests.WB
             Type("frames 10");
         }
 
-        // Frames pass, ten at a time (900 at most), until the condition holds: a step that waits
-        // on another thread (the server's answers) waits for the state, not for a count of frames.
-        protected void WaitFor(Func<bool> pCondition)
+        // Frames pass, ten at a time (900 at most, or iFrames), until the condition holds: a step
+        // that waits on another thread (the server's answers) waits for the state, not for a count
+        // of frames.
+        protected void WaitFor(Func<bool> pCondition, int iFrames = 900)
         {
-            for (int i = 0; i < 90 && !pCondition(); ++i)
+            for (int i = 0; i < iFrames / 10 && !pCondition(); ++i)
                 Type("frames 10");
-            Assert.True(pCondition(), "The game did not reach the state in 900 frames");
+            Assert.True(pCondition(), "The game did not reach the state in " + iFrames + " frames");
         }
 
         // A new player's start past the splash until it has finished (until the intro has played a
