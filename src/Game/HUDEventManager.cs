@@ -43,7 +43,7 @@ namespace Game
         protected override string GetEventTypeString (int iEventType)
         {
             if ( ((int)EventType.FIRST <= iEventType) && (iEventType <= (int)EventType.LAST) )
-                return ((EventType)iEventType).ToString() ;
+                return nameof(EventType.RailroadTrainCollectible) ;
             
             return base.GetEventTypeString(iEventType) ;
         }

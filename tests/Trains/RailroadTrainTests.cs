@@ -32,8 +32,10 @@ namespace Tests.Trains
         [Fact]
         public void TwoFilledOrdersRideTheTrainForTheirRewardsAndAThirdIsRefusedWithoutItsGoods()
         {
+            // Past the tutorial, the HUD's event icons are on: the train's back raises its event.
             StartGame();
-            Type(Splash, "frames 60", Railroad, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
+            StartPastTheTutorial();
+            Type(Railroad, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
             Type("frames 10", Railroad, "frames 10");
             Assert.Equal(6, ResourceManager.Get.GetResourceCount("Wheat"));
