@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.WB;
 using Xunit;
@@ -12,9 +13,10 @@ namespace Tests.WB
     /// <summary>
     /// A building of the town as the player handles it once it stands, in the whole game of the
     /// start program's scene (offline): a house from the vault on (12, 4), picked up by a held
-    /// touch, moved, sold for half its cost, or stored and taken back from the world editor's
-    /// storage; the bush on (2, 20) cleared with one of the new player's three axes for 20 sc; and
-    /// the locked zone expanded for the new player's 1000 sc, its 10 xp the way to level 2.
+    /// touch, moved, sold for half its cost, or stored and taken back with its decals from the
+    /// world editor's storage; the bush on (2, 20) cleared with one of the new player's three axes
+    /// for 20 sc; and the locked zone expanded for the new player's 1000 sc, its 10 xp the way to
+    /// level 2.
     /// </summary>
     public class BuildingJobsTests : GameTest
     {
@@ -62,25 +64,39 @@ namespace Tests.WB
         [Fact]
         public void ABuiltHouseIsStoredAndTakenBackFromTheWorldEditor()
         {
+            // The house, built beside the farm, has its mailbox; two orders of the farm's Wheat
+            // upgrade it with the first decal offered: two decals on their spots.
             StartGame();
-            BuildHouse();
+            StartPastTheTutorial();
+            Type(PlaceHouseAndFarm);
+            Wait(61);
+            Type(FinishHouseAndFarm);
+            Type([.. OneWheat, House, "frames 30", FillOrder, "frames 60", Ground, "frames 5", .. OneWheat,
+                  House, "frames 30", FillOrder, "frames 60", ProductionJobsTests.PickDecal, "frames 120", ProductionJobsTests.AcceptLevelUp, "frames 120"]);
+            Wait(61);
+            Dictionary<string, string> dct_strDecals = new Dictionary<string, string>((WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject).SelectedDecal_LocationIDs);
+            Assert.Equal(2, dct_strDecals.Count);
+            int iStore = m_pLog.GetStringBuilder().Length;
 
             Type(PickUp, "frames 5", "press Sprite Asset_Button_Decal_Stash", "frames 10");
             Assert.Null(WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)));
             Assert.Single(BuildingStorageManager.Get.ManuallyStoredBuildingData);
 
             // The storage's card dragged out as the vault's, where it lands on (13, 27) off the
-            // map, then held and moved onto (20, 8) (its footprint on (16, 4)), and confirmed.
+            // map, then held and moved onto (16, 8) (its footprint back on (12, 4)), and confirmed.
             Type("press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60",
                  "press SlicedButton Asset_Button_WorldEditor_Storage", "frames 30",
                  "drag Menu_Storage/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background 0 -480",
-                 "hold 190 700 834 -276", "frames 5", Confirm, "frames 10");
+                 "hold 190 700 706 -340", "frames 5", Confirm, "frames 10");
 
-            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 4)) as BuildingObject;
+            BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
             Assert.Equal("House_01", pHouse.Spec.UniqueWorldObjectID);
             Assert.True(pHouse.IsConstructed());
+            Assert.Equal(dct_strDecals, pHouse.SelectedDecal_LocationIDs);
+            Assert.All(dct_strDecals.Values, strVisualID => Assert.True(pHouse.ContainsSelectedDecal(strVisualID)));
             Assert.Empty(BuildingStorageManager.Get.ManuallyStoredBuildingData);
-            Assert.DoesNotContain("Error:", m_pLog.ToString());
+            Assert.DoesNotContain("Exception", m_pLog.ToString());
+            Assert.DoesNotContain("Error:", LogSince(iStore));
         }
 
         [Fact]

@@ -248,6 +248,11 @@ namespace RALREVAN.WB
 			for ( int k = 0; k < pData.SelectedDecalVisualIDs.Count; k++ )
 				m_set_strSelectedDecal_VisualIDs.Add( pData.SelectedDecalVisualIDs[k] );
 
+			for ( int k = 0; k < pData.LocationIDsInUse.Count; k++ )
+				m_dct_strLocationIDInUse_to_strVisualIDs.Add( pData.LocationIDsInUse[k], pData.VisualIDs[k] );
+
+			m_set_strBlockedLocationIds = new HashSet<string>( pData.BlockedLocationIds );
+
 			m_iUniqueProductionStructureInstanceID = pData.ProductionStructureInstanceID;
 			if ( !string.IsNullOrEmpty( Spec.ProductionStructure ) )
 				ProductionStructureManager.Get.RecreateProductionStructure( this, Spec.ProductionStructure, m_iUniqueProductionStructureInstanceID );
