@@ -226,7 +226,7 @@ namespace RALREVAN.WB {
                                                                   ResourceManager.Get.GetResourceCount("xp"),
                                                                   ResourceManager.Get.GetResourceCount("sc"),
                                                                   ResourceManager.Get.GetResourceCount("hc"),
-                                                                  new DateTime((long)TimeManager.Get.GetCurrentMoment()));
+                                                                  new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(TimeManager.Get.GetCurrentMoment()));
       Menu_ResolveMultipleWorlds.WorldDisplayData existingData = new Menu_ResolveMultipleWorlds.WorldDisplayData(result.data.Name,
                                                                   result.data.Xp.Value, result.data.SoftCurrency, result.data.HardCurrency,
                                                                   result.data.LastPlayed.ToDateTime());
