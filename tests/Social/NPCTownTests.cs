@@ -35,7 +35,7 @@ namespace Tests.Social
             StartGame(iPort);
             m_bRealTime = true;
             Type("frames 300", "press TouchBlocker");
-            WaitFor(() => !Game.GameLogic.Get.IsInitializing, 2000);
+            WaitFor(() => UnityEngine.GameObject.Find("Director User Input Waiting") != null, 2000);
             Type([.. Tests.WB.CityJobsTests.SkipTutorial, "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30",
                 "press SlicedButton Asset_Listing_Entry"]);
             WaitFor(() => !RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && !RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing, 2000);

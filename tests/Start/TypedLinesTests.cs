@@ -72,7 +72,8 @@ namespace Tests.Start
         public void ARoadDraggedInTheWorldEditorIsLaidAlongTheDrag()
         {
             StartGame();
-            string strEditor = Type("press TouchBlocker", "frames 60", "press Button Asset_Button_MainMenu_Normal", "frames 30",
+            StartPastTheTutorial();
+            string strEditor = Type("press Button Asset_Button_MainMenu_Normal", "frames 30",
                 "press SlicedButton Asset_Button_WorldEditor_Normal", "frames 60", "items");
             string strTool = Type("press " + Numbers(strEditor, "Menu World Editor")[2], "frames 5", "hold 1024 296 -96 48", "frames 5", "items");
             Type("press " + Numbers(strTool, "World Editor Tool Menu")[0], "frames 10");

@@ -26,7 +26,8 @@ namespace Tests.Storage
         public void ASiloShowsItsGoodsAndIsUpgradedForAFlowerBoughtFromItsMenu()
         {
             StartGame();
-            Type(Splash, "frames 60", Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", SiloCard, Silo, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
+            StartPastTheTutorial();
+            Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", SiloCard, Silo, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(61);
             Type(Silo, "frames 30", OpenGround, "frames 5");
             long lHC = ResourceManager.Get.GetResourceCount("hc");

@@ -71,6 +71,7 @@ namespace Tests.Town
         public void ATappedJoggerSprints()
         {
             StartTown();
+            Type(Tests.WB.CityJobsTests.SkipTutorial);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             Person pJogger = PlaceParkAndJogger();
@@ -89,6 +90,7 @@ namespace Tests.Town
         public void AJoggerFedAtTheParkGivesItsReward()
         {
             StartTown();
+            Type(Tests.WB.CityJobsTests.SkipTutorial);
             Person pJogger = PlaceParkAndJogger();
             WaitForCoin(pJogger);
             long lSC = ResourceManager.Get.GetResourceCount("sc");
@@ -110,6 +112,7 @@ namespace Tests.Town
         public void ACollectibleFoundCompletesItsSetAtTheMuseum()
         {
             StartTown();
+            Type(Tests.WB.CityJobsTests.SkipTutorial);
             Person pJogger = PlaceParkAndJogger();
             WaitForCoin(pJogger);
             Feed();
@@ -163,17 +166,28 @@ namespace Tests.Town
             Assert.False(pBank.IsShowingBubbleOfType((int)BubbleType.AchievementCompleted));
         }
 
-        // Job: a new player is led through the tutorial: a tap begins its tour and another goes on
-        // past the skip button; the harvesting and watering presentations are closed with their OK
-        // buttons; the world editor opened from the main menu shows the road tutorial, closed with
-        // its OK button; back from the editor, the quests open and the tutorial has ended.
+        // Job: a new player is led through the tutorial: a tap and a held touch on the intro's
+        // scenes while they play reach neither the tutorial nor the town; once the start has
+        // finished, a tap begins its tour and another goes on past the skip button; the harvesting
+        // and watering presentations are closed with their OK buttons; the world editor opened from
+        // the main menu shows the road tutorial, closed with its OK button; back from the editor,
+        // the quests open and the tutorial has ended.
         [Fact]
         public void ANewPlayerIsLedThroughTheTutorialToItsEnd()
         {
-            StartTown();
+            StartGame();
+            Type("frames 300", "press TouchBlocker");
+            WaitFor(() => Game.SkipButtonManager.Get.DoesSkipButtonExist());
+            Vector2 vView = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(Vector2.zero);
+            Type("hold 1000 200 -50 80", "frames 5", "tap 224 344", "frames 5");
+            Assert.Equal(vView, RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(Vector2.zero));
+            WaitForTheStart();
+            Assert.False(Game.SkipButtonManager.Get.DoesSkipButtonExist());
             Assert.False(Game.TutorialManager.Get.IsTutorialFinished());
 
-            Type(TourToTheQuests);
+            Type(TourToTheQuests[..2]);
+            Assert.True(Game.SkipButtonManager.Get.DoesSkipButtonExist());
+            Type(TourToTheQuests[2..]);
 
             Assert.True(Game.TutorialManager.Get.IsTutorialFinished());
             Assert.True(Menu_Quests.Get.Showing);

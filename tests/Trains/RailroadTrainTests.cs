@@ -33,7 +33,8 @@ namespace Tests.Trains
         public void TwoFilledOrdersRideTheTrainForTheirRewardsAndAThirdIsRefusedWithoutItsGoods()
         {
             StartGame();
-            Type(Splash, "frames 60", Railroad, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
+            StartPastTheTutorial();
+            Type(Railroad, "frames 10", "press Button Asset_ButtonUnlock", "frames 10");
             TimeManager.Get.AdvanceDebugTimeOffset(2);
             Type("frames 10", Railroad, "frames 10");
             Assert.Equal(6, ResourceManager.Get.GetResourceCount("Wheat"));

@@ -27,7 +27,8 @@ namespace Tests.Transport
         public void TheParcelServiceFindsAnItemAndDeliversIt()
         {
             StartGame();
-            Type(Splash, "frames 60", Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Decorations_Normal", "frames 5",
+            StartPastTheTutorial();
+            Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Decorations_Normal", "frames 5",
                  FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", Ground, "frames 5");
             TimeManager.Get.AdvanceDebugTimeOffset(61);
             Type("frames 10", Service, "frames 30", Ground, "frames 5");

@@ -32,7 +32,8 @@ namespace Tests.WB
         public void AHousePickedUpIsMovedToAnotherCell()
         {
             StartGame();
-            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10");
+            StartPastTheTutorial();
+            Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10");
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             // Dropped on (18, 6), snapped to (16, 4).

@@ -68,7 +68,8 @@ namespace Tests.WB
 
             // The house card of the vault's first tab, then the farm card of its production tab,
             // dropped on (18, 6), snapped to (16, 4).
-            Type(Splash, "frames 60", Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10",
+            StartPastTheTutorial();
+            Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10",
                  Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", FirstCard, "tap 1024 360", "frames 5", Confirm, "frames 10");
 
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
@@ -104,7 +105,7 @@ namespace Tests.WB
         public void AHouseProducesRentOverTimeAndThePlayerCollectsIt()
         {
             StartGame();
-            Type(NewPlayer);
+            StartPastTheTutorial();
             Type(Vault, "frames 30", FirstCard, Cell_14_6, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(61);
             Type(House, "frames 30", OpenGround, "frames 5");
@@ -132,7 +133,7 @@ namespace Tests.WB
         public void AHouseOrderIsGeneratedAndFilledForItsReward()
         {
             StartGame();
-            Type(NewPlayer);
+            StartPastTheTutorial();
             BuildHouseAndFarm();
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
 
@@ -159,7 +160,7 @@ namespace Tests.WB
         public void AHouseOrderIsNotFilledWithoutItsGoods()
         {
             StartGame();
-            Type(NewPlayer);
+            StartPastTheTutorial();
             BuildHouseAndFarm();
             BuildingObject pHouse = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
             ResourceCollection pOrder = pHouse.GetResourceRequirementForUpgrade();

@@ -91,12 +91,12 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
-        // A new player past the splash, the field and the silo from the vault's production tab,
-        // both built.
+        // A new player past the splash and the tutorial, the field and the silo from the vault's
+        // production tab, both built.
         private void BuildFieldAndSilo()
         {
             StartGame();
-            Type(NewPlayer);
+            StartPastTheTutorial();
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", Card + "3000 -2450", Field, "frames 5", Confirm, "frames 10", OpenGround, "frames 5",
                  Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Production_Normal", "frames 5", Card + "100 -480", Farm, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(61);

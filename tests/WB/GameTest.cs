@@ -141,12 +141,12 @@ namespace Tests.WB
         }
 
         // A new player's start past the splash until it has finished (until the intro has played a
-        // touch blocker lies over the town), and the tutorial skipped (it waits for a tap on a
-        // touch interceptor of its own over the town).
+        // touch blocker lies over the town), and the tutorial skipped (once the start has finished,
+        // it waits for a tap on a touch interceptor of its own over the town).
         protected void StartPastTheTutorial()
         {
             Type(CityJobsTests.NewPlayer);
-            WaitFor(() => !Game.GameLogic.Get.IsInitializing);
+            WaitFor(() => GameObject.Find("Director User Input Waiting") != null);
             Type(CityJobsTests.SkipTutorial);
         }
 

@@ -163,12 +163,12 @@ namespace Tests.WB
             Assert.DoesNotContain("Exception", m_pLog.ToString());
         }
 
-        // A new player past the splash (the world's start finished), the house from the vault on
-        // (12, 4) and the farm from its production tab on (16, 4), both built.
+        // A new player past the splash (the world's start finished) and the tutorial, the house
+        // from the vault on (12, 4) and the farm from its production tab on (16, 4), both built.
         private void BuildHouseAndFarm()
         {
             StartGame();
-            Type(NewPlayer);
+            StartPastTheTutorial();
             Type(PlaceHouseAndFarm);
             Wait(61);
             Type(FinishHouseAndFarm);

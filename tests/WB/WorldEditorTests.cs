@@ -73,7 +73,8 @@ namespace Tests.WB
             StartGame();
             // A house from the vault on (12, 4), then the editor, which opens in its move mode with
             // every building's grabber shown, the landmarks' too.
-            Type(CityJobsTests.Splash, "frames 60", CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", CityJobsTests.OpenGround, "frames 5");
+            StartPastTheTutorial();
+            Type(CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", CityJobsTests.OpenGround, "frames 5");
             Type(Editor);
             Assert.True(StructureGrabber.Get.IsCategoryOn(0));
             Assert.NotEmpty(WorldObjectOrganizer.Get.Buildings_Landmarks);
