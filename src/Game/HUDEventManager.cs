@@ -12,12 +12,10 @@ namespace Game
         public enum EventType
         {
             /// <summary>
-            /// Starts at 3 so the game's ids never collide with base event ids 0, 1 and 2. A value
-            /// with several names reads as the one declared first, the name its assets are listed
-            /// under.
+            /// Starts at 3 so the game's ids never collide with base event ids 0, 1 and 2.
             /// </summary>
-            RailroadTrainCollectible = 3,
-            FIRST = RailroadTrainCollectible,
+            FIRST = 3,
+            RailroadTrainCollectible = FIRST,
             
             COUNT,
             LAST = RailroadTrainCollectible
