@@ -82,6 +82,24 @@ namespace Tests.Town
             Assert.Equal(pJogger.Spec.BurstSpeed, pJogger.CurrentSpeed);
         }
 
+        // Job: a tap on the park placed without its jogger shows over it what the park needs, and
+        // the menu it opens empty closes with the next tap.
+        [Fact]
+        public void AParkWithoutItsJoggerShowsWhatItNeeds()
+        {
+            StartTown();
+            Type(c_strBegin, "frames 10", "press " + c_strSkip, "frames 30");
+            Type(PlacePark);
+            Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(Park());
+            WaitUntilAlone(vPark);
+            Type(TapAt(vPark), "frames 10");
+
+            Assert.Equal("The park needs a jogger.", RALREVAN.TK2D.FloatingTextManager.Get.GetText("InteractiveDecoration_NeedsPerson_Park").GetTextMesh().GetText());
+            Type(Tests.WB.CityJobsTests.OpenGround, "frames 10");
+            Assert.Null(GameObject.Find("Menu Context Interactive Decoration"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
         // Job: a minute after it was placed the jogger waits at the park for a coin; the player
         // drags the coin of the park's menu onto the park, the fed jogger's reward shows, and a tap
         // on the jogger collects it.
@@ -278,13 +296,19 @@ namespace Tests.Town
         }
 
         // The park from the vault's decorations (their bench filter) on the cell (14, 6), snapped to
-        // (12, 4), then the jogger from the tab's interactive filter, carried onto the ground beside
-        // it.
+        // (12, 4).
+        private static readonly string[] PlacePark =
+        {
+            Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_2_Normal", "frames 5", Tests.WB.CityJobsTests.FirstCard,
+            Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
+        };
+
+        // The park, then the jogger from the tab's interactive filter, carried onto the ground
+        // beside it.
         private Person PlaceParkAndJogger()
         {
-            Type(Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_2_Normal", "frames 5", Tests.WB.CityJobsTests.FirstCard,
-                 Tests.WB.CityJobsTests.Cell_14_6, "frames 5", Tests.WB.CityJobsTests.Confirm, "frames 30",
-                 Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_3_Normal", "frames 5",
+            Type(PlacePark);
+            Type(Tests.WB.CityJobsTests.Vault, "frames 30", c_strDecorations, "frames 5", "press Button Asset_Button_Filter_Decorations_3_Normal", "frames 5",
                  Tests.WB.CityJobsTests.FirstCard, "hold 1024 296 8 0", "frames 30");
             Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
             Assert.NotNull(pJogger);
@@ -310,18 +334,21 @@ namespace Tests.Town
             Assert.Equal("Waiting_ToConsumeResource", pJogger.AI.GetAIText());
         }
 
-        // The player's tap on the park's jogger opens the park's menu, whose coin is dragged onto
-        // the park.
+        // The player's tap on the park, where its jogger waits, opens the park's menu, whose coin is
+        // dragged onto the park.
         private void Feed()
         {
-            BuildingObject pPark = WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
-            Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(pPark);
-            // The jogger waits at the park: a tap on it, where jail's visitor may stand near,
-            // opens the park's menu.
-            Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
-            WaitUntilAlone(pJogger, false);
-            Type(TapAt(TestPoint(pJogger)), "frames 30");
+            Vector2 vPark = GameUtility.GetWorldObjectCenterGridPosition(Park());
+            // Jail's visitor may stand still at the park, where the jogger waits: the tap is on the
+            // park's centre once no one that takes a tap stands within its reach.
+            WaitUntilAlone(vPark);
+            Type(TapAt(vPark), "frames 30");
             Type(DragOnto("Menu Context Interactive Decoration/Scale Parent/Position Offset Parent/Position Parent/View Draggable Entries/Entry Root/Button Icon_sc", vPark), "frames 30");
+        }
+
+        private static BuildingObject Park()
+        {
+            return WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
         }
 
         // Seconds pass on the game's clock.

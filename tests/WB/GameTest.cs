@@ -157,7 +157,8 @@ namespace Tests.WB
         }
 
         // Frames pass (900 at most) until no other car or person that takes a tap is within the
-        // reach of a tap on this car or person, so that the player's tap reaches it alone.
+        // reach of a tap on this car or person (or grid location), so that the player's tap
+        // reaches it alone.
         // A tap on a person's own test point takes that person before any other person (the
         // nearest wins), so only the cars are waited on for it (bPersonsToo false).
         protected void WaitUntilAlone(object pMover, bool bPersonsToo = true)
@@ -174,7 +175,7 @@ namespace Tests.WB
 
         private static bool IsAlone(object pMover, bool bPersonsToo)
         {
-            Vector2 vAt = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : TestPoint((RALREVAN.WB.Person)pMover);
+            Vector2 vAt = pMover is Vector2 ? (Vector2)pMover : pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : TestPoint((RALREVAN.WB.Person)pMover);
             Func<Vector2, float, bool> pNear = (vOther, fReach) => Mathf.Abs(vOther.x - vAt.x) < fReach && Mathf.Abs(vOther.y - vAt.y) < fReach;
             return !RALREVAN.WB.CarManager.Get.AllCars.Exists(pCar => pCar != pMover && pCar.Spec.Clickable && pNear(pCar.CurrentLocation, 2.5f)) &&
                    (!bPersonsToo || !RALREVAN.WB.PersonManager.Get.AllPersons.Exists(pPerson => pPerson != pMover && s_lst_iTappedPersonTypes.Contains(pPerson.PersonIdentity.PersonTypeId) &&
