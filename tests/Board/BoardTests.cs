@@ -57,7 +57,8 @@ namespace Tests.Board
         }
 
         // Job: landing on a property tile shows its deed and pays the property's reward, which grows
-        // with the houses and hotel of its progression that the town holds.
+        // with the houses and hotel of its progression that the town holds, as the player taps
+        // beside the deed.
         [Fact]
         public void APropertyLandedOnPaysItsReward()
         {
@@ -65,8 +66,9 @@ namespace Tests.Board
 
             string strOutput = Turn("1 2", c_strRoll);
             Assert.Contains("PropertyTile/SlicedButton Button_Normal", strOutput);
-            Type("press PropertyTile/SlicedButton Button_Normal", "frames 100");
+            Type(Tests.WB.CityJobsTests.OpenGround, "frames 100");
 
+            Assert.False(Menu_PropertyTile.Get.Showing);
             Assert.Equal("Prop_BmRt_2", TileID());
             // The data's reward: 50, and 25 a house and 100 a hotel of the property's progression
             // built in the town.
@@ -304,7 +306,8 @@ namespace Tests.Board
         }
 
         // Job: the new player's script sends the free parking car into town; the player's tap on it
-        // opens its reward (30 sc), accepted with a tap, and the car drives away.
+        // opens its reward (30 sc), accepted with a tap on the board building beside its menu,
+        // which starts no roll, and the car drives away.
         [Fact]
         public void TheFreeParkingCarIsTappedForItsReward()
         {
@@ -317,6 +320,8 @@ namespace Tests.Board
             TapForReward(pCar, "Menu Free Parking Reward");
 
             Assert.Equal(1030, Coins());
+            Assert.True(DiceRollManager.Get.IsRollReady());
+            Assert.False(BoardGamePresentation.Get.IsShowing);
             Assert.DoesNotContain(RALREVAN.WB.CarManager.Get.AllCars, pTownCar => pTownCar.Spec.UniqueCarID == "FreeParkingCar");
         }
 
@@ -456,14 +461,16 @@ namespace Tests.Board
         }
 
         // The player's tap on what walks (on its own point) or drives in the town, where nothing
-        // else that takes a tap is near, opens its reward menu, whose tap collects the reward.
+        // else that takes a tap is near, opens its reward menu, which a tap on the board building
+        // beside it, in the town under the menu, collects.
         private void TapForReward(object pMover, string strMenu)
         {
             WaitUntilAlone(pMover);
             Vector2 vGridLocation = pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : TestPoint((RALREVAN.WB.Person)pMover);
             string strOutput = Type(TapAt(vGridLocation), "frames 30", "items");
             Assert.Contains(strMenu + "/SlicedButton Button_Normal", strOutput);
-            Type("press " + strMenu + "/SlicedButton Button_Normal", "frames 150");
+            RALREVAN.WB.BuildingObject pBoard = RALREVAN.WB.WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "DiceRoll_01");
+            Type(TapAt(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)), "frames 150");
         }
 
         // The typed tap on the screen point where the town shows this grid location.
