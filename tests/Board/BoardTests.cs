@@ -350,14 +350,12 @@ namespace Tests.Board
             Assert.False(Game.Menu_FreeParkingCarReward_Locked.Get.Showing);
         }
 
-        // Job: the xp that Go pays takes a new player to level 2, whose card (the hotel) lands in
-        // the vault as the player accepts the level-up.
+        // Job: the xp that Go pays takes a new player to level 2, whose menu pays its coins (10 sc)
+        // as the player accepts the level-up.
         [Fact]
-        public void TheLevelGosRewardReachesPutsItsCardInTheVault()
+        public void TheLevelGosRewardReachesPaysItsCoins()
         {
             StartTown();
-            Game.CardSpec pHotel = Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01");
-            Assert.Equal(0, Game.CardInventory.Get.GetNumCardsInInventory(pHotel));
             const string c_strAccept = "Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
 
             Turn("5 6", c_strRoll);
@@ -367,7 +365,7 @@ namespace Tests.Board
             Type("press " + c_strAccept, "frames 200");
 
             Assert.Equal(2, RALREVAN.WB.LevelManager.Get.GetLevel("xp"));
-            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHotel));
+            Assert.Equal(1000 + 200 + 10, Coins());
         }
 
         // Job: after the level-up to level 2 the ratings prompt asks for a rating; the player taps

@@ -18,10 +18,10 @@ namespace Tests.Transport
 {
     /// <summary>
     /// A hotel's party in the whole game brought up by the start program's scene online, against
-    /// the server stand-in listening in this process: the hotel card of level 2 (reached with the
-    /// house's orders) built on (16, 12); a party lasts five minutes, one at a time, ten minutes
-    /// apart. A second player, through the start program, finds the town's sale at its newsstand,
-    /// visits it and joins the party.
+    /// the server stand-in listening in this process: the hotel card that a second house brings,
+    /// built on (16, 12) at level 2 (reached with the first house's orders); a party lasts five
+    /// minutes, one at a time, ten minutes apart. A second player, through the start program,
+    /// finds the town's sale at its newsstand, visits it and joins the party.
     /// </summary>
     public class PartyTests : GameTest
     {
@@ -47,10 +47,13 @@ namespace Tests.Transport
             Type(PlaceHouseAndFarm);
             Wait(61);
             Type(FinishHouseAndFarm);
+            Type(PlaceSecondHouse);
             Type(OneWheat);
             Type(House, "frames 30", FillOrder, "frames 60", OpenGround, "frames 5");
             Type(OneWheat);
             Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120", AcceptLevelUp, "frames 120");
+            Wait(61);
+            Type(FinishSecondHouse);
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, Cell_16_12, "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
             Type(Hotel, "frames 30", OpenGround, "frames 5");

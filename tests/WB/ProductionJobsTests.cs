@@ -1,3 +1,4 @@
+extern alias GameServer;
 using System.Linq;
 using RALREVAN;
 using RALREVAN.WB;
@@ -17,7 +18,7 @@ namespace Tests.WB
     /// on (12, 4) and a farm on (16, 4), the farm's Wheat (a minute) and Flour made of two Wheat
     /// (four minutes, so that the harbour asks for Wheat alone) in a queue of two, house orders of
     /// one Wheat, two of them a level, and the order that levels the house paying 10 xp, the way
-    /// to the player's level 2 and its hotel card.
+    /// to the player's level 2, from which the hotel card that a second house brings is placed.
     /// </summary>
     public class ProductionJobsTests : GameTest
     {
@@ -26,6 +27,11 @@ namespace Tests.WB
         private const string FlourToFarm = "drag Button Flour_Icon -50 -968";
         internal const string PickDecal = "press Menu Decal Selection/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
         internal const string AcceptLevelUp = "press Menu Level Up/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Normal";
+        // The second house from the vault's rent tab, once the first is built and its card back, on
+        // (12, 12), and the tap that finishes it once its minute has passed (at level 1 one built
+        // house at a time has an order, so the first house's orders are filled meanwhile).
+        internal static readonly string[] PlaceSecondHouse = { Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 640 424", "frames 5", Confirm, "frames 10", OpenGround, "frames 5" };
+        internal static readonly string[] FinishSecondHouse = { "tap 640 424", "frames 30", OpenGround, "frames 5" };
 
         public ProductionJobsTests(ITestOutputHelper pOutput) : base(pOutput)
         {
@@ -113,7 +119,7 @@ namespace Tests.WB
         }
 
         [Fact]
-        public void TheOrdersXPReachLevel2WhoseMenuPaysItsCoinsAndShowsTheHotelCard()
+        public void TheOrdersXPReachLevel2WhoseMenuPaysItsCoins()
         {
             BuildHouseAndFarm();
             FillFirstOrder();
@@ -126,16 +132,48 @@ namespace Tests.WB
 
             Assert.False(Menu_LevelUp.Get.Showing);
             Assert.Equal(lSC + 10, ResourceManager.Get.GetResourceCount("sc"));
-            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01")));
             Assert.DoesNotContain("Exception", m_pLog.ToString());
+        }
+
+        // Rule: the hotel card that two houses built bring at level 1 is the town's, not a change
+        // of the items: the next start opens no tuning-change menu and pays nothing.
+        [Fact]
+        public void TwoHousesBringTheHotelCardThatTheNextStartKeeps()
+        {
+            // Online, so that the next start loads the town.
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bRealTime = true;
+            BuildHouseAndFarm(iPort);
+            Type(SkipTutorial);
+            Type(PlaceSecondHouse);
+            Wait(61);
+            int iBuilt = m_pLog.GetStringBuilder().Length;
+            Type(FinishSecondHouse);
+            Game.CardSpec pHotelCard = Game.CardSpecManager.Get.GetCardSpec("C_Hotel_01");
+            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHotelCard));
+            Assert.Equal(1, LevelManager.Get.GetLevel("xp", false));
+            WaitFor(() => LogSince(iBuilt).Contains("setGameState -> 0"));
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+
+            StartGame(iPort);
+            string strStart = Type("frames 60", Splash, "frames 150", "items");
+
+            Assert.DoesNotContain("Menu XP Transition", strStart);
+            Assert.Equal(lHC, ResourceManager.Get.GetResourceCount("hc"));
+            Assert.Equal(1, Game.CardInventory.Get.GetNumCardsInInventory(pHotelCard));
         }
 
         [Fact]
         public void TheHotelFromTheVaultOpensItsMenuAndIsSold()
         {
+            // The second house, built once the orders have reached level 2, brings the hotel card.
             BuildHouseAndFarm();
+            Type(SkipTutorial);
+            Type(PlaceSecondHouse);
             FillFirstOrder();
             Type(House, "frames 30", FillOrder, "frames 60", PickDecal, "frames 120", AcceptLevelUp, "frames 120");
+            Wait(61);
+            Type(FinishSecondHouse);
 
             // The hotel card leads the vault; the hotel on (16, 12) builds in five minutes, a tap
             // finishes it and the next opens its menu, which shows its guests (0 or more).
@@ -163,11 +201,12 @@ namespace Tests.WB
             Assert.DoesNotContain("Exception", m_pLog.ToString());
         }
 
-        // A new player past the splash (the world's start finished), the house from the vault on
-        // (12, 4) and the farm from its production tab on (16, 4), both built.
-        private void BuildHouseAndFarm()
+        // A new player past the splash (the world's start finished), offline or against the server
+        // stand-in on that port, the house from the vault on (12, 4) and the farm from its
+        // production tab on (16, 4), both built.
+        private void BuildHouseAndFarm(int iServerPort = 0)
         {
-            StartGame();
+            StartGame(iServerPort);
             Type(NewPlayer);
             Type(PlaceHouseAndFarm);
             Wait(61);
