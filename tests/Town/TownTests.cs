@@ -75,7 +75,9 @@ namespace Tests.Town
             long lSC = ResourceManager.Get.GetResourceCount("sc");
 
             Person pJogger = PlaceParkAndJogger();
-            WaitUntilAlone(pJogger, false);
+            // A turn ignores a tap and ends a sprint: the tap comes once the jogger walks its path
+            // with a cell or more of that walk ahead.
+            WaitFor(() => IsAlone(pJogger, false) && WalkAhead(pJogger) >= 1.0f);
             Type(TapAt(TestPoint(pJogger)), "frames 2");
 
             Assert.Equal(lSC - 10 - 10, ResourceManager.Get.GetResourceCount("sc"));
@@ -327,6 +329,15 @@ namespace Tests.Town
             Person pJogger = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "jogger_01");
             Assert.NotNull(pJogger);
             return pJogger;
+        }
+
+        // What is left of the person's walk along its path: none while it turns or stands, or walks
+        // straight off the paths, as a just placed person does until it steps onto one and turns.
+        private static float WalkAhead(Person pPerson)
+        {
+            PersonAction_Walk pWalk = pPerson.AI.CurrentWalkableObject == null ? null : pPerson.AI.GetCurrentAction() as PersonAction_Walk;
+            PersonAction_WalkData pData = pWalk == null ? null : (PersonAction_WalkData)pWalk.WriteData();
+            return pData == null ? 0.0f : pData.TotalDistance * (1.0f - pData.Progress);
         }
 
         // A landmark of the map restored: its tap opens its restore menu, whose unlock pays the

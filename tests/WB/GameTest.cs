@@ -173,7 +173,7 @@ namespace Tests.WB
         // a cell of it each way; half a cell more for their moves.
         private static readonly System.Collections.Generic.List<int> s_lst_iTappedPersonTypes = new System.Collections.Generic.List<int> { (int)Game.PersonType.Interactive, (int)Game.PersonType.NPCPerson, (int)Game.PersonType.JailbirdJake };
 
-        private static bool IsAlone(object pMover, bool bPersonsToo)
+        protected static bool IsAlone(object pMover, bool bPersonsToo)
         {
             Vector2 vAt = pMover is Vector2 ? (Vector2)pMover : pMover is RALREVAN.WB.Car ? ((RALREVAN.WB.Car)pMover).CurrentLocation : TestPoint((RALREVAN.WB.Person)pMover);
             Func<Vector2, float, bool> pNear = (vOther, fReach) => Mathf.Abs(vOther.x - vAt.x) < fReach && Mathf.Abs(vOther.y - vAt.y) < fReach;
