@@ -41,6 +41,8 @@ namespace UnityEngine
 
         private WWW(string url, Hash128 hash)
         {
+            // A file read is done when Send returns: the version is marked on this thread, so the
+            // frame loop waiting on isDone does not wait for a free worker thread.
             m_pTask = Send(url, null, null).ContinueWith(t =>
             {
                 if (t.Result.strError == null)
@@ -48,7 +50,7 @@ namespace UnityEngine
                     Caching.MarkAsCached(url, hash);
                 }
                 return t.Result;
-            });
+            }, TaskContinuationOptions.ExecuteSynchronously);
         }
 
         /// Downloads the asset bundle, and marks that version as cached once it has come.

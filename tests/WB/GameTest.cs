@@ -26,6 +26,15 @@ namespace Tests.WB
         // Whether the developer command line shows from the start (the program's --command-line).
         protected bool m_bCommandLine;
 
+        static GameTest()
+        {
+            // Each start against a server leaves its connection's read waiting on a worker thread
+            // until the process ends, as the program's does; the later starts of this process get
+            // worker threads for their requests at once, and not only as the pool grows.
+            System.Threading.ThreadPool.GetMinThreads(out int iWorkers, out int iPorts);
+            System.Threading.ThreadPool.SetMinThreads(Math.Max(iWorkers, 64), iPorts);
+        }
+
         protected GameTest(ITestOutputHelper pOutput)
         {
             m_pOutput = pOutput;
