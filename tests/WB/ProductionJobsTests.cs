@@ -116,6 +116,7 @@ namespace Tests.WB
             Wait(61);
             Assert.Equal(2, pHouse.Level);
             Assert.DoesNotContain("Exception", m_pLog.ToString());
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
         [Fact]
