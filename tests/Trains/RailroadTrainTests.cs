@@ -13,8 +13,9 @@ namespace Tests.Trains
     /// program's scene (offline, in a save folder of its own) from the shipped data: the railroad
     /// landmark on (20, 14), restored for a coin, gives 6 Wheat; its board's two first orders take
     /// 3 Wheat for 50 sc each; a filled order leaves on the train, which comes back when the next
-    /// order's ten minutes have passed and waits at the station (20, 14) until the player taps it
-    /// or its bubble over the railroad.
+    /// order's ten minutes have passed (or at once when the board's rush button hurries it for 5
+    /// of the player's 10 hc) and waits at the station (20, 14) until the player taps it or its
+    /// bubble over the railroad.
     /// </summary>
     public class RailroadTrainTests : GameTest
     {
@@ -24,6 +25,8 @@ namespace Tests.Trains
         internal const string Railroad = "tap 832 576";
         private const string FillOrder = "press Button Asset_Button_OrderConfirm_Normal";
         private const string TrainBubble = "press Button Asset_Bubble_TrainCollectible";
+        private const string Details = "Menu Order Board/Scale Parent/Position Offset Parent/Position Parent/Resource Order Details";
+        private const string RushOrder = "press " + Details + "/ButtonWithCost/Button_Parent/Button Asset_Button_OrderRush_Normal";
 
         public RailroadTrainTests(ITestOutputHelper pOutput) : base(pOutput)
         {
@@ -52,11 +55,20 @@ namespace Tests.Trains
             Assert.False(RailroadTrainManager.Get.IsTrainCollectible());
             Assert.Equal(lSC + 50, ResourceManager.Get.GetResourceCount("sc"));
 
-            // The second.
-            Type(Railroad, "frames 30", FillOrder, "frames 450");
+            // The second, whose waiting order on the board (the train away) shows its sprites and
+            // says that it waits; its rush button takes the order's hard currency and brings the
+            // train back at once.
+            Type(Railroad, "frames 30", FillOrder, "frames 450", Railroad, "frames 30");
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
-            TrainComesBack();
+            string[] ary_strTexts = System.Array.ConvertAll(UnityEngine.GameObject.Find(Details).GetComponentsInChildren<TMPro.TextMeshPro>(), pText => pText.text);
+            Assert.Contains("Train away", ary_strTexts);
+            Assert.Contains("This order waits for the train to come back.", ary_strTexts);
+            long lHC = ResourceManager.Get.GetResourceCount("hc");
+            Type(RushOrder, "frames 10");
+            Assert.Equal(lHC - 5, ResourceManager.Get.GetResourceCount("hc"));
+            WaitFor(() => RailroadTrainManager.Get.IsTrainCollectible());
             Type(TrainBubble, "frames 150");
+            Assert.True(RALREVAN.WB.ResourceOrderBoardManager.Get.GetOrderBoard("Railroad").GetOrder(0).IsReadyToFill);
             Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
 
             // The third wants Wheat the player no longer has: the menu of the missing goods opens
