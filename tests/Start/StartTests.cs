@@ -60,22 +60,27 @@ namespace Tests.Start
             Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Main Menu/", ary_strItems[8]);
         }
 
-        // Job: a new player skips the tutorial (a tap on the intro's scenes doesn't begin its tour;
-        // once the start has finished, a tap on the right of the screen begins it, the skip button
-        // ends it) and quits; a second start on the same folder reaches the HUD, its view on an
-        // unrestored landmark, whose restore menu a tap on the screen's centre opens; a third
-        // start, within the focus's cooldown, opens on the default view, where no landmark stands.
-        // No exception in any.
+        // Job: a new player skips the tutorial (a tap on the intro's scenes, or at the HUD's
+        // buttons' place under them, opens nothing and doesn't begin its tour; once the start has
+        // finished, a tap on the right of the screen begins it, the skip button ends it) and
+        // quits; a second start on the same folder reaches the HUD, its view on an unrestored
+        // landmark, whose restore menu a tap on the screen's centre opens; a third start, within
+        // the focus's cooldown, opens on the default view, where no landmark stands. No exception
+        // in any.
         [Fact]
         public void AReturningPlayerWhoSkippedTheTutorialStartsToTheHUDOnAnUnrestoredLandmark()
         {
-            string strFirst = RunStart(m_strFolder, "frames 300", "press TouchBlocker", "frames 60", "tap 224 344", "frames 600", "tap 1000 200", "frames 10",
-                "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 150", "quit");
+            // The HUD's main menu, vault, store and roll buttons all take a touch at 2 718.
+            string strFirst = RunStart(m_strFolder, "frames 300", "press TouchBlocker", "frames 60", "tap 224 344", "frames 10", "tap 2 718", "frames 5", "items",
+                "frames 600", "tap 1000 200", "frames 10", "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 150", "quit");
+            string strIntro = Regex.Match(strFirst, "> tap 2 718 .*?(?=> tap 1000 200 )", RegexOptions.Singleline).Value;
             string[] ary_strLater = { "frames 300", "press TouchBlocker", "frames 60", "items", "tap 640 360", "frames 30", "items", "quit" };
             string strSecond = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), ary_strLater);
             string strThird = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), ary_strLater);
 
             Assert.Contains("> press TK2D/Parent Object/SlicedButton Asset_Normal\n", strFirst);
+            Assert.Contains("/Cinematic Orthographic/", strIntro);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/(Main Menu|Menu |View |Director )", strIntro);
             Assert.Matches("> [0-9]+ " + c_strHUD + "Button Asset_Button_MainMenu_Normal\n", strSecond);
             Assert.DoesNotContain("Director User Input Waiting", strSecond);
             Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu Feature Tease/.*/Button Asset_ButtonUnlock\n", strSecond);

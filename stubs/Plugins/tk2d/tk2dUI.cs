@@ -174,7 +174,9 @@ public class tk2dUIManager : MonoBehaviour
 	/// <summary>
 	/// The item that a touch going down at the screen position lands on: of the items that take a
 	/// touch and have a box collider under it, the nearest to the camera that draws them (the
-	/// main camera draws every item here).
+	/// main camera draws every item here): the one of the least depth, since the game lays an
+	/// item's depth as its -z and draws the lesser depth in front (a menu's buttons before its
+	/// background and touch interceptor, the HUD before the town).
 	/// </summary>
 	private static tk2dUIItem ItemAt(Vector2 vScreenPosition)
 	{
@@ -187,11 +189,11 @@ public class tk2dUIManager : MonoBehaviour
 		{
 			if (!TakesTouch(pItem) || pItem.GetComponent<BoxCollider>() == null || !IsOver(pItem, vScreenPosition))
 				continue;
-			float fDistance = pCamera.WorldToScreenPoint(pItem.transform.position).z;
-			if (fDistance < fNearest)
+			float fDepth = -pItem.transform.position.z;
+			if (fDepth < fNearest)
 			{
 				pNearest = pItem;
-				fNearest = fDistance;
+				fNearest = fDepth;
 			}
 		}
 		return pNearest;
