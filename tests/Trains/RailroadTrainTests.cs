@@ -15,7 +15,7 @@ namespace Tests.Trains
     /// 3 Wheat for 50 sc each; a filled order leaves on the train, which comes back when the next
     /// order's ten minutes have passed (or at once when the board's rush button hurries it for 5
     /// of the player's 10 hc) and waits at the station (20, 14) until the player taps it or its
-    /// bubble over the railroad.
+    /// bubble over the railroad; a trashed order's place waits a minute for a new order (or 5 hc).
     /// </summary>
     public class RailroadTrainTests : GameTest
     {
@@ -27,13 +27,15 @@ namespace Tests.Trains
         private const string TrainBubble = "press Button Asset_Bubble_TrainCollectible";
         private const string Details = "Menu Order Board/Scale Parent/Position Offset Parent/Position Parent/Resource Order Details";
         private const string RushOrder = "press " + Details + "/ButtonWithCost/Button_Parent/Button Asset_Button_OrderRush_Normal";
+        private const string TrashOrder = "press " + Details + "/Button Asset_Button_OrderTrash_Normal";
+        private const string RushTrashedOrder = "press " + Details + "/ButtonWithCost/Button_Parent/Button Asset_Button_OrderTrashRush_Normal";
 
         public RailroadTrainTests(ITestOutputHelper pOutput) : base(pOutput)
         {
         }
 
         [Fact]
-        public void TwoFilledOrdersRideTheTrainForTheirRewardsAndAThirdIsRefusedWithoutItsGoods()
+        public void TwoFilledOrdersRideTheTrainForTheirRewardsAndAThirdIsTrashedAndItsRushedNewOrderRefusedWithoutItsGoods()
         {
             // Past the tutorial, the HUD's event icons are on: the train's back raises its event.
             StartGame();
@@ -60,9 +62,8 @@ namespace Tests.Trains
             // train back at once.
             Type(Railroad, "frames 30", FillOrder, "frames 450", Railroad, "frames 30");
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("Wheat"));
-            string[] ary_strTexts = System.Array.ConvertAll(UnityEngine.GameObject.Find(Details).GetComponentsInChildren<TMPro.TextMeshPro>(), pText => pText.text);
-            Assert.Contains("Train away", ary_strTexts);
-            Assert.Contains("This order waits for the train to come back.", ary_strTexts);
+            Assert.Contains("Train away", DetailsTexts());
+            Assert.Contains("This order waits for the train to come back.", DetailsTexts());
             long lHC = ResourceManager.Get.GetResourceCount("hc");
             Type(RushOrder, "frames 10");
             Assert.Equal(lHC - 5, ResourceManager.Get.GetResourceCount("hc"));
@@ -71,13 +72,26 @@ namespace Tests.Trains
             Assert.True(RALREVAN.WB.ResourceOrderBoardManager.Get.GetOrderBoard("Railroad").GetOrder(0).IsReadyToFill);
             Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
 
-            // The third wants Wheat the player no longer has: the menu of the missing goods opens
-            // and the order stays on the board.
-            Type(Railroad, "frames 30", FillOrder, "frames 30");
+            // The third, trashed on the board, leaves its place waiting for a new order (the
+            // tuning's minute), which the trash-rush button brings at once for 5 hc; the new order
+            // wants Wheat the player no longer has: the menu of the missing goods opens and the
+            // order stays on the board.
+            Type(Railroad, "frames 30", TrashOrder, "frames 10");
+            Assert.Contains("A new order comes soon.", DetailsTexts());
+            Type(RushTrashedOrder, "frames 10");
+            Assert.Equal(lHC - 10, ResourceManager.Get.GetResourceCount("hc"));
+            WaitFor(() => TimeManager.Get.HasMomentBeenReached(RALREVAN.WB.ResourceOrderBoardManager.Get.GetOrderBoard("Railroad").GetOrder(0).MomentAvailable));
+            Type(FillOrder, "frames 30");
             Assert.True(RALREVAN.WB.Menu_NotEnoughResources.Get.Showing);
             Assert.False(RALREVAN.WB.ResourceOrderBoardManager.Get.GetOrderBoard("Railroad").GetOrder(0).IsDeparting);
             Assert.Equal(lSC + 100, ResourceManager.Get.GetResourceCount("sc"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        // The texts of the board's details of the selected order.
+        private static string[] DetailsTexts()
+        {
+            return System.Array.ConvertAll(UnityEngine.GameObject.Find(Details).GetComponentsInChildren<TMPro.TextMeshPro>(), pText => pText.text);
         }
 
         // The next order's ten minutes pass on the game's clock: the train comes back and waits.
