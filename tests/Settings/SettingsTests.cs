@@ -73,6 +73,30 @@ namespace Tests.Settings
             Assert.False(SettingsManager.Get.NotificationAwayAwhile);
         }
 
+        // Job: the HUD's debug button opens the debug menu, whose one button, Audio, opens the
+        // music's and the sound effects' toggles; each switches its audio group.
+        [Fact]
+        public void TheDebugMenusAudioTogglesSwitchTheirAudioGroups()
+        {
+            StartGame();
+            string strDebug = Type("press TouchBlocker", "frames 60", "press TK2D/Parent Object/SlicedButton Button_Normal", "frames 30", "items");
+            Assert.Equal(new[] { "X", "A", "Audio" }, DebugMenuButtonTexts());
+            string strAudio = Type("press " + Item(strDebug, "Debug Menu", 4), "frames 30", "items");
+            Assert.Equal(new[] { "<=", "A", "Toggle\nMusic", "Toggle\nSFX" }, DebugMenuButtonTexts());
+
+            Type("press " + Item(strAudio, "Debug Menu", 4), "frames 10");
+            Assert.False(AudioManager.Get.IsAudioGroupEnabled(AudioGroupContexts.Get.Music));
+            Assert.True(AudioManager.Get.IsAudioGroupEnabled(AudioGroupContexts.Get.SFX));
+            Type("press " + Item(strAudio, "Debug Menu", 5), "frames 10");
+            Assert.False(AudioManager.Get.IsAudioGroupEnabled(AudioGroupContexts.Get.SFX));
+        }
+
+        private static string[] DebugMenuButtonTexts()
+        {
+            return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(System.Linq.Enumerable.Where(UnityEngine.GameObject.Find("TK2D/Parent Object/Debug Menu")
+                .GetComponentsInChildren<RALREVAN.TK2D.Button>(), pButton => pButton.Text != null), pButton => pButton.Text.GetText()));
+        }
+
         // Job: the advanced settings read in words, each check box's line its own.
         [Fact]
         public void TheAdvancedSettingsReadInWords()
