@@ -173,15 +173,14 @@ public class tk2dUIManager : MonoBehaviour
 
 	/// <summary>
 	/// The item that a touch going down at the screen position lands on: of the items that take a
-	/// touch and have a box collider under it, the nearest to the camera that draws them (the
-	/// main camera draws every item here): the one of the least depth, since the game lays an
-	/// item's depth as its -z and draws the lesser depth in front (a menu's buttons before its
-	/// background and touch interceptor, the HUD before the town).
+	/// touch and have a box collider under it, the one in front: of the least depth, since the
+	/// game lays an item's depth as its -z and draws the lesser depth in front (a menu's buttons
+	/// before its background and touch interceptor, the HUD before the town). Without the main
+	/// camera, which draws every item here, no item is under a touch.
 	/// </summary>
 	private static tk2dUIItem ItemAt(Vector2 vScreenPosition)
 	{
-		Camera pCamera = Camera.main;
-		if (pCamera == null)
+		if (Camera.main == null)
 			return null;
 		tk2dUIItem pNearest = null;
 		float fNearest = float.MaxValue;
