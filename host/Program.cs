@@ -16,6 +16,8 @@
 //                          frame's OnGUI
 //   frames <n>             lets n frames pass (a bare number does the same)
 //   items                  lists, numbered, the UI items that can be pressed now, by path
+//   texts <object>         prints the texts (TextMesh Pro) that the GameObject of that path or
+//                          name and its children show, each with its path
 //   quit                   pauses the game, as a phone does with an app it closes, and ends the
 //                          program; the end of the input does too
 // An <item> is a GameObject's path (as GameObject.Find takes it), its name, or the number that
@@ -165,11 +167,14 @@ namespace Host
                     for (int i = 0; i < s_lst_pListed.Count; ++i)
                         Console.WriteLine("> " + (i + 1) + " " + PathOf(s_lst_pListed[i].transform));
                     break;
+                case "texts":
+                    Texts(strLine.Substring("texts".Length).Trim());
+                    break;
                 default:
                     if (int.TryParse(ary_strWords[0], out iFrames))
                         Frames(iFrames);
                     else
-                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, hold, type, command, frames, items, quit)");
+                        Console.WriteLine("> unknown command: " + strLine + " (press, drag, tap, hold, type, command, frames, items, texts, quit)");
                     break;
             }
         }
@@ -283,6 +288,20 @@ namespace Host
             if (pFound == null)
                 Console.WriteLine("> no UI item named " + strNameOrPath);
             return pFound;
+        }
+
+        // The texts that the GameObject found by path (or name) and its active children show, as the
+        // player reads them.
+        private static void Texts(string strNameOrPath)
+        {
+            GameObject pGameObject = GameObject.Find(strNameOrPath);
+            if (pGameObject == null)
+            {
+                Console.WriteLine("> no GameObject named " + strNameOrPath);
+                return;
+            }
+            foreach (TMPro.TextMeshPro pText in pGameObject.GetComponentsInChildren<TMPro.TextMeshPro>())
+                Console.WriteLine("> text " + PathOf(pText.transform) + ": " + pText.text);
         }
 
         // A touch at the screen point of a world position, through the main camera (the first

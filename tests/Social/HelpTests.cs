@@ -42,9 +42,13 @@ namespace Tests.Social
             // unread-mail bubble opens the inbox; it reads the thank-you and deletes it.
             string strLog = RunProgram("B", [.. StartOnTheAuctionHouse, Mailbox, "frames 60", "press Button Bubble_Mail", "frames 60",
                 "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30",
+                "texts TK2D/Parent Object/Menu Inbox Message",
                 "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30",
                 "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30", "items"]);
             Assert.Contains("getMessages -> 0", strLog);
+            // The note thanks the reader's town (the helper's, My Town as every new town), whose
+            // name fills it; the sender's name stands apart.
+            Assert.Contains("/Position Parent/Font_Default: A town thanks My Town for helping with an order.", m_strOutput);
             Assert.True(m_strOutput.Contains("> press TK2D/Parent Object/Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal"), m_strOutput);
             // The trashed message's entry left the open inbox: a press where it stood opens nothing.
             Assert.DoesNotContain("Menu Inbox Message/", m_strOutput.Substring(m_strOutput.LastIndexOf("> press ")));
