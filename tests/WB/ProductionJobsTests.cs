@@ -179,14 +179,11 @@ namespace Tests.WB
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 768 488", "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
             // Jail's visitor comes and goes, five minutes a visit, until one stands beside the
-            // hotel, within two cells of the taps on it: they go to the hotel all the same. A wait
-            // past midnight brings the day's free parking purse first, which the player collects.
-            CollectTheDailyPurse();
+            // hotel, within two cells of the taps on it: they go to the hotel all the same. The
+            // waits (five hours at most) end before the town's first day does: the test starts at
+            // local noon.
             for (int i = 0; i < 60 && !IsVisitorBesideTheHotel(); ++i)
-            {
                 Wait(311);
-                CollectTheDailyPurse();
-            }
             Assert.True(IsVisitorBesideTheHotel());
             Type("tap 768 488", "frames 30", OpenGround, "frames 5", "tap 768 488", "frames 30");
 
@@ -234,15 +231,6 @@ namespace Tests.WB
 
         // Jail's visitor's test point lies within two cells each way of the hotel's tapped point
         // (18, 14), but off it.
-        private void CollectTheDailyPurse()
-        {
-            if (!Dalvatia.CumulativeFreeParkingManager.Get.IsShowingOrWaitingToShow())
-                return;
-            WaitFor(() => Dalvatia.Menu_FreeParkingPurse.Get.Showing);
-            Type("press Menu Free Parking Purse/SlicedButton Button_Normal");
-            WaitFor(() => !Dalvatia.Menu_FreeParkingPurse.Get.Showing);
-        }
-
         private static bool IsVisitorBesideTheHotel()
         {
             Person pVisitor = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
