@@ -58,7 +58,7 @@ namespace Tests.Board
 
         // Job: landing on a property tile shows its deed and pays the property's reward, which grows
         // with the houses and hotel of its progression that the town holds, as the player taps
-        // beside the deed.
+        // beside the deed, at the HUD's level bar, which the deed's menu lies over.
         [Fact]
         public void APropertyLandedOnPaysItsReward()
         {
@@ -66,9 +66,10 @@ namespace Tests.Board
 
             string strOutput = Turn("1 2", c_strRoll);
             Assert.Contains("PropertyTile/SlicedButton Button_Normal", strOutput);
-            Type(Tests.WB.CityJobsTests.OpenGround, "frames 100");
+            Type("tap 60 712", "frames 100");
 
             Assert.False(Menu_PropertyTile.Get.Showing);
+            Assert.False(RALREVAN.WB.Menu_UserInfo_Visitor.Get != null && RALREVAN.WB.Menu_UserInfo_Visitor.Get.Showing);
             Assert.Equal("Prop_BmRt_2", TileID());
             // The data's reward: 50, and 25 a house and 100 a hotel of the property's progression
             // built in the town.

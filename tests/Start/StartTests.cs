@@ -60,9 +60,11 @@ namespace Tests.Start
             Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/Main Menu/", ary_strItems[8]);
         }
 
-        // Job: a new player skips the tutorial (a tap on the intro's scenes, or at the HUD's
-        // buttons' place under them, opens nothing and doesn't begin its tour; once the start has
-        // finished, a tap on the right of the screen begins it, the skip button ends it) and
+        // Job: a new player skips the tutorial (a tap at the HUD's level bar under the start's
+        // touch blocker, before and just after the splash's tap to continue, opens nothing; a tap
+        // on the intro's scenes, or at the level bar under them, opens nothing and doesn't begin
+        // its tour; once the start has finished, a tap on the right of the screen begins it, the
+        // skip button ends it), taps the level bar, now uncovered, for the town's info, and
         // quits; a second start on the same folder reaches the HUD, its view on an unrestored
         // landmark, whose restore menu a tap on the screen's centre opens; a third start, within
         // the focus's cooldown, opens on the default view, where no landmark stands. No exception
@@ -70,17 +72,22 @@ namespace Tests.Start
         [Fact]
         public void AReturningPlayerWhoSkippedTheTutorialStartsToTheHUDOnAnUnrestoredLandmark()
         {
-            // The HUD's main menu, vault, store and roll buttons all take a touch at 2 718.
-            string strFirst = RunStart(m_strFolder, "frames 300", "press TouchBlocker", "frames 60", "tap 224 344", "frames 10", "tap 2 718", "frames 5", "items",
-                "frames 600", "tap 1000 200", "frames 10", "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 150", "quit");
-            string strIntro = Regex.Match(strFirst, "> tap 2 718 .*?(?=> tap 1000 200 )", RegexOptions.Singleline).Value;
+            // The HUD's level bar, which opens the town's info, takes a touch at 60 712, beside
+            // the corner (0 to 16) of its unseen Debug button, which lies over everything.
+            const string c_strLevelBar = "tap 60 712";
+            string strFirst = RunStart(m_strFolder, "frames 300", c_strLevelBar, "frames 5", "press TouchBlocker", "frames 2", c_strLevelBar, "frames 56",
+                "tap 224 344", "frames 10", c_strLevelBar, "frames 5", "items",
+                "frames 600", "tap 1000 200", "frames 10", "press TK2D/Parent Object/SlicedButton Asset_Normal", "frames 150",
+                c_strLevelBar, "frames 10", "items", "quit");
+            string strIntro = Regex.Match(strFirst, "> tap 60 712 .*?(?=> tap 1000 200 )", RegexOptions.Singleline).Value;
             string[] ary_strLater = { "frames 300", "press TouchBlocker", "frames 60", "items", "tap 640 360", "frames 30", "items", "quit" };
             string strSecond = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), ary_strLater);
             string strThird = RunProgram(m_strFolder, Path.Combine(m_strFolder, "PersistentData"), ary_strLater);
 
             Assert.Contains("> press TK2D/Parent Object/SlicedButton Asset_Normal\n", strFirst);
             Assert.Contains("/Cinematic Orthographic/", strIntro);
-            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/(Main Menu|Menu |View |Director )", strIntro);
+            Assert.DoesNotMatch("> [0-9]+ TK2D/Parent Object/(Main Menu|Debug Menu|Menu |View |Director )", strIntro);
+            Assert.Matches("> [0-9]+ TK2D/Parent Object/View Visitor/", strFirst.Substring(strFirst.LastIndexOf("> " + c_strLevelBar + " ", StringComparison.Ordinal)));
             Assert.Matches("> [0-9]+ " + c_strHUD + "Button Asset_Button_MainMenu_Normal\n", strSecond);
             Assert.DoesNotContain("Director User Input Waiting", strSecond);
             Assert.Matches("> [0-9]+ TK2D/Parent Object/Menu Feature Tease/.*/Button Asset_ButtonUnlock\n", strSecond);

@@ -1,4 +1,4 @@
-// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up; each touch of the Input that goes down is cast against the items' box colliders and the nearest item under it takes it; an item whose collider is switched off takes no touch, and an exception in a handler is logged, as the engine logs a callback's.
+// Stands in for 2D Toolkit's UI (tk2dUIItem, tk2dUIManager, tk2dUITouch, tk2dUICamera, tk2dUITime, tk2dUIMask, tk2dUIScrollbar, tk2dUIBaseItemControl): items raise their press events when the host presses them through tk2dUIManager.Press, or holds, moves and lifts a touch on them through Down, Move and Up; each touch of the Input that goes down is cast against the items' box colliders and the item in front under it (of the highest render layer, then of the least depth) takes it; an item whose collider is switched off takes no touch, and an exception in a handler is logged, as the engine logs a callback's.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -137,9 +137,10 @@ public class tk2dUIManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A touch of the frame: one that goes down is cast against the items, and the nearest item
-	/// under it takes it, gets its moves and lifts it (with a click where it lifts over the item);
-	/// a touch that no item takes reaches nothing here (the town's views read it from the Input).
+	/// A touch of the frame: one that goes down is cast against the items, and the item in front
+	/// under it (ItemAt) takes it, gets its moves and lifts it (with a click where it lifts over
+	/// the item); a touch that no item takes reaches nothing here (the town's views read it from
+	/// the Input).
 	/// </summary>
 	private static void HandleTouch(Touch pTouch)
 	{
@@ -173,25 +174,32 @@ public class tk2dUIManager : MonoBehaviour
 
 	/// <summary>
 	/// The item that a touch going down at the screen position lands on: of the items that take a
-	/// touch and have a box collider under it, the one in front: of the least depth, since the
-	/// game lays an item's depth as its -z and draws the lesser depth in front (a menu's buttons
-	/// before its background and touch interceptor, the HUD before the town). Without the main
-	/// camera, which draws every item here, no item is under a touch.
+	/// touch and have a box collider under it, the one in front. The game draws its UI in render
+	/// layers: the GameObject's layer, which TK2DFactory sets from MTLTK2D's current render layer
+	/// (the HUD on 8, the menus above it, the debug menu on 15). Each layer is drawn over the ones
+	/// below it, in the game's scene by a camera of its own (MTLTK2D.m_Cameras), so the item of the
+	/// highest layer is in front; here the main camera stands for them all. Within one layer, the
+	/// item of the least depth is in front, since the game lays an item's depth as its -z and
+	/// draws the lesser depth in front (a menu's buttons before its background and touch
+	/// interceptor, the HUD before the town). Without the main camera no item is under a touch.
 	/// </summary>
 	private static tk2dUIItem ItemAt(Vector2 vScreenPosition)
 	{
 		if (Camera.main == null)
 			return null;
 		tk2dUIItem pNearest = null;
+		int iNearestLayer = int.MinValue;
 		float fNearest = float.MaxValue;
 		foreach (tk2dUIItem pItem in FindObjectsOfType<tk2dUIItem>())
 		{
 			if (!TakesTouch(pItem) || pItem.GetComponent<BoxCollider>() == null || !IsOver(pItem, vScreenPosition))
 				continue;
+			int iLayer = pItem.gameObject.layer;
 			float fDepth = -pItem.transform.position.z;
-			if (fDepth < fNearest)
+			if (iLayer > iNearestLayer || (iLayer == iNearestLayer && fDepth < fNearest))
 			{
 				pNearest = pItem;
+				iNearestLayer = iLayer;
 				fNearest = fDepth;
 			}
 		}
