@@ -453,12 +453,6 @@ namespace Tests.Board
             return Type("command time mark", "command time set " + iDays * 24 + ":00:00", "frames 150", "items");
         }
 
-        // Seconds pass on the game's clock.
-        private void Later(int iSeconds)
-        {
-            Type("command time mark", "command time set 00:00:" + iSeconds, "frames 30");
-        }
-
         // The player's tap on what walks (on its own point) or drives in the town, where nothing
         // else that takes a tap is near, opens its reward menu, which a tap on the board building
         // beside it, in the town under the menu, collects.

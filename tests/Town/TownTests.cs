@@ -117,8 +117,7 @@ namespace Tests.Town
 
             Feed();
             Assert.Equal("Waiting_ToGrantReward", pJogger.AI.GetAIText());
-            WaitUntilAlone(pJogger, false);
-            Type(TapAt(TestPoint(pJogger)), "frames 90");
+            CollectReward(pJogger);
 
             Assert.Equal(lSC - 1 + 25, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal("Wandering", pJogger.AI.GetAIText());
@@ -136,8 +135,7 @@ namespace Tests.Town
             Person pJogger = PlaceParkAndJogger();
             WaitForCoin(pJogger);
             Feed();
-            WaitUntilAlone(pJogger, false);
-            Type(TapAt(TestPoint(pJogger)), "frames 90");
+            CollectReward(pJogger);
             Assert.Equal(1, ResourceManager.Get.GetResourceCount("Collectible_Thimble"));
             BuildingObject pMuseum = WorldObjectOrganizer.Get.GetLandmarkBuilding("Museum");
             Restore(pMuseum);
@@ -369,6 +367,20 @@ namespace Tests.Town
             WaitUntilAlone(vPark);
             Type(TapAt(vPark), "frames 30");
             Type(DragOnto("Menu Context Interactive Decoration/Scale Parent/Position Offset Parent/Position Parent/View Draggable Entries/Entry Root/Button Icon_sc", vPark), "frames 30");
+        }
+
+        // The player's tap on the fed jogger, where it waits at the park, collects its reward.
+        // Jail's visitor may stand still on that very spot (a point of the park), where a tap
+        // takes whichever of the two the town lists first (him, once he came before the jogger
+        // was placed), and stop again on the park's points for minutes: the tap comes once no
+        // other person that takes a tap stands within its reach, the clock running on (he leaves
+        // the town five minutes after he came) while the jogger waits.
+        private void CollectReward(Person pJogger)
+        {
+            for (int i = 0; i < 60 && !IsAlone(pJogger, true); ++i)
+                Later(10);
+            WaitUntilAlone(pJogger);
+            Type(TapAt(TestPoint(pJogger)), "frames 90");
         }
 
         private static BuildingObject Park()

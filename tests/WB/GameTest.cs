@@ -165,11 +165,20 @@ namespace Tests.WB
             return m_pLog.GetStringBuilder().ToString(iStart, m_pLog.GetStringBuilder().Length - iStart);
         }
 
+        // Seconds pass on the game's clock.
+        protected void Later(int iSeconds)
+        {
+            Type("command time mark", "command time set 00:00:" + iSeconds, "frames 30");
+        }
+
         // Frames pass (900 at most) until no other car or person that takes a tap is within the
         // reach of a tap on this car or person (or grid location), so that the player's tap
         // reaches it alone.
-        // A tap on a person's own test point takes that person before any other person (the
-        // nearest wins), so only the cars are waited on for it (bPersonsToo false).
+        // A tap on a person's own test point takes that person before any other person standing
+        // elsewhere (the nearest wins), so only the cars are waited on for a person on the move
+        // (bPersonsToo false); a person that stands still may share its very spot with another
+        // (jail's visitor stops on a park's points), and then the tap takes the one the town lists
+        // first.
         protected void WaitUntilAlone(object pMover, bool bPersonsToo = true)
         {
             for (int i = 0; i < 900 && !IsAlone(pMover, bPersonsToo); ++i)
