@@ -11,8 +11,9 @@ namespace Tests.Town
 {
     /// <summary>
     /// The town's life and a new player's progress from the shipped data, in the start program's
-    /// scene (offline): a car (Car_01) drives and pedestrians (Pedestrian_01) walk on the roads; the
-    /// vault's decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger
+    /// scene (offline), the game's clock moved on with lines typed into the developer command line
+    /// (the program's --command-line and `command` lines): a car (Car_01) drives and pedestrians
+    /// (Pedestrian_01) walk on the roads; the vault's decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger
     /// (jogger_01, 10 sc) runs about it, sprints when tapped and, a minute after it was placed,
     /// comes back to be fed a coin at the park for 25 sc and a thimble; the tutorial waits for the
     /// player's tap; the bank and the museum on the map are restored for 1 sc in a second.
@@ -41,6 +42,7 @@ namespace Tests.Town
 
         public TownTests(ITestOutputHelper pOutput) : base(pOutput)
         {
+            m_bCommandLine = true;
         }
 
         // Job: the town's car drives and its people walk, along the roads.
@@ -386,13 +388,6 @@ namespace Tests.Town
         private static BuildingObject Park()
         {
             return WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "Park_01");
-        }
-
-        // Seconds pass on the game's clock.
-        private void Later(int iSeconds)
-        {
-            TimeManager.Get.AdvanceDebugTimeOffset(iSeconds);
-            Type("frames 30");
         }
 
         private static WorldObject ObjectAt(Vector2 vGridLocation)
