@@ -231,7 +231,8 @@ namespace Tests.Board
             Assert.Equal(new long[] { 20, 60, 120 }, lst_iRewards);
         }
 
-        // Job: the Go To Jail tile shows its card and sends the token back to jail, which pays the
+        // Job: the Go To Jail tile shows its card, which the player's tap closes (here at the HUD's
+        // level bar, which the card lies over), and sends the token back to jail, which pays the
         // going-to-jail reward; the next roll leaves jail like any other tile.
         [Fact]
         public void GoToJailSendsTheTokenToJailAndTheNextRollLeavesIt()
@@ -239,7 +240,10 @@ namespace Tests.Board
             StartTown();
 
             Turn("4 4", c_strRoll);
-            Type("press GoToJail/SlicedButton Button_Normal", "frames 150", "press JustVisiting/SlicedButton Button_Normal", "frames 100");
+            Type("tap 60 712", "frames 150");
+            Assert.False(RALREVAN.WB.Menu_UserInfo_Visitor.Get != null && RALREVAN.WB.Menu_UserInfo_Visitor.Get.Showing);
+            Assert.False(Menu_GoToJailTile.Get.Showing);
+            Type("press JustVisiting/SlicedButton Button_Normal", "frames 100");
             Assert.True(BoardManager.Get.IsOnJustVisiting());
             Assert.Equal(1020, Coins());
 
