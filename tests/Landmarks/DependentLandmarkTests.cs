@@ -36,6 +36,19 @@ namespace Tests.Landmarks
             Assert.False(Menu_LandmarkRestore_Dependant.Get.Showing);
             Assert.Equal(GameUtility.GetWorldObjectCenterGridPosition(pHarbour), WorldView.Get.GetPreciseGridLocationFromScreenPosition(new Vector2(Screen.width / 2, Screen.height / 2)));
             Assert.True(Game.Menu_FeatureTease.Get.Showing);
+
+            // A tap beside the offer, on open ground at (10, 21), takes no coins and restores
+            // nothing (the offer's buttons have no size), and closes the offer, as a tap on the
+            // town does; a tap on the harbour opens it again.
+            long lSC = RALREVAN.ResourceManager.Get.GetResourceCount("sc");
+            int iLevel = pHarbour.Level;
+            Type("tap 576 536", "frames 30");
+            Assert.Equal(lSC, RALREVAN.ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Equal(iLevel, pHarbour.Level);
+            Assert.False(pHarbour.IsRestoring());
+            Assert.False(Game.Menu_FeatureTease.Get.Showing);
+            Type("tap 640 360", "frames 30");
+            Assert.True(Game.Menu_FeatureTease.Get.Showing);
             Type("press Button Asset_ButtonUnlock", "frames 10");
             Wait(2);
             Type("tap 640 360", "frames 30");

@@ -321,7 +321,8 @@ public class tk2dUIManager : MonoBehaviour
 
 	/// <summary>
 	/// The screen position, seen through the main camera at the item's depth, lies inside the
-	/// item's box collider.
+	/// item's box collider. A box of no size (its collider's size times the item's scale is 0
+	/// across or up) lies under no point, as in the engine.
 	/// </summary>
 	private static bool IsOver(tk2dUIItem pItem, Vector2 vScreenPosition)
 	{
@@ -329,6 +330,9 @@ public class tk2dUIManager : MonoBehaviour
 		Camera pCamera = Camera.main;
 		if (pCollider == null || pCamera == null)
 			return true;
+		Vector3 vSize = Vector3.Scale(pCollider.size, pItem.transform.lossyScale);
+		if (vSize.x == 0f || vSize.y == 0f)
+			return false;
 		Vector3 vWorld = pCamera.ScreenToWorldPoint(new Vector3(vScreenPosition.x, vScreenPosition.y, pItem.transform.position.z - pCamera.transform.position.z));
 		Vector3 vLocal = pItem.transform.InverseTransformPoint(vWorld) - pCollider.center;
 		return Mathf.Abs(vLocal.x) <= 0.5f * pCollider.size.x && Mathf.Abs(vLocal.y) <= 0.5f * pCollider.size.y;
