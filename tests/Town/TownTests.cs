@@ -13,10 +13,11 @@ namespace Tests.Town
     /// The town's life and a new player's progress from the shipped data, in the start program's
     /// scene (offline), the game's clock moved on with lines typed into the developer command line
     /// (the program's --command-line and `command` lines): a car (Car_01) drives and pedestrians
-    /// (Pedestrian_01) walk on the roads; the vault's decorations hold a park (Park_01, 10 sc), an interactive decoration whose jogger
-    /// (jogger_01, 10 sc) runs about it, sprints when tapped and, a minute after it was placed,
-    /// comes back to be fed a coin at the park for 25 sc and a thimble; the tutorial waits for the
-    /// player's tap; the bank and the museum on the map are restored for 1 sc in a second.
+    /// (Pedestrian_01) walk on the roads; the vault's decorations hold a park (Park_01, 10 sc), an
+    /// interactive decoration whose jogger (jogger_01, 10 sc) runs about it, sprints when tapped
+    /// and, a minute after it was placed, comes back to be fed a coin at the park for 25 sc and a
+    /// thimble; the tutorial waits for the player's tap; the bank and the museum on the map are
+    /// restored for 1 sc in a second.
     /// </summary>
     public class TownTests : Tests.WB.GameTest
     {
