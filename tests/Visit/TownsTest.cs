@@ -37,22 +37,26 @@ namespace Tests.Visit
         // positions lie.
         internal static readonly string[] StartOnTheNewsstand = [.. Start, "hold 640 360 -128 128", "frames 5"];
         internal static readonly string[] StartOnTheAuctionHouse = [.. Start, "hold 640 360 -256 64", "frames 5"];
+        // The first slot of the open storefront.
+        internal const string Storefront = "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background";
         // A new town restores its auction house (tap, invest, then tap it once to finish and once
         // to open it), picks its storefront's first slot and puts up its first good, advertised.
         internal static readonly string[] PutUpASale =
         {
             "tap 384 392", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 384 392", "frames 10", "tap 384 392", "frames 10",
-            "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 10",
+            Storefront, "frames 10",
             "press TK2D/Parent Object/Menu PlayerMarket CreateSale/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 5",
             "press SlicedButton Asset_Button_CreateSale", "frames 30"
         };
-        // A new town restores its newsstand the same way, picks the first listing and visits its
-        // seller, whose storefront opens on arrival and is closed.
-        internal static readonly string[] VisitTheSeller =
+        // A new town restores its newsstand the same way and opens it on its listings.
+        internal static readonly string[] RestoreTheNewsstand =
         {
-            "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30",
-            "press SlicedButton Asset_Listing_Entry", "frames 150", "press SlicedButton Asset_Button_Close_Normal", "frames 10"
+            "tap 512 456", "frames 10", "press Button Asset_ButtonUnlock", "frames 90", "tap 512 456", "frames 10", "tap 512 456", "frames 30"
         };
+        // A new town restores its newsstand, picks the first listing and visits its seller, whose
+        // storefront opens on arrival and is closed.
+        internal static readonly string[] VisitTheSeller =
+            [.. RestoreTheNewsstand, "press SlicedButton Asset_Listing_Entry", "frames 150", "press SlicedButton Asset_Button_Close_Normal", "frames 10"];
 
         // What the program printed in its last run.
         protected string m_strOutput;

@@ -16,7 +16,6 @@ namespace Tests.Visit
         // The landmarks' world positions on the map (the auction house, the newsstand).
         private const string AuctionHouse = "tap 384 392";
         private const string Newsstand = "tap 512 456";
-        private const string Storefront = "press TK2D/Parent Object/Menu PlayerMarket Storefront/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background";
         private const string FirstGood = "press TK2D/Parent Object/Menu PlayerMarket CreateSale/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background";
 
         [Fact]
