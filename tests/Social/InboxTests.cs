@@ -7,12 +7,14 @@ namespace Tests.Social
     /// <summary>
     /// A gift in the inbox of the restored mailbox landmark, in the start program's scene
     /// (offline), the gift added with the developer command line's `msg self`: the message shows
-    /// it and a Claim button, whose press pays it and leaves Close and Trash.
+    /// it and a Claim button, whose press pays it (its xp shown by the HUD's level bar) and leaves
+    /// Close and Trash.
     /// </summary>
     public class InboxTests : Tests.WB.GameTest
     {
         private const string Mailbox = "tap 704 616";
         private const string Message = "TK2D/Parent Object/Menu Inbox Message";
+        private const string LevelBar = "texts LevelBar_Root";
         private const string Entry = "press TK2D/Parent Object/Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background";
 
         public InboxTests(ITestOutputHelper pOutput) : base(pOutput)
@@ -24,19 +26,22 @@ namespace Tests.Social
         public void AGiftOfTheComputerRunTownIsClaimedFromTheInbox()
         {
             // The mailbox on (20, 18) invested in and, a few seconds later, finished with a tap;
-            // the computer-run town's thank-you brings 5 sc, and the mailbox's bubble opens the
-            // inbox on it.
+            // the computer-run town's thank-you brings 5 sc and 4 xp, and the mailbox's bubble opens
+            // the inbox on it. The new town's level bar reads its 0 xp and the 10 still to go.
             StartGame();
             StartPastTheTutorial();
-            Type(Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60", "command msg self ThankYouNote_1 5sc 0 NPC");
+            Type(Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60", "command msg self ThankYouNote_1 5sc,4xp 0 NPC");
             Later(5);
             Type(Mailbox, "frames 60", "press Button Bubble_Mail", "frames 60", Entry, "frames 30");
             long lSC = ResourceManager.Get.GetResourceCount("sc");
             Assert.Matches("Position Parent/Font_Default: Claim[\\s\\S]*ResourceCostList/Root Offset/Font_Default: 5\n", Type("texts " + Message));
+            Assert.Matches("LevelBar_Root/Font_Default: 0\n[\\s\\S]*LevelBar_Root/Font_Default: 10\n", Type(LevelBar));
 
-            // Claim pays the gift; the message then offers Close and Trash.
+            // Claim pays the gift, whose xp the level bar counts to (4 xp, 6 to go); the message
+            // then offers Close and Trash.
             Type("press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_Close_Normal", "frames 60");
             Assert.Equal(lSC + 5, ResourceManager.Get.GetResourceCount("sc"));
+            Assert.Matches("LevelBar_Root/Font_Default: 4\n[\\s\\S]*LevelBar_Root/Font_Default: 6\n", Type(LevelBar));
             Assert.Contains("Position Parent/Font_Default: Close\n", Type("texts " + Message));
             Assert.Contains(Message + "/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal\n", Type("items"));
 

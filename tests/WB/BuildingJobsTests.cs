@@ -1,3 +1,4 @@
+extern alias GameServer;
 using System.Collections.Generic;
 using RALREVAN;
 using RALREVAN.WB;
@@ -16,7 +17,7 @@ namespace Tests.WB
     /// touch, moved, sold for half its cost, or stored and taken back with its decals from the
     /// world editor's storage; the bush on (2, 20) cleared with one of the new player's three axes
     /// for 20 sc; and the locked zone expanded for the new player's 1000 sc, its 10 xp the way to
-    /// level 2.
+    /// level 2, which the level bar shows, on the next start too.
     /// </summary>
     public class BuildingJobsTests : GameTest
     {
@@ -103,18 +104,28 @@ namespace Tests.WB
         [Fact]
         public void ALockedZoneIsExpandedForItsCostAndItsXPTakesThePlayerToLevel2()
         {
-            StartGame();
+            // Online, so that the next start loads the town.
+            int iPort = GameServer::GameServer.Program.Start(0);
+            m_bRealTime = true;
+            StartGame(iPort);
             Assert.False(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
             Assert.Equal(1, LevelManager.Get.GetLevel("xp", false));
 
             // A tap past the map's edge finds no zone; the tap on the zone opens its menu.
             StartPastTheTutorial();
-            Type("tap 100 100", "frames 5", ExpandZone, "frames 30", "press SlicedButton Asset_Button_Expand_Normal", "frames 60");
+            Type("tap 100 100", "frames 5", ExpandZone, "frames 30");
+            int iExpanded = m_pLog.GetStringBuilder().Length;
+            Type("press SlicedButton Asset_Button_Expand_Normal", "frames 60");
 
             Assert.True(WorldMapExpansionManager.Get.IsZoneUnlocked(1));
             Assert.Equal(0, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal(10, ResourceManager.Get.GetResourceCount("xp"));
             Assert.Equal(2, LevelManager.Get.GetLevel("xp", false));
+            // The level bar reads the 10 xp and the 20 to level 3, and so on the next start.
+            Assert.Matches("LevelBar_Root/Font_Default: 10\n[\\s\\S]*LevelBar_Root/Font_Default: 20\n", Type("texts LevelBar_Root"));
+            WaitFor(() => LogSince(iExpanded).Contains("setGameState -> 0"));
+            StartGame(iPort);
+            Assert.Matches("LevelBar_Root/Font_Default: 10\n[\\s\\S]*LevelBar_Root/Font_Default: 20\n", Type("frames 60", Splash, "frames 60", "texts LevelBar_Root"));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
