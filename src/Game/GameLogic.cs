@@ -599,6 +599,7 @@ namespace Game
             {
                 BuildingOrderHelpManager.Get.CreateBubblesForExistingCompletedHelpTasks();
                 BuildingConstructionHelpManager.Get.CreateBubblesForExistingCompletedHelpTasks();
+                SocialMessageManager.Get.FinishRestoreMailbox();
 			}
 
 			// When the loading menu is up (restart path), it handles the transition. Otherwise the

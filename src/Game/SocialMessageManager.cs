@@ -24,9 +24,8 @@ namespace Game
 	    //Only valid to call this once we've restored all pending doobers
 		public void FinishRestoreMailbox()
 		{
-			// Any message in the list counts as unread here, so a non-empty list always shows the
-			// unread state.
-			if(this.Messages.Count > 0)
+			// As the transitions count them, only a message not yet read shows the unread state.
+			if(this.Messages.Exists(pMessage => pMessage.HasBeenRead() == false))
 			{
 				this.HandleTransitionToAtLeastOneUnreadMessage();
 			}

@@ -48,5 +48,51 @@ namespace Tests.Social
             Assert.Matches("Position Parent/Font_Default: A message\n[\\s\\S]*Position Parent/Font_Default: A message for ", Type("texts " + Message));
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
+
+        // Job: mail kept in the save shows the mailbox's bubble and the HUD's unread-mail event on
+        // the next start (online, on a server stand-in of the test's own) and on coming home from
+        // the computer-run town, whose own mailbox shows none; the bubble opens the inbox, and the
+        // gift read, claimed and trashed takes both away.
+        [Fact]
+        public void MailKeptInTheSaveShowsTheMailboxsBubbleOnTheNextStartAndAtHome()
+        {
+            Tests.Visit.TownsTest.LoadServer(nameof(InboxTests), out int iPort);
+            StartGame(iPort);
+            m_bRealTime = true;
+            Type("frames 300", "press TouchBlocker");
+            WaitFor(() => UnityEngine.GameObject.Find("Director User Input Waiting") != null, 2000);
+            Type(Tests.WB.CityJobsTests.SkipTutorial);
+            UnityEngine.Vector2 vMailbox = RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(RALREVAN.WB.WorldObjectOrganizer.Get.GetLandmarkBuilding("Mailbox"));
+            WaitUntilAlone(vMailbox);
+            Type(Mailbox, "frames 10", "press Button Asset_ButtonUnlock", "frames 60");
+            Later(5);
+            WaitUntilAlone(vMailbox);
+            Type(Mailbox, "frames 60", "command msg self ThankYouNote_1 2sc 0 NPC");
+            // The save that took the inbox has been answered.
+            int[] ary_iFramesSinceRequest = (int[])typeof(RALREVAN.GameSaver).GetField("m_ary_iFramesSinceLastRequestedSaveByContext", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(RALREVAN.GameSaver.Get);
+            WaitFor(() => ary_iFramesSinceRequest[RALREVAN.WB.SaveGameContexts_WB.Get.Social] < 0 && RALREVAN.GameSaver.Get.CanSaveRightNow());
+
+            StartGame(iPort);
+            Type("frames 60", "press TouchBlocker");
+            WaitFor(() => UnityEngine.GameObject.Find("Button HUDEvent_UnreadMail") != null);
+            Assert.Contains("/Button Bubble_Mail\n", Type("items"));
+
+            Type("press Button Asset_Button_MainMenu_Normal", "frames 30", "press SlicedButton Asset_Button_Social_Normal", "frames 60",
+                 "press TK2D/Parent Object/Menu Social/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background");
+            WaitFor(() => RALREVAN.WB.GameLogic.Get.IsInNPCWorld() && Game.HUD_Visiting.Get.Showing && !Game.Menu_Loading.Get.Showing, 2000);
+            Assert.DoesNotContain("Bubble_Mail", Type("items"));
+            Type("press Button Asset_SocialCloseNormal", "frames 10", "press Button Asset_Home_Normal");
+            WaitFor(() => RALREVAN.WB.GameLogic.Get.IsInHomeWorld() && Game.HUD.Get.Showing && !Game.Menu_Loading.Get.Showing && UnityEngine.GameObject.Find("Button HUDEvent_UnreadMail") != null, 2000);
+            Assert.Contains("/Button Bubble_Mail\n", Type("items"));
+
+            Type("press Button Bubble_Mail", "frames 60", Entry, "frames 30",
+                 "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_Close_Normal", "frames 60",
+                 "press Menu Inbox Message/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Button_Trash_Normal", "frames 30",
+                 "press Menu Inbox/Scale Parent/Position Offset Parent/Position Parent/SlicedButton Asset_Button_Close_Normal");
+            WaitFor(() => UnityEngine.GameObject.Find("Button HUDEvent_UnreadMail") == null);
+            Assert.Empty(RALREVAN.WB.SocialMessageManager.Get.Messages);
+            Assert.DoesNotContain("Bubble_Mail", Type("items"));
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
     }
 }
