@@ -5,10 +5,10 @@ using ResourceManager = RALREVAN.ResourceManager;
 namespace Tests.Social
 {
     /// <summary>
-    /// A gift in the inbox of the restored mailbox landmark, in the start program's scene
-    /// (offline), the gift added with the developer command line's `msg self`: the message shows
-    /// it and a Claim button, whose press pays it (its xp shown by the HUD's level bar) and leaves
-    /// Close and Trash.
+    /// A gift in the inbox of the restored mailbox landmark, in the start program's scene, the gift
+    /// added with the developer command line's `msg self`: the message shows it and a Claim button,
+    /// whose press pays it (its xp shown by the HUD's level bar) and leaves Close and Trash; a gift
+    /// kept in the save brings the mailbox's bubble back at the next start and at home.
     /// </summary>
     public class InboxTests : Tests.WB.GameTest
     {
