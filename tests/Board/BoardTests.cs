@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Dalvatia;
@@ -468,14 +467,6 @@ namespace Tests.Board
             Assert.Contains(strMenu + "/SlicedButton Button_Normal", strOutput);
             RALREVAN.WB.BuildingObject pBoard = RALREVAN.WB.WorldObjectOrganizer.Get.Buildings.Find(pBuilding => pBuilding.Spec.UniqueWorldObjectID == "DiceRoll_01");
             Type(TapAt(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)), "frames 150");
-        }
-
-        // The typed tap on the screen point where the town shows this grid location.
-        private static string TapAt(Vector2 vGridLocation)
-        {
-            Vector2 vView = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation);
-            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(vView);
-            return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", vPixels.x, Screen.height - vPixels.y);
         }
 
         private static long Coins()

@@ -396,13 +396,6 @@ namespace Tests.Town
             return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i((int)vGridLocation.x, (int)vGridLocation.y));
         }
 
-        // The typed tap on the screen point where the town shows this grid location.
-        private static string TapAt(Vector2 vGridLocation)
-        {
-            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation));
-            return string.Format(CultureInfo.InvariantCulture, "tap {0} {1}", vPixels.x, Screen.height - vPixels.y);
-        }
-
         // The typed drag of a menu's item to where its menu reads the drop as this grid location
         // (the screen position of the town's view, measured from the top).
         private static string DragOnto(string strItem, Vector2 vGridLocation)

@@ -200,6 +200,14 @@ namespace Tests.WB
                                                                     pNear(TestPoint(pPerson), 1.0f)));
         }
 
+        // The typed tap on the screen point where the town shows this grid location.
+        protected static string TapAt(Vector2 vGridLocation)
+        {
+            Vector2 vView = RALREVAN.WB2D.WorldView.Get.GetScreenPositionFromGridLocation(vGridLocation);
+            Vector2 vPixels = RALREVAN.TK2D.TouchableViewTouchLocationConverter.Get.UnconvertSimulatedTouchPosition(vView);
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0} {1}", vPixels.x, Screen.height - vPixels.y);
+        }
+
         // Where a tap takes a person: its place moved by half its size right and its size up.
         protected static Vector2 TestPoint(RALREVAN.WB.Person pPerson)
         {

@@ -178,14 +178,17 @@ namespace Tests.WB
             // finishes it and the next opens its menu, which shows its guests (0 or more).
             Type(Vault, "frames 30", "press SlicedButton Asset_Button_Tab_Rent_Normal", "frames 5", FirstCard, "tap 768 488", "frames 5", Confirm, "frames 10", OpenGround, "frames 5");
             Wait(301);
-            // Jail's visitor comes and goes, five minutes a visit, until one stands beside the
-            // hotel, within two cells of the taps on it: they go to the hotel all the same. The
-            // waits (five hours at most) end before the town's first day does: the test starts at
-            // local noon.
-            for (int i = 0; i < 60 && !IsVisitorBesideTheHotel(); ++i)
-                Wait(311);
-            Assert.True(IsVisitorBesideTheHotel());
-            Type("tap 768 488", "frames 30", OpenGround, "frames 5", "tap 768 488", "frames 30");
+            // Jail's visitor comes ten seconds at most after the last one left. He walks the
+            // sidewalks from one corner of a road to another, whichever he came at, and stands a
+            // while at each; his five minutes a visit run on the game's clock, which frames that
+            // pass at once barely move. Frames pass until he stands beside the hotel, within two
+            // cells of a tap on it (some ten thousand frames, as his walk goes), and the taps there
+            // go to the hotel all the same.
+            for (int i = 0; i < 10 && Visitor() == null; ++i)
+                Wait(1);
+            WaitFor(IsVisitorStandingBesideTheHotel, 600000);
+            string strTap = TapAt(HotelPointBeside(TestPoint(Visitor())));
+            Type(strTap, "frames 30", OpenGround, "frames 5", strTap, "frames 30");
 
             BuildingObject pHotel = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(16, 12)) as BuildingObject;
             Assert.Equal("Hotel_01", pHotel.Spec.UniqueWorldObjectID);
@@ -229,13 +232,30 @@ namespace Tests.WB
             return WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(new Vector2i(12, 4)) as BuildingObject;
         }
 
-        // Jail's visitor's test point lies within two cells each way of the hotel's tapped point
-        // (18, 14), but off it.
-        private static bool IsVisitorBesideTheHotel()
+        private static Person Visitor()
         {
-            Person pVisitor = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
-            Vector2 vOffset = pVisitor == null ? Vector2.zero : TestPoint(pVisitor) - new Vector2(18.0f, 14.0f);
-            return Mathf.Abs(vOffset.x) < 2.0f && Mathf.Abs(vOffset.y) < 2.0f && vOffset.magnitude > 1.0f;
+            return PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "JailbirdJake");
+        }
+
+        // The point of the hotel on (16, 12) (four cells square) across from this point, half a
+        // cell in from its sides, on the row of the tap that placed it (y 14).
+        private static Vector2 HotelPointBeside(Vector2 vPoint)
+        {
+            return new Vector2(Mathf.Clamp(vPoint.x, 16.5f, 19.5f), 14.0f);
+        }
+
+        // Jail's visitor's test point stays where it was at the last look (he stands), alone
+        // within two cells each way of the hotel's point beside it, but off it.
+        private Vector2 m_vVisitorSeen;
+
+        private bool IsVisitorStandingBesideTheHotel()
+        {
+            Vector2 vLastSeen = m_vVisitorSeen;
+            m_vVisitorSeen = Visitor() == null ? Vector2.zero : TestPoint(Visitor());
+            Vector2 vTap = HotelPointBeside(m_vVisitorSeen);
+            Vector2 vOffset = m_vVisitorSeen - vTap;
+            return Visitor() != null && m_vVisitorSeen == vLastSeen && Mathf.Abs(vOffset.x) < 2.0f && Mathf.Abs(vOffset.y) < 2.0f && vOffset.magnitude > 1.0f &&
+                   IsAlone(vTap, true);
         }
 
         private static int QueuedGoods()
