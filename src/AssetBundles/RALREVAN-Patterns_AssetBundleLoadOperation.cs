@@ -146,9 +146,13 @@ namespace AssetBundles {
 				m_pDownload = null;
 			} else {
 				// Shares the bundle already being fetched by another operation instead of starting
-				// a second download, and waits until that operation has set it.
-				while(pExistingOperation.m_pBundle == null) {
+				// a second download, and waits until that operation has set it or failed.
+				while(pExistingOperation.m_pBundle == null && pExistingOperation.m_strError == null) {
 					yield return null;
+				}
+				if(pExistingOperation.m_strError != null) {
+					m_strError = pExistingOperation.m_strError;
+					yield break;
 				}
 				m_pBundle = pExistingOperation.m_pBundle;
 			}
