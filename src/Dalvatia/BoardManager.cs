@@ -25,10 +25,10 @@ namespace Dalvatia
 		private static BoardManager s_instance;
 		/// <summary>
 		/// The most recently constructed instance becomes the singleton; the finalizer clears it
-		/// even if a newer instance has replaced it.
+		/// only if no newer instance has replaced it.
 		/// </summary>
 		public BoardManager() { s_instance = this; }
-		~BoardManager() { s_instance = null;  }
+		~BoardManager() { System.Threading.Interlocked.CompareExchange(ref s_instance, null, this);  }
 		public static BoardManager Get					{ get { return s_instance; } }
 		public int TotalMovesEver
 		{
