@@ -78,10 +78,10 @@ namespace Dalvatia
 		private static BoardTileSpecManager s_instance;
 		/// <summary>
 		/// Same singleton pattern as BoardManager: the latest instance wins and the finalizer
-		/// clears it.
+		/// clears it only if it is still the current instance.
 		/// </summary>
 		public BoardTileSpecManager()				{ s_instance = this; }
-		~BoardTileSpecManager()						{ s_instance = null; }
+		~BoardTileSpecManager()						{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		public static BoardTileSpecManager Get		{ get { return s_instance; } }
 		//////////////////////////////////////////
 		// Account and Stat Saving
