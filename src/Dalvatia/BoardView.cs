@@ -188,6 +188,13 @@ namespace Dalvatia
 
 			// Set the number of tiles as the starting list changes.
 			m_iNumBoardTilesToShow += iNumTiles;
+
+			// Move the starting index back to the new first tile, wrapping at the start of the data.
+			m_iStartingBoardTileIndex -= iNumTiles;
+			if (m_iStartingBoardTileIndex < 0)
+			{
+				m_iStartingBoardTileIndex += JSONData.Get.BoardGame.BoardTiles.Length;
+			}
 		}
 		
 		/// <summary>
