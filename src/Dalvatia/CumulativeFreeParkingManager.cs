@@ -32,7 +32,10 @@ namespace Dalvatia
 
 		~CumulativeFreeParkingManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 
 		/// <summary>
