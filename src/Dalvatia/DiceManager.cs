@@ -37,13 +37,16 @@ namespace Dalvatia
         /// </summary>
         public DiceManager() : base()
         {
-            // The most recently built instance becomes the singleton, and the finalizer clears it.
+            // The most recently built instance becomes the singleton, and the finalizer clears it if it is still the singleton.
             s_instance = this;
         }
 
         ~DiceManager()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
         /// <summary>
@@ -137,7 +140,7 @@ namespace Dalvatia
 
             // Set before the animation exists. Only a non-negative forced total goes on to pick
             // values, frames and dice below.
-            m_bIsRolling = true;
+            m_bIsRolling = iForcedTotal >= 0;
 
             // See which type of roll we will do
             if (iForcedTotal >= 0)
@@ -346,8 +349,8 @@ namespace Dalvatia
                 }
             }
 
-            // How far past the elapsed time are we? 
-            float fDeltaT = fCurDiceTime - m_fElapsedTime;
+            // How far past the previous keyframe are we? 
+            float fDeltaT = fCurDiceTime - m_ary_pDiceFrames[Mathf.Max(iCurFrame - 1, 0)].Time;
 
             // Update each sipheemaflopper we instantiated.
             int iNumDice = m_lst_pDice.Count;
@@ -384,8 +387,7 @@ namespace Dalvatia
                 m_bIsRolling = false;
             }
 
-            // Stored so the next update can measure how much animation time has passed since this
-            // one.
+            // Stored as the animation time reached by this update.
             m_fElapsedTime = fCurDiceTime;
         }
 
