@@ -98,7 +98,10 @@ public class Menu_FreeParkingPurse : Menu_ComplexRays_Base
 
 	~Menu_FreeParkingPurse()
 	{
-		s_instance = null;
+		if (s_instance == this)
+		{
+			s_instance = null;
+		}
 	}
 
 	public override int		ResolveLocalSpriteDepth(Menu_Base.LocalSpriteDepth eLocalSpriteDepth)
@@ -306,13 +309,9 @@ public class Menu_FreeParkingPurse : Menu_ComplexRays_Base
 				return;
 			}
 
-			// The icon slide is only driven in donation modes, so in Collection mode the icon
-			// stays at its start offset. Note that the icon still animates while the presentation
-			// is paused.
-			if (m_eMode == Mode.Donation_Board || m_eMode == Mode.Donation_Daily)
-			{
-				HandleFreeParkingIcon(fDeltaTime);
-			}
+			// The icon slide is driven in every mode. Note that the icon still animates while the
+			// presentation is paused.
+			HandleFreeParkingIcon(fDeltaTime);
 
 			if (ShouldPausePresentation)
 			{
@@ -372,18 +371,17 @@ public class Menu_FreeParkingPurse : Menu_ComplexRays_Base
 				Vector2 vInitialPosition		= m_pSprite_CoinIcon.GetPositionXY() + m_pScaleRoot_CountUpAndPulse.transform.GetLocalPositionXY();
 				vInitialPosition				+= RALREVAN.TK2D.JSONData.Get.Tuning_TK2D.Doobers.TextConfigs["Default"].Pos.V2;
 				Vector2 vFinalPosition			= m_pConfig.Pos_Doober.V2;
-				// The scale value doubles as the interpolation factor. As the pulse scale eases
-				// back to 1, the streak amount slides from where it was picked up to the coin
-				// icon. It arrives exactly when fScale reaches 1, which is the trigger for the
+				// The scale-down progress doubles as the interpolation factor. As the pulse scale
+				// eases back to 1, the streak amount slides from where it was picked up to the coin
+				// icon. It arrives exactly when the progress reaches 1, which is the trigger for the
 				// doober below.
-				Vector2 vTextPosition			= Util.Math.GetInterpolatedVectorPosition(m_vPos_Text_StartDooberForm, vInitialPosition, fScale, true);
+				Vector2 vTextPosition			= Util.Math.GetInterpolatedVectorPosition(m_vPos_Text_StartDooberForm, vInitialPosition, fScaleDownProgress, true);
 
 				m_pScaleRoot_FormDoober.transform.SetPositionXY(vTextPosition);
 
-				// Only reached once Time_ReturnToNormalScale has elapsed, because the
-				// interpolation ends at 1.0. A pulse captured below 1 still interpolates up to
-				// exactly 1, so this exit still fires.
-				if (fScale >= 1.0f)
+				// Only reached once Time_ReturnToNormalScale has elapsed, because the progress
+				// ends at 1.0. At that point the scale has eased back to exactly 1.
+				if (fScaleDownProgress >= 1.0f)
 				{
 					m_eFreeParkingState		= FreeParkingIconState.Translate_PrepareOut;
 					m_fFreeParkingIconElapsedTime = 0.0f;
