@@ -142,9 +142,10 @@ namespace Dalvatia
     {
       RALREVANEngine.SafeDestroy<View_BoardTile_Corner_Property>(ref m_pView_Corner);
 
-      // Only the inner background is destroyed here; the token is dropped rather than destroyed
+      // The backgrounds are destroyed here; the token is dropped rather than destroyed
       // because it lives on outside the menu to be collected.
       MTLTK2D.SafeDestroy<tk2dSlicedSprite>(ref m_pSprite_InnerBackground);
+      MTLTK2D.SafeDestroy<tk2dSlicedSprite>(ref m_pSprite_TitleBackground);
       m_pRewardDoober = null;
       m_bWaitingForRewards = false;
 
