@@ -34,12 +34,11 @@ namespace Dalvatia
         {
         }
         /// <summary>
-        /// The finalizer clears the static reference, which leaves Get null once this object is
-        /// collected.
+        /// The finalizer clears the static reference only while it still points at this object.
         /// </summary>
         ~Menu_TakeAChance()
         {
-            s_instance = null;
+            System.Threading.Interlocked.CompareExchange( ref s_instance, null, this );
         }
         public static Menu_TakeAChance
         Get
