@@ -53,7 +53,10 @@ namespace Dalvatia
 		}
 		~SpriteDepths()
 		{
-			s_instance = null;
+			if (object.ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 
 		private static SpriteDepths s_instance = null;
