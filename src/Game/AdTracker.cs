@@ -30,12 +30,12 @@ namespace Game
         }
 
         /// <summary>
-        /// The finalizer clears the static, which can null out a newer instance if an older one is
-        /// collected later.
+        /// The finalizer clears the static only when it still refers to this instance.
         /// </summary>
         ~AdTracker()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
