@@ -48,8 +48,9 @@ namespace Game
 
 		public void LogEvent_StartSession()
         {
-            // Resets last-action data first, so a session ended without any recorded action
+            // Keeps the previous last action, then resets last-action data, so a session ended without any recorded action
             // reports "SessionStarted" as its last action.
+            var previousLastActionPrimaryContext = Get.LastActionPrimaryContext;
             Get.AssignLastActionData("SessionStarted", "SessionStarted");
 
             AnalyticsManager.Session_Start tInfo = new AnalyticsManager.Session_Start();
@@ -71,9 +72,8 @@ namespace Game
                                                                                         GraphicsDeviceVersion = Util.Device.GetGraphicsDeviceVersion(),
                                                                                         BundleID = Util.Device.BundleId,
                                                                                         APIHost = URLManager.Get.ApiHost };
-			// Uses the last action stored before this method overwrote it, so the "SessionStarted"
-			// value set above is what gets sent here.
-			tInfo.SessionStartContext = Get.LastActionPrimaryContext;
+			// Uses the last action stored before this method overwrote it.
+			tInfo.SessionStartContext = previousLastActionPrimaryContext;
 			tInfo.KochavaDeviceID = Kochava.GetKochavaDeviceId();
             // Converts the elapsed time to hours by dividing by 3600, e.g. 7200 becomes 2.
             tInfo.TimeSinceLastSession = TimeManager.Get.GetTimeSinceMoment(Get.GetMomentOfLastSession()) / 3600; // Get in hours
