@@ -15,7 +15,7 @@ namespace Game
         
         /// <summary>
         /// This holds whichever instance was constructed last. Get returns null until an instance
-        /// exists, and again once the finalizer has run.
+        /// exists, and again once the finalizer of that same instance has run.
         /// </summary>
         private static AnalyticsManager s_instance = null;
         public static AnalyticsManager Get { get { return s_instance; } }
@@ -372,12 +372,15 @@ namespace Game
             s_instance = this;
         }
         /// <summary>
-        /// The finalizer clears the shared reference. This only happens when the garbage collector
-        /// finalizes the object, not at any fixed point in the game.
+        /// The finalizer clears the shared reference if it still points to this instance. This only
+        /// happens when the garbage collector finalizes the object, not at any fixed point in the game.
         /// </summary>
         ~AnalyticsManager()
         {
-            s_instance = null;
+            if (s_instance == this)
+            {
+                s_instance = null;
+            }
         }
         
         /// <summary>
