@@ -21,7 +21,10 @@ namespace Game
 			
 		~AudioManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 		
 		public static AudioManager Get 
