@@ -55,8 +55,7 @@ namespace Game
 						}
 						num++;
 						// The random pick happens only once exactly N buildings have been counted.
-						// If fewer than N exist, the loop ends without a random pick and returns
-						// null even when candidates were collected.
+						// If fewer than N exist, the random pick happens after the loop ends.
 						if (num == employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider && list != null && list.Count > 0)
 						{
 							BuildingObject randomMember = list.GetRandomMember();
@@ -68,6 +67,10 @@ namespace Game
 						return item2.Value;
 					}
 				}
+			}
+			if (list != null && list.Count > 0)
+			{
+				return list.GetRandomMember();
 			}
 			return null;
 		}
