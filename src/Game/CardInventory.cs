@@ -192,7 +192,7 @@ namespace Game
 				}
 				// While a level-up is queued, the current level does not count as reached yet, so
 				// the unlock level must be strictly below it.
-				return iLevel > this.GetLevelOfNextUnlock(pCardSpec);
+				return iLevel > this.GetLevelOfFirstUnlock(pCardSpec);
 			}
 			else
 			{
