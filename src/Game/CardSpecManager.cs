@@ -33,7 +33,10 @@ namespace Game
 
 		~CardSpecManager()
 		{
-			s_instance	= null;
+			if (s_instance == this)
+			{
+				s_instance	= null;
+			}
 		}
 
 		static public CardSpecManager	Get							{ get { return s_instance; } }
