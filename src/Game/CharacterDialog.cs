@@ -76,9 +76,17 @@ namespace Game
         override protected void CreateCharacterSprite(string strMood)
         {
             DirectorScriptCharacterSpec pCharacterSpec = DirectorScriptCharacterSpecManager.Get.GetDirectorScriptCharacterSpecs(Character);
+            if (m_lCharacterAssetHandle != -1)
+            {
+                ResourceLoadingManager.Get.UnloadAsset(m_lCharacterAssetHandle);
+                m_lCharacterAssetHandle = -1;
+            }
             // Both loads are started before the wait, so they run in parallel.
             ResourceLoadingManager.Get.BeginLoadingTextureFromRuntimeBundle(pCharacterSpec.GetMoodAsset(strMood), out m_lCharacterAssetHandle);
-            ResourceLoadingManager.Get.BeginLoadingTextureFromRuntimeBundle(Config.Asset_VignetteBackground, out m_lCharacterBackgroundAssetHandle);
+            if (m_lCharacterBackgroundAssetHandle == -1)
+            {
+                ResourceLoadingManager.Get.BeginLoadingTextureFromRuntimeBundle(Config.Asset_VignetteBackground, out m_lCharacterBackgroundAssetHandle);
+            }
             RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_ShowCharacter()));
         }
 
@@ -90,6 +98,7 @@ namespace Game
             MTLTK2D.Get.PushRenderLayer(9);
 
             Texture2D tex = ResourceLoadingManager.Get.GetAssetIfLoaded(m_lCharacterAssetHandle) as Texture2D;
+            MTLTK2D.SafeDestroy(ref m_pSpriteFromTexture_Character);
             m_pSpriteFromTexture_Character = TK2DFactory.Get.CreateSpriteFromTexture(tex, SpriteDepths.Get.Character_Dialog_Character, ContentObject.transform);
             m_pSpriteFromTexture_Character.SetPositionXY(LayoutConfig.Pos_Character.V2);
 
