@@ -544,9 +544,13 @@ public class CinematicSystem : GameComponent
     {
       foreach(var pSprite in lstSprites)
       {
-        // After the pan ends, the sprite rests at start plus EndOffset. StartingOffset is not
-        // added here.
-        pSprite.SetPositionXY(m_dct_pSprite_to_vStartScreenPos[pSprite] + pPanConfig.EndOffset.V2);
+        // After the pan ends, the sprite rests at start plus EndOffset plus any StartingOffset.
+        var vEndOffset = pPanConfig.EndOffset.V2;
+        if (pPanConfig.StartingOffset != null)
+        {
+          vEndOffset += pPanConfig.StartingOffset.V2;
+        }
+        pSprite.SetPositionXY(m_dct_pSprite_to_vStartScreenPos[pSprite] + vEndOffset);
       }
     }
   }
