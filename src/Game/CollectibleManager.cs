@@ -44,7 +44,10 @@ namespace Game
 
 		~CollectibleManager()
 		{
-			CollectibleManager.s_instance = null;
+			if (CollectibleManager.s_instance == this)
+			{
+				CollectibleManager.s_instance = null;
+			}
 		}
 
 		/// <summary>
