@@ -25,7 +25,10 @@ namespace Game
 		
 		~DiceRollManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 
 		public override bool ShouldShowHUDDisplay()
