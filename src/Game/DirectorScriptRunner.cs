@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using RALREVAN;
 using RALREVAN.TK2D;
@@ -44,12 +45,12 @@ namespace Game
         #region deconstructors
 
         /// <summary>
-        /// The finalizer clears the static reference during garbage collection, whichever instance
-        /// is being collected.
+        /// The finalizer clears the static reference during garbage collection, only when it still
+        /// refers to the instance being collected.
         /// </summary>
         ~DirectorScriptRunner()
         {
-            s_instance = null;
+            Interlocked.CompareExchange(ref s_instance, null, this);
         }
 
         #endregion deconstructors
@@ -1486,9 +1487,8 @@ namespace Game
                 if (ToolManager.Get.IsToolActive<Tool_InteractWithObject>())
                 {
                     Tool_InteractWithObject pTool = ToolManager.Get.GetTool<Tool_InteractWithObject>();
-                    // ContextMenu is read here without a null check, unlike in the two close waits
-                    // below.
-                    Menu_Context_Building_Upgrade pUpgradeMenu = pTool.ContextMenu.BaseMenu as Menu_Context_Building_Upgrade;
+                    // With no context menu open yet, no upgrade menu is found and the wait goes on.
+                    Menu_Context_Building_Upgrade pUpgradeMenu = (pTool.ContextMenu != null) ? pTool.ContextMenu.BaseMenu as Menu_Context_Building_Upgrade : null;
 
                     if (pUpgradeMenu != null && pUpgradeMenu.Showing && pUpgradeMenu.IsShowingTrashPresentation())
                     {
