@@ -15,7 +15,8 @@ namespace Game
         }
         ~EconomyManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         public static EconomyManager Get
