@@ -24,12 +24,15 @@ namespace Game
         private static EventHandler s_instance;
 
         /// <summary>
-        /// The finalizer clears the shared instance even if a newer handler has since replaced it,
-        /// so Get can return null after an older instance is collected.
+        /// The finalizer clears the shared instance only if it still refers to this handler, so a
+        /// newer handler stays available from Get after an older instance is collected.
         /// </summary>
         ~EventHandler()
         {
-            s_instance = null;
+            if (s_instance == this)
+            {
+                s_instance = null;
+            }
         }
         public EventHandler()
         {
