@@ -78,7 +78,7 @@ namespace Game
 
 		~FarmersMarketTruckManager()
 		{
-			s_instance = null;
+			System.Threading.Interlocked.CompareExchange( ref s_instance, null, this );
 		}
 
 		static public FarmersMarketTruckManager Get
