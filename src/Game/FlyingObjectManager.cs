@@ -28,7 +28,8 @@ namespace Game
 
 		~FlyingObjectManager()
 		{
-			s_instance = null;
+			if ( ReferenceEquals( s_instance, this ) )
+				s_instance = null;
 		}
 
 		static public FlyingObjectManager Get
