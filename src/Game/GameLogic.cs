@@ -18,8 +18,8 @@ namespace Game
 	{
 		public GameLogic()
 		{
-			// Each instance made replaces the static instance. The finalizer clears it later, but
-			// only once the collector runs.
+			// Each instance made replaces the static instance. The finalizer clears it only while
+			// it still refers to the finalized instance.
 			s_instance = this;
 		}                           
                              
@@ -33,7 +33,10 @@ namespace Game
 		
 		~GameLogic()
 		{
-			s_instance = null;
+			if (s_instance == this)
+			{
+				s_instance = null;
+			}
 		}
         
         public List<RALREVAN.TK2D.Menu_Base> AllMenuSingletons
