@@ -32,7 +32,10 @@ namespace Game
 
         ~GameMetricsManager()
         {
-            GameMetricsManager.s_instance = null;
+            if (GameMetricsManager.s_instance == this)
+            {
+                GameMetricsManager.s_instance = null;
+            }
         }
 
         public GameMetrics Metrics
