@@ -27,9 +27,12 @@ namespace Game
 
 		~GameSaver()
 		{
-			// The finalizer clears the static reference even if a newer instance has already taken
-			// its place.
-			s_instance = null;
+			// The finalizer clears the static reference only if no newer instance has taken its
+			// place.
+			if (ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 		
 		static GameSaver()
