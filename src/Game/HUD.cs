@@ -54,7 +54,10 @@ namespace Game
 
         ~HUD()
         {
-            s_instance = null;
+            if (s_instance == this)
+            {
+                s_instance = null;
+            }
         }
 
         #endregion
@@ -838,6 +841,7 @@ namespace Game
 				}
 				else if (!TutorialManager.Get.ShouldShowTutorialFocus() && m_pButton_TutorialFocus.IsShowing() && m_bShowingTutorialFocus)
 				{
+					m_bShowingTutorialFocus = false;
 					RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_Transition_TutorialFocus(false, true)));
 				}
 
@@ -1414,8 +1418,8 @@ namespace Game
 			m_pBackground_Resources_SoftCurrency.SetPositionXY(vPos_Root_SC + pSliceConfig.Pos.V2);
 			//-------- button --------
 			JSON_AssetMap_TK2D.JSON_ButtonConfig pButtonConfig;
-			// The store buttons and decals exist only with IAP enabled. Other paths null-check
-			// them, but Show/HideResourceStoreDisplay calls them directly.
+			// The store buttons and decals exist only with IAP enabled, so other paths null-check
+			// them.
 			if (isIAPEnabled)
 			{
 				pButtonConfig = JSONData.Get.Menus_Game.HUD.ButtonConfig_ResourceStore_SoftCurrency;
@@ -1714,11 +1718,11 @@ namespace Game
 			m_pText_HardCurrency.Show();
 			m_pIcon_HardCurrency.Show();
 
-			m_pOverlay_ResourceStore_SoftCurrency.Show();
-			m_pOverlay_ResourceStore_HardCurrency.Show();
+			if (m_pOverlay_ResourceStore_SoftCurrency != null) m_pOverlay_ResourceStore_SoftCurrency.Show();
+			if (m_pOverlay_ResourceStore_HardCurrency != null) m_pOverlay_ResourceStore_HardCurrency.Show();
 			
-			m_pButton_ResourceStore_SoftCurrency.Show();
-			m_pButton_ResourceStore_HardCurrency.Show();
+			if (m_pButton_ResourceStore_SoftCurrency != null) m_pButton_ResourceStore_SoftCurrency.Show();
+			if (m_pButton_ResourceStore_HardCurrency != null) m_pButton_ResourceStore_HardCurrency.Show();
 
 		}
 
@@ -1733,11 +1737,11 @@ namespace Game
 			m_pText_HardCurrency.Hide();
 			m_pIcon_HardCurrency.Hide();
 			
-			m_pOverlay_ResourceStore_SoftCurrency.Hide();
-			m_pOverlay_ResourceStore_HardCurrency.Hide();
+			if (m_pOverlay_ResourceStore_SoftCurrency != null) m_pOverlay_ResourceStore_SoftCurrency.Hide();
+			if (m_pOverlay_ResourceStore_HardCurrency != null) m_pOverlay_ResourceStore_HardCurrency.Hide();
 			
-			m_pButton_ResourceStore_SoftCurrency.Hide();
-			m_pButton_ResourceStore_HardCurrency.Hide();
+			if (m_pButton_ResourceStore_SoftCurrency != null) m_pButton_ResourceStore_SoftCurrency.Hide();
+			if (m_pButton_ResourceStore_HardCurrency != null) m_pButton_ResourceStore_HardCurrency.Hide();
 		}
 
 		void Transition_VaultDisplay_Off()
