@@ -37,7 +37,8 @@ namespace Game
 
         ~HUDEventManager()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         protected override string GetEventTypeString (int iEventType)
