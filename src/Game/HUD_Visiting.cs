@@ -344,9 +344,8 @@ namespace Game
 				else if (m_bPulsingHome == true && TutorialManager.Get.ShouldPulseHomeAndShowArrow() == false)
 				{
 					// End the pulsing.
-					JSON_AssetMap_TK2D.JSON_ViewAnimationConfig pPulseConfig = GetPulseHomeConfig();
-					StartAnimateView(m_pButton_Home.transform, pPulseConfig);
-					StartAnimateView(m_pSprite_Home_Overlay.transform, pPulseConfig);
+					StopAnimateView(m_pButton_Home.transform);
+					StopAnimateView(m_pSprite_Home_Overlay.transform);
 					
 					JSON_Tuning_Game.Tuning_Tutorial.Tuning_TutorialHelp_SpriteAnimation pHelpConfig = JSONData.Get.Tuning_Game.Tutorial.TutorialHelp_SpriteAnimations["HUD_Array_Arrow"];
 					DestroySprite(pHelpConfig.SpriteConfig);
@@ -1020,11 +1019,11 @@ namespace Game
 			
 			// The checkmark is only touched for visitees. It is null when the visitee is a social
 			// friend, since the favourite button was not built.
-			if (GameLogic.Get.UserIsFavorite == true && bPlayerIsVisitee != false)
+			if (GameLogic.Get.UserIsFavorite == true && bPlayerIsVisitee != false && m_pSprite_FavoriteCheckmark != null)
 			{
 				m_pSprite_FavoriteCheckmark.Show();
 			}
-			else if (bPlayerIsVisitee)
+			else if (bPlayerIsVisitee && m_pSprite_FavoriteCheckmark != null)
 			{
 				m_pSprite_FavoriteCheckmark.Hide();
 			}
