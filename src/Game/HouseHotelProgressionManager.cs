@@ -13,11 +13,11 @@ namespace Game
         public static HouseHotelProgressionManager Get { get { return s_instance; } }
         /// <summary>
         /// The constructor stores the newest instance as the static accessor, and the finalizer
-        /// clears it. Whichever instance was created last is the one every caller reaches through
+        /// clears it only if it still points to that instance. Whichever instance was created last is the one every caller reaches through
         /// Get.
         /// </summary>
         public HouseHotelProgressionManager() { s_instance = this; }
-        ~HouseHotelProgressionManager() { s_instance = null; }
+        ~HouseHotelProgressionManager() { if (s_instance == this) { s_instance = null; } }
         
         //***HOUSE HOTEL PROGRESSION SPEC DATA****
         private Dictionary<string, HouseHotelProgressionSpec> m_dct_strProgressionID_to_pProgressionSpec = new Dictionary<string, HouseHotelProgressionSpec>();
