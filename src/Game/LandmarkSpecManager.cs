@@ -22,7 +22,10 @@ namespace Game
 
         ~LandmarkSpecManager()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
 
