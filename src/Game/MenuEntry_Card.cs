@@ -725,6 +725,16 @@ namespace Game
                 m_pSprite_CrossOutIcon.gameObject.layer = iRenderLayer;
             }
 
+            if(m_pSprite_HotelUpgrade_TextBackground != null)
+            {
+                m_pSprite_HotelUpgrade_TextBackground.gameObject.layer = iRenderLayer;
+            }
+
+            if(m_pSprite_HotelUpgrade_Icon != null)
+            {
+                m_pSprite_HotelUpgrade_Icon.gameObject.layer = iRenderLayer;
+            }
+
             //-------------------------
 
             base.SetRenderLayer(iRenderLayer);
