@@ -49,12 +49,15 @@ namespace Game
     }
 
     /// <summary>
-    /// The finalizer clears the shared slot whenever any instance is collected, even if a newer
-    /// instance has already replaced it.
+    /// The finalizer clears the shared slot only when the collected instance is still the shared
+    /// one, so a newer instance that has replaced it stays available.
     /// </summary>
     ~Menu_AdvancedSettings()
     {
-      s_instance = null;
+      if (object.ReferenceEquals(s_instance, this))
+      {
+        s_instance = null;
+      }
     }
 
     static Menu_AdvancedSettings s_instance;
