@@ -157,6 +157,8 @@ namespace Game
       // Tracked coroutines are stopped before objects they animate are destroyed, and touch
       // blocking is released so input is not left blocked.
       StopAllTrackedCoroutines();
+      m_bOpening = false;
+      m_bClosing = false;
 
       m_pTouchBlocker.UnblockTouch();
       RALREVANEngine.SafeDestroy<UIResourceCostList>(ref m_pResourceCostDisplay_Cost);
