@@ -32,7 +32,10 @@ public class Menu_DecalSelection : RALREVAN.WB2D.Menu_DecalSelection
 
 	~Menu_DecalSelection()
 	{
-		s_instance = null;
+		if (object.ReferenceEquals(s_instance, this))
+		{
+			s_instance = null;
+		}
 	}
 	#endregion
 	
