@@ -90,7 +90,10 @@ namespace Game
 
         ~Menu_FreeParkingCarReward()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
 
