@@ -11,7 +11,10 @@ namespace Game
 
         ~Menu_Inbox()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
         #region PublicInterface.
