@@ -13,7 +13,10 @@ namespace Game
 
         ~Menu_InboxMessage()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
         public new static Menu_InboxMessage Get
