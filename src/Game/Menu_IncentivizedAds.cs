@@ -15,8 +15,8 @@ namespace Game
   public class Menu_IncentivizedAds : Menu_Base
   {
     /// <summary>
-    /// Set by the constructor and cleared by the finalizer, so Get returns the most recently
-    /// constructed menu.
+    /// Set by the constructor; the finalizer clears it only while it still refers to that
+    /// instance, so Get returns the most recently constructed menu.
     /// </summary>
     private static Menu_IncentivizedAds s_instance;
     private Button                      m_pButton_Close;
@@ -134,7 +134,7 @@ namespace Game
     {
       get { return s_instance; }
     }
-    ~Menu_IncentivizedAds() { s_instance = null; }
+    ~Menu_IncentivizedAds() { System.Threading.Interlocked.CompareExchange(ref s_instance, null, this); }
 
     public bool AdIsPlaying
     {
@@ -715,7 +715,14 @@ namespace Game
       {
         // Rays are shrunk to zero when a reward is claimed, so their configured size is restored
         // each time they are shown.
-        m_lst_pComplexRays[i].Ray.SetScaleForSize(m_pConfig.ComplexRays[i].Size.V2);
+        if (m_pConfig.ComplexRays[i].Size != null)
+        {
+          m_lst_pComplexRays[i].Ray.SetScaleForSize(m_pConfig.ComplexRays[i].Size.V2);
+        }
+        else
+        {
+          m_lst_pComplexRays[i].Ray.SetScaleXY(1f);
+        }
         m_lst_pComplexRays[i].Ray.Show();
       }
 
