@@ -428,11 +428,11 @@ namespace Game
         /// </summary>
         public void PresentCard(CardSpec pCardSpec)
         {
-            // If the spec is not in the current list the index is -1, and Handle_PresentCard would
-            // then index out of range.
+            // If the spec is not in the current list the index is -1, and the card is not
+            // presented.
             int iIndex = m_lst_pCardSpecs.FindIndex(x => x == pCardSpec);
 
-            if (CardInventory.Get.IsCardUnlocked(pCardSpec))
+            if (iIndex != -1 && CardInventory.Get.IsCardUnlocked(pCardSpec))
             {
                 RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_PresentCard(iIndex), ""));
             }
