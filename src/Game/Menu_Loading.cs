@@ -69,7 +69,7 @@ namespace Game
 
         ~Menu_Loading()
         {
-            s_instance = null;
+            System.Threading.Interlocked.CompareExchange( ref s_instance, null, this );
         }
 
 
