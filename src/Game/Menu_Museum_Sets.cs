@@ -23,7 +23,8 @@ namespace Game
 		}
 		~Menu_Museum_Sets()
 		{
-			s_instance = null;
+			if (object.ReferenceEquals(s_instance, this))
+				s_instance = null;
 		}
 
 		public static Menu_Museum_Sets Get
