@@ -70,7 +70,8 @@ namespace Game
 		}
 		~Menu_NoPresources()
 		{
-			s_instance = null;
+			if (object.ReferenceEquals(s_instance, this))
+				s_instance = null;
 		}
 
 		public static Menu_NoPresources Get
