@@ -91,7 +91,7 @@ namespace Game
         /// The most recently constructed menu becomes the static instance reached through Get.
         /// </summary>
         public Menu_Penny_ChooseSearchItem() : base() { s_instance = this; }
-        ~Menu_Penny_ChooseSearchItem() { s_instance = null; }
+        ~Menu_Penny_ChooseSearchItem() { if (object.ReferenceEquals(s_instance, this)) s_instance = null; }
         
         /// <summary>
         /// Builds the menu on the overlay layer; every push here is matched by the pop at the end,
