@@ -64,7 +64,9 @@ namespace Game {
         }
 
         ~Menu_Tutorial_Harvest() {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) {
+                s_instance = null;
+            }
         }
 
         public void Create() {
