@@ -64,7 +64,9 @@ namespace Game {
         }
 
         ~Menu_Tutorial_Water() {
-            s_instance = null;
+            if (s_instance == this) {
+                s_instance = null;
+            }
         }
 
         public void Create() {
