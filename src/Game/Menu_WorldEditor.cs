@@ -142,11 +142,11 @@ namespace Game {
     }
 
     /// <summary>
-    /// Clears the static handle when the finalizer runs. If another instance has replaced it since,
-    /// that handle is cleared as well.
+    /// Clears the static handle when the finalizer runs, only if it still refers to this instance.
+    /// A handle replaced by another instance is left as it is.
     /// </summary>
     ~Menu_WorldEditor() {
-      s_instance = null;
+      System.Threading.Interlocked.CompareExchange(ref s_instance, null, this);
     }
 
     public float SavedZoomLevel { get; set; }
