@@ -15,12 +15,12 @@ namespace Game
 	{
 		public MonorailManager()
 		{
-			// The constructor sets the static instance and the finalizer clears it, so Get returns
-			// whichever object was constructed last.
+			// The constructor sets the static instance and the finalizer clears it only while it
+			// still points to this object, so Get returns whichever object was constructed last.
 			s_instance = this;
 		}
 		public static MonorailManager Get => s_instance;
-		~MonorailManager() => s_instance = null;
+		~MonorailManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		public void StartMonorail()
 		{
@@ -35,10 +35,10 @@ namespace Game
 					SetupMonorailBuilding(pBuildingObject);
 				}
 			}
-			// With no monorail-friendly constructed buildings there is nothing to route, and
-			// m_pCurrentDestination stays null. Every Notify_ handler then returns early through
-			// CanAlterRoute.
-			if (m_dct_iMonorailInstance_to_iBuildingInstance.Count == 0)
+			// With no monorail-friendly constructed buildings, or no station among them, there is
+			// nothing to route, and m_pCurrentDestination stays null. Every Notify_ handler then
+			// returns early through CanAlterRoute.
+			if (m_dct_iMonorailInstance_to_iBuildingInstance.Count == 0 || m_iStation_StartingMonorailInstance == -1)
 				return;
 			
 			ResetRoute();
@@ -274,10 +274,10 @@ namespace Game
 		}
 		private float GetTimeToTravelBetweenDestinations(float fDistance)
 		{
-			// Travel time is MinTravelTime plus TramSpeed divided by distance, so shorter hops
+			// Travel time is MinTravelTime plus distance divided by TramSpeed, so longer hops
 			// take longer. For example, with MinTravelTime 2, TramSpeed 10 and distance 5, the
-			// time is 2 + 10/5 = 4. A distance of 0 gives infinity.
-			return JSONData.Get.Tuning_Game.Monorail.MinTravelTime + JSONData.Get.Tuning_Game.Monorail.TramSpeed / fDistance;
+			// time is 2 + 5/10 = 2.5. A distance of 0 gives MinTravelTime.
+			return JSONData.Get.Tuning_Game.Monorail.MinTravelTime + fDistance / JSONData.Get.Tuning_Game.Monorail.TramSpeed;
 		}
 		private Vector2 GetPositionOfEntrance(WorldObject pWorldObject, string strEntranceMarker)
 		{
@@ -450,9 +450,10 @@ namespace Game
 			// nothing.
 			m_dct_iMonorailInstance_to_iBuildingInstance.Remove(iInstanceID);
 			// Removing the station disables routing until a station is set up again. The station's
-			// ending ID stays in the dictionary.
+			// ending ID is removed from the dictionary as well.
 			if (m_iStation_StartingMonorailInstance == iInstanceID)
 			{
+				m_dct_iMonorailInstance_to_iBuildingInstance.Remove(m_iStation_EndingMonorailInstance);
 				m_iStation_StartingMonorailInstance = -1;
 				m_iStation_EndingMonorailInstance = -1;
 			}
