@@ -19,7 +19,11 @@ namespace Game
 		/// cleared by the finalizer.
 		/// </summary>
 		public static new NPCWorldManager Get => s_instance;
-		~NPCWorldManager() => s_instance = null;
+		~NPCWorldManager()
+		{
+			if (ReferenceEquals(s_instance, this))
+				s_instance = null;
+		}
 
 		protected override bool ShouldUseForcedNPCItems()
 		{
