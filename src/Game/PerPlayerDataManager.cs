@@ -22,12 +22,13 @@ namespace Game
         }
 
         /// <summary>
-        /// The finalizer clears the static instance, so Get returns null once this object has been
-        /// collected.
+        /// The finalizer clears the static instance only while it still refers to this object, so a
+        /// newer manager stays reachable through Get.
         /// </summary>
         ~PerPlayerDataManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         public static PerPlayerDataManager Get
