@@ -17,7 +17,8 @@ namespace Game
 
         ~PersonFactory()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         public static PersonFactory Get
