@@ -13,7 +13,8 @@ namespace Game
 
         ~ProductionPipelineManager()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         public static ProductionPipelineManager Get
