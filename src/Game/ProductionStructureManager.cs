@@ -25,7 +25,10 @@ namespace Game
 
         ~ProductionStructureManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
         public static ProductionStructureManager Get
