@@ -51,15 +51,16 @@ namespace Game
 
 		public RailroadTrainManager() : base()
 		{
-			// The instance is reachable through Get only after construction, and it is cleared
-			// again when the finalizer runs.
+			// The instance is reachable through Get only after construction, and the finalizer
+			// clears it only if it still refers to this instance.
 			s_instance = this;
 		}
 
 		///--------------------------------------------------------------------------------------------
 		~RailroadTrainManager()
 		{
-			s_instance = null;
+			if (s_instance == this)
+				s_instance = null;
 		}
 
 		///--------------------------------------------------------------------------------------------
@@ -117,12 +118,13 @@ namespace Game
 			RailroadTrain pReadyTrain = m_dct_nSlot_to_pTrain[nSlot];
 			
 			//Just replace it if this is an update to the ReadyToDepart
-			if (m_pCurrentTrain != pReadyTrain)
+			if (m_pCurrentTrain != pReadyTrain && pQueuedTrain == null)
 				m_lst_pReadyToDepartTrains.Add(pReadyTrain);
 
 			// The order is queued even when the train is already current, so an update refreshes
-			// the active train's order.
-			pReadyTrain.QueueOrder(pOrder, false);
+			// the active train's order; a train already waiting to depart keeps its queued order.
+			if (pQueuedTrain == null)
+				pReadyTrain.QueueOrder(pOrder, false);
 			SetCurrentUpdatingTrain();
 
 			if (m_pCurrentTrain == pReadyTrain)
@@ -133,7 +135,8 @@ namespace Game
 		{
 			RailroadTrain pQueuedTrain = m_lst_pReadyToArriveTrains.Find(x => x.IndexedSlot == nSlot);
 			RailroadTrain pReadyTrain = m_dct_nSlot_to_pTrain[nSlot];
-			m_lst_pReadyToArriveTrains.Add(pReadyTrain);
+			if (pQueuedTrain == null)
+				m_lst_pReadyToArriveTrains.Add(pReadyTrain);
 
 			SetCurrentUpdatingTrain();
 
