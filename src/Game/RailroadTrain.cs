@@ -480,7 +480,7 @@ namespace Game
             
             if (dct_pPathsForStates[m_eCurrentState.ToString()].RailroadPath[m_nPathPointIndex].ShouldDecelerate
                 && !m_bAlreadyDecelerating
-                && fSecondDist < m_fDecelerationDistance
+                && fSecondDist < m_fDecelerationDistance * m_fDecelerationDistance
                 && m_fDecelerationDistance > 0)
             {
                 m_bAlreadyDecelerating = true;
