@@ -27,7 +27,8 @@ namespace Game
 
         ~ResourceTransactionManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         /// <summary>
