@@ -56,7 +56,7 @@ namespace Game
 		#region Initialization
 
 		public ShipManager() 									{ s_instance = this;}
-		~ShipManager() 											{ s_instance = null; }
+		~ShipManager() 											{ if (s_instance == this) { s_instance = null; } }
 
 		public static ShipManager Get							{ get { return s_instance; } }
 
@@ -371,9 +371,12 @@ namespace Game
 				// The slot id may belong to a ship that has since been salvaged; the lookup then
 				// returns null.
 				Ship pShip = GetShipFromSlot(iShipIndex);
-				RepairShip(pShip);
+				if (pShip != null && m_lst_pInactiveShips.Contains(pShip))
+				{
+					RepairShip(pShip);
 
-				PushNotification_RepairedShip();
+					PushNotification_RepairedShip();
+				}
 
 				return true;
 			}
@@ -396,7 +399,7 @@ namespace Game
 			if (ConvertHelpTaskIDToShipIndex(strHelpTaskID, out iShipIndex))
 			{
 				Ship pShip = GetShipFromSlot(iShipIndex);
-				pShip.MarkAsUnhelpable();
+				if (pShip != null) { pShip.MarkAsUnhelpable(); }
 
 				return true;
 			}
