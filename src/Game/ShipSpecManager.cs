@@ -30,7 +30,7 @@ namespace Game
 		#region Initialization
 
 		public ShipSpecManager() 	{ s_instance = this; }
-		~ShipSpecManager() 			{ s_instance = null; }
+		~ShipSpecManager() 			{ if (s_instance == this) { s_instance = null; } }
 
 		public static ShipSpecManager Get	{ get { return s_instance; } }
 
