@@ -112,7 +112,10 @@ namespace Game
                 // The curve can pass 1, so the button overshoots the on-screen position before
                 // settling (0.8 and 1.1 shape it).
                 float fProgress = RALREVAN.Util.Math.PositionOnParabola(pProg.Progress, 0.8f, 1.1f);
-                this.m_pButton_Skip.SetPositionXY(RALREVAN.Util.Math.GetInterpolatedVectorPosition(vPos_Start, vPos_End, fProgress));
+                if (this.m_pButton_Skip != null)
+                {
+                    this.m_pButton_Skip.SetPositionXY(RALREVAN.Util.Math.GetInterpolatedVectorPosition(vPos_Start, vPos_End, fProgress));
+                }
                 // The final position is set before checking Finished, so the last frame lands on
                 // the end point.
                 if (pProg.Finished)
@@ -210,12 +213,14 @@ namespace Game
             }
         }
         /// <summary>
-        /// Clears Get when the collector finalizes this instance; Get keeps returning it until
-        /// then.
+        /// Clears Get when the collector finalizes this instance, only if Get still returns it.
         /// </summary>
         ~SkipButtonManager()
         {
-            SkipButtonManager.s_instance = null;
+            if (SkipButtonManager.s_instance == this)
+            {
+                SkipButtonManager.s_instance = null;
+            }
         }
     }
 }
