@@ -123,7 +123,10 @@ namespace Game
         //***********
         ~SplashIntro()
         {
-            s_instance = null;
+            if(object.ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
     }
 }
