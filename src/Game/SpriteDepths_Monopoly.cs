@@ -9,11 +9,11 @@ namespace Game
 		private static SpriteDepths_Monopoly s_instance;
 		/// <summary>
 		/// The most recently constructed instance becomes the one returned by Get; the finalizer
-		/// clears it again.
+		/// clears it again only if it is still that instance.
 		/// </summary>
 		public SpriteDepths_Monopoly() { s_instance = this; }
 		public static SpriteDepths_Monopoly Get { get { return s_instance; } }
-		~SpriteDepths_Monopoly() { s_instance = null; }
+		~SpriteDepths_Monopoly() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#region Dalvatia.SpriteDepths overrides
 		/// <summary>
