@@ -579,12 +579,15 @@ namespace Game
 		}
 
 		/// <summary>
-		/// The finalizer clears the shared reference whenever any instance is collected, even if a
-		/// newer instance has already replaced it.
+		/// The finalizer clears the shared reference only if it still points at this instance, so a
+		/// newer instance that has replaced it is kept.
 		/// </summary>
 		~TutorialManager()
 		{
-			s_instance = null;
+			if (s_instance == this)
+			{
+				s_instance = null;
+			}
 		}
 
         public bool RoadPlacementConfirmedOrCanceled
