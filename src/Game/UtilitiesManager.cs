@@ -154,7 +154,12 @@ namespace Game
 
     public void RemoveUtilityStructure(string strWorldObjectID)
     {
-      m_dct_strUtilityID_to_pStructure.Remove(GetUtilityID(strWorldObjectID));
+      string strUtilityID = GetUtilityID(strWorldObjectID);
+      if (strUtilityID == m_strCurrentlyActiveUtility)
+      {
+        StopCurrentProduction();
+      }
+      m_dct_strUtilityID_to_pStructure.Remove(strUtilityID);
     }
 
     private string GetUtilityID(string strWorldObjectID)
