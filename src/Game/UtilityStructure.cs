@@ -583,6 +583,11 @@ namespace Game
 
         private void CreateVFXForPhase()
         {
+            if (GameLogic.Get.IsLowEndDevice())
+            {
+                return;
+            }
+
             var pUtilityJSONData = JSONData.Get.Tuning_Game.Utilities.TryGetValueOrReturnDefault(m_pBuildingObject.Spec.UniqueWorldObjectID);
 
             if (pUtilityJSONData != null)
