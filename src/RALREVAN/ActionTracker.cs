@@ -150,9 +150,12 @@ namespace RALREVAN
 
 		~ActionTracker()
 		{
-			// The finalizer clears the shared reference without checking that it still points to
-			// this instance, so a newer instance can be left unreachable through Get.
-			s_instance = null;
+			// The finalizer clears the shared reference only when it still points to this
+			// instance, so a newer instance stays reachable through Get.
+			if (object.ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 
 		public static ActionTracker Get
