@@ -27,7 +27,10 @@ namespace RALREVAN
 
 		~AdsManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 
 		public static AdsManager Get
