@@ -22,7 +22,8 @@ namespace RALREVAN
 
 		~AnalyticDataManager()
 		{
-			s_instance = null;
+			if (object.ReferenceEquals(s_instance, this))
+				s_instance = null;
 		}
 
 		public static AnalyticDataManager Get
