@@ -23,7 +23,10 @@ namespace RALREVAN
 
 		~AnalyticsManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this))
+			{
+				s_instance = null;
+			}
 		}
 
 		#endregion
