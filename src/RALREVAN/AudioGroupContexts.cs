@@ -27,7 +27,8 @@ namespace RALREVAN
 
 		~AudioGroupContexts()
 		{
-			s_instance = null;
+			if (object.ReferenceEquals(s_instance, this))
+				s_instance = null;
 		}
 
 		public static AudioGroupContexts Get
