@@ -402,8 +402,8 @@ namespace RALREVAN
         }
 
         /// <summary>
-        /// The clip is stopped only after the fade reaches zero; a fade on a clip with no source
-        /// just updates its stored volume.
+        /// The clip is stopped only after the fade reaches zero, then its stored volume is reset to
+        /// full; a fade on a clip with no source just updates its stored volume.
         /// </summary>
         public void StopLoopedAudio_FadeOut(int iAudioClipContext, float fFadeTime)
         {
@@ -509,6 +509,7 @@ namespace RALREVAN
         {
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(this.Handle_FadeAudio(iAudioClipContext, 1.0f, 0.0f, fFadeTime)));
             StopLoopedAudio(iAudioClipContext);
+            SetAudioClipVolume(iAudioClipContext, 1.0f);
         }
 
         private System.Collections.IEnumerator Handle_FadeAudio(int iAudioClipContext, float fStartVolume, float fEndVolume, float fFadeTime)
