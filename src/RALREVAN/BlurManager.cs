@@ -36,7 +36,10 @@ namespace RALREVAN
         #region Destructors
         ~BlurManager()
         {
-            s_instance = null;
+            if (s_instance == this)
+            {
+                s_instance = null;
+            }
         }
 
         #endregion //Destructors
@@ -110,12 +113,12 @@ namespace RALREVAN
 
         public void PopEnableBlur(float fTime = 0.0f)
         {
-            StopAllTrackedCoroutines();
-
             --m_iNumEnables;
 
             if (m_iNumEnables == 0)
             {
+                StopAllTrackedCoroutines();
+
                 if (m_pDepthOfField != null)
                 {
                     RALREVANEngine.Get.StartCoroutine(TrackCoroutine(this.DisableDepthOfField(fTime)));
