@@ -39,7 +39,10 @@ namespace RALREVAN
         #region Destructors
         ~BuildVersionUpdateManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+            {
+                s_instance = null;
+            }
         }
 
         #endregion //Destructors
