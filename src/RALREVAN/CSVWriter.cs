@@ -360,9 +360,9 @@ namespace RALREVAN
                     int iMaxColumn = lst_strRowData.Count;
                     for (int iColumn = 1; iColumn < iMaxColumn; iColumn++)
                     {
-                        // Values are quoted but inner quotes are not doubled; a null cell is
+                        // Values are quoted and inner quotes are doubled; a null cell is
                         // written as "".
-                        pCSVWriter.Write("\"" + lst_strRowData[iColumn] + "\"");
+                        pCSVWriter.Write("\"" + (lst_strRowData[iColumn] ?? "").Replace("\"", "\"\"") + "\"");
                         if (iColumn < (iMaxColumn - 1)) pCSVWriter.Write(",");
                     }
                 }
