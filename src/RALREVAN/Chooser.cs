@@ -109,7 +109,8 @@ namespace RALREVAN
 			//get a new string by iterating over it until we get one tha fits the parameterss, then we return it.
 			string strNewChoice;
 			// Draws again until a value is under its limit. If every possible value has reached
-			// its limit, this never ends.
+			// its limit, the first draw is taken as it is.
+			bool bAnyUnderLimit = HasChoiceUnderLimit(pChoicesGroup);
 			while( true )
 			{
 				//Break it down by choice group
@@ -123,6 +124,11 @@ namespace RALREVAN
 					//randomly pick a value from the ChoicesGroup list
 					strNewChoice = pChoicesGroup.Choices_Unweighted.GetRandomMember<string>();
 				}//if there is only unweighted randomness
+
+				if( !bAnyUnderLimit )
+				{
+					break;
+				}//if no value in this group can stay under its limit
 
                 //In the case where we have set value limits and we are specifying which values we are keeping track of, we need to fulfill that here,
                 //and the case where if we are only limiting max counts per chocie, we will check that here.  Otherwise, we are not adding a vaue, and
@@ -185,6 +191,40 @@ namespace RALREVAN
 		#endregion //Interface
 
 		#region Internal
+		/// <summary>
+		/// True when at least one value that the group can draw is still under its limit.
+		/// </summary>
+		private bool HasChoiceUnderLimit(JSON_Config.JSON_ChoiceGroup pChoicesGroup)
+		{
+			IEnumerable<string> candidates = pChoicesGroup.Choices_Weighted != null
+				? pChoicesGroup.Choices_Weighted.Where(kvp => kvp.Value > 0).Select(kvp => kvp.Key)
+				: (IEnumerable<string>)pChoicesGroup.Choices_Unweighted;
+			foreach( string strCandidate in candidates )
+			{
+				int iCount = m_dct_strChoice_to_iCount.TryGetValueOrReturnDefault(strCandidate);
+				if( m_jConfig.MaxTotalCounts != null )
+				{
+					int iMaxUses;
+					if( !m_jConfig.MaxTotalCounts.TryGetValue(strCandidate, out iMaxUses) || iCount < iMaxUses )
+					{
+						return true;
+					}
+				}
+				else if( m_jConfig.MaxTotalCountsPerChoice > 0 )
+				{
+					if( iCount < m_jConfig.MaxTotalCountsPerChoice )
+					{
+						return true;
+					}
+				}
+				else
+				{
+					return true;
+				}
+			}
+			return false;
+		}//HasChoiceUnderLimit
+
 		/// <summary>
 		/// Changes the values given our new marker index, which may or may not endure a ChoiceGroup change in its own right.
 		/// </summary>
