@@ -77,7 +77,8 @@ namespace RALREVAN
       m_vCachedRayDirection = Math.GetUnitVectorFromV1ToV2(ref vPos_Start, ref vPos_End);
 
       Vector2 p1;
-      if (IntersectRayCapsule(out p1))
+      // A contact behind the start does not count as a hit for this move
+      if (IntersectRayCapsule(out p1) && Vector2.Dot(p1 - vPos_Start, m_vCachedRayDirection) >= 0f)
       {
         float fMagnitude_PosStart_to_PosEnd;
         Vector2 vDirection_FromStartToEnd = Math.GetUnitVectorFromV1ToV2(ref vPos_Start, ref vPos_End, out fMagnitude_PosStart_to_PosEnd);
