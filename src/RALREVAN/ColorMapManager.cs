@@ -37,7 +37,7 @@ namespace RALREVAN
 
         ~ColorMapManager ()
         {
-            s_instance = null;
+            if( object.ReferenceEquals( s_instance, this ) ) { s_instance = null; }
         }
 
         //
