@@ -378,6 +378,7 @@ namespace RALREVAN
                                         // "07.4".
                                         float fPercent = 100f * kvp_int_lst__lst_rc.Key / iIterations;
                                         string strOutput = string.Format( strResultCountFormat, kvp_int_lst__lst_rc.Key ) + "x (" + fPercent.ToString( "00.0" ) + "%) : ";
+                                        UnityEngine.Debug.Log( strOutput + strResult );
                                     }
                                 }
                             }
@@ -400,6 +401,7 @@ namespace RALREVAN
                                     {
                                         float fPercent = 100f * kvp_int_lst__str.Key / iIterations;
                                         string strOutput = string.Format( strResultCountFormat, kvp_int_lst__str.Key ) + "x (" + fPercent.ToString( "00.0" ) + "%) : ";
+                                        UnityEngine.Debug.Log( strOutput + strResult );
                                     }
                                 }
                             }
