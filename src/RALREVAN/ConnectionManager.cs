@@ -367,9 +367,11 @@ namespace RALREVAN {
 
         #region Utility
         private void HandleCommand(uint iCommand, ByteString pData) {
-            // The indexer throws KeyNotFoundException for a pushed command that has no registered
-            // handler.
-            m_pPushHandlers[(byte)iCommand](pData);
+            // A pushed command that has no registered handler is ignored.
+            Action<ByteString> pHandler;
+            if (m_pPushHandlers.TryGetValue((byte)iCommand, out pHandler)) {
+                pHandler(pData);
+            }
         }
 
         /// <summary>
@@ -614,14 +616,17 @@ namespace RALREVAN {
             }
 
             /// <summary>
-            /// Waits until HandleRead's exit clears m_pConnection. Destroy only half-closes the
-            /// send side, so the reader sees end-of-stream and stops.
+            /// Waits until HandleRead's exit clears m_pConnection, or closes the connection after
+            /// the request timeout. Destroy only half-closes the send side, so the reader sees
+            /// end-of-stream and stops.
             /// </summary>
             public IEnumerator DestroyW() {
                 Destroy();
-                while (m_pConnection != null) {
+                float fStartTime = Time.time;
+                while (m_pConnection != null && Time.time - fStartTime < requestTimeout) {
                     yield return null;
                 }
+                RALREVANEngine.SafeDestroy(ref m_pConnection);
             }
 
             public void Destroy() {
