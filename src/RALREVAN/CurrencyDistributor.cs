@@ -102,10 +102,11 @@ namespace RALREVAN
 					iCheckValue += kvpDenom_to_Count.Key * kvpDenom_to_Count.Value;
 				}
 				// Denomination sets with gaps can leave value that can't be paid. The error is
-				// only logged, and the swap set is still stored.
+				// logged, and the swap set is not stored.
 				if (pSwapSet.OriginalDenom != iCheckValue)
 				{
 					Debug.LogError("DenominationSwapSet isn't equal in value! Resolved denoms are lower: " + (pSwapSet.OriginalDenom - iCheckValue) + " < " + pSwapSet.OriginalDenom);
+					continue;
 				}
 
 				m_dct_iDenom_to_pSwapSets.Add(pSwapSet.OriginalDenom, pSwapSet);
@@ -139,8 +140,8 @@ namespace RALREVAN
 			return true;
 		}
 		/// <summary>
-		/// A zero value for iMaxUniqueDenominations means no limit. Otherwise the method returns as
-		/// soon as that many distinct coins are in use, even if value is still left unpaid.
+		/// A zero value for iMaxUniqueDenominations means no limit. Otherwise, once that many
+		/// distinct coins are in use, only those coins are used for the value still left unpaid.
 		/// </summary>
 		private bool GetDenominationCounts_Greedy(Dictionary<int, int> dct_iValue_to_iCount, int iTotalValue, int iMaxUniqueDenominations = 0)
 		{
@@ -155,15 +156,16 @@ namespace RALREVAN
 				for (int i = iStartIndex - 1; i >= 0; --i)
 				{
 					int iDenom = m_lst_iDenominations[i];
-					if (iTotalValueLeft >= iDenom)
+					if (iTotalValueLeft >= iDenom
+						&& (iMaxUniqueDenominations == 0 || dct_iValue_to_iCount.Count < iMaxUniqueDenominations || dct_iValue_to_iCount.ContainsKey(iDenom)))
 					{
 						dct_iValue_to_iCount[iDenom] = dct_iValue_to_iCount.TryGetValueOrReturnDefault(iDenom) + 1;
 						iTotalValueLeft -= iDenom;
 						bFoundValue = true;
 
-						if (iMaxUniqueDenominations != 0 && dct_iValue_to_iCount.Count == iMaxUniqueDenominations)
+						if (iMaxUniqueDenominations != 0 && dct_iValue_to_iCount.Count == iMaxUniqueDenominations && iTotalValueLeft == 0)
 						{
-							//if unique denoms is found, return early. we're done!
+							//if unique denoms is found and the value is paid, return early. we're done!
 							return true;
 						}
 
