@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Threading;
 
 namespace RALREVAN
 {
@@ -41,7 +42,7 @@ namespace RALREVAN
 		// Finalizers.
 		~DebugCommandHandler ()
 		{
-			s_instance = null;
+			Interlocked.CompareExchange(ref s_instance, null, this);
 		}
 
 
