@@ -304,6 +304,7 @@ namespace RALREVAN
       // would give null and throw on the next line.
       ResourceCollectionInfo pCollectionInfo = m_dct_strContext_to_ResourceCollectionInfo.TryGetValueOrReturnDefault(strContext);
       pCollection = new ResourceCollection();
+      Dictionary<ResourceInfo, String> dct_pResourceInfo_to_strFunctionResource = new Dictionary<ResourceInfo, String>();
 
       foreach (ResourceInfo pResourceInfo in pCollectionInfo.Resources)
       {
@@ -317,6 +318,7 @@ namespace RALREVAN
           }
 
           strResource = GetResourceFromFunction(pResourceInfo.ResourceFunctionName, pResourceInfo.ResourceFunctionParameters, ContextualParameters);
+          dct_pResourceInfo_to_strFunctionResource[pResourceInfo] = strResource;
         }
         else
         {
@@ -383,9 +385,8 @@ namespace RALREVAN
           }
         }
 
-        // The loop repeats the weighted pick until an option yields something; options whose
-        // recursion was fully ineligible are marked and skipped by the next pick, and -1 means
-        // none is left.
+        // The loop repeats the weighted pick until an option yields something; options that
+        // yield nothing are marked and skipped by the next pick, and -1 means none is left.
         do
         {
           // A dry run takes index 0, the only option possible once the check above has passed.
@@ -471,6 +472,11 @@ namespace RALREVAN
             // Nothing was received from any pattern, so another weighted option is drawn.
             if (bAtLeastOneRecieved == false)
             {
+              m_set_pTemporarilyIneligibleCollections.Add(pAdditionalCollectionInfo);
+              if (bBailIfNotConstant)
+              {
+                return QueryResult.FullyIneligible;
+              }
               continue;
             }
           }
@@ -538,10 +544,11 @@ namespace RALREVAN
           // With several options only the one actually granted, the one with a nonzero count, is
           // rewritten; "Value" is its current count, e.g. count 10 with formula "Value*1.5" gives
           // 15.
-          foreach (String strResourceOption in pResourceInfo.ResourceOptions)
+          String[] ary_strResourceOptions = pResourceInfo.ResourceOptions ?? new String[] { dct_pResourceInfo_to_strFunctionResource[pResourceInfo] };
+          foreach (String strResourceOption in ary_strResourceOptions)
           {
             long iResourceCount = pCollection.GetResourceCount(strResourceOption);
-            if ((pResourceInfo.ResourceOptions.Length == 1) || (iResourceCount != 0))
+            if ((ary_strResourceOptions.Length == 1) || (iResourceCount != 0))
             {
               m_pMathParser.LocalVariables["Value"] = iResourceCount;
             
