@@ -17,7 +17,8 @@ namespace RALREVAN
 
     ~EventHandler()
     {
-      s_instance = null;
+      if (s_instance == this)
+        s_instance = null;
     }
 
     public virtual void Notify_ResourcesChanged(string strResourceCode)
