@@ -46,7 +46,7 @@ namespace RALREVAN
 		}
 
 		public static GameLogic Get { get { return s_instance; } }
-		~GameLogic() { s_instance = null; }
+		~GameLogic() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		public bool IsInitializing { get { return m_bInitializing; } }	
 
