@@ -24,7 +24,7 @@ namespace RALREVAN
 		}
 
 		public static GameRestorer Get { get { return s_instance; } }
-		~GameRestorer() { s_instance = null; }
+		~GameRestorer() { System.Threading.Interlocked.CompareExchange(ref s_instance, null, this); }
 
 		public delegate void del_RestoreCode(IMessage pMessage , int iMode);
 
