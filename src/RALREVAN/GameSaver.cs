@@ -388,8 +388,12 @@ namespace RALREVAN
                     // code bytes. The two integers use the platform byte order of BitConverter, so
                     // a file is only read back correctly on a machine with the same byte order.
                     byte[] bytesContext = BitConverter.GetBytes(iGameStateContext);
-                    // Every listed context must have a registered save function on this path. A
-                    // context with no functions leaves a null entry here and this line fails.
+                    // A context with no registered save functions leaves a null entry here and is
+                    // not written to the file.
+                    if (ary_pRestoreCodes[iGameStateContext] == null)
+                    {
+                        continue;
+                    }
                     byte[] bytesCode = ary_pRestoreCodes[iGameStateContext].GetCode();
                     byte[] bytesCodeLength = BitConverter.GetBytes(bytesCode.Length);
 
