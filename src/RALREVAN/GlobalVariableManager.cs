@@ -14,7 +14,10 @@ namespace RALREVAN
 
         ~GlobalVariableManager()
         {
-            s_instance = null;
+            if (s_instance == this)
+            {
+                s_instance = null;
+            }
         }
         #endregion
 
