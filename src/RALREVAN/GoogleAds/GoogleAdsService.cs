@@ -149,12 +149,13 @@ namespace RALREVAN.GoogleAds
 
             bool bSuccessful = (strError == null);
 
-            foreach (var v in m_lst_pLoadingCallbacks)
+            List<AdsManager.PreloadComplete> lst_pCallbacks = m_lst_pLoadingCallbacks;
+            m_lst_pLoadingCallbacks = null;
+
+            foreach (var v in lst_pCallbacks)
             {
                 v.Invoke(bSuccessful);
             }
-
-            m_lst_pLoadingCallbacks = null;
         }
         #endregion PRIVATE
     }
