@@ -63,7 +63,18 @@ namespace RALREVAN
         { m_dct_strID_to_pEdges.Add(pEdge.ID, pEdge); }
       }
       if(null == dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID)
-      { m_dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>(); }
+      {
+        m_dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.Dictionary<string, string>>();
+        if(null != lst_pEdges)
+        {
+          foreach(Edge<E> pEdge in lst_pEdges)
+          {
+            if(!m_dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID.ContainsKey(pEdge.Node_From))
+            { m_dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID.Add(pEdge.Node_From, new System.Collections.Generic.Dictionary<string, string>()); }
+            m_dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID[pEdge.Node_From].Add(pEdge.Node_To, pEdge.ID);
+          }
+        }
+      }
       else { m_dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID = dct_strNodeIDFrom_To_dct_strNodeIDTo_To_strEdgeID; }
     }
     /// <summary>
