@@ -30,7 +30,8 @@ namespace RALREVAN
         //============================================================================
         ~JSONData()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         //============================================================================
