@@ -17,7 +17,8 @@ namespace RALREVAN
         //============================================================================
         ~LevelManager()
         {
-            s_instance = null;
+            if (object.ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         //============================================================================
