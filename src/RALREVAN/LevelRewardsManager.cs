@@ -24,7 +24,10 @@ namespace RALREVAN
 		
 		~LevelRewardsManager()
 		{
-			s_instance = null;
+			if (s_instance == this)
+			{
+				s_instance = null;
+			}
 		}
 		
 		
