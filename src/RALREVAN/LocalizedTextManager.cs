@@ -30,7 +30,8 @@ namespace RALREVAN
 		
 		~LocalizedTextManager()
 		{
-			s_instance = null;
+			if (s_instance == this)
+				s_instance = null;
 		}
 
 
