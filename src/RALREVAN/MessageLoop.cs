@@ -63,9 +63,9 @@ public class MessageLoop
     public void AddToFront(int type, object data = null)
     {
         lock(m_pMessages) {
-            // Unlike Send, this does not pulse, so a thread already blocked in Receive keeps
-            // waiting until some other Send wakes it.
+            // Like Send, this pulses so a thread already blocked in Receive wakes up.
             m_pMessages.AddFirst(new Message(type, data));
+            Monitor.PulseAll(m_pMessages);
         }
     }
 
