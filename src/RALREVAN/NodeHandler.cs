@@ -156,6 +156,16 @@ namespace RALREVAN
             }//if left is not in parenthesis and right is not in parenthesis greedy
             else
             {
+				//A condition wrapped whole in one pair of parenthesis is parsed from its inner text.
+				if (strCurrentNodeCondition.Length > 1 && strCurrentNodeCondition[0] == '(' && strCurrentNodeCondition[strCurrentNodeCondition.Length - 1] == ')')
+				{
+					string strInnerCondition = strCurrentNodeCondition.Substring(1, strCurrentNodeCondition.Length - 2);
+					if (AreParenthesisBalanced(strInnerCondition) && (Regex.IsMatch(strInnerCondition, s_strPattern_AndOperator) || Regex.IsMatch(strInnerCondition, s_strPattern_OrOperator)))
+					{
+						return CreateNode(strInnerCondition);
+					}
+				}
+
 				//Not matched with any pattern. Must be a leaf node. Else, it means the condition string is ill formated.
 				pConditionNode = new ConditionNode(ConditionNode.NodeType.Leaf);
 			}//if it is a leaf node
