@@ -119,6 +119,7 @@ namespace RALREVAN.Prime31
             if (bLoginSuccessful)
             {
                 bool bCallbackDone = false;
+                bool bGraphSucceeded = false;
 
                 Facebook.instance.graphRequest("https://graph.facebook.com/v2.5/me?fields=id,first_name", HTTPVerb.GET, (string strError, object jsonData) =>
                 {
@@ -141,6 +142,7 @@ namespace RALREVAN.Prime31
                         // This is saved at once so the id survives a restart and Initialize can
                         // restore the session.
                         PersistentDataManager.Get.ForceImmediateSave();
+                        bGraphSucceeded = true;
                     }
 
                     bCallbackDone = true;
@@ -151,9 +153,9 @@ namespace RALREVAN.Prime31
                     yield return null;
                 }
 
-                // Succeeded reflects the login step only. A graph error leaves the id, name and
-                // token as they were.
-                pResult.Succeeded = true;
+                // Succeeded reflects both the login step and the graph request. A graph error
+                // leaves the id, name and token as they were.
+                pResult.Succeeded = bGraphSucceeded;
             }
             else
             {
