@@ -27,9 +27,10 @@ namespace RALREVAN.Prime31
 
         ~PushNotificationManager()
         {
-            // This runs only when the garbage collector finalizes this object, and clears Get even
-            // when a newer instance has taken its place.
-            PushNotificationManager.s_instance = null;
+            // This runs only when the garbage collector finalizes this object, and clears Get only
+            // when no newer instance has taken its place.
+            if (PushNotificationManager.s_instance == this)
+                PushNotificationManager.s_instance = null;
 
         }
         public void Initialize()
