@@ -14,7 +14,8 @@ namespace RALREVAN
 
 		~ProfanityFilter()
 		{
-			s_instance = null;
+			if( object.ReferenceEquals( s_instance, this ) )
+				s_instance = null;
 		}
 
 		public static ProfanityFilter Get
