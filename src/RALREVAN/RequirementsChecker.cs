@@ -30,7 +30,8 @@ namespace RALREVAN
         
         ~RequirementsChecker()
         {
-            s_instance = null;
+            if (s_instance == this)
+                s_instance = null;
         }
 
         // Public Methods
