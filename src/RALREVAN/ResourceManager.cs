@@ -301,8 +301,8 @@ namespace RALREVAN
                     // Negating mutates the stored collection in place, which is also the caller's
                     // object passed in originally.
                     pConfirmableTransaction.Transaction.MultiplyResourceCountsByFactor(-1, RoundType.CloserToZero);
-                    // The reversal ignores AlwaysHomeWorld and goes to whichever world is current.
-                    ApplyTransaction(pConfirmableTransaction.Transaction);
+                    // The reversal honours AlwaysHomeWorld, as the original application did.
+                    ApplyTransaction(pConfirmableTransaction.Transaction, pConfirmableTransaction.AlwaysHomeWorld);
                 }
             }
 
@@ -350,16 +350,16 @@ namespace RALREVAN
                         if (pKeyValuePair.Value.Type == ConfirmableTransactionType.ApplyTransactionImmediately_ReverseIfUnableToConfirm)
                         {
                             pKeyValuePair.Value.Transaction.MultiplyResourceCountsByFactor(-1, RoundType.CloserToZero); // Reverse
-                            // Like InvalidateTransaction, the reversal uses the current world
-                            // rather than AlwaysHomeWorld.
-                            ApplyTransaction(pKeyValuePair.Value.Transaction);
+                            // Like InvalidateTransaction, the reversal honours
+                            // AlwaysHomeWorld.
+                            ApplyTransaction(pKeyValuePair.Value.Transaction, pKeyValuePair.Value.AlwaysHomeWorld);
                         }
                     }
                     else
                     {
                         if (pKeyValuePair.Value.Type == ConfirmableTransactionType.ApplyTransactionOnConfirmation_DiscardIfUnableToConfirm)
                         {
-                            ApplyTransaction(pKeyValuePair.Value.Transaction);
+                            ApplyTransaction(pKeyValuePair.Value.Transaction, pKeyValuePair.Value.AlwaysHomeWorld);
                         }
                     }
                 }
