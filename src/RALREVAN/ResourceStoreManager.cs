@@ -35,7 +35,10 @@ namespace RALREVAN
 
         ~ResourceStoreManager()
 		{
-			s_instance = null;
+			if (s_instance == this)
+			{
+				s_instance = null;
+			}
 		}
 
 		// Public Methods
