@@ -176,9 +176,9 @@ namespace RALREVAN
 				this.AudioGroupEnabled.Add (kvp.Key, kvp.Value.AsBool);
 			}
 
-			// The app time is read as an int, so any fractional part of the saved value is
-			// dropped.
-			this.CurrentAppTime = pNode ["CurrentAppTime"].AsInt;
+			// The app time is read as a double, so any fractional part of the saved value is
+			// kept.
+			this.CurrentAppTime = pNode ["CurrentAppTime"].AsDouble;
 
 			this.MomentLastPromptedForOptionalUpdate = pNode ["MomentLastPromptedForOptionalUpdate"].AsInt;
 			
