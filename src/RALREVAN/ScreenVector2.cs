@@ -170,8 +170,8 @@ namespace RALREVAN
         {
             base.PostReadOrganize();
 
-            // Precedence is X/Y, then Landscape/Portrait, then TreatmentInfo, then ScreenMap. X
-            // requires Y.
+            // Precedence is X/Y, then Landscape/Portrait, then TreatmentInfo, then Context, then
+            // ScreenMap. X requires Y.
             if (X != null)
             {
                 // x comes from X and y from Y per orientation, e.g. X (3,9) and Y (7,5) give
@@ -216,7 +216,11 @@ namespace RALREVAN
 
                 CacheVectorFromTreatmentSpec();
             }
-            else
+            else if (string.IsNullOrEmpty(Context) == false)
+            {
+                CacheVectorFromTreatmentSpec();
+            }
+            else if (ScreenMap != null)
             {
 				int iScreenKeys = Util.Screen.ScreenKeys.Length;
                 bool bFoundMatchingContext = false;
