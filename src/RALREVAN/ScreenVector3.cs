@@ -85,7 +85,7 @@ namespace RALREVAN
                 // is read without a check.
                 m_V3_Portrait = Portrait.V3;
             }
-            else
+            else if (ScreenMap != null)
             {
                 // This code seeks through the resolution keys until it finds a value
                 float[] propertyFloats;
