@@ -659,9 +659,12 @@ namespace RALREVAN
             GetSaveGameListData message = new GetSaveGameListData();
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ConnectionManager.Get.SendRequest(WorldBuilderCommands.getSaveGameList, message, result)));
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ForcedErrors(result, DebugOptions.Get.ServerErrors.GetSaveGameList_Error, DebugOptions.Get.ServerErrors.GetSaveGameList_Timeout, "GetSaveGameList")));
-            // Sorts in place through an IList adapter. This runs even after a failed or
-            // forced-error reply, where data may be null.
-            ArrayList.Adapter((IList)result.data.SaveGames).Sort(new SaveGameComparer());
+            // Sorts in place through an IList adapter. Skipped when no payload was merged, as after
+            // a failed reply.
+            if (result.data != null)
+            {
+                ArrayList.Adapter((IList)result.data.SaveGames).Sort(new SaveGameComparer());
+            }
         }
 
         /// <summary>
