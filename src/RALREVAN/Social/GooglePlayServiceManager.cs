@@ -81,7 +81,7 @@ namespace RALREVAN.Social
 
         /// <summary>
         /// Coroutine; pResult.Succeeded is set only by the callback or when already logged in. If
-        /// the platform was already authenticated, Succeeded is left as the caller set it.
+        /// the platform was already authenticated, Succeeded is set to true.
         /// </summary>
         public IEnumerator Login(SocialResult pResult)
         {
@@ -91,6 +91,7 @@ namespace RALREVAN.Social
                 if (UnityEngine.Social.localUser.authenticated)
                 {
                     bAuthenticated = true;
+                    pResult.Succeeded = true;
                 }
                 else
                 {
