@@ -36,7 +36,7 @@ namespace RALREVAN
 
     ~SocialServiceManager()
     {
-      s_instance = null;
+      System.Threading.Interlocked.CompareExchange(ref s_instance, null, this);
     }
 
     public bool IsLoginInProcess { get; private set; }
