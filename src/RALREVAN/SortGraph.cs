@@ -41,6 +41,7 @@ namespace RALREVAN
 				
 				if (!bSuccess) {
 					//Something went really wrong.
+					m_dct_pKey_to_ary_pSubKeys.Remove (pKey);
 					return false;
 				}
 				
@@ -135,9 +136,9 @@ namespace RALREVAN
 						iSubKeyVal = 0;
 					}
 					
-					// A subkey not above this key is raised to key + separation, and the raise is
-					// then passed on to that subkey's own subkeys.
-					if (iSubKeyVal <= iKeyVal) {
+					// A subkey less than one separation above this key is raised to key + separation,
+					// and the raise is then passed on to that subkey's own subkeys.
+					if (iSubKeyVal < iKeyVal + m_iMinSeparation) {
 						m_dct_pKey_to_iValue [pSubKey] = iKeyVal + m_iMinSeparation;
 						bool bSuccess = FixValuesRecursively (pSubKey, pOriginalKey);
 						
