@@ -20,6 +20,8 @@ namespace RALREVAN.Spine {
 		private Action m_completionHandler;					//	Optional delegate.
 		private Boolean m_bLoop;							//	Loop?
 		private Boolean m_bDone;							//	Done? Only after loop finishes.
+		private TrackEntry m_trackEntryLast;				//	Last queued entry.
+		private TrackEntry m_trackEntryCompleted;			//	Last completed entry.
 		
 		//	============================================================================================================================
 		//	FUNCTIONS.
@@ -40,11 +42,13 @@ namespace RALREVAN.Spine {
 		//	Completion.
 		private void OnComplete(AnimationState pAnimationState, Int32 iTrackIndex, Int32 iLoopCount)
 		{
-			if(!m_bLoop)
+			TrackEntry trackEntryCurrent = pAnimationState.GetCurrent(0);
+			m_trackEntryCompleted = trackEntryCurrent;
+			if(!m_bLoop && (trackEntryCurrent == m_trackEntryLast || trackEntryCurrent.Loop))
 			{
 				// Loop is turned off on the current entry so a runner cancelled during a loop
 				// stops at the end of this cycle.
-				pAnimationState.GetCurrent(0).Loop = false;
+				trackEntryCurrent.Loop = false;
 				m_bDone = true;
 				this.RunCompletionHandler();
 			}
@@ -53,6 +57,12 @@ namespace RALREVAN.Spine {
 		//	Ended.
 		private void OnEnd(AnimationState pAnimationState, Int32 iTrackIndex)
 		{
+			//	A completed entry that hands over to the next one of the chain ends nothing.
+			TrackEntry trackEntryCompleted = m_trackEntryCompleted;
+			m_trackEntryCompleted = null;
+			if(trackEntryCompleted != null && trackEntryCompleted != m_trackEntryLast)
+				return;
+
 			m_bDone = true;
 			this.RunCompletionHandler();
 		}
@@ -78,6 +88,7 @@ namespace RALREVAN.Spine {
 			
 			//	Run animations.
 			Boolean bAnyAnimationsFound = false;
+			m_trackEntryCompleted = null;
 			foreach(String strAnimation in m_lst_strAnimations)
 			{
 				//	Do we have this animation?
@@ -90,6 +101,7 @@ namespace RALREVAN.Spine {
 					TrackEntry trackEntry = pAnimationState.AddAnimation(0, strAnimation, m_bLoop, 0);
 					trackEntry.Complete += OnComplete;
 					trackEntry.End += OnEnd;
+					m_trackEntryLast = trackEntry;
 				}
 			}
 			
