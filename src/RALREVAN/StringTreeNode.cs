@@ -56,10 +56,13 @@ namespace RALREVAN
 					}
 					else if (iLineIndentation > iChildIndentation)
 					{
-						// A line shallower than child depth is neither taken nor removed here.
+						// A line shallower than child depth is not taken; it ends the loop and stays in
+						// the list.
 						lst_strChildTree.Add(strLine);
 						lst_strSubtree.RemoveAt(0);
 					}
+					else
+						break;
 
 				}
 				if (lst_strChildTree.Count > 0)
@@ -132,11 +135,15 @@ namespace RALREVAN
 				// print line segment
 				if (bPrintOnOneLine)
 					strOutput += strIndent + "+-> " + pNode.Name + "\n";
+				else
+					UnityEngine.Debug.Log(strIndent + "+-> " + pNode.Name);
 				
 				// recurse into children
 				if (pNode.Children != null && pNode.Children.Count > 0)
 					lst_pContext.Add( new List<StringTreeNode>(pNode.Children.Values) );
 			}
+			if (bPrintOnOneLine)
+				UnityEngine.Debug.Log(strOutput);
 		}
 		
 		public string GetFullName()
