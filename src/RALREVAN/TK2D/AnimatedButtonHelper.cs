@@ -133,10 +133,10 @@ namespace RALREVAN.TK2D
         {
             Dictionary<string, Coroutine> dct_strKey_to_pCoroutine = new Dictionary<string, Coroutine>();
             foreach (KeyValuePair<string, Transform> pPair in m_dct_strKey_to_pContentTransform)
-            {dct_strKey_to_pCoroutine.Add(pPair.Key, RALREVANEngine.Get.StartCoroutine(ScaleTransforms(m_dct_strKey_to_fInitialContentScale[pPair.Key], m_bIsAnimating ? pPair.Value.GetScaleX() : m_pConfig.Configs_Extra[pPair.Key].Down_EndScale, m_pConfig.Configs_Extra[pPair.Key].Down_Time, m_pConfig.Configs_Extra[pPair.Key].Down_Curve, pPair.Value)));}
+            {dct_strKey_to_pCoroutine.Add(pPair.Key, RALREVANEngine.Get.StartCoroutine(m_pCoroutineTrackingGC.TrackCoroutine(ScaleTransforms(m_dct_strKey_to_fInitialContentScale[pPair.Key], m_bIsAnimating ? pPair.Value.GetScaleX() : m_pConfig.Configs_Extra[pPair.Key].Down_EndScale, m_pConfig.Configs_Extra[pPair.Key].Down_Time, m_pConfig.Configs_Extra[pPair.Key].Down_Curve, pPair.Value), m_strCoroutineContext)));}
 
-            // The button always grows from 0, not from its current scale.
-            yield return m_pButton.StartCoroutine(ScaleTransforms(0f, m_pConfig.Config_Button.Down_EndScale, m_pConfig.Config_Button.Down_Time, m_pConfig.Config_Button.Down_Curve, m_pButton.Normal.transform));
+            // The button grows from its current scale.
+            yield return m_pButton.StartCoroutine(m_pCoroutineTrackingGC.TrackCoroutine(ScaleTransforms(m_pButton.Normal.transform.GetScaleX(), m_pConfig.Config_Button.Down_EndScale, m_pConfig.Config_Button.Down_Time, m_pConfig.Config_Button.Down_Curve, m_pButton.Normal.transform), m_strCoroutineContext));
 
             foreach (KeyValuePair<string, Coroutine> pPair in dct_strKey_to_pCoroutine)
             {m_pButton.StopCoroutine(pPair.Value);}
@@ -149,11 +149,11 @@ namespace RALREVAN.TK2D
         {
             Dictionary<string, Coroutine> dct_strKey_to_pCoroutine = new Dictionary<string, Coroutine>();
             foreach (KeyValuePair<string, Transform> pPair in m_dct_strKey_to_pContentTransform)
-            {dct_strKey_to_pCoroutine.Add(pPair.Key, RALREVANEngine.Get.StartCoroutine(ScaleTransforms(pPair.Value.GetScaleX(), m_dct_strKey_to_fInitialContentScale[pPair.Key], m_pConfig.Configs_Extra[pPair.Key].Up_Time, m_pConfig.Configs_Extra[pPair.Key].Up_Curve, pPair.Value)));}
+            {dct_strKey_to_pCoroutine.Add(pPair.Key, RALREVANEngine.Get.StartCoroutine(m_pCoroutineTrackingGC.TrackCoroutine(ScaleTransforms(pPair.Value.GetScaleX(), m_dct_strKey_to_fInitialContentScale[pPair.Key], m_pConfig.Configs_Extra[pPair.Key].Up_Time, m_pConfig.Configs_Extra[pPair.Key].Up_Curve, pPair.Value), m_strCoroutineContext)));}
 
             // Up starts from the current scale, so an interrupted down reverses from wherever it
             // stopped.
-            yield return m_pButton.StartCoroutine(ScaleTransforms(m_pButton.Normal.transform.GetScaleX(), m_fInitialButtonScale, m_pConfig.Config_Button.Up_Time, m_pConfig.Config_Button.Up_Curve, m_pButton.Normal.transform));
+            yield return m_pButton.StartCoroutine(m_pCoroutineTrackingGC.TrackCoroutine(ScaleTransforms(m_pButton.Normal.transform.GetScaleX(), m_fInitialButtonScale, m_pConfig.Config_Button.Up_Time, m_pConfig.Config_Button.Up_Curve, m_pButton.Normal.transform), m_strCoroutineContext));
 
             foreach (KeyValuePair<string, Coroutine> pPair in dct_strKey_to_pCoroutine)
             {m_pButton.StopCoroutine(pPair.Value);}
@@ -165,9 +165,9 @@ namespace RALREVAN.TK2D
         {
             Dictionary<string, Coroutine> dct_strKey_to_pCoroutine = new Dictionary<string, Coroutine>();
             foreach (KeyValuePair<string, Transform> pPair in m_dct_strKey_to_pContentTransform)
-            {dct_strKey_to_pCoroutine.Add(pPair.Key, RALREVANEngine.Get.StartCoroutine(ScaleTransforms(pPair.Value.GetScaleX(), m_dct_strKey_to_fInitialContentScale[pPair.Key], m_pConfig.Configs_Extra[pPair.Key].Click_Time, m_pConfig.Configs_Extra[pPair.Key].Click_Curve, pPair.Value)));}
+            {dct_strKey_to_pCoroutine.Add(pPair.Key, RALREVANEngine.Get.StartCoroutine(m_pCoroutineTrackingGC.TrackCoroutine(ScaleTransforms(pPair.Value.GetScaleX(), m_dct_strKey_to_fInitialContentScale[pPair.Key], m_pConfig.Configs_Extra[pPair.Key].Click_Time, m_pConfig.Configs_Extra[pPair.Key].Click_Curve, pPair.Value), m_strCoroutineContext)));}
 
-            yield return m_pButton.StartCoroutine(ScaleTransforms(m_pButton.Normal.transform.GetScaleX(), m_fInitialButtonScale, m_pConfig.Config_Button.Click_Time, m_pConfig.Config_Button.Click_Curve, m_pButton.Normal.transform));
+            yield return m_pButton.StartCoroutine(m_pCoroutineTrackingGC.TrackCoroutine(ScaleTransforms(m_pButton.Normal.transform.GetScaleX(), m_fInitialButtonScale, m_pConfig.Config_Button.Click_Time, m_pConfig.Config_Button.Click_Curve, m_pButton.Normal.transform), m_strCoroutineContext));
 
             foreach (KeyValuePair<string, Coroutine> pPair in dct_strKey_to_pCoroutine)
             {m_pButton.StopCoroutine(pPair.Value);}
