@@ -339,7 +339,7 @@ namespace RALREVAN.TK2D {
                 vPos.y += this.m_lst_pSprites_Left[i].pSprite.GetHeight();
             }
 
-            this.m_pSprite_Center.SetPositionXY(this.m_pSprite_LeftTop.GetSize());
+            this.m_pSprite_Center.SetPositionXY(v_offset + this.m_pSprite_LeftTop.GetSize());
             m_pSprite_Center.SetColor(m_centerColor);
         }
 
