@@ -345,7 +345,7 @@ namespace RALREVAN.TK2D
 				iLineContentIndex++;
 				// Each next line goes below the previous one by the configured spacing plus that
 				// line's own height, so lines of differing heights do not overlap.
-				pos += JSONData.Get.AssetMap_TK2D.ConsoleWindow.Spacing_BetweenLines.V2 + new Vector2(0, pText.GetHeight());
+				pos += JSONData.Get.AssetMap_TK2D.ConsoleWindow.Spacing_BetweenLines.V2 - new Vector2(0, pText.GetHeight());
 			}
 			MTLTK2D.Get.PopRenderLayer();
 		}
