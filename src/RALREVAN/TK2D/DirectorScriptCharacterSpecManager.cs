@@ -17,7 +17,7 @@ namespace RALREVAN.TK2D
         }
         ~DirectorScriptCharacterSpecManager()
         {
-            s_instance = null;
+            System.Threading.Interlocked.CompareExchange(ref s_instance, null, this);
         }
         #endregion //Public_Member_Functions
 
