@@ -159,10 +159,10 @@ namespace RALREVAN.TK2D
 
                     //################ SINGLE LINE COMMENTS ################
 
-                    if (strLine.Contains("//"))
+                    if (strLine.Contains("//") && !Regex.IsMatch(strLine, strPattern_Parameter))
                     {
-                        // A line that contains "//" but matches neither comment pattern does not
-                        // move the line index forward.
+                        // A line that contains "//" but matches neither comment pattern is skipped
+                        // as well.
                         if (Regex.IsMatch(strLine, strPattern_SingleLineComment))
                         {
                             //Gobble it
@@ -173,12 +173,17 @@ namespace RALREVAN.TK2D
                             //Gobble it
                             iLine++;
                         }
+                        else
+                        {
+                            //Gobble it
+                            iLine++;
+                        }
                     }
 
 
                     //################ MULTI-LINE COMMENTS ################
 
-                    else if (strLine.Contains("/*"))
+                    else if (strLine.Contains("/*") && !Regex.IsMatch(strLine, strPattern_Parameter))
                     {
                         if (Regex.IsMatch(strLine, strPattern_MultiLineComment_Open))
                         {
@@ -188,6 +193,11 @@ namespace RALREVAN.TK2D
                             iLine++; //Left pointing to "*/", stepping on leaves us pointing past it
                         }
                         else if (Regex.IsMatch(strLine, strPattern_InvalidPattern_MultiLineComment_Open))
+                        {
+                            //Gobble it
+                            iLine++;
+                        }
+                        else
                         {
                             //Gobble it
                             iLine++;
@@ -203,8 +213,8 @@ namespace RALREVAN.TK2D
                             pCurrentDirectorCommand = new DirectorCommand();
                             String strCommand = String.Empty;
                             ExtractCommand(pMatch, out strCommand);
-                            // The command is not added to the script until a blank line, or the
-                            // end of the file, closes it.
+                            // The command is not added to the script until a blank line, the next
+                            // command or script code, or the end of the file, closes it.
                             pCurrentDirectorCommand.CommandIndex = DirectorScriptRunner.Get.GetIndexForCommand(strCommand);
 
                             eState = State.Accepting_Parameters; //A command must be a new-line and can be followed by params
@@ -226,8 +236,7 @@ namespace RALREVAN.TK2D
                             }
                             else
                             {
-                                // A line that matches no branch here is never consumed, and the
-                                // loop does not advance past it.
+                                // A line that matches no branch here is skipped.
                                 if (IsEmptyLineOrSpaces(strLine))
                                 {
                                     SkipOverRepeatedEmptyLines(arr_strLines, ref iLine, ref strLine);
@@ -236,10 +245,13 @@ namespace RALREVAN.TK2D
                                 {
                                     //We're in command mode and we reach a new script code... let it pass
                                     eState = State.Accepting_ScriptCodes;
-                                    // The current command is not stored on this path before the
-                                    // state changes.
                                     continue;
                                     //Leave this unconsumed
+                                }
+                                else
+                                {
+                                    //Gobble it
+                                    iLine++;
                                 }
                             }
                         }
@@ -281,16 +293,31 @@ namespace RALREVAN.TK2D
 
                         else if (IsMatch(strPattern_Command, strLine, out pMatch))
                         {
-                            // Moving straight to a new command this way drops the current one
-                            // without storing it; only a blank line saves it.
+                            // Moving straight to a new command stores the current one first.
+                            if (pCurrentDirectorCommand != null)
+                            {
+                                dct_strScriptCode_to_List_DirectorCommand[strCurrentScriptCode].Add(pCurrentDirectorCommand);
+                                pCurrentDirectorCommand = null;
+                            }
                             eState = State.Accepting_Commands;
                             //Leave unconsumed
                         }
 
                         else if (IsMatch(strPattern_ScriptCode, strLine, out pMatch))
                         {
+                            if (pCurrentDirectorCommand != null)
+                            {
+                                dct_strScriptCode_to_List_DirectorCommand[strCurrentScriptCode].Add(pCurrentDirectorCommand);
+                                pCurrentDirectorCommand = null;
+                            }
                             eState = State.Accepting_ScriptCodes;
                             //Leave unconsumed
+                        }
+
+                        else
+                        {
+                            //Gobble it
+                            iLine++;
                         }
                     }
 
@@ -307,20 +334,18 @@ namespace RALREVAN.TK2D
 
                             //**Begin a new script
                             iLine++;
-                            // A script code on the last line makes this index run past the end of
-                            // the array.
+                            // A script code on the last line ends the file here.
+                            if (iLine.Index_0 >= arr_strLines.Length)
+                                continue;
                             strLine = arr_strLines[iLine.Index_0];
 
                             //There has to be some whitespace between the script code and the commands 
                             if (IsEmptyLineOrSpaces(strLine))
                             {
                                 SkipOverRepeatedEmptyLines(arr_strLines, ref iLine, ref strLine);
-
-                                // Without a blank line after the script code, the state stays on
-                                // accepting script codes, so the commands that follow are not
-                                // read.
-                                eState = State.Accepting_Commands; //A command must be a new-line and can be followed by params
                             }
+
+                            eState = State.Accepting_Commands; //A command must be a new-line and can be followed by params
 
                             //Consumed
                         }
@@ -347,6 +372,11 @@ namespace RALREVAN.TK2D
                             else if ((strLine.Contains("<") && !strLine.Contains(">")) || (!strLine.Contains("<") && strLine.Contains(">")))
                             {
                                 //Just ignore this line... it's a formatting error
+                                iLine++;
+                            }
+                            else
+                            {
+                                //Gobble it
                                 iLine++;
                             }
                         }
@@ -393,11 +423,13 @@ namespace RALREVAN.TK2D
             do
             {
                 iLine++;
+                if (iLine.Index_0 >= arr_strTokens.Length)
+                    break;
                 strLine = arr_strTokens[iLine.Index_0];
 
                 if (strLine.Contains("*/"))
                 {
-                    if (Regex.IsMatch(strLine, strPattern_MultiLineComment_Close))
+                    if (Regex.IsMatch(strLine, strPattern_MultiLineComment_Close) || Regex.IsMatch(strLine, strPattern_MultiLineComment_Error))
                         break;
                 }
             }
