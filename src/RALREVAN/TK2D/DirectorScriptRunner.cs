@@ -90,11 +90,14 @@ namespace RALREVAN.TK2D
         }
         
         /// <summary>
-        /// The finalizer clears the instance even if a newer runner has replaced it.
+        /// The finalizer clears the instance only if it still refers to this runner.
         /// </summary>
         ~DirectorScriptRunner()
         {
-            s_instance = null;
+            if ( s_instance == this )
+            {
+                s_instance = null;
+            }
         }
         
         /// <summary>
@@ -343,8 +346,8 @@ namespace RALREVAN.TK2D
         }
         
         /// <summary>
-        /// Destroys all input objects and dialogs and empties every related map. Pending waits on
-        /// input flags start from a cleared state afterward.
+        /// Destroys all input objects and dialogs and empties every related map. Pending touch
+        /// waits end once their flags are cleared.
         /// </summary>
         public void ClearDialogs()
         {
@@ -761,7 +764,7 @@ namespace RALREVAN.TK2D
         //
         private IEnumerator RunDirectorCommand_RunSubscript(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strDirectorScript = GetParameter(parameters, "Script");
+            string strDirectorScript = GetParameter(parameters, "Script", strFileAndScript);
             Dictionary<byte, string> dct_OtherParameters = null;
             if ( parameters != null )
             {
@@ -775,7 +778,7 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_TerminateScript(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strDirectorScript = GetParameter(parameters, "Script");
+            string strDirectorScript = GetParameter(parameters, "Script", strFileAndScript);
             TerminateScript(strDirectorScript);
             
             yield break;
@@ -789,9 +792,9 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_BranchOnCondition(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strCondition = GetParameter(parameters, "Condition");
-            string strScriptsIfTrue = GetParameter(parameters, "ScriptsIfTrue");
-            string strScriptsIfFalse = GetParameter(parameters, "ScriptsIfFalse");
+            string strCondition = GetParameter(parameters, "Condition", strFileAndScript);
+            string strScriptsIfTrue = GetParameter(parameters, "ScriptsIfTrue", strFileAndScript);
+            string strScriptsIfFalse = GetParameter(parameters, "ScriptsIfFalse", strFileAndScript);
             
             // With no "->", the whole value becomes the after-action and no scripts run. "end"
             // alone therefore ends the caller, and any other text does nothing. For example,
@@ -843,8 +846,7 @@ namespace RALREVAN.TK2D
                 // be registered under strFileAndScript at that point.
                 if ( strAfterAction_True == "end" )
                 {
-                    DirectorScript pDirectorScript = m_dct_strFileAndScript_pDirectorScript[strFileAndScript];
-                    pDirectorScript.Terminate();
+                    TerminateScript(strFileAndScript);
                 }
             }
             else
@@ -859,8 +861,7 @@ namespace RALREVAN.TK2D
                 
                 if ( strAfterAction_False == "end" )
                 {
-                    DirectorScript pDirectorScript = m_dct_strFileAndScript_pDirectorScript[strFileAndScript];
-                    pDirectorScript.Terminate();
+                    TerminateScript(strFileAndScript);
                 }
             }
         }
@@ -870,7 +871,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_Delay(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strTime = GetParameter(parameters, "Time");
+            string strTime = GetParameter(parameters, "Time", strFileAndScript);
             
             float fTime = (DebugOptions.Get.QuickDirectorScript == false) ? float.Parse(strTime) : 0.1f;
             
@@ -902,7 +903,7 @@ namespace RALREVAN.TK2D
                 m_dct_eType_to_pInput[DirectorUserInput.InputType.Waiting] = CreateDirectorUserInput(DirectorUserInput.InputType.Waiting);
             }
             
-            while ( m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Waiting] == false )
+            while ( m_dct_eType_to_bInputReceived.ContainsKey(DirectorUserInput.InputType.Waiting) && m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Waiting] == false )
             {
                 yield return CoroutineCaches.NextFrame;
             }
@@ -931,7 +932,7 @@ namespace RALREVAN.TK2D
                 m_dct_eType_to_pInput[DirectorUserInput.InputType.Waiting] = CreateDirectorUserInput(DirectorUserInput.InputType.Waiting);
             }
             
-            while ( !(m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Waiting] || m_bSkipFlag) )
+            while ( m_dct_eType_to_bInputReceived.ContainsKey(DirectorUserInput.InputType.Waiting) && !(m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Waiting] || m_bSkipFlag) )
             {
                 yield return CoroutineCaches.NextFrame;
             }
@@ -946,9 +947,9 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_CreateText(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strID = GetParameter(parameters, "ID");
-            string strContext = GetParameter(parameters, "Context");
-            string strTextKey = GetParameter(parameters, "Text").LocalizeKey();
+            string strID = GetParameter(parameters, "ID", strFileAndScript);
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
+            string strTextKey = GetParameter(parameters, "Text", strFileAndScript);
             
             FloatingText pText = FloatingTextManager.Get.GetText(strID, strContext);
             pText.SetText(strTextKey.LocalizeKey());
@@ -958,7 +959,7 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_DestroyText(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strID = GetParameter(parameters, "ID");
+            string strID = GetParameter(parameters, "ID", strFileAndScript);
             FloatingTextManager.Get.DestroyText(strID);
             
             yield break;
@@ -991,8 +992,8 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_ApplyResources(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strResources = GetParameter(parameters, "Resources");
-            bool bAmountsAreCosts = Boolean.Parse(GetParameter(parameters, "AmountsAreCosts"));
+            string strResources = GetParameter(parameters, "Resources", strFileAndScript);
+            bool bAmountsAreCosts = Boolean.Parse(GetParameter(parameters, "AmountsAreCosts", strFileAndScript));
             
             Dictionary<string, long> dct_strResourceCode_to_lAmount = Text.GetLongCountMapFromString(strResources, false);
             ResourceCollection pTransaction = new ResourceCollection(dct_strResourceCode_to_lAmount, bAmountsAreCosts);
@@ -1003,7 +1004,7 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_WaitForCondition(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strCondition = GetParameter(parameters, "Condition");
+            string strCondition = GetParameter(parameters, "Condition", strFileAndScript);
             ConditionTree pConditionTree = new ConditionTree(strCondition);
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_WaitForCondition(pConditionTree), string.Empty));
         }
@@ -1014,7 +1015,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_WaitForResourceDoobers(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strResources = GetParameter(parameters, "Resources");
+            string strResources = GetParameter(parameters, "Resources", strFileAndScript);
             Dictionary<string, int> dct_strResources = Text.GetIntCountMapFromString(strResources, false);
             
             while (true)
@@ -1042,14 +1043,14 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_CreateAsset(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strAssetID = GetParameter(parameters, "AssetID");
-            string strPositionID = GetParameter(parameters, "PositionID");
-            string strDepth = GetParameter(parameters, "Depth");
-            bool bAnimated = Boolean.Parse(GetParameter(parameters, "Animated"));
-            string strScaleID = GetParameter(parameters, "ScaleID");
-            string strParentVisualID = GetParameter(parameters, "ParentVisualID");	
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strAssetID = GetParameter(parameters, "AssetID", strFileAndScript);
+            string strPositionID = GetParameter(parameters, "PositionID", strFileAndScript);
+            string strDepth = GetParameter(parameters, "Depth", strFileAndScript);
+            bool bAnimated = Boolean.Parse(GetParameter(parameters, "Animated", strFileAndScript));
+            string strScaleID = GetParameter(parameters, "ScaleID", strFileAndScript);
+            string strParentVisualID = GetParameter(parameters, "ParentVisualID", strFileAndScript);	
 
             // "none", in any case, means no scale or no parent. It is passed on as null.
             string strParamCheck = strScaleID.ToLower();
@@ -1076,8 +1077,8 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_ShowAsset(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualIDs = GetParameter(parameters, "VisualHandleIDs");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualIDs = GetParameter(parameters, "VisualHandleIDs", strFileAndScript);
 			// IDs are comma-separated and trimmed, so "A, B" shows both "A" and "B".
 			string[] ary_strVisualIDs = strVisualIDs.Split(',');
 
@@ -1095,8 +1096,8 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_HideAsset(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualIDs = GetParameter(parameters, "VisualHandleIDs");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualIDs = GetParameter(parameters, "VisualHandleIDs", strFileAndScript);
 			string[] ary_strVisualIDs = strVisualIDs.Split(',');
 
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
@@ -1113,12 +1114,12 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_MoveAsset(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strDestinationPositionID = GetParameter(parameters, "DestinationPositionID");
-            string strTimeID = GetParameter(parameters, "TimeID");
-            float fExponent = float.Parse(GetParameter(parameters, "MoveExponent"));
-            SinusoidShape eSinusoidShape = GetParameter(parameters, "SinusoidShape").ToEnum<SinusoidShape>();
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strDestinationPositionID = GetParameter(parameters, "DestinationPositionID", strFileAndScript);
+            string strTimeID = GetParameter(parameters, "TimeID", strFileAndScript);
+            float fExponent = float.Parse(GetParameter(parameters, "MoveExponent", strFileAndScript));
+            SinusoidShape eSinusoidShape = GetParameter(parameters, "SinusoidShape", strFileAndScript).ToEnum<SinusoidShape>();
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1129,10 +1130,10 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_MoveAssetUsingSpeed(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strDestinationPositionID = GetParameter(parameters, "DestinationPositionID");
-            string strSpeedID = GetParameter(parameters, "SpeedID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strDestinationPositionID = GetParameter(parameters, "DestinationPositionID", strFileAndScript);
+            string strSpeedID = GetParameter(parameters, "SpeedID", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1148,11 +1149,11 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_ScriptedMenu_MoveAssetUsingSpeedWithConditions(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strSpeedID = GetParameter(parameters, "SpeedID");
-            string strDestinationPositionIDs = GetParameter(parameters, "DestinationPositionIDs");
-            string strConditions = GetParameter(parameters, "Conditions");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strSpeedID = GetParameter(parameters, "SpeedID", strFileAndScript);
+            string strDestinationPositionIDs = GetParameter(parameters, "DestinationPositionIDs", strFileAndScript);
+            string strConditions = GetParameter(parameters, "Conditions", strFileAndScript);
 
             string[] ary_strDestinationIDs = strDestinationPositionIDs.GetStringArray();
             string[] ary_strConditions = strConditions.GetStringArray();
@@ -1187,9 +1188,9 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_ChangeDepth(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strDepth = GetParameter(parameters, "Depth");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strDepth = GetParameter(parameters, "Depth", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1202,11 +1203,11 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_ChangeAsset(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strAssetID = GetParameter(parameters, "AssetID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strAssetID = GetParameter(parameters, "AssetID", strFileAndScript);
             // Flipped is optional and defaults to false when absent or empty.
-            string strFlipped = GetParameter(parameters, "Flipped");
+            string strFlipped = GetParameter(parameters, "Flipped", strFileAndScript);
             bool bFlipped = (!string.IsNullOrEmpty(strFlipped) && bool.Parse(strFlipped));
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
@@ -1220,10 +1221,10 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_PlayAnimation(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strAnimationID = GetParameter(parameters, "AnimationID");
-            bool bLooping = Boolean.Parse(GetParameter(parameters, "Looping"));
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strAnimationID = GetParameter(parameters, "AnimationID", strFileAndScript);
+            bool bLooping = Boolean.Parse(GetParameter(parameters, "Looping", strFileAndScript));
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1236,8 +1237,8 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_StopAnimation(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1250,9 +1251,9 @@ namespace RALREVAN.TK2D
 		
         private IEnumerator RunDirectorCommand_ScriptedMenu_ChangeAssetScale(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strScaleID = GetParameter(parameters, "ScaleID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strScaleID = GetParameter(parameters, "ScaleID", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1265,10 +1266,10 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_ScriptedMenu_ChangeAssetParent(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strParentVisualID = GetParameter(parameters, "ParentVisualID");
-            string strPositionID = GetParameter(parameters, "PositionID");	
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strParentVisualID = GetParameter(parameters, "ParentVisualID", strFileAndScript);
+            string strPositionID = GetParameter(parameters, "PositionID", strFileAndScript);	
 
             // "none", in any case, for parent or position is passed on as null.
             string strParamCheck = strParentVisualID.ToLower();
@@ -1294,8 +1295,8 @@ namespace RALREVAN.TK2D
 		
         private IEnumerator RunDirectorCommand_ScriptedMenu_WaitForTime(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strTimeID = GetParameter(parameters, "TimeID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strTimeID = GetParameter(parameters, "TimeID", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1306,9 +1307,9 @@ namespace RALREVAN.TK2D
 
         private IEnumerator RunDirectorCommand_ScriptedMenu_ChangeAssetRotation(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            float fRotation = float.Parse(GetParameter(parameters, "Rotation"));
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            float fRotation = float.Parse(GetParameter(parameters, "Rotation", strFileAndScript));
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1321,9 +1322,9 @@ namespace RALREVAN.TK2D
 
         private IEnumerator RunDirectorCommand_ScriptedMenu_SetAssetColor(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strColor = GetParameter(parameters, "Color");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strColor = GetParameter(parameters, "Color", strFileAndScript);
 
             // Color needs four integer parts, and a shorter list throws. They are read in order as
             // red, green, blue and alpha.
@@ -1346,9 +1347,9 @@ namespace RALREVAN.TK2D
 
         private IEnumerator RunDirectorCommand_ScriptedMenu_ChangeAssetScaleforSize(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strSizeID = GetParameter(parameters, "SizeID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strSizeID = GetParameter(parameters, "SizeID", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1361,10 +1362,10 @@ namespace RALREVAN.TK2D
 
         private IEnumerator RunDirectorCommand_ScriptedMenu_ScaleAssetOverTimeForSize(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenuHandleID = GetParameter(parameters, "MenuHandleID");
-            string strVisualHandleID = GetParameter(parameters, "VisualHandleID");
-            string strEndSizeID = GetParameter(parameters, "EndSizeID");
-            string strTimeID = GetParameter(parameters, "TimeID");
+            string strMenuHandleID = GetParameter(parameters, "MenuHandleID", strFileAndScript);
+            string strVisualHandleID = GetParameter(parameters, "VisualHandleID", strFileAndScript);
+            string strEndSizeID = GetParameter(parameters, "EndSizeID", strFileAndScript);
+            string strTimeID = GetParameter(parameters, "TimeID", strFileAndScript);
             
             if ( ScriptedMenu_CheckMenuHandleID(strMenuHandleID) )
             {
@@ -1379,21 +1380,21 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_Show(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strChar = GetParameter(parameters, "Char");
-            string strMood = GetParameter(parameters, "Mood");
-            string strLocation = GetParameter(parameters, "Location");
-            string strTransitionInType = GetParameter(parameters, "TransitionInType");
-            string strCloseMenus = GetParameter(parameters, "CloseMenus");
+            string strChar = GetParameter(parameters, "Char", strFileAndScript);
+            string strMood = GetParameter(parameters, "Mood", strFileAndScript);
+            string strLocation = GetParameter(parameters, "Location", strFileAndScript);
+            string strTransitionInType = GetParameter(parameters, "TransitionInType", strFileAndScript);
+            string strCloseMenus = GetParameter(parameters, "CloseMenus", strFileAndScript);
             // CloseMenus defaults to true when absent, and ShowTapToContinueText defaults to
             // false.
             bool bCloseMenus = (!string.IsNullOrEmpty(strCloseMenus)) ? Boolean.Parse(strCloseMenus) : true;
             
-            string strOptional_RenderLayer = GetParameter(parameters, "RenderLayer");
+            string strOptional_RenderLayer = GetParameter(parameters, "RenderLayer", strFileAndScript);
             
-            string strOptional_ShowTapToContinueText = GetParameter(parameters, "ShowTapToContinueText");
+            string strOptional_ShowTapToContinueText = GetParameter(parameters, "ShowTapToContinueText", strFileAndScript);
             bool bShowTapToContinueText = (!string.IsNullOrEmpty(strOptional_ShowTapToContinueText)) ? Boolean.Parse(strOptional_ShowTapToContinueText) : false;
             
-            string strOverrideLocation = GetParameter(parameters, "OverrideLocation");
+            string strOverrideLocation = GetParameter(parameters, "OverrideLocation", strFileAndScript);
             
             if ( bCloseMenus )
             {
@@ -1427,8 +1428,8 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_Hide(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strChar = GetParameter(parameters, "Char");
-            string strTransitionOutType = GetParameter(parameters, "TransitionOutType");
+            string strChar = GetParameter(parameters, "Char", strFileAndScript);
+            string strTransitionOutType = GetParameter(parameters, "TransitionOutType", strFileAndScript);
             
             string strLocation;
             if ( m_dct_strCharacter_to_strLocation.TryGetValue(strChar, out strLocation) )
@@ -1450,10 +1451,10 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_Dialog(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strChar = GetParameter(parameters, "Char");
-            string strText = CustomizeText(GetParameter(parameters, "Text").LocalizeKey());
-            float fDelay = float.Parse(GetParameter(parameters, "Delay"));
-            string strIgnoreHurry = GetParameter(parameters, "IgnoreHurry");
+            string strChar = GetParameter(parameters, "Char", strFileAndScript);
+            string strText = CustomizeText(GetParameter(parameters, "Text", strFileAndScript).LocalizeKey());
+            float fDelay = float.Parse(GetParameter(parameters, "Delay", strFileAndScript));
+            string strIgnoreHurry = GetParameter(parameters, "IgnoreHurry", strFileAndScript);
             bool bIgnoreHurry = false;
             if ( !string.IsNullOrEmpty(strIgnoreHurry) )
             {
@@ -1496,7 +1497,7 @@ namespace RALREVAN.TK2D
                 {
                     // HurryDialog is called on every frame after a hurry tap until the text
                     // finishes.
-                    if ( bIgnoreHurry == false && m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Hurrying] )
+                    if ( bIgnoreHurry == false && m_dct_eType_to_bInputReceived.ContainsKey(DirectorUserInput.InputType.Hurrying) && m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Hurrying] )
                     {
                         pDialog.HurryDialog();
                     }
@@ -1520,7 +1521,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_WaitForDialog(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strLocation = GetParameter(parameters, "Location");
+            string strLocation = GetParameter(parameters, "Location", strFileAndScript);
 
             while ( m_dct_strLocation_to_pDialog.ContainsKey(strLocation) )
             {
@@ -1530,8 +1531,8 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_MoodChange(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strChar = GetParameter(parameters, "Char");
-            string strMood = GetParameter(parameters, "Mood");
+            string strChar = GetParameter(parameters, "Char", strFileAndScript);
+            string strMood = GetParameter(parameters, "Mood", strFileAndScript);
 
             string strLocation;
             if ( m_dct_strCharacter_to_strLocation.TryGetValue(strChar, out strLocation) )
@@ -1546,8 +1547,8 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_SetVariable(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strName = GetParameter(parameters, "Name");
-            string strValue = GetParameter(parameters, "Value");
+            string strName = GetParameter(parameters, "Name", strFileAndScript);
+            string strValue = GetParameter(parameters, "Value", strFileAndScript);
             
             GlobalVariableManager.Get.SetVariable(strName, Int32.Parse(strValue));
             
@@ -1560,7 +1561,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_AcquireLock(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strName = GetParameter(parameters, "Name");
+            string strName = GetParameter(parameters, "Name", strFileAndScript);
             
             while ( m_set_strLocks.Add(strName) == false )
             {
@@ -1579,7 +1580,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator RunDirectorCommand_ReleaseLock(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strName = GetParameter(parameters, "Name");
+            string strName = GetParameter(parameters, "Name", strFileAndScript);
             
             bool bRemoved = m_set_strLocks.Remove(strName);
             
@@ -1588,8 +1589,8 @@ namespace RALREVAN.TK2D
         
         private IEnumerator RunDirectorCommand_TutorialCondition(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strAllConditionContexts = GetParameter(parameters, "ConditionContexts");
-            bool bValue = bool.Parse(GetParameter(parameters, "Value"));
+            string strAllConditionContexts = GetParameter(parameters, "ConditionContexts", strFileAndScript);
+            bool bValue = bool.Parse(GetParameter(parameters, "Value", strFileAndScript));
 
             // Every context in the comma list is trimmed and set to the same value.
             string[] ary_strConditionContext = strAllConditionContexts.Split(',');
@@ -1603,7 +1604,7 @@ namespace RALREVAN.TK2D
 
         private IEnumerator RunDirectorCommand_DebugLog(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strText = GetParameter(parameters, "Text");
+            string strText = GetParameter(parameters, "Text", strFileAndScript);
             
             yield break;
         }
