@@ -59,7 +59,8 @@ namespace RALREVAN.TK2D
         public void BeginVisualTransaction()
         {
             RALREVANEngine.Get.SafeStopCoroutine(ref m_corDooberTransactionPresentation);
-            RALREVANEngine.Get.StartCoroutine(this.TrackCoroutine(BeginVisualTransactionImpl()));
+            m_corDooberTransactionPresentation = this.TrackCoroutine(BeginVisualTransactionImpl());
+            RALREVANEngine.Get.StartCoroutine(m_corDooberTransactionPresentation);
         }
         
         public IEnumerator TrackCoroutine(IEnumerator coroutine, string strContext = "")
