@@ -14,9 +14,9 @@ namespace RALREVAN.TK2D
 		public DooberTransactionManager() : base() { s_instance = this; }
 		static DooberTransactionManager() { }
 		/// <summary>
-		/// The finalizer clears Get even if a newer manager has since replaced this one.
+		/// The finalizer clears Get only while Get still refers to this instance.
 		/// </summary>
-		~DooberTransactionManager() { s_instance = null; }
+		~DooberTransactionManager() { if( object.ReferenceEquals( s_instance, this ) ) s_instance = null; }
 		#endregion
 
 		#region STATIC
