@@ -13,7 +13,7 @@ namespace RALREVAN.TK2D
 		#region CONSTRUCTORS
 		public EventHandler() : base() { s_instance = this; }
 		static EventHandler() { }
-		~EventHandler() { s_instance = null; }
+		~EventHandler() { if ( object.ReferenceEquals( s_instance, this ) ) s_instance = null; }
 		#endregion
 
 		#region STATIC
