@@ -197,7 +197,7 @@ namespace RALREVAN.TK2D
 
             // The icon is built only when both a resource code and a config context are given, and
             // only together with the first text.
-            if ( m_strResourceCode != null && m_pConfig.Context != null )
+            if ( m_strResourceCode != null && m_pConfig.Context != null && m_pSprite_OptionalIcon == null )
             {
                 m_pSprite_OptionalIcon = TK2DFactory.Get.CreateSprite( null, ResourceSpecManager.Get.GetAsset( m_strResourceCode, m_pConfig.Context ), 0f, m_pParentObject.transform );
                 m_pSprite_OptionalIcon.SetPositionXY( m_pConfig.Pos_Context.V2 );
