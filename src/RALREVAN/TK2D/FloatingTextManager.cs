@@ -13,7 +13,7 @@ namespace RALREVAN.TK2D
 		#region CONSTRUCTORS
 		public FloatingTextManager() : base() { s_instance = this; }
 		static FloatingTextManager() { }
-		~FloatingTextManager() { s_instance = null; }
+		~FloatingTextManager() { if( ReferenceEquals( s_instance, this ) ) { s_instance = null; } }
 		#endregion
 
 		#region STATIC
