@@ -16,7 +16,7 @@ namespace RALREVAN.TK2D
 		#region CONSTRUCTORS
 		public FloatingTextPresentationManager() : base() { s_instance = this; }
 		static FloatingTextPresentationManager() { }
-		~FloatingTextPresentationManager() { s_instance = null; }
+		~FloatingTextPresentationManager() { if( s_instance == this ) s_instance = null; }
 		#endregion
 
 		#region STATIC
@@ -286,10 +286,14 @@ namespace RALREVAN.TK2D
 		}
 
 		/// <summary>
-		/// Only the configs are dropped; the FloatingText objects stay in FloatingTextManager.
+		/// Drops every config and destroys its FloatingText in FloatingTextManager.
 		/// </summary>
 		public void DestroyAllText()
 		{
+			foreach( string strID in m_dct_strID_to_pConfig.Keys )
+			{
+				FloatingTextManager.Get.DestroyText( strID );
+			}
 			m_dct_strID_to_pConfig.Clear();
 		}
 
@@ -320,8 +324,11 @@ namespace RALREVAN.TK2D
 			{
 				PresentationConfig pConfig = GetTextPresentationConfig( strID );
 
-				pConfig.Timer = pConfig.FadeOutDelay;
-				pConfig.FadeOutTime = fFadeOutTime;
+				if( pConfig != null )
+				{
+					pConfig.Timer = pConfig.FadeOutDelay;
+					pConfig.FadeOutTime = fFadeOutTime;
+				}
 			}
 		}
 
@@ -329,7 +336,11 @@ namespace RALREVAN.TK2D
 		void UpdateConfig( float fDeltaTime, string strID, PresentationConfig pConfig )
 		{
 			// A text destroyed elsewhere is detected here and its config removed.
-			if( pConfig.Duration > 0 )
+			if( pConfig.Duration <= 0 && !FloatingTextManager.Get.DoesTextExist( strID ) )
+			{
+				StopPresentation( strID );
+			}
+			else if( pConfig.Duration > 0 )
 			{
 				pConfig.Timer += fDeltaTime;
 
