@@ -137,7 +137,7 @@ namespace RALREVAN.TK2D
             // Subtracts the gaps between cells from the area to find the room left for the buttons
             // themselves.
             Vector2 vMaximumAreaForButtonsSteadyState = m_pPositions.Size_MaximumAreaForButtons.V2 -
-                new Vector2( (float)( m_pPositions.Spacing_BetweenButtons.V2.x * ( m_iNumColumns - 1 ) -
+                new Vector2( (float)( m_pPositions.Spacing_BetweenButtons.V2.x * ( m_iNumColumns - 1 ) +
                                                                         ( m_pPositions.Size_Button_Back.V2.x + m_pPositions.Spacing_BetweenButtons.V2.x ) ),
                              (float)( m_pPositions.Spacing_BetweenButtons.V2.y * ( iNumRows - 1 ) ) );
 
