@@ -180,9 +180,9 @@ public class LineGraph : IDestroyable
 		// when max and min are both zero.
 		if (m_fMaxValue != 0)
 		{
-			// The y value is divided by the span but min is not subtracted first; e.g. y 5, max
+			// The min is subtracted from the y value before dividing by the span; e.g. y 5, max
 			// 10, min 0 gives 0.5, and the result is clamped to 0..1.
-			fLerper = (vValue.y) / (m_fMaxValue - m_fMinValue);
+			fLerper = (vValue.y - m_fMinValue) / (m_fMaxValue - m_fMinValue);
 			fLerper = RALREVAN.Util.Math.GetClampedValue_0To1(fLerper);
 		}
 
