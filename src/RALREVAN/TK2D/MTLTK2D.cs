@@ -823,7 +823,7 @@ namespace RALREVAN.TK2D
 				string strColorMultiplyShaderPath = "tk2d/ColorMultiply";
 				OverrideShader(pData, strColorMultiplyShaderPath);
 			}
-			m_dct_strAtlasName_to_pSpriteCollection.Add(strSpriteCollection_Base, pData);
+			m_dct_strAtlasName_to_pSpriteCollection[strSpriteCollection_Base] = pData;
 			if (pYieldTimer.IsTimeToYield()) { yield return CoroutineCaches.NextFrame; }
 
 			AddToTextureLookupDictionary(strSpriteCollection_Base, pData);
