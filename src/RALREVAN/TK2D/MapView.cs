@@ -820,7 +820,7 @@ namespace RALREVAN.TK2D
         {
             float fPreviousScale = GetScale();
             m_pGameObject_Root.transform.SetScaleXY(fNewScale, fNewScale);
-            m_fUncappedScale = fNewScale;
+            m_fUncappedScale = GetUncappedScaleFromCappedScale(fNewScale);
             Vector2 vMapOffset = GetOffset();
             // Shifting by (centre - offset) * (1 - new/old) keeps the map point under the centre
             // fixed. For example, going from scale 1 to 2 with the centre 100 px from the offset
