@@ -116,6 +116,9 @@ namespace RALREVAN.TK2D
 		// The total Rect for the entry -- used for input hit testing
 		private Vector2									m_vEntrySize;
 		
+		// Entry size before any multi-column adjustment
+		private Vector2									m_vEntrySize_Base;
+		
 		// Where the entry sits in the menu
 		private int										m_iViewIndex;
 		
@@ -225,6 +228,7 @@ namespace RALREVAN.TK2D
 			{
 				m_vEntrySize	=	Config.GetAdjustedEntryBackgroundSize();
 			}
+			m_vEntrySize_Base	=	m_vEntrySize;
 			
 			((RectTransform)m_pGameObject_Parent.transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, m_vEntrySize.x);
 			((RectTransform)m_pGameObject_Parent.transform).SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, m_vEntrySize.y);
@@ -287,7 +291,7 @@ namespace RALREVAN.TK2D
 				EntryViewAnimationData	pAnimationData		=	pair.Value;
 				
 				// Vertical bounce
-				if (pAnimationData.Config.Time_Bounce > 0)
+				if (pAnimationData.Config.Time_Bounce > 0 && pAnimationData.Config.Offset_Bounce != null)
 				{
 					// abs(sin) repeats every PI, so one bounce takes Time_Bounce seconds. With
 					// Time_Bounce 0.5 the input grows by 2*PI per second, which gives two bounces.
@@ -676,9 +680,10 @@ namespace RALREVAN.TK2D
 			if (iColumns > 1)
 			{
 				int			iColumnsMinusOne		=	iColumns	-	1;
+				m_vEntrySize						=	m_vEntrySize_Base;
 				
 				// Fit the entries to any extra height remaining (stretch them to fill the entire background)?
-				if (m_pScrollableMenu.HorizontalScroll == false)
+				if (m_pScrollableMenu == null || m_pScrollableMenu.HorizontalScroll == false)
 				{
 					m_vEntrySize.x						-=	Config.Spacing_BetweenEntries.V2.y * iColumnsMinusOne;
 					m_vEntrySize.x						/=	iColumns;
