@@ -359,7 +359,7 @@ namespace RALREVAN.TK2D
             // Any sprite already made from this same config object is destroyed first. The cache
             // is keyed by config instance, not by asset.
             tk2dSprite pSprite = m_dct_pConfig_to_pSprite.TryGetValueOrReturnDefault(pConfig);
-            MTLTK2D.SafeDestroy(ref pSprite);
+            DestroySprite(pConfig);
 
             // Create
             //
@@ -411,7 +411,7 @@ namespace RALREVAN.TK2D
             {
             tk2dSprite pSprite = CreateSprite(pSpriteConfig, fDepth_Local);
             if (pSprite != null)
-                StartAnimateView(pSprite.transform, pAnimationConfig, pSpriteConfig.Pos.V2);
+                StartAnimateView(pSprite.transform, pAnimationConfig, pSpriteConfig.Pos != null ? pSpriteConfig.Pos.V2 : (Vector2?)null);
 
             return pSprite;
             }
@@ -1679,7 +1679,7 @@ namespace RALREVAN.TK2D
                 Transform pTransform = kvPair.Key;
                 ViewAnimationData pAnimData = kvPair.Value;
 
-                if (pAnimData.Config.Time_Bounce > 0.0f)
+                if (pAnimData.Config.Time_Bounce > 0.0f && pAnimData.Config.Offset_Bounce != null)
                     {
                     // Advances the bounce phase by pi every Time_Bounce seconds. |sin| repeats
                     // every pi, so one full hop up and back takes Time_Bounce seconds. For
