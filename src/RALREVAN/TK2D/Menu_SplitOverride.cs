@@ -16,12 +16,12 @@ namespace RALREVAN.TK2D {
 		private int m_iLanguageIndex;
 
 		/// <summary>
-		/// The static instance is set on construction and cleared in the finalizer, so Get returns
-		/// the most recently constructed menu until that object is collected.
+		/// The static instance is set on construction and cleared in the finalizer only while it
+		/// still refers to that object, so Get returns the most recently constructed menu.
 		/// </summary>
 		public Menu_SplitOverride() { s_instance = this; }
 		static public Menu_SplitOverride Get { get { return s_instance; } }
-		~Menu_SplitOverride() { s_instance = null; }
+		~Menu_SplitOverride() { System.Threading.Interlocked.CompareExchange( ref s_instance, null, this ); }
 
 		public void Create() {
 			// Push the new menu onto the render stack at layer 10
