@@ -54,11 +54,14 @@ namespace RALREVAN.TK2D
 
 		/// <summary>
 		/// The finalizer clears the instance whenever the garbage collector gets to it. That can be
-		/// well after Destroy, and it can clear a newer instance's reference.
+		/// well after Destroy, so it only clears the reference when it still points at this menu.
 		/// </summary>
 		~Menu_SplitTest()
 		{
-			s_instance = null;
+			if ( ReferenceEquals( s_instance, this ) )
+			{
+				s_instance = null;
+			}
 		}
 
 		#region Singleton
