@@ -196,8 +196,12 @@ namespace RALREVAN.TK2D
                 {
                     pInfoB = point;
 
+                    if (pInfoA == null)
+                    {
+                        SetNeedlePositionAndRotation(pInfoB.Pos.V2, pInfoB.AngleInDegrees);
+                    }
                     // Interpolate position and rotation, using progress between point A and point B for 0 to 1.
-                    if (pInfoB != null)
+                    else if (pInfoB != null)
                     {
                         // Calculate point inbetween A and B.
                         float fInbetween_0to1 = (m_f0to1_Progress - pInfoA.ProgressAtPoint) /
