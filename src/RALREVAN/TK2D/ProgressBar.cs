@@ -239,11 +239,11 @@ namespace RALREVAN.TK2D
             // Create and setup the bar sprite.
             m_vBarSize = m_pConfig.Size_Bar.V2;
             CreateBar();
-            PositionAndSizeBar();
 
             // Setup the progress to display progress map if one was provided.
             if (pConfig.GetFillProgressToDisplayProgress() != null)
                 SetProgressToDisplayProgressMapping(new SortedDictionary<float, float>(pConfig.GetFillProgressToDisplayProgress()));
+            PositionAndSizeBar();
 
             // Setup the highlight if configured.
             if (m_pConfig.HighlightConfig != null)
@@ -749,7 +749,7 @@ namespace RALREVAN.TK2D
                 {
                     m_sdct_fFillProgress_to_fDisplayProgress = new SortedDictionary<float, float>();
                     foreach (var pPair in FillProgressToDisplayProgress)
-                        m_sdct_fFillProgress_to_fDisplayProgress.Add(float.Parse(pPair.Key), pPair.Value);
+                        m_sdct_fFillProgress_to_fDisplayProgress.Add(float.Parse(pPair.Key, System.Globalization.CultureInfo.InvariantCulture), pPair.Value);
                 }
             }
 
