@@ -173,7 +173,12 @@ public class RALREVANSprite : RALREVANBaseSprite
 
 	public override bool AreAllAnimationsDonePlaying()
 	{
-		// Unlike the other members this has no destroyed check and reads the sprite directly.
+		// Like the other members this checks for destruction before reading the sprite.
+		if (WasDestroyed())
+		{
+			return (true);
+		}
+
 		return ((m_pSprite.GetAnimator() == null || m_pSprite.GetAnimator().Playing == false) && base.AreAllAnimationsDonePlaying());
 	}
 
