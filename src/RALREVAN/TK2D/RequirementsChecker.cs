@@ -26,7 +26,8 @@ namespace RALREVAN.TK2D
 
         ~RequirementsChecker()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this))
+                s_instance = null;
         }
 
         //*****************************************************************************
