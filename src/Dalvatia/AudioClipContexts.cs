@@ -17,7 +17,7 @@ namespace Dalvatia
 
 		~AudioClipContexts()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static AudioClipContexts Get

@@ -75,7 +75,7 @@ namespace Dalvatia
 
 		~BoardGamePresentation()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static BoardGamePresentation Get

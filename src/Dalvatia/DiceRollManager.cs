@@ -19,7 +19,7 @@ namespace Dalvatia
 
 		~DiceRollManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static DiceRollManager Get

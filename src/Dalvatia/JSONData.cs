@@ -11,7 +11,7 @@ namespace Dalvatia
 		#region CONSTRUCTORS
 		public JSONData() : base() { s_instance = this; }
 		static JSONData() { }
-		~JSONData() { s_instance = null; }
+		~JSONData() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		#endregion
 
 		#region STATIC

@@ -49,7 +49,7 @@ namespace Dalvatia
         }
         ~Menu_BoardTileReward()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

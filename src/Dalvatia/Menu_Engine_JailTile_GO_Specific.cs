@@ -93,7 +93,7 @@ namespace Dalvatia
 		/// </summary>
 		~Menu_GOTile()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 
@@ -308,7 +308,7 @@ namespace Dalvatia
 
 		~Menu_GoToJailTile()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 

@@ -674,7 +674,7 @@ namespace Dalvatia
       /// The finalizer clears the singleton only when garbage collection runs, so Get can still
       /// return a destroyed menu until a new one is built.
       /// </summary>
-      ~Menu_PickAChest() { m_pInstance = null; }
+      ~Menu_PickAChest() { if (ReferenceEquals(m_pInstance, this)) m_pInstance = null; }
       static Menu_PickAChest m_pInstance = null;
       State m_eState = State.WaitingForChestClick;
       float m_fTimeInState = 0;

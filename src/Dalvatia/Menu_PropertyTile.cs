@@ -51,7 +51,7 @@ namespace Dalvatia
     #region Singletonism 
     // Constructor is called before Awake.
     public Menu_PropertyTile() { s_instance = this; }
-    ~Menu_PropertyTile() { s_instance = null; }
+    ~Menu_PropertyTile() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
     public static Menu_PropertyTile Get { get { return s_instance; } }
     #endregion
 

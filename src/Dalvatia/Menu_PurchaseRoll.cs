@@ -43,7 +43,7 @@ namespace Dalvatia
     #region Singletonism 
     // Constructor is called before Awake.
     public Menu_PurchaseRoll() { s_instance = this; }
-    ~Menu_PurchaseRoll() { s_instance = null; }
+    ~Menu_PurchaseRoll() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
     public static Menu_PurchaseRoll Get { get { return s_instance; } }
     #endregion
     public UIButtonWithCost PurchaseRoll { get { return m_pButtonWithCost_PurchaseRoll; } }

@@ -76,7 +76,7 @@ namespace Dalvatia
     #region Singletonism 
     // Constructor is called before Awake.
     public Menu_RailroadTile() { s_instance = this; }
-    ~Menu_RailroadTile() { s_instance = null; }
+    ~Menu_RailroadTile() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
     public static Menu_RailroadTile Get { get { return s_instance; } }
     #endregion
 

@@ -19,7 +19,7 @@ namespace Dalvatia
     #region Singletonism
     // Constructor is called before Awake.
     public Menu_SaveYourStreak() { s_instance = this; }
-    ~Menu_SaveYourStreak() { s_instance = null; }
+    ~Menu_SaveYourStreak() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
     public static Menu_SaveYourStreak Get { get { return s_instance; } }
     #endregion
     public void Create(ResourceCollection pCost, int iNumConsecutiveDays)

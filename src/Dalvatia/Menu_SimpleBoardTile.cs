@@ -84,7 +84,7 @@ public class Menu_SimpleBoardTile : Menu_ComplexRays_Base
   /// </summary>
   ~Menu_SimpleBoardTile()
     {
-    s_instance = null;
+    if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
   //Overridden Member Functions

@@ -83,7 +83,7 @@ public class Menu_SimpleTaxRewardTile : Menu_ComplexRays_Base
   public static Menu_SimpleTaxRewardTile Get { get { return s_instance; } }
   ~Menu_SimpleTaxRewardTile()
     {
-    s_instance = null;
+    if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
   protected TaxRewardType RewardType { get { return m_eRewardType; } }

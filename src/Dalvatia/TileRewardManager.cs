@@ -14,7 +14,7 @@ namespace Dalvatia
 		}
 		~TileRewardManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		private static TileRewardManager s_instance = null;

@@ -22,7 +22,7 @@ namespace Game
 
         ~AnalyticDataManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static AnalyticDataManager Get

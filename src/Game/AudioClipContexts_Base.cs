@@ -19,7 +19,7 @@ namespace Game
 			
 		~AudioClipContexts_Base()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}	
 		
 		public static AudioClipContexts_Base Get 

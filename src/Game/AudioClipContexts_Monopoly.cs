@@ -18,7 +18,7 @@ namespace Game
 			
 		~AudioClipContexts_Monopoly()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}	
 		
 		public static AudioClipContexts_Monopoly Get 

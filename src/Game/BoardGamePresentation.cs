@@ -31,7 +31,7 @@ namespace Game
 		
 		~BoardGamePresentation()			
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		/// <summary>

@@ -31,7 +31,7 @@ namespace Game
 		
 		~BoardManager()			
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		protected override bool IsUserAllowedToLandOnTile(string strTile)

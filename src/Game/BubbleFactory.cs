@@ -51,7 +51,7 @@ namespace Game
         {
             // Runs only when the garbage collector finalizes this object, so Get can keep
             // returning it long after it stops being used.
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         
         /// <summary>

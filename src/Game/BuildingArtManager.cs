@@ -42,7 +42,7 @@ namespace Game
         /// </summary>
         ~BuildingArtManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region Protected Methods

@@ -40,7 +40,7 @@ namespace Game
         /// </summary>
         ~BuildingConstructionHelpManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace Game
         /// </summary>
         ~BuildingOrderManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public override void Initialize( Dictionary<string, List<Dictionary<string, string>>> csvProperties )

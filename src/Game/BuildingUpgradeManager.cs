@@ -40,7 +40,7 @@ namespace Game
         /// </summary>
         ~BuildingUpgradeManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
     }
 }

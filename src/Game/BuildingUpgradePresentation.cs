@@ -50,7 +50,7 @@ namespace Game
         /// </summary>
         ~BuildingUpgradePresentation()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

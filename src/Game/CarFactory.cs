@@ -39,7 +39,7 @@ namespace Game
         /// </summary>
         ~CarFactory()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace Game
 
 		~CardInventory()
 		{
-			s_instance	= null;
+			if (ReferenceEquals(s_instance, this)) s_instance	= null;
 		}
 
 		static public	CardInventory	Get				{ get { return s_instance; } }

@@ -17,7 +17,7 @@ public class CinematicSystem : GameComponent
   /// The most recently constructed instance becomes the one returned by Get.
   /// </summary>
   public CinematicSystem() { s_instance = this; }
-  ~CinematicSystem() { s_instance = null; }
+  ~CinematicSystem() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
   static CinematicSystem() { }
   private static CinematicSystem s_instance;
   public static CinematicSystem Get { get { return s_instance; } }

@@ -36,7 +36,7 @@ namespace Game
 
 		~CollectibleSpecManager()
 		{
-			CollectibleSpecManager.s_instance = null;
+			if (ReferenceEquals(CollectibleSpecManager.s_instance, this)) CollectibleSpecManager.s_instance = null;
 		}
 
 		/// <summary>

@@ -30,7 +30,7 @@ namespace Game
 
 		~CommandLine()
 		{
-			CommandLine.s_instance = null;
+			if (ReferenceEquals(CommandLine.s_instance, this)) CommandLine.s_instance = null;
 		}
 
 		/// <summary>

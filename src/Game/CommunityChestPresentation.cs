@@ -35,7 +35,7 @@ namespace Game
 
 		~CommunityChestPresentation()
 		{
-			CommunityChestPresentation.s_instance = null;
+			if (ReferenceEquals(CommunityChestPresentation.s_instance, this)) CommunityChestPresentation.s_instance = null;
 		}
 
 		/// <summary>

@@ -25,7 +25,7 @@ namespace Game
 
 		~ConnectionManager()
 		{
-			ConnectionManager.s_instance = null;
+			if (ReferenceEquals(ConnectionManager.s_instance, this)) ConnectionManager.s_instance = null;
 		}
 
 		/// <summary>

@@ -29,7 +29,7 @@ namespace Game
 
 		~CumulativeFreeParkingManager()
 		{
-			CumulativeFreeParkingManager.s_instance = null;
+			if (ReferenceEquals(CumulativeFreeParkingManager.s_instance, this)) CumulativeFreeParkingManager.s_instance = null;
 		}
 
 		protected override void RequestSave()

@@ -27,7 +27,7 @@ namespace Game
 
 		~CustomDooberPresentationManager()
 		{
-			CustomDooberPresentationManager.s_instance = null;
+			if (ReferenceEquals(CustomDooberPresentationManager.s_instance, this)) CustomDooberPresentationManager.s_instance = null;
 		}
 
 		/// <summary>

@@ -27,7 +27,7 @@ namespace Game
 		{
 			// Runs only at garbage collection, so Get can keep returning a stale instance until
 			// then.
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		// save method

@@ -18,7 +18,7 @@ namespace Game
         }
         ~EffectLimiter()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         public static EffectLimiter Get
         {

@@ -31,7 +31,7 @@ namespace Game
 
 		~FlyInManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		static public FlyInManager Get

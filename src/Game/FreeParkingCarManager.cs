@@ -59,7 +59,7 @@ namespace Game
 		/// </summary>
 		~FreeParkingCarManager()
 		{
-			Game.FreeParkingCarManager.s_instance = null;
+			if (ReferenceEquals(Game.FreeParkingCarManager.s_instance, this)) Game.FreeParkingCarManager.s_instance = null;
 		}
 
 		public void InitializeForNewGame()

@@ -37,7 +37,7 @@ namespace Game
 
         ~GameRestorer()
         {
-            GameRestorer.s_instance = null;
+            if (ReferenceEquals(GameRestorer.s_instance, this)) GameRestorer.s_instance = null;
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace Game
 		
 		/// <summary>
 		/// Set by the instance constructor and cleared by the finalizer, so the newest instance
-		/// wins. The finalizer clears it even if a newer instance has since replaced it.
+		/// wins. The finalizer clears it only while it still refers to that instance.
 		/// </summary>
 		private static HUD_Visiting					s_instance = null;
 		
@@ -132,7 +132,7 @@ namespace Game
 		// Constructor.
 		public HUD_Visiting() : base() { s_instance = this; }
 		static HUD_Visiting() {}
-		~HUD_Visiting() { s_instance = null; }
+		~HUD_Visiting() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		
 		// Main interfaces.

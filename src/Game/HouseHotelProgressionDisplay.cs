@@ -94,7 +94,7 @@ namespace Game
 
     // Constructor ////////////////////////////////////////////////////////////
     public HouseHotelProgressionDisplay()     { s_instance = this; }
-    ~HouseHotelProgressionDisplay()           { s_instance = null; }
+    ~HouseHotelProgressionDisplay()           { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
     // Public Methods /////////////////////////////////////////////////////////
     public void      InitForDisplay(Context eContext, string strProgressionID)

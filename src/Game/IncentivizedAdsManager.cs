@@ -35,7 +35,7 @@ namespace Game
 
 		~IncentivizedAdsManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public bool FirstAdOfDay

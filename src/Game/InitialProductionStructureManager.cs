@@ -35,7 +35,7 @@ namespace Game
 
 		~InitialProductionStructureManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)

@@ -33,7 +33,7 @@ namespace Game {
 
 		~InteractiveDecorationStructureManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		public override void Initialize() {
 			base.Initialize();

@@ -25,7 +25,7 @@ namespace Game
 
 		~InventoryPopupIndicator()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		protected override bool ShouldBeAlwaysOnTop()

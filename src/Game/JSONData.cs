@@ -35,7 +35,7 @@ namespace Game
 
 		~JSONData()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public JSON_AssetMap_Game AssetMap_Game

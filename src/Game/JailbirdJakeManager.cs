@@ -50,7 +50,7 @@ namespace Game
 
 		~JailbirdJakeManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public void InitializeForNewGame()

@@ -25,7 +25,7 @@ namespace Game
 
         ~LevelUpManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

@@ -22,7 +22,7 @@ namespace Game
 
 		~MTXManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

@@ -301,7 +301,7 @@ namespace Game
 
         ~MenuClickHandler()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
     }

@@ -55,7 +55,7 @@ namespace Game
 
         ~MenuManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
     }

@@ -119,7 +119,7 @@ namespace Game
 
         ~MenuPreferencesManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
     }

@@ -124,7 +124,7 @@ namespace Game
 
     ~Menu_BuildingStorage()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     static Menu_BuildingStorage s_instance = null;

@@ -28,7 +28,7 @@ namespace Game
 
 		~Menu_FeatureTease()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		#endregion
 		

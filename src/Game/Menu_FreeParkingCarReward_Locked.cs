@@ -94,7 +94,7 @@ namespace Game
         // Destructor.
         ~Menu_FreeParkingCarReward_Locked()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

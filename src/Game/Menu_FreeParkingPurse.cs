@@ -45,7 +45,7 @@ namespace Game
 
         ~Menu_FreeParkingPurse()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

@@ -14,7 +14,7 @@ namespace Game
 
         ~Menu_Gifting()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region PublicInterface

@@ -64,7 +64,7 @@ namespace Game
 
         ~Menu_GoToJailReward()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region PublicInterface.

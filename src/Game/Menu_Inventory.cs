@@ -22,7 +22,7 @@ namespace Game
 
         public Menu_Inventory() { s_instance = this; }
 
-        ~Menu_Inventory() { s_instance = null; }
+        ~Menu_Inventory() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         #endregion Unity Calls
 

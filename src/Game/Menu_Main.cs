@@ -41,7 +41,7 @@ namespace Game
 
         ~Menu_Main()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

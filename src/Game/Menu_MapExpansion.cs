@@ -24,7 +24,7 @@ namespace Game
 		
 		~Menu_MapExpansion()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
         protected override void LogEvent_PurchasedExpansionResource(ResourceCollection pCost, string strResource)

@@ -31,7 +31,7 @@ namespace Game
 		}
 		~Menu_Museum_CollectibleInfo()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static Menu_Museum_CollectibleInfo Get

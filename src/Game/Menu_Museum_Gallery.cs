@@ -32,7 +32,7 @@ namespace Game
 		}
 		~Menu_Museum_Gallery()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static Menu_Museum_Gallery Get

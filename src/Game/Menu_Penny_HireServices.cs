@@ -79,7 +79,7 @@ namespace Game
         public static Menu_Penny_HireServices Get { get { return s_instance; } }
         
         public Menu_Penny_HireServices() : base() { s_instance = this; }
-        ~Menu_Penny_HireServices() { s_instance = null; }
+        ~Menu_Penny_HireServices() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         public void Create()
         {

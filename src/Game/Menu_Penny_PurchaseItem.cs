@@ -27,7 +27,7 @@ namespace Game
         public static Menu_Penny_PurchaseItem Get { get { return s_instance; } }
         
         public Menu_Penny_PurchaseItem() : base() { s_instance = this; }
-        ~Menu_Penny_PurchaseItem() { s_instance = null; }
+        ~Menu_Penny_PurchaseItem() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         public void Create()
         {

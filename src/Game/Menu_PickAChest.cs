@@ -18,7 +18,7 @@ namespace Game
         public static new Menu_PickAChest Get { get { return s_instance; } }
         
         public Menu_PickAChest() : base() { s_instance = this; }
-        ~Menu_PickAChest() { s_instance = null; }
+        ~Menu_PickAChest() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         public override void Create()
         {

@@ -27,7 +27,7 @@ namespace Game
 		/// The finalizer clears the static reference, so Get can return null once this instance has
 		/// been collected.
 		/// </summary>
-		~Menu_PlayerMarket_CreateSale() { s_instance = null; }
+		~Menu_PlayerMarket_CreateSale() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         protected override void LogEvent_AdPurchased(ResourceCollection pCost, string strResourceGivenAd)
         {

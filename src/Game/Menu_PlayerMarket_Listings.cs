@@ -21,7 +21,7 @@ namespace Game
 			}
 		}
 
-        ~Menu_PlayerMarket_Listings() { s_instance = null; }
+        ~Menu_PlayerMarket_Listings() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         protected override void ModifyListingEntry(RALREVAN.WB.MenuEntry_Listings_Listing pMenuEntry)
         {

@@ -27,7 +27,7 @@ namespace Game
 			}
 		}
 
-		~Menu_PlayerMarket_Storefront() { s_instance = null; }
+		~Menu_PlayerMarket_Storefront() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         public override void Create(bool bCreatedFromTap)
         {

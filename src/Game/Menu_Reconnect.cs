@@ -24,7 +24,7 @@ namespace Game
 			}
 		}
 
-		~Menu_Reconnect() { s_instance = null; }
+		~Menu_Reconnect() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         private tk2dSlicedSprite m_pSprite_TitleBackground;
         private tk2dSlicedSprite m_pSprite_CenterBackground;

@@ -24,7 +24,7 @@ namespace Game
 			}
 		}
 
-		~Menu_ResourceDetails() { s_instance = null; }
+		~Menu_ResourceDetails() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         protected override string GetDescription()
         {

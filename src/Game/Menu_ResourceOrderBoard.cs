@@ -21,7 +21,7 @@ namespace Game
 			}
 		}
 
-		~Menu_ResourceOrderBoard() { s_instance = null; }
+		~Menu_ResourceOrderBoard() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         public override void Create(string strOrderBoardContext)
         {

@@ -24,7 +24,7 @@ namespace Game
 			}
 		}
 
-		~Menu_ResourceStore() { s_instance = null; }
+		~Menu_ResourceStore() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         protected override void LogEvent_IAPSuccess(MTXProduct pProduct, string strResourceType, int iResourceQuantity, string strPrimaryContext, string strSecondaryContext)
         {

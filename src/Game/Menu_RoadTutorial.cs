@@ -79,7 +79,7 @@ namespace Game
 			}
 		}
 
-		~Menu_RoadTutorial() { s_instance = null; }
+		~Menu_RoadTutorial() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         public void Create()
         {

@@ -23,7 +23,7 @@ namespace Game
             }
         }
 
-        ~Menu_SaveYourStreak() { s_instance = null; }
+        ~Menu_SaveYourStreak() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         protected override void OnClick_PurchaseSave(tk2dUIItem pItem)
         {

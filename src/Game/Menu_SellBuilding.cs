@@ -27,7 +27,7 @@ namespace Game
 
 		~Menu_SellBuilding()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		protected override void OnClick_Confirm(tk2dUIItem pItem)

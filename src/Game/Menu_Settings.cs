@@ -31,7 +31,7 @@ namespace Game
 
 		~Menu_Settings()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public override void Create()

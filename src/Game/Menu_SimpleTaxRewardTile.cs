@@ -25,7 +25,7 @@ namespace Game
 
 		~Menu_SimpleTaxRewardTile()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public override void Create(Dalvatia.Menu_SimpleTaxRewardTile.TaxRewardType eType, ResourceCollection pAmountToAddToFreeParking)

@@ -34,7 +34,7 @@ namespace Game
 
 		~Menu_Social()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public void Create(Menu_Social.Context eContext, ResourceCollection pGift = null, bool bAlwaysOnTop = false)

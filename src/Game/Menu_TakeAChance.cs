@@ -24,7 +24,7 @@ namespace Game
 
 		~Menu_TakeAChance()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		protected override void ShowResourceStore(ResourceCollection pScratchAgainCost)

@@ -25,7 +25,7 @@ namespace Game
 
 		~Menu_TimedCargoShipmentPort()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		protected override string GetSecondaryContext()

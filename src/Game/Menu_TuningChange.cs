@@ -78,7 +78,7 @@ namespace Game {
         }
 
         ~Menu_TuningChange() {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

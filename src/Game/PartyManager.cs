@@ -32,7 +32,7 @@ namespace Game
 
 		~PartyManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static PartyManager Get

@@ -31,7 +31,7 @@ namespace Game
 
 		~PennysParcelsManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static PennysParcelsManager Get

@@ -30,7 +30,7 @@ namespace Game
 
         ~PersonSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static PersonSpecManager Get

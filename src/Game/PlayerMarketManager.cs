@@ -15,7 +15,7 @@ namespace Game
 
         ~PlayerMarketManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static PlayerMarketManager Get

@@ -15,9 +15,9 @@ namespace Game
 		/// </summary>
 		public QuestFactory() { s_instance = this; }
 		/// <summary>
-		/// The finalizer clears the shared reference even if a newer instance replaced it.
+		/// The finalizer clears the shared reference only if no newer instance replaced it.
 		/// </summary>
-		~QuestFactory() { s_instance = null; }
+		~QuestFactory() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		/// <summary>
 		/// Hides the base Get and returns the most recently constructed Game factory, or null

@@ -19,7 +19,7 @@ namespace Game
 
         ~RALREVANAppNotificationManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

@@ -32,7 +32,7 @@ public class ResourceOrderGenerationManager : global::RALREVAN.WB.ResourceOrderG
 
     ~ResourceOrderGenerationManager()
     {
-        s_instance = null;
+        if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     // **************************************************************** Initialization/Shutdown

@@ -23,7 +23,7 @@ namespace Game
 
         ~RoadFlowManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -24,7 +24,7 @@ namespace Game
 
         ~SaveErrorHandler()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Game
 
         ~SaveGameContexts()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public override int SaveUpgradeVersion { get { return 0; } }

@@ -27,7 +27,7 @@ namespace Game
 
         ~SettingsManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region Members

@@ -96,9 +96,9 @@ namespace Game
 
         ~SimulationManager()
         {
-            // Clears the static accessor when the finalizer runs. If a newer instance was created
-            // first, this also clears its reference.
-            s_instance = null;
+            // Clears the static accessor when the finalizer runs, unless a newer instance has
+            // replaced it.
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #endregion Overrides

@@ -96,7 +96,7 @@ namespace Game
         //***********
         ~SocialHelpManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
     }
 }

@@ -111,7 +111,7 @@ namespace Game
         //***********
         ~SocialMessageManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
     }
 }

@@ -66,7 +66,7 @@ namespace Game
 	    //***********************************
         ~SocialServiceManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
     }
 }

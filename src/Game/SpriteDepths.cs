@@ -259,7 +259,7 @@ namespace Game
         //***********
         ~SpriteDepths()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 	}
 }

@@ -7,7 +7,7 @@ namespace Game
 		private static TimedCargoShipmentPortManager s_instance;
 		public TimedCargoShipmentPortManager() { s_instance = this; }
 		public static TimedCargoShipmentPortManager Get { get { return s_instance; } }
-		~TimedCargoShipmentPortManager() { s_instance = null; }
+		~TimedCargoShipmentPortManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#region RALREVAN.WB.TimedCargoShipmentPortManager overrides
 		/// <summary>

@@ -11,7 +11,7 @@ namespace Game
 		private static ToolFactory s_instance;
 		public ToolFactory() { s_instance = this; }
 		public static ToolFactory Get { get { return s_instance; } }
-		~ToolFactory() { s_instance = null; }
+		~ToolFactory() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#region RALREVAN.WB2D.ToolFactory overrides
 		public override RALREVAN.WB2D.ToolContextMenu_InteractWithObject CreateToolContextMenu_InteractWithObject(RALREVAN.WB2D.Tool_InteractWithObject pTool)

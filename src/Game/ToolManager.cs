@@ -8,7 +8,7 @@ namespace Game
 		private static ToolManager s_instance;
 		public ToolManager() { s_instance = this; }
 		public static ToolManager Get { get { return s_instance; } }
-		~ToolManager() { s_instance = null; }
+		~ToolManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#region RALREVAN.WB2D.ToolManager overrides
 		public override void Initialize() 

@@ -21,7 +21,7 @@ namespace Game
 		private static TuningChangeManager s_instance;
 		public TuningChangeManager() { s_instance = this; }
 		public static TuningChangeManager Get { get { return s_instance; } }
-		~TuningChangeManager() { s_instance = null; }
+		~TuningChangeManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#endregion // Properties
 

@@ -27,7 +27,7 @@ namespace Game
 
     ~UtilitiesManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public void Initialize(Dictionary<string, List<Dictionary<string, string>>> dct_lst_UtilityStructures)

@@ -23,7 +23,7 @@ namespace Game
 
     ~WalkableAreaManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     private static new WalkableAreaManager s_instance = null;

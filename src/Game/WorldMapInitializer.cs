@@ -23,7 +23,7 @@ namespace Game
 
     ~WorldMapInitializer()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     protected override void HandleActivation(BuildingObject pBuildingObject)

@@ -30,7 +30,7 @@ namespace Game
 
     ~WorldObjectFactory()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public override WorldObject CreateWorldObject(WorldObjectSpec pSpec)

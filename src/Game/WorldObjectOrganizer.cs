@@ -39,7 +39,7 @@ namespace Game
 
         public static WorldObjectOrganizer Get { get { return s_instance; } }
 
-        ~WorldObjectOrganizer() { s_instance = null; }
+        ~WorldObjectOrganizer() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         public BuildingObject_Game PennysParcels { get { return m_pPennysParcels; } }
 

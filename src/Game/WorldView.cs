@@ -16,6 +16,6 @@ namespace Game
 
         public static WorldView Get { get { return s_instance; } }
 
-        ~WorldView() { s_instance = null; }
+        ~WorldView() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 	}
 }

@@ -25,14 +25,14 @@ namespace Game
 		
 		public Menu_CommunityChestDisabled()
 		{
-			// Only the latest instance is reachable through Get; the finalizer clears it whenever
-			// it runs.
+			// Only the latest instance is reachable through Get; the finalizer clears it while it
+			// is still that instance.
 			s_instance = this;
 		}
 		
 		~Menu_CommunityChestDisabled()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		public static Menu_CommunityChestDisabled Get

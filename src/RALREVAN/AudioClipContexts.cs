@@ -32,7 +32,7 @@ namespace RALREVAN
 
 		~AudioClipContexts()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static AudioClipContexts Get

@@ -54,7 +54,7 @@ namespace RALREVAN
         #region Destructors
         ~AudioManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #endregion //Destructors

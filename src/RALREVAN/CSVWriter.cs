@@ -47,7 +47,7 @@ namespace RALREVAN
         public static CSVWriter Get { get { return s_instance; } }
         ~CSVWriter()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace RALREVAN
 
         ~CommandLine()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         
         //

@@ -28,7 +28,7 @@ namespace RALREVAN {
         }
 
         ~ConnectionManager() {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region Constants

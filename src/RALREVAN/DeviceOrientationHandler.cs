@@ -62,7 +62,7 @@ namespace RALREVAN
 		// Finalizers.
 		~DeviceOrientationHandler ()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 	}
 }

@@ -56,7 +56,7 @@ namespace RALREVAN
         // Finalizers.
         ~DooberBehaviorSpecManager ()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

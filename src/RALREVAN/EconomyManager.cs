@@ -25,7 +25,7 @@ namespace RALREVAN
 
     ~EconomyManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     /// <summary>

@@ -27,7 +27,7 @@ namespace RALREVAN
 
         ~GameSaver()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

@@ -24,7 +24,7 @@ namespace RALREVAN
 
         ~IdentityManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

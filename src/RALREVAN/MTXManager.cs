@@ -33,7 +33,7 @@ namespace RALREVAN
 
 		~MTXManager( )
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static MTXManager Get

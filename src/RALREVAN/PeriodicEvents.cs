@@ -16,7 +16,7 @@ namespace RALREVAN
 
 		~PeriodicEvents()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static PeriodicEvents Get

@@ -18,7 +18,7 @@ namespace RALREVAN
 
         ~PersistentDataManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static PersistentDataManager Get

@@ -51,7 +51,7 @@ namespace RALREVAN
 		
 		~RALREVANAppNotificationManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
     	// Interface

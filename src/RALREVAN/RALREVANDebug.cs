@@ -23,7 +23,7 @@ namespace RALREVAN
 		
 		/// <summary>
 		/// The latest constructed instance replaces the static one; the finalizer clears it
-		/// whatever instance it belongs to.
+		/// only while it is that instance.
 		/// </summary>
 		public RALREVANDebug()
 		{
@@ -32,7 +32,7 @@ namespace RALREVAN
 		
 		~RALREVANDebug()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		

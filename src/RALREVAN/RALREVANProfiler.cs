@@ -42,7 +42,7 @@ namespace RALREVAN
 		
 		~RALREVANProfiler()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		// interface

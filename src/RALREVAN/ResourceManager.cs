@@ -63,7 +63,7 @@ namespace RALREVAN
 
         ~ResourceManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
         public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)

@@ -34,7 +34,7 @@ namespace RALREVAN
 
         ~ResourceSpecFactory()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 		// Public Methods

@@ -65,7 +65,7 @@ namespace RALREVAN
 
         ~ResourceSpecManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
         // Properties

@@ -48,7 +48,7 @@ namespace RALREVAN
 
         ~SaveGameContexts()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
     }
 }

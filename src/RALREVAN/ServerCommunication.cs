@@ -35,12 +35,12 @@ namespace RALREVAN
         }
 
         /// <summary>
-        /// Clears the static reference whenever any instance is finalized, even when it is not the
-        /// one Get currently returns.
+        /// Clears the static reference when an instance is finalized, only when it is the one Get
+        /// currently returns.
         /// </summary>
         ~ServerCommunication()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace RALREVAN
     }
     ~SplitSettings()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
     public int SplitNumber { get { return m_iSplitNumber; } }
     public string SplitRegion { get { return m_strSplitRegion; } }

@@ -41,7 +41,7 @@ namespace RALREVAN
 
 		~TimeManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public void

@@ -26,7 +26,7 @@ namespace RALREVAN
 
     ~TouchableViewTouchLocationConverter()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public virtual Vector2 GetConvertedTouchLocation( Vector2 vTouchLocation )

@@ -21,7 +21,7 @@ namespace RALREVAN
 
         ~TreatmentSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static TreatmentSpecManager Get

@@ -29,7 +29,7 @@ namespace RALREVAN
 
         ~TutorialManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static TutorialManager Get

@@ -29,7 +29,7 @@ namespace RALREVAN
 
         ~URLManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public void Initialize(string strBranch)

@@ -35,7 +35,7 @@ namespace RALREVAN
 
 		~UserInfoCache()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static UserInfoCache Get

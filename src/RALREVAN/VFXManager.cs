@@ -118,7 +118,7 @@ namespace RALREVAN
 
 		~VFXManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static VFXManager Get

@@ -15,7 +15,7 @@ namespace RALREVAN
 
 		~VersionableFileManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static VersionableFileManager Get

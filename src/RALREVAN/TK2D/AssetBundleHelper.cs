@@ -20,7 +20,7 @@ namespace RALREVAN.TK2D
 
 		~AssetBundleHelper()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static AssetBundleHelper Get

@@ -21,7 +21,7 @@ namespace RALREVAN.TK2D
         }
         ~ConsoleWindowManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion //Public_Member_Functions
 

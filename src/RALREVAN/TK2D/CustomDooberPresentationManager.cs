@@ -20,7 +20,7 @@ namespace RALREVAN.TK2D
         }
         ~CustomDooberPresentationManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion //Public_Member_Functions
 

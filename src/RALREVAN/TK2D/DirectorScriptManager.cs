@@ -19,7 +19,7 @@ namespace RALREVAN.TK2D
         }
         ~DirectorScriptManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion //Public_Member_Functions
 

@@ -14,7 +14,7 @@ namespace RALREVAN.TK2D
 		#region CONSTRUCTORS
 		public LetterBoxManager() : base() { s_instance = this; }
 		static LetterBoxManager() { }
-		~LetterBoxManager() { s_instance = null; }
+		~LetterBoxManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		#endregion
 
 		#region STATIC

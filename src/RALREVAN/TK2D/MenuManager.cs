@@ -39,12 +39,12 @@ namespace RALREVAN.TK2D
         }
 
         /// <summary>
-        /// Clears the singleton from the finalizer, which runs at an unpredictable time. If an
-        /// older instance is collected after a newer one was built, Get returns null.
+        /// Clears the singleton from the finalizer, which runs at an unpredictable time. An older
+        /// instance collected after a newer one was built leaves Get to the newer one.
         /// </summary>
         ~MenuManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //*****************************************************************************

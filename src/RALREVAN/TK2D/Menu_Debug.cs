@@ -39,7 +39,7 @@ namespace RALREVAN.TK2D
 		/// <summary>
 		/// Default de-constructor.
 		/// </summary>
-		~Menu_Debug()																																												{ s_instance = null; }
+		~Menu_Debug()																																												{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#endregion
 

@@ -186,7 +186,7 @@ namespace RALREVAN.TK2D
 		/// <summary>
 		/// Default de-constructor.
 		/// </summary>
-		~Menu_ResourceStore()																																										{ s_instance = null; }
+		~Menu_ResourceStore()																																										{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		#endregion
 

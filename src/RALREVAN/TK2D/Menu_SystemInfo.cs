@@ -38,7 +38,7 @@ namespace RALREVAN.TK2D
 
 		~Menu_SystemInfo()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		#region Singleton

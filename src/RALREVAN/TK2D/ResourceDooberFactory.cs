@@ -52,12 +52,12 @@ namespace RALREVAN.TK2D
         }
 
         /// <summary>
-        /// This runs on garbage collection, so the instance can be cleared after a newer factory
-        /// has already replaced it.
+        /// This runs on garbage collection; the instance is cleared only if no newer factory
+        /// has replaced it.
         /// </summary>
         ~ResourceDooberFactory()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
     }
 }

@@ -57,7 +57,7 @@ namespace RALREVAN.TK2D
 
         ~ResourceDooberManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //*****************************************************************************

@@ -51,7 +51,7 @@ namespace RALREVAN.TK2D
 
         ~ResourceLoadingManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public virtual void InitializeRuntimeBundles(string strBundle)

@@ -27,7 +27,7 @@ namespace RALREVAN.TK2D
 
         ~ResourceSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -114,7 +114,7 @@ namespace RALREVAN.TK2D
 		public static SplashIntro Get { get { return s_instance; } }
 		~SplashIntro()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 	
 	

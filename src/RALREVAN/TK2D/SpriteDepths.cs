@@ -34,7 +34,7 @@ namespace RALREVAN.TK2D
 		{
 			// Runs only when the garbage collector finalizes this object, so Get can keep
 			// returning it after it stops being used.
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//-----------------------------------

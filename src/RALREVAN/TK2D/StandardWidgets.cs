@@ -32,7 +32,7 @@ namespace RALREVAN.TK2D
 		//-----------------------------------
 		~StandardWidgets()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//-----------------------------------

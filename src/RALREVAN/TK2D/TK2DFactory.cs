@@ -25,10 +25,10 @@ namespace RALREVAN.TK2D
         /// </summary>
         public static readonly float s_fUseDefaultSpriteDepth = 0f;
         /// <summary>
-        /// Clears the static reference when the instance is finalized. This runs even if a newer
-        /// instance has already replaced it.
+        /// Clears the static reference when the instance is finalized, unless a newer instance
+        /// has already replaced it.
         /// </summary>
-        ~TK2DFactory() { s_instance = null; }
+        ~TK2DFactory() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         #region Constructors
         //Sprite constructors.

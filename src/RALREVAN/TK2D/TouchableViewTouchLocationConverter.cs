@@ -15,7 +15,7 @@ namespace RALREVAN.TK2D
 		}
 		~TouchableViewTouchLocationConverter()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		public static TouchableViewTouchLocationConverter Get
 		{

@@ -18,7 +18,7 @@ namespace RALREVAN.WB
 		
 		~AchievementManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

@@ -15,7 +15,7 @@ namespace RALREVAN.WB
 		
 		~ActionFactory()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

@@ -13,7 +13,7 @@ namespace RALREVAN.WB
 		
 		~ActionTracker_WB()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

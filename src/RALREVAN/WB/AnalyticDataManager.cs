@@ -16,7 +16,7 @@ namespace RALREVAN.WB
 		
 		~AnalyticDataManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

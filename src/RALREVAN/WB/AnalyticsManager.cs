@@ -14,7 +14,7 @@ namespace RALREVAN.WB
 		
 		~AnalyticsManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

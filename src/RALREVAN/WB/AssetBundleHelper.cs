@@ -17,7 +17,7 @@ namespace RALREVAN.WB
 		
 		~AssetBundleHelper()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

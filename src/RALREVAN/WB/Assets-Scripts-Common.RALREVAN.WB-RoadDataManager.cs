@@ -132,11 +132,11 @@ namespace RALREVAN.WB {
 		}
 
 		/// <summary>
-		/// Clears the static handle when this object is collected, even if a newer instance has
+		/// Clears the static handle when this object is collected, unless a newer instance has
 		/// already replaced it.
 		/// </summary>
 		~RoadDataManager() {
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public Dictionary<SpecConnections, ConnectionInfo> SpecConnection_to_ConnectionInfo {

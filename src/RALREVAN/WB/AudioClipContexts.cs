@@ -70,12 +70,12 @@ namespace RALREVAN.WB
 		static AudioClipContexts() { }
 		
 		/// <summary>
-		/// The finalizer clears the static instance, so Get can become null after collection even
-		/// if another instance was made later.
+		/// The finalizer clears the static instance, so Get can become null after collection unless
+		/// another instance was made later.
 		/// </summary>
 		~AudioClipContexts()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		// Construction / Destruction

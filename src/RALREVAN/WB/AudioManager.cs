@@ -21,7 +21,7 @@ namespace RALREVAN.WB
 
         public AudioManager() { s_instance = this; }
 
-        ~AudioManager() { s_instance = null; }
+        ~AudioManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         public override void Initialize()
         {

@@ -17,7 +17,7 @@ namespace RALREVAN.WB
 
         public BubbleFactory() { s_instance = this; }
 
-        ~BubbleFactory() { s_instance = null;}
+        ~BubbleFactory() { if (ReferenceEquals(s_instance, this)) s_instance = null;}
 
         /// <summary>
         /// Each bubble kind has its own abstract creator. A concrete factory must implement all of

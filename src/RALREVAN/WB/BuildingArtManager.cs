@@ -23,7 +23,7 @@ namespace RALREVAN.WB {
 
         public BuildingArtManager() { s_instance = this; }
 
-        ~BuildingArtManager() { s_instance = null; }
+        ~BuildingArtManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 
         public static BuildingArtManager Get { get { return s_instance; } }

@@ -95,7 +95,7 @@ namespace RALREVAN.WB
 
 		~BuildingConstructionHelpManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)

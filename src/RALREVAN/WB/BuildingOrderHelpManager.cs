@@ -83,7 +83,7 @@ namespace RALREVAN.WB
       public BuildingOrderHelpManager()
       {
          // The latest constructed instance becomes the one returned by Get; the finalizer clears
-         // it regardless of which instance is finalized.
+         // it only when that instance is finalized.
          s_instance = this;
       }
 
@@ -94,7 +94,7 @@ namespace RALREVAN.WB
 
       ~BuildingOrderHelpManager()
       {
-         s_instance = null;
+         if (ReferenceEquals(s_instance, this)) s_instance = null;
       }
 
       public void WriteToRestoreCode(IMessage pMessage, int iMode)

@@ -45,7 +45,7 @@ namespace RALREVAN.WB
 
         ~BuildingOrderManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace RALREVAN.WB
 
         ~BuildingProgressionManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public void Initialize(Dictionary<string, List<Dictionary<string, string>>> dct_lst_ProgressionData)

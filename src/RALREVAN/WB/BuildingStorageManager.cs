@@ -39,7 +39,7 @@ public class BuildingStorageManager : GameComponent
     }
 
     ~BuildingStorageManager() {
-        s_instance = null;
+        if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     #region Initialization

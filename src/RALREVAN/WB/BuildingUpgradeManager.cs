@@ -10,7 +10,7 @@ public class BuildingUpgradeManager : GameComponent
     }
 
     ~BuildingUpgradeManager() {
-        s_instance = null;
+        if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public void Shutdown() {

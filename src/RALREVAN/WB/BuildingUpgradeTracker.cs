@@ -26,7 +26,7 @@ public class BuildingUpgradeTracker : GameComponent {
     }
 
     ~BuildingUpgradeTracker() {
-        s_instance = null;
+        if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     #region Upgrades

@@ -19,7 +19,7 @@ public abstract class CarFactory : GameComponent {
 	}
 
 	~CarFactory() {
-		s_instance = null;
+		if (ReferenceEquals(s_instance, this)) s_instance = null;
 	}
 
     /// <summary>

@@ -36,7 +36,7 @@ public class CarManager : GameComponent {
 	}
 
 	~CarManager() {
-		s_instance = null;
+		if (ReferenceEquals(s_instance, this)) s_instance = null;
 	}
 
 	#region Setup

@@ -20,7 +20,7 @@ public class CarSpecManager : GameComponent {
 	}
 
 	~CarSpecManager() {
-		s_instance = null;
+		if (ReferenceEquals(s_instance, this)) s_instance = null;
 	}
 
 	/// <summary>

@@ -30,7 +30,7 @@ namespace RALREVAN.WB
 
         ~ClearableSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public void Initialize(Dictionary<string, List<Dictionary<string, string>>> dct_lst_Clearables)

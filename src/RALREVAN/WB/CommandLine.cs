@@ -30,7 +30,7 @@ namespace RALREVAN.WB
 		
 		~CommandLine()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		/// <summary>

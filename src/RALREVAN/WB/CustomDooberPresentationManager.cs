@@ -23,7 +23,7 @@ namespace RALREVAN.WB
         }
         ~CustomDooberPresentationManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

@@ -32,7 +32,7 @@ namespace RALREVAN.WB
 
         ~DecalSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region Accessors/Mutators

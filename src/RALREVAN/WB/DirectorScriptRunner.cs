@@ -26,7 +26,7 @@ namespace RALREVAN.WB
         //===============================================================================
         #region Construction, Destruction
         public DirectorScriptRunner() { DirectorScriptRunner.s_instance = this; }
-        ~DirectorScriptRunner() { DirectorScriptRunner.s_instance = null; }
+        ~DirectorScriptRunner() { if (ReferenceEquals(DirectorScriptRunner.s_instance, this)) DirectorScriptRunner.s_instance = null; }
         #endregion
 
         //===============================================================================

@@ -25,7 +25,7 @@ namespace RALREVAN.WB
         //===============================================================================
         #region Construction, Destruction
         public DooberTransactionManager() { DooberTransactionManager.s_instance = this; }
-        ~DooberTransactionManager() { DooberTransactionManager.s_instance = null; }
+        ~DooberTransactionManager() { if (ReferenceEquals(DooberTransactionManager.s_instance, this)) DooberTransactionManager.s_instance = null; }
         #endregion
 
         //===============================================================================

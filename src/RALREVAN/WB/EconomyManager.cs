@@ -27,7 +27,7 @@ namespace RALREVAN.WB
         //===============================================================================
         #region Construction, Destruction
         public EconomyManager() { EconomyManager.s_instance = this; }
-        ~EconomyManager() { EconomyManager.s_instance = null; }
+        ~EconomyManager() { if (ReferenceEquals(EconomyManager.s_instance, this)) EconomyManager.s_instance = null; }
         #endregion
 
         //===============================================================================

@@ -14,11 +14,11 @@ namespace RALREVAN.WB
 		}
 		
 		/// <summary>
-		/// Clears the shared instance on finalization, even if a newer instance has replaced it.
+		/// Clears the shared instance on finalization, unless a newer instance has replaced it.
 		/// </summary>
 		~FlyInManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		public abstract void SaveCurrentViewLocationAndZoom();

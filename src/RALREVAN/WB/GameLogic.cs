@@ -60,7 +60,7 @@ public abstract class GameLogic : RALREVAN.GameLogic
 	/// </summary>
 	~GameLogic()
 	{
-		s_instance = null;
+		if (ReferenceEquals(s_instance, this)) s_instance = null;
 	}
 
 	public UserId? UserIDOfCurrentWorld

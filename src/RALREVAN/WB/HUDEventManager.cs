@@ -17,7 +17,7 @@ namespace RALREVAN.WB
 		public			HUDEventManager(								) { s_instance = this; }
 		static			HUDEventManager(								) {}
 		public static		HUDEventManager											Get						{ get { return s_instance; } }
-		~HUDEventManager(																					) { s_instance = null; }
+		~HUDEventManager(																					) { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		public			void													Initialize				(										)
 		{
 			m_jConfig															= JSONData.Get.Tuning_WB.HUDEventIcons;

@@ -22,7 +22,7 @@ namespace RALREVAN.WB
         /// </summary>
         public IdentityManager() { s_instance = this; }
         public static IdentityManager Get { get { return s_instance; } }
-        ~IdentityManager() { s_instance = null; }
+        ~IdentityManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
             // Mode 1 writes nothing, so the flags stay out of that kind of restore code.

@@ -11,7 +11,7 @@ namespace RALREVAN.WB
         private Dictionary<string, InteractiveDecorationSpec> m_dct_pSpecs = new Dictionary<string, InteractiveDecorationSpec>();
         public InteractiveDecorationSpecManager() { s_instance = this; }
         public static InteractiveDecorationSpecManager Get { get { return s_instance; } }
-        ~InteractiveDecorationSpecManager() { s_instance = null; }
+        ~InteractiveDecorationSpecManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         public void Initialize(Dictionary<string, List<Dictionary<string, string>>> dct_lst_Specs)
         {
             // A null table leaves the manager empty; GetSpec then returns null for every ID.

@@ -19,7 +19,7 @@ namespace RALREVAN.WB
         protected int NextUniqueID { get { return m_iNextUniqueID; } }
         public InteractiveDecorationStructureManager() { s_instance = this; }
         public static InteractiveDecorationStructureManager Get { get { return s_instance; } }
-        ~InteractiveDecorationStructureManager() { s_instance = null; }
+        ~InteractiveDecorationStructureManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         virtual public void Initialize() { }
         virtual public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {

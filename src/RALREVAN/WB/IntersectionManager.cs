@@ -12,7 +12,7 @@ namespace RALREVAN.WB
         public int NumIntersections { get { return m_lst_pIntersections.Count; } }
         public IntersectionManager() { s_instance = this; }
         public static IntersectionManager Get { get { return s_instance; } }
-        ~IntersectionManager() { s_instance = null; }
+        ~IntersectionManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         public void AddIntersection(Intersection pIntersection)
         {
             m_lst_pIntersections.Add(pIntersection);

@@ -18,7 +18,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		public InventoryPopupIndicator() { s_instance = this; }
 		public static InventoryPopupIndicator Get { get { return s_instance; } }
-		~InventoryPopupIndicator() { s_instance = null; }
+		~InventoryPopupIndicator() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		/// <summary>
 		/// Local depths for the popup's sprites. NeedleGuage_Min..Max (2..6) and

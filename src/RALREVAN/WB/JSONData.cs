@@ -14,7 +14,7 @@ namespace RALREVAN.WB
 		
 		public static JSONData Get { get { return s_instance; } }
 		
-		~JSONData() { s_instance = null; }
+		~JSONData() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		//-----------------------------------
 		// Late WB assets and database files

@@ -11,7 +11,7 @@ namespace RALREVAN.WB
 		private static LandmarkSpecManager s_instance;
 		public LandmarkSpecManager() { s_instance = this; }
 		public static LandmarkSpecManager Get { get { return s_instance; } }
-		~LandmarkSpecManager() { s_instance = null; }
+		~LandmarkSpecManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		//-----------------------------
 		// Get landmark

@@ -31,7 +31,7 @@ namespace RALREVAN.WB
 
         ~LevelUpManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public bool PresentationStarted

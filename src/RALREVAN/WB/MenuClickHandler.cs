@@ -27,7 +27,7 @@ namespace RALREVAN.WB
 
         ~MenuClickHandler()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public IEnumerator Handle_Click_Quests_Entry(Quest pQuest)

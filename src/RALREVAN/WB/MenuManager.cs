@@ -24,7 +24,7 @@ namespace RALREVAN.WB
 
         ~MenuManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         virtual public void ConfigureBackgroundSprites(RALREVAN.TK2D.Menu_Base pMenu, RALREVAN.TK2D.Button pButton_Background, tk2dSlicedSprite pSprite_Filler, tk2dSprite pSprite_Pattern)

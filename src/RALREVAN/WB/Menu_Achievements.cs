@@ -107,7 +107,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		~Menu_Achievements()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static Menu_Achievements Get { get { return s_instance; } }

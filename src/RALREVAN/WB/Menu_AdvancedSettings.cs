@@ -153,7 +153,7 @@ namespace RALREVAN.WB
 
 		~Menu_AdvancedSettings()
 		{
-			s_instance	= null;
+			if (ReferenceEquals(s_instance, this)) s_instance	= null;
 		}
 
 		public override int ResolveLocalSpriteDepth(Menu_Base.LocalSpriteDepth eLocalSpriteDepth)

@@ -49,7 +49,7 @@ namespace RALREVAN.WB
 		public static Menu_ChangeName Get { get { return s_instance; } }
 		~Menu_ChangeName()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		// OVERRIDE

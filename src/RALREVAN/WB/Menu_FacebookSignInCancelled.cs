@@ -44,7 +44,7 @@ namespace RALREVAN.WB
 		public static Menu_FacebookSignInCancelled Get { get { return s_instance; } }
 		~Menu_FacebookSignInCancelled()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		// OVERRIDE

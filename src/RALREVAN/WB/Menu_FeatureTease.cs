@@ -106,7 +106,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		~Menu_FeatureTease()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//=============================================================================

@@ -101,7 +101,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		~Menu_Help()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//=============================================================================

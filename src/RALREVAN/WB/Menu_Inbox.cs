@@ -85,7 +85,7 @@ namespace RALREVAN.WB
         /// </summary>
         ~Menu_Inbox()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         private JSON_Menus_WB.JSON_Inbox m_jConfig;

@@ -94,7 +94,7 @@ namespace RALREVAN.WB
 
         ~Menu_InboxMessage()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         protected SocialMessage Message

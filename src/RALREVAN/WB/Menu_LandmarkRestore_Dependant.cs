@@ -68,7 +68,7 @@ namespace RALREVAN.WB
 
         ~Menu_LandmarkRestore_Dependant()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         private Button m_pButton_Go;

@@ -88,7 +88,7 @@ namespace RALREVAN.WB
         //--------------------------------------------------------------------------
         ~Menu_LevelUp()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //--------------------------------------------------------------------------

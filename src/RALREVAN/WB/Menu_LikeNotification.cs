@@ -29,7 +29,7 @@ namespace RALREVAN.WB {
     /// The finalizer clears the shared instance, so Get can return null once this menu has been
     /// collected; the newest constructed instance replaces any earlier one.
     /// </summary>
-    ~Menu_LikeNotification() { s_instance = null; }
+    ~Menu_LikeNotification() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
     //----------------------------------------------------------------------------------------------------------------------------------
 

@@ -56,7 +56,7 @@ namespace RALREVAN.WB {
 
     public Menu_ManualWorldRecovery() : base() { s_instance = this; }
     static Menu_ManualWorldRecovery() { }
-    ~Menu_ManualWorldRecovery() { s_instance = null; }
+    ~Menu_ManualWorldRecovery() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
     //----------------------------------------------------------------------------------------------------------------------------------
 

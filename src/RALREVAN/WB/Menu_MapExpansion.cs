@@ -153,11 +153,11 @@ namespace RALREVAN.WB
 		}
 		
 		/// <summary>
-		/// The finalizer clears the instance even if a newer menu has since replaced it.
+		/// The finalizer clears the instance unless a newer menu has since replaced it.
 		/// </summary>
 		~Menu_MapExpansion()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		
 		/// <summary>

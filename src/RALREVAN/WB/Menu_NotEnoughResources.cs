@@ -41,7 +41,7 @@ namespace RALREVAN.WB {
         }
         public static Menu_NotEnoughResources Get { get { return s_instance; } }
         ~Menu_NotEnoughResources() {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public virtual void Create(string strDescriptionContext, ResourceCollection pResources_Missing, ResourceCollection pResources_AlternateCost, string strSecondaryContext) {

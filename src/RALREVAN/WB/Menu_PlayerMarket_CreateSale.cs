@@ -143,12 +143,12 @@ namespace RALREVAN.WB
             }
         }
         /// <summary>
-        /// The finalizer clears the static instance when this object is collected, but it clears it
-        /// even if a newer instance has since replaced it.
+        /// The finalizer clears the static instance when this object is collected, but not
+        /// if a newer instance has since replaced it.
         /// </summary>
         ~Menu_PlayerMarket_CreateSale()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

@@ -28,7 +28,7 @@ namespace RALREVAN.WB
 
 		~Menu_PlayerMarket_EditSale()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		/// <summary>

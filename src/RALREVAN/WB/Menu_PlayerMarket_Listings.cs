@@ -24,11 +24,11 @@ public class Menu_PlayerMarket_Listings : RALREVAN.TK2D.Menu_Base
 	}
 	
 	/// <summary>
-	/// The finalizer clears the instance, so Get returns null after any instance is finalized.
+	/// The finalizer clears the instance, so Get returns null after the current one is finalized.
 	/// </summary>
 	~Menu_PlayerMarket_Listings ()
 	{
-		s_instance = null;
+		if (ReferenceEquals(s_instance, this)) s_instance = null;
 	}
 	
 	public static Menu_PlayerMarket_Listings Get

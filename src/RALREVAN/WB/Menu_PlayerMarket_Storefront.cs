@@ -136,7 +136,7 @@ namespace RALREVAN.WB
 
         ~Menu_PlayerMarket_Storefront()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public override int ResolveLocalSpriteDepth(TK2D.Menu_Base.LocalSpriteDepth eLocalSpriteDepth)

@@ -148,7 +148,7 @@ namespace RALREVAN.WB
         /// </summary>
         ~Menu_QuestDetails()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //--------------------------------------------------------------------------------------------

@@ -22,7 +22,7 @@ namespace RALREVAN.WB
 
         ~Menu_Quests()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //--------------------------------------------------------------------------------------------

@@ -43,7 +43,7 @@ public class Menu_ResolveMultipleWorlds : Menu_Base
   /// </summary>
   ~Menu_ResolveMultipleWorlds()
   {
-    s_instance = null;
+    if (ReferenceEquals(s_instance, this)) s_instance = null;
   }
 
   /// <summary>

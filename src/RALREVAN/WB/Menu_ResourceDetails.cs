@@ -54,7 +54,7 @@ namespace RALREVAN.WB {
 		}
 
 		~Menu_ResourceDetails() {
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public event Action OnDestroy;

@@ -60,7 +60,7 @@ public class Menu_ResourceOrderBoard : Menu_Base
 
   ~Menu_ResourceOrderBoard()
   {
-    s_instance = null;
+    if (ReferenceEquals(s_instance, this)) s_instance = null;
   }
 
   public virtual void Create(String strOrderBoardContext)

@@ -33,7 +33,7 @@ public class Menu_ResourceStore : TK2D.Menu_ResourceStore
   /// </summary>
   ~Menu_ResourceStore()
   {
-    s_instance = null;
+    if (ReferenceEquals(s_instance, this)) s_instance = null;
   }
 
   private static Menu_ResourceStore s_instance;

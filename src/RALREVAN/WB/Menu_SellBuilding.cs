@@ -77,7 +77,7 @@ namespace RALREVAN.WB
 
         ~Menu_SellBuilding()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #endregion

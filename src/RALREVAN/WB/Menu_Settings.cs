@@ -101,7 +101,7 @@ namespace RALREVAN.WB
 
         ~Menu_Settings()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #endregion

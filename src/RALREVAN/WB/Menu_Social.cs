@@ -34,11 +34,11 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// The finalizer clears the shared instance, even if a newer menu has replaced it.
+        /// The finalizer clears the shared instance, unless a newer menu has replaced it.
         /// </summary>
         ~Menu_Social()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace RALREVAN.WB
 		}
 		~Menu_SpecialCurrency()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		static Menu_SpecialCurrency()

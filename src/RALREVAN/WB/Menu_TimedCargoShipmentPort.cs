@@ -100,7 +100,7 @@ namespace RALREVAN.WB
 
 		~Menu_TimedCargoShipmentPort()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		// Public Methods

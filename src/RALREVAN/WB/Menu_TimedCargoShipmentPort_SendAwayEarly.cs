@@ -51,7 +51,7 @@ namespace RALREVAN.WB
 
 		~Menu_TimedCargoShipmentPort_SendAwayEarly() 
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//***************************************************************************

@@ -677,7 +677,7 @@ namespace RALREVAN.WB
 
 		~Menu_UserInfo_NPC() 
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//******************************
@@ -777,7 +777,7 @@ namespace RALREVAN.WB
 
 		~Menu_UserInfo_Visitee() 
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//******************************

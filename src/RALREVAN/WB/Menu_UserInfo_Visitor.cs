@@ -46,7 +46,7 @@ namespace RALREVAN.WB
         #region Destructors
         ~Menu_UserInfo_Visitor()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

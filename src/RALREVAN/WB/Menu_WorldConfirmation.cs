@@ -106,7 +106,7 @@ namespace RALREVAN.WB
         #region Destructors
         ~Menu_WorldConfirmation()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

@@ -25,7 +25,7 @@ namespace RALREVAN.WB
 
         ~MetricsManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         virtual public void Notify_ClearedClearable(WorldObject pClearable, ResourceCollection pReward)

@@ -117,7 +117,7 @@ namespace RALREVAN.WB
 
     ~NPCWorldManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     /// <summary>

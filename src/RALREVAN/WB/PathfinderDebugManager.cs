@@ -32,7 +32,7 @@ namespace RALREVAN.WB
 
     ~PathfinderDebugManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public abstract bool ShowPaths { get; set; }

@@ -34,7 +34,7 @@ namespace RALREVAN.WB
 
     ~PersistentDataManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public new SaveGameData Data

@@ -30,7 +30,7 @@ namespace RALREVAN.WB
 
     ~PersonManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public int PersonCount

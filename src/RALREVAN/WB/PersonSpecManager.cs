@@ -25,7 +25,7 @@ namespace RALREVAN.WB
 
         ~PersonSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static PersonSpecManager Get

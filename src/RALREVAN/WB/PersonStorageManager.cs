@@ -19,7 +19,7 @@ namespace RALREVAN.WB
 
         ~PersonStorageManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public void AddStoredPerson(string strUniqueID)

@@ -25,7 +25,7 @@ namespace RALREVAN.WB
 
         ~PlayerMarketCycleManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public bool AcquiredUsers()

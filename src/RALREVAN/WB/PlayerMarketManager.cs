@@ -63,7 +63,7 @@ namespace RALREVAN.WB
 
         ~PlayerMarketManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static PlayerMarketManager Get

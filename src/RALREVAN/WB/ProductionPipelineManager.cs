@@ -33,7 +33,7 @@ namespace RALREVAN.WB
         ~ProductionPipelineManager()
         {
             // Singleton.
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region GameComponent.

@@ -47,13 +47,13 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// The finalizer clears the static reference whenever this object is collected, even if a
+        /// The finalizer clears the static reference when this object is collected, unless a
         /// newer instance has already replaced it.
         /// </summary>
         ~ProductionStructureManager()
         {
             // remove static references
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //////////////////////////////////////////////////////////////

@@ -26,12 +26,12 @@ namespace RALREVAN.WB
             s_instance = this;
         }
         /// <summary>
-        /// The finalizer clears the static reference, which can also clear it after a newer
+        /// The finalizer clears the static reference, but not after a newer
         /// instance has taken its place.
         /// </summary>
         ~QuestSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         public static QuestSpecManager Get
         {

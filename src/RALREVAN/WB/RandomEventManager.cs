@@ -15,7 +15,7 @@ namespace RALREVAN.WB
         }
         ~RandomEventManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         public static RandomEventManager Get
         {

@@ -23,7 +23,7 @@ namespace RALREVAN.WB
         }
         ~RequirementsChecker()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         public static RequirementsChecker Get
         {

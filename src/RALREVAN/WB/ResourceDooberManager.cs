@@ -20,7 +20,7 @@ namespace RALREVAN.WB
         }
         ~ResourceDooberManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         public static ResourceDooberManager Get
         {

@@ -23,7 +23,7 @@ namespace RALREVAN.WB
         }
         ~ResourceLoadingManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         public static ResourceLoadingManager Get
         {

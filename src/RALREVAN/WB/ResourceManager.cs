@@ -39,7 +39,7 @@ namespace RALREVAN.WB
         }
         ~ResourceManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public bool ResourcesNotEarned

@@ -21,7 +21,7 @@ namespace RALREVAN.WB
 
 		~ResourceOrderBoardManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//////////////////////////////////////////////////////////////////////////

@@ -92,7 +92,7 @@ namespace RALREVAN.WB
 
 		~ResourceOrderGenerationManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//////////////////////////////////////////////////////////////////////////

@@ -32,7 +32,7 @@ namespace RALREVAN.WB
 
         ~ResourceOrderSpawnManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -22,7 +22,7 @@ namespace RALREVAN.WB
 
         ~ResourceTransactionManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public IEnumerator AttemptResourceTransactionOrOfferAlternateTransaction(ResourceCollection pResources_Required, string strHCDescriptionContext, ResourceTransactionResult pResult, string strSecondaryContext, bool bResourceStoreAlwaysOnTop = false)

@@ -73,13 +73,13 @@ namespace RALREVAN.WB
 		public RoadFlowManager() 
 		{
 			// The most recently constructed instance becomes the global one; the finalizer clears
-			// it whenever it runs.
+			// it while it is still that instance.
 			s_instance = this; 
 		} 
 
 		~RoadFlowManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		#endregion
 		

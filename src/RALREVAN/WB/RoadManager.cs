@@ -32,12 +32,12 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// The finalizer clears Get whenever this instance is collected, even if a newer instance
+        /// The finalizer clears Get when this instance is collected, unless a newer instance
         /// has already replaced it.
         /// </summary>
         ~RoadManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public void AddConnection(ref RoadSpec pNewRoadSpec, ref RoadSpec pOldRoadSpec, Vector2i vOffset)

@@ -18,7 +18,7 @@ namespace RALREVAN.WB
 
     ~SaveErrorHandler()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public static SaveErrorHandler Get

@@ -20,7 +20,7 @@ namespace RALREVAN.WB
 
     ~SaveGameContexts_WB()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public static SaveGameContexts_WB Get

@@ -34,12 +34,12 @@ namespace RALREVAN.WB
 		}
 
 		/// <summary>
-		/// Clears the static reference when any instance is finalized. That also applies to an
-		/// instance that was already replaced by a newer one, which leaves Get returning null.
+		/// Clears the static reference when an instance is finalized, but not for an
+		/// instance that was already replaced by a newer one, which Get keeps returning.
 		/// </summary>
 		~ServerCommunication()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		#region WB specific commands
 		/**

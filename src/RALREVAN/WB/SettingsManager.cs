@@ -16,7 +16,7 @@ namespace RALREVAN.WB
         static public SettingsManager Get { get { return s_instance; } }
 
         public SettingsManager() { s_instance = this; }
-        ~SettingsManager() { s_instance = null; }
+        ~SettingsManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         // Module Data
         private bool m_bHardCurrencyConfirmation = false;

@@ -10,7 +10,7 @@ namespace RALREVAN.WB
         static public SimulationManager Get { get { return s_instance; } }
 
         public SimulationManager() { s_instance = this; }
-        ~SimulationManager() { s_instance = null; }
+        ~SimulationManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         
         // Module Data
         private bool m_bIgnoreResourceUpdates = false;

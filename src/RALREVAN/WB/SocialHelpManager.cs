@@ -40,7 +40,7 @@ namespace RALREVAN.WB
 		
 		////////////////////////////////
 		//! Destructor
-		~SocialHelpManager() { s_instance = null; }
+		~SocialHelpManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		
 		////////////////////////////////

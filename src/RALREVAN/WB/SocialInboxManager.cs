@@ -18,6 +18,6 @@ namespace RALREVAN.WB
 		public static SocialInboxManager Get { get { return s_instance; } }
 
 		public SocialInboxManager() { s_instance = this; }
-		~SocialInboxManager() { s_instance = null; }
+		~SocialInboxManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 	}
 }

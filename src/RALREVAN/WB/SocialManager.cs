@@ -61,7 +61,7 @@ namespace RALREVAN.WB
 		public SocialManager()
 		{
 			// The last constructed instance becomes the singleton; the finalizer clears it
-			// whichever instance is collected.
+			// only when that instance is collected.
 			s_instance = this;
 		}
 
@@ -70,7 +70,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		~SocialManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		#endregion

@@ -57,7 +57,7 @@ namespace RALREVAN.WB
 
         ~SocialMessageManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public static SocialMessageManager Get

@@ -21,7 +21,7 @@ namespace RALREVAN.WB {
             get { return s_instance; }
         }
         ~SocialUserEventManager() {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         } 
         
         #region GameComponent

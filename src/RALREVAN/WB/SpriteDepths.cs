@@ -183,7 +183,7 @@ namespace RALREVAN.WB
             get { return s_instance; }
         }
         ~SpriteDepths() {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
     }
 }

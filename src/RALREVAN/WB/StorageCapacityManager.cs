@@ -21,7 +21,7 @@ namespace RALREVAN.WB
 
         public StorageCapacityManager() { s_instance = this; }
         public static StorageCapacityManager Get { get { return s_instance; } }
-        ~StorageCapacityManager() { s_instance = null; }
+        ~StorageCapacityManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
         public void Initialize() {
             // Every tuned inventory starts at level 0 in both copies; Add throws if Initialize

@@ -33,7 +33,7 @@ namespace RALREVAN.WB
 
         ~TimedCargoShipmentPortManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //crates a timed cargo port with its context and ID and puts it in a dict

@@ -22,7 +22,7 @@ namespace RALREVAN.WB
 
         ~TimedCargoShipmentPortSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         //creates new portSpec and puts in the dict

@@ -29,7 +29,7 @@ namespace RALREVAN.WB
 
         ~TimedCargoShipmentSpawner()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #region Protobuf Read AND Write

@@ -35,7 +35,7 @@ namespace RALREVAN.WB
 		/// Get may return null after collection.
 		/// </summary>
 		public ToolManager()																							{ s_instance = this; }
-		~ToolManager()																									{ s_instance = null; }
+		~ToolManager()																									{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		// Variables - Accessors //
 		public bool									FirstAction									{ get { return m_bFirstAction; } set { m_bFirstAction = value; } }

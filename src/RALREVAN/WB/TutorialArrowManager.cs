@@ -20,7 +20,7 @@ namespace RALREVAN.WB
 		public static TutorialArrowManager						Get { get { return s_instance; } }
 
 		public TutorialArrowManager() { s_instance = this; }
-		~TutorialArrowManager() { s_instance = null; }
+		~TutorialArrowManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 
 		// Functions - Interface//
 		public void												ShowArrow(string strLocationContext, TutorialArrow.PointDirection ePointDirection, string strFulfillContext)

@@ -17,7 +17,7 @@ namespace RALREVAN.WB
 		public static new TutorialManager	Get				{ get { return s_instance; } }
 		
 		public TutorialManager()														{ s_instance = this; }
-		~TutorialManager()																{ s_instance = null; }
+		~TutorialManager()																{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		// Functions - Interface //
 		public virtual bool					IsFreeToHurryBuilding(BuildingObject pBuildingObject, string strHurryContext)			{ return false; }

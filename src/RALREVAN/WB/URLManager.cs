@@ -14,6 +14,6 @@ namespace RALREVAN.WB
 		public static new URLManager				Get													{ get { return s_instance; } }
 		
 		public URLManager()																					{ s_instance = this; }
-		~URLManager()																						{ s_instance = null; }
+		~URLManager()																						{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 	}
 };

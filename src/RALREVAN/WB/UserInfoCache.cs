@@ -30,7 +30,7 @@ namespace RALREVAN.WB
 		public static new UserInfoCache					Get											{ get { return s_instance; } }
 		
 		public UserInfoCache()																				{ s_instance = this; }
-		~UserInfoCache()																					{ s_instance = null; }
+		~UserInfoCache()																					{ if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		// Variables - Accessors //
 		public List<Ralrevan.Gameserver.Worldbuilder.Proto.UserInfo>				Followers											{ get { return m_lst_pFollowersUserInfo; } }

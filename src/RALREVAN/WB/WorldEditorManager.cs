@@ -26,7 +26,7 @@ namespace RALREVAN.WB
 		}
 		~WorldEditorManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		#region GameSave

@@ -26,7 +26,7 @@ namespace RALREVAN.WB
 		}
 		~WorldListenerManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		#endregion
 

@@ -22,7 +22,7 @@ namespace RALREVAN.WB
 
 		~WorldMap ()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public int SizeX			{ get { return m_iSizeX; } }

@@ -35,7 +35,7 @@ namespace RALREVAN.WB
 
 		~WorldMapExpansionManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public List<int> AllZoneIDs { get { return m_lst_iAllZoneIDs; } }

@@ -472,7 +472,7 @@ namespace RALREVAN.WB
 		{
 			// This runs only when the garbage collector finalises the object, so Get may still
 			// return it until then.
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		//==============================

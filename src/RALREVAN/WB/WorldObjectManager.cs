@@ -34,7 +34,7 @@ namespace RALREVAN.WB
 
 		~WorldObjectManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

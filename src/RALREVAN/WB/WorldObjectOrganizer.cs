@@ -91,7 +91,7 @@ namespace RALREVAN.WB
         /// </summary>
         ~WorldObjectOrganizer()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion
 

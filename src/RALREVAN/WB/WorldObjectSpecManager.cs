@@ -51,7 +51,7 @@ namespace RALREVAN.WB
 
         ~WorldObjectSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion        
 

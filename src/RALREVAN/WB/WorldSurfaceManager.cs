@@ -36,12 +36,12 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// Clears the shared instance when this object is finalized, even if a newer instance has
+        /// Clears the shared instance when this object is finalized, unless a newer instance has
         /// since replaced it.
         /// </summary>
         ~WorldSurfaceManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

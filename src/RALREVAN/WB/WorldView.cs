@@ -42,7 +42,7 @@ namespace RALREVAN.WB
 
         ~WorldView()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public abstract void Initialize();

@@ -43,7 +43,7 @@ namespace RALREVAN.WB2D
 
         ~BubbleFactory()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #endregion

@@ -28,7 +28,7 @@ namespace RALREVAN.WB2D
 
         ~BuildingOrderHelpManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         #endregion

@@ -32,7 +32,7 @@ namespace RALREVAN.WB2D
 
         ~BuildingUpgradePresentation()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public bool DecalSelectionMenuPending { get { return m_bDecalSelectionMenuPending; } }

@@ -25,7 +25,7 @@ namespace RALREVAN.WB2D
 
         ~CarFactory()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         public override RALREVAN.WB.CarView CreateCarView(RALREVAN.WB.Car pCar)

@@ -29,7 +29,7 @@ namespace RALREVAN.WB2D
 
         ~DirectorScriptRunner()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

@@ -27,7 +27,7 @@ namespace RALREVAN.WB2D
 
         ~EventHandler()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
 

@@ -47,8 +47,8 @@ namespace RALREVAN.WB2D
     ~FlyingObjectManager()
     {
       // Runs only when the garbage collector finalizes this object. If a newer instance has
-      // replaced it by then, Get is cleared anyway.
-      s_instance = null;
+      // replaced it by then, Get keeps the newer one.
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
   #endregion
 

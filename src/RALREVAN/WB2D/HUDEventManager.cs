@@ -26,7 +26,7 @@ namespace RALREVAN.WB2D
     }
     ~HUDEventManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
   #endregion
   

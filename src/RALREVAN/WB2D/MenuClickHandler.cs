@@ -17,7 +17,7 @@ namespace RALREVAN.WB2D
 		public static new MenuClickHandler	Get				{ get { return s_instance; } }
 		~MenuClickHandler()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

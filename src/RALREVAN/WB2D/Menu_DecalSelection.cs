@@ -19,7 +19,7 @@ namespace RALREVAN.WB2D
             public int DecalIndex;
         }
         /// <summary>
-        /// Last-constructed instance. The finalizer clears it even if a newer menu has taken it
+        /// Last-constructed instance. The finalizer clears it unless a newer menu has taken it
         /// over since.
         /// </summary>
         private static Menu_DecalSelection s_instance;
@@ -43,7 +43,7 @@ namespace RALREVAN.WB2D
 
         ~Menu_DecalSelection()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace RALREVAN.WB2D
 
 		~Menu_WorldEditor				()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 		/// <summary>
 		/// Clears every toggle before deactivating tools, so no button stays highlighted while the

@@ -27,7 +27,7 @@ namespace RALREVAN.WB2D
 		public static ObjectIntensityManager	Get				{ get { return s_instance; } }
 		~ObjectIntensityManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

@@ -27,7 +27,7 @@ namespace RALREVAN.WB2D
 		public static new PathfinderDebugManager	Get				{ get { return s_instance; } }
 		~PathfinderDebugManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

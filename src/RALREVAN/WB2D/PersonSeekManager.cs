@@ -26,7 +26,7 @@ namespace RALREVAN.WB2D
 		public static PersonSeekManager	Get				{ get { return s_instance; } }
 		~PersonSeekManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

@@ -17,7 +17,7 @@ namespace RALREVAN.WB2D
 		public static new PersonSpecManager		Get				{ get { return s_instance; } }
 		~PersonSpecManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

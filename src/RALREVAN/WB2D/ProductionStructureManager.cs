@@ -17,7 +17,7 @@ namespace RALREVAN.WB2D
 		public static new ProductionStructureManager	Get				{ get { return s_instance; } }
 		~ProductionStructureManager()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

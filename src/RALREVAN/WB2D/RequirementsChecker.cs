@@ -17,7 +17,7 @@ namespace RALREVAN.WB2D {
 		}
 
 		~RequirementsChecker() {
-			_instance = null;
+			if (ReferenceEquals(_instance, this)) _instance = null;
 		}
 
 		/// <summary>

@@ -16,7 +16,7 @@ namespace RALREVAN.WB2D
 		public static new ResourceDooberFactory	Get				{ get { return s_instance; } }
 		~ResourceDooberFactory()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

@@ -22,7 +22,7 @@ namespace RALREVAN.WB2D
 		public static Sorting	Get				{ get { return s_instance; } }
 		~Sorting()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 

@@ -65,7 +65,7 @@ namespace RALREVAN.WB2D
 		public static new SpriteDepths	Get				{ get { return s_instance; } }
 		~SpriteDepths()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 	}
 }

@@ -22,7 +22,7 @@ namespace RALREVAN.WB2D
         private static StructureGrabber s_instance;
         public static StructureGrabber Get { get { return s_instance; } }
         public StructureGrabber() { s_instance = this; }
-        ~StructureGrabber() { s_instance = null; }
+        ~StructureGrabber() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         //--------------------------------------------------------
         Dictionary<int, bool> m_dct_iCategory_to_bGrabbable;
         //--------------------------------------------------------

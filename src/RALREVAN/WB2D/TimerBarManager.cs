@@ -21,7 +21,7 @@ namespace RALREVAN.WB2D
         private static TimerBarManager s_instance;
         public static TimerBarManager Get { get { return s_instance; } }
         public TimerBarManager() { s_instance = this; }
-        ~TimerBarManager() { s_instance = null; }
+        ~TimerBarManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         //--------------------------------------------------------
 
     }

@@ -21,7 +21,7 @@ namespace RALREVAN.WB2D
         private static ToolFactory s_instance;
         public static new ToolFactory Get { get { return s_instance; } }
         public ToolFactory() { s_instance = this; }
-        ~ToolFactory() { s_instance = null; }
+        ~ToolFactory() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         //--------------------------------------------------------
         public virtual new ToolContextMenu_PlaceObject CreateToolContextMenu_PlaceObject(Tool_PlaceObject pTool, bool bAllowFlip, bool bAllowCycleArt, bool bDisableCycleArt, bool bAllowSell, bool bAllowStore)
         {

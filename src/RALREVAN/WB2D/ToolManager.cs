@@ -21,7 +21,7 @@ namespace RALREVAN.WB2D
         private static ToolManager s_instance;
         public static new ToolManager Get { get { return s_instance; } }
         public ToolManager() { s_instance = this; }
-        ~ToolManager() { s_instance = null; }
+        ~ToolManager() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         //--------------------------------------------------------
     }
 }

@@ -23,7 +23,7 @@ namespace RALREVAN.WB2D
         private static WorldCuller s_instance;
         public static WorldCuller Get { get { return s_instance; } }
         public WorldCuller() { s_instance = this; }
-        ~WorldCuller() { s_instance = null; }
+        ~WorldCuller() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         //--------------------------------------------------------
         Vector2 m_vScreenSize;
         /// <summary>

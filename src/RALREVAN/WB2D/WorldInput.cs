@@ -21,7 +21,7 @@ namespace RALREVAN.WB2D
         private static WorldInput s_instance;
         public static WorldInput Get { get { return s_instance; } }
         public WorldInput() { s_instance = this; }
-        ~WorldInput() { s_instance = null; }
+        ~WorldInput() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
         //--------------------------------------------------------
         GameObject m_pTK2DRoot;
         TouchableView m_pTouchableView;

@@ -52,7 +52,7 @@ namespace RALREVAN.WB2D
 
         ~WorldMapExpansionManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion CONSTRUCTORS
 

@@ -35,7 +35,7 @@ namespace RALREVAN.WB2D
 
         ~WorldObjectSpecManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion CONSTRUCTORS		
 

@@ -25,7 +25,7 @@ namespace RALREVAN.WB2D
 
         ~WorldSurfaceManager()
         {
-            s_instance = null;
+            if (ReferenceEquals(s_instance, this)) s_instance = null;
         }
         #endregion CONSTRUCTORS
 

@@ -69,7 +69,7 @@ namespace RALREVAN.WB2D
 
 		~WorldTerrainView()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static WorldTerrainView Get

@@ -27,7 +27,7 @@ namespace RALREVAN.WB2D
 
 		~WorldTextView()
 		{
-			s_instance = null;
+			if (ReferenceEquals(s_instance, this)) s_instance = null;
 		}
 
 		public static WorldTextView Get
