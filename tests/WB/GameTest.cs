@@ -47,7 +47,6 @@ namespace Tests.WB
         {
             Console.SetOut(m_pConsole);
             m_pOutput.WriteLine(m_pLog.ToString());
-            KeepComponentsFromFinalizing();
             HostLoop.ClearScene();
             Directory.Delete(m_strFolder, true);
         }
@@ -57,12 +56,6 @@ namespace Tests.WB
         protected void StartGame(int iServerPort = 0)
         {
             Application.persistentDataPath = m_strFolder;
-            // A component's finalizer clears its singleton, whichever instance that holds: the
-            // components of earlier starts in this process are finalized now, and the ones the
-            // new start replaces are kept from it.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
-            KeepComponentsFromFinalizing();
             RALREVAN.WB.GameLogic pPrevious = RALREVAN.WB.GameLogic.Get;
             // Each start of the program is a process of its own: the HUD's static cache of text
             // widths starts empty.
@@ -99,19 +92,6 @@ namespace Tests.WB
             }
             Assert.True(RALREVAN.WB.GameLogic.Get.IsSceneStartupComplete(), "The world did not stand after 1800 frames");
             Frames(30);
-        }
-
-        // The singletons the game holds now (each class's s_instance); the next start replaces
-        // them.
-        private static void KeepComponentsFromFinalizing()
-        {
-            foreach (Type pType in typeof(GameComponent).Assembly.GetTypes())
-            {
-                FieldInfo pField = pType.ContainsGenericParameters ? null : pType.GetField("s_instance", BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                object pInstance = pField != null && !pField.FieldType.IsValueType ? pField.GetValue(null) : null;
-                if (pInstance != null)
-                    GC.SuppressFinalize(pInstance);
-            }
         }
 
         private static void ClearStatic(Type pType, string strField)
