@@ -284,12 +284,12 @@ namespace RALREVAN.WB
             yield return ServerCommunication.Get.GetSaveGameList(pResult);
 
             // Any non-zero response code is handed to the error handler and no entries are
-            // created.
+            // created; neither are they when no payload was merged.
             if (pResult.responseCode != 0)
             {
                 GameLogic.Get.HandleError(pResult.message);
             }
-            else
+            else if (pResult.data != null)
             {
 
                 m_lst_pSavedGames.AddRange(pResult.data.SaveGames);
