@@ -80,11 +80,13 @@ namespace RALREVAN
         { pStringPrefix.Append(0 >= lst_lst_pNode[i].Count ? "   " : "|  "); }
         strPrintThis = pStringPrefix.Append("+- ").Append(pNode_Root.Type != ConditionNode.NodeType.Leaf ? pNode_Root.Type.ToString() : pNode_Root.Condition).Append("[").Append(!pNode_Root.TruthValue ? "F" : "T").Append("]").ToString();
         if(bPrintOneString) { strOneString += (strPrintThis + "\n"); }
+        else { UnityEngine.Debug.Log(strPrintThis); }
         lst_pNextLayer = new System.Collections.Generic.List<ConditionNode>();
         if(null != pNode_Root.LeftNode) { lst_pNextLayer.Add(pNode_Root.LeftNode); }
         if(null != pNode_Root.RightNode) { lst_pNextLayer.Add(pNode_Root.RightNode); }
         lst_lst_pNode.Add(lst_pNextLayer);
       }
+      if(bPrintOneString) { UnityEngine.Debug.Log(strOneString); }
     }
     public bool SetTruthValueAndPropagateToAncestors(ConditionNode pNode, bool bValue)
     {
