@@ -540,7 +540,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_NotifyStepCompleted(Dictionary<byte, string> parameters,
                                                                    string strFileAndScript)
         {
-            string strStepKey = GetParameter(parameters, "StepKey");
+            string strStepKey = GetParameter(parameters, "StepKey", strFileAndScript);
             ActionTracker.Get.TrackAction(strStepKey);
 
             yield break;
@@ -549,12 +549,12 @@ namespace Game
         private IEnumerator RunDirectorCommand_LogTutorialStep(Dictionary<byte, string> parameters,
                                                        string strFileAndScript)
         {
-            string strModuleNames = GetParameter(parameters, "ModuleNames");
+            string strModuleNames = GetParameter(parameters, "ModuleNames", strFileAndScript);
             // The module list is comma-separated, with spaces removed. Each name must match a
             // TutorialStep value, and all of them are logged with the same skipped flag.
             string[] strModuleNameArray = strModuleNames.Split_CommaSeparated_RemoveSpaces();
-            string strSkipped = GetParameter(parameters, "Skipped");
-            string strSkippedCondition = GetParameter(parameters, "SkippedCondition");
+            string strSkipped = GetParameter(parameters, "Skipped", strFileAndScript);
+            string strSkippedCondition = GetParameter(parameters, "SkippedCondition", strFileAndScript);
 
             bool bSkipped = false;
             // An explicit Skipped value takes precedence. SkippedCondition is evaluated only when
@@ -605,8 +605,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForObjectSelection(Dictionary<byte, string> parameters,
                                                                                   string strFileAndScript)
         {
-            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForObjectSelection(strUniqueWorldObjectID, strAnalyticEvent);
 
@@ -616,7 +616,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearAnalyticEventForObjectSelection(Dictionary<byte, string> parameters,
                                                                                     string strFileAndScript)
         {
-            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID");
+            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
 
             TutorialManager.Get.ClearAnalyticEventForObjectSelection(strUniqueWorldObjectID);
 
@@ -626,8 +626,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForObjectDraggedOutOfVault(Dictionary<byte, string> parameters,
                                                                                           string strFileAndScript)
         {
-            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForObjectDraggedOutOfVault(strUniqueWorldObjectID, strAnalyticEvent);
 
@@ -637,7 +637,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearAnalyticEventForObjectDraggedOutOfVault(Dictionary<byte, string> parameters,
                                                                                             string strFileAndScript)
         {
-            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID");
+            string strUniqueWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
 
             TutorialManager.Get.ClearAnalyticEventForObjectDraggedOutOfVault(strUniqueWorldObjectID);
 
@@ -647,7 +647,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForClosingVaultWithoutDrag(Dictionary<byte, string> parameters,
                                                                                           string strFileAndScript)
         {
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForClosingVaultWithoutDrag(strAnalyticEvent);
 
@@ -665,8 +665,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForOpeningNotEnoughResourcesMenu(Dictionary<byte, string> parameters,
                                                                                                 string strFileAndScript)
         {
-            string strContext = GetParameter(parameters, "Context");
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForOpeningNotEnoughResourcesMenu(strContext, strAnalyticEvent);
 
@@ -676,7 +676,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearAnalyticEventForOpeningNotEnoughResourcesMenu(Dictionary<byte, string> parameters,
                                                                                                   string strFileAndScript)
         {
-             string strContext = GetParameter(parameters, "Context");
+             string strContext = GetParameter(parameters, "Context", strFileAndScript);
 
              TutorialManager.Get.ClearAnalyticEventForOpeningNotEnoughResourcesMenu(strContext);
 
@@ -686,8 +686,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForClosingNotEnoughResourcesMenuWithoutPurchase(Dictionary<byte, string> parameters,
                                                                                                                 string strFileAndScript)
         {
-            string strContext = GetParameter(parameters, "Context");
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForClosingNotEnoughResourcesMenuWithoutPurchase(strContext, strAnalyticEvent);
 
@@ -697,7 +697,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearAnalyticEventForClosingNotEnoughResourcesMenuWithoutPurchase(Dictionary<byte, string> parameters,
                                                                                                                   string strFileAndScript)
         {
-            string strContext = GetParameter(parameters, "Context");
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
 
             TutorialManager.Get.ClearAnalyticEventForClosingNotEnoughResourcesMenuWithoutPurchase(strContext);
 
@@ -707,8 +707,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForPurchasingInNotEnoughResourcesMenu(Dictionary<byte, string> parameters,
                                                                                                      string strFileAndScript)
         {
-            string strContext = GetParameter(parameters, "Context");
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForPurchasingInNotEnoughResourcesMenu(strContext, strAnalyticEvent);
 
@@ -718,7 +718,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearAnalyticEventForPurchasingInNotEnoughResourcesMenu(Dictionary<byte, string> parameters,
                                                                                                        string strFileAndScript)
         {
-            string strContext = GetParameter(parameters, "Context");
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
 
             TutorialManager.Get.ClearAnalyticEventForPurchasingInNotEnoughResourcesMenu(strContext);
 
@@ -728,7 +728,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForAttemptToClearClearable(Dictionary<byte, string> parameters,
                                                                                           string strFileAndScript)
         {
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForAttemptToClearClearable(strAnalyticEvent);
 
@@ -746,7 +746,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForConfirmingRoadPlacement(Dictionary<byte, string> parameters,
                                                                                           string strFileAndScript)
         {
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForConfirmingRoadPlacement(strAnalyticEvent);
 
@@ -764,7 +764,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForCancelingRoadPlacement(Dictionary<byte, string> parameters,
                                                                                          string strFileAndScript)
         {
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForCancelingRoadPlacement(strAnalyticEvent);
 
@@ -782,8 +782,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetAnalyticEventForButtonPressed(Dictionary<byte, string> parameters,
                                                                                 string strFileAndScript)
         {
-            string strButtonContext = GetParameter(parameters, "ButtonContext");
-            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent");
+            string strButtonContext = GetParameter(parameters, "ButtonContext", strFileAndScript);
+            string strAnalyticEvent = GetParameter(parameters, "AnalyticEvent", strFileAndScript);
 
             TutorialManager.Get.SetAnalyticEventForButtonPressed(strButtonContext, strAnalyticEvent);
 
@@ -793,7 +793,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearAnalyticEventForButtonPressed(Dictionary<byte, string> parameters,
                                                                                   string strFileAndScript)
         {
-            string strButtonContext = GetParameter(parameters, "ButtonContext");
+            string strButtonContext = GetParameter(parameters, "ButtonContext", strFileAndScript);
 
             TutorialManager.Get.ClearAnalyticEventForButtonPressed(strButtonContext);
 
@@ -803,8 +803,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_SetActionForButtonPressed(Dictionary<byte, string> parameters,
                                                                          string strFileAndScript)
         {
-            string strButtonContext = GetParameter(parameters, "ButtonContext");
-            string strAction = GetParameter(parameters, "Action");
+            string strButtonContext = GetParameter(parameters, "ButtonContext", strFileAndScript);
+            string strAction = GetParameter(parameters, "Action", strFileAndScript);
 
             TutorialManager.Get.SetActionForButtonPressed(strButtonContext, strAction);
 
@@ -814,7 +814,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_ClearActionForButtonPressed(Dictionary<byte, string> parameters,
                                                                            string strFileAndScript)
         {
-            string strButtonContext = GetParameter(parameters, "ButtonContext");
+            string strButtonContext = GetParameter(parameters, "ButtonContext", strFileAndScript);
 
             TutorialManager.Get.ClearActionForButtonPressed(strButtonContext);
 
@@ -824,11 +824,11 @@ namespace Game
         private IEnumerator RunDirectorCommand_CreateIndicatorOnBuilding(Dictionary<byte, string> parameters,
                                                                          string strFileAndScript)
         {
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
             // InstanceID is required here; a missing parameter makes int.Parse throw.
-            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID"));
-            string strRemovalCondition = GetParameter(parameters, "RemovalCondition");
-            string strDelay = GetParameter(parameters, "Delay");
+            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID", strFileAndScript));
+            string strRemovalCondition = GetParameter(parameters, "RemovalCondition", strFileAndScript);
+            string strDelay = GetParameter(parameters, "Delay", strFileAndScript);
             // A missing Delay means zero, so the indicator is shown right away.
             float fDelay = (strDelay == null) ? 0 : float.Parse(strDelay);
 
@@ -842,8 +842,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_DestroyIndicatorOnBuilding(Dictionary<byte, string> parameters,
                                                                           string strFileAndScript)
         {
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID"));
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID", strFileAndScript));
 
             BuildingObject_Game pBuildingObject = GetWorldObject(strWorldObjectID, iInstanceID) as BuildingObject_Game;
 
@@ -865,8 +865,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_CreateStarterPersonAtSpecialLocation(Dictionary<byte, string> parameters, 
                                                                                     string strFileAndScript)
         {
-            string strSpecialLocation = GetParameter(parameters, "SpecialLocation");
-            bool bUseExactLocation = bool.Parse(GetParameter(parameters, "UseExactLocation"));
+            string strSpecialLocation = GetParameter(parameters, "SpecialLocation", strFileAndScript);
+            bool bUseExactLocation = bool.Parse(GetParameter(parameters, "UseExactLocation", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_CreateStarterPersonAtLocation(WorldMap.Get.GetSpecialGridLocation(strSpecialLocation).ToV2(), bUseExactLocation)));
         }
@@ -874,10 +874,10 @@ namespace Game
         private IEnumerator RunDirectorCommand_CreateStarterPersonAtWorldObject(Dictionary<byte, string> parameters,
                                                                                 string strFileAndScript)
         {
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID"));
-            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey");
-            bool bUseExactLocation = bool.Parse(GetParameter(parameters, "UseExactLocation"));
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID", strFileAndScript));
+            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey", strFileAndScript);
+            bool bUseExactLocation = bool.Parse(GetParameter(parameters, "UseExactLocation", strFileAndScript));
 
             WorldObject pWorldObject = GetWorldObject(strWorldObjectID, iInstanceID);
             // The offset key is turned into a grid offset from the object's grid location.
@@ -908,15 +908,15 @@ namespace Game
         private IEnumerator RunDirectorCommand_CreateStarterPersonSpeechBubble(Dictionary<byte, string> parameters,
                                                                                string strFileAndScript)
         {
-            string strTextKey = GetParameter(parameters, "TextKey");
-            string strContext = GetParameter(parameters, "Context");
-            bool bFocusView = bool.Parse(GetParameter(parameters, "FocusView"));
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            string strInstanceID = GetParameter(parameters, "InstanceID");
+            string strTextKey = GetParameter(parameters, "TextKey", strFileAndScript);
+            string strContext = GetParameter(parameters, "Context", strFileAndScript);
+            bool bFocusView = bool.Parse(GetParameter(parameters, "FocusView", strFileAndScript));
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            string strInstanceID = GetParameter(parameters, "InstanceID", strFileAndScript);
             // InstanceID is optional for speech bubbles and defaults to 0.
             int iInstanceID = (!string.IsNullOrEmpty(strInstanceID)) ? int.Parse(strInstanceID) : 0;            
-            string strBuildingFocusGridKey = GetParameter(parameters, "BuildingFocusGridKey");
-            string strPersonFocusGridKey = GetParameter(parameters, "PersonFocusGridKey");
+            string strBuildingFocusGridKey = GetParameter(parameters, "BuildingFocusGridKey", strFileAndScript);
+            string strPersonFocusGridKey = GetParameter(parameters, "PersonFocusGridKey", strFileAndScript);
             Person_Game pStarterPerson = TutorialManager.Get.GetStarterPerson();
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_CreateSpeechBubbleOnPerson(pStarterPerson, strTextKey, strContext, bFocusView,
@@ -945,12 +945,12 @@ namespace Game
         private IEnumerator RunDirectorCommand_PlaceStructureFromVault(Dictionary<byte, string> parameters,
                                                                        string strFileAndScript)
         {
-            string strTextKey_Prompt = GetParameter(parameters, "TextKey_Prompt");
-            string strCardSpecID = GetParameter(parameters, "CardSpecID");
-            string strCardFilterType = GetParameter(parameters, "CardFilterType");
-            string strFinishCondition = GetParameter(parameters, "FinishCondition");
-            bool bSimplePresentation = bool.Parse(GetParameter(parameters, "SimplePresentation"));
-            string strArrowDelay = GetParameter(parameters, "ArrowDelay");
+            string strTextKey_Prompt = GetParameter(parameters, "TextKey_Prompt", strFileAndScript);
+            string strCardSpecID = GetParameter(parameters, "CardSpecID", strFileAndScript);
+            string strCardFilterType = GetParameter(parameters, "CardFilterType", strFileAndScript);
+            string strFinishCondition = GetParameter(parameters, "FinishCondition", strFileAndScript);
+            bool bSimplePresentation = bool.Parse(GetParameter(parameters, "SimplePresentation", strFileAndScript));
+            string strArrowDelay = GetParameter(parameters, "ArrowDelay", strFileAndScript);
             // The arrow delay is optional and defaults to zero, which makes the vault pulse appear
             // on the first idle frame.
             float fArrowDelay = (strArrowDelay == null) ? 0f : float.Parse(strArrowDelay);
@@ -1209,9 +1209,9 @@ namespace Game
         private IEnumerator RunDirectorCommand_FocusAndZoomOnLastUpgradedBuilding(Dictionary<byte, string> parameters,
                                                                                   string strFileAndScript)
         {
-            string strSeekContext = GetParameter(parameters, "SeekContext");
-            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey");
-            float fZoomLevel = float.Parse(GetParameter(parameters, "ZoomLevel"));
+            string strSeekContext = GetParameter(parameters, "SeekContext", strFileAndScript);
+            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey", strFileAndScript);
+            float fZoomLevel = float.Parse(GetParameter(parameters, "ZoomLevel", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(Handle_FocusAndZoomOnWorldObject(TutorialManager.Get.GetLastUpgradedBuilding(),
                                                                                           strSeekContext,
@@ -1577,9 +1577,9 @@ namespace Game
         private IEnumerator RunDirectorCommand_CreateIndicatorOnFirstOpenProductionStructure(Dictionary<byte, string> parameters,
                                                                                              string strFileAndScript)
         {
-            string strProductionStructureID = GetParameter(parameters, "ProductionStructureID");
-            string strRemovalCondition = GetParameter(parameters, "RemovalCondition");
-            string strDelay = GetParameter(parameters, "Delay");
+            string strProductionStructureID = GetParameter(parameters, "ProductionStructureID", strFileAndScript);
+            string strRemovalCondition = GetParameter(parameters, "RemovalCondition", strFileAndScript);
+            string strDelay = GetParameter(parameters, "Delay", strFileAndScript);
             float fDelay = (strDelay == null) ? 0 : float.Parse(strDelay);
 
             List<RALREVAN.WB.ProductionStructure> lst_pStructures = ProductionStructureManager.Get.GetProductionStructures(strProductionStructureID);
@@ -1602,9 +1602,9 @@ namespace Game
         private IEnumerator RunDirectorCommand_CreateIndicatorOnFirstHarvestableProductionStructure(Dictionary<byte, string> parameters,
                                                                                                     string strFileAndScript)
         {
-            string strProductionStructureID = GetParameter(parameters, "ProductionStructureID");
-            string strRemovalCondition = GetParameter(parameters, "RemovalCondition");
-            string strDelay = GetParameter(parameters, "Delay");
+            string strProductionStructureID = GetParameter(parameters, "ProductionStructureID", strFileAndScript);
+            string strRemovalCondition = GetParameter(parameters, "RemovalCondition", strFileAndScript);
+            string strDelay = GetParameter(parameters, "Delay", strFileAndScript);
             float fDelay = (strDelay == null) ? 0 : float.Parse(strDelay);
 
             List<RALREVAN.WB.ProductionStructure> lst_pStructures = ProductionStructureManager.Get.GetProductionStructures(strProductionStructureID);
@@ -1652,8 +1652,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_Transition_ResourceStoreDisplay(Dictionary<byte, string> parameters,
                                                                                string strFileAndScript)
         {
-            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn"));
-            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime"));
+            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn", strFileAndScript));
+            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(HUD.Get.Handle_Transition_ResourceStoreDisplay(bTransitionOn,
                                                                                                                      fTransitionTime)));
@@ -1662,8 +1662,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_Transition_LevelBar(Dictionary<byte, string> parameters,
                                                                    string strFileAndScript)
         {
-            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn"));
-            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime"));
+            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn", strFileAndScript));
+            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(HUD.Get.Handle_Transition_LevelBar(bTransitionOn,
                                                                                                         fTransitionTime)));
@@ -1672,8 +1672,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_Transition_VaultButton(Dictionary<byte, string> parameters,
                                                                       string strFileAndScript)
         {
-            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn"));
-            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime"));
+            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn", strFileAndScript));
+            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(HUD.Get.Handle_Transition_VaultDisplay(bTransitionOn,
                                                                                                                      fTransitionTime)));
@@ -1682,8 +1682,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_Transition_MainButton(Dictionary<byte, string> parameters,
                                                                       string strFileAndScript)
         {
-            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn"));
-            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime"));
+            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn", strFileAndScript));
+            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(HUD.Get.Handle_Transition_MainButton(bTransitionOn,
                                                                                                                      fTransitionTime)));
@@ -1692,10 +1692,10 @@ namespace Game
         private IEnumerator RunDirectorCommand_Transition_HUDBackplate(Dictionary<byte, string> parameters,
                                                                        string strFileAndScript)
         {
-            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn"));
-            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime"));
-            float fEndAlpha = float.Parse(GetParameter(parameters, "EndAlpha"));
-            string strBackplateMode = GetParameter(parameters, "BackplateMode");
+            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn", strFileAndScript));
+            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime", strFileAndScript));
+            float fEndAlpha = float.Parse(GetParameter(parameters, "EndAlpha", strFileAndScript));
+            string strBackplateMode = GetParameter(parameters, "BackplateMode", strFileAndScript);
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(HUD.Get.Handle_Transition_Backplate(bTransitionOn, fTransitionTime, fEndAlpha, strBackplateMode)));
         }
@@ -1703,8 +1703,8 @@ namespace Game
         private IEnumerator RunDirectorCommand_Transition_RollDisplay(Dictionary<byte, string> parameters,
                                                                       string strFileAndScript)
         {
-            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn"));
-            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime"));
+            bool bTransitionOn = bool.Parse(GetParameter(parameters, "TransitionOn", strFileAndScript));
+            float fTransitionTime = float.Parse(GetParameter(parameters, "TransitionTime", strFileAndScript));
 
             yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(HUD.Get.Handle_Transition_RollHUD(bTransitionOn, fTransitionTime)));
         }
@@ -1712,7 +1712,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_PulseLevelBarDisplay(Dictionary<byte, string> parameters,
                                                                     string strFileAndScript)
         {
-            bool bOn = bool.Parse(GetParameter(parameters, "On"));
+            bool bOn = bool.Parse(GetParameter(parameters, "On", strFileAndScript));
 
             HUD.Get.PulseLevelBarDisplay(bOn);
 
@@ -1722,7 +1722,7 @@ namespace Game
         private IEnumerator RunDirectorCommand_RunHUDScriptedPresentation(Dictionary<byte, string> parameters,
                                                                          string strFileAndScript)
         {
-            string strPresentationContext = GetParameter(parameters, "PresentationContext");
+            string strPresentationContext = GetParameter(parameters, "PresentationContext", strFileAndScript);
 
             HUD.Get.StartScriptedPresentation(strPresentationContext);
 
@@ -1853,7 +1853,7 @@ namespace Game
 
             // The wait ends on a touch or when the decal menu is no longer showing. If the menu is
             // already closed, it ends on the first check.
-            while (!m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Waiting] && Menu_DecalSelection.Get.Showing)
+            while (m_dct_eType_to_bInputReceived.ContainsKey(DirectorUserInput.InputType.Waiting) && !m_dct_eType_to_bInputReceived[DirectorUserInput.InputType.Waiting] && Menu_DecalSelection.Get.Showing)
             {
                 yield return CoroutineCaches.NextFrame;
             }

@@ -129,7 +129,7 @@ namespace RALREVAN.WB
         #region Director Commands
         IEnumerator RunDirectorCommand_SendAction(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strAction = GetParameter(parameters, "Action");
+            string strAction = GetParameter(parameters, "Action", strFileAndScript);
 
             EventHandler.Get.Notify_ActionOccurred(strAction, 1, false);
             yield break;
@@ -137,7 +137,7 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_OpenMenu(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenu = GetParameter(parameters, "Menu");
+            string strMenu = GetParameter(parameters, "Menu", strFileAndScript);
 
             bool bSuccess = OpenMenu(strMenu);
             yield break;
@@ -145,7 +145,7 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_CloseMenu(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strMenu = GetParameter(parameters, "Menu");
+            string strMenu = GetParameter(parameters, "Menu", strFileAndScript);
 
             bool bSuccess = CloseMenu(strMenu);
             yield break;
@@ -153,15 +153,15 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_FocusViewOnSpecialLocation(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strSpecialLocation = GetParameter(parameters, "SpecialLocation");
-            string strSeekContext = GetParameter(parameters, "SeekContext");
+            string strSpecialLocation = GetParameter(parameters, "SpecialLocation", strFileAndScript);
+            string strSeekContext = GetParameter(parameters, "SeekContext", strFileAndScript);
             // WaitForSettle has no default; a missing value makes bool.Parse throw.
-            bool bWaitForSettle = bool.Parse(GetParameter(parameters, "WaitForSettle"));
+            bool bWaitForSettle = bool.Parse(GetParameter(parameters, "WaitForSettle", strFileAndScript));
 
-            string strQuitOnSkipFlag = GetParameter(parameters, "QuitOnSkipFlag");
+            string strQuitOnSkipFlag = GetParameter(parameters, "QuitOnSkipFlag", strFileAndScript);
             bool bQuitOnSkipFlag = string.IsNullOrEmpty(strQuitOnSkipFlag) ? false : bool.Parse(strQuitOnSkipFlag);
 
-            string strZoomLevel = GetParameter(parameters, "ZoomLevel");
+            string strZoomLevel = GetParameter(parameters, "ZoomLevel", strFileAndScript);
             // A missing zoom level becomes 0, but an empty string is passed to float.Parse and
             // throws, unlike QuitOnSkipFlag, which treats empty as false.
             float fZoomLevel = strZoomLevel == null ? 0 : float.Parse(strZoomLevel);
@@ -172,14 +172,14 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_FocusViewOnSpecificGridLocation(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strGridLocation = GetParameter(parameters, "GridLocation");
-            string strSeekContext = GetParameter(parameters, "SeekContext");
-            bool bWaitForSettle = bool.Parse(GetParameter(parameters, "WaitForSettle"));
+            string strGridLocation = GetParameter(parameters, "GridLocation", strFileAndScript);
+            string strSeekContext = GetParameter(parameters, "SeekContext", strFileAndScript);
+            bool bWaitForSettle = bool.Parse(GetParameter(parameters, "WaitForSettle", strFileAndScript));
 
-            string strQuitOnSkipFlag = GetParameter(parameters, "QuitOnSkipFlag");
+            string strQuitOnSkipFlag = GetParameter(parameters, "QuitOnSkipFlag", strFileAndScript);
             bool bQuitOnSkipFlag = string.IsNullOrEmpty(strQuitOnSkipFlag) ? false : bool.Parse(strQuitOnSkipFlag);
 
-            string strZoomLevel = GetParameter(parameters, "ZoomLevel");
+            string strZoomLevel = GetParameter(parameters, "ZoomLevel", strFileAndScript);
             float fZoomLevel = strZoomLevel == null ? 0 : float.Parse(strZoomLevel);
 
             string[] aryGridLocation = Text.GetStringArray(strGridLocation);
@@ -194,22 +194,22 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_FocusViewOnWorldObject(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID"));
-            string strSeekContext = GetParameter(parameters, "SeekContext");
-            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey");
-            bool bWaitForSettle = bool.Parse(GetParameter(parameters, "WaitForSettle"));
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID", strFileAndScript));
+            string strSeekContext = GetParameter(parameters, "SeekContext", strFileAndScript);
+            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey", strFileAndScript);
+            bool bWaitForSettle = bool.Parse(GetParameter(parameters, "WaitForSettle", strFileAndScript));
 
-            string strQuitOnSkipFlag = GetParameter(parameters, "QuitOnSkipFlag");
+            string strQuitOnSkipFlag = GetParameter(parameters, "QuitOnSkipFlag", strFileAndScript);
             bool bQuitOnSkipFlag = string.IsNullOrEmpty(strQuitOnSkipFlag) ? false : bool.Parse(strQuitOnSkipFlag);
 
-            string strZoomLevel = GetParameter(parameters, "ZoomLevel");
+            string strZoomLevel = GetParameter(parameters, "ZoomLevel", strFileAndScript);
             float fZoomLevel = strZoomLevel == null ? 0 : float.Parse(strZoomLevel);
 
-            string strAvoidUI = GetParameter(parameters, "AvoidUI");
+            string strAvoidUI = GetParameter(parameters, "AvoidUI", strFileAndScript);
             bool bAvoidUI = (strAvoidUI != null) ? bool.Parse(strAvoidUI) : false;
 
-            string strUseHitDetectionCenter = GetParameter(parameters, "UseHitDetectionCenter");
+            string strUseHitDetectionCenter = GetParameter(parameters, "UseHitDetectionCenter", strFileAndScript);
             bool bUseHitDetectionCenter = (strUseHitDetectionCenter != null) ? bool.Parse(strUseHitDetectionCenter) : false;
 
             System.Nullable<Vector2> vScreenRatio = null;
@@ -270,7 +270,7 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_ClearActions(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strActions = GetParameter(parameters, "Actions");
+            string strActions = GetParameter(parameters, "Actions", strFileAndScript);
             // Each comma-separated entry is trimmed before clearing, so "a, b" clears "a" and "b".
             string[] ary_strActionTokens = strActions.Split(',');
             foreach (string strCurAction in ary_strActionTokens)
@@ -283,7 +283,7 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_WaitForLevelUp(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            int iLevel = int.Parse(GetParameter(parameters, "Level"));
+            int iLevel = int.Parse(GetParameter(parameters, "Level", strFileAndScript));
             // The wait also holds while a level-up is queued or still being presented, so the
             // script resumes only after the player has seen the popup, not merely once the level
             // number has been reached.
@@ -305,9 +305,9 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_UnlockBuildingOrderTypeEarly(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strTypeID = GetParameter(parameters, "TypeID");
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID"));
+            string strTypeID = GetParameter(parameters, "TypeID", strFileAndScript);
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID", strFileAndScript));
             BuildingOrderManager.Get.UnlockOrderTypeEarly(strTypeID, strWorldObjectID, iInstanceID);
 
             yield break;
@@ -315,9 +315,9 @@ namespace RALREVAN.WB
 
         IEnumerator RunDirectorCommand_SendLocalInboxMessage(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strSpecialSenderID = GetParameter(parameters, "SpecialSenderID");
-            string strMessageContext = GetParameter(parameters, "MessageContext");
-            string strResourceString = GetParameter(parameters, "ResourceString");
+            string strSpecialSenderID = GetParameter(parameters, "SpecialSenderID", strFileAndScript);
+            string strMessageContext = GetParameter(parameters, "MessageContext", strFileAndScript);
+            string strResourceString = GetParameter(parameters, "ResourceString", strFileAndScript);
 
             SocialMessage.MessageData pMessageData = new SocialMessage.MessageData();
             pMessageData.MessageContext = strMessageContext;

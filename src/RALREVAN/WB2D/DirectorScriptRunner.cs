@@ -97,9 +97,9 @@ namespace RALREVAN.WB2D
 
         private IEnumerator RunDirectorCommand_ShowTutorialArrow(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-		    string strLocationContext = GetParameter(parameters, "Location");
-		    string strDirection = GetParameter(parameters, "Direction");
-		    string strFulfillContext = GetParameter(parameters, "Fulfill");
+		    string strLocationContext = GetParameter(parameters, "Location", strFileAndScript);
+		    string strDirection = GetParameter(parameters, "Direction", strFileAndScript);
+		    string strFulfillContext = GetParameter(parameters, "Fulfill", strFileAndScript);
 
 		    // Enum.Parse throws if Direction does not name a PointDirection value.
 		    TutorialArrow.PointDirection ePointDirection = (TutorialArrow.PointDirection)System.Enum.Parse(typeof(TutorialArrow.PointDirection), strDirection);
@@ -121,11 +121,11 @@ namespace RALREVAN.WB2D
 
         private IEnumerator RunDirectorCommand_FocusAndZoomOnWorldObject(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strWorldObjectID = GetParameter(parameters, "WorldObjectID");
-            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID"));
-            string strSeekContext = GetParameter(parameters, "SeekContext");
-            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey");
-            string strZoomLevel = GetParameter(parameters, "ZoomLevel");
+            string strWorldObjectID = GetParameter(parameters, "WorldObjectID", strFileAndScript);
+            int iInstanceID = int.Parse(GetParameter(parameters, "InstanceID", strFileAndScript));
+            string strSeekContext = GetParameter(parameters, "SeekContext", strFileAndScript);
+            string strOffsetGridKey = GetParameter(parameters, "OffsetGridKey", strFileAndScript);
+            string strZoomLevel = GetParameter(parameters, "ZoomLevel", strFileAndScript);
             // A missing ZoomLevel means zoom level 0; InstanceID must parse or int.Parse throws.
             float fZoomLevel = (strZoomLevel == null) ? 0.0f : float.Parse(strZoomLevel);
 
@@ -136,8 +136,8 @@ namespace RALREVAN.WB2D
 
         private IEnumerator RunDirectorCommand_FocusAndZoomOnGridLocation(Dictionary<byte, string> parameters, string strFileAndScript)
         {
-            string strLocation = GetParameter(parameters, "GridLocation");
-            string strSeekContext = GetParameter(parameters, "SeekContext");
+            string strLocation = GetParameter(parameters, "GridLocation", strFileAndScript);
+            string strSeekContext = GetParameter(parameters, "SeekContext", strFileAndScript);
 
             string[] ary_strLocation = RALREVAN.Util.Text.GetStringArray(strLocation);
             // GridLocation needs at least two integer parts, x then y.
