@@ -25,7 +25,7 @@ namespace Game
 
 		~CardInventory()
 		{
-			s_instance	= null;
+			if (ReferenceEquals(s_instance, this)) s_instance	= null;
 		}
 
 		static public	CardInventory	Get				{ get { return s_instance; } }
@@ -192,7 +192,7 @@ namespace Game
 				}
 				// While a level-up is queued, the current level does not count as reached yet, so
 				// the unlock level must be strictly below it.
-				return iLevel > this.GetLevelOfNextUnlock(pCardSpec);
+				return iLevel > this.GetLevelOfFirstUnlock(pCardSpec);
 			}
 			else
 			{

@@ -17,7 +17,7 @@ public class CinematicSystem : GameComponent
   /// The most recently constructed instance becomes the one returned by Get.
   /// </summary>
   public CinematicSystem() { s_instance = this; }
-  ~CinematicSystem() { s_instance = null; }
+  ~CinematicSystem() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
   static CinematicSystem() { }
   private static CinematicSystem s_instance;
   public static CinematicSystem Get { get { return s_instance; } }
@@ -544,9 +544,13 @@ public class CinematicSystem : GameComponent
     {
       foreach(var pSprite in lstSprites)
       {
-        // After the pan ends, the sprite rests at start plus EndOffset. StartingOffset is not
-        // added here.
-        pSprite.SetPositionXY(m_dct_pSprite_to_vStartScreenPos[pSprite] + pPanConfig.EndOffset.V2);
+        // After the pan ends, the sprite rests at start plus EndOffset plus any StartingOffset.
+        var vEndOffset = pPanConfig.EndOffset.V2;
+        if (pPanConfig.StartingOffset != null)
+        {
+          vEndOffset += pPanConfig.StartingOffset.V2;
+        }
+        pSprite.SetPositionXY(m_dct_pSprite_to_vStartScreenPos[pSprite] + vEndOffset);
       }
     }
   }

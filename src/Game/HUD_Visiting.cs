@@ -64,7 +64,7 @@ namespace Game
 		
 		/// <summary>
 		/// Set by the instance constructor and cleared by the finalizer, so the newest instance
-		/// wins. The finalizer clears it even if a newer instance has since replaced it.
+		/// wins. The finalizer clears it only while it still refers to that instance.
 		/// </summary>
 		private static HUD_Visiting					s_instance = null;
 		
@@ -132,7 +132,7 @@ namespace Game
 		// Constructor.
 		public HUD_Visiting() : base() { s_instance = this; }
 		static HUD_Visiting() {}
-		~HUD_Visiting() { s_instance = null; }
+		~HUD_Visiting() { if (ReferenceEquals(s_instance, this)) s_instance = null; }
 		
 		
 		// Main interfaces.
@@ -344,9 +344,8 @@ namespace Game
 				else if (m_bPulsingHome == true && TutorialManager.Get.ShouldPulseHomeAndShowArrow() == false)
 				{
 					// End the pulsing.
-					JSON_AssetMap_TK2D.JSON_ViewAnimationConfig pPulseConfig = GetPulseHomeConfig();
-					StartAnimateView(m_pButton_Home.transform, pPulseConfig);
-					StartAnimateView(m_pSprite_Home_Overlay.transform, pPulseConfig);
+					StopAnimateView(m_pButton_Home.transform);
+					StopAnimateView(m_pSprite_Home_Overlay.transform);
 					
 					JSON_Tuning_Game.Tuning_Tutorial.Tuning_TutorialHelp_SpriteAnimation pHelpConfig = JSONData.Get.Tuning_Game.Tutorial.TutorialHelp_SpriteAnimations["HUD_Array_Arrow"];
 					DestroySprite(pHelpConfig.SpriteConfig);
@@ -1020,11 +1019,11 @@ namespace Game
 			
 			// The checkmark is only touched for visitees. It is null when the visitee is a social
 			// friend, since the favourite button was not built.
-			if (GameLogic.Get.UserIsFavorite == true && bPlayerIsVisitee != false)
+			if (GameLogic.Get.UserIsFavorite == true && bPlayerIsVisitee != false && m_pSprite_FavoriteCheckmark != null)
 			{
 				m_pSprite_FavoriteCheckmark.Show();
 			}
-			else if (bPlayerIsVisitee)
+			else if (bPlayerIsVisitee && m_pSprite_FavoriteCheckmark != null)
 			{
 				m_pSprite_FavoriteCheckmark.Hide();
 			}

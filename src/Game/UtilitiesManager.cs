@@ -27,7 +27,7 @@ namespace Game
 
     ~UtilitiesManager()
     {
-      s_instance = null;
+      if (ReferenceEquals(s_instance, this)) s_instance = null;
     }
 
     public void Initialize(Dictionary<string, List<Dictionary<string, string>>> dct_lst_UtilityStructures)
@@ -154,7 +154,12 @@ namespace Game
 
     public void RemoveUtilityStructure(string strWorldObjectID)
     {
-      m_dct_strUtilityID_to_pStructure.Remove(GetUtilityID(strWorldObjectID));
+      string strUtilityID = GetUtilityID(strWorldObjectID);
+      if (strUtilityID == m_strCurrentlyActiveUtility)
+      {
+        StopCurrentProduction();
+      }
+      m_dct_strUtilityID_to_pStructure.Remove(strUtilityID);
     }
 
     private string GetUtilityID(string strWorldObjectID)
