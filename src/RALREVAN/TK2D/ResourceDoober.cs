@@ -266,7 +266,7 @@ namespace RALREVAN.TK2D
                     return;
                 }
 
-                if(m_pDooberBehavior.ShouldSpawnVFX && m_bCreatedVFX == false)
+                if(m_pDooberBehavior.ShouldSpawnVFX && m_pDooberBehavior.DelayVFXUntilFinalMotion == false && m_bCreatedVFX == false)
                 {
                     CreateVFX();
                 }
