@@ -222,7 +222,7 @@ public class ScrollableArea : BaseBehaviour
         // Dragging the bar overrides any swipe. If the finger is down, a release is simulated so
         // the swipe state resets.
         Value = scrollBar.Value;
-        isSwipeScrollingInProgress = false;
+        StopScrollMovement();
         if (isBackgroundButtonDown)
         {
             BackgroundButtonRelease();
@@ -483,7 +483,6 @@ public class ScrollableArea : BaseBehaviour
                 }
                 ContentContainerOffset = swipeScrollingContentDestLocalPos;
             }
-            if (scrollBar != null)
             {
                 float num4 = percent;
                 float num5 = (scrollAxes != Axes.XAxis) ? ContentContainerOffset.y : ContentContainerOffset.x;
@@ -499,7 +498,11 @@ public class ScrollableArea : BaseBehaviour
                 {
                     num4 = num5 / num6;
                 }
-                scrollBar.SetScrollPercentWithoutEvent(num4);
+                percent = num4;
+                if (scrollBar != null)
+                {
+                    scrollBar.SetScrollPercentWithoutEvent(num4);
+                }
             }
         }
     }
