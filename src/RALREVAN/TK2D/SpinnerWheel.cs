@@ -744,7 +744,7 @@ namespace RALREVAN.TK2D
 
 					if (m_jTextConfig != null)
 					{
-						string strSliceText = m_fnGetText( m_jSliceConfig );
+						string strSliceText = (m_fnGetText != null) ? m_fnGetText( m_jSliceConfig ) : null;
 						// The depth is relative to the icon: 0 - 2 = -2, which places the text in
 						// front of the icon.
 						m_pText = new RALREVANText( m_jTextConfig, (float)((int)LocalSpriteDepth.Text_Foreground - (int)LocalSpriteDepth.Icon), m_pSprite_Icon.transform, MTLTK2D.Get.CurrentRenderLayer, strSliceText );
