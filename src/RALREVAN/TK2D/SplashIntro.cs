@@ -427,8 +427,8 @@ namespace RALREVAN.TK2D
 		{
 			base.Notify_DeviceOrientationChanged();
 			
-			// Any non-null pre-download path, even empty, skips rebuilding on rotation.
-			if (this.m_strPreDownloadSplashScreen != null)//were showing pre download media. this is so small it doesnt need to be reloaded
+			// A non-empty pre-download path skips rebuilding on rotation.
+			if (!System.String.IsNullOrEmpty(this.m_strPreDownloadSplashScreen))//were showing pre download media. this is so small it doesnt need to be reloaded
 				return;
 			
 			if (m_pGO_Root != null)
@@ -646,6 +646,7 @@ namespace RALREVAN.TK2D
 		{
 			// Cleanup Predownload Logo/Stuff
 			GameObject.DestroyObject(m_pGO_SplashImage);
+			m_strPreDownloadSplashScreen = null;
 			
 			// Reset regular sprite
 			m_pGO_SplashImage = this.CreateSplashImage(0, SpriteDepths.Get.SplashScreen_MinDepth + 17, 1.0f);
