@@ -60,10 +60,11 @@ namespace RALREVAN.TK2D
             //We use the numbers to calculate an approximate velocity and we "throw" the scroll with this velocity.
             if (m_lst_pTouchRecords.Count > 0)
             {
-                // Velocity is the last move's displacement over this frame's delta. For example,
-                // 12 units at 0.016 s gives 750 units/s before the cap. With no moves recorded,
-                // such as after CancelThrow, the velocity stays zero.
-                m_vThrowVelocity = m_lst_pTouchRecords[m_lst_pTouchRecords.Count - 1].vTouchDisplacement / Time.deltaTime;
+                // Velocity is the last move's displacement over this frame's delta, or over the time
+                // since that move if longer. For example, 12 units at 0.016 s gives 750 units/s before
+                // the cap. With no moves recorded, such as after CancelThrow, the velocity stays zero.
+                TouchRecord pLastTouch = m_lst_pTouchRecords[m_lst_pTouchRecords.Count - 1];
+                m_vThrowVelocity = pLastTouch.vTouchDisplacement / Mathf.Max(Time.deltaTime, Time.time - pLastTouch.fTime);
 
                 Math.CapMagnitude(ref m_vThrowVelocity, m_pConfig.MaxPanSpeed.Float);
             }
