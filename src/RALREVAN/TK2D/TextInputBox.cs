@@ -371,7 +371,7 @@ namespace RALREVAN.TK2D
             {
                 // Any change in the keyboard text shows the cursor, so it doesn't blink out while
                 // the user types.
-                if (m_strKBText != m_kb.text)
+                if (m_strKBText != m_kb.text && m_pSprite_Cursor != null)
                     m_pSprite_Cursor.Show();
 
                 m_strKBText = m_kb.text;
