@@ -276,7 +276,7 @@ namespace RALREVAN.TK2D {
             // The left and top edges start at int.MaxValue so that the first bound passed to
             // UpdateWholeAreaRect always lowers xMin and yMin. The area is rebuilt from the text
             // and icon bounds of each item created below.
-            m_rWholeArea = new Rect(int.MaxValue, int.MaxValue, int.MinValue, int.MinValue);
+            m_rWholeArea = Rect.MinMaxRect(int.MaxValue, int.MaxValue, int.MinValue, int.MinValue);
 
             int iLastItem = 0;
 
@@ -366,10 +366,12 @@ namespace RALREVAN.TK2D {
             }
             else if (m_pConfig.CenterWholeArea && m_lst_pUIResourceCost.Count > 0) {
                 // This centres the whole block on the root offset. For a measured area 100 wide
-                // and 40 tall, the base offset is (-50, -20). The first item's text position minus
-                // the area's corner is then added, so the area's middle lands on the origin.
+                // and 40 tall, the base offset is (-50, -20). The first item's text position (or its
+                // grid position when it has no text) minus the area's corner is then added, so the
+                // area's middle lands on the origin.
                 Vector2 vOffset = new Vector2(Mathf.Floor(-0.5f * m_rWholeArea.width), Mathf.Floor(-0.5f * m_rWholeArea.height));
-                vOffset += m_lst_pUIResourceCost[0].Text_Amount.GetPositionXY() - m_rWholeArea.position;
+                Vector2 vFirstPos = m_lst_pUIResourceCost[0].Text_Amount != null ? m_lst_pUIResourceCost[0].Text_Amount.GetPositionXY() : m_lst_pUIResourceCost[0].Sprite_Icon.GetPositionXY() - m_pConfig.Offset_ResourceIcon.V2;
+                vOffset += vFirstPos - m_rWholeArea.position;
                 m_pRootOffsetObject.transform.SetPositionXY(vOffset);
             }
         }
