@@ -71,8 +71,8 @@ namespace RALREVAN
 
 		/// <summary>
 		/// Offline, the device UTC clock is used in place of the server. When the request fails,
-		/// the old server seconds stay but the device mark moves, so the estimate drifts by the
-		/// time since the last sync.
+		/// the old server seconds and the device mark both stay, so the estimate keeps counting
+		/// from the last sync.
 		/// </summary>
 		public IEnumerator FetchTimeFromServer(Response<TimeResponseData> result)
 		{
@@ -82,7 +82,8 @@ namespace RALREVAN
 			}
 
 			// Taken after the request returns so the estimate counts from when the answer arrived.
-			m_fSecondsOnDevice = Time.realtimeSinceStartup;
+			if (DebugOptions.Get.OfflineMode || result.responseCode == (int)ServerCommunication.ResponseCode.success)
+				m_fSecondsOnDevice = Time.realtimeSinceStartup;
 
 			if (DebugOptions.Get.OfflineMode)
 			{
