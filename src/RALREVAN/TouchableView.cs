@@ -317,7 +317,7 @@ namespace RALREVAN
 					{
 						Handle_TouchMove( new Vector2( t.position.x, Screen.height - t.position.y ), t.fingerId );
 					}
-					else if ( t.phase == TouchPhase.Ended )
+					else if ( t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled )
 					{
 						Handle_TouchUp( new Vector2( t.position.x, Screen.height - t.position.y ), t.fingerId );
 					}
