@@ -119,15 +119,14 @@ namespace RALREVAN.Util
 						// Get the columns (headers) from this row.
 						while ((strHeaderName = GetNextColumn(strText, ref iColPosition, iRowStart + iRowLength - 1, pStringBuilder)) != null)
 						{
-							if (strHeaderName != string.Empty)
-							{
-								lstHeaders.Add(strHeaderName);
-							}
+							// Blank headers keep their position so data columns stay aligned.
+							lstHeaders.Add(strHeaderName);
 						}
 
 						// A row of empty cells does not count as the header row.
-						if (lstHeaders.Count == 0)
+						if (!lstHeaders.Exists(s => s != string.Empty))
 						{
+							lstHeaders.Clear();
 							// Have this skip to another row instead of assuming.
 							continue;
 						}
@@ -147,7 +146,7 @@ namespace RALREVAN.Util
 						for (; iColNumber < lstHeaders.Count; iColNumber++)
 						{
 							string strColData = GetNextColumn(strText, ref iColPosition, iRowStart + iRowLength - 1, pStringBuilder);
-							if (!string.IsNullOrEmpty(strColData))
+							if (!string.IsNullOrEmpty(strColData) && lstHeaders[iColNumber] != string.Empty)
 							{
 								bHasDataInRow = true;
 								string strHeader = lstHeaders[iColNumber];
