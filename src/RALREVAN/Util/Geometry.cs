@@ -127,7 +127,7 @@ public class Geometry {
 					fNumerator = fProg;
 				}
 				
-				fNewYOpposite = fNewYOpposite * fNumerator / fDenomBucket + vEndCorner.y;
+				fNewYOpposite = fNewYOpposite * fNumerator / fDenomBucket - vEndCorner.y;
 			}
 		}
 		
