@@ -304,7 +304,7 @@ namespace RALREVAN.Util
 					pBuilder.Append("&");
 				pBuilder.Append(key);
 				pBuilder.Append("=");
-				pBuilder.Append(requestParams[key]);
+				pBuilder.Append(Uri.EscapeDataString(Convert.ToString(requestParams[key])));
 			}
 			
 			// The body is copied out here, before the first yield, so the builder is free again
