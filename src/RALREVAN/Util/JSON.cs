@@ -72,6 +72,7 @@ namespace RALREVAN.Util
         // TryParse writes 0 on failure, so a reply whose Version is missing or not a number counts
         // as version 0 and goes down the online branch, not the fallback.
         int.TryParse( strVersion, out VersionNumber_OnlineVersion );
+        config.iVersionNumber_OnlineVersion = VersionNumber_OnlineVersion;
       }
       else
       {
@@ -95,9 +96,9 @@ namespace RALREVAN.Util
         }
         else
         {
-          if (File.Exists( config.strPath_CachedVersionInDocuments ))
+          if (File.Exists( Application.persistentDataPath + "/" + config.strPath_CachedVersionInDocuments ))
           {
-            config.Data = JSON.Deserialize<T>( config.strPath_CachedVersionInDocuments );
+            config.Data = JSON.DeserializeFromDocuments<T>( config.strPath_CachedVersionInDocuments );
             config.bNeedToUpdateCachedVersionNumberToOnlineVersionNumber = false;
 
             Debug.LogWarning( "Online version not found. Using cached value." );
@@ -124,9 +125,9 @@ namespace RALREVAN.Util
         }
         else
         {
-          if (File.Exists( config.strPath_CachedVersionInDocuments ))
+          if (File.Exists( Application.persistentDataPath + "/" + config.strPath_CachedVersionInDocuments ))
           {
-            config.Data = JSON.Deserialize<T>( config.strPath_CachedVersionInDocuments );
+            config.Data = JSON.DeserializeFromDocuments<T>( config.strPath_CachedVersionInDocuments );
             config.bNeedToUpdateCachedVersionNumberToOnlineVersionNumber = false;
           }
           else
