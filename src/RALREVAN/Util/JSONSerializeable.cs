@@ -33,6 +33,8 @@ namespace RALREVAN.Util
         }
         private static void CallPostReadOrganizeOnAnyJSONMembers(object obj)
         {
+            if (obj == null)
+                return;
             // A JSON_BaseSimple that has disabled the base step is skipped entirely, so its own
             // override is not called from here either.
             if (obj is JSON_Base)
@@ -47,7 +49,7 @@ namespace RALREVAN.Util
             {
                 Type t = obj.GetType();
                 // Arrays and generic collections are walked element by element, recursing into
-                // nested collections. Null elements would throw on GetType.
+                // nested collections. Null elements are skipped.
                 if (t.IsArray)
                 {
                     var objArray = (Array)obj;
