@@ -1917,13 +1917,13 @@ namespace RALREVAN.WB
 		public override WorldObjectPedFlowPointSpec GetRandomActivePoint()
 		{
 			WorldObjectPedFlowPointSpec pPoint;
-			// This redraws until the random pick is enabled by the selected decals. It relies on
-			// the base returning a non-null point each time.
-			do
-			{
-				pPoint = base.GetRandomActivePoint();
-			}
-			while ( !pPoint.IsEnabled( m_set_strSelectedDecal_VisualIDs ) );
+			// This picks at random among the points enabled by the selected decals, and returns
+			// null when none is enabled.
+			List<WorldObjectPedFlowPointSpec> lst_pEnabledPoints = GetActivePoints( true );
+			if ( lst_pEnabledPoints.Count == 0 )
+				return null;
+
+			pPoint = Extensions_Randomization.GetRandomMember( lst_pEnabledPoints );
 
 			return pPoint;
 		}
@@ -1932,14 +1932,11 @@ namespace RALREVAN.WB
 
 		public override WorldObjectPedFlowPathSpec GetRandomActivePathFromNode( WorldObjectPedFlowNodeSpec.NodeID nodeID )
 		{
-			WorldObjectPedFlowPathSpec pPath;
-			do
-			{
-				pPath = base.GetRandomActivePathFromNode( nodeID );
-			}
-			while ( !pPath.IsEnabled( m_set_strSelectedDecal_VisualIDs ) );
+			List<WorldObjectPedFlowPathSpec> lst_pEnabledPaths = GetActivePathsFromStartingNode( nodeID );
+			if ( lst_pEnabledPaths.Count == 0 )
+				return null;
 
-			return pPath;
+			return Extensions_Randomization.GetRandomMember( lst_pEnabledPaths );
 		}
 
 		#endregion // PedFlow
@@ -2620,6 +2617,7 @@ namespace RALREVAN.WB
 			// transition.
 			if ( m_bWaitForFinishConstructionTransition && !SimulationManager.Get.ShouldIgnoreResidentCreation())
 				PersonManager.Get.CreateResident( this );
+			m_bWaitForFinishConstructionTransition = false;
 		}
 
 		#endregion // Residents
