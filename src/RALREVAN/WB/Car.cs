@@ -148,10 +148,11 @@ namespace RALREVAN.WB
 			// changes and is still playing.
 			if (vGridLocation != m_vCurrentLocation)
 			{
+				Vector2i vOldLocationInt = CurrentLocationInt;
 				m_vCurrentLocation = vGridLocation;
 				if (m_bPlayingDrivingAudio)
 				{
-					AudioManager.Get.RemoveGridLocationFromWorldAudio( AudioClipContexts.Get.CarDriving_Proximity, CurrentLocationInt, false );
+					AudioManager.Get.RemoveGridLocationFromWorldAudio( AudioClipContexts.Get.CarDriving_Proximity, vOldLocationInt, false );
 					AudioManager.Get.PlayLoopedWorldAudio( AudioClipContexts.Get.CarDriving_Proximity, "Car_Proximity", CurrentLocationInt );
 				}
 			}
