@@ -106,7 +106,14 @@ namespace RALREVAN.WB
 				m_lst_pathObjects.Clear();
 				ClearActions();
 
-				SetupPath(pNextStartPoint, m_pDestination);
+				if (pNextStartPoint != null)
+				{
+					SetupPath(pNextStartPoint, m_pDestination);
+				}
+				else
+				{
+					m_pOwner.Notify_CarDestinationUnreachable( m_pCurrentObject as WorldObject_Walkable );
+				}
 			}
 		}
 
