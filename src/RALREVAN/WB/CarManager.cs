@@ -391,7 +391,7 @@ public class CarManager : GameComponent {
 					}
 				} else {
 					//Not the same path
-					return false;
+					continue;
 				}
 			}
 		}
