@@ -42,8 +42,8 @@ namespace RALREVAN.WB
         /// </summary>
         public DecalSpec LoadDecalSpec(string strDecalID)
         {
-            DecalSpec pDecalSpec = m_dct_strDecalID_to_pDecalSpec.TryGetValueOrReturnDefault(strDecalID);
-            if (pDecalSpec != null)
+            DecalSpec pDecalSpec;
+            if (m_dct_strDecalID_to_pDecalSpec.TryGetValue(strDecalID, out pDecalSpec))
                 return pDecalSpec;
 
             var pJSONAsset_DecalSpec = UnityEngine.Resources.Load("JSON/Decals/" + strDecalID) as TextAsset;
