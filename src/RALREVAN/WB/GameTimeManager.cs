@@ -24,7 +24,13 @@ namespace RALREVAN.WB {
 
         public GameTimeManager() => s_instance = this;
 
-        ~GameTimeManager() => s_instance = null;
+        ~GameTimeManager()
+        {
+            if ( ReferenceEquals( s_instance, this ) )
+            {
+                s_instance = null;
+            }
+        }
 
         public static GameTimeManager Get => s_instance;
 
@@ -118,9 +124,11 @@ namespace RALREVAN.WB {
                                                   bool  bAlwaysForward )
         {
             StopAllTrackedCoroutines();
-            // The target is the live time of day plus the interpolation time, so the glide lands
-            // roughly where the clock will be when it ends, then hands back to it.
-            RALREVANEngine.Get.StartCoroutine( TrackCoroutine( InterpolateToTimeOfDayOverride( m_fGameTimeOfDayInSeconds + fInterpolationTime,
+            // The target is the live time of day plus the game time that passes during the
+            // interpolation, so the glide lands roughly where the clock will be when it ends, then hands back to it.
+            float fGameInterpolationTime = m_bInitialized ? fInterpolationTime * ( (float)sc_iNumRealSecondsInRealDay / m_iNumRealSecondsInGameDay )
+                                                          : fInterpolationTime;
+            RALREVANEngine.Get.StartCoroutine( TrackCoroutine( InterpolateToTimeOfDayOverride( m_fGameTimeOfDayInSeconds + fGameInterpolationTime,
                                                                                           fInterpolationTime,
                                                                                           bAlwaysForward,
                                                                                           true ),
