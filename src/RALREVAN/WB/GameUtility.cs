@@ -388,7 +388,7 @@ namespace RALREVAN.WB
             long lMaxCapacity = StorageCapacityManager.Get.GetMaxCapacity(iInventoryID);
             // Example: used 90, max 100, adding 20. Strict mode fails; with bAllowLess it passes
             // and allows 10.
-            if (!bAllowLess ? (lCurrentCapacity + iResourceCountAdding > lMaxCapacity) : (lCurrentCapacity == lMaxCapacity))
+            if (!bAllowLess ? (lCurrentCapacity + iResourceCountAdding > lMaxCapacity) : (lCurrentCapacity >= lMaxCapacity))
             {
                 if (!SimulationManager.Get.ShouldIgnoreStorageFullFloatingText())
                 {
