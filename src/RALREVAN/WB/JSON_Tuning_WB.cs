@@ -367,11 +367,10 @@ namespace RALREVAN.WB
             public override void PostReadOrganize()
             {
                 base.PostReadOrganize();
-                // The array length is the number of JSON entries, not the number of enum members.
-                // Every enum value named in the map must be below that count, or the store throws
-                // IndexOutOfRangeException. Enum values with no entry keep weight 0. Two keys that
+                // The array length is the number of enum members, not the number of JSON entries.
+                // Enum values with no entry keep weight 0. Two keys that
                 // convert to the same value overwrite each other.
-                this.m_ary_iNodePathWeights = new int[this.NodePathWeights.Count];
+                this.m_ary_iNodePathWeights = new int[System.Enum.GetValues(typeof(RALREVAN.WB.WorldObject_Walkable.UniqueWalkableObjectID)).Length];
                 System.Collections.Generic.Dictionary<string,int>.Enumerator nodeEnumerator;
                 System.Collections.Generic.KeyValuePair<string,int> nodePair;
                 nodeEnumerator = this.NodePathWeights.GetEnumerator();
@@ -381,7 +380,7 @@ namespace RALREVAN.WB
                     this.m_ary_iNodePathWeights[((int) (Extensions_String.ToEnum<RALREVAN.WB.WorldObject_Walkable.UniqueWalkableObjectID>(nodePair.Key)))] = nodePair.Value;
                 }
                 // Same sizing and indexing rule as the node weights above.
-                this.m_ary_iObjectPathWeights = new int[this.ObjectPathWeights.Count];
+                this.m_ary_iObjectPathWeights = new int[System.Enum.GetValues(typeof(RALREVAN.WB.WorldObject_Walkable.UniqueWalkableObjectID)).Length];
                 System.Collections.Generic.Dictionary<string,int>.Enumerator objectEnumerator;
                 System.Collections.Generic.KeyValuePair<string,int> objectPair;
                 objectEnumerator = this.ObjectPathWeights.GetEnumerator();
