@@ -423,6 +423,10 @@ namespace RALREVAN.WB
 
         private float GetCurrentXPTextWidth()
         {
+            if (m_pText_CurrentXP == null)
+            {
+                return 0;
+            }
             string strCurrentXP = m_pText_CurrentXP.GetText();
             int iNumCharsInXPText = strCurrentXP.Length;
             // Width is cached per character count, not per value, so all strings of the same
@@ -451,7 +455,7 @@ namespace RALREVAN.WB
                 // reading m_pText_CurrentXP between these two lines would see the eights.
                 m_pText_CurrentXP.SetText(stbNumbers.ToString());
                 iCurrentXPTextWidth = Mathf.RoundToInt(m_pText_CurrentXP.GetWidth());
-                m_dct_iNumDigitsOrCommas_to_iTextWidth.Add(iNumCharsInXPText, iCurrentXPTextWidth);
+                m_dct_iNumDigitsOrCommas_to_iTextWidth[iNumCharsInXPText] = iCurrentXPTextWidth;
                 m_pText_CurrentXP.SetText(strCurrentXP);
             }
             return iCurrentXPTextWidth;
