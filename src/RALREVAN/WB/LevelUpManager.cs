@@ -123,10 +123,10 @@ namespace RALREVAN.WB
                 {
                     Tuple<int, string> pEntry = m_que_iLevels.Peek();
 
-                    // Peek reads the queue once, so every pass of this loop uses the same entry.
-                    // The loop only ends when creating the menu takes that entry out of the queue,
-                    // through the dequeue in Notify_PresentationStarted.
-                    while (Menu_LevelUp.Get.IsReady(pEntry.Item2) == true &&
+                    // Only the head of the queue is handled, at most once per Update. Creating the
+                    // menu takes that entry out of the queue through the dequeue in
+                    // Notify_PresentationStarted, so a later Update sees the next entry.
+                    if (Menu_LevelUp.Get.IsReady(pEntry.Item2) == true &&
                            m_que_iLevels.Count > 0)
                     {
                         EventHandler.Get.Notify_ClickInWorld();
