@@ -122,8 +122,8 @@ namespace RALREVAN.WB {
 
       // Create the text to display if we get an invalid response. Hide it by default.
       if (m_pConfig.TextConfig_InvalidResponse != null) {
-        // Created only when configured, yet HandleRecoveryCode and ResetAndDisplayInvalidResponse
-        // fetch this text with no null check.
+        // Created only when configured, so HandleRecoveryCode and ResetAndDisplayInvalidResponse
+        // check that this text exists before using it.
         RALREVANText pText = SetText(TextType.InvalidResponse.ToString(), m_pConfig.TextConfig_InvalidResponse);
         pText.Hide();
       }
@@ -219,7 +219,8 @@ namespace RALREVAN.WB {
 
       // We got a valid response. Hide any possible error text and show the resolution menu.
       m_pTextInputBox.ResetFinishedInput();
-      GetText(TextType.InvalidResponse.ToString()).Hide();
+      RALREVANText pInvalidText = GetText(TextType.InvalidResponse.ToString());
+      if (pInvalidText != null) pInvalidText.Hide();
 
       // Create the resolution menu.
       Menu_ResolveMultipleWorlds.WorldDisplayData currentData = new Menu_ResolveMultipleWorlds.WorldDisplayData(IdentityManager.Get.WorldName,
@@ -303,7 +304,8 @@ namespace RALREVAN.WB {
     //----------------------------------------------------------------------------------------------------------------------------------
 
     void ResetAndDisplayInvalidResponse() {
-      GetText(TextType.InvalidResponse.ToString()).Show();
+      RALREVANText pInvalidText = GetText(TextType.InvalidResponse.ToString());
+      if (pInvalidText != null) pInvalidText.Show();
       m_pTextInputBox.ShowKeyboard();
       m_pTextInputBox.ResetFinishedInput();
     }
