@@ -514,6 +514,13 @@ namespace RALREVAN.WB
 			// Throws if the button name is not a resource code from this menu's cost list.
 			ResourceCollection pAlternateCost = m_dct_strResourceCode_pAlternateCost[ strButtonName ];
 			
+			// Nothing is missing any more, so the row is stale and nothing is bought.
+			if( ResourceManager.Get.GetResourcesNeededToCompleteTransaction( m_pExpandCost ) == null )
+			{
+				UpdateDisplay();
+				return;
+			}
+			
 			if( ResourceManager.Get.CanAffordTransaction( pAlternateCost ) )
 			{
 				ResourceManager.Get.ApplyTransaction( pAlternateCost );
