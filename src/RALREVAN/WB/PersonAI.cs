@@ -698,7 +698,10 @@ namespace RALREVAN.WB
                 UpdateFinalLocation();
                 // Teleports instead of walking, so people appear at their destinations when
                 // editing ends.
-                CreatePathToFinalDestination( true );
+                if ( !m_bMustFindNewDestination )
+                {
+                    CreatePathToFinalDestination( true );
+                }
             }
         }
 
