@@ -95,6 +95,12 @@ public class PersonAction_Animate : PersonAction {
 	private void OnAnimationComplete() {
 		
 		m_bComplete = true;
+
+		if(m_lst_strLastAnimations == null) {
+			Person.Hide();
+			return;
+		}
+
 		Person.View.PlayAnimationChain(m_lst_strLastAnimations,true,true,null);
 	}
 }
