@@ -61,8 +61,19 @@ namespace RALREVAN.WB
         // Both angles are in radians from Atan2, which lies between -π and π.
         float fAngle1 = Mathf.Atan2(m_vDestination.y - m_vGridLocation_CircleCenter.y, m_vDestination.x - m_vGridLocation_CircleCenter.x);
 
+        // Take the signed angle difference along the shorter way around the circle
+        float fAngleDelta = fAngle1 - m_fCurrentAngle;
+        if (fAngleDelta > Mathf.PI)
+        {
+            fAngleDelta -= 2.0f * Mathf.PI;
+        }
+        else if (fAngleDelta < -Mathf.PI)
+        {
+            fAngleDelta += 2.0f * Mathf.PI;
+        }
+
         // Set the direction the pedestrian will move in the circular path
-        if (m_fCurrentAngle > fAngle1)
+        if (fAngleDelta < 0.0f)
         {
             m_bIsClockwise = true;
         }
@@ -71,7 +82,7 @@ namespace RALREVAN.WB
             m_bIsClockwise = false;
         }
 
-        float fAngle = Mathf.Abs(fAngle1 - m_fCurrentAngle);
+        float fAngle = Mathf.Abs(fAngleDelta);
         // Arc length is radius times angle. Example: a radius of 2 through π/2 gives about 3.14.
         m_fTotalDistance = m_fRadius * fAngle;
     }
