@@ -156,8 +156,7 @@ namespace RALREVAN.WB
     }
 
     /// <summary>
-    /// Returns as soon as the person is found, so the save request below only runs when the person
-    /// was not in the list.
+    /// Stops searching as soon as the person is found, then requests a save.
     /// </summary>
     public void DestroyPerson(Person pPersonToDestroy)
     {
@@ -169,7 +168,7 @@ namespace RALREVAN.WB
         {
           m_lst_pPersons.Remove(pPerson);
           pPerson.Destroy();
-          return;
+          break;
         }
       }
 
@@ -360,7 +359,7 @@ namespace RALREVAN.WB
       for (int i = 0; i < iCount; ++i)
       {
         Person pPerson = m_lst_pPersons[i];
-        if ((vGridLocation - pPerson.GridLocation).sqrMagnitude <= fRadiusSq)
+        if (pPerson.PersonIdentity.PersonTypeId == iPersonType && (vGridLocation - pPerson.GridLocation).sqrMagnitude <= fRadiusSq)
         {
           lst_Res.Add(pPerson);
         }
