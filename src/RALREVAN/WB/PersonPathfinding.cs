@@ -477,12 +477,11 @@ namespace RALREVAN.WB
             tFirstStep.PoolIndex = s_pool_tObjectSearchSteps.RegisterStruct(tFirstStep);
             s_lst_iUsedStepIndecies.Add(tFirstStep.PoolIndex);
             AddObjectConnectionsToOpenList(tFirstStep);
-            // If the open list is empty right away, tEndStep stays the start. The search then
-            // succeeds only when start and destination are the same object, giving a one-element
-            // path.
+            // If the open list is empty right away, tEndStep stays the start. When start and
+            // destination are the same object the loop is skipped, giving a one-element path.
             tEndStep = tFirstStep;
 
-            while (s_lst_tOpenStepData.Count > 0)
+            while (s_lst_tOpenStepData.Count > 0 && tEndStep.WorldObject_Walkable != pDestination)
             {
                 tEndStep = s_pool_tObjectSearchSteps.GetStructValues(GetNextStepIndex());
 
