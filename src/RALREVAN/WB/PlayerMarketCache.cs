@@ -39,14 +39,14 @@ namespace RALREVAN.WB
         {
             yield return this.UpdateListingsFromServer();
             // The expiry is set and saved even when the request failed, leaving a null cache that
-            // will not be refetched until the refresh time passes.
+            // will not be refetched until the refresh time passes; no listings are saved then.
             this.m_iLastMomentUpdated = TimeManager.Get.GetFutureMomentFromNow(JSONData.Get.Tuning_WB.PlayerMarket.CatalogueRefreshTime_Seconds);
             SaveGameData data = PersistentDataManager.Get.Data;
             data.PlayerMarktet_LastUpdatedTime = this.m_iLastMomentUpdated;
             // Snapshot of the listings in their persistence form, replacing the previous saved
             // list.
-            data.CachedSales = new List<PlayerMarketSaleInfo.JSON_PlayerMarketSaleInfo>(this.m_pListings_Cache.Count);
-            for (int i = 0; i < this.m_pListings_Cache.Count; i++)
+            data.CachedSales = new List<PlayerMarketSaleInfo.JSON_PlayerMarketSaleInfo>();
+            for (int i = 0; this.m_pListings_Cache != null && i < this.m_pListings_Cache.Count; i++)
             {
                 data.CachedSales.Add(this.m_pListings_Cache[i].CreatePersistenceData());
             }
