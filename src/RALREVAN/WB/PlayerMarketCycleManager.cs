@@ -177,8 +177,8 @@ namespace RALREVAN.WB
                 return 0;
             }
             this.m_iCurrentIndex = Mathf.Clamp(this.m_iCurrentIndex, 0, count - 1);
-            // The previous index is not clamped here, so it must still be in range from the last
-            // commit or reset.
+            // The previous index is clamped too, in case the list has shrunk since it was set.
+            this.m_iPreviousIndex = Mathf.Clamp(this.m_iPreviousIndex, 0, count - 1);
             pUser = this.m_lst_pFriendsUserInfo[this.m_iPreviousIndex];
             if ((userIDOfCurrentWorld.HasValue && (pUser.Id == userIDOfCurrentWorld.Value._id))
                 || ((!userIDOfCurrentWorld.HasValue && pUser.Id.IsEmpty)))
