@@ -141,7 +141,7 @@ namespace RALREVAN.WB
 		
 		public PlayerMarketSaleInfo( JSON_PlayerMarketSaleInfo pData )
 		{
-			SaleID = ByteString.FromBase64( pData.SaleID );
+			if( pData.SaleID != null ) { SaleID = ByteString.FromBase64( pData.SaleID ); }
 			MarketID = pData.MarketID;
 			CustomData = pData.CustomData;
 			Quantity = pData.Quantity;
@@ -154,6 +154,7 @@ namespace RALREVAN.WB
 			if( pData.SellerId != null ) { SellerId = ByteString.FromBase64( pData.SellerId ); }
 			SellerName = pData.SellerName;
 			SellerXp = pData.SellerXp;
+			BoughtByNPC = pData.BoughtByNPC;
 			
 			FacebookId = pData.FacebookId;
 			GameCenterId = pData.GameCenterId;
