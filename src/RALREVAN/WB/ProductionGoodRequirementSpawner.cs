@@ -100,7 +100,8 @@ namespace RALREVAN.WB
                     // rule as CacheData. Duplicate minute values are only added once.
                     if (kvp.Value.IsUnlockedForLevel(System.Math.Max(m_iCachedLevel, m_iMinimumLevelOfGoods)) &&
                         ary_strAllowedCategories.Contains(kvp.Value.Category) &&
-                        kvp.Value.Disabled == false)
+                        kvp.Value.Disabled == false &&
+                        kvp.Value.EstimatedTotalProductionTimeInSeconds > 0)
                     {
                         int iTime = kvp.Value.EstimatedTotalProductionTimeInSeconds / 60;
                         if (!lst_iTimeInMinutesFromAvailableProductionGoods.Contains(iTime))
