@@ -227,6 +227,7 @@ namespace RALREVAN.WB
                         foreach (string strGood in lst_strInvalidItemsInBucket)
                         {
                             pPair.Value.RemoveCountsForItem(strGood);
+                            m_iNumUnlockedGoods--;
                         }
 
                         bChanged_Structures = true;
