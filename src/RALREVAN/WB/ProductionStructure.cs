@@ -37,8 +37,8 @@ namespace RALREVAN.WB
         private bool m_bPlayingProducingAudio = false;
 
         /// <summary>
-        /// Caches the produced resource code on first lookup. Until CompleteProduction resets it to
-        /// null, every index passed to GetResourceBeingProduced gets this same code.
+        /// Caches the produced resource code of the slot last looked up. CompleteProduction resets it
+        /// to null.
         /// </summary>
         string m_strResourceBeingProduced = null;
         /// <summary>
@@ -416,10 +416,11 @@ namespace RALREVAN.WB
 
         public string GetResourceBeingProduced(int iQueueIndex)
         {
-            // The index is ignored whenever a code is already cached.
-            if (m_strResourceBeingProduced == null)
+            // The cached code is reused only when the given slot holds no action.
+            ActionQueueSlot pSlot = ActionQueue.GetQueueSlot(iQueueIndex);
+            if (m_strResourceBeingProduced == null || pSlot.QueueableAction != null)
             {
-                ResourceCollection pResources = ActionQueue.GetQueueSlot(iQueueIndex).QueueableAction.GetQueueableActionInfo().Reward;
+                ResourceCollection pResources = pSlot.QueueableAction.GetQueueableActionInfo().Reward;
                 m_strResourceBeingProduced = GameUtility.GetSingleProducedResourceFromRewards(pResources);
             }
             return m_strResourceBeingProduced;
