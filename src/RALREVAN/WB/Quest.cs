@@ -54,6 +54,14 @@ namespace RALREVAN.WB
             // goal type to pick which subclass decodes each entry.
             for (int i = 0; i < m_lst_pObjectives.Count; ++i)
             {
+                // A null objective is written as an unknown goal type with no bytes, so it reads
+                // back as null at the same index.
+                if (m_lst_pObjectives[i] == null)
+                {
+                    pData.ObjectiveGoalTypes.Add(-1);
+                    pData.Objectives.Add(ByteString.Empty);
+                    continue;
+                }
                 pData.ObjectiveGoalTypes.Add((int)m_lst_pObjectives[i].Spec.GoalType);
                 pData.Objectives.Add(m_lst_pObjectives[i].WriteData(iMode).ToByteString());
             }
