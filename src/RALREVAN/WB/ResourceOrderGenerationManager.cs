@@ -273,6 +273,12 @@ namespace RALREVAN.WB
 					// weighted by distance. For example, weights 2 at 30 min and 4 at 60 min give
 					// 3 for 45 min.
 					iETPTMinutes_High = KVP.Key;
+					if( iETPTMinutes_Low == -1 )
+					{
+						// A request below the first row uses the lowest row.
+						dct_iNumUniqueItems_to_fWeight = KVP.Value;
+						break;
+					}
 					dct_iNumUniqueItems_to_fWeight = new Dictionary<int,float>(ValueComparers.s_IntCompare);
 					foreach( var iNumUniqueItems in KVP.Value.Keys )
 					{
