@@ -79,6 +79,8 @@ namespace RALREVAN.WB
         }
       }
 
+      m_lst_pFailedWorldObjects.Clear();
+
       if (m_bCheckForReplaceResidents)
       {
         // Cleared before replacing so a later PostRestore call does not repeat the pass unless a
