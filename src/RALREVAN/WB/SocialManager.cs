@@ -127,9 +127,10 @@ namespace RALREVAN.WB
 		/// </summary>
 		public List<UserInfo> GetCurrentList( SocialType eType )
 		{
-			// The indexer throws KeyNotFoundException, not null, if this type has not finished a
-			// query yet or the cache was cleared.
-			return m_dct_eSocialType_to_pUsers[eType];
+			// Returns null if this type has not finished a query yet or the cache was cleared.
+			List<UserInfo> lst_pUsers;
+			m_dct_eSocialType_to_pUsers.TryGetValue( eType, out lst_pUsers );
+			return lst_pUsers;
 		}
 
 		/// <summary>
