@@ -62,15 +62,15 @@ namespace RALREVAN.WB {
     public SocialMessage_WorldBuilderData WriteData(int iMode) {
       SocialMessage_WorldBuilderData pData = new SocialMessage_WorldBuilderData();
       pData.MessageID = m_pMessageID;
-      // A null sender is written as null rather than converted, matching the constructor that
+      // A null sender is written as an empty id rather than converted, matching the constructor that
       // leaves it unset.
-      pData.SenderId = m_pSenderId == null ? null : (ByteString)m_pSenderId.Value;
+      pData.SenderId = m_pSenderId == null ? ByteString.Empty : (ByteString)m_pSenderId.Value;
       pData.Priority = m_iPriority;
       pData.HasBeenRead = m_bRead;
       pData.HasRewardBeenClaimed = m_bRewardClaimed;
       // Null strings are saved as empty, since the protobuf fields take no null.
       pData.ResourceString = m_pMessageData.ResourceString ?? string.Empty;
-      pData.MessageContext = m_pMessageData.MessageContext;
+      pData.MessageContext = m_pMessageData.MessageContext ?? string.Empty;
       pData.WorldName = m_pMessageData.WorldName ?? string.Empty;
       return pData;
     }
