@@ -162,7 +162,7 @@ namespace RALREVAN.WB {
 
                 // Add throws on a duplicate key, so a response listing one building twice aborts
                 // the loop.
-                m_dct_iUniqueBuildingID_to_iUserEventID.Add(pResponse.EventType, pInfo);
+                m_dct_iUniqueBuildingID_to_iUserEventID.Add((int)pResponse.EventType, pInfo);
             }
         }
 
