@@ -17,6 +17,7 @@ namespace RALREVAN.WB
         private PersistentData m_pData_Visitee = new PersistentData();
 
         private Dictionary<int, int> m_dct_iInventoryID_to_iUsedSpace = new Dictionary<int, int>(RALREVAN.Util.ValueComparers.s_IntCompare);
+        private Dictionary<int, int> m_dct_iInventoryID_to_iUsedSpace_Visitee = new Dictionary<int, int>(RALREVAN.Util.ValueComparers.s_IntCompare);
         private Dictionary<int, List<string>> m_dct_iInventoryID_to_lst_strResourceCode = new Dictionary< int, List<string> >(RALREVAN.Util.ValueComparers.s_IntCompare);
 
         public StorageCapacityManager() { s_instance = this; }
@@ -76,6 +77,7 @@ namespace RALREVAN.WB
         {
             // Clears the used-space cache so the next query recounts resources.
             m_dct_iInventoryID_to_iUsedSpace.Clear();
+            m_dct_iInventoryID_to_iUsedSpace_Visitee.Clear();
         }
         public void Notify_LevelUp()
         {
@@ -99,13 +101,14 @@ namespace RALREVAN.WB
         }
 
 		/// <summary>
-		/// Cached per inventory until Notify_ResourcesChanged. The cache ignores bAlwaysHomeWorld,
-		/// so a value counted for one world can be returned for the other.
+		/// Cached per inventory until Notify_ResourcesChanged. Home-world and visitee values are
+		/// cached separately, chosen the same way as the persistent data.
 		/// </summary>
 		public int GetCurrentUsedSpace( int iInventoryID, bool bAlwaysHomeWorld = false ) {
+            Dictionary<int, int> dct_iUsedSpace = (GetPersistentData(bAlwaysHomeWorld) == m_pData_Visitee) ? m_dct_iInventoryID_to_iUsedSpace_Visitee : m_dct_iInventoryID_to_iUsedSpace;
             {
                 int iUsedSpace;
-                if(m_dct_iInventoryID_to_iUsedSpace.TryGetValue(iInventoryID, out iUsedSpace)) {
+                if(dct_iUsedSpace.TryGetValue(iInventoryID, out iUsedSpace)) {
                     return iUsedSpace;
                 }
             }
@@ -127,7 +130,7 @@ namespace RALREVAN.WB
 
             int iUsedSpace_NoOverflows = (int)iTotalUsedSpace;
 
-            m_dct_iInventoryID_to_iUsedSpace[iInventoryID] = iUsedSpace_NoOverflows;
+            dct_iUsedSpace[iInventoryID] = iUsedSpace_NoOverflows;
 
             return iUsedSpace_NoOverflows;
         }
