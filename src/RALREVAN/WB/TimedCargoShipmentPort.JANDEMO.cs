@@ -32,9 +32,10 @@ namespace RALREVAN.WB {
       m_pCurrentShipment = new TimedCargoShipment(iMode, pData.CurrentShipment);
       // Reschedules local notifications after loading, since they are not part of the saved data.
       if (m_pCurrentShipment.IsAvailable()) {
-        TimedCargoShipmentPortManager.Get.LocalNotification_ShipmentDeparting(m_strPortContext, m_pCurrentShipment.MomentAvailable - TimeManager.Get.GetCurrentMoment());
+        // An unset expiry is started by the next Update, a full duration from now.
+        TimedCargoShipmentPortManager.Get.LocalNotification_ShipmentDeparting(m_strPortContext, m_pCurrentShipment.MomentExpires == 0 ? m_pCurrentShipment.DurationAvailable : m_pCurrentShipment.MomentExpires - TimeManager.Get.GetCurrentMoment());
       } else {
-        TimedCargoShipmentPortManager.Get.LocalNotification_ShipmentArrived(m_strPortContext, m_pCurrentShipment.DurationAvailable + m_pCurrentShipment.MomentExpires - TimeManager.Get.GetCurrentMoment());
+        TimedCargoShipmentPortManager.Get.LocalNotification_ShipmentArrived(m_strPortContext, m_pCurrentShipment.MomentAvailable - TimeManager.Get.GetCurrentMoment());
       }
     }
     public void Update(float fDeltaTime) {
