@@ -136,12 +136,35 @@ namespace RALREVAN.WB
                     }
                 }
 
-                // If no good matches, the list is empty and the value used next depends on
-                // GetRandomMember's behaviour on empty input.
+                // If no good matches, the eligible goods from the time bucket closest to the band
+                // are used instead.
+                if(lst_pPossibleProductionGoodSpec.Count == 0)
+                {
+                    int iBestDistance = int.MaxValue;
+                    foreach(KeyValuePair<int, List<ProductionGoodSpec>> par in lst_pProductionGood)
+                    {
+                        int iDistance = System.Math.Max(par.Key * iMinCountPerParcel - iEstimatedTotalProductionTime,
+                                                 iEstimatedTotalProductionTime - par.Key * iMaxCountPerParcel);
+                        foreach(ProductionGoodSpec pGood in par.Value)
+                        {
+                            if(pGood.IsUnlockedForLevel(iPlayerLevel_XP) && !pGood.Disabled &&
+                               !hst_pProductionGoodSpec.Contains(pGood))
+                            {
+                                if(iDistance < iBestDistance)
+                                {
+                                    iBestDistance = iDistance;
+                                    lst_pPossibleProductionGoodSpec.Clear();
+                                }
+                                if(iDistance == iBestDistance)
+                                    lst_pPossibleProductionGoodSpec.Add(pGood);
+                            }
+                        }
+                    }
+                }
                 ProductionGoodSpec pChosenGoodSpec = lst_pPossibleProductionGoodSpec.GetRandomMember();
                 hst_pProductionGoodSpec.Add(pChosenGoodSpec);
                 //calculating bundle count by dividing estimated time and production time of the chosen spec
-                int iCountPerBundle = Mathf.RoundToInt((float) iEstimatedTotalProductionTime /(float)pChosenGoodSpec.EstimatedTotalProductionTimeInSeconds);
+                int iCountPerBundle = Mathf.Clamp(Mathf.RoundToInt((float) iEstimatedTotalProductionTime /(float)pChosenGoodSpec.EstimatedTotalProductionTimeInSeconds), iMinCountPerParcel, iMaxCountPerParcel);
                 //making rewards for the parcel to use it in printing on the UI
                 ResourceCollection pReward = new ResourceCollection();
                 // Rewards scale with the count, so a reward of 10 xp, count 3 and multiplier 1.5
