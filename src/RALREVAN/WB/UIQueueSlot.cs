@@ -455,7 +455,7 @@ namespace RALREVAN.WB
                 Vector2 v2EmptyTextPosition = this.QueueIndex == 0 ? qdConfig.EmptyMain_Pos.V2 : qdConfig.Empty_TextConfig.Pos.V2;
 
                 m_pText_Amount = new RALREVANText(qdConfig.Empty_TextConfig, 
-                                             (int)LocalSpriteDepth.Text, 
+                                             (int)LocalSpriteDepth.Text - (int)LocalSpriteDepth.Button, 
                                              m_pButton.transform,
                                              MTLTK2D.Get.CurrentRenderLayer,
                                              strText_EmptySlot);
