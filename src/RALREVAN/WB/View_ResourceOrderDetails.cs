@@ -105,7 +105,7 @@ public class View_ResourceOrderDetails : View
 	/// Written only by the pulse coroutines. Update copies it onto the confirm button every frame,
 	/// so the coroutine never touches the button itself.
 	/// </summary>
-	Vector2 vConfirmScale;
+	Vector2 vConfirmScale = Vector2.one;
 
 	/// <summary>
 	/// Cached once at construction and used only by ChangeOrderSprite. The other methods look the
@@ -490,8 +490,9 @@ public class View_ResourceOrderDetails : View
 			return;
 		}
 
-		// Same tap-again gate and pricing as the trash hurry, using the rush cost key.
-		ResourceCollection cost = GameUtility.GetCost_Hurry( "ResourceOrderBoardHurry_Rush", TimeManager.Get.GetTimeUntilMoment( ResourceOrderBoardManager.Get.GetOrderBoard( m_strOrderBoardContext ).GetOrder( m_iResourceOrderIndex ).MomentAvailable ) );
+		// Same tap-again gate as the trash hurry, priced from the time left until MomentFillable
+		// with the rush cost key.
+		ResourceCollection cost = GameUtility.GetCost_Hurry( "ResourceOrderBoardHurry_Rush", TimeManager.Get.GetTimeUntilMoment( ResourceOrderBoardManager.Get.GetOrderBoard( m_strOrderBoardContext ).GetOrder( m_iResourceOrderIndex ).MomentFillable ) );
 
 		// If can afford:
 		if ( ResourceManager.Get.CanAffordTransaction( cost ) )
@@ -1142,8 +1143,8 @@ public class View_ResourceOrderDetails : View
 
 		if ( m_pButtonCost_HurryRush == null )
 		{
-			// Priced from the time left until MomentAvailable, the same basis the rush click uses.
-			ResourceCollection cost = GameUtility.GetCost_Hurry( "ResourceOrderBoardHurry_Rush", TimeManager.Get.GetTimeUntilMoment( ResourceOrderBoardManager.Get.GetOrderBoard( m_strOrderBoardContext ).GetOrder( m_iResourceOrderIndex ).MomentAvailable ) );
+			// Priced from the time left until MomentFillable, the same basis the rush click uses.
+			ResourceCollection cost = GameUtility.GetCost_Hurry( "ResourceOrderBoardHurry_Rush", TimeManager.Get.GetTimeUntilMoment( ResourceOrderBoardManager.Get.GetOrderBoard( m_strOrderBoardContext ).GetOrder( m_iResourceOrderIndex ).MomentFillable ) );
 			m_pButtonCost_HurryRush = new UIButtonWithCost( m_pRootObject, (int)LocalSpriteDepth.ButtonWithCost_Min,
 				pConfig.ResourceOrderDetails.ButtonWithCostConfig_HurryRush,
 				cost, "Resource Order Board Details Hurry Icon (<ORDER_BOARD_POSITIONING_CONTEXT>)".Replace("<ORDER_BOARD_POSITIONING_CONTEXT>", strResourceOrderBoardPositionContext ), OnClick_HurryRush, this );
