@@ -95,9 +95,9 @@ namespace RALREVAN.WB
 				vLastLocation = pWalkable.GridLocation;
 				pWalkable = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(lRandomCrossing.ObjectGridLocation) as WorldObject_Walkable;
 				iRemainingJumps--;
-				// This can throw if the crossing does not lead to a walkable object, since the
+				// Stops if the crossing does not lead to a walkable object, since the
 				// cast gives null.
-				if (iRemainingJumps == 0 || pWalkable.ConnectedCrossings.Count == 0)
+				if (iRemainingJumps == 0 || pWalkable == null || pWalkable.ConnectedCrossings.Count == 0)
 				{
 					break;
 				}
