@@ -370,12 +370,15 @@ namespace RALREVAN.WB
 			WorldObject				pWorldObject;
 			HashSet<WorldObject>	setObjects			= new HashSet<WorldObject>();
 
-			// Covers the 3x3 block around the location with no bounds check, so a tile on the map
-			// edge would index outside the matrix.
+			// Covers the 3x3 block around the location; tiles outside the matrix are skipped.
 			for( iX = vGridLocation.x - 1; iX <= vGridLocation.x + 1; iX++ )
 			{
 				for( iY = vGridLocation.y - 1; iY <= vGridLocation.y + 1; iY++ )
 				{
+					if( iX < 0 || iY < 0 || iX >= m_mtxObjectInfo.GetLength( 0 ) || iY >= m_mtxObjectInfo.GetLength( 1 ) )
+					{
+						continue;
+					}
 					pObjectInfo		= m_mtxObjectInfo[iX, iY];
 					pWorldObject	= pObjectInfo?.ObjectWithFootprintAtLocation;
 					if( pWorldObject != null )
