@@ -241,9 +241,13 @@ namespace RALREVAN.WB
 				// Remove from list of peds that can spawn
 				List<WorldObjectPedFlowPointSpec> lst_pPointSpecsThatCanSpawnPeds = pPhase.lst_pPointSpecs_ThatCanSpawnPeds;
 				if(lst_pPointSpecsThatCanSpawnPeds != null) {
-					// Indexes the spawn list by point id, but that list is filled with Add in the
-					// order points were registered.
-					lst_pPointSpecsThatCanSpawnPeds[iPointSpecID] = null;
+					// The spawn list is filled with Add in the order points were registered, so the
+					// point's entries are found by reference and blanked.
+					for(int i = 0; i < lst_pPointSpecsThatCanSpawnPeds.Count; i++) {
+						if(lst_pPointSpecsThatCanSpawnPeds[i] == pPoint) {
+							lst_pPointSpecsThatCanSpawnPeds[i] = null;
+						}
+					}
 				}
 
 				// Remove from all paths
@@ -254,7 +258,11 @@ namespace RALREVAN.WB
 						// For each path leaving this point, drops the reverse path stored under
 						// the path's end node that leads back here. Both directions have to be
 						// removed so no path ends at a cleared node.
-						this.RemovePathThatEndsAtTargetNode_FromPointNodeID_InDefaultPhase(pPoint, pSpec.EndingNode.ID.id);
+						if(pSpec.EndingNode.ID.type == WorldObjectPedFlowNodeSpec.Type.Crossing) {
+							this.RemovePathThatEndsAtTargetNode_FromCrossingNodeID_InDefaultPhase(pPoint, pSpec.EndingNode.ID.id);
+						} else {
+							this.RemovePathThatEndsAtTargetNode_FromPointNodeID_InDefaultPhase(pPoint, pSpec.EndingNode.ID.id);
+						}
 					}
 				}
 				// Clears by setting null rather than removing, which keeps every other id at its
@@ -309,7 +317,11 @@ namespace RALREVAN.WB
 					foreach(WorldObjectPedFlowPathSpec pSpec in lst_pSpecs) {
 						// Removes the paths that lead back into this crossing from each node it
 						// connects to.
-						this.RemovePathThatEndsAtTargetNode_FromCrossingNodeID_InDefaultPhase(pCrossing, pSpec.EndingNode.ID.id);
+						if(pSpec.EndingNode.ID.type == WorldObjectPedFlowNodeSpec.Type.Point) {
+							this.RemovePathThatEndsAtTargetNode_FromPointNodeID_InDefaultPhase(pCrossing, pSpec.EndingNode.ID.id);
+						} else {
+							this.RemovePathThatEndsAtTargetNode_FromCrossingNodeID_InDefaultPhase(pCrossing, pSpec.EndingNode.ID.id);
+						}
 					}
 				}
 				pPhase.lst_lst_pCrossingPathSpecs.Set(iCrossingSpecID, null);
