@@ -126,9 +126,10 @@ namespace RALREVAN.WB
                 for (int i = 0; i < pDataList.Count; ++i)
                 {
                     CrossingData pDataToCompare = pDataList[i];
-                    // Equals also compares CrossingLocation, so a link whose midpoint moved counts
-                    // as new and is appended instead of updated.
-                    if (pDataToCompare.Equals(pCrossingDataToAdd))
+                    // Matches on neighbour crossing and object location only, so a link whose
+                    // midpoint moved is updated in place.
+                    if (pDataToCompare.NeighborCrossingID == pCrossingDataToAdd.NeighborCrossingID
+                        && pDataToCompare.ObjectGridLocation.Equals(pCrossingDataToAdd.ObjectGridLocation))
                     {
                         //update crossing location
                         pDataToCompare.ConnectionPointSpec.UpdateGridLocation(pConnectionPointSpec.GridLocation);
@@ -251,9 +252,15 @@ namespace RALREVAN.WB
                             if (bIgnoreRoads && pWorldObject_Walkable is RoadObject)
                                 continue;
 
-                            // Clears the neighbour's whole slot for that crossing, including links
-                            // it may hold to other objects.
-                            pWorldObject_Walkable.RemoveCrossingDataForCrossingSpecID(pCrossingData.NeighborCrossingID);
+                            // Removes only the neighbour's links back to this object, and clears the
+                            // slot once it holds no links.
+                            List<CrossingData> lst_pNeighborData = pWorldObject_Walkable.GetCrossingDataForCrossingSpec(pCrossingData.NeighborCrossingID);
+                            if (lst_pNeighborData != null)
+                            {
+                                lst_pNeighborData.RemoveAll(pData => pData.NeighborCrossingID == i && pData.ObjectGridLocation.Equals(GridLocation));
+                                if (lst_pNeighborData.Count == 0)
+                                    pWorldObject_Walkable.RemoveCrossingDataForCrossingSpecID(pCrossingData.NeighborCrossingID);
+                            }
                         }
                     }
                     // Nulling the slot before Clear lets a neighbour's callback during this loop
