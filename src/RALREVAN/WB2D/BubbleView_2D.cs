@@ -375,6 +375,13 @@ namespace RALREVAN.WB2D
             {
                 m_pText.Hide();
             }
+            if (m_lst_pComplexRays != null)
+            {
+                for (int i = 0; i < m_lst_pComplexRays.Count; i++)
+                {
+                    m_lst_pComplexRays[i].Ray.Hide();
+                }
+            }
         }
 
         public override void Show()
@@ -398,6 +405,13 @@ namespace RALREVAN.WB2D
             if (m_pText != null)
             {
                 m_pText.Show();
+            }
+            if (m_lst_pComplexRays != null)
+            {
+                for (int i = 0; i < m_lst_pComplexRays.Count; i++)
+                {
+                    m_lst_pComplexRays[i].Ray.Show();
+                }
             }
         }
 
