@@ -476,7 +476,8 @@ namespace RALREVAN.WB2D
                 if (m_fDelay_Toggle_OldVisuals > 0.0f)
                 {
                     m_fDelay_Toggle_OldVisuals -= fDeltaTime;
-                    if (m_fDelay_Toggle_OldVisuals <= 0.0f)
+                    if (m_fDelay_Toggle_OldVisuals <= 0.0f &&
+                        m_pOldView != null)
                     {
                         foreach (var strVisualID in m_pTransitionConfig.Toggle_OldVisuals.VisualIDs)
                         {
