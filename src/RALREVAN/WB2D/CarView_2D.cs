@@ -337,12 +337,10 @@ namespace RALREVAN.WB2D
                         m_pTurnSignalSprite.SafeSetSprite(m_strCurrentRootSprite + "_RightTurn");
                     }
                 }
-                // Each new turn starts with the light on for a full on-period, but it only appears
-                // at the first on-to-off or off-to-on toggle... the sprite is shown only when it
-                // toggles from off to on, so the first visible blink waits for this period to run
-                // out.
+                // Each new turn starts with the light shown and on for a full on-period.
                 m_fTurnSignalInterval = JSONData.Get.Tuning_WB.Cars.TurnSignalOnPeriod;
                 m_bTurnSignalOn = true;
+                m_pTurnSignalSprite.Show();
             }
         }
 
@@ -367,10 +365,9 @@ namespace RALREVAN.WB2D
                 }
             }
 
-            // Runs even when no glow was made. If the asset is missing but the "CarGlow"
-            // presentation exists, m_pSprite_Glow is null when it is dereferenced.
+            // The presentation is only attached when a glow was made.
             JSON_Tuning_TK2D.JSON_AssetPresentation presentation = TK2D.JSONData.Get.Tuning_TK2D.AssetPresentations.TryGetValueOrReturnDefault("CarGlow");
-            if(presentation != null)
+            if(presentation != null && m_pSprite_Glow != null)
             {
                 m_pGlowPresentation = new TK2D.Asset_Presentation(presentation, m_pSprite_Glow.GetTransform());
             }
