@@ -35,6 +35,7 @@ namespace RALREVAN.WB2D
 
 			m_fSpawnDelayTimer	= m_pSpec.DelayToSpawnNextGroup;
 			m_bSpawnedNextGroup	= false;
+			m_vGroupPosition	= m_pGroupData.SpawnPoint;
 		}
 
 		public FlyingObjectSpec Spec
