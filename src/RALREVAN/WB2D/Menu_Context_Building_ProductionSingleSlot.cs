@@ -125,10 +125,10 @@ namespace RALREVAN.WB2D
 		{
 		    base.Notify_ProductionGoodFinished( pProductionStructure );
 
-			UpdateDisplay_CompleteProduction();
-
 		    if( Structure == pProductionStructure )
 		    {
+				UpdateDisplay_CompleteProduction();
+
 		        // Reset so that Update detects the next completion of this structure.
 		        m_bHasCompletedAction = false;
 		    }
@@ -284,7 +284,10 @@ namespace RALREVAN.WB2D
 		{
 			if( IsProducing() && !HasCompletedProduction() )
 			{
-				CreateProducingDisplay();
+				if( !m_bShowingProducingDisplay )
+				{
+					CreateProducingDisplay();
+				}
 				View_DraggableEntries.Hide();
 
 				m_pView_DraggableEntry_Collection.Hide();
