@@ -10,6 +10,7 @@ namespace RALREVAN.WB2D
     public class ParticleSystem_ScaledByWorld : MonoBehaviour
     {
         float m_fPrevScale;
+        float m_fInitialScale;
         /// <summary>
         /// Flat list in child order: start size, then length and velocity scale only for systems
         /// with a renderer. UpdateScale reads it in the same order, so the set of children must
@@ -31,6 +32,7 @@ namespace RALREVAN.WB2D
                 }
             }
             m_fPrevScale = WorldView.Get.GetWorldScale();
+            m_fInitialScale = m_fPrevScale;
         }
 
         public void LateUpdate()
@@ -59,14 +61,14 @@ namespace RALREVAN.WB2D
                     pParticleSystem.transform.localScale = new Vector3(scale.x, scale.y, scale.z * fScaleWorld);
                 }
                 
-                // New emissions use the initial value times the absolute scale, not the ratio, so
-                // errors do not accumulate.
-                pParticleSystem.startSize = n_lst_fInitialSizes[iSizeIndex++] * fScale;
+                // New emissions use the initial value times the scale relative to creation, not
+                // the ratio, so errors do not accumulate.
+                pParticleSystem.startSize = n_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
                 var pRenderer = pParticleSystem.GetComponent<ParticleSystemRenderer>();
                 if (pRenderer)
                 {
-                    pRenderer.lengthScale = n_lst_fInitialSizes[iSizeIndex++] * fScale;
-                    pRenderer.velocityScale = n_lst_fInitialSizes[iSizeIndex++] * fScale;
+                    pRenderer.lengthScale = n_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
+                    pRenderer.velocityScale = n_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
                 }
 
                 int iCount = pParticleSystem.particleCount;
