@@ -192,6 +192,11 @@ namespace RALREVAN.WB2D
                 ShowProductionVisuals(strResourceBeingProduced);
 
                 JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation pProductionTuning = GetProductionPresentationTuning(strProductionPresentation);
+
+                // Production has finished, so every stage counts as passed and the completion
+                // handler treats the presentation as running.
+                m_iCurrentPresentationIndex = pProductionTuning.ProgressPresentation.Count;
+
                 for (int i = 0; i < pProductionTuning.CollectionPresentation.Count; i++)
                 {
                     Action completionHandler = null;
@@ -433,6 +438,9 @@ namespace RALREVAN.WB2D
 
         private IEnumerator Handle_PlayPresentation(JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation pProductionTuning, JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation.JSON_Presentation pPresentationConfig, Action completionHandler = null)
         {
+            // Copied before any delay so the selection at start is used even if the list is
+            // cleared meanwhile.
+            List<string> lstSelectedProductionVisuals = new List<string>(m_lst_strSelectedProductionVisuals);
             if (pPresentationConfig.Delay > 0f)
             {
                 yield return new WaitForSeconds(pPresentationConfig.Delay);
@@ -460,7 +468,7 @@ namespace RALREVAN.WB2D
 
                     // Production visuals show only when they were selected for this run; any other
                     // toggleable visual always shows.
-                    if (!pProductionTuning.AllProductionVisuals.Contains(strVisualID) || m_lst_strSelectedProductionVisuals.Contains(strVisualID))
+                    if (!pProductionTuning.AllProductionVisuals.Contains(strVisualID) || lstSelectedProductionVisuals.Contains(strVisualID))
                     {
                         BuildingObject.ShowVisuals(strVisualID);
                         ProgressPresentationHandler pHandler = new ProgressPresentationHandler(strVisualID, pPresentationConfig, BuildingObject, completionHandler);
