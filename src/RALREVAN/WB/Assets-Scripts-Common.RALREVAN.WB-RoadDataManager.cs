@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace RALREVAN.WB {
@@ -452,7 +453,7 @@ namespace RALREVAN.WB {
 
 		/// <summary>
 		/// An absent or empty value falls back to the default. Anything else goes to float.Parse,
-		/// which uses the current culture and throws on text it cannot parse.
+		/// which uses the invariant culture and throws on text it cannot parse.
 		/// </summary>
 		private float GetRoadTuningDataMember(Dictionary<string, string> properties, string strKey, float fDefaultIfUnspecified) {
 			string		strProperty = properties.GetString_Optional(strKey);
@@ -460,7 +461,7 @@ namespace RALREVAN.WB {
 			if (string.IsNullOrEmpty(strProperty)) {
 				return fDefaultIfUnspecified;
 			} else {
-				return float.Parse(strProperty);
+				return float.Parse(strProperty, CultureInfo.InvariantCulture);
 			}
 		}
 	}
