@@ -56,7 +56,7 @@ public abstract class GameLogic : RALREVAN.GameLogic
 	}
 
 	/// <summary>
-	/// Clears the static instance when this object is finalized, so Get returns null afterwards.
+	/// Clears the static instance when this object is finalized, if it is still the current one.
 	/// </summary>
 	~GameLogic()
 	{
