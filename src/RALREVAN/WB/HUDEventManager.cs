@@ -459,6 +459,9 @@ namespace RALREVAN.WB
 		{
 			HashSet<BuildingObject>												set_pBuildingObjects		= m_dct_iEventType_to_set_pBuildingObjects.TryGetValueOrReturnDefault(iEventType);
 
+			if (set_pBuildingObjects == null)
+				return null;
+
 			if (set_pBuildingObjects.Count == 1)
 			{
 				foreach (BuildingObject pBuildingObject in set_pBuildingObjects)
