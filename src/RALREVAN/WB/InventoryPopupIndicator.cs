@@ -108,7 +108,10 @@ namespace RALREVAN.WB
 				// Update Alpha
 				
 				m_pSprite_Background.SetAlpha(alpha);
-				m_pSprite_InventoryTypeIcon.SetAlpha(alpha);
+				if(m_pSprite_InventoryTypeIcon != null)
+				{
+					m_pSprite_InventoryTypeIcon.SetAlpha(alpha);
+				}
 				
 				// Name text, icon background, gauge and bar exist only for some configs, so each
 				// is null-checked.
@@ -384,9 +387,9 @@ namespace RALREVAN.WB
 			if(m_bDisplayNeedleGuage)
 			{
 				// Needle mode shows the name from the config; otherwise it shows the resource's
-				// own name. Both are computed even when TextConfig_Name is null and no name text
+				// own name. When TextConfig_Name is null the name is empty and no name text
 				// gets made.
-				strName = m_pConfig.TextConfig_Name.TextKey.LocalizeKey();
+				strName = m_pConfig.TextConfig_Name != null ? m_pConfig.TextConfig_Name.TextKey.LocalizeKey() : string.Empty;
 			}
 			else
 			{
