@@ -9,8 +9,8 @@ namespace RALREVAN.WB {
         private static Menu_NotEnoughResources s_instance;
 
         /// <summary>
-        /// The newest instance always replaces the static one, and the finalizer clears it, so Get
-        /// can return null.
+        /// The newest instance always replaces the static one, and the finalizer clears it only
+        /// when it is still that instance.
         /// </summary>
         public Menu_NotEnoughResources() {
             s_instance = this;
