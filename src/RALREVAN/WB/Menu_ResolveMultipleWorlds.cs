@@ -38,8 +38,8 @@ public class Menu_ResolveMultipleWorlds : Menu_Base
   }
 
   /// <summary>
-  /// The finalizer clears the static reference, but this only runs after collection, so Get can
-  /// still return a menu that has already been destroyed.
+  /// The finalizer clears the static reference if it still points at this instance, but this only
+  /// runs after collection, so Get can still return a menu that has already been destroyed.
   /// </summary>
   ~Menu_ResolveMultipleWorlds()
   {
@@ -150,8 +150,8 @@ public class Menu_ResolveMultipleWorlds : Menu_Base
     MTLTK2D.SafeDestroy(ref m_pSprite_TitleBackground);
     MTLTK2D.SafeDestroy(ref m_pSprite_WorldInfoBackground_1);
     MTLTK2D.SafeDestroy(ref m_pSprite_WorldInfoBackground_2);
-    MTLTK2D.SafeDestroy(ref m_pSprite_WorldInfoBackground_1);
-    MTLTK2D.SafeDestroy(ref m_pSprite_WorldInfoBackground_2);
+    MTLTK2D.SafeDestroy(ref m_pFirstWorldBackgroundButton);
+    MTLTK2D.SafeDestroy(ref m_pSecondWorldBackgroundButton);
 
     // The grid lists are emptied here as well as destroyed. Without this, the next Create would
     // add to leftover entries.
