@@ -29,7 +29,7 @@ public class Menu_ResourceStore : TK2D.Menu_ResourceStore
   }
 
   /// <summary>
-  /// Get stays non-null until this finalizer runs after garbage collection.
+  /// Get stays non-null until the finalizer of the current instance runs after garbage collection.
   /// </summary>
   ~Menu_ResourceStore()
   {
