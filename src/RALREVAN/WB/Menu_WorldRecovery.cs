@@ -27,8 +27,8 @@ namespace RALREVAN.WB
 
         public Menu_WorldRecovery()
         {
-            // The newest instance becomes the one returned by Get; the finalizer clears it, so Get
-            // can return null.
+            // The newest instance becomes the one returned by Get; the finalizer clears it only if
+            // it is still that instance.
             s_instance = this;
         }
 
