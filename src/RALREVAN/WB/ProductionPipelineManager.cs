@@ -407,6 +407,11 @@ namespace RALREVAN.WB
         {
             var lst_strAvailableProductionGoods = GetAllUnlockedProductionGoodsForCategory_SortedByProductionTime(strCategory);
 
+            if (lst_strAvailableProductionGoods.Count == 0)
+            {
+                return null;
+            }
+
             string strProductionGoodID = lst_strAvailableProductionGoods[lst_strAvailableProductionGoods.Count - 1];
             int iLastEstimatedProductionTime = GetProductionGoodSpec(strProductionGoodID).EstimatedTotalProductionTimeInSeconds;
             var lst_strAvailableProductionGoodsWhichMatchLastTimeEstimate = lst_strAvailableProductionGoods.FindAll(x => GetProductionGoodSpec(x).EstimatedTotalProductionTimeInSeconds == iLastEstimatedProductionTime);
@@ -543,6 +548,11 @@ namespace RALREVAN.WB
 
         private string GetRandomProductionGood_FromSortedList(List<string> lst_strAvailableProductionGoods, Dictionary<ProductionGoodDifficulty, float> dct_eDifficulties_to_fWeight)
         {
+            if (lst_strAvailableProductionGoods.Count == 0)
+            {
+                return null;
+            }
+
             var eRandomDifficulty = RALREVAN.Util.Math.GetRandomKeyForWeights(dct_eDifficulties_to_fWeight);
 
             int iStart = 0;
