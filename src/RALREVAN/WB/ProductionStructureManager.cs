@@ -232,9 +232,12 @@ namespace RALREVAN.WB
         // recreates a production structure, used after the game is loaded
         public void RecreateProductionStructure(BuildingObject pBuildingObject, string strProductionStructureID, int iUniqueID)
         {
+            int iSavedNextUniqueID = m_iNextUniqueID;
+            m_iNextUniqueID = iUniqueID;
             ProductionStructure pProductionStructure = CreateProductionStructure(pBuildingObject, strProductionStructureID);
-            // The caller's ID is used and m_iNextUniqueID does not change, yet
-            // CreateProductionStructure still builds the structure with m_iNextUniqueID as its ID.
+            m_iNextUniqueID = iSavedNextUniqueID;
+            // The caller's ID is used and m_iNextUniqueID is left as it was; the structure is
+            // built with the caller's ID as its ID.
             m_dct_iUniqueID_to_pProductionStructure.Add(iUniqueID, pProductionStructure);
             m_dct_strProductionStructureID_to_lst_pProductionStructures.TryGetValueOrInsertAndReturnNew(strProductionStructureID).Add(pProductionStructure);
             GameSaver.Get.RequestSave(SaveGameContexts_WB.Get.QueueableActions);
@@ -271,22 +274,25 @@ namespace RALREVAN.WB
         {
             // The indexer throws if the building has no registered structure.
             ProductionStructure pProductionStructure = m_dct_iUniqueID_to_pProductionStructure[pBuildingObject.UniqueProductionStructureInstanceID];
+            int iIndex = 0;
             foreach (KeyValuePair<int, ProductionStructure> kvp in m_dct_iUniqueID_to_pProductionStructure)
             {
                 if (kvp.Value == pProductionStructure)
                 {
-                    // Stores the unique-ID key. The Next and Previous methods treat this value as
-                    // a position in the sorted order, and the two agree only while the IDs run 0,
-                    // 1, 2 and so on without gaps.
-                    m_iProductionStructureCycleViewIndex = kvp.Key;
+                    // Stores the position in the sorted order, which the Next and Previous methods
+                    // use as well.
+                    m_iProductionStructureCycleViewIndex = iIndex;
                     return;
                 }
+                ++iIndex;
             }
         }
 
         // if user taps nav square, try to find the next production structure in the list and return it
         public BuildingObject GetNextProductionStructure()
         {
+            List<ProductionStructure> lst = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
+
             do
             {
                 ++m_iProductionStructureCycleViewIndex;
@@ -297,16 +303,17 @@ namespace RALREVAN.WB
                 {
                     m_iProductionStructureCycleViewIndex = 0;
                 }
-            } while (!IsProductionStructureValidForCycling(m_dct_iUniqueID_to_pProductionStructure[m_iProductionStructureCycleViewIndex]));
+            } while (!IsProductionStructureValidForCycling(lst[m_iProductionStructureCycleViewIndex]));
 
-            // Picks by position in the sorted key order, while the loop condition above looks up
-            // by key.
-            return new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values)[m_iProductionStructureCycleViewIndex].BuildingObject;
+            // Picks by position in the sorted key order, as the loop condition above does.
+            return lst[m_iProductionStructureCycleViewIndex].BuildingObject;
         }
 
         // if user taps nav square, try to find the previous production structure in the list and return it
         public BuildingObject GetPreviousProductionStructure()
         {
+            List<ProductionStructure> lst = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
+
             do
             {
                 --m_iProductionStructureCycleViewIndex;
@@ -314,9 +321,9 @@ namespace RALREVAN.WB
                 {
                     m_iProductionStructureCycleViewIndex = m_dct_iUniqueID_to_pProductionStructure.Count - 1;
                 }
-            } while (!IsProductionStructureValidForCycling(m_dct_iUniqueID_to_pProductionStructure[m_iProductionStructureCycleViewIndex]));
+            } while (!IsProductionStructureValidForCycling(lst[m_iProductionStructureCycleViewIndex]));
 
-            return new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values)[m_iProductionStructureCycleViewIndex].BuildingObject;
+            return lst[m_iProductionStructureCycleViewIndex].BuildingObject;
         }
 
         // check if there are at least two production structures in the list so we can handle proper showing/hiding logic of the nav squares
