@@ -44,10 +44,10 @@ namespace RALREVAN.WB
 						// Add throws if two rows name the same context.
 						m_dct_strOrderBoardContext_to_pOrderBoardSpec.Add( pOrderBoardSpec.OrderBoardContext, pOrderBoardSpec );
 					}
-					else
+					else if( pOrderBoardSpec != null )
 					{
-						// This needs a context row earlier in the sheet; a detail row that comes
-						// first leaves the spec null.
+						// This needs a context row earlier in the sheet; detail rows that come
+						// before any context row are skipped.
 						pOrderBoardSpec.ParseRow( Properties );
 					}
 				}
