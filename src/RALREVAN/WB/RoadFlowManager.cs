@@ -431,15 +431,19 @@ namespace RALREVAN.WB
 			if ( RoadManager.Get.GetRoadSizeFromWorldObjectSpec( pNeighborRoad.Spec ) == RoadSize.Small )
 			{
 				// Only small neighbours set the target point. For any other size it stays null and
-				// the CarPath_Straight below dereferences it.
+				// no straight link is added below.
 				pNeighborRoadPoint = pNeighborRoad.TrafficPoints.GetPointAt( pRoadConnectionInfo.eSmallTarget );
 			}
 
 			// Straight lane from this tile's outgoing point to the matching incoming point on the
 			// neighbour, e.g. North links this tile's NorthWest to the neighbour's SouthEast.
-			CarPath pPath = new CarPath_Straight( pFromPoint.vLocation, pNeighborRoadPoint.vLocation );
+			CarPath pPath = null;
+			if ( pNeighborRoadPoint != null )
+			{
+				pPath = new CarPath_Straight( pFromPoint.vLocation, pNeighborRoadPoint.vLocation );
 
-			pFromPoint.lst_pConnections.Add( new RoadPointConnection( pFromPoint, pNeighborRoadPoint, pPath ) );
+				pFromPoint.lst_pConnections.Add( new RoadPointConnection( pFromPoint, pNeighborRoadPoint, pPath ) );
+			}
 
 			pFromPoint = pTrafficData.GetPointAt( pRoadConnectionInfo.eTweenPoints[(int)PedFlowConnectionIndex.RightNode] );
 			
