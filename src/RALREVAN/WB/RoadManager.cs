@@ -429,7 +429,7 @@ namespace RALREVAN.WB
 
                 RoadObject pNewRoad;
                 while ((pNewRoad = GetRoadAtLocation(
-                    pRoad.GridLocation + RoadDataManager.Get.SpecConnection_to_ConnectionInfo[lstConnections[iRandomRoad]].vNeighborOffset)) == pOldRoad)
+                    pRoad.GridLocation + RoadDataManager.Get.SpecConnection_to_ConnectionInfo[lstConnections[iRandomRoad]].vNeighborOffset)) == pOldRoad || pNewRoad == null)
                 {
                     lstConnections.Remove(lstConnections[iRandomRoad]);
 
@@ -781,6 +781,11 @@ namespace RALREVAN.WB
             }
 
             RoadObject pNeighborRoadObject = GetRoadAtLocation(vNeighborLocation);
+            if (pNeighborRoadObject == null)
+            {
+                return;
+            }
+
             // Re-read from the object, because the neighbour's origin may differ from the probe
             // cell.
             vNeighborLocation = pNeighborRoadObject.GridLocation;
