@@ -16,8 +16,8 @@ namespace RALREVAN.WB
 	public abstract class SocialHelpManager : GameComponent
 	{
 		/// <summary>
-		/// Set by the constructor and cleared by the finalizer, so it points at the most recently
-		/// constructed manager and can be null after collection.
+		/// Set by the constructor, so it points at the most recently constructed manager; the
+		/// finalizer clears it only if it still refers to the manager being finalized.
 		/// </summary>
 		private static SocialHelpManager s_instance = null;
 		public static SocialHelpManager Get { get { return s_instance; } }
