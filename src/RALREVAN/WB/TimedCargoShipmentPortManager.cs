@@ -123,9 +123,13 @@ namespace RALREVAN.WB
             // since been replaced and nothing is changed.
             if(ConvertHelpTaskIDToShipmentInfo(strHelpTaskID, out iPortID, out iShipmentID, out iParcelIndex))
             {
-                // The indexer throws if the port ID from the task is not registered, for example
-                // after the ports were destroyed.
-                TimedCargoShipmentPort pPort = m_dct_iPortID_to_pTimedCargoShipmentPort[iPortID];
+                // A port ID from the task that is not registered, for example after the ports
+                // were destroyed, is ignored.
+                TimedCargoShipmentPort pPort;
+                if(!m_dct_iPortID_to_pTimedCargoShipmentPort.TryGetValue(iPortID, out pPort))
+                {
+                    return true;
+                }
                 TimedCargoShipment pShipment = pPort.CurrentShipment;
                 // A help task for an older shipment of the same port is ignored here, because
                 // shipment IDs grow per port.
@@ -153,7 +157,11 @@ namespace RALREVAN.WB
             int iParcelIndex;
             if(ConvertHelpTaskIDToShipmentInfo(strHelpTaskID, out iPortID, out iShipmentID, out iParcelIndex))
             {
-                TimedCargoShipmentPort pPort = m_dct_iPortID_to_pTimedCargoShipmentPort[iPortID];
+                TimedCargoShipmentPort pPort;
+                if(!m_dct_iPortID_to_pTimedCargoShipmentPort.TryGetValue(iPortID, out pPort))
+                {
+                    return true;
+                }
                 TimedCargoShipment pShipment = pPort.CurrentShipment;
                 if(pShipment.UniqueID == iShipmentID)
                 {
@@ -179,7 +187,11 @@ namespace RALREVAN.WB
             int iParcelIndex;
             if(ConvertHelpTaskIDToShipmentInfo(strHelpTaskID, out iPortID, out iShipmentID, out iParcelIndex))
             {
-                TimedCargoShipmentPort pPort = m_dct_iPortID_to_pTimedCargoShipmentPort[iPortID];
+                TimedCargoShipmentPort pPort;
+                if(!m_dct_iPortID_to_pTimedCargoShipmentPort.TryGetValue(iPortID, out pPort))
+                {
+                    return true;
+                }
                 TimedCargoShipment pShipment = pPort.CurrentShipment;
                 if(pShipment.UniqueID == iShipmentID)
                 {
