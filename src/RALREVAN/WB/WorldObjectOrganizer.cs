@@ -413,7 +413,7 @@ namespace RALREVAN.WB
                 BuildingObject pAsBuilding = pAsWalkable as BuildingObject;
                 // Removal must come before the add; if both phases share a graph ID, reversing the
                 // order would drop the building from that list.
-                if (pAsBuilding != null) {
+                if (pAsBuilding != null && !pAsBuilding.IsClearable()) {
                     //Remove from previous list
                     RemoveBuildingFromAnimationGraphID(pAsBuilding, pAsBuilding.GetAvailableAnimations(eOldPhase));
                     //Add to new list
