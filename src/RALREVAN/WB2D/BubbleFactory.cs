@@ -23,8 +23,8 @@ namespace RALREVAN.WB2D
         #region static Get
 
         /// <summary>
-        /// Set by the constructor and cleared by the finalizer, so Get returns whichever instance
-        /// was constructed last, or null once that instance has been collected.
+        /// Set by the constructor and cleared by the finalizer only while it still refers to the
+        /// finalized instance, so Get returns whichever instance was constructed last.
         /// </summary>
         private static BubbleFactory s_instance;
 
