@@ -7,7 +7,7 @@ namespace RALREVAN.WB2D
         #region static Get
 
         /// <summary>
-        /// Set by the constructor and cleared by the finalizer, so Get returns the most recently
+        /// Set by the constructor and cleared by the finalizer of that same instance, so Get returns the most recently
         /// constructed instance.
         /// </summary>
         private static BuildingConstructionHelpManager s_instance;
