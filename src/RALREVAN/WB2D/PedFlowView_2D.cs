@@ -412,11 +412,19 @@ namespace RALREVAN.WB2D
 			// A yellow box marks the arc centre so it can be checked against the two endpoints.
 			pSprite_Point.SetColor(Color.yellow);
 
-			// Atan2 returns angles in (-pi, pi]. The arc sweeps the plain difference End - Start
-			// with no wrap-around. For example, Start = pi/2 and End = 0 sweeps clockwise in steps
+			// Atan2 returns angles in (-pi, pi]. The arc sweeps the shorter way around the circle,
+			// as the walk does. For example, Start = pi/2 and End = 0 sweeps clockwise in steps
 			// of -pi/20.
 			float fTheta_Start = Mathf.Atan2(pPointSpec_Start.GridLocation.y - vCenter.y, pPointSpec_Start.GridLocation.x - vCenter.x);
 			float fTheta_End = Mathf.Atan2(pPointSpec_End.GridLocation.y - vCenter.y, pPointSpec_End.GridLocation.x - vCenter.x);
+			if (fTheta_End - fTheta_Start > Mathf.PI)
+			{
+				fTheta_End -= 2.0f * Mathf.PI;
+			}
+			else if (fTheta_End - fTheta_Start < -Mathf.PI)
+			{
+				fTheta_End += 2.0f * Mathf.PI;
+			}
 			
 			// The arc is drawn as iCount straight chords through iCount + 1 sample angles. Index 0
 			// only seeds the first chord start.
