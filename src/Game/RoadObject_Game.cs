@@ -154,9 +154,15 @@ namespace Game
                             var neighbor = WorldObjectManager.Get.GetWorldObjectWithFootprintAtGridLocation(crossingData.ObjectGridLocation) as WorldObject_Walkable;
                             if (neighbor != null)
                             {
-                                // Neighbors drop their link to this crossing so no path leads into
-                                // a removed crossing.
-                                neighbor.RemoveCrossingDataForCrossingSpecID(crossingData.NeighborCrossingID);
+                                // Neighbors drop their links to this crossing so no path leads into
+                                // a removed crossing; their links to other objects stay.
+                                var lst_neighborData = neighbor.GetCrossingDataForCrossingSpec(crossingData.NeighborCrossingID);
+                                if (lst_neighborData != null)
+                                {
+                                    lst_neighborData.RemoveAll(data => data.NeighborCrossingID == iCrossingID && data.ObjectGridLocation.Equals(GridLocation));
+                                    if (lst_neighborData.Count == 0)
+                                        neighbor.RemoveCrossingDataForCrossingSpecID(crossingData.NeighborCrossingID);
+                                }
                             }
                         }
                     }
