@@ -5,6 +5,8 @@ using Xunit.Abstractions;
 using Menu_WorldEditor = Game.Menu_WorldEditor;
 using ResourceManager = RALREVAN.ResourceManager;
 using StructureGrabber = RALREVAN.WB2D.StructureGrabber;
+using Tool_PlaceObject = RALREVAN.WB2D.Tool_PlaceObject;
+using ToolManager = RALREVAN.WB2D.ToolManager;
 using WorldObjectManager = RALREVAN.WB.WorldObjectManager;
 
 namespace Tests.WB
@@ -13,7 +15,8 @@ namespace Tests.WB
     /// The world editor as the player uses it, in the whole game of the start program's scene
     /// (offline): opened from the main menu, its road mode and its surface mode (the grass bought
     /// for 10 sc), a tap on an empty cell and the tool menu's confirm, then its back button; its
-    /// move mode, where a house is carried by its grabber among the town's landmarks.
+    /// move mode, where a house is carried by its grabber among the town's landmarks, or picked up
+    /// by a held touch.
     /// </summary>
     public class WorldEditorTests : GameTest
     {
@@ -87,6 +90,23 @@ namespace Tests.WB
 
             Type("press Button Asset_Button_WorldEditor_Back", "frames 60");
             Assert.False(Menu_WorldEditor.Get.Showing);
+            Assert.DoesNotContain("Error:", m_pLog.ToString());
+        }
+
+        [Fact]
+        public void AHouseHeldInTheMoveModeIsPickedUpThoughTheFingerCreepsAShortWay()
+        {
+            StartGame();
+            StartPastTheTutorial();
+            Type(CityJobsTests.Vault, "frames 30", CityJobsTests.FirstCard, CityJobsTests.Cell_14_6, "frames 5", CityJobsTests.Confirm, "frames 10", CityJobsTests.OpenGround, "frames 5");
+            Type(Editor);
+
+            // Held on the house's body at (12, 4), away from its grabber, while the finger creeps
+            // 16 px in ten moves: each move counts its own step, which stays under the 20 px that
+            // cancel the hold, so the house goes into the place tool.
+            Type("hold 896 296 0 16", "frames 5");
+            Assert.True(ToolManager.Get.IsToolActive<Tool_PlaceObject>());
+            Assert.True(ToolManager.Get.GetTool<Tool_PlaceObject>().IsMovingPreExistingObject());
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
     }

@@ -8,6 +8,7 @@ namespace RALREVAN.WB2D {
 		private float m_fTouchDistance;
 		private float m_fTouchTime;
 		private Vector2 m_vPreviousTouchLocation;
+		private Vector2 m_vLastMoveTouchLocation;
 		private Vector2 m_vPreviousPreciseGridLocation;
 		private ToolView_ObjectClicker m_pView;
 		private bool m_bUsedStructureGrabber;
@@ -109,6 +110,7 @@ namespace RALREVAN.WB2D {
 
 			if (pObject != null && CanMoveBuilding(pObject)) {
 				m_vPreviousTouchLocation = vTouchLocation;
+				m_vLastMoveTouchLocation = vTouchLocation;
 				m_vPreviousPreciseGridLocation = vPreciseGridLocation;
 				m_fTouchDistance = 0;
 				m_fTouchTime = 0;
@@ -147,11 +149,11 @@ namespace RALREVAN.WB2D {
 			// Distance only adds up while the finger stays over the held object; moving across
 			// other objects doesn't count toward cancelling.
 			if (pObject == m_pWorldObject) {
-				m_fTouchDistance += (m_vPreviousTouchLocation - vTouchLocation).magnitude;
+				m_fTouchDistance += (m_vLastMoveTouchLocation - vTouchLocation).magnitude;
 			}
+			m_vLastMoveTouchLocation = vTouchLocation;
 
-			// In editor mode the stored location keeps the touch-down point, so each move adds its
-			// full offset from there instead of its step since the last move.
+			// In editor mode the stored location keeps the touch-down point for the pickup.
 			if (!Menu_WorldEditor.Get.Showing) {
 				m_vPreviousTouchLocation = vTouchLocation;
 				m_vPreviousPreciseGridLocation = vPreciseGridLocation;
