@@ -305,6 +305,10 @@ namespace RALREVAN.WB2D
 					(pBuildingObject.BaseView as BuildingView_2D).SetArtConfig(m_vCurrentGridLocation, m_iArtConfigIndex, true);
 					pBuildingObject.SetArtConfigIndex(m_iArtConfigIndex);
 				}
+				else
+				{
+					pObjectCreatedOrMoved = WorldObjectFactory.Get.CreateWorldObject(m_pCurrentObjectSpec);
+				}
 
 				// The cast below assumes every placed object is a WorldObject_Walkable. If it is
 				// not, the result is null and the call throws.
