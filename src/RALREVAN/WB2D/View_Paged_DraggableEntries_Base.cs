@@ -862,9 +862,9 @@ namespace RALREVAN.WB2D
                 if (pDecal != null)
                 {
                     pDecal.transform.SetParent(entry.EntryRoot.transform);
-                    pDecal.SetPositionXY(m_pViewConfig.Offset_Decal.V2);
+                    pDecal.SetPositionXY(configByCount.Ingredient_Pos == null ? m_pViewConfig.Offset_Decal.V2 : configByCount.Ingredient_Pos.V2);
                     pDecal.SetGlobalDepth(0);
-                    pDecal.SetLocalDepth((int)m_pParentObject.transform.GetGlobalDepth() + (int)m_pRootObject.transform.GetLocalDepth() + (int)LocalSpriteDepth.ButtonDecal);
+                    pDecal.SetLocalDepth((int)LocalSpriteDepth.ButtonDecal);
                 }
 
                 m_lst_pEntries[iIndex].BeingDragged = false;
