@@ -16,7 +16,7 @@ namespace RALREVAN.WB2D
     public class WorldInput : GameComponent
     {
         /// <summary>
-        /// Singleton set on construction and cleared by the finalizer; the last instance wins.
+        /// Singleton set on construction and cleared by the finalizer of that same instance; the last instance wins.
         /// </summary>
         private static WorldInput s_instance;
         public static WorldInput Get { get { return s_instance; } }
