@@ -17,8 +17,8 @@ namespace RALREVAN.WB2D
         #region SINGLETON
 
         /// <summary>
-        /// The most recently constructed instance wins; the finalizer below clears it, so Get can
-        /// return null once the instance has been collected.
+        /// The most recently constructed instance wins; the finalizer below clears it only while
+        /// that instance is still the current one.
         /// </summary>
         private static WorldMapExpansionManager  s_instance = null;
 
