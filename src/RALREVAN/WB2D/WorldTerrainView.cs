@@ -63,7 +63,7 @@ namespace RALREVAN.WB2D
 		public WorldTerrainView()
 		{
 			// The last constructed instance becomes the singleton, and the finalizer clears it
-			// again.
+			// only while it still points to this instance.
 			s_instance = this;
 		}
 
