@@ -24,7 +24,7 @@ namespace Game
 		/// </summary>
 		public override BuildingObject FindBuilding()
 		{
-			SortedDictionary<int, SortedDictionary<int, BuildingObject>> sortedDictionary = new SortedDictionary<int, SortedDictionary<int, BuildingObject>>();
+			SortedDictionary<int, SortedDictionary<int, BuildingObject>> buildingsByLevelKey = new SortedDictionary<int, SortedDictionary<int, BuildingObject>>();
 			List<BuildingObject> allUpgradeableBuildings = BuildingOrderManager.Get.GetAllUpgradeableBuildings();
 			if (allUpgradeableBuildings != null)
 			{
@@ -34,43 +34,43 @@ namespace Game
 					// Keying by int.MaxValue minus level makes the ascending SortedDictionary
 					// iterate highest level first, e.g. level 10 becomes 2147483637 and sorts
 					// before level 3. Within a level, buildings are ordered by instance ID.
-					sortedDictionary.TryGetValueOrInsertAndReturnNew(2147483647 - buildingObject.Level).Add(buildingObject.UniqueInstanceID, buildingObject);
+					buildingsByLevelKey.TryGetValueOrInsertAndReturnNew(2147483647 - buildingObject.Level).Add(buildingObject.UniqueInstanceID, buildingObject);
 				}
 			}
 			// If this is zero or negative, the random pick never happens and the first qualifying
 			// building in level order is returned.
 			int employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider = BuildingOrderManager.Get.GetEmployeeOfTheMonth_NumberOfHighLevelBuildingsToConsider();
-			List<BuildingObject> list = null;
-			int num = 0;
-			foreach (KeyValuePair<int, SortedDictionary<int, BuildingObject>> item in sortedDictionary)
+			List<BuildingObject> candidates = null;
+			int numCounted = 0;
+			foreach (KeyValuePair<int, SortedDictionary<int, BuildingObject>> levelEntry in buildingsByLevelKey)
 			{
-				foreach (KeyValuePair<int, BuildingObject> item2 in item.Value)
+				foreach (KeyValuePair<int, BuildingObject> buildingEntry in levelEntry.Value)
 				{
-					if (num < employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider)
+					if (numCounted < employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider)
 					{
-						if (BuildingOrderManager.Get.IsBuildingAvailable(item2.Value) && !WasBuildingInstanceIDUsedRecently(item2.Value.UniqueInstanceID))
+						if (BuildingOrderManager.Get.IsBuildingAvailable(buildingEntry.Value) && !WasBuildingInstanceIDUsedRecently(buildingEntry.Value.UniqueInstanceID))
 						{
-							list = (list ?? new List<BuildingObject>());
-							list.Add(item2.Value);
+							candidates = (candidates ?? new List<BuildingObject>());
+							candidates.Add(buildingEntry.Value);
 						}
-						num++;
+						numCounted++;
 						// The random pick happens only once exactly N buildings have been counted.
 						// If fewer than N exist, the random pick happens after the loop ends.
-						if (num == employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider && list != null && list.Count > 0)
+						if (numCounted == employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider && candidates != null && candidates.Count > 0)
 						{
-							BuildingObject randomMember = list.GetRandomMember();
+							BuildingObject randomMember = candidates.GetRandomMember();
 							return randomMember;
 						}
 					}
-					else if (BuildingOrderManager.Get.IsBuildingAvailable(item2.Value) && !WasBuildingInstanceIDUsedRecently(item2.Value.UniqueInstanceID))
+					else if (BuildingOrderManager.Get.IsBuildingAvailable(buildingEntry.Value) && !WasBuildingInstanceIDUsedRecently(buildingEntry.Value.UniqueInstanceID))
 					{
-						return item2.Value;
+						return buildingEntry.Value;
 					}
 				}
 			}
-			if (list != null && list.Count > 0)
+			if (candidates != null && candidates.Count > 0)
 			{
-				return list.GetRandomMember();
+				return candidates.GetRandomMember();
 			}
 			return null;
 		}
