@@ -58,8 +58,7 @@ namespace Game
 						// If fewer than N exist, the random pick happens after the loop ends.
 						if (numCounted == employeeOfTheMonth_NumberOfHighLevelBuildingsToConsider && candidates != null && candidates.Count > 0)
 						{
-							BuildingObject randomMember = candidates.GetRandomMember();
-							return randomMember;
+							return candidates.GetRandomMember();
 						}
 					}
 					else if (BuildingOrderManager.Get.IsBuildingAvailable(buildingEntry.Value) && !WasBuildingInstanceIDUsedRecently(buildingEntry.Value.UniqueInstanceID))
