@@ -34,7 +34,7 @@ namespace Game
 					// Keying by int.MaxValue minus level makes the ascending SortedDictionary
 					// iterate highest level first, e.g. level 10 becomes 2147483637 and sorts
 					// before level 3. Within a level, buildings are ordered by instance ID.
-					buildingsByLevelKey.TryGetValueOrInsertAndReturnNew(2147483647 - buildingObject.Level).Add(buildingObject.UniqueInstanceID, buildingObject);
+					buildingsByLevelKey.TryGetValueOrInsertAndReturnNew(int.MaxValue - buildingObject.Level).Add(buildingObject.UniqueInstanceID, buildingObject);
 				}
 			}
 			// If this is zero or negative, the random pick never happens and the first qualifying
