@@ -26,26 +26,26 @@ namespace Game
 			List<BuildingObject> availableUpgradeableBuildings = BuildingOrderManager.Get.GetAvailableUpgradeableBuildings();
 			if (availableUpgradeableBuildings != null && availableUpgradeableBuildings.Count > 0)
 			{
-				List<BuildingObject> list = new List<BuildingObject>();
-				float num = -1f;
+				List<BuildingObject> mostProgressedBuildings = new List<BuildingObject>();
+				float bestProgress = -1f;
 				for (int i = 0; i < availableUpgradeableBuildings.Count; i++)
 				{
 					BuildingObject buildingObject = availableUpgradeableBuildings[i];
 					float subLevelProgress = buildingObject.GetSubLevelProgress();
-					if (subLevelProgress > num)
+					if (subLevelProgress > bestProgress)
 					{
-						num = subLevelProgress;
-						list.Clear();
-						list.Add(buildingObject);
+						bestProgress = subLevelProgress;
+						mostProgressedBuildings.Clear();
+						mostProgressedBuildings.Add(buildingObject);
 					}
-					else if (Mathf.Approximately(subLevelProgress, num))
+					else if (Mathf.Approximately(subLevelProgress, bestProgress))
 					{
-						list.Add(buildingObject);
+						mostProgressedBuildings.Add(buildingObject);
 					}
 				}
-				if (list.Count > 0)
+				if (mostProgressedBuildings.Count > 0)
 				{
-					result = list.GetRandomMember();
+					result = mostProgressedBuildings.GetRandomMember();
 				}
 			}
 			return result;

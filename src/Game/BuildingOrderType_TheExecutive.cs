@@ -23,7 +23,7 @@ namespace Game
 		public override BuildingObject FindBuilding()
 		{
 			BuildingObject result = null;
-			int num = -1;
+			int bestUnlockLevel = -1;
 			int level = LevelManager.Get.GetLevel("xp", false);
 			List<BuildingObject> availableUpgradeableBuildings = BuildingOrderManager.Get.GetAvailableUpgradeableBuildings();
 			if (availableUpgradeableBuildings != null)
@@ -38,12 +38,12 @@ namespace Game
 					int levelOfFirstUnlock = CardInventory.Get.GetLevelOfFirstUnlock(cardSpec);
 					if (levelOfFirstUnlock <= level)
 					{
-						if (levelOfFirstUnlock > num)
+						if (levelOfFirstUnlock > bestUnlockLevel)
 						{
-							num = levelOfFirstUnlock;
+							bestUnlockLevel = levelOfFirstUnlock;
 							result = buildingObject;
 						}
-						else if (levelOfFirstUnlock == num && buildingObject.UniqueInstanceID > result.UniqueInstanceID)
+						else if (levelOfFirstUnlock == bestUnlockLevel && buildingObject.UniqueInstanceID > result.UniqueInstanceID)
 						{
 							result = buildingObject;
 						}
