@@ -150,13 +150,13 @@ namespace Game
 			if (GameLogic.Get.IsInHomeWorld())
 			{
 				Game.FreeParkingCarManager.Cycle homeWorldCycle = this.GetPersistentData(true).HomeWorldCycle;
-				JSON_Tuning_Game.JSON_FreeParkingCar.JSON_Cycle homeWorldCycle2 = JSONData.Get.Tuning_Game.FreeParkingCar.HomeWorldCycle;
-				this.UpdateCycle(homeWorldCycle, homeWorldCycle2);
+				JSON_Tuning_Game.JSON_FreeParkingCar.JSON_Cycle homeWorldCycleConfig = JSONData.Get.Tuning_Game.FreeParkingCar.HomeWorldCycle;
+				this.UpdateCycle(homeWorldCycle, homeWorldCycleConfig);
 				return;
 			}
 			Game.FreeParkingCarManager.Cycle foreignWorldCycle = this.GetPersistentData(true).ForeignWorldCycle;
-			JSON_Tuning_Game.JSON_FreeParkingCar.JSON_Cycle foreignWorldCycle2 = JSONData.Get.Tuning_Game.FreeParkingCar.ForeignWorldCycle;
-			this.UpdateCycle(foreignWorldCycle, foreignWorldCycle2);
+			JSON_Tuning_Game.JSON_FreeParkingCar.JSON_Cycle foreignWorldCycleConfig = JSONData.Get.Tuning_Game.FreeParkingCar.ForeignWorldCycle;
+			this.UpdateCycle(foreignWorldCycle, foreignWorldCycleConfig);
 		}
 		public void CollectFromCar()
 		{
@@ -168,27 +168,27 @@ namespace Game
 			}
 			AudioManager.Get.PlayAudio(AudioClipContext.Tap_FreeParkingCar);
 			ResourceCollection resourceCollection = EconomyManager.Get.GetResourceCollection("FreeParkingCarReward", null, false, false);
-			bool flag = false;
+			bool isCycleUnlocked = false;
 			if (GameLogic.Get.IsInHomeWorld())
 			{
 				if (this.GetPersistentData(true).HomeWorldCycle.IsUnlocked)
 				{
-					flag = true;
+					isCycleUnlocked = true;
 				}
 				else
 				{
-					flag = false;
+					isCycleUnlocked = false;
 				}
 			}
 			else if (this.GetPersistentData(true).ForeignWorldCycle.IsUnlocked)
 			{
-				flag = true;
+				isCycleUnlocked = true;
 			}
 			else
 			{
-				flag = false;
+				isCycleUnlocked = false;
 			}
-			if (flag)
+			if (isCycleUnlocked)
 			{
 				Menu_FreeParkingCarReward.Get.Create(resourceCollection, this.m_pFreeParkingCar.CurrentLocation);
 				this.TappedFreeParkingCar(false);
@@ -264,16 +264,16 @@ namespace Game
 		private void UpdateCycle(Game.FreeParkingCarManager.Cycle pCycle, JSON_Tuning_Game.JSON_FreeParkingCar.JSON_Cycle pCycleConfig)
 		{
 			// Both elapsed times are measured from the stored moments.
-			int timeSinceMoment = TimeManager.Get.GetTimeSinceMoment(pCycle.MomentTappedFirstFPC, false);
-			int timeSinceMoment2 = TimeManager.Get.GetTimeSinceMoment(pCycle.MomentTappedLastFPC, false);
+			int timeSinceFirstTap = TimeManager.Get.GetTimeSinceMoment(pCycle.MomentTappedFirstFPC, false);
+			int timeSinceLastTap = TimeManager.Get.GetTimeSinceMoment(pCycle.MomentTappedLastFPC, false);
 			// Cycle state changes only when the minimum gap since the last tap has passed, or no
 			// car has been tapped yet, and neither reward menu is open. The spawn check below runs
 			// either way.
-			if ((pCycle.MomentTappedLastFPC == 2147483647 || timeSinceMoment2 > pCycleConfig.GetTime_MinimumBetweenCars()) && !Menu_FreeParkingCarReward.Get.Showing && !Menu_FreeParkingCarReward_Locked.Get.Showing)
+			if ((pCycle.MomentTappedLastFPC == 2147483647 || timeSinceLastTap > pCycleConfig.GetTime_MinimumBetweenCars()) && !Menu_FreeParkingCarReward.Get.Showing && !Menu_FreeParkingCarReward_Locked.Get.Showing)
 			{
 				// Past the restart time a fresh cycle begins. It shows an unlocked car and resets
 				// the tap count so the second-car rule applies again.
-				if (timeSinceMoment > pCycleConfig.GetTimeUntilCycleRestarts())
+				if (timeSinceFirstTap > pCycleConfig.GetTimeUntilCycleRestarts())
 				{
 					if (!pCycle.IsUnlocked || !pCycle.ShouldBeShowing)
 					{
@@ -287,7 +287,7 @@ namespace Game
 						this.RequestSave();
 					}
 				}
-				else if (pCycle.NumUnlockedCarsTappedInCycle == 1 && timeSinceMoment > pCycleConfig.GetTimeUntilSecondUnlocked())
+				else if (pCycle.NumUnlockedCarsTappedInCycle == 1 && timeSinceFirstTap > pCycleConfig.GetTimeUntilSecondUnlocked())
 				{
 					if (!pCycle.IsUnlocked || !pCycle.ShouldBeShowing)
 					{
@@ -296,7 +296,7 @@ namespace Game
 						this.RequestSave();
 					}
 				}
-				else if (!pCycle.IsUnlocked && timeSinceMoment2 > pCycleConfig.GetTimeUntilNextLocked() && !pCycle.ShouldBeShowing)
+				else if (!pCycle.IsUnlocked && timeSinceLastTap > pCycleConfig.GetTimeUntilNextLocked() && !pCycle.ShouldBeShowing)
 				{
 					pCycle.ShouldBeShowing = true;
 					this.RequestSave();
