@@ -269,7 +269,7 @@ namespace Game
 			// Cycle state changes only when the minimum gap since the last tap has passed, or no
 			// car has been tapped yet, and neither reward menu is open. The spawn check below runs
 			// either way.
-			if ((pCycle.MomentTappedLastFPC == 2147483647 || timeSinceLastTap > pCycleConfig.GetTime_MinimumBetweenCars()) && !Menu_FreeParkingCarReward.Get.Showing && !Menu_FreeParkingCarReward_Locked.Get.Showing)
+			if ((pCycle.MomentTappedLastFPC == int.MaxValue || timeSinceLastTap > pCycleConfig.GetTime_MinimumBetweenCars()) && !Menu_FreeParkingCarReward.Get.Showing && !Menu_FreeParkingCarReward_Locked.Get.Showing)
 			{
 				// Past the restart time a fresh cycle begins. It shows an unlocked car and resets
 				// the tap count so the second-car rule applies again.
