@@ -83,9 +83,9 @@ namespace Game
                 if ( iUserLevel == 1 )
                 {
                     // Do not bounce buildings that can't be upgraded due to being limited by plant quantity while at level 1. This should be an illegal state.
-                    for ( int iter = lst_pBuildings.Count, iter2 = 0; iter2 < iter; ++iter2 )
+                    for ( int iNumBuildings = lst_pBuildings.Count, iBuilding = 0; iBuilding < iNumBuildings; ++iBuilding )
                     {
-                        BuildingObject pBuildingObject = lst_pBuildings[ iter2 ];
+                        BuildingObject pBuildingObject = lst_pBuildings[ iBuilding ];
                         ResourceCollection pUpgradeCost = pBuildingObject.GetResourceRequirementForUpgrade();
                         List<string> lst_strResourceCodesInCost = new List<string>( pUpgradeCost.GetResourceCodes() );
 
@@ -94,12 +94,12 @@ namespace Game
                         if ( lst_strResourceCodesInCost.Count == 1 && lst_strResourceCodesInCost[ 0 ] == "Plants" )
                         {
                             // Remove the building from the collection and continue the for-loop.
-                            lst_pBuildings.RemoveAt( iter2 );
+                            lst_pBuildings.RemoveAt( iBuilding );
 
                             // Both counters step back so the element that shifted into the removed
                             // slot is checked next and the loop bound stays correct.
-                            --iter;
-                            --iter2;
+                            --iNumBuildings;
+                            --iBuilding;
                         }
                     }
                 }
