@@ -62,29 +62,29 @@ namespace Game
 			}
 			GameContextData gameContextData = pMessage as GameContextData;
 			CollectibleManager_GameData collectibleManager_GameData = new CollectibleManager_GameData();
-			using (Dictionary<string, int>.Enumerator enumerator = this.m_dct_strResourceCode_to_iNumSpent.GetEnumerator())
+			using (Dictionary<string, int>.Enumerator numSpentEnumerator = this.m_dct_strResourceCode_to_iNumSpent.GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (numSpentEnumerator.MoveNext())
 				{
-					KeyValuePair<string, int> current = enumerator.Current;
-					collectibleManager_GameData.KeyResourceCode.Add(current.Key);
-					collectibleManager_GameData.ValueNumSpent.Add(current.Value);
+					KeyValuePair<string, int> numSpentEntry = numSpentEnumerator.Current;
+					collectibleManager_GameData.KeyResourceCode.Add(numSpentEntry.Key);
+					collectibleManager_GameData.ValueNumSpent.Add(numSpentEntry.Value);
 				}
 			}
-			using (HashSet<string>.Enumerator enumerator2 = this.m_set_strCollectiblesTappedInMuseum.GetEnumerator())
+			using (HashSet<string>.Enumerator tappedInMuseumEnumerator = this.m_set_strCollectiblesTappedInMuseum.GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (tappedInMuseumEnumerator.MoveNext())
 				{
-					string current2 = enumerator2.Current;
-					collectibleManager_GameData.CollectiblesTappedInMuseum.Add(current2);
+					string tappedCollectibleID = tappedInMuseumEnumerator.Current;
+					collectibleManager_GameData.CollectiblesTappedInMuseum.Add(tappedCollectibleID);
 				}
 			}
-			using (HashSet<string>.Enumerator enumerator3 = this.m_set_strCollectibleSetsCompleted.GetEnumerator())
+			using (HashSet<string>.Enumerator setsCompletedEnumerator = this.m_set_strCollectibleSetsCompleted.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (setsCompletedEnumerator.MoveNext())
 				{
-					string current3 = enumerator3.Current;
-					collectibleManager_GameData.CollectibleSetsCompleted.Add(current3);
+					string completedSetID = setsCompletedEnumerator.Current;
+					collectibleManager_GameData.CollectibleSetsCompleted.Add(completedSetID);
 				}
 			}
 			gameContextData.CollectibleManagerData = collectibleManager_GameData.ToByteString();
@@ -139,11 +139,11 @@ namespace Game
 			{
 				while (enumerator.MoveNext())
 				{
-					string current = enumerator.Current;
+					string requiredCollectibleID = enumerator.Current;
 					// Makes sure the key exists with a default of zero before the increment reads
 					// it.
-					this.m_dct_strResourceCode_to_iNumSpent.TryGetValueOrInsertAndReturnNew(current);
-					this.m_dct_strResourceCode_to_iNumSpent[current] = this.m_dct_strResourceCode_to_iNumSpent[current] + 1;
+					this.m_dct_strResourceCode_to_iNumSpent.TryGetValueOrInsertAndReturnNew(requiredCollectibleID);
+					this.m_dct_strResourceCode_to_iNumSpent[requiredCollectibleID] = this.m_dct_strResourceCode_to_iNumSpent[requiredCollectibleID] + 1;
 				}
 			}
 			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
