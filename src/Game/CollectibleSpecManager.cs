@@ -50,12 +50,12 @@ namespace Game
 			{
 				return;
 			}
-			using (List<Dictionary<string, string>>.Enumerator enumerator = dct_lst_MonopolyCollectibles["Collectibles"].GetEnumerator())
+			using (List<Dictionary<string, string>>.Enumerator collectibleRowEnumerator = dct_lst_MonopolyCollectibles["Collectibles"].GetEnumerator())
 			{
-				while (enumerator.MoveNext())
+				while (collectibleRowEnumerator.MoveNext())
 				{
-					Dictionary<string, string> current = enumerator.Current;
-					CollectibleSpec collectibleSpec = new CollectibleSpec(current);
+					Dictionary<string, string> collectibleRow = collectibleRowEnumerator.Current;
+					CollectibleSpec collectibleSpec = new CollectibleSpec(collectibleRow);
 					this.m_lst_pCollectibleSpecs.Add(collectibleSpec);
 					this.m_dct_strID_to_pCollectibleSpec.Add(collectibleSpec.ID, collectibleSpec);
 					// Registers the collectible under the "Collectible" category with the doober
@@ -65,12 +65,12 @@ namespace Game
 					ResourceSpecManager.Get.RegisterAsset(collectibleSpec.Asset_SocialMessageGiftIcon, collectibleSpec.ID, "Social Message Gift Icon", false);
 				}
 			}
-			using (List<Dictionary<string, string>>.Enumerator enumerator2 = dct_lst_MonopolyCollectibles["Collectible Sets"].GetEnumerator())
+			using (List<Dictionary<string, string>>.Enumerator setRowEnumerator = dct_lst_MonopolyCollectibles["Collectible Sets"].GetEnumerator())
 			{
-				while (enumerator2.MoveNext())
+				while (setRowEnumerator.MoveNext())
 				{
-					Dictionary<string, string> current2 = enumerator2.Current;
-					CollectibleSetSpec collectibleSetSpec = new CollectibleSetSpec(current2);
+					Dictionary<string, string> setRow = setRowEnumerator.Current;
+					CollectibleSetSpec collectibleSetSpec = new CollectibleSetSpec(setRow);
 					this.m_lst_pCollectibleSetSpecs.Add(collectibleSetSpec);
 					this.m_dct_strID_to_pCollectibleSetSpec.Add(collectibleSetSpec.ID, collectibleSetSpec);
 				}
