@@ -56,10 +56,10 @@ namespace Game
 					// roll.
 					if (ary_strTokens[1].ToLower() == "force")
 					{
-						List<string> list = new List<string>(ary_strTokens);
-						list.RemoveAt(0);
-						list.RemoveAt(0);
-						BoardGamePresentation.Get.Debug_ForceRoll(list.ToArray());
+						List<string> lst_strForceRollTokens = new List<string>(ary_strTokens);
+						lst_strForceRollTokens.RemoveAt(0);
+						lst_strForceRollTokens.RemoveAt(0);
+						BoardGamePresentation.Get.Debug_ForceRoll(lst_strForceRollTokens.ToArray());
 					}
 					break;
 				case "levelup":
@@ -91,32 +91,32 @@ namespace Game
 					{
 						// Groups goods by estimated total production time. SortedDictionary visits
 						// the groups in rising order of time.
-						SortedDictionary<int, List<string>> sortedDictionary = new SortedDictionary<int, List<string>>();
-						using (List<string>.Enumerator enumerator = ProductionPipelineManager.Get.GetProductionGoodIDs().GetEnumerator())
+						SortedDictionary<int, List<string>> dct_iTime_to_lst_strGoodIDs = new SortedDictionary<int, List<string>>();
+						using (List<string>.Enumerator pEnumerator_GoodIDs = ProductionPipelineManager.Get.GetProductionGoodIDs().GetEnumerator())
 						{
-							while (enumerator.MoveNext())
+							while (pEnumerator_GoodIDs.MoveNext())
 							{
-								string current = enumerator.Current;
+								string strGoodID = pEnumerator_GoodIDs.Current;
 								// Water and Electricity are left out of both listings.
-								if (!(current == "Water") && !(current == "Electricity"))
+								if (!(strGoodID == "Water") && !(strGoodID == "Electricity"))
 								{
-									ProductionGoodSpec productionGoodSpec = ProductionPipelineManager.Get.GetProductionGoodSpec(current);
-									sortedDictionary.TryGetValueOrInsertAndReturnNew(productionGoodSpec.EstimatedTotalProductionTimeInSeconds).Add(current);
+									ProductionGoodSpec productionGoodSpec = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID);
+									dct_iTime_to_lst_strGoodIDs.TryGetValueOrInsertAndReturnNew(productionGoodSpec.EstimatedTotalProductionTimeInSeconds).Add(strGoodID);
 								}
 							}
 						}
-						using (SortedDictionary<int, List<string>>.Enumerator enumerator2 = sortedDictionary.GetEnumerator())
+						using (SortedDictionary<int, List<string>>.Enumerator pEnumerator_TimeGroups = dct_iTime_to_lst_strGoodIDs.GetEnumerator())
 						{
-							while (enumerator2.MoveNext())
+							while (pEnumerator_TimeGroups.MoveNext())
 							{
-								KeyValuePair<int, List<string>> current2 = enumerator2.Current;
-								using (List<string>.Enumerator enumerator3 = current2.Value.GetEnumerator())
+								KeyValuePair<int, List<string>> pTimeGroup = pEnumerator_TimeGroups.Current;
+								using (List<string>.Enumerator pEnumerator_TimeGroupGoodIDs = pTimeGroup.Value.GetEnumerator())
 								{
-									while (enumerator3.MoveNext())
+									while (pEnumerator_TimeGroupGoodIDs.MoveNext())
 									{
-										string strGoodID = enumerator3.Current;
-										ProductionGoodSpec productionGoodSpec2 = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID);
-										if (strGoodID == productionGoodSpec2.TextKey_Name.LocalizeKey())
+										string strGoodID = pEnumerator_TimeGroupGoodIDs.Current;
+										ProductionGoodSpec productionGoodSpec = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID);
+										if (strGoodID == productionGoodSpec.TextKey_Name.LocalizeKey())
 										{
 										}
 									}
@@ -126,31 +126,31 @@ namespace Game
 					}
 					else if (ary_strTokens[1] == "level")
 					{
-						SortedDictionary<int, List<string>> sortedDictionary2 = new SortedDictionary<int, List<string>>();
-						using (List<string>.Enumerator enumerator4 = ProductionPipelineManager.Get.GetProductionGoodIDs().GetEnumerator())
+						SortedDictionary<int, List<string>> dct_iLevel_to_lst_strGoodIDs = new SortedDictionary<int, List<string>>();
+						using (List<string>.Enumerator pEnumerator_GoodIDs = ProductionPipelineManager.Get.GetProductionGoodIDs().GetEnumerator())
 						{
-							while (enumerator4.MoveNext())
+							while (pEnumerator_GoodIDs.MoveNext())
 							{
-								string current3 = enumerator4.Current;
-								if (!(current3 == "Water") && !(current3 == "Electricity"))
+								string strGoodID = pEnumerator_GoodIDs.Current;
+								if (!(strGoodID == "Water") && !(strGoodID == "Electricity"))
 								{
-									ProductionGoodSpec productionGoodSpec3 = ProductionPipelineManager.Get.GetProductionGoodSpec(current3);
-									sortedDictionary2.TryGetValueOrInsertAndReturnNew(productionGoodSpec3.LevelRequired).Add(current3);
+									ProductionGoodSpec productionGoodSpec = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID);
+									dct_iLevel_to_lst_strGoodIDs.TryGetValueOrInsertAndReturnNew(productionGoodSpec.LevelRequired).Add(strGoodID);
 								}
 							}
 						}
-						using (SortedDictionary<int, List<string>>.Enumerator enumerator5 = sortedDictionary2.GetEnumerator())
+						using (SortedDictionary<int, List<string>>.Enumerator pEnumerator_LevelGroups = dct_iLevel_to_lst_strGoodIDs.GetEnumerator())
 						{
-							while (enumerator5.MoveNext())
+							while (pEnumerator_LevelGroups.MoveNext())
 							{
-								KeyValuePair<int, List<string>> current4 = enumerator5.Current;
-								using (List<string>.Enumerator enumerator6 = current4.Value.GetEnumerator())
+								KeyValuePair<int, List<string>> pLevelGroup = pEnumerator_LevelGroups.Current;
+								using (List<string>.Enumerator pEnumerator_LevelGroupGoodIDs = pLevelGroup.Value.GetEnumerator())
 								{
-									while (enumerator6.MoveNext())
+									while (pEnumerator_LevelGroupGoodIDs.MoveNext())
 									{
-										string strGoodID2 = enumerator6.Current;
-										ProductionGoodSpec productionGoodSpec4 = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID2);
-										if (strGoodID2 == productionGoodSpec4.TextKey_Name.LocalizeKey())
+										string strGoodID = pEnumerator_LevelGroupGoodIDs.Current;
+										ProductionGoodSpec productionGoodSpec = ProductionPipelineManager.Get.GetProductionGoodSpec(strGoodID);
+										if (strGoodID == productionGoodSpec.TextKey_Name.LocalizeKey())
 										{
 										}
 									}
