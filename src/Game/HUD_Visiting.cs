@@ -933,17 +933,17 @@ namespace Game
 			// An unnamed holder under the like button carries the icon and checkmark, so the
 			// button's press animation scales both together. It is destroyed along with the
 			// button.
-			GameObject pTempGameObject1 = new GameObject();
-			pTempGameObject1.transform.SetParent(m_pButton_Like.transform);
-			pTempGameObject1.transform.SetPositionXY(Vector2.zero);
-			pTempGameObject1.transform.SetScaleXY(Vector2.one);
+			GameObject pLikeAnimationHolder = new GameObject();
+			pLikeAnimationHolder.transform.SetParent(m_pButton_Like.transform);
+			pLikeAnimationHolder.transform.SetPositionXY(Vector2.zero);
+			pLikeAnimationHolder.transform.SetScaleXY(Vector2.one);
 			
-			m_pSprite_LikeIcon.transform.SetParent(pTempGameObject1.transform);
-			m_pSprite_LikeCheckmark.transform.SetParent(pTempGameObject1.transform);
+			m_pSprite_LikeIcon.transform.SetParent(pLikeAnimationHolder.transform);
+			m_pSprite_LikeCheckmark.transform.SetParent(pLikeAnimationHolder.transform);
 			
 			m_pButton_Like.RegisterAnimation(
 				"Default",
-				pTempGameObject1.transform);
+				pLikeAnimationHolder.transform);
 			
 			if (bPlayerIsVisitee)
 			{
@@ -975,17 +975,17 @@ namespace Game
 					m_pSprite_FavoriteCheckmark.SetPositionXY(pInfoData.Pos_FavoriteCheckmark.V2);
 					m_pSprite_FavoriteCheckmark.SetScaleXY(pInfoData.Scale_FavoriteCheckmark);
 					
-					GameObject pTempGameObject2 = new GameObject();
-					pTempGameObject2.transform.SetParent(m_pButton_Favorite.transform);
-					pTempGameObject2.transform.SetPositionXY(Vector2.zero);
-					pTempGameObject2.transform.SetScaleXY(Vector2.one);
+					GameObject pFavoriteAnimationHolder = new GameObject();
+					pFavoriteAnimationHolder.transform.SetParent(m_pButton_Favorite.transform);
+					pFavoriteAnimationHolder.transform.SetPositionXY(Vector2.zero);
+					pFavoriteAnimationHolder.transform.SetScaleXY(Vector2.one);
 					
-					m_pSprite_FavoriteIcon.transform.SetParent(pTempGameObject2.transform);
-					m_pSprite_FavoriteCheckmark.transform.SetParent(pTempGameObject2.transform);
+					m_pSprite_FavoriteIcon.transform.SetParent(pFavoriteAnimationHolder.transform);
+					m_pSprite_FavoriteCheckmark.transform.SetParent(pFavoriteAnimationHolder.transform);
 					
 					m_pButton_Favorite.RegisterAnimation(
 						"Default",
-						pTempGameObject2.transform);
+						pFavoriteAnimationHolder.transform);
 					
 					QueryFavoriteAmount();
 				}
