@@ -129,7 +129,7 @@ namespace Game
 		protected override void RequestSave()
 		{
 			// Save request code 17. The BoardManager uses the same code.
-			GameSaver.Get.RequestSave(17);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		protected override ByteString ReadDataFromContext(IMessage pMessage)

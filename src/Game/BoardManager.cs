@@ -100,7 +100,7 @@ namespace Game
 
 		protected override void RequestSave()
 		{
-			GameSaver.Get.RequestSave(17);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 
 		protected override ByteString ReadDataFromContext(IMessage pMessage)

@@ -88,7 +88,7 @@ namespace Game
 
 		private void RequestSave()
 		{
-			GameSaver.Get.RequestSave(17);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 	}
 }

@@ -52,7 +52,7 @@ namespace Game
 		// save method
 		protected override void RequestSave()
 		{
-			GameSaver.Get.RequestSave(17);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game);
 		}
 		
 		protected override ByteString ReadDataFromContext(IMessage pMessage)

@@ -362,7 +362,7 @@ namespace Game
 		}
 		private void RequestSave()
 		{
-			GameSaver.Get.RequestSave(18);
+			GameSaver.Get.RequestSave((int)SaveGameContext.Game_ForeignWorld);
 		}
 	}
 }

@@ -741,7 +741,7 @@ namespace Game
             // once startup has finished.
             if (GameRestorer.Get.DidRestoreSaveGameSavedWithDifferentVersion())
             {
-                GameSaver.Get.RequestSave(0);
+                GameSaver.Get.RequestSave((int)SaveGameContext.SaveUpgradeVersion);
             }
         }
 
@@ -778,17 +778,17 @@ namespace Game
                 // before the next one starts. This keeps every piece of a fresh town written
                 // before play continues. Keep the two lists disjoint, and together they must cover
                 // every id passed to RequestSave elsewhere.
-                GameSaver.Get.RequestSave(21, 19, 10, 12, 9, 13, 11, 0, 14, 2, 8, 4);
+                GameSaver.Get.RequestSave((int)SaveGameContext.WorldObjects_Clearables, (int)SaveGameContext.WorldObjects_Roads, (int)SaveGameContext.Cars, (int)SaveGameContext.LevelUp, (int)SaveGameContext.Persons, (int)SaveGameContext.PlayerMarket, (int)SaveGameContext.ResourceOrders, (int)SaveGameContext.SaveUpgradeVersion, (int)SaveGameContext.Social, (int)SaveGameContext.Time, (int)SaveGameContext.Base_TrackedActions, (int)SaveGameContext.Transactions);
                 yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(GameSaver.Get.ForceImmediateSave(RALREVAN.GameSaver.YieldType.WaitForSaveResponse)));
 
-                GameSaver.Get.RequestSave(20, 22, 3, 17, 18, 23, 15, 16, 7, 1, 6, 5);
+                GameSaver.Get.RequestSave((int)SaveGameContext.WorldObjects_Static, (int)SaveGameContext.WorldObjects_Sorted, (int)SaveGameContext.AnalyticData, (int)SaveGameContext.Game, (int)SaveGameContext.Game_ForeignWorld, (int)SaveGameContext.Metrics, (int)SaveGameContext.Misc, (int)SaveGameContext.Misc_ForeignWorld, (int)SaveGameContext.QueueableActions, (int)SaveGameContext.Resources, (int)SaveGameContext.WorldObjects_Default, (int)SaveGameContext.WorldState);
                 yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(GameSaver.Get.ForceImmediateSave(RALREVAN.GameSaver.YieldType.WaitForSaveResponse)));
             }
             else if (bUpgradedSaveVersionDuringRestore)
             {
                 // Id 0 holds the save file version. A restore that upgraded the version writes it
                 // back at once, so the next load does not upgrade again.
-                GameSaver.Get.RequestSave(0);  //save file version
+                GameSaver.Get.RequestSave((int)SaveGameContext.SaveUpgradeVersion);  //save file version
                 yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(GameSaver.Get.ForceImmediateSave(RALREVAN.GameSaver.YieldType.WaitForSaveResponse)));
             }
         }

@@ -156,7 +156,7 @@ namespace Game
 
         public void RequestSave()
         {
-            GameSaver.Get.RequestSave(23);
+            GameSaver.Get.RequestSave((int)SaveGameContext.Metrics);
         }
 
         /// <summary>
