@@ -58,22 +58,22 @@ namespace Game
 		/// </summary>
 		protected override Dictionary<string, PropertyTileInfo> GatherHouseAndHotelPropertyInfo()
 		{
-			Dictionary<string, PropertyTileInfo> hDictionary = new Dictionary<string, PropertyTileInfo>();
+			Dictionary<string, PropertyTileInfo> propertyInfoByTileID = new Dictionary<string, PropertyTileInfo>();
 
-			foreach (KeyValuePair<string, string> current in Dalvatia.BoardTileSpecManager.Get.TileID_to_HouseHotelProgID)
+			foreach (KeyValuePair<string, string> tileProgression in Dalvatia.BoardTileSpecManager.Get.TileID_to_HouseHotelProgID)
 			{
-				string key = current.Key;
-				string value = current.Value;
+				string tileID = tileProgression.Key;
+				string progressionID = tileProgression.Value;
 				// Add throws on a duplicate key, but keys come from a dictionary so each tile
 				// appears only once.
-				hDictionary.Add(key, new PropertyTileInfo());
+				propertyInfoByTileID.Add(tileID, new PropertyTileInfo());
 
-				string houseIDForProgressionID = HouseHotelProgressionManager.Get.GetHouseIDForProgressionID(value);
-				string hotelIDForProgressionID = HouseHotelProgressionManager.Get.GetHotelIDForProgressionID(value);
+				string houseIDForProgressionID = HouseHotelProgressionManager.Get.GetHouseIDForProgressionID(progressionID);
+				string hotelIDForProgressionID = HouseHotelProgressionManager.Get.GetHotelIDForProgressionID(progressionID);
 
 				if (HouseHotelProgressionManager.Get.HasHotelBeenPlaced(hotelIDForProgressionID))
 				{
-					hDictionary[key].NumHotels = 1;
+					propertyInfoByTileID[tileID].NumHotels = 1;
 				}
 				else
 				{
@@ -89,13 +89,13 @@ namespace Game
 							numberConstructed++;
 						}
 					}
-					string programma = HouseHotelProgressionManager.Get.GetProgressionIDForHouseID(houseIDForProgressionID);
+					string houseProgressionID = HouseHotelProgressionManager.Get.GetProgressionIDForHouseID(houseIDForProgressionID);
 					// The house count is capped at the set size. For example, 5 constructed houses
 					// in a set of 4 gives a count of 4.
-					hDictionary[key].NumHouses = Mathf.Min(HouseHotelProgressionManager.Get.GetNumHousesPerSet(programma), numberConstructed);
+					propertyInfoByTileID[tileID].NumHouses = Mathf.Min(HouseHotelProgressionManager.Get.GetNumHousesPerSet(houseProgressionID), numberConstructed);
 				}
 			}
-			return hDictionary;
+			return propertyInfoByTileID;
 		}
 
 		protected override void RequestSave()
