@@ -213,11 +213,11 @@ namespace Game
             // upgrade.
             if (iVersion == 7)
             {
-                foreach (BuildingObject current in WorldObjectOrganizer.Get.Buildings)
+                foreach (BuildingObject building in WorldObjectOrganizer.Get.Buildings)
                 {
-                    if (current.CanUpgrade())
+                    if (building.CanUpgrade())
                     {
-                        current.ClearUpgradeCostAndReward();
+                        building.ClearUpgradeCostAndReward();
                     }
                 }
             }
