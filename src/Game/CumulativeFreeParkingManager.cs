@@ -83,8 +83,8 @@ namespace Game
 			{
 				while (enumerator.MoveNext())
 				{
-					Menu_Base current = enumerator.Current;
-					if (current.Showing && current != Menu_Debug.Get && current != HUD.Get)
+					Menu_Base menu = enumerator.Current;
+					if (menu.Showing && menu != Menu_Debug.Get && menu != HUD.Get)
 					{
 						return false;
 					}
@@ -117,9 +117,9 @@ namespace Game
 		/// </summary>
 		protected override ResourceCollection GetConsecutiveDayReward(int iNumConsecutiveDays)
 		{
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary.Add("NUM_CONSECUTIVE_DAYS", iNumConsecutiveDays);
-			return EconomyManager.Get.GetResourceCollection("CumulativeFreeParking_DailyReward", dictionary, false, false);
+			Dictionary<string, object> contextualParameters = new Dictionary<string, object>();
+			contextualParameters.Add("NUM_CONSECUTIVE_DAYS", iNumConsecutiveDays);
+			return EconomyManager.Get.GetResourceCollection("CumulativeFreeParking_DailyReward", contextualParameters, false, false);
 		}
 
 		/// <summary>
@@ -128,9 +128,9 @@ namespace Game
 		/// </summary>
 		protected override ResourceCollection GetSaveYourStreakCost(int iNumDaysSinceLastCollection)
 		{
-			Dictionary<string, object> dictionary = new Dictionary<string, object>();
-			dictionary.Add("NUM_MISSED_DAYS", iNumDaysSinceLastCollection);
-			return EconomyManager.Get.GetResourceCollection("CumulativeFreeParking_SaveYourStreak", dictionary, true, false);
+			Dictionary<string, object> contextualParameters = new Dictionary<string, object>();
+			contextualParameters.Add("NUM_MISSED_DAYS", iNumDaysSinceLastCollection);
+			return EconomyManager.Get.GetResourceCollection("CumulativeFreeParking_SaveYourStreak", contextualParameters, true, false);
 		}
 	}
 }
