@@ -141,12 +141,12 @@ namespace Game
             for(int i = 0; i < timeDatas.Count; i++)
             {
                 JSON_Tuning_Base.JSON_AppNotificatioNData.JSON_AppNotificationTimeData data = timeDatas[i];
-                string text = data.TextKey.LocalizeKey().Replace("<TownName>", GameLogic.Get.HomeworldName);
-                RALREVANAppNotificationManager.NotificationData notificationData = new RALREVANAppNotificationManager.NotificationData(text, data.Time, -1, true);
+                string notificationText = data.TextKey.LocalizeKey().Replace("<TownName>", GameLogic.Get.HomeworldName);
+                RALREVANAppNotificationManager.NotificationData notificationData = new RALREVANAppNotificationManager.NotificationData(notificationText, data.Time, -1, true);
 
                 // The notification is only scheduled when localized text exists and the player has
                 // enabled away notifications; the data object is still built either way.
-                if (!string.IsNullOrEmpty(text) && SettingsManager.Get.NotificationAwayAwhile)
+                if (!string.IsNullOrEmpty(notificationText) && SettingsManager.Get.NotificationAwayAwhile)
                 {
                     // The index in the ID gives each time-away entry its own notification, e.g.
                     // "AwayAwhile_0", "AwayAwhile_1".
