@@ -154,9 +154,9 @@ namespace Game
 		public string[] GetAllCardIDs()
 		{
 			// Weighted IDs come first, then forced ones. A card in both lists appears twice.
-			List<string> list = new List<string>(this.m_dct_strCardID_to_fWeight.Keys);
-			list.AddRange(this.m_lst_strForcedCards);
-			return list.ToArray();
+			List<string> lst_strCardIDs = new List<string>(this.m_dct_strCardID_to_fWeight.Keys);
+			lst_strCardIDs.AddRange(this.m_lst_strForcedCards);
+			return lst_strCardIDs.ToArray();
 		}
 	}
 }

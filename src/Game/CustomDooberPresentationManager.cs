@@ -44,11 +44,11 @@ namespace Game
 			{
 				numDoobers = 1;
 			}
-			List<RALREVAN.TK2D.ResourceDoober> list = this.CreatePresentation_Explode_Float_Seek("sc", resourceCount, numDoobers, "PeriodicBuildingResourceCollection", JSONData.Get.Tuning_WB.CustomDooberPresentation_Explode_Float_Seek_Default, vPos_Spawn);
+			List<RALREVAN.TK2D.ResourceDoober> doobers = this.CreatePresentation_Explode_Float_Seek("sc", resourceCount, numDoobers, "PeriodicBuildingResourceCollection", JSONData.Get.Tuning_WB.CustomDooberPresentation_Explode_Float_Seek_Default, vPos_Spawn);
 			// The coins are registered so the limiter can count the flying coins currently on
 			// screen.
-			EffectLimiter.Get.RegisterDoobers_FlyingCoins(list);
-			return list;
+			EffectLimiter.Get.RegisterDoobers_FlyingCoins(doobers);
+			return doobers;
 		}
 	}
 }
