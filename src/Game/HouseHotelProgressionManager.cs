@@ -423,8 +423,7 @@ namespace Game
             int iUpgradeIndex = Get.GetUpgradeIndexForHotel(strHotelUpgradeID);
             string strCardColorID = Get.GetColorSetIDForHotel(strHotelUpgradeID);
 
-            string strNextHotelID = Get.GetHotelIDOfPreviousUpgrade(strCardColorID, iUpgradeIndex);
-            return strNextHotelID;
+            return Get.GetHotelIDOfPreviousUpgrade(strCardColorID, iUpgradeIndex);
         }
 
         public string GetHotelIDOfPreviousUpgrade(string strColorSetID, int iCurrentUpgradeIndex)
