@@ -590,16 +590,16 @@ namespace Game
             // An unknown hotel ID gives null here, and the foreach then throws.
             Dictionary<string, float> pBaseHotelRent = GetBaseHotelRent(strHotelID);
 
-            Dictionary<string, long> strResourceRent = new Dictionary<string, long>();
+            Dictionary<string, long> dct_strResource_to_lRent = new Dictionary<string, long>();
             foreach (KeyValuePair<string, float> kvp in pBaseHotelRent)
             {
                 // Casting to long truncates each resource toward zero. Example: 2.7 per guest × 5
                 // guests = 13.5, which becomes 13.
-                float fCost = kvp.Value * iTotalGuestOccupancy;
-                strResourceRent.Add(kvp.Key, (long)fCost);
+                float fRent = kvp.Value * iTotalGuestOccupancy;
+                dct_strResource_to_lRent.Add(kvp.Key, (long)fRent);
             }
 
-            ResourceCollection pTotalHotelRent = new ResourceCollection(strResourceRent, false);
+            ResourceCollection pTotalHotelRent = new ResourceCollection(dct_strResource_to_lRent, false);
             return pTotalHotelRent;
         }
 
