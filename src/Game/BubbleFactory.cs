@@ -80,8 +80,7 @@ namespace Game
             // bubble is first drawn.
             pView.Update( 0.0f );
 
-            BubbleInfo pInfo = new BubbleInfo( (int) BubbleType.Ship_HelpFlag, null, pView );
-            return pInfo;
+            return new BubbleInfo( (int) BubbleType.Ship_HelpFlag, null, pView );
         }
 
         public BubbleInfo CreateBubble_Indicator( BuildingObject_Game pBuildingObject )
@@ -116,8 +115,7 @@ namespace Game
             pView.Button.DisableCollider();
             pView.Update( 0.0f );
 
-            BubbleInfo pInfo = new BubbleInfo( (int) BubbleType.Building_DownArrow, null, pView );
-            return pInfo;
+            return new BubbleInfo( (int) BubbleType.Building_DownArrow, null, pView );
         }
 
         /// <summary>
@@ -147,8 +145,7 @@ namespace Game
             pView.Button.DisableCollider();
             pView.Update( 0.0f );
 
-            BubbleInfo pInfo = new BubbleInfo( (int) BubbleType.Person_DownArrow, null, pView );
-            return pInfo;
+            return new BubbleInfo( (int) BubbleType.Person_DownArrow, null, pView );
         }
 
         /// <summary>
@@ -194,8 +191,7 @@ namespace Game
             // the clip's own rate.
             pBaseSprite.GetAnimator().ClipFps = JSONData.Get.AssetMap_Game.CoinHarvest_CoinHarvest_IdleAnimationFPS;
 
-            BubbleInfo pInfo = new BubbleInfo( (int) BubbleType.StarterPerson_Award, pReward, pView );
-            return pInfo;
+            return new BubbleInfo( (int) BubbleType.StarterPerson_Award, pReward, pView );
         }
 
         /// <summary>
@@ -252,8 +248,7 @@ namespace Game
 
             pView.Update( 0.0f );
 
-            BubbleInfo pInfo = new BubbleInfo( (int) BubbleType.PartyIcon, null, pView );
-            return pInfo;
+            return new BubbleInfo( (int) BubbleType.PartyIcon, null, pView );
         }
 
         /// <summary>
@@ -285,8 +280,7 @@ namespace Game
 
             pView.Update( 0.0f );
 
-            BubbleInfo pInfo = new BubbleInfo( (int) BubbleType.PartyFavor, null, pView );
-            return pInfo;
+            return new BubbleInfo( (int) BubbleType.PartyFavor, null, pView );
         }
 
         /// <summary>
@@ -320,8 +314,7 @@ namespace Game
             Vector2 vScreenPosition = WorldView.Get.GetScreenPositionFromGridLocation( pPerson.GridLocation + vGridOffset ) + pConfig.SpriteConfig_Background.Pos.V2;
             rBoundingBox = new Rect( vScreenPosition.x - vPivot.x * vSize_Background.x, vScreenPosition.y - vPivot.y * vSize_Background.y, vSize_Background.x, vSize_Background.y );
 
-            BubbleInfo pInfo = new BubbleInfo( (int) RALREVAN.WB.BubbleType.SpeechBubble, null, pView );
-            return pInfo;
+            return new BubbleInfo( (int) RALREVAN.WB.BubbleType.SpeechBubble, null, pView );
         }
 
         /// <summary>

@@ -419,8 +419,7 @@ namespace Game
 
             if (HouseHotelProgressionManager.Get.IsWorldObjectIDAHotel(strWorldObjectID))
             {
-                ResourceCollection pMaxTotalResource = HouseHotelProgressionManager.Get.GetTotalHotelRent(strWorldObjectID, HouseHotelProgressionManager.Get.GetTotalOccupancy(strWorldObjectID, m_iGuestOccupancy));
-                return pMaxTotalResource;
+                return HouseHotelProgressionManager.Get.GetTotalHotelRent(strWorldObjectID, HouseHotelProgressionManager.Get.GetTotalOccupancy(strWorldObjectID, m_iGuestOccupancy));
             }
             else
             {

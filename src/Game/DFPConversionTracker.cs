@@ -29,8 +29,7 @@ namespace Game
             AndroidJavaObject pCurrentActivity = pUnityPlayer.GetStatic<AndroidJavaObject>("currentActivity");
 
             // Call getApplicationContext() function on Unity activity.
-            AndroidJavaObject pApplicationContext = pCurrentActivity.Call<AndroidJavaObject>("getApplicationContext");
-            return pApplicationContext;
+            return pCurrentActivity.Call<AndroidJavaObject>("getApplicationContext");
         }
     }
 }

@@ -1542,8 +1542,7 @@ namespace Game
 
 			// The displayed value is clamped at zero because pending doobers can be larger than
 			// the recorded count.
-			string strDisplayText = RALREVAN.Util.Text.ConvertToStringWithDecimalSeparators(Math.Max(0, lDisplayAmount - lPending));
-			return strDisplayText;
+			return RALREVAN.Util.Text.ConvertToStringWithDecimalSeparators(Math.Max(0, lDisplayAmount - lPending));
 		}
 
 		void CreateXPDisplay()

@@ -599,8 +599,7 @@ namespace Game
                 dct_strResource_to_lRent.Add(kvp.Key, (long)fRent);
             }
 
-            ResourceCollection pTotalHotelRent = new ResourceCollection(dct_strResource_to_lRent, false);
-            return pTotalHotelRent;
+            return new ResourceCollection(dct_strResource_to_lRent, false);
         }
 
         public bool IsHotelOrUpgradeReadyToBeBuilt(string strHotelID)
