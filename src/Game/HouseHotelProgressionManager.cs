@@ -127,20 +127,20 @@ namespace Game
                 RefreshSetLevelForProgressionID(pSpec.ProgressionID);
 
                 // Only the first card mapped to the object ID is used. An empty list throws here.
-                List<string> strCardID = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HouseID);
-                string strCardIDQuery = strCardID[0];
-                CardSpec pHouseCardSpec = CardSpecManager.Get.GetCardSpec(strCardIDQuery);
+                List<string> lst_strHouseCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HouseID);
+                string strHouseCardID = lst_strHouseCardIDs[0];
+                CardSpec pHouseCardSpec = CardSpecManager.Get.GetCardSpec(strHouseCardID);
 
-                List<string> strCardID2 = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
-                string strCardID2Query = strCardID2[0];
-                CardSpec pHotelCardSpec = CardSpecManager.Get.GetCardSpec(strCardID2Query);
+                List<string> lst_strHotelCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
+                string strHotelCardID = lst_strHotelCardIDs[0];
+                CardSpec pHotelCardSpec = CardSpecManager.Get.GetCardSpec(strHotelCardID);
 
                 // This count already includes the instance added above, so the thresholds below
                 // compare against the new total.
                 int iHousesBuilt = m_dct_strProgressionID_to_lst_iHouseInstanceIDs[pSpec.ProgressionID].Count;
                 // This counts hotel cards, both held and placed, despite the variable name. The
                 // hotel card is granted only when this count is zero.
-                int iNumHouseCardsInInventory = CardInventory.Get.GetNumCardsInInventory(pHotelCardSpec) + CardInventory.Get.GetNumCardsPlaced(pHotelCardSpec);
+                int iNumHotelCards = CardInventory.Get.GetNumCardsInInventory(pHotelCardSpec) + CardInventory.Get.GetNumCardsPlaced(pHotelCardSpec);
 
                 //Account for houses constructed by the player, vs stored in account (and for the level restrictions of houses)
                 int iPlayerLevel = LevelManager.Get.GetLevel("xp", false);
@@ -165,7 +165,7 @@ namespace Game
                 // The hotel card is granted only when the count equals NumHousesPerSet exactly,
                 // and only if no hotel card is already held or placed. Going past the set size
                 // never grants a second one.
-                if (iHousesBuilt == pSpec.NumHousesPerSet && iNumHouseCardsInInventory == 0)
+                if (iHousesBuilt == pSpec.NumHousesPerSet && iNumHotelCards == 0)
                 {
                     CardInventory.Get.AddCards(pHotelCardSpec, 1);
                     CardInventory.Get.SetCardIsNew(pHotelCardSpec, true);
@@ -231,9 +231,9 @@ namespace Game
                     //house is removed and there's no place to place the hotel
                     if (iHousesBuilt == pSpec.NumHousesPerSet)
                     {
-                        List<string> strCardID = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
-                        string strHotelCardIDQuery = strCardID[0];
-                        CardSpec pCardSpec = CardSpecManager.Get.GetCardSpec(strHotelCardIDQuery);
+                        List<string> lst_strHotelCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
+                        string strHotelCardID = lst_strHotelCardIDs[0];
+                        CardSpec pCardSpec = CardSpecManager.Get.GetCardSpec(strHotelCardID);
 
                         if (CardInventory.Get.GetNumCardsPlaced(pCardSpec) == 0)
                         {
@@ -241,9 +241,9 @@ namespace Game
                         }
                     }
 
-                    List<string> strCardList = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HouseID);
-                    string strCardIDQuery = strCardList[0];
-                    CardSpec pHouseCardSpec = CardSpecManager.Get.GetCardSpec(strCardIDQuery);
+                    List<string> lst_strHouseCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HouseID);
+                    string strHouseCardID = lst_strHouseCardIDs[0];
+                    CardSpec pHouseCardSpec = CardSpecManager.Get.GetCardSpec(strHouseCardID);
 
                     //Account for houses constructed by the player, vs stored in account (and for the level restrictions of houses)
                     int iPlayerLevel = LevelManager.Get.GetLevel("xp", false);
@@ -296,18 +296,18 @@ namespace Game
                 m_dct_strProgressionID_to_lst_iHouseInstanceIDs.TryGetValueOrInsertAndReturnNew(pSpec.ProgressionID).Add(pStorageData.UniqueInstanceID);
                 RefreshSetLevelForProgressionID(pSpec.ProgressionID);
 
-                List<string> strCardID = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HouseID);
-                string strCardIDQuery = strCardID[0];
-                CardSpec pHouseCardSpec = CardSpecManager.Get.GetCardSpec(strCardIDQuery);
+                List<string> lst_strHouseCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HouseID);
+                string strHouseCardID = lst_strHouseCardIDs[0];
+                CardSpec pHouseCardSpec = CardSpecManager.Get.GetCardSpec(strHouseCardID);
 
-                List<string> strCardID2 = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
-                string strCardID2Query = strCardID2[0];
-                CardSpec pHotelCardSpec = CardSpecManager.Get.GetCardSpec(strCardID2Query);
+                List<string> lst_strHotelCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
+                string strHotelCardID = lst_strHotelCardIDs[0];
+                CardSpec pHotelCardSpec = CardSpecManager.Get.GetCardSpec(strHotelCardID);
 
                 int iHousesBuilt = m_dct_strProgressionID_to_lst_iHouseInstanceIDs[pSpec.ProgressionID].Count;
                 // This counts hotel cards, both held and placed. The hotel card is granted only
                 // when the count is zero.
-                int iNumHouseCardsInInventory = CardInventory.Get.GetNumCardsInInventory(pHotelCardSpec) + CardInventory.Get.GetNumCardsPlaced(pHotelCardSpec);
+                int iNumHotelCards = CardInventory.Get.GetNumCardsInInventory(pHotelCardSpec) + CardInventory.Get.GetNumCardsPlaced(pHotelCardSpec);
 
                 //Account for houses constructed by the player, vs stored in account (and for the level restrictions of houses)
                 int iPlayerLevel = LevelManager.Get.GetLevel("xp", false);
@@ -326,7 +326,7 @@ namespace Game
                     CardInventory.Get.SetCardIsNew(pHouseCardSpec, true);
                 }
 
-                if (iHousesBuilt == pSpec.NumHousesPerSet && iNumHouseCardsInInventory == 0)
+                if (iHousesBuilt == pSpec.NumHousesPerSet && iNumHotelCards == 0)
                 {
                     CardInventory.Get.AddCards(pHotelCardSpec, 1);
                     CardInventory.Get.SetCardIsNew(pHotelCardSpec, true);
@@ -607,7 +607,7 @@ namespace Game
             HouseHotelProgressionSpec pSpec = m_dct_strHotelID_to_pProgressionSpec.TryGetValueOrReturnDefault(strHotelID);
 
             //First check that the number of houses is reached
-            List<string> strCardList = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
+            List<string> lst_strHotelCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
 
             // No tracked list means no house of the set was ever built or stored, so the hotel
             // cannot be ready.
@@ -633,7 +633,7 @@ namespace Game
 
         public List<string> GetAllHotelUpgradeCardIDs(string strColorID)
         {
-            List<string> strHotelUpgradeCards = new List<string>();
+            List<string> lst_strHotelUpgradeCardIDs = new List<string>();
 
             // Cards come back in the dictionary's enumeration order. No sort by upgrade index is
             // applied.
@@ -641,12 +641,12 @@ namespace Game
             {
                 HouseHotelProgressionSpec pSpec = m_dct_strHotelID_to_pProgressionSpec.TryGetValueOrReturnDefault(kvp.Value);
 
-                List<string> strCardList = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
-                string strCardID = strCardList[0];
-                strHotelUpgradeCards.Add(strCardID);
+                List<string> lst_strCardIDs = CardSpecManager.Get.GetCardIDsFromObjectID(pSpec.HotelID);
+                string strCardID = lst_strCardIDs[0];
+                lst_strHotelUpgradeCardIDs.Add(strCardID);
             }
 
-            return strHotelUpgradeCards;
+            return lst_strHotelUpgradeCardIDs;
         }
 
         //helpers
