@@ -218,15 +218,15 @@ namespace Game
             HouseHotelProgressionSpec pSpec = m_dct_strHouseID_to_pProgressionSpec.TryGetValueOrReturnDefault(pWorldObject.BaseSpec.UniqueWorldObjectID);
             if (pSpec != null)
             {
-                List<int> iList;
+                List<int> lst_iHouseInstanceIDs;
 
                 //if we track it
-                if ((m_dct_strProgressionID_to_lst_iHouseInstanceIDs.TryGetValue(pSpec.ProgressionID, out iList)))
+                if ((m_dct_strProgressionID_to_lst_iHouseInstanceIDs.TryGetValue(pSpec.ProgressionID, out lst_iHouseInstanceIDs)))
                 {
                     // The count is taken before Remove, so the comparisons below use the total as
                     // it stood before this house went.
-                    int iHousesBuilt = iList.Count;
-                    iList.Remove(pWorldObject.UniqueInstanceID);
+                    int iHousesBuilt = lst_iHouseInstanceIDs.Count;
+                    lst_iHouseInstanceIDs.Remove(pWorldObject.UniqueInstanceID);
 
                     //house is removed and there's no place to place the hotel
                     if (iHousesBuilt == pSpec.NumHousesPerSet)
