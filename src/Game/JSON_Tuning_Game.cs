@@ -515,41 +515,41 @@ namespace Game
 				base.PostReadOrganize();
 				if ( ScenePresentations != null )
 				{
-					foreach ( JSON_Cinematic_ScenePresentation iter in ScenePresentations )
+					foreach ( JSON_Cinematic_ScenePresentation iterScene in ScenePresentations )
 					{
-						if ( iter.ImagePresentations != null )
+						if ( iterScene.ImagePresentations != null )
 						{
-							foreach ( JSON_Cinematic_ScenePresentation.JSON_Cinematic_ImagePresentation s in iter.ImagePresentations )
+							foreach ( JSON_Cinematic_ScenePresentation.JSON_Cinematic_ImagePresentation iterImagePresentation in iterScene.ImagePresentations )
 							{
-								if ( s.ZoomConfig != null )
+								if ( iterImagePresentation.ZoomConfig != null )
 								{
 									// The ImageID is both the match key and the dictionary key, so
 									// each zoom config ends up with at most one entry per ImageID
 									// it names.
-									string imageID = s.ImageID;
+									string imageID = iterImagePresentation.ImageID;
 									// Later scenes overwrite earlier ones for the same ImageID.
 									// Within one scene, Images_NeverBlur is checked after
 									// Images_Blur, so its scale wins on a duplicate ID. If no
 									// image matches, no entry is added and the dictionary stays
 									// empty for that ID.
-									foreach ( JSON_Cinematic_SceneImages iter2 in SceneImages )
+									foreach ( JSON_Cinematic_SceneImages iterSceneImages in SceneImages )
 									{
 										// Either image list may be absent from the JSON, so each
 										// is checked for null on its own.
-										if ( iter2.Images_Blur != null )
+										if ( iterSceneImages.Images_Blur != null )
 										{
-											foreach ( JSON_Cinematic_SceneImages.JSON_CinematicImages iterImage in iter2.Images_Blur )
+											foreach ( JSON_Cinematic_SceneImages.JSON_CinematicImages iterImage in iterSceneImages.Images_Blur )
 											{
 												if ( iterImage.ImageID == imageID )
-													s.ZoomConfig.m_dct_strImageID_to_svScale[ imageID ] = iterImage.Scale;
+													iterImagePresentation.ZoomConfig.m_dct_strImageID_to_svScale[ imageID ] = iterImage.Scale;
 											}
 										}
-										if ( iter2.Images_NeverBlur != null )
+										if ( iterSceneImages.Images_NeverBlur != null )
 										{
-											foreach ( JSON_Cinematic_SceneImages.JSON_CinematicImages iterImage in iter2.Images_NeverBlur )
+											foreach ( JSON_Cinematic_SceneImages.JSON_CinematicImages iterImage in iterSceneImages.Images_NeverBlur )
 											{
 												if ( iterImage.ImageID == imageID )
-													s.ZoomConfig.m_dct_strImageID_to_svScale[ imageID ] = iterImage.Scale;
+													iterImagePresentation.ZoomConfig.m_dct_strImageID_to_svScale[ imageID ] = iterImage.Scale;
 											}
 										}
 									}
