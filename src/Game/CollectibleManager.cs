@@ -56,7 +56,7 @@ namespace Game
 		/// </summary>
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -97,7 +97,7 @@ namespace Game
 		/// </summary>
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

@@ -48,7 +48,7 @@ namespace Game
 		{
             // Mode 1 neither writes nor reads this data; both restore-code methods skip it
             // identically.
-            if ( iMode == 1 )
+            if ( iMode == (int)RestoreCodeMode.Lean )
             {
                 return;
             }
@@ -71,7 +71,7 @@ namespace Game
 
 		public void ReadFromRestoreCode( IMessage pMessage, int iMode )
 		{
-            if ( iMode == 1 )
+            if ( iMode == (int)RestoreCodeMode.Lean )
             {
                 return;
             }

@@ -93,7 +93,7 @@ namespace Game
 		{
 			// Mode 1 neither writes nor reads this manager's data, so the save message is left
 			// untouched.
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -111,7 +111,7 @@ namespace Game
 		}
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

@@ -73,7 +73,7 @@ namespace Game
         {
             // Mode 1 is skipped on both write and read, so this context is neither stored nor
             // restored in that mode.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -90,7 +90,7 @@ namespace Game
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
