@@ -96,18 +96,18 @@ namespace Game
 				{
 					// The NPC pulse presentation is shown only while some user entry is showing
 					// its tutorial presentation.
-					bool flag = false;
+					bool bUserEntryShowingTutorial = false;
 					ScrollableMenu scrollableMenu = GetScrollableMenu("Social");
 					foreach (MenuEntry_Base menuEntry_Base in scrollableMenu.Entries)
 					{
 						MenuEntry_Social_User menuEntry_Social_User = menuEntry_Base as MenuEntry_Social_User;
 						if (menuEntry_Social_User != null && menuEntry_Social_User.IsShowingTutorialPresentation())
 						{
-							flag = true;
+							bUserEntryShowingTutorial = true;
 							break;
 						}
 					}
-					if (flag)
+					if (bUserEntryShowingTutorial)
 					{
 						if (ScriptedPresentationConfig == null)
 						{
@@ -237,10 +237,10 @@ namespace Game
 			{
 				// IndexOf returns -1 when the entry is not in this list, for example after the
 				// tabs were rebuilt.
-				int num = scrollableMenu.Entries.IndexOf(m_pFacebookConnectEntry);
-				if (num != -1)
+				int iConnectEntryIndex = scrollableMenu.Entries.IndexOf(m_pFacebookConnectEntry);
+				if (iConnectEntryIndex != -1)
 				{
-					scrollableMenu.RemoveEntry(num);
+					scrollableMenu.RemoveEntry(iConnectEntryIndex);
 				}
 			}
 		}
