@@ -189,9 +189,8 @@ namespace Game
 
 		protected override bool ShouldShowNPCWorld()
 		{
-			bool flag = m_eContext == Context.Visiting;
 			// The NPC world appears only when visiting, never when gifting.
-			return flag && base.ShouldShowNPCWorld();
+			return m_eContext == Context.Visiting && base.ShouldShowNPCWorld();
 		}
 
 		protected override RALREVAN.WB.MenuEntry_Social_User CreateSocialEntry(ScrollableMenu pScrollable, UserInfo pInfo, bool bShowAssistance, bool bProfileBackgroundDisplayed)
