@@ -64,11 +64,11 @@ namespace Game
                 {
                     if (((this.m_pRecyclingTruck == null) && !this.m_bWaitingOnSpawn) && this.CanSpawnRecyclingTruck())
                     {
-                        int num = Util.Text.GetSecondsFromTimeText(JSONData.Get.Tuning_Game.RecyclingLotTruck.TimeText_BeforeCompletionToReturn, Util.Text.TimeFormat.D_H_M_S);
+                        int returnOffsetSeconds = Util.Text.GetSecondsFromTimeText(JSONData.Get.Tuning_Game.RecyclingLotTruck.TimeText_BeforeCompletionToReturn, Util.Text.TimeFormat.D_H_M_S);
                         // Can be negative when less time remains than the offset. Example: 600
                         // seconds left with a 120-second offset gives a return moment 480 seconds
                         // from now.
-                        int netSeconds = ActionQueue.GetTimeUntilQueueIsEmpty() - num;
+                        int netSeconds = ActionQueue.GetTimeUntilQueueIsEmpty() - returnOffsetSeconds;
                         this.m_iMomentForTruckToReturn = TimeManager.Get.GetFutureMomentFromNow(netSeconds);
                         // Set before the coroutine starts so later frames don't schedule a second
                         // spawn while this one waits.
@@ -118,10 +118,10 @@ namespace Game
 
         protected override void ReadData(int iMode, ByteString pBytes)
         {
-            ProductionStructure_RecyclingLotData data1 = new ProductionStructure_RecyclingLotData();
-            data1.MergeFrom(pBytes);
-            base.ReadData(iMode, data1.BaseData);
-            this.m_iMomentForTruckToReturn = data1.MomentForTruckToReturn;
+            ProductionStructure_RecyclingLotData data = new ProductionStructure_RecyclingLotData();
+            data.MergeFrom(pBytes);
+            base.ReadData(iMode, data.BaseData);
+            this.m_iMomentForTruckToReturn = data.MomentForTruckToReturn;
         }
 
         public int MomemtForTruckToReturn =>
