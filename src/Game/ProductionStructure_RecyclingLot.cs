@@ -51,8 +51,7 @@ namespace Game
 
         public RALREVAN.WB.RoadFlowManager.RoadPoint GetRecyclingTruckEndPoint()
         {
-            RoadFlowManager.RoadPoint closestDestinationPoint = CarManager.Get.GetClosestDestinationPoint(base.BuildingObject.GridLocation.ToV2());
-            return closestDestinationPoint;
+            return CarManager.Get.GetClosestDestinationPoint(base.BuildingObject.GridLocation.ToV2());
         }
 
         public override void Update(float fDeltaTime)
@@ -97,11 +96,10 @@ namespace Game
         {
             // Only the return moment is saved, not the truck. After loading, the field is null and
             // Update spawns a fresh truck.
-            ProductionStructure_RecyclingLotData data1 = new ProductionStructure_RecyclingLotData {
+            return new ProductionStructure_RecyclingLotData {
                 BaseData = base.WriteData(iMode).ToByteString(),
                 MomentForTruckToReturn = this.m_iMomentForTruckToReturn
             };
-            return data1;
         }
 
         public void Notify_WorldEditBegan()
