@@ -142,8 +142,8 @@ namespace Game
             // Visiting path: the base result is not used here; this branch reports true only when
             // it opens a market menu.
             WorldObject pWorldObject = WorldObjectManager.Get.GetWorldObjectTouchableAtGridLocation(new Vector2i(vPreciseGridLocation), true);
-            BuildingObject pBuilding0 = pWorldObject as BuildingObject;
-            if (pBuilding0 != null)
+            BuildingObject pTouchedBuilding = pWorldObject as BuildingObject;
+            if (pTouchedBuilding != null)
             {
                 int iLevel = LevelManager.Get.GetLevel("xp", true);
                 bool bIsLockedByLevel = iLevel < JSONData.Get.Tuning_WB.NPCWorld.LevelUnlocked_Storefront;
@@ -151,14 +151,14 @@ namespace Game
                 // player below that level falls through to the shipment check.
                 if (JSONData.Get.Tuning_WB.NPCWorld.AllowPlayerMarket == true && bIsLockedByLevel == false)
                 {
-                    if (pBuilding0.IsRestored() == true && pBuilding0.Spec.LandmarkStructure == "AuctionHouse")
+                    if (pTouchedBuilding.IsRestored() == true && pTouchedBuilding.Spec.LandmarkStructure == "AuctionHouse")
                     {
 						Menu_PlayerMarket_Storefront.Get.Create(true);
 						return true;
                     }
 
                     // Unlike the auction house, the newsstand does not need to be restored.
-                    if (pBuilding0.Spec.LandmarkStructure == "Newsstand")
+                    if (pTouchedBuilding.Spec.LandmarkStructure == "Newsstand")
                     {
 						Menu_PlayerMarket_Listings.Get.Create();
 						return true;
@@ -168,11 +168,11 @@ namespace Game
                 // The shipment menu opens while this method still returns false, so the click is
                 // reported as unhandled.
                 if (GameLogic.Get.IsInNPCWorld() == false &&
-                    string.IsNullOrEmpty(pBuilding0.Spec.TimedCargoShipmentPortContext) == false &&
-                    pBuilding0.IsRestored() == true &&
-                    TimedCargoShipmentPortManager.Get.GetShipmentPort(pBuilding0.Spec.TimedCargoShipmentPortContext).CurrentShipment.IsAvailable() == true)
+                    string.IsNullOrEmpty(pTouchedBuilding.Spec.TimedCargoShipmentPortContext) == false &&
+                    pTouchedBuilding.IsRestored() == true &&
+                    TimedCargoShipmentPortManager.Get.GetShipmentPort(pTouchedBuilding.Spec.TimedCargoShipmentPortContext).CurrentShipment.IsAvailable() == true)
                 {
-                    Menu_TimedCargoShipmentPort.Get.Create(pBuilding0.Spec.TimedCargoShipmentPortContext);
+                    Menu_TimedCargoShipmentPort.Get.Create(pTouchedBuilding.Spec.TimedCargoShipmentPortContext);
                 }
             }
             else

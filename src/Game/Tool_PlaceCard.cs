@@ -121,11 +121,11 @@ namespace Game
                 if ((pBuilding != null && pBuilding.IsConstructed() == true && pBuilding.BaseSpec.UniqueWorldObjectID == strHotelID && m_bNotifiedBuilding == true) == false)
                 {
                     // Not right or empty. Disable effect and find another view that should be that hotel.
-                    BuildingObject pBuilding1 = GetHotel(strHotelID);
-                    if (pBuilding1 != null)
+                    BuildingObject pHotel = GetHotel(strHotelID);
+                    if (pHotel != null)
                     {
-                        pBuilding1.BaseView.Notify_UniqueObjectHeldOver_Finished();
-                        pBuilding1.BaseView.Notify_UniqueWorldObjectBegan();
+                        pHotel.BaseView.Notify_UniqueObjectHeldOver_Finished();
+                        pHotel.BaseView.Notify_UniqueWorldObjectBegan();
                     }
 
                     m_bNotifiedBuilding = false;
@@ -164,21 +164,21 @@ namespace Game
                 else
                 {
                     // Not right. Disable effect and find another view that should be a corresponding hotel.
-                    BuildingObject pBuilding1 = GetHotel(strHotelID);
-                    if (pBuilding1 != null)
+                    BuildingObject pHotel = GetHotel(strHotelID);
+                    if (pHotel != null)
                     {
-                        pBuilding1.BaseView.Notify_UniqueWorldObjectEnded();
-                        pBuilding1.BaseView.Notify_UniqueObjectHeldOver_Finished();
+                        pHotel.BaseView.Notify_UniqueWorldObjectEnded();
+                        pHotel.BaseView.Notify_UniqueObjectHeldOver_Finished();
                     }
                 }
             }
             else
             {
                 // Find another view that should be a corresponding hotel.
-                BuildingObject pBuilding1 = GetHotel(strHotelID);
-                if (pBuilding1 != null)
+                BuildingObject pHotel = GetHotel(strHotelID);
+                if (pHotel != null)
                 {
-                    pBuilding1.BaseView.Notify_UniqueWorldObjectEnded();
+                    pHotel.BaseView.Notify_UniqueWorldObjectEnded();
                 }
             }
 
