@@ -221,8 +221,7 @@ namespace Game
             // -2. Take the first one since it does not matter what hotel is highlighted, only the type of hotel (the first object).
             List<WorldObject> lstHotels = WorldObjectOrganizer.Get.GetWorldObjectsWithID(strHotelID);
             if (lstHotels.Count == 0) { return null; }
-            BuildingObject pBuilding = lstHotels[0] as BuildingObject;
-            return pBuilding;
+            return lstHotels[0] as BuildingObject;
         }
 
         private tk2dSprite m_pSprite_CardIcon = null;
