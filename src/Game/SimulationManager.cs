@@ -1149,9 +1149,9 @@ namespace Game
 		{
 			SimulationHouseOrderData pOrderData = m_dct_pBuilding_to_pOrderData[pBuildingObject];
 			m_pSimulationProductionHandler.RemoveHouseOrderData(pOrderData);
-			bool b;
-			b = m_lst_pSortedHousesWithOrders.Remove(pOrderData);
-			b = b && m_dct_pBuilding_to_pOrderData.Remove(pBuildingObject);
+			bool bRemoved;
+			bRemoved = m_lst_pSortedHousesWithOrders.Remove(pOrderData);
+			bRemoved = bRemoved && m_dct_pBuilding_to_pOrderData.Remove(pBuildingObject);
 		}
 
 		private SimulationResourceOrderData AddNewResourceOrder(int iResourceOrderIndex)
@@ -1169,9 +1169,9 @@ namespace Game
 		{
 			SimulationResourceOrderData pOrderData = m_dct_iResourceOrderIndex_to_pOrderData[iResourceOrderIndex];
 			m_pSimulationProductionHandler.RemoveResourceOrderData(pOrderData);
-			bool b;
-			b = m_lst_pSortedResourceOrders.Remove(pOrderData);
-			b = b && m_dct_iResourceOrderIndex_to_pOrderData.Remove(iResourceOrderIndex);
+			bool bRemoved;
+			bRemoved = m_lst_pSortedResourceOrders.Remove(pOrderData);
+			bRemoved = bRemoved && m_dct_iResourceOrderIndex_to_pOrderData.Remove(iResourceOrderIndex);
 		}
 
 		/// <summary>
@@ -1906,12 +1906,12 @@ namespace Game
 				// wins.
 				for (int iRemovalCandidate = 0; iRemovalCandidate < lstRemovalCandidates.Count; iRemovalCandidate++)
 				{
-					string s = lstRemovalCandidates[iRemovalCandidate];
-					long i = ResourceManager.Get.GetResourceCount(s);
-					if (i > 0)
+					string strCandidateCode = lstRemovalCandidates[iRemovalCandidate];
+					long iCandidateCount = ResourceManager.Get.GetResourceCount(strCandidateCode);
+					if (iCandidateCount > 0)
 					{
-						strHightestOwnedItemCode = s;
-						iHightestOwnedItemCount = i;
+						strHightestOwnedItemCode = strCandidateCode;
+						iHightestOwnedItemCount = iCandidateCount;
 					}
 				}
 			}
