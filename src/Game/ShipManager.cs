@@ -77,7 +77,7 @@ namespace Game
 
 			data.AccountedForShipResources = m_pAccountedForShipResources.WriteData(iMode);
 			
-			foreach (int val in m_set_iShipsOnVoyage)				{ data.ShipsOnVyage.Add(val);}
+			foreach (int iSlot in m_set_iShipsOnVoyage)				{ data.ShipsOnVyage.Add(iSlot);}
 			for (int i = 0; i < m_lst_iOpenSlots.Count; ++i)		{ data.OpenSlots.Add(m_lst_iOpenSlots[i]); }
 
 			GameContextData gameData = pMessage as GameContextData;
