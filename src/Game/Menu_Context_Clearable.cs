@@ -50,11 +50,11 @@ namespace Game
 				// The last-action data is assigned before building the event, so the context
 				// recorded for this clear is current.
 				AnalyticDataManager.Get.AssignLastActionData("ClearedClearable","Clearable:<NAME>".Replace("<NAME>", pBuildingSpec.UniqueWorldObjectID));
-				AnalyticsManager.Clearable_Cleared c = new AnalyticsManager.Clearable_Cleared();
-				c.ClearableID = pBuildingSpec.UniqueWorldObjectID;
-				c.Num_LifetimeClearables = ActionTracker.Get.GetNumberOfTimesActionHasOccurred("ClearedClearable");
-				c.Spent_To_Complete = lAlternateCostSpent;
-				AnalyticsManager.Get.LogEvent_ClearableCleared(c);
+				AnalyticsManager.Clearable_Cleared pEvent = new AnalyticsManager.Clearable_Cleared();
+				pEvent.ClearableID = pBuildingSpec.UniqueWorldObjectID;
+				pEvent.Num_LifetimeClearables = ActionTracker.Get.GetNumberOfTimesActionHasOccurred("ClearedClearable");
+				pEvent.Spent_To_Complete = lAlternateCostSpent;
+				AnalyticsManager.Get.LogEvent_ClearableCleared(pEvent);
 		}
 		protected override string GetSecondaryContext()
 		{

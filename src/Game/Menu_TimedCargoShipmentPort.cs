@@ -37,10 +37,10 @@ namespace Game
 		{
 			AnalyticDataManager.Get.AssignLastActionData("AirportOrderCompleted", "AirportOrderCompleted");
 			// Only the first resource code of the cost is reported; an empty cost throws here.
-			string text = new List<string>(pCost.GetResourceCodes().ToList<string>())[0];
+			string strResourceCode = new List<string>(pCost.GetResourceCodes().ToList<string>())[0];
 			AnalyticsManager.Airport_OrderCompleted pEvent = default(AnalyticsManager.Airport_OrderCompleted);
-			pEvent.Count = pCost.GetResourceCount(text);
-			pEvent.ItemID = text;
+			pEvent.Count = pCost.GetResourceCount(strResourceCode);
+			pEvent.ItemID = strResourceCode;
 			// Any other completion type leaves Relationship unset.
 			switch (eType)
 			{
