@@ -845,8 +845,7 @@ namespace Game
 
         private ResourceCollection GetOrderRequest( )
         {
-            ResourceCollection pCost = m_pBuildingObject.GetResourceRequirementForUpgrade( );
-            return pCost;
+            return m_pBuildingObject.GetResourceRequirementForUpgrade( );
         }
 
         private ResourceCollection GetRushCost( )

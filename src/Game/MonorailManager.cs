@@ -261,11 +261,10 @@ namespace Game
 			// If the set is empty or no distance is below float.MaxValue, iClosestMonorailInstance
 			// stays -1 and the dictionary lookup below throws.
 			float fTravelTime = GetTimeToTravelBetweenDestinations(fMinDistance);
-			MonorailDestination pNewDestination = new MonorailDestination(iClosestMonorailInstance,
+			return new MonorailDestination(iClosestMonorailInstance,
 				m_dct_iMonorailInstance_to_iBuildingInstance[iClosestMonorailInstance],
 				fTravelTime,
 				strClosestEntrance);
-			return pNewDestination;
 		}
 
 		private float GetDistanceBetweenEntrances(Vector2 vPositionForEntrance_Start, Vector2 vPositionForEntrance_End)
@@ -283,8 +282,7 @@ namespace Game
 		{
 			Vector2 vGridOffset;
 			RALREVAN.WB.GameUtility.GetGridOffsetForMarker(pWorldObject, strEntranceMarker, out vGridOffset);
-			Vector2 vPosition = pWorldObject.GridLocation.ToV2() + vGridOffset;
-			return vPosition;
+			return pWorldObject.GridLocation.ToV2() + vGridOffset;
 		}
 		private string GetOppositeMonorailEntranceMarker(string strInitialEntrance)
 		{

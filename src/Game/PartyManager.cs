@@ -285,9 +285,7 @@ namespace Game
 
 		public ResourceCollection GetPartyCost()
 		{
-			ResourceCollection rsrcPartyCost = null;
-
-			return rsrcPartyCost;
+			return null;
 		}
 
 		private bool IsBuildingHostingParty(BuildingObject_Game pBuildingObject)

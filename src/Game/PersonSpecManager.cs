@@ -93,8 +93,7 @@ namespace Game
             // If every spec is blacklisted the filtered list is empty; the result then depends on
             // GetRandomIndexForWeightedObjects.
             var iNewIndex = Math.GetRandomIndexForWeightedObjects(lst_pSpawnChances);
-            var pPersonSpec = lst_pSpawnChances[iNewIndex].Spec;
-            return pPersonSpec;
+            return lst_pSpawnChances[iNewIndex].Spec;
         }
     }
 }

@@ -27,9 +27,7 @@ namespace Game
         {
             var strMarketID = JSONData.Get.Tuning_Game.PlayerMarketData.MarketID;
             var pSpec = LandmarkSpecManager.Get.GetLandmarkSpec(strMarketID);
-            var iLevelRequired = pSpec.LevelUnlocked;
-
-            return iLevelRequired;
+            return pSpec.LevelUnlocked;
         }
 
         public override void StorefrontChangeHandler(int iSlotToAnimate = -1)

@@ -1850,8 +1850,7 @@ namespace Game
 
 		private BuildingObject FindIdleProductionStructure(out ProductionGoodSpec pBestProductionGoodSpec)
 		{
-			BuildingObject pBuildingObject = m_pSimulationProductionHandler.GetBestProductionStructureBuildingToProduce(out pBestProductionGoodSpec);
-			return pBuildingObject;
+			return m_pSimulationProductionHandler.GetBestProductionStructureBuildingToProduce(out pBestProductionGoodSpec);
 		}
 
 		/// <summary>
