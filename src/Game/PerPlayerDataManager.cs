@@ -67,7 +67,7 @@ namespace Game
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
             // Mode 1 writes nothing, so any context data already in the message is left as it was.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             var pContextGlob = pMessage as GameContextData;
@@ -84,7 +84,7 @@ namespace Game
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             // Outside the home world the restore is skipped and the values from Initialize stay in

@@ -84,7 +84,7 @@ public class ResourceOrderGenerationManager : global::RALREVAN.WB.ResourceOrderG
     public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
     {
         // In mode 1 nothing is written or read, and the in-memory state stays as it is.
-        if ( iMode == 1 ) // Cap_Share
+        if ( iMode == (int)RestoreCodeMode.Lean ) // Cap_Share
         {
             return;
         }
@@ -107,7 +107,7 @@ public class ResourceOrderGenerationManager : global::RALREVAN.WB.ResourceOrderG
 
     public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
     {
-        if ( iMode == 1 ) // Cap_Share
+        if ( iMode == (int)RestoreCodeMode.Lean ) // Cap_Share
         {
             return;
         }

@@ -68,7 +68,7 @@ namespace Game
 		public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
 			// Mode 1 writes nothing for ships.
-			if (iMode == 1) { return; }
+			if (iMode == (int)RestoreCodeMode.Lean) { return; }
 
 			ShipManager_GameData data = new ShipManager_GameData();
 
@@ -89,7 +89,7 @@ namespace Game
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
 			// Mode 1 leaves the ship state untouched, matching the write side.
-			if (iMode == 1) { return; }
+			if (iMode == (int)RestoreCodeMode.Lean) { return; }
 
 			GameContextData gameData = pMessage as GameContextData;
 			ShipManager_GameData data = new ShipManager_GameData();

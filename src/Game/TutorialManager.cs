@@ -638,7 +638,7 @@ namespace Game
         {
             // Mode 1 writes nothing, so a backup carries no tutorial data and the
             // TutorialManagerData field is left as it was.
-            if(iMode == 1) // Backup
+            if(iMode == (int)RestoreCodeMode.Lean) // Backup
             {   
                 return; 
             }
@@ -667,7 +667,7 @@ namespace Game
         {
             // Mode 1 leaves all in-memory tutorial state untouched, matching WriteToRestoreCode,
             // which writes nothing in this mode.
-            if(iMode == 1) // Backup
+            if(iMode == (int)RestoreCodeMode.Lean) // Backup
             {   
                 return; 
             }
