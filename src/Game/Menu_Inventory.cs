@@ -484,17 +484,17 @@ namespace Game
                     // current drag distance, not the one when the menus started dragging)
                     float dist = sm.GetOrthogonalRelativeDragOffset();
 
-                    MenuEntry_Base e = GetScrollableMenu("Cards").Entries[m_iScrollIndex];
-                    e.ParentTransform.SetPositionY(m_fDefaultCardPositionY + dist);
+                    MenuEntry_Base pDraggedEntry = GetScrollableMenu("Cards").Entries[m_iScrollIndex];
+                    pDraggedEntry.ParentTransform.SetPositionY(m_fDefaultCardPositionY + dist);
 
                     Vector2 touch = sm.GetTouchScreenPosition();
 
                     // above the menu
                     if (touch.y > GetWorldPosition().y)
                     {
-                        if (e is MenuEntry_Card)
+                        if (pDraggedEntry is MenuEntry_Card)
                         {
-                            UseCard(e as MenuEntry_Card, touch, strObjectIDInStorage);
+                            UseCard(pDraggedEntry as MenuEntry_Card, touch, strObjectIDInStorage);
                         }
                     }
                 }
@@ -509,8 +509,8 @@ namespace Game
         {
             if (m_iScrollIndex != -1)
             {
-                MenuEntry_Base e = GetScrollableMenu("Cards").Entries[m_iScrollIndex];
-                e.ParentTransform.SetPositionY(m_fDefaultCardPositionY);
+                MenuEntry_Base pDraggedEntry = GetScrollableMenu("Cards").Entries[m_iScrollIndex];
+                pDraggedEntry.ParentTransform.SetPositionY(m_fDefaultCardPositionY);
                 m_iScrollIndex = -1;
             }
         }
@@ -1202,8 +1202,8 @@ namespace Game
 
             if (m_iScrollIndex != -1)
             {
-                MenuEntry_Base e = GetScrollableMenu("Cards").Entries[m_iScrollIndex];
-                e.ParentTransform.SetPositionY(m_fDefaultCardPositionY);
+                MenuEntry_Base pDraggedEntry = GetScrollableMenu("Cards").Entries[m_iScrollIndex];
+                pDraggedEntry.ParentTransform.SetPositionY(m_fDefaultCardPositionY);
                 m_iScrollIndex = -1;
             }
 
