@@ -237,7 +237,7 @@ namespace Game
 		void OnClick_MoveCamera(tk2dUIItem pItem)
 		{
 	    	UtilityStructureSpec utilSpec = UtilitiesManager.Get.GetSpec(m_pSpec.ProductionStructureID);
-	    	List<WorldObject> lst = WorldObjectOrganizer.Get.GetWorldObjectsWithID(utilSpec.WorldObjectID);
+	    	List<WorldObject> lst_pPlacedUtilities = WorldObjectOrganizer.Get.GetWorldObjectsWithID(utilSpec.WorldObjectID);
 
 			// The tutorial is told of the press before any branch closes the menu, including the
 			// early return.
@@ -245,7 +245,7 @@ namespace Game
 			
 	    	// No such building is placed yet, so the player is sent to the inventory to place one
 	    	// instead of moving the camera.
-	    	if(lst.Count == 0)
+	    	if(lst_pPlacedUtilities.Count == 0)
 	    	{
 	    		ToolManager.Get.DeactivateActiveTools();
 	    		
@@ -267,7 +267,7 @@ namespace Game
 			else
 			{
 				// Only the first placed instance is targeted when several exist.
-				BuildingObject pBuildingObject = lst[0] as BuildingObject;
+				BuildingObject pBuildingObject = lst_pPlacedUtilities[0] as BuildingObject;
 
 				// The camera move runs on the engine object rather than this menu, so it keeps
 				// going after Close.
