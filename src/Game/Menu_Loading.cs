@@ -168,13 +168,13 @@ namespace Game
             {
                 // Each texture is unloaded while its sprite still exists to reach it, then the
                 // sprite is destroyed.
-                Resources.UnloadAsset( ( UnityEngine.Object )m_pSplashImageSprite.texture );
+                Resources.UnloadAsset( m_pSplashImageSprite.texture );
                 MTLTK2D.SafeDestroy( ref m_pSplashImageSprite );
             }
 
             if ( m_pTitleSprite != null )
             {
-                Resources.UnloadAsset( ( UnityEngine.Object )m_pTitleSprite.texture );
+                Resources.UnloadAsset( m_pTitleSprite.texture );
                 MTLTK2D.SafeDestroy( ref m_pTitleSprite );
             }
             
@@ -279,7 +279,7 @@ namespace Game
             // Destroyed here and nulled so Destroy later finds nothing left to free.
             if( m_pGO_BlackBackground != null )
             {
-                UnityEngine.Object.DestroyObject( ( UnityEngine.Object )m_pGO_BlackBackground.gameObject );
+                UnityEngine.Object.DestroyObject( m_pGO_BlackBackground.gameObject );
                 m_pGO_BlackBackground = null;
             }
 
@@ -359,7 +359,7 @@ namespace Game
 
 		private void CreateProgressBar()
 		{
-            JSONClass jsonAtlas = ( JSONClass )m_jsonConfigNode[ "ProgressBarAtlas" ].AsObject;
+            JSONClass jsonAtlas = m_jsonConfigNode[ "ProgressBarAtlas" ].AsObject;
 
             JSONNode jsonNodeLanguage = jsonAtlas[ SplashIntro.Get.Language ];
 
