@@ -515,12 +515,12 @@ namespace Game {
 			Vector2 vCurrentPosition = m_pShipView.Position;
 
 			// compute the vector between them
-			Vector2 vVector = vEndPosition - vCurrentPosition;
+			Vector2 vDirection = vEndPosition - vCurrentPosition;
 			// If the ship already sits on the end point, the vector is zero and Normalize leaves
 			// it zero, so the ship stops moving.
-			vVector.Normalize();
+			vDirection.Normalize();
 
-			m_pShipView.SetFacingDirection(vVector);
+			m_pShipView.SetFacingDirection(vDirection);
 		}
 
 		/// <returns>The next state movement should be in.</returns>
