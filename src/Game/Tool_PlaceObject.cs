@@ -241,19 +241,19 @@ namespace Game
             var strBuyWithSCKey = "sc";
 
             // NOTE: The following is added since we need to collect data for when the airline tickets are used as buyable currency for places
-            var airlineTicketWithRandomCode1 = "AirlineTicket1";
-            var airlineTicketWithRandomCode2 = "AirlineTicket2";
-            var airlineTicketWithRandomCode3 = "AirlineTicket3";
-            var airlineTicketWithRandomCode4 = "AirlineTicket4";
+            var airlineTicketCode1 = "AirlineTicket1";
+            var airlineTicketCode2 = "AirlineTicket2";
+            var airlineTicketCode3 = "AirlineTicket3";
+            var airlineTicketCode4 = "AirlineTicket4";
             // Only these codes count as soft currencies; any other resource in the cost is not
             // logged as a spend.
             var buyableSelectionCodes = new List<string>
             {
                 strBuyWithSCKey,
-                airlineTicketWithRandomCode1,
-                airlineTicketWithRandomCode2,
-                airlineTicketWithRandomCode3,
-                airlineTicketWithRandomCode4
+                airlineTicketCode1,
+                airlineTicketCode2,
+                airlineTicketCode3,
+                airlineTicketCode4
             };
 
             foreach (var resourceCode in buyableSelectionCodes)
