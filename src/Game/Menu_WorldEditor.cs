@@ -175,10 +175,10 @@ namespace Game {
       m_pConfig = JSONData.Get.Menus_Game.WorldEditor;
 
       // If template changes and list of sub-item types changes, save data gets messed up.  Mitigate issue by resetting sub-type to first available if index is too high for number available.
-      if (MenuPreferencesManager.Get.WorldEditor_SelectedRoadType >= m_pConfig.Assets_ModeSubTypes[1].Length) {
+      if (MenuPreferencesManager.Get.WorldEditor_SelectedRoadType >= m_pConfig.Assets_ModeSubTypes[(int)WorldEditorModes.Road].Length) {
         MenuPreferencesManager.Get.WorldEditor_SelectedRoadType = 0;
       }
-      if (MenuPreferencesManager.Get.WorldEditor_SelectedSurfaceType >= m_pConfig.Assets_ModeSubTypes[2].Length) {
+      if (MenuPreferencesManager.Get.WorldEditor_SelectedSurfaceType >= m_pConfig.Assets_ModeSubTypes[(int)WorldEditorModes.Surface].Length) {
         MenuPreferencesManager.Get.WorldEditor_SelectedSurfaceType = 0;
       }
 
@@ -371,7 +371,7 @@ namespace Game {
         string strOverlay = m_pConfig.Assets_ModeSubTypes[iter][m_dct_eEditorMode_to_iSelectedSubType[(WorldEditorModes)iter]].Normal;
 
         // Special case for move mode since it has no sub type.
-        if (iter == 0) {
+        if (iter == (int)WorldEditorModes.Move) {
           strOverlay = JSONData.Get.Menus_Game.WorldEditor.Asset_MoveModeButtonOverlay;
         }
 
