@@ -683,7 +683,7 @@ namespace Game
         {
             // Three tabs are built, and each button's ButtonInfo holds its index, which
             // OnClick_Tab casts back to CardInventoryType.
-            for (int i = 0; i < 3; ++i)
+            for (int i = 0; i < (int)CardInventoryType.COUNT; ++i)
             {
                 RALREVAN.TK2D.Button pButton = CreateButton("Button_Tab_" + i, m_pConfig.Tabs[i].ButtonConfig, OnClick_Tab);
                 pButton.ButtonInfo = i;

@@ -58,7 +58,7 @@ namespace Game
         protected override bool IsPersonResident(int iPersonType)
         {
             // Person type 4 is the only one treated as a resident.
-            return iPersonType == 4;
+            return iPersonType == (int)PersonType.Resident;
         }
     }
 }
