@@ -51,8 +51,7 @@ namespace Game
 
         public RALREVAN.WB.RoadFlowManager.RoadPoint GetRecyclingTruckEndPoint()
         {
-            RoadFlowManager.RoadPoint closestDestinationPoint = CarManager.Get.GetClosestDestinationPoint(base.BuildingObject.GridLocation.ToV2());
-            return closestDestinationPoint;
+            return CarManager.Get.GetClosestDestinationPoint(base.BuildingObject.GridLocation.ToV2());
         }
 
         public override void Update(float fDeltaTime)
@@ -64,11 +63,11 @@ namespace Game
                 {
                     if (((this.m_pRecyclingTruck == null) && !this.m_bWaitingOnSpawn) && this.CanSpawnRecyclingTruck())
                     {
-                        int num = Util.Text.GetSecondsFromTimeText(JSONData.Get.Tuning_Game.RecyclingLotTruck.TimeText_BeforeCompletionToReturn, Util.Text.TimeFormat.D_H_M_S);
+                        int returnOffsetSeconds = Util.Text.GetSecondsFromTimeText(JSONData.Get.Tuning_Game.RecyclingLotTruck.TimeText_BeforeCompletionToReturn, Util.Text.TimeFormat.D_H_M_S);
                         // Can be negative when less time remains than the offset. Example: 600
                         // seconds left with a 120-second offset gives a return moment 480 seconds
                         // from now.
-                        int netSeconds = ActionQueue.GetTimeUntilQueueIsEmpty() - num;
+                        int netSeconds = ActionQueue.GetTimeUntilQueueIsEmpty() - returnOffsetSeconds;
                         this.m_iMomentForTruckToReturn = TimeManager.Get.GetFutureMomentFromNow(netSeconds);
                         // Set before the coroutine starts so later frames don't schedule a second
                         // spawn while this one waits.
@@ -97,11 +96,10 @@ namespace Game
         {
             // Only the return moment is saved, not the truck. After loading, the field is null and
             // Update spawns a fresh truck.
-            ProductionStructure_RecyclingLotData data1 = new ProductionStructure_RecyclingLotData {
+            return new ProductionStructure_RecyclingLotData {
                 BaseData = base.WriteData(iMode).ToByteString(),
                 MomentForTruckToReturn = this.m_iMomentForTruckToReturn
             };
-            return data1;
         }
 
         public void Notify_WorldEditBegan()
@@ -118,10 +116,10 @@ namespace Game
 
         protected override void ReadData(int iMode, ByteString pBytes)
         {
-            ProductionStructure_RecyclingLotData data1 = new ProductionStructure_RecyclingLotData();
-            data1.MergeFrom(pBytes);
-            base.ReadData(iMode, data1.BaseData);
-            this.m_iMomentForTruckToReturn = data1.MomentForTruckToReturn;
+            ProductionStructure_RecyclingLotData data = new ProductionStructure_RecyclingLotData();
+            data.MergeFrom(pBytes);
+            base.ReadData(iMode, data.BaseData);
+            this.m_iMomentForTruckToReturn = data.MomentForTruckToReturn;
         }
 
         public int MomemtForTruckToReturn =>

@@ -68,7 +68,7 @@ namespace Game
 		public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
 			// Mode 1 writes nothing for ships.
-			if (iMode == 1) { return; }
+			if (iMode == (int)RestoreCodeMode.Lean) { return; }
 
 			ShipManager_GameData data = new ShipManager_GameData();
 
@@ -77,7 +77,7 @@ namespace Game
 
 			data.AccountedForShipResources = m_pAccountedForShipResources.WriteData(iMode);
 			
-			foreach (int val in m_set_iShipsOnVoyage)				{ data.ShipsOnVyage.Add(val);}
+			foreach (int iSlot in m_set_iShipsOnVoyage)				{ data.ShipsOnVyage.Add(iSlot);}
 			for (int i = 0; i < m_lst_iOpenSlots.Count; ++i)		{ data.OpenSlots.Add(m_lst_iOpenSlots[i]); }
 
 			GameContextData gameData = pMessage as GameContextData;
@@ -89,7 +89,7 @@ namespace Game
 		public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
 		{
 			// Mode 1 leaves the ship state untouched, matching the write side.
-			if (iMode == 1) { return; }
+			if (iMode == (int)RestoreCodeMode.Lean) { return; }
 
 			GameContextData gameData = pMessage as GameContextData;
 			ShipManager_GameData data = new ShipManager_GameData();
