@@ -16,8 +16,8 @@ namespace RALREVAN.WB2D {
 			ProductionPresentations = new Dictionary<string, JSON_ProductionPresentation>();
 
 			// The section must be present and be a JSON object, or the cast or the loop fails.
-			JSONClass obj = (JSONClass) pNode["ProductionPresentations"];
-			foreach (KeyValuePair<string, JSONNode> kvp in obj) {
+			JSONClass cls_ProductionPresentations = (JSONClass) pNode["ProductionPresentations"];
+			foreach (KeyValuePair<string, JSONNode> kvp in cls_ProductionPresentations) {
 				
 				ProductionPresentations.Add(kvp.Key, new JSON_ProductionPresentation());
 				ProductionPresentations[kvp.Key].Deserialize(kvp.Value);
@@ -45,18 +45,18 @@ namespace RALREVAN.WB2D {
 				AllProductionVisuals = new List<string>();
 				AllVisuals = new List<string>();
 
-				JSONClass obj = (JSONClass) pNode["ToggleableVisuals"];
-				foreach (KeyValuePair<string, JSONNode> kvp in obj) {
+				JSONClass cls_ToggleableVisuals = (JSONClass) pNode["ToggleableVisuals"];
+				foreach (KeyValuePair<string, JSONNode> kvp in cls_ToggleableVisuals) {
 					
 					ToggleableVisuals.Add(kvp.Key, new List<string>());
 
-					var array = (JSONArray) kvp.Value;
-					for (int i = 0; i < array.Count; i++) {
+					var arr_Visuals = (JSONArray) kvp.Value;
+					for (int i = 0; i < arr_Visuals.Count; i++) {
 						
-						ToggleableVisuals[kvp.Key].Add(array[i].Value);
+						ToggleableVisuals[kvp.Key].Add(arr_Visuals[i].Value);
 						// AllVisuals gathers every toggleable visual in key order. A name listed
 						// under several keys appears more than once.
-						AllVisuals.Add(array[i].Value);
+						AllVisuals.Add(arr_Visuals[i].Value);
 					}
 				}
 
