@@ -339,8 +339,8 @@ public class Menu_FreeParkingPurse : Menu_ComplexRays_Base
 
 					for (int i = 0; i < m_lst_pComplexRays.Count; ++i)
 					{
-						ComplexRayData v	= m_lst_pComplexRays[i];
-						v.Ray.transform.SetParent(PositionParent.transform);
+						ComplexRayData pRayData	= m_lst_pComplexRays[i];
+						pRayData.Ray.transform.SetParent(PositionParent.transform);
 						m_lst_pComplexRays[i].Ray.SetScaleXY(1.0f);
 					}
 				}
