@@ -421,7 +421,7 @@ namespace RALREVAN.WB2D
                 // Clamped to [0, n-1], so the bar waits on step 0 before the first fade and holds
                 // at the last step afterwards. With no resources this gives -1, which is clamped
                 // to 0 and then indexes an empty list.
-                int iIndex = fDelayBetweenDoobers > 0 ? (int)System.Math.Max(System.Math.Min(Mathf.FloorToInt(fTimeMinusInitialDelay / fDelayBetweenDoobers), iNumResources - 1), 0) : (fTimeMinusInitialDelay >= 0 ? System.Math.Max(iNumResources - 1, 0) : 0);
+                int iIndex = fDelayBetweenDoobers > 0 ? System.Math.Max(System.Math.Min(Mathf.FloorToInt(fTimeMinusInitialDelay / fDelayBetweenDoobers), iNumResources - 1), 0) : (fTimeMinusInitialDelay >= 0 ? System.Math.Max(iNumResources - 1, 0) : 0);
                 float fTimeWithinIndex = fTimeMinusInitialDelay - iIndex * fDelayBetweenDoobers;
                 float fProgressWithinSubJump = RALREVAN.Util.Math.GetInterpolatedValue(0, 1, fDelay_BeforeBarBeginsMovingAfterDooberBeginsFading, fDelay_BeforeBarBeginsMovingAfterDooberBeginsFading + fDuration_BarSubJumpMovement, fTimeWithinIndex);
                 float fSubJumpStartProgress = lst_fCumulativePortionBefore[iIndex];
