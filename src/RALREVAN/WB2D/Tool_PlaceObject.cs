@@ -359,7 +359,7 @@ namespace RALREVAN.WB2D
 				{
 					// A build time of zero finishes construction at once, so no help task or
 					// construction sound is started.
-					if (Mathf.Approximately((float)pBuildingSpec.BuildTime, 0))
+					if (Mathf.Approximately(pBuildingSpec.BuildTime, 0))
 					{
 						bImmediateConstruction = true;
 						pPlacedBuildingObject.Hurry();
