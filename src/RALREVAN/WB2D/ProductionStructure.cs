@@ -55,7 +55,7 @@ namespace RALREVAN.WB2D
             ProductionStructureData pData = new ProductionStructureData();
             // The base state is nested as bytes, so ReadData must unwrap BaseData before handing
             // it to the base class.
-            pData.BaseData = ((Google.Protobuf.IMessage)base.WriteData(iMode)).ToByteString();
+            pData.BaseData = base.WriteData(iMode).ToByteString();
 
             for (int i = 0; i < m_lst_strSelectedProductionVisuals.Count; i++)
             {
