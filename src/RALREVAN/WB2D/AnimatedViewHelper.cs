@@ -138,8 +138,7 @@ namespace RALREVAN.WB2D
             fUnitTimer = Mathf.Clamp01(fUnitTimer);
 
             AnimationCurve kCurvePrefab = InspectorTuning.Get.GetCurve(strCurve);
-            float fCurveVal = kCurvePrefab.Evaluate(fUnitTimer);
-            return fCurveVal;
+            return kCurvePrefab.Evaluate(fUnitTimer);
         }
 
         private bool IsFinished()

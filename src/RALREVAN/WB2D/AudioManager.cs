@@ -219,9 +219,7 @@ namespace RALREVAN.WB2D
 				// With no locations, inclusive audio is silent and exclusive audio plays at full
 				// zoom-scaled volume.
 				float fNonZoomedVolume	= pWorldAudio.Inclusive ? 0 : 1;
-				float fVolume			= fNonZoomedVolume * fZoomScale;
-
-				return fVolume;
+				return fNonZoomedVolume * fZoomScale;
 			}
 			else
 			{
@@ -242,9 +240,7 @@ namespace RALREVAN.WB2D
 					fZoomedVolume			= Mathf.Clamp01(fGridDistance / fRadius);
 				}
 
-				float fVolume				= fZoomedVolume * fZoomScale;
-
-				return fVolume;
+				return fZoomedVolume * fZoomScale;
 			}
 		}
 

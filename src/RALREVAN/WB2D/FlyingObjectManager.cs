@@ -249,9 +249,7 @@ namespace RALREVAN.WB2D
       int iMaxZ         = vMapCenter.y + vOffset.y;
       // The X range is taken from the map width, and the Y range from the map height (named Z
       // here).
-      Vector2i    vRetval       = new Vector2i(RALREVAN.Util.Math.GetRandomValueInRange(iMinX, iMaxX), RALREVAN.Util.Math.GetRandomValueInRange(iMinZ, iMaxZ));
-      
-      return vRetval;      
+      return new Vector2i(RALREVAN.Util.Math.GetRandomValueInRange(iMinX, iMaxX), RALREVAN.Util.Math.GetRandomValueInRange(iMinZ, iMaxZ));
     }
 
     protected int GetNumSpecs()

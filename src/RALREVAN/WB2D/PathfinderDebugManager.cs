@@ -155,8 +155,7 @@ namespace RALREVAN.WB2D
 			Vector2 vUnitDirection = vDirection / vDirection.magnitude;
 			Math.RotateVectorAroundZ( ref vUnitDirection, Mathf.PI * 0.5f );
 			Vector2 vOffset = vUnitDirection * fOffset;
-			var pLineSegment = new LineSegment( vStartingPosition + vOffset, vEndingPosition + vOffset, colorBorder, colorFill, fWidth, SpriteDepths.Get.InGame_PathfindingDebugger, pGameObject_Parent );
-			return pLineSegment;
+			return new LineSegment( vStartingPosition + vOffset, vEndingPosition + vOffset, colorBorder, colorFill, fWidth, SpriteDepths.Get.InGame_PathfindingDebugger, pGameObject_Parent );
 		}
 
 		#endregion

@@ -368,8 +368,7 @@ namespace RALREVAN.WB2D
 			RALREVAN.Util.Math.RotateVectorAroundZ(ref vNormalized, (float)System.Math.PI / 2.0f);
 			Vector2 vDisplacement = vNormalized * fOffset;
 			
-			LineSegment pSegment = new LineSegment(vStartingPosition + vDisplacement, vEndingPosition + vDisplacement, colorBorder, colorFill, fWidth, GetFloatDepth(LocalSpriteDepth.Path), pGameObject_Parent);
-			return pSegment;
+			return new LineSegment(vStartingPosition + vDisplacement, vEndingPosition + vDisplacement, colorBorder, colorFill, fWidth, GetFloatDepth(LocalSpriteDepth.Path), pGameObject_Parent);
 		}
 		
 		private void CreatePedFlowPaths_Linear(GameObject pGameObject_Parent, WorldObjectPedFlowNodeSpec pNodeSpec_End, WorldObjectPedFlowNodeSpec pNodeSpec_Start)

@@ -262,8 +262,7 @@ namespace RALREVAN.WB2D
 
         private JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation GetProductionPresentationTuning(string strContext)
         {
-            JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation tuning = JSONData.Get.ProductionPresentation_WB2D.ProductionPresentations.TryGetValueOrReturnDefault<string, JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation>(strContext);
-            return tuning;
+            return JSONData.Get.ProductionPresentation_WB2D.ProductionPresentations.TryGetValueOrReturnDefault<string, JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation>(strContext);
         }
 
         /// <summary>

@@ -513,8 +513,7 @@ namespace RALREVAN.WB2D
 			var vOffset = vDirection * fOffset;
 
 			// create segment
-			var pLineSegment = new LineSegment(vStartingPosition + vOffset, vEndingPosition + vOffset, colorBorder, colorFill, fWidth, GetFloatDepth(LocalSpriteDepth.Connection), pGameObject_Parent);
-			return pLineSegment;
+			return new LineSegment(vStartingPosition + vOffset, vEndingPosition + vOffset, colorBorder, colorFill, fWidth, GetFloatDepth(LocalSpriteDepth.Connection), pGameObject_Parent);
 		}
 	}
 }

@@ -55,9 +55,7 @@ namespace RALREVAN.WB2D
             // For buildings, use gridtouch
             if (pObjectSpec is RALREVAN.WB.BuildingSpec)
             {
-                Vector2i[] pTouchPoints = pArtSpec.GetGridTouchDetectionForPhase(ePhase);
-
-                return pTouchPoints;                
+                return pArtSpec.GetGridTouchDetectionForPhase(ePhase);
             }
             else if (pObjectSpec is RALREVAN.WB.RoadSpec || pObjectSpec is RALREVAN.WB.BorderSpec || pObjectSpec is RALREVAN.WB.StaticWorldObjectSpec)
             {
