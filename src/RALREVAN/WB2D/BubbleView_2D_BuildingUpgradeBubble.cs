@@ -135,8 +135,7 @@ namespace RALREVAN.WB2D
 			// Records the index the new sprite will take, since CreateDecalWithSize appends it to
 			// m_lst_pSprites.
 			m_lst_iResourceCheckmarkIndecies.Add(m_lst_pSprites.Count);
-			tk2dSprite checkmarkSprite = CreateDecalWithSize(JSONData.Get.Menus_WB.Context_Building_Upgrade.Asset_ResourceCheckmark, vPos, JSONData.Get.Menus_WB.Context_Building_Upgrade.Size_Checkmark.V2, -1.5f);
-			return checkmarkSprite;
+			return CreateDecalWithSize(JSONData.Get.Menus_WB.Context_Building_Upgrade.Asset_ResourceCheckmark, vPos, JSONData.Get.Menus_WB.Context_Building_Upgrade.Size_Checkmark.V2, -1.5f);
 		}
 		//--------
 		public void UpdateCheckmarkSprites()

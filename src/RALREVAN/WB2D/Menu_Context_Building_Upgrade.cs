@@ -844,8 +844,7 @@ namespace RALREVAN.WB2D
 		//=======================================================================
 		private ResourceCollection GetUpgradeCost()
 		{
-			ResourceCollection pCost	= m_pBuildingObject.GetResourceRequirementForUpgrade();
-			return pCost;
+			return m_pBuildingObject.GetResourceRequirementForUpgrade();
 		}
 
 		//=======================================================================

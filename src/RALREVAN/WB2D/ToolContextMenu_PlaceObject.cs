@@ -190,8 +190,7 @@ namespace RALREVAN.WB2D
                 case Menu_Base.LocalSpriteDepth.Background: return (int)LocalSpriteDepth.Background;
             }
 
-            int iFiller = 0;
-            return iFiller;
+            return 0;
         }
         #endregion
 

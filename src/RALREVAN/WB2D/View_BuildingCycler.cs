@@ -196,9 +196,7 @@ namespace RALREVAN.WB2D
 			Vector2 min = m_pRootObject.transform.GetLocalPositionXY() + m_pButton_PrevProductionStructure.GetPositionXY() - (m_pButton_PrevProductionStructure.GetSize() * 0.5f);
 			Vector2 max = m_pRootObject.transform.GetLocalPositionXY() + m_pButton_NextProductionStructure.GetPositionXY() + (m_pButton_NextProductionStructure.GetSize() * 0.5f);
 			Vector2 size = max - min;
-			Rect    rect = new Rect(min.x, min.y, size.x, size.y);
-
-			return rect;
+			return new Rect(min.x, min.y, size.x, size.y);
 		}
 	}
 }

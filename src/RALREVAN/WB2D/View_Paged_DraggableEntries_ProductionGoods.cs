@@ -58,9 +58,7 @@ namespace RALREVAN.WB2D
         {
             var v2_size = Background.GetSize();
             var v2_min = RootObject.transform.GetLocalPositionXY() + Background.GetPositionXY() - v2_size / 2.0f;
-            var v2_rect = new Rect(v2_min.x, v2_min.y, v2_size.x, v2_size.y);
-
-            return v2_rect;
+            return new Rect(v2_min.x, v2_min.y, v2_size.x, v2_size.y);
         }
 		
 		protected override bool IsEnabled(int iButtonIndex)
@@ -186,8 +184,7 @@ namespace RALREVAN.WB2D
                 bYOverlaps = true;
             }
 
-            bool bOverlaps = bYOverlaps && bXOverlaps;
-			return bOverlaps;
+            return bYOverlaps && bXOverlaps;
 		}
 		
 		bool ShouldShowIngredient()
