@@ -46,7 +46,7 @@ namespace Dalvatia
 		protected abstract ByteString ReadDataFromContext(IMessage pMessage);
 		protected abstract void WriteDataToContext(IMessage pMessage, ByteString pBytes);
 
-		Dictionary<string, PropertyTileInfo> m_dct_iTileIndex_to_PropertyInfo = new Dictionary<string, PropertyTileInfo>();
+		Dictionary<string, PropertyTileInfo> m_dct_strTileID_to_PropertyInfo = new Dictionary<string, PropertyTileInfo>();
 
 		/// <summary>
 		/// Mode 1 writes nothing, so the board position, move count and debug-roll flag never enter
@@ -99,7 +99,7 @@ namespace Dalvatia
 			Hide();
 
 			// Grab the PropertyInfo
-			m_dct_iTileIndex_to_PropertyInfo	= GatherHouseAndHotelPropertyInfo();
+			m_dct_strTileID_to_PropertyInfo	= GatherHouseAndHotelPropertyInfo();
 
 			// Initialize the View at the last position we played on, so we can see our last move
 			int iStartingBoardPosition			= m_iCurrentBoardTileIndex - 1;
@@ -325,7 +325,7 @@ namespace Dalvatia
 		{
 			string strTileID						= GetBoardTileID(iPropertyIndex);
 			// Tiles without house or hotel data give the default, null for this reference type.
-			return m_dct_iTileIndex_to_PropertyInfo.TryGetValueOrReturnDefault(strTileID);
+			return m_dct_strTileID_to_PropertyInfo.TryGetValueOrReturnDefault(strTileID);
 		}
 		public bool								IsOnChanceTile()
 		{
