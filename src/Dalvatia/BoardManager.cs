@@ -114,10 +114,10 @@ namespace Dalvatia
 			m_pBoardCamera						= Prefabs.Get.BoardCamera.InstantiateFromPrefab(JSONData.Get.BoardGame.WorldPositions.BoardCamera.V3);
 			m_pBoardGlowCamera					= Prefabs.Get.BoardGlowCamera.InstantiateFromPrefab(JSONData.Get.BoardGame.WorldPositions.BoardCamera.V3);
 			m_pBoardTextCamera					= Prefabs.Get.BoardTextCamera.InstantiateFromPrefab(JSONData.Get.BoardGame.WorldPositions.BoardCamera.V3);
-			var pAvatarPosition					= JSONData.Get.BoardGame.WorldPositions.BoardAvatar_Start.V3;
+			var vAvatarPosition					= JSONData.Get.BoardGame.WorldPositions.BoardAvatar_Start.V3;
 			// Only z comes from the tile; x and y keep the configured avatar start position.
-			pAvatarPosition.z					= m_pBoardView.GetBoardTileWorldPosition(m_iAvatarStartIndex).z;
-			m_pBoardAvatar						= Prefabs.Get.BoardAvatar.InstantiateFromPrefab(pAvatarPosition);
+			vAvatarPosition.z					= m_pBoardView.GetBoardTileWorldPosition(m_iAvatarStartIndex).z;
+			m_pBoardAvatar						= Prefabs.Get.BoardAvatar.InstantiateFromPrefab(vAvatarPosition);
 			m_pBoardAvatar.transform.localScale	= JSONData.Get.BoardGame.WorldPositions.BoardAvatar_Scale.V3;
 
 			m_pBoardLight						= Prefabs.Get.BoardLight.InstantiateFromPrefab();
@@ -161,9 +161,9 @@ namespace Dalvatia
 
 			m_iAvatarStartIndex					= 1;	// base case we just want to see a portion of the board before we land on the first tile
 			m_pBoardView						= new BoardView(iStartingBoardPosition);
-			var pAvatarPosition					= JSONData.Get.BoardGame.WorldPositions.BoardAvatar_Start.V3;
-			pAvatarPosition.z					= m_pBoardView.GetBoardTileWorldPosition(m_iAvatarStartIndex).z;
-			m_pBoardAvatar.transform.position	= pAvatarPosition;
+			var vAvatarPosition					= JSONData.Get.BoardGame.WorldPositions.BoardAvatar_Start.V3;
+			vAvatarPosition.z					= m_pBoardView.GetBoardTileWorldPosition(m_iAvatarStartIndex).z;
+			m_pBoardAvatar.transform.position	= vAvatarPosition;
 
 			m_pBoardCamera.transform.position		= JSONData.Get.BoardGame.WorldPositions.BoardCamera.V3;
 			m_pBoardGlowCamera.transform.position	= JSONData.Get.BoardGame.WorldPositions.BoardCamera.V3;
@@ -299,7 +299,7 @@ namespace Dalvatia
 		}
 		public List<string>								GetReachableTiles(string[] strTilesToCheck, int iMinMoveAmount, int iMaxMoveAmount)
 		{
-			List<string> pTilesReachable			= new List<string>();
+			List<string> lst_strTilesReachable		= new List<string>();
 			foreach (var strTileName in strTilesToCheck)
 			{
 				// Always the forward distance, so bounds are compared against a non-negative
@@ -314,11 +314,11 @@ namespace Dalvatia
 						// Free Parking counts only while its cumulative pot holds a positive
 						// amount.
 						if (strTileName != "FreeParking" || CumulativeFreeParkingManager.Get.GetCumulativeAmount().GetResourceCountOfOnlyResource() > 0)
-							pTilesReachable.Add(strTileName);
+							lst_strTilesReachable.Add(strTileName);
 					}
 				}
 			}
-			return pTilesReachable;
+			return lst_strTilesReachable;
 		}
 
 		public PropertyTileInfo					GetPropertyTileInfo(int iPropertyIndex)
@@ -442,14 +442,14 @@ namespace Dalvatia
 
 			float fDistanceToMove				= 0f;
 			int iCurTile						= m_iAvatarStartIndex;
-			int iter							= 0;
+			int iHopCount						= 0;
 			while (true)
 			{
 				Vector3 vNextPos				= m_pBoardView.GetBoardTileWorldPosition(iCurTile + iTileStep);
 				fDistanceToMove					= vNextPos.z - m_pBoardView.GetBoardTileWorldPosition(iCurTile).z;
 
 				// Each hop plays the next marker sound, capped at index 12 for longer moves.
-				int iSFXIndex					= Mathf.Min(iter + 1, 12);
+				int iSFXIndex					= Mathf.Min(iHopCount + 1, 12);
 				int iMarkerMovingAudioClipContext = RALREVAN.AudioManager.Get.GetAudioClipContext("TileTrackMarkerMoving_" + iSFXIndex);
 				RALREVAN.AudioManager.Get.PlayAudio(iMarkerMovingAudioClipContext, 1f, 0);
 
@@ -457,7 +457,7 @@ namespace Dalvatia
 				// 0.1 seconds over the whole move.
 				yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(MoveAvatarOneTile(fDistanceToMove, !DebugOptions.Get.QuickBoardMovement ? fTotalHopTime / Mathf.Abs(iNumTiles) : (0.1f/Mathf.Abs(iNumTiles)), fMoveExponent, iCurTile, iTileStep)));
 				iCurTile						+= iTileStep;
-				iter++;
+				iHopCount++;
 
 				// The sign of the hop distance picks the direction: forward hops append a tile,
 				// backward hops remove one; each branch stops at the start index plus the signed
