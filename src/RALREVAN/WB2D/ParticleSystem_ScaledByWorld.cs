@@ -16,19 +16,19 @@ namespace RALREVAN.WB2D
         /// with a renderer. UpdateScale reads it in the same order, so the set of children must
         /// stay as it was in Awake.
         /// </summary>
-        List<float> n_lst_fInitialSizes = new List<float>();
+        List<float> m_lst_fInitialSizes = new List<float>();
         
         void Awake()
         {
             ParticleSystem[] pParticlesInChildren = gameObject.GetComponentsInChildren<ParticleSystem>();
             foreach (var pParticleSystem in pParticlesInChildren)
             {
-                n_lst_fInitialSizes.Add(pParticleSystem.startSize);
+                m_lst_fInitialSizes.Add(pParticleSystem.startSize);
                 var pRenderer = pParticleSystem.GetComponent<ParticleSystemRenderer>();
                 if (pRenderer)
                 {
-                    n_lst_fInitialSizes.Add(pRenderer.lengthScale);
-                    n_lst_fInitialSizes.Add(pRenderer.velocityScale);
+                    m_lst_fInitialSizes.Add(pRenderer.lengthScale);
+                    m_lst_fInitialSizes.Add(pRenderer.velocityScale);
                 }
             }
             m_fPrevScale = WorldView.Get.GetWorldScale();
@@ -63,12 +63,12 @@ namespace RALREVAN.WB2D
                 
                 // New emissions use the initial value times the scale relative to creation, not
                 // the ratio, so errors do not accumulate.
-                pParticleSystem.startSize = n_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
+                pParticleSystem.startSize = m_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
                 var pRenderer = pParticleSystem.GetComponent<ParticleSystemRenderer>();
                 if (pRenderer)
                 {
-                    pRenderer.lengthScale = n_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
-                    pRenderer.velocityScale = n_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
+                    pRenderer.lengthScale = m_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
+                    pRenderer.velocityScale = m_lst_fInitialSizes[iSizeIndex++] * (fScale / m_fInitialScale);
                 }
 
                 int iCount = pParticleSystem.particleCount;
