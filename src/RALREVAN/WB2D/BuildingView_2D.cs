@@ -254,13 +254,13 @@ namespace RALREVAN.WB2D
             bool bFlipped,
             bool bForceRecreateVisuals = false)
         {
-            var p = m_pBuildingSpec.GetArtSpec(iArtConfigIndex);
+            var pArtSpec = m_pBuildingSpec.GetArtSpec(iArtConfigIndex);
             // Rebuilding without handling a state change keeps timers and persistent effects as
             // they are, and creates no new effects.
             if (bForceRecreateVisuals == true ||
-                m_pArtSpec != p)
+                m_pArtSpec != pArtSpec)
             {
-                m_pArtSpec = p;
+                m_pArtSpec = pArtSpec;
                 CreateVisuals(m_strCurrentVisualState, false, false);
             }
 
@@ -575,10 +575,10 @@ namespace RALREVAN.WB2D
             int iIndex,
             bool bHandleVFX = true)
         {
-            var p = m_pBuildingSpec.GetArtSpec(iIndex);
-            if (m_pArtSpec != p)
+            var pArtSpec = m_pBuildingSpec.GetArtSpec(iIndex);
+            if (m_pArtSpec != pArtSpec)
             {
-                m_pArtSpec = p;
+                m_pArtSpec = pArtSpec;
 
                 // Before any state has been set, only the spec is swapped and nothing is built
                 // yet.
