@@ -82,8 +82,8 @@ namespace RALREVAN.WB2D {
 				if (ToolManager.Get.IsToolActive<Tool_InteractWithObject>()) {
 					var tool = ToolManager.Get.GetTool<Tool_InteractWithObject>();
 					if (tool.ContextMenu != null) {
-						Menu_Context_Clearable m = tool.ContextMenu.BaseMenu as Menu_Context_Clearable;
-						if (m != null) {
+						Menu_Context_Clearable menu = tool.ContextMenu.BaseMenu as Menu_Context_Clearable;
+						if (menu != null) {
 							return true;
 						}
 					}
