@@ -457,7 +457,7 @@ namespace Dalvatia
 		/// </summary>
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			List<ResourceCollection> lst_pRewards = null;
@@ -503,7 +503,7 @@ namespace Dalvatia
 
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			List<ResourceCollection> lst_pRewards = new List<ResourceCollection>();

@@ -54,7 +54,7 @@ namespace Dalvatia
 		/// </summary>
 		public void								WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)	// we dont want to write these things to the match data
+			if (iMode == (int)RestoreCodeMode.Lean)	// we dont want to write these things to the match data
 				return;
 
 			var proto = new BoardManager_MonopolyData();
@@ -69,7 +69,7 @@ namespace Dalvatia
 		/// </summary>
 		public void								ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)	// these things are not part of the match data
+			if (iMode == (int)RestoreCodeMode.Lean)	// these things are not part of the match data
 				return;
 
 			var protoBytes = ReadDataFromContext(pMessage);

@@ -63,7 +63,7 @@ namespace Dalvatia
         {
             // Mode 1 skips dice data both here and in ReadFromRestoreCode, so the two stay in
             // step.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -87,7 +87,7 @@ namespace Dalvatia
 
         public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }

@@ -70,7 +70,7 @@ namespace Dalvatia
 		/// </summary>
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			using (System.IO.MemoryStream pStream = new System.IO.MemoryStream())
@@ -85,7 +85,7 @@ namespace Dalvatia
 
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			CodedInputStream pInput = new CodedInputStream(ReadDataFromContext(pMessage).ToByteArray());
