@@ -74,7 +74,7 @@ namespace Dalvatia
          if (BoardGamePresentation.Get.IsInPickAChest())
          {
             BoardGamePresentation.State eBoardGamePresentationState = BoardGamePresentation.Get.GetState();
-            BoardGamePresentation.PickAChestState ePickAChestState = BoardGamePresentation.Get.GetPickAChestState();
+            BoardGamePresentation.PickAChestState pPickAChestState = BoardGamePresentation.Get.GetPickAChestState();
             // At PickAChest_MIN and ThirdChoice_RewardApplied the menu stays in
             // WaitingForChestClick with every chest clickable.
             if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_MIN)
@@ -83,44 +83,44 @@ namespace Dalvatia
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_FirstChoice_Selected)
             {
                DisableAllChests();
-               m_iCurrentChestIndex = ePickAChestState.ChestIndices[0];
+               m_iCurrentChestIndex = pPickAChestState.ChestIndices[0];
                SetState(State.OpeningChest);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_FirstChoice_RewardApplied)
             {
                DisableAllChests();
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[0]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[0]);
                SetState(State.PresentCloseButtonAndPurchaseButton);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_SecondChoice_Ready)
             {
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[0]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[0]);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_SecondChoice_Selected)
             {
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[0]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[0]);
                DisableAllChests();
-               m_iCurrentChestIndex = ePickAChestState.ChestIndices[1];
+               m_iCurrentChestIndex = pPickAChestState.ChestIndices[1];
                SetState(State.OpeningChest);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_SecondChoice_RewardApplied)
             {
                DisableAllChests();
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[0]);
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[1]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[0]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[1]);
                SetState(State.PresentCloseButtonAndPurchaseButton);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_ThirdChoice_Ready)
             {
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[0]);
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[1]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[0]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[1]);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_ThirdChoice_Selected)
             {
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[0]);
-               RestoreChestToCollectedState(ePickAChestState.ChestIndices[1]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[0]);
+               RestoreChestToCollectedState(pPickAChestState.ChestIndices[1]);
                DisableAllChests();
-               m_iCurrentChestIndex = ePickAChestState.ChestIndices[2];
+               m_iCurrentChestIndex = pPickAChestState.ChestIndices[2];
                SetState(State.OpeningChest);
             }
             else if (eBoardGamePresentationState == BoardGamePresentation.State.PickAChest_ThirdChoice_RewardApplied)
