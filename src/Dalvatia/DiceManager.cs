@@ -237,7 +237,7 @@ namespace Dalvatia
             float fDuration = JSONData.Get.BoardGame.Time_DiceSlide / JSONData.Get.BoardGame.DiceSpeedMultiplier *
                 (!DebugOptions.Get.QuickDice ? 1.0f : 0.1f);
 
-            Progressor_0to1 fProgressorTime = new Progressor_0to1(fDuration);
+            Progressor_0to1 pProgressor = new Progressor_0to1(fDuration);
 
             int iNumDice = m_lst_pDice.Count;
             Vector3[] ary_v3InitialPositions = new Vector3[iNumDice];
@@ -264,11 +264,11 @@ namespace Dalvatia
             // duration is fed in at once, so the dice reach the end pose in a single pass.
             do
             {
-                fProgressorTime.Update(bInstantaneous ? fDuration : RALREVANEngine.Get.DeltaTime);
+                pProgressor.Update(bInstantaneous ? fDuration : RALREVANEngine.Get.DeltaTime);
 
                 for (int iDiceIter = 0; iDiceIter < iNumDice; ++iDiceIter)
                 {
-                    float fCurvePos = Math.MapToSinusoid(fProgressorTime.Progress, 1.0f, Math.SinusoidShape.AccelAndDecel);
+                    float fCurvePos = Math.MapToSinusoid(pProgressor.Progress, 1.0f, Math.SinusoidShape.AccelAndDecel);
                     Vector3 v3NewPos = Math.GetInterpolatedVectorPosition(ary_v3InitialPositions[iDiceIter], ary_v3EndPositions[iDiceIter], fCurvePos);
                     Vector3 v3NewScale = Math.GetInterpolatedVectorPosition(ary_v3InitialScales[iDiceIter], ary_v3EndScales[iDiceIter], fCurvePos);
 
@@ -277,7 +277,7 @@ namespace Dalvatia
                 }
                 yield return CoroutineCaches.NextFrame;
             }
-            while (!fProgressorTime.Finished);
+            while (!pProgressor.Finished);
 
             yield break;
         }
