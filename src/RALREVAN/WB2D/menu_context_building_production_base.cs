@@ -131,8 +131,8 @@ public abstract class Menu_Context_Building_Production_Base : Menu_Context_Base
 						  lData.MenuContextBuildingConfig);
 		SetScale(lData.RootScale.V2);
 
-		RALREVAN.WB.BuildingObject lObj = pProductionStructure.BuildingObject;
-		Vector2 lRootPosition = lObj.GetArtSpec().AccessorySpecs["Context Menu Anchor"].GetPixelOffset(lObj.Flipped).ToV2();
+		RALREVAN.WB.BuildingObject lBuildingObject = pProductionStructure.BuildingObject;
+		Vector2 lRootPosition = lBuildingObject.GetArtSpec().AccessorySpecs["Context Menu Anchor"].GetPixelOffset(lBuildingObject.Flipped).ToV2();
 		SetPositionRoot(lRootPosition);
 
 		// Counts the enabled goods up to and including the first locked one. Disabled goods are
