@@ -549,7 +549,7 @@ namespace Dalvatia
             int iCurVal = 0;
             int iLastFrame = m_ary_pDiceFrames.Length - 1;
 
-            GameObject pSipheemaflopper = null;
+            GameObject pAnimatedParent = null;
             GameObject pPlasticDie = null;
 
             // A short guide to what's going on here.
@@ -559,11 +559,11 @@ namespace Dalvatia
             // But the rigidbody prevents us from just jumping to whatever configuration we want, so I use a parent
             // object. I could kind of ignore it and just add a regular kinematic rigidbody, but then I have to
             // worry about whether the rigidbody is enabled or not.
-            pSipheemaflopper = new GameObject();
+            pAnimatedParent = new GameObject();
             // The parent is the object the animation moves. Its kinematic rigidbody lets the
             // position and rotation be set each frame without physics taking over.
-            pSipheemaflopper.AddComponent<Rigidbody>();
-            pSipheemaflopper.GetComponent<Rigidbody>().isKinematic = true;
+            pAnimatedParent.AddComponent<Rigidbody>();
+            pAnimatedParent.GetComponent<Rigidbody>().isKinematic = true;
 
             // I put the animated rigidbody object down a ways, temporarily, so nothing unexpected happens
             pPlasticDie.GetComponent<Rigidbody>().isKinematic = true;
@@ -573,24 +573,24 @@ namespace Dalvatia
 
             // If we made the mesh a child of _animRigid, we'd never get around rotation issues....so we'll
             // make the mesh a child of the sister rigidbody!
-            pPlasticDie.transform.SetParent(pSipheemaflopper.transform);
+            pPlasticDie.transform.SetParent(pAnimatedParent.transform);
 
             // Set the initial Location of the objects and determine what's up...
-            pSipheemaflopper.transform.position = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetPosition();
-            pSipheemaflopper.transform.rotation = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetRotation();
+            pAnimatedParent.transform.position = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetPosition();
+            pAnimatedParent.transform.rotation = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetRotation();
 
             // The parent is posed at the final frame, not frame 0, because the face that is up at
             // rest is the one that counts.
-            iCurVal = DetermineRoll(pSipheemaflopper);
+            iCurVal = DetermineRoll(pAnimatedParent);
 
             // Move it back to where it will start out its animation
-            pSipheemaflopper.transform.position = m_ary_pDiceFrames[0].Dice[iCurDie].GetPosition();
-            pSipheemaflopper.transform.rotation = m_ary_pDiceFrames[0].Dice[iCurDie].GetRotation();
+            pAnimatedParent.transform.position = m_ary_pDiceFrames[0].Dice[iCurDie].GetPosition();
+            pAnimatedParent.transform.rotation = m_ary_pDiceFrames[0].Dice[iCurDie].GetRotation();
 
             // Determine if we need to move it
             if (iCurVal == iValueWeWant)
             {
-                return pSipheemaflopper;
+                return pAnimatedParent;
             }
             else
             {
@@ -677,7 +677,7 @@ namespace Dalvatia
                     }
                 }
             }
-            return pSipheemaflopper;
+            return pAnimatedParent;
         }
 
         /// <summary>
