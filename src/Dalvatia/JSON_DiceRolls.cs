@@ -102,14 +102,14 @@ namespace Dalvatia
             {
                 Time = pNode["Time"].AsFloat;
                 JSONArray diceArray = (JSONArray)pNode["Dice"];
-                JSON_PosRot[] diceRot = new JSON_PosRot[diceArray.Count];
-                for (int i = 0; i < diceRot.Length; ++i)
+                JSON_PosRot[] dicePosRots = new JSON_PosRot[diceArray.Count];
+                for (int i = 0; i < dicePosRots.Length; ++i)
                 {
-                    diceRot[i] = new JSON_PosRot();
+                    dicePosRots[i] = new JSON_PosRot();
                     // Each die entry must be a JSON object, because of the JSONClass cast.
-                    diceRot[i].Deserialize((JSONClass)diceArray[i]);
+                    dicePosRots[i].Deserialize((JSONClass)diceArray[i]);
                 }
-                Dice = diceRot;
+                Dice = dicePosRots;
             }
         }
     }
