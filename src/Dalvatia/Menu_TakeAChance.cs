@@ -898,12 +898,12 @@ namespace Dalvatia
 
             m_lst_pScratchables[iScratcherIndex].SetScratchableAreaAlpha( 0f );
 
-            tk2dSprite pDummySprite;
-            RALREVAN.TK2D.RALREVANText pDummyText;
-            m_lst_pScratchables[iScratcherIndex].RelinquishRewardVisuals( out pDummySprite, out pDummyText );
+            tk2dSprite pSprite_Reward;
+            RALREVAN.TK2D.RALREVANText pText_Reward_Count;
+            m_lst_pScratchables[iScratcherIndex].RelinquishRewardVisuals( out pSprite_Reward, out pText_Reward_Count );
 
-            RALREVAN.TK2D.MTLTK2D.SafeDestroy( ref pDummySprite );
-            RALREVAN.RALREVANEngine.SafeDestroy( ref pDummyText );
+            RALREVAN.TK2D.MTLTK2D.SafeDestroy( ref pSprite_Reward );
+            RALREVAN.RALREVANEngine.SafeDestroy( ref pText_Reward_Count );
 
             m_set_iRewardsReceived.Add( iScratcherIndex );
         }
