@@ -72,17 +72,17 @@ namespace RALREVAN.WB2D
                 }
 
                 int iCount = pParticleSystem.particleCount;
-                ParticleSystem.Particle[] lst = new ParticleSystem.Particle[iCount];
-                pParticleSystem.GetParticles(lst);
+                ParticleSystem.Particle[] ary_pParticles = new ParticleSystem.Particle[iCount];
+                pParticleSystem.GetParticles(ary_pParticles);
                 for (int ii = 0; ii < iCount; ++ii)
                 {
                     // Particles already alive are scaled by the ratio so they match the new zoom
                     // at once.
-                    lst[ii].startSize *= fScaleWorld;
-                    lst[ii].position *= fScaleWorld;
-                    lst[ii].velocity *= fScaleWorld;
+                    ary_pParticles[ii].startSize *= fScaleWorld;
+                    ary_pParticles[ii].position *= fScaleWorld;
+                    ary_pParticles[ii].velocity *= fScaleWorld;
                 }
-                pParticleSystem.SetParticles(lst, iCount);
+                pParticleSystem.SetParticles(ary_pParticles, iCount);
             }
         }
     }
