@@ -366,8 +366,8 @@ namespace RALREVAN.WB2D
 			foreach( JSON_PrefabMapData_WB2D.MapInfo pInfo in lst_Map )
 			{
 				sStringBuilder.Clear();
-				UnityEngine.Object pAs = AssetBundles.AssetBundleManager.LoadAsset( strAssetBundle, pInfo.FileName );
-				GameObject pTerrain = UnityEngine.Object.Instantiate( pAs ) as GameObject;
+				UnityEngine.Object pTerrainAsset = AssetBundles.AssetBundleManager.LoadAsset( strAssetBundle, pInfo.FileName );
+				GameObject pTerrain = UnityEngine.Object.Instantiate( pTerrainAsset ) as GameObject;
 			
 				// force our material to be consistent
 				pTerrain.GetComponentInChildren<Renderer>().material = pAtlasMaterial;
