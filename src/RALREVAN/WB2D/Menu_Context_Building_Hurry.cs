@@ -57,19 +57,16 @@ namespace RALREVAN.WB2D {
 
         public override int ResolveLocalSpriteDepth( Menu_Base.LocalSpriteDepth eLocalSpriteDepth ) {
             switch( eLocalSpriteDepth ) {
-            // These numbers repeat the values of this class's LocalSpriteDepth entries; if the
-            // enum is renumbered, this switch must change with it or sprites will sort against the
-            // wrong layers.
-            case Menu_Base.LocalSpriteDepth.Scroller_Min : return( 24 );
-            case Menu_Base.LocalSpriteDepth.Scroller_Max : return( 25 );
-            case Menu_Base.LocalSpriteDepth.Text : return( 26 );
-            case Menu_Base.LocalSpriteDepth.Text_Outline : return( 27 );
-            case Menu_Base.LocalSpriteDepth.ButtonDecal : return( 28 );
-            case Menu_Base.LocalSpriteDepth.Button : return( 29 );
-            case Menu_Base.LocalSpriteDepth.Rectangle_Front : return( 30 );
-            case Menu_Base.LocalSpriteDepth.Rectangle_Mid : return( 31 );
-            case Menu_Base.LocalSpriteDepth.Rectangle_Back : return( 32 );
-            case Menu_Base.LocalSpriteDepth.Background : return( 33 );
+            case Menu_Base.LocalSpriteDepth.Scroller_Min : return( (int)LocalSpriteDepth.Scroller_Min );
+            case Menu_Base.LocalSpriteDepth.Scroller_Max : return( (int)LocalSpriteDepth.Scroller_Max );
+            case Menu_Base.LocalSpriteDepth.Text : return( (int)LocalSpriteDepth.Text );
+            case Menu_Base.LocalSpriteDepth.Text_Outline : return( (int)LocalSpriteDepth.Text_Outline );
+            case Menu_Base.LocalSpriteDepth.ButtonDecal : return( (int)LocalSpriteDepth.ButtonDecal );
+            case Menu_Base.LocalSpriteDepth.Button : return( (int)LocalSpriteDepth.Button );
+            case Menu_Base.LocalSpriteDepth.Rectangle_Front : return( (int)LocalSpriteDepth.Rectangle_Front );
+            case Menu_Base.LocalSpriteDepth.Rectangle_Mid : return( (int)LocalSpriteDepth.Rectangle_Mid );
+            case Menu_Base.LocalSpriteDepth.Rectangle_Back : return( (int)LocalSpriteDepth.Rectangle_Back );
+            case Menu_Base.LocalSpriteDepth.Background : return( (int)LocalSpriteDepth.Background );
             }
 
             // Depths not handled here, including every hurry button and timer bar slot, resolve to
@@ -126,7 +123,7 @@ namespace RALREVAN.WB2D {
                     PositionParent, 
                     JSONData.Get.ScreenPositions_WB.TimerBarView, 
                     m_pBuildingObject.Spec.GetDisplayName(), 
-                    13, 
+                    (int)LocalSpriteDepth.TimerBar_Min, 
                     fTotalTime, 
                     m_pBuildingObject.GetTimerIconBack(),
                     null 
