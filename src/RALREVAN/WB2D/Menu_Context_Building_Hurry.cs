@@ -509,9 +509,9 @@ namespace RALREVAN.WB2D {
         private void CreateHomeWorldDisplay() {
             // The hurry button and free marker are placed under the timer bar root, so they move
             // with it and are destroyed with it.
-            GameObject pTimerBarView    = m_pTimerBarView.Root;
+            GameObject pTimerBarRoot    = m_pTimerBarView.Root;
 
-            m_pHurryButton    = new UIButtonWithCost( pTimerBarView, 
+            m_pHurryButton    = new UIButtonWithCost( pTimerBarRoot, 
                 (int)LocalSpriteDepth.HurryButton_Min, 
                 m_pConfig.ButtonWithCostConfig, 
                 GetHurryCost(), 
@@ -522,13 +522,13 @@ namespace RALREVAN.WB2D {
             if ( m_bIsFree ) {
                 // The cross-out sits at local depth 3, the CrossOut slot, which draws over the
                 // price on the hurry button.
-                m_pSprite_HurryPriceCrossOut                    = TK2DFactory.Get.CreateSprite( null, m_pConfig.Asset_Free_CrossOut, 3f, pTimerBarView.transform );
+                m_pSprite_HurryPriceCrossOut                    = TK2DFactory.Get.CreateSprite( null, m_pConfig.Asset_Free_CrossOut, (int)LocalSpriteDepth.CrossOut, pTimerBarRoot.transform );
 
                 m_pSprite_HurryPriceCrossOut.SetPositionXY( m_pConfig.Pos_Free_Asset.V2 );
 
                 string                  strFreeText                 = m_pConfig.Free_To_Rush.LocalizeKey();
                 
-                m_pText_Free                                        = new RALREVANText( m_pConfig.TextConfig_Free, 1f, pTimerBarView.transform, MTLTK2D.Get.CurrentRenderLayer, strFreeText );
+                m_pText_Free                                        = new RALREVANText( m_pConfig.TextConfig_Free, (int)LocalSpriteDepth.Free_Text, pTimerBarRoot.transform, MTLTK2D.Get.CurrentRenderLayer, strFreeText );
 
                 m_pText_Free.Rotate_Degrees( m_pConfig.Free_Text_Rotation );
             }
