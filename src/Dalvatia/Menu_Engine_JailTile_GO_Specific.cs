@@ -51,23 +51,23 @@ namespace Dalvatia
 
 
 		/// <summary>
-		/// Maps the shared base depth names onto this menu's own numbering; these values must match
-		/// LocalSpriteDepth above (Scroller_Min 4, Background 25). Unlisted names fall back to 0.
+		/// Maps the shared base depth names onto this menu's own LocalSpriteDepth above
+		/// (Scroller_Min 4, Background 25). Unlisted names fall back to 0.
 		/// </summary>
 		public override int ResolveLocalSpriteDepth(Menu_Base.LocalSpriteDepth eLocalSpriteDepth)
 		{
 			switch (eLocalSpriteDepth)
 			{
-				case Menu_Base.LocalSpriteDepth.Scroller_Min: 			return 4;
-				case Menu_Base.LocalSpriteDepth.Scroller_Max: 			return 16;
-				case Menu_Base.LocalSpriteDepth.ButtonDecal: 				return 17;
-				case Menu_Base.LocalSpriteDepth.Button: 					return 18;
-				case Menu_Base.LocalSpriteDepth.Text: 					return 19;
-				case Menu_Base.LocalSpriteDepth.Text_Outline: 			return 20;
-				case Menu_Base.LocalSpriteDepth.Rectangle_Front:			return 21;
-				case Menu_Base.LocalSpriteDepth.Rectangle_Mid:			return 22;
-				case Menu_Base.LocalSpriteDepth.Rectangle_Back:			return 23;
-				case Menu_Base.LocalSpriteDepth.Background: 				return 25;
+				case Menu_Base.LocalSpriteDepth.Scroller_Min: 			return (int)LocalSpriteDepth.Scroller_Min;
+				case Menu_Base.LocalSpriteDepth.Scroller_Max: 			return (int)LocalSpriteDepth.Scroller_Max;
+				case Menu_Base.LocalSpriteDepth.ButtonDecal: 				return (int)LocalSpriteDepth.ButtonDecal;
+				case Menu_Base.LocalSpriteDepth.Button: 					return (int)LocalSpriteDepth.Button;
+				case Menu_Base.LocalSpriteDepth.Text: 					return (int)LocalSpriteDepth.Text;
+				case Menu_Base.LocalSpriteDepth.Text_Outline: 			return (int)LocalSpriteDepth.Text_Outline;
+				case Menu_Base.LocalSpriteDepth.Rectangle_Front:			return (int)LocalSpriteDepth.Rectangle_Front;
+				case Menu_Base.LocalSpriteDepth.Rectangle_Mid:			return (int)LocalSpriteDepth.Rectangle_Mid;
+				case Menu_Base.LocalSpriteDepth.Rectangle_Back:			return (int)LocalSpriteDepth.Rectangle_Back;
+				case Menu_Base.LocalSpriteDepth.Background: 				return (int)LocalSpriteDepth.Background;
 			}
 
 			return 0;
@@ -281,16 +281,16 @@ namespace Dalvatia
 		{
 			switch (eLocalSpriteDepth)
 			{
-				case Menu_Base.LocalSpriteDepth.Scroller_Min: 			return 0;
-				case Menu_Base.LocalSpriteDepth.Scroller_Max: 			return 12;
-				case Menu_Base.LocalSpriteDepth.ButtonDecal: 				return 13;
-				case Menu_Base.LocalSpriteDepth.Button: 					return 14;
-				case Menu_Base.LocalSpriteDepth.Text: 					return 15;
-				case Menu_Base.LocalSpriteDepth.Text_Outline: 			return 16;
-				case Menu_Base.LocalSpriteDepth.Rectangle_Front:			return 17;
-				case Menu_Base.LocalSpriteDepth.Rectangle_Mid:			return 18;
-				case Menu_Base.LocalSpriteDepth.Rectangle_Back:			return 19;
-				case Menu_Base.LocalSpriteDepth.Background: 				return 20;
+				case Menu_Base.LocalSpriteDepth.Scroller_Min: 			return (int)LocalSpriteDepth.Scroller_Min;
+				case Menu_Base.LocalSpriteDepth.Scroller_Max: 			return (int)LocalSpriteDepth.Scroller_Max;
+				case Menu_Base.LocalSpriteDepth.ButtonDecal: 				return (int)LocalSpriteDepth.ButtonDecal;
+				case Menu_Base.LocalSpriteDepth.Button: 					return (int)LocalSpriteDepth.Button;
+				case Menu_Base.LocalSpriteDepth.Text: 					return (int)LocalSpriteDepth.Text;
+				case Menu_Base.LocalSpriteDepth.Text_Outline: 			return (int)LocalSpriteDepth.Text_Outline;
+				case Menu_Base.LocalSpriteDepth.Rectangle_Front:			return (int)LocalSpriteDepth.Rectangle_Front;
+				case Menu_Base.LocalSpriteDepth.Rectangle_Mid:			return (int)LocalSpriteDepth.Rectangle_Mid;
+				case Menu_Base.LocalSpriteDepth.Rectangle_Back:			return (int)LocalSpriteDepth.Rectangle_Back;
+				case Menu_Base.LocalSpriteDepth.Background: 				return (int)LocalSpriteDepth.Background;
 			}
 
 			return 0;
