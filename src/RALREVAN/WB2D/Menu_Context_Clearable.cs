@@ -46,34 +46,34 @@ namespace RALREVAN.WB2D
             switch ((LocalSpriteDepth)eLocalSpriteDepth)
             {
                 case LocalSpriteDepth.Scroller_Min:
-                    return 0;
+                    return (int)LocalSpriteDepth.Scroller_Min;
 
                 case LocalSpriteDepth.Scroller_Max:
-                    return 12;
+                    return (int)LocalSpriteDepth.Scroller_Max;
 
                 case LocalSpriteDepth.ButtonDecal:
-                    return 13;
+                    return (int)LocalSpriteDepth.ButtonDecal;
 
                 case LocalSpriteDepth.Button:
-                    return 14;
+                    return (int)LocalSpriteDepth.Button;
 
                 case LocalSpriteDepth.Text:
-                    return 15;
+                    return (int)LocalSpriteDepth.Text;
 
                 case LocalSpriteDepth.Text_Outline:
-                    return 16;
+                    return (int)LocalSpriteDepth.Text_Outline;
 
                 case LocalSpriteDepth.Rectangle_Front:
-                    return 32;
+                    return (int)LocalSpriteDepth.Rectangle_Front;
 
                 case LocalSpriteDepth.Rectangle_Mid:
-                    return 33;
+                    return (int)LocalSpriteDepth.Rectangle_Mid;
 
                 case LocalSpriteDepth.Rectangle_Back:
-                    return 34;
+                    return (int)LocalSpriteDepth.Rectangle_Back;
 
                 case LocalSpriteDepth.Background:
-                    return 35;
+                    return (int)LocalSpriteDepth.Background;
             }
             return 0;
         }
