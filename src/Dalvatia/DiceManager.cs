@@ -63,7 +63,7 @@ namespace Dalvatia
         {
             // Mode 1 skips dice data both here and in ReadFromRestoreCode, so the two stay in
             // step.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -87,7 +87,7 @@ namespace Dalvatia
 
         public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -237,7 +237,7 @@ namespace Dalvatia
             float fDuration = JSONData.Get.BoardGame.Time_DiceSlide / JSONData.Get.BoardGame.DiceSpeedMultiplier *
                 (!DebugOptions.Get.QuickDice ? 1.0f : 0.1f);
 
-            Progressor_0to1 fProgressorTime = new Progressor_0to1(fDuration);
+            Progressor_0to1 pProgressor = new Progressor_0to1(fDuration);
 
             int iNumDice = m_lst_pDice.Count;
             Vector3[] ary_v3InitialPositions = new Vector3[iNumDice];
@@ -264,11 +264,11 @@ namespace Dalvatia
             // duration is fed in at once, so the dice reach the end pose in a single pass.
             do
             {
-                fProgressorTime.Update(bInstantaneous ? fDuration : RALREVANEngine.Get.DeltaTime);
+                pProgressor.Update(bInstantaneous ? fDuration : RALREVANEngine.Get.DeltaTime);
 
                 for (int iDiceIter = 0; iDiceIter < iNumDice; ++iDiceIter)
                 {
-                    float fCurvePos = Math.MapToSinusoid(fProgressorTime.Progress, 1.0f, Math.SinusoidShape.AccelAndDecel);
+                    float fCurvePos = Math.MapToSinusoid(pProgressor.Progress, 1.0f, Math.SinusoidShape.AccelAndDecel);
                     Vector3 v3NewPos = Math.GetInterpolatedVectorPosition(ary_v3InitialPositions[iDiceIter], ary_v3EndPositions[iDiceIter], fCurvePos);
                     Vector3 v3NewScale = Math.GetInterpolatedVectorPosition(ary_v3InitialScales[iDiceIter], ary_v3EndScales[iDiceIter], fCurvePos);
 
@@ -277,7 +277,7 @@ namespace Dalvatia
                 }
                 yield return CoroutineCaches.NextFrame;
             }
-            while (!fProgressorTime.Finished);
+            while (!pProgressor.Finished);
 
             yield break;
         }
@@ -549,7 +549,7 @@ namespace Dalvatia
             int iCurVal = 0;
             int iLastFrame = m_ary_pDiceFrames.Length - 1;
 
-            GameObject pSipheemaflopper = null;
+            GameObject pAnimatedParent = null;
             GameObject pPlasticDie = null;
 
             // A short guide to what's going on here.
@@ -559,11 +559,11 @@ namespace Dalvatia
             // But the rigidbody prevents us from just jumping to whatever configuration we want, so I use a parent
             // object. I could kind of ignore it and just add a regular kinematic rigidbody, but then I have to
             // worry about whether the rigidbody is enabled or not.
-            pSipheemaflopper = new GameObject();
+            pAnimatedParent = new GameObject();
             // The parent is the object the animation moves. Its kinematic rigidbody lets the
             // position and rotation be set each frame without physics taking over.
-            pSipheemaflopper.AddComponent<Rigidbody>();
-            pSipheemaflopper.GetComponent<Rigidbody>().isKinematic = true;
+            pAnimatedParent.AddComponent<Rigidbody>();
+            pAnimatedParent.GetComponent<Rigidbody>().isKinematic = true;
 
             // I put the animated rigidbody object down a ways, temporarily, so nothing unexpected happens
             pPlasticDie.GetComponent<Rigidbody>().isKinematic = true;
@@ -573,24 +573,24 @@ namespace Dalvatia
 
             // If we made the mesh a child of _animRigid, we'd never get around rotation issues....so we'll
             // make the mesh a child of the sister rigidbody!
-            pPlasticDie.transform.SetParent(pSipheemaflopper.transform);
+            pPlasticDie.transform.SetParent(pAnimatedParent.transform);
 
             // Set the initial Location of the objects and determine what's up...
-            pSipheemaflopper.transform.position = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetPosition();
-            pSipheemaflopper.transform.rotation = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetRotation();
+            pAnimatedParent.transform.position = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetPosition();
+            pAnimatedParent.transform.rotation = m_ary_pDiceFrames[iLastFrame].Dice[iCurDie].GetRotation();
 
             // The parent is posed at the final frame, not frame 0, because the face that is up at
             // rest is the one that counts.
-            iCurVal = DetermineRoll(pSipheemaflopper);
+            iCurVal = DetermineRoll(pAnimatedParent);
 
             // Move it back to where it will start out its animation
-            pSipheemaflopper.transform.position = m_ary_pDiceFrames[0].Dice[iCurDie].GetPosition();
-            pSipheemaflopper.transform.rotation = m_ary_pDiceFrames[0].Dice[iCurDie].GetRotation();
+            pAnimatedParent.transform.position = m_ary_pDiceFrames[0].Dice[iCurDie].GetPosition();
+            pAnimatedParent.transform.rotation = m_ary_pDiceFrames[0].Dice[iCurDie].GetRotation();
 
             // Determine if we need to move it
             if (iCurVal == iValueWeWant)
             {
-                return pSipheemaflopper;
+                return pAnimatedParent;
             }
             else
             {
@@ -677,7 +677,7 @@ namespace Dalvatia
                     }
                 }
             }
-            return pSipheemaflopper;
+            return pAnimatedParent;
         }
 
         /// <summary>

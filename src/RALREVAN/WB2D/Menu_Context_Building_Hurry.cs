@@ -57,19 +57,16 @@ namespace RALREVAN.WB2D {
 
         public override int ResolveLocalSpriteDepth( Menu_Base.LocalSpriteDepth eLocalSpriteDepth ) {
             switch( eLocalSpriteDepth ) {
-            // These numbers repeat the values of this class's LocalSpriteDepth entries; if the
-            // enum is renumbered, this switch must change with it or sprites will sort against the
-            // wrong layers.
-            case Menu_Base.LocalSpriteDepth.Scroller_Min : return( 24 );
-            case Menu_Base.LocalSpriteDepth.Scroller_Max : return( 25 );
-            case Menu_Base.LocalSpriteDepth.Text : return( 26 );
-            case Menu_Base.LocalSpriteDepth.Text_Outline : return( 27 );
-            case Menu_Base.LocalSpriteDepth.ButtonDecal : return( 28 );
-            case Menu_Base.LocalSpriteDepth.Button : return( 29 );
-            case Menu_Base.LocalSpriteDepth.Rectangle_Front : return( 30 );
-            case Menu_Base.LocalSpriteDepth.Rectangle_Mid : return( 31 );
-            case Menu_Base.LocalSpriteDepth.Rectangle_Back : return( 32 );
-            case Menu_Base.LocalSpriteDepth.Background : return( 33 );
+            case Menu_Base.LocalSpriteDepth.Scroller_Min : return( (int)LocalSpriteDepth.Scroller_Min );
+            case Menu_Base.LocalSpriteDepth.Scroller_Max : return( (int)LocalSpriteDepth.Scroller_Max );
+            case Menu_Base.LocalSpriteDepth.Text : return( (int)LocalSpriteDepth.Text );
+            case Menu_Base.LocalSpriteDepth.Text_Outline : return( (int)LocalSpriteDepth.Text_Outline );
+            case Menu_Base.LocalSpriteDepth.ButtonDecal : return( (int)LocalSpriteDepth.ButtonDecal );
+            case Menu_Base.LocalSpriteDepth.Button : return( (int)LocalSpriteDepth.Button );
+            case Menu_Base.LocalSpriteDepth.Rectangle_Front : return( (int)LocalSpriteDepth.Rectangle_Front );
+            case Menu_Base.LocalSpriteDepth.Rectangle_Mid : return( (int)LocalSpriteDepth.Rectangle_Mid );
+            case Menu_Base.LocalSpriteDepth.Rectangle_Back : return( (int)LocalSpriteDepth.Rectangle_Back );
+            case Menu_Base.LocalSpriteDepth.Background : return( (int)LocalSpriteDepth.Background );
             }
 
             // Depths not handled here, including every hurry button and timer bar slot, resolve to
@@ -126,7 +123,7 @@ namespace RALREVAN.WB2D {
                     PositionParent, 
                     JSONData.Get.ScreenPositions_WB.TimerBarView, 
                     m_pBuildingObject.Spec.GetDisplayName(), 
-                    13, 
+                    (int)LocalSpriteDepth.TimerBar_Min, 
                     fTotalTime, 
                     m_pBuildingObject.GetTimerIconBack(),
                     null 
@@ -512,9 +509,9 @@ namespace RALREVAN.WB2D {
         private void CreateHomeWorldDisplay() {
             // The hurry button and free marker are placed under the timer bar root, so they move
             // with it and are destroyed with it.
-            GameObject pTimerBarView    = m_pTimerBarView.Root;
+            GameObject pTimerBarRoot    = m_pTimerBarView.Root;
 
-            m_pHurryButton    = new UIButtonWithCost( pTimerBarView, 
+            m_pHurryButton    = new UIButtonWithCost( pTimerBarRoot, 
                 (int)LocalSpriteDepth.HurryButton_Min, 
                 m_pConfig.ButtonWithCostConfig, 
                 GetHurryCost(), 
@@ -525,13 +522,13 @@ namespace RALREVAN.WB2D {
             if ( m_bIsFree ) {
                 // The cross-out sits at local depth 3, the CrossOut slot, which draws over the
                 // price on the hurry button.
-                m_pSprite_HurryPriceCrossOut                    = TK2DFactory.Get.CreateSprite( null, m_pConfig.Asset_Free_CrossOut, 3f, pTimerBarView.transform );
+                m_pSprite_HurryPriceCrossOut                    = TK2DFactory.Get.CreateSprite( null, m_pConfig.Asset_Free_CrossOut, (int)LocalSpriteDepth.CrossOut, pTimerBarRoot.transform );
 
                 m_pSprite_HurryPriceCrossOut.SetPositionXY( m_pConfig.Pos_Free_Asset.V2 );
 
                 string                  strFreeText                 = m_pConfig.Free_To_Rush.LocalizeKey();
                 
-                m_pText_Free                                        = new RALREVANText( m_pConfig.TextConfig_Free, 1f, pTimerBarView.transform, MTLTK2D.Get.CurrentRenderLayer, strFreeText );
+                m_pText_Free                                        = new RALREVANText( m_pConfig.TextConfig_Free, (int)LocalSpriteDepth.Free_Text, pTimerBarRoot.transform, MTLTK2D.Get.CurrentRenderLayer, strFreeText );
 
                 m_pText_Free.Rotate_Degrees( m_pConfig.Free_Text_Rotation );
             }
