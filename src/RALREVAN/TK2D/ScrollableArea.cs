@@ -329,18 +329,18 @@ public class ScrollableArea : BaseBehaviour
         Vector3 contentContainerOffset = ContentContainerOffset;
         // Offset = (content - visible) * Value. If the content is shorter than the view, it is
         // pinned at 0.
-        float num = (contentLength - visibleAreaLength) * Value;
-        if (num < 0f)
+        float scrollOffset = (contentLength - visibleAreaLength) * Value;
+        if (scrollOffset < 0f)
         {
-            num = 0f;
+            scrollOffset = 0f;
         }
         if (scrollAxes == Axes.XAxis)
         {
-            contentContainerOffset.x = num;
+            contentContainerOffset.x = scrollOffset;
         }
         else if (scrollAxes == Axes.YAxis)
         {
-            contentContainerOffset.y = num;
+            contentContainerOffset.y = scrollOffset;
         }
         ContentContainerOffset = contentContainerOffset;
     }
@@ -358,12 +358,12 @@ public class ScrollableArea : BaseBehaviour
         Vector2 position = backgroundUIItem.Touch.GetPosition();
         if (this.OnDownEvent != null)
         {
-            Vector2 obj = position;
+            Vector2 flippedPosition = position;
             // The reported y is flipped against the scaled device height, less twice the top bar
             // height, so listeners get y measured from the other edge. Move events are not
             // flipped.
-            obj.y = MTLTK2D.Get.ScaledDeviceHeight - 2f * LetterBoxManager.Get.GetTopBarHeight() - position.y;
-            this.OnDownEvent(obj);
+            flippedPosition.y = MTLTK2D.Get.ScaledDeviceHeight - 2f * LetterBoxManager.Get.GetTopBarHeight() - position.y;
+            this.OnDownEvent(flippedPosition);
         }
         if (!allowSwipeScrolling)
         {
@@ -402,36 +402,36 @@ public class ScrollableArea : BaseBehaviour
             }
             m_fTouchDistanceTraveledWithButtonDown += Vector2.Distance(m_vPreviousTouchPosition, position);
             m_vPreviousTouchPosition = position;
-            float num = 0f;
+            float destOffset = 0f;
             if (scrollAxes == Axes.XAxis)
             {
-                num = swipeScrollingContentDestLocalPos.x;
+                destOffset = swipeScrollingContentDestLocalPos.x;
             }
             else if (scrollAxes == Axes.YAxis)
             {
-                num = swipeScrollingContentDestLocalPos.y;
+                destOffset = swipeScrollingContentDestLocalPos.y;
             }
-            float num2 = 0f;
-            float num3 = Mathf.Max(0f, contentLength - visibleAreaLength);
+            float minOffset = 0f;
+            float maxOffset = Mathf.Max(0f, contentLength - visibleAreaLength);
             if (isBackgroundButtonDown)
             {
                 // While the finger is down, the drag is clamped to the range 0 through max(0,
                 // content - visible), so there is no overscroll.
-                if (num < num2)
+                if (destOffset < minOffset)
                 {
-                    num = num2;
+                    destOffset = minOffset;
                 }
-                else if (num > num3)
+                else if (destOffset > maxOffset)
                 {
-                    num = num3;
+                    destOffset = maxOffset;
                 }
                 if (scrollAxes == Axes.XAxis)
                 {
-                    swipeScrollingContentDestLocalPos.x = num;
+                    swipeScrollingContentDestLocalPos.x = destOffset;
                 }
                 else if (scrollAxes == Axes.YAxis)
                 {
-                    swipeScrollingContentDestLocalPos.y = num;
+                    swipeScrollingContentDestLocalPos.y = destOffset;
                 }
                 ContentContainerOffset = swipeScrollingContentDestLocalPos;
             }
@@ -439,15 +439,15 @@ public class ScrollableArea : BaseBehaviour
             {
                 // Once released, momentum stops as soon as the offset reaches either end, and the
                 // offset is clamped there. This also ends the per-frame update subscription.
-                if (num <= num2 || num >= num3)
+                if (destOffset <= minOffset || destOffset >= maxOffset)
                 {
-                    if (num < num2)
+                    if (destOffset < minOffset)
                     {
-                        num = num2;
+                        destOffset = minOffset;
                     }
-                    else if (num > num3)
+                    else if (destOffset > maxOffset)
                     {
-                        num = num3;
+                        destOffset = maxOffset;
                     }
                     swipeCurrVelocity = 0f;
                     isSwipeScrollingInProgress = false;
@@ -458,7 +458,7 @@ public class ScrollableArea : BaseBehaviour
                     // Velocity is the per-frame touch delta from the drag. It is scaled by frame
                     // time and a factor of 20, then eased toward zero at 2.5 per second. Below
                     // 0.001 in magnitude it snaps to zero, so the next frame ends scrolling.
-                    num += swipeCurrVelocity * tk2dUITime.deltaTime * 20f;
+                    destOffset += swipeCurrVelocity * tk2dUITime.deltaTime * 20f;
                     if (swipeCurrVelocity > 0.001f || swipeCurrVelocity < -0.001f)
                     {
                         swipeCurrVelocity = Mathf.Lerp(swipeCurrVelocity, 0f, tk2dUITime.deltaTime * 2.5f);
@@ -475,33 +475,33 @@ public class ScrollableArea : BaseBehaviour
                 }
                 if (scrollAxes == Axes.XAxis)
                 {
-                    swipeScrollingContentDestLocalPos.x = num;
+                    swipeScrollingContentDestLocalPos.x = destOffset;
                 }
                 else if (scrollAxes == Axes.YAxis)
                 {
-                    swipeScrollingContentDestLocalPos.y = num;
+                    swipeScrollingContentDestLocalPos.y = destOffset;
                 }
                 ContentContainerOffset = swipeScrollingContentDestLocalPos;
             }
             {
-                float num4 = percent;
-                float num5 = (scrollAxes != Axes.XAxis) ? ContentContainerOffset.y : ContentContainerOffset.x;
-                float num6 = Mathf.Max(0f, contentLength - visibleAreaLength);
+                float newPercent = percent;
+                float currentOffset = (scrollAxes != Axes.XAxis) ? ContentContainerOffset.y : ContentContainerOffset.x;
+                float scrollRange = Mathf.Max(0f, contentLength - visibleAreaLength);
                 // If the content fits the view there is no range, so the bar shows 0 instead of
                 // dividing by zero. The bar is set without its event, so ScrollBarMove does not
                 // run again and cancel the swipe.
-                if (num6 == 0f)
+                if (scrollRange == 0f)
                 {
-                    num4 = 0f;
+                    newPercent = 0f;
                 }
                 else
                 {
-                    num4 = num5 / num6;
+                    newPercent = currentOffset / scrollRange;
                 }
-                percent = num4;
+                percent = newPercent;
                 if (scrollBar != null)
                 {
-                    scrollBar.SetScrollPercentWithoutEvent(num4);
+                    scrollBar.SetScrollPercentWithoutEvent(newPercent);
                 }
             }
         }
@@ -509,27 +509,27 @@ public class ScrollableArea : BaseBehaviour
 
     private void UpdateSwipeScrollDestinationPosition()
     {
-        Vector3 vector = (Vector3)backgroundUIItem.Touch.GetPosition();
-        Vector3 vector2 = vector - swipeScrollingPressDownStartLocalPos;
+        Vector3 touchPosition = (Vector3)backgroundUIItem.Touch.GetPosition();
+        Vector3 dragDelta = touchPosition - swipeScrollingPressDownStartLocalPos;
         // Flips x to match ContentContainerOffset, which stores x negated relative to
         // localPosition.
-        vector2.x = vector2.x * -1f;
-        float num = 0f;
+        dragDelta.x = dragDelta.x * -1f;
+        float mainAxisDrag = 0f;
         if (scrollAxes == Axes.XAxis)
         {
-            num = vector2.x;
-            swipeCurrVelocity = 0f - (vector.x - swipePrevScrollingContentPressPos.x);
-            m_fOrthogonalRelativeDragOffset = 0f - vector2.y;
+            mainAxisDrag = dragDelta.x;
+            swipeCurrVelocity = 0f - (touchPosition.x - swipePrevScrollingContentPressPos.x);
+            m_fOrthogonalRelativeDragOffset = 0f - dragDelta.y;
         }
         else if (scrollAxes == Axes.YAxis)
         {
-            num = vector2.y;
-            swipeCurrVelocity = vector.y - swipePrevScrollingContentPressPos.y;
-            m_fOrthogonalRelativeDragOffset = vector2.x;
+            mainAxisDrag = dragDelta.y;
+            swipeCurrVelocity = touchPosition.y - swipePrevScrollingContentPressPos.y;
+            m_fOrthogonalRelativeDragOffset = dragDelta.x;
         }
         // Scrolling starts only after the main-axis drag passes 0.02. Below that, a press can
         // still count as a click.
-        if (!isSwipeScrollingInProgress && Mathf.Abs(num) > SWIPE_SCROLLING_FIRST_SCROLL_THRESHOLD)
+        if (!isSwipeScrollingInProgress && Mathf.Abs(mainAxisDrag) > SWIPE_SCROLLING_FIRST_SCROLL_THRESHOLD)
         {
             isSwipeScrollingInProgress = true;
             // While locked, scrolling is marked as in progress but this frame leaves child presses
@@ -543,26 +543,26 @@ public class ScrollableArea : BaseBehaviour
         }
         if (isSwipeScrollingInProgress)
         {
-            Vector3 zero = swipeScrollingContentStartLocalPos;
+            Vector3 destination = swipeScrollingContentStartLocalPos;
             // When locked in the main axis only, the destination stays at the start position, so
             // the content does not follow the finger.
             if (!m_bIsLockedInMainAxisOnly)
             {
-                zero += vector2;
+                destination += dragDelta;
             }
-            zero.z = ContentContainerOffset.z;
+            destination.z = ContentContainerOffset.z;
             // Only the main axis follows the drag. The other axis and z keep their current values.
             if (scrollAxes == Axes.XAxis)
             {
-                zero.y = ContentContainerOffset.y;
+                destination.y = ContentContainerOffset.y;
             }
             else if (scrollAxes == Axes.YAxis)
             {
-                zero.x = ContentContainerOffset.x;
+                destination.x = ContentContainerOffset.x;
             }
-            zero.z = ContentContainerOffset.z;
-            swipeScrollingContentDestLocalPos = zero;
-            swipePrevScrollingContentPressPos = vector;
+            destination.z = ContentContainerOffset.z;
+            swipeScrollingContentDestLocalPos = destination;
+            swipePrevScrollingContentPressPos = touchPosition;
         }
     }
 
@@ -571,9 +571,9 @@ public class ScrollableArea : BaseBehaviour
         Vector2 position = backgroundUIItem.Touch.GetPosition();
         if (this.OnUpEvent != null)
         {
-            Vector2 obj = position;
-            obj.y = MTLTK2D.Get.ScaledDeviceHeight - 2f * LetterBoxManager.Get.GetTopBarHeight() - position.y;
-            this.OnUpEvent(obj);
+            Vector2 flippedPosition = position;
+            flippedPosition.y = MTLTK2D.Get.ScaledDeviceHeight - 2f * LetterBoxManager.Get.GetTopBarHeight() - position.y;
+            this.OnUpEvent(flippedPosition);
         }
         if (!allowSwipeScrolling)
         {
@@ -586,16 +586,16 @@ public class ScrollableArea : BaseBehaviour
             // A release counts as a click if no swipe started, or if the total distance traveled
             // is under the tuned threshold. A click also ends any momentum. A longer swipe keeps
             // the update running so momentum carries on.
-            bool flag = !isSwipeScrollingInProgress || !HasDraggedTooFarToAllowClick();
-            if (flag)
+            bool isClick = !isSwipeScrollingInProgress || !HasDraggedTooFarToAllowClick();
+            if (isClick)
             {
                 tk2dUIManager.Instance.OnInputUpdate -= BackgroundOverUpdate;
                 isSwipeScrollingInProgress = false;
                 if (this.OnClickEvent != null)
                 {
-                    Vector2 obj = position;
-                    obj.y = MTLTK2D.Get.ScaledDeviceHeight - 2f * LetterBoxManager.Get.GetTopBarHeight() - position.y;
-                    this.OnClickEvent(obj);
+                    Vector2 flippedPosition = position;
+                    flippedPosition.y = MTLTK2D.Get.ScaledDeviceHeight - 2f * LetterBoxManager.Get.GetTopBarHeight() - position.y;
+                    this.OnClickEvent(flippedPosition);
                 }
             }
         }
@@ -627,10 +627,10 @@ public class ScrollableArea : BaseBehaviour
     private void UpdateScrollbarActiveState()
     {
         // The scrollbar is shown only when the content is longer than the visible area.
-        bool flag = contentLength > visibleAreaLength;
-        if (scrollBar != null && scrollBar.gameObject.activeSelf != flag)
+        bool isScrollbarNeeded = contentLength > visibleAreaLength;
+        if (scrollBar != null && scrollBar.gameObject.activeSelf != isScrollbarNeeded)
         {
-            tk2dUIBaseItemControl.ChangeGameObjectActiveState(scrollBar.gameObject, flag);
+            tk2dUIBaseItemControl.ChangeGameObjectActiveState(scrollBar.gameObject, isScrollbarNeeded);
         }
     }
 
