@@ -195,7 +195,7 @@ public class ScrollableArea : BaseBehaviour
         // 10% of the range, clamped through Value.
         if (mouseWheelChange > 0f)
         {
-            if ((Object)scrollBar)
+            if (scrollBar)
             {
                 scrollBar.ScrollUpFixed();
             }
@@ -206,7 +206,7 @@ public class ScrollableArea : BaseBehaviour
         }
         else if (mouseWheelChange < 0f)
         {
-            if ((Object)scrollBar)
+            if (scrollBar)
             {
                 scrollBar.ScrollDownFixed();
             }
@@ -249,8 +249,7 @@ public class ScrollableArea : BaseBehaviour
     {
         if (scrollAxes == Axes.XAxis)
         {
-            Vector3 contentContainerOffset = ContentContainerOffset;
-            return contentContainerOffset.x;
+            return ContentContainerOffset.x;
         }
         return ContentContainerOffset.y;
     }
@@ -509,7 +508,7 @@ public class ScrollableArea : BaseBehaviour
 
     private void UpdateSwipeScrollDestinationPosition()
     {
-        Vector3 touchPosition = (Vector3)backgroundUIItem.Touch.GetPosition();
+        Vector3 touchPosition = backgroundUIItem.Touch.GetPosition();
         Vector3 dragDelta = touchPosition - swipeScrollingPressDownStartLocalPos;
         // Flips x to match ContentContainerOffset, which stores x negated relative to
         // localPosition.
