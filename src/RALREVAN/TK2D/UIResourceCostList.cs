@@ -426,10 +426,10 @@ namespace RALREVAN.TK2D {
                 Vector2 vBottomRight;
                 pResourceCost.Text_Amount.GetBounds(out vTopLeft, out vBottomRight);
                 Vector2 vTextPos2 = pResourceCost.Text_Amount.GetPositionXY();
-                Vector2 vLowerRight = vTextPos2 + vTopLeft;
-                Vector2 vUpperRight = vTextPos2 + vBottomRight;
+                Vector2 vTextUpperLeft = vTextPos2 + vTopLeft;
+                Vector2 vTextLowerRight = vTextPos2 + vBottomRight;
 
-                UpdateWholeAreaRect(vLowerRight, vUpperRight);
+                UpdateWholeAreaRect(vTextUpperLeft, vTextLowerRight);
             }
 
             // Create Icon
