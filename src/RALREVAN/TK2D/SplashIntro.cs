@@ -1383,7 +1383,7 @@ namespace RALREVAN.TK2D
 				ScreenNineGridBorders pBorders = m_jRoot.GetObject<ScreenNineGridBorders>("Borders_LegalInfoTab");
 				
 				ScreenFloat		pHeight = m_jRoot.GetObject<ScreenFloat>("Height_LegalInfoTab");
-				ScreenVector2	 pSize2 = m_jRoot.GetObject<ScreenVector2>("ExtraSize_LegalInfoTab");
+				ScreenVector2	 pExtraSize = m_jRoot.GetObject<ScreenVector2>("ExtraSize_LegalInfoTab");
 				
 				m_pButton_LegalInfoTab = TK2DFactory.Get.CreateSlicedButton(null, strAsset, strAsset, 
 																		    pBorders, tk2dBaseSprite.Anchor.LowerCenter, 
@@ -1392,7 +1392,7 @@ namespace RALREVAN.TK2D
 				
 				m_pButton_LegalInfoTab.SetColor(pColor.ToColor());
 		
-				vDims = new Vector2(m_pText_LegalInfoTab.GetSize().x, pHeight.Float) + pSize2.V2;
+				vDims = new Vector2(m_pText_LegalInfoTab.GetSize().x, pHeight.Float) + pExtraSize.V2;
 				m_pButton_LegalInfoTab.SetDimensions(vDims.GetRoundedVector());
 				m_pButton_LegalInfoTab.SetPositionXY(vLowerLeft);
 				

@@ -191,10 +191,10 @@ namespace RALREVAN.TK2D
             }
             streamWriter.Write("\n");
 
-            foreach (Vector2 vector2 in mesh.uv)
+            foreach (Vector2 uv in mesh.uv)
             {
                 // The z of the converted vector is 0 and is not written.
-                Vector3 v3 = vector2;
+                Vector3 v3 = uv;
                 streamWriter.Write(string.Format("vt {0} {1}\n", v3.x, v3.y));
             }
 
