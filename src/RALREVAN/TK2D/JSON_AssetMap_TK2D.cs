@@ -387,12 +387,12 @@ namespace RALREVAN.TK2D
 				this.HandleID = pNode["HandleID"].Value;
 				this.DirectorScript = pNode["DirectorScript"].Value;
 				
-				JSONNode pNode2 = pNode["AssetIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				JSONNode pChild = pNode["AssetIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.AssetIDs = new Dictionary<string, ScreenString>();
 					// The node is cast to JSONClass, so each table must be a JSON object.
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						// Add throws if a key appears twice. Each value is deserialized after it
@@ -402,11 +402,11 @@ namespace RALREVAN.TK2D
 					}
 				}
 				
-				pNode2 = pNode["PositionIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["PositionIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.PositionIDs = new Dictionary<string, ScreenVector2>();
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						this.PositionIDs.Add( pKV.Key, new ScreenVector2(false) );
@@ -414,11 +414,11 @@ namespace RALREVAN.TK2D
 					}
 				}
 				
-				pNode2 = pNode["TimeIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["TimeIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.TimeIDs = new Dictionary<string, ScreenFloat>();
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						this.TimeIDs.Add( pKV.Key, new ScreenFloat(false) );
@@ -426,22 +426,22 @@ namespace RALREVAN.TK2D
 					}
 				}
 				
-				pNode2 = pNode["AnimationIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["AnimationIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.AnimationIDs = new Dictionary<string, string>();
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						this.AnimationIDs.Add( pKV.Key, pKV.Value.Value );
 					}
 				}
 
-				pNode2 = pNode["AssetScaleIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["AssetScaleIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.AssetScaleIDs = new Dictionary<string, ScreenFloat>();
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						this.AssetScaleIDs.Add( pKV.Key, new ScreenFloat(false) );
@@ -449,11 +449,11 @@ namespace RALREVAN.TK2D
 					}
 				}
 				
-				pNode2 = pNode["SpeedIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["SpeedIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.SpeedIDs = new Dictionary<string, ScreenFloat>();
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						this.SpeedIDs.Add( pKV.Key, new ScreenFloat(false) );
@@ -462,11 +462,11 @@ namespace RALREVAN.TK2D
 				}
 				
 				// The JSON key for this table is "SizeIDs", not "AssetSizeIDs".
-				pNode2 = pNode["SizeIDs"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["SizeIDs"];
+				if (pChild != null && pChild != "null")
 				{
 					this.AssetSizeIDs = new Dictionary<string, ScreenVector2>();
-					JSONClass pClass = ( JSONClass ) pNode2;
+					JSONClass pClass = ( JSONClass ) pChild;
 					foreach ( KeyValuePair<string, JSONNode> pKV in pClass )
 					{
 						this.AssetSizeIDs.Add( pKV.Key, new ScreenVector2(false) );
@@ -528,28 +528,28 @@ namespace RALREVAN.TK2D
 				
 				// Colors are read as integer arrays of whatever length the JSON gives. No length
 				// or range is checked here.
-				JSONNode pNode2 = pNode["Color_Border"];
-				if (pNode2 != null && pNode2 != "null")
+				JSONNode pChild = pNode["Color_Border"];
+				if (pChild != null && pChild != "null")
 				{
-					JSONArray pArray2 = pNode2.AsArray;
-					this.Color_Border = new List<int>(pArray2.Count);
-					foreach (JSONNode pNode3 in pArray2)
-						this.Color_Border.Add((int)pNode3.AsInt);
+					JSONArray pArray = pChild.AsArray;
+					this.Color_Border = new List<int>(pArray.Count);
+					foreach (JSONNode pElement in pArray)
+						this.Color_Border.Add((int)pElement.AsInt);
 				}
 				
-				pNode2 = pNode["Color_Fill"];
-				if (pNode2 != null && pNode2 != "null")
+				pChild = pNode["Color_Fill"];
+				if (pChild != null && pChild != "null")
 				{
-					JSONArray pArray2 = pNode2.AsArray;
-					this.Color_Fill = new List<int>(pArray2.Count);
-					foreach (JSONNode pNode3 in pArray2)
-						this.Color_Fill.Add((int)pNode3.AsInt);
+					JSONArray pArray = pChild.AsArray;
+					this.Color_Fill = new List<int>(pArray.Count);
+					foreach (JSONNode pElement in pArray)
+						this.Color_Fill.Add((int)pElement.AsInt);
 				}
 				
 				// A missing anchor keeps UpperLeft.
-				pNode2 = pNode["Anchor"];
-				if (pNode2 != null && pNode2 != "null")
-					this.Anchor = (tk2dBaseSprite.Anchor)System.Enum.Parse(typeof(tk2dBaseSprite.Anchor),pNode2.Value);
+				pChild = pNode["Anchor"];
+				if (pChild != null && pChild != "null")
+					this.Anchor = (tk2dBaseSprite.Anchor)System.Enum.Parse(typeof(tk2dBaseSprite.Anchor),pChild.Value);
 			}
 		}
 		
@@ -660,9 +660,9 @@ namespace RALREVAN.TK2D
 				this.Asset = pNode["Asset"].Value;
 				this.Borders = pNode.GetObject_Optional<ScreenNineGridBorders>( "Borders" );
 				
-				JSONNode pNode2 = pNode["Anchor"];
-				if (pNode2 != null && pNode2 != "null")
-					this.Anchor = (tk2dBaseSprite.Anchor) System.Enum.Parse(typeof(tk2dBaseSprite.Anchor), pNode2.Value);
+				JSONNode pChild = pNode["Anchor"];
+				if (pChild != null && pChild != "null")
+					this.Anchor = (tk2dBaseSprite.Anchor) System.Enum.Parse(typeof(tk2dBaseSprite.Anchor), pChild.Value);
 				this.Pos = pNode.GetObject_Optional<ScreenVector2>( "Pos" );
 				this.Size = pNode.GetObject_Optional<ScreenVector2>( "Size" );
 				this.Color = pNode.GetIntList_Optional( "Color" );
@@ -732,24 +732,24 @@ namespace RALREVAN.TK2D
 			/// </summary>
 			public override void Deserialize (JSONNode pNode)
 			{
-				JSONNode pNode2 = pNode["Offset_Bounce"];
-				if (pNode2 != null && pNode2 != "null")
+				JSONNode pChild = pNode["Offset_Bounce"];
+				if (pChild != null && pChild != "null")
 				{
 					this.Offset_Bounce = new ScreenVector2( false );
-					this.Offset_Bounce.Deserialize( pNode2 );
+					this.Offset_Bounce.Deserialize( pChild );
 				}
 				
-				pNode2 = pNode["Time_Bounce"];
-				if (pNode2 != null && pNode2 != "null")
-					this.Time_Bounce = pNode2.AsFloat;
+				pChild = pNode["Time_Bounce"];
+				if (pChild != null && pChild != "null")
+					this.Time_Bounce = pChild.AsFloat;
 				
-				pNode2 = pNode["Scale_Pulse"];
-				if (pNode2 != null && pNode2 != "null")
-					this.Scale_Pulse = pNode2.AsFloat;
+				pChild = pNode["Scale_Pulse"];
+				if (pChild != null && pChild != "null")
+					this.Scale_Pulse = pChild.AsFloat;
 				
-				pNode2 = pNode["Time_Pulse"];
-				if (pNode2 != null && pNode2 != "null")
-					this.Time_Pulse = pNode2.AsFloat;
+				pChild = pNode["Time_Pulse"];
+				if (pChild != null && pChild != "null")
+					this.Time_Pulse = pChild.AsFloat;
 			}
 		}
 		
