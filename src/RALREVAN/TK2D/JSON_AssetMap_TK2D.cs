@@ -534,7 +534,7 @@ namespace RALREVAN.TK2D
 					JSONArray pArray = pChild.AsArray;
 					this.Color_Border = new List<int>(pArray.Count);
 					foreach (JSONNode pElement in pArray)
-						this.Color_Border.Add((int)pElement.AsInt);
+						this.Color_Border.Add(pElement.AsInt);
 				}
 				
 				pChild = pNode["Color_Fill"];
@@ -543,7 +543,7 @@ namespace RALREVAN.TK2D
 					JSONArray pArray = pChild.AsArray;
 					this.Color_Fill = new List<int>(pArray.Count);
 					foreach (JSONNode pElement in pArray)
-						this.Color_Fill.Add((int)pElement.AsInt);
+						this.Color_Fill.Add(pElement.AsInt);
 				}
 				
 				// A missing anchor keeps UpperLeft.
