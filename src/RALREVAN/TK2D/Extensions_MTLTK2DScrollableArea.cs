@@ -236,7 +236,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         public static void SetColliderSize(this ScrollableArea pObject, Vector2 vSize)
         {
-            pObject.GetComponent<BoxCollider>().center = new Vector3((float)(0.5f * vSize.x), (float)(-0.5f * vSize.y), 0f);
+            pObject.GetComponent<BoxCollider>().center = new Vector3(0.5f * vSize.x, -0.5f * vSize.y, 0f);
             pObject.GetComponent<BoxCollider>().size = new Vector3(vSize.x, vSize.y, 1f);
         }
 

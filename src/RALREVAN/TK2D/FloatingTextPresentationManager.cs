@@ -397,7 +397,7 @@ namespace RALREVAN.TK2D
 							float fTransT = Mathf.Clamp01( pConfig.Timer / ( pConfig.TranslateDelay + pConfig.TranslateTime ) );
 							// The start and end offsets are relative to the text's initial
 							// position plus the context's configured position.
-							Vector2 vInitialPos = (Vector2)pText.InitialPosition + pText.FloatingTextConfig.TextConfig.Pos.V2;
+							Vector2 vInitialPos = pText.InitialPosition + pText.FloatingTextConfig.TextConfig.Pos.V2;
 							Vector2 vPos = RALREVAN.Util.Math.GetInterpolatedVectorPosition( vInitialPos + pConfig.StartPos.V2,
 																			   vInitialPos + pConfig.FinalPos.V2,
 																			   fTransT );

@@ -650,7 +650,7 @@ namespace RALREVAN.TK2D
 			if (m_pScrollableMenu == null || m_pScrollableMenu.HasUniformEntriesAndSpacing() == true)
 			{
 				Vector2	vStepPerEntry	=	m_pConfig.Step_EntriesV2;
-				m_pGameObject_Root.transform.SetPositionXY(m_pConfig.Size_InsideBorderMargin.V2 + (vStepPerEntry * (int)(iViewIndex / iColumns)));
+				m_pGameObject_Root.transform.SetPositionXY(m_pConfig.Size_InsideBorderMargin.V2 + (vStepPerEntry * (iViewIndex / iColumns)));
 			}
 			else
 			{

@@ -609,7 +609,7 @@ namespace RALREVAN.TK2D
             pMask.transform.transform.localScale = new Vector3(1f, 1f, 1f);
             // Placed half a unit beyond the maximum depth. Example: max 5 places the mask at z
             // 5.5. X and Y are kept from the prefab.
-            pMask.transform.localPosition = new Vector3(pMask.transform.localPosition.x, pMask.transform.localPosition.y, (float)fDepth_Max + 0.5f);
+            pMask.transform.localPosition = new Vector3(pMask.transform.localPosition.x, pMask.transform.localPosition.y, fDepth_Max + 0.5f);
             pMask.gameObject.layer = MTLTK2D.Get.CurrentRenderLayer;
             return pMask;
         }
