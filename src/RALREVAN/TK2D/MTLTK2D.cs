@@ -732,8 +732,7 @@ namespace RALREVAN.TK2D
 		//----------------------------------------------------------------------
 		public Vector3 ScreenToWorldPoint(Vector2 vScreenPos, tk2dUIItem pUIItem)
 		{
-			Vector3 v3 = m_MainCamera.ScreenToWorldPoint(new Vector3(vScreenPos.x, vScreenPos.y, pUIItem.transform.position.z - m_MainCamera.transform.position.z));
-			return v3;
+			return m_MainCamera.ScreenToWorldPoint(new Vector3(vScreenPos.x, vScreenPos.y, pUIItem.transform.position.z - m_MainCamera.transform.position.z));
 		}
 		//----------------------------------------------------------------------
 		//----------------------------------------------------------------------

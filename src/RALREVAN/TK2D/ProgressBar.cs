@@ -405,8 +405,7 @@ namespace RALREVAN.TK2D
 
         public Vector2 GetCurrentBarSize()
         {
-            Vector2 vSize = m_pSprite_Bar.GetSize();
-            return vSize;
+            return m_pSprite_Bar.GetSize();
         }
 
         public Vector2 GetMaxBarSize()
