@@ -449,13 +449,11 @@ namespace RALREVAN.TK2D
             {
                 if (pButton.Sliced)
                 {
-                    Vector2 t = GetOffsetForSlicedSprite(pButton.Normal.GetComponent<tk2dSlicedSprite>());
-                    pButton.Text.SetPositionXY(t);
+                    pButton.Text.SetPositionXY(GetOffsetForSlicedSprite(pButton.Normal.GetComponent<tk2dSlicedSprite>()));
                 }
                 else
                 {
-                    Vector2 v = GetOffsetForSprite(pButton.Normal.GetComponent<tk2dSprite>());
-                    pButton.Text.SetPositionXY(v);
+                    pButton.Text.SetPositionXY(GetOffsetForSprite(pButton.Normal.GetComponent<tk2dSprite>()));
                 }
             }
         }
