@@ -547,7 +547,7 @@ namespace RALREVAN.TK2D
 			}
 		}
 
-		private void OnClick_Settings(tk2dUIItem obj)
+		private void OnClick_Settings(tk2dUIItem pItem)
 		{
 			// Send the player to the device's add-account menu.
 			Device.StartAddAccountMenu();
