@@ -639,13 +639,13 @@ public class ScrollableArea : BaseBehaviour
         // percent. Example: content 10, visible 4, Value 0.5 gives 3 units; new content 16 gives
         // 3/12 = 0.25. When the new lengths are equal there is nothing to scroll, so the value is
         // 0 and no division by zero happens.
-        float value = ((!(newContentLength - newVisibleAreaLength != 0f)) ? 0f : ((prevContentLength - prevVisibleAreaLength) * Value / (newContentLength - newVisibleAreaLength)));
+        float rescaledValue = ((!(newContentLength - newVisibleAreaLength != 0f)) ? 0f : ((prevContentLength - prevVisibleAreaLength) * Value / (newContentLength - newVisibleAreaLength)));
         contentLength = newContentLength;
         visibleAreaLength = newVisibleAreaLength;
         // Lengths are stored before the scrollbar check and before Value is set, because both read
         // the new lengths.
         UpdateScrollbarActiveState();
-        Value = value;
+        Value = rescaledValue;
     }
 
     private void UnpressAllUIItemChildren()
