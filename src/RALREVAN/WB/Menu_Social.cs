@@ -302,12 +302,12 @@ namespace RALREVAN.WB
         private void CreateTabButtons()
         {
             JSON_Menus_WB.JSON_Social.ScreenPositions_Menus_Social_TabButtons tabButtons = JSONData.Get.Menus_WB.Social.TabButtons;
-            int num = 0;
+            int iTabType = 0;
             // Tab types are walked as the integers 0 to 4, so this bound and the one in
             // OnClick_Tab must match the number of SocialManager.SocialType values that have tabs.
-            while (num < 5)
+            while (iTabType < 5)
             {
-                SocialManager.SocialType key = (SocialManager.SocialType) num;
+                SocialManager.SocialType key = (SocialManager.SocialType) iTabType;
                 if (this.ShouldCreateTab(key))
                 {
                     RALREVAN.TK2D.Button button = this.CreateTabButton(key);
@@ -321,7 +321,7 @@ namespace RALREVAN.WB
                         this.m_dct_eTabType_to_pSprite_TabIcon.Add(key, sprite);
                     }
                 }
-                num++;
+                iTabType++;
             }
             // Radio grouping makes pressing one tab release the others; it only covers tabs that
             // ShouldCreateTab allowed.
@@ -426,15 +426,15 @@ namespace RALREVAN.WB
             {
                 case SocialManager.SocialType.Guestbook:
                 {
-                    string text = social.TextKey_Guestbook.LocalizeKey();
-                    this.CreateGuestbookOrFollowerScrollable(text, JSONData.Get.Menus_WB.Social.TextConfig_GuestbookCount, true);
+                    string strGuestbookText = social.TextKey_Guestbook.LocalizeKey();
+                    this.CreateGuestbookOrFollowerScrollable(strGuestbookText, JSONData.Get.Menus_WB.Social.TextConfig_GuestbookCount, true);
                     enumerator = this.FillGuestbookOrFollowerScrollable(true);
                     break;
                 }
                 case SocialManager.SocialType.Followers:
                 {
-                    string str2 = social.TextKey_Followers.LocalizeKey();
-                    this.CreateGuestbookOrFollowerScrollable(str2, JSONData.Get.Menus_WB.Social.TextConfig_FollowerCount, false);
+                    string strFollowersText = social.TextKey_Followers.LocalizeKey();
+                    this.CreateGuestbookOrFollowerScrollable(strFollowersText, JSONData.Get.Menus_WB.Social.TextConfig_FollowerCount, false);
                     enumerator = this.FillGuestbookOrFollowerScrollable(false);
                     break;
                 }
@@ -666,15 +666,15 @@ namespace RALREVAN.WB
 
         private void OnClick_Entry(int iIndex)
         {
-            RALREVAN.TK2D.MenuEntry_Base base2 = this.GetScrollableMenu("Social").Entries[iIndex];
-            if (base2 is MenuEntry_Social_User)
+            RALREVAN.TK2D.MenuEntry_Base pClickedEntry = this.GetScrollableMenu("Social").Entries[iIndex];
+            if (pClickedEntry is MenuEntry_Social_User)
             {
-                MenuEntry_Social_User pEntry = (MenuEntry_Social_User) base2;
+                MenuEntry_Social_User pEntry = (MenuEntry_Social_User) pClickedEntry;
                 RALREVANEngine.Get.StartCoroutine(base.TrackCoroutine(this.HandleClickUserEntry(pEntry), string.Empty));
             }
-            else if (base2.GetType() == typeof(MenuEntry_Social_Special))
+            else if (pClickedEntry.GetType() == typeof(MenuEntry_Social_Special))
             {
-                MenuEntry_Social_Special special = (MenuEntry_Social_Special) base2;
+                MenuEntry_Social_Special special = (MenuEntry_Social_Special) pClickedEntry;
                 // The entry is disabled before login starts, so repeated taps cannot start
                 // parallel logins; ConnectToFacebook enables it again on failure.
                 if (special.Enabled)
@@ -685,7 +685,7 @@ namespace RALREVAN.WB
             }
             else
             {
-                this.HandleUniqueEntry(base2);
+                this.HandleUniqueEntry(pClickedEntry);
             }
         }
 
@@ -712,7 +712,7 @@ namespace RALREVAN.WB
             {
                 RALREVAN.TK2D.ScrollableMenu menu = this.GetScrollableMenu("Social");
                 List<RALREVAN.TK2D.MenuEntry_Base> entries = menu.Entries;
-                int? nullable = null;
+                int? userEntryIndex = null;
                 // Only the first user entry with a matching id is used; special and unique entries
                 // are skipped by the type test.
                 for (int i = 0; i < entries.Count; i++)
@@ -722,7 +722,7 @@ namespace RALREVAN.WB
                         MenuEntry_Social_User user = (MenuEntry_Social_User) entries[i];
                         if (user.UserInfo.Id == userId._id)
                         {
-                            nullable = new int?(i);
+                            userEntryIndex = new int?(i);
                             break;
                         }
                     }
@@ -732,17 +732,17 @@ namespace RALREVAN.WB
                 // Help tab is open.
                 if (flag)
                 {
-                    if (nullable.HasValue)
+                    if (userEntryIndex.HasValue)
                     {
-                        MenuEntry_Social_User user2 = (MenuEntry_Social_User) entries[nullable.Value];
-                        user2.ShowHelpFlag();
+                        MenuEntry_Social_User flaggedUser = (MenuEntry_Social_User) entries[userEntryIndex.Value];
+                        flaggedUser.ShowHelpFlag();
                     }
                     else
                     {
                         this.AddNewEntry(menu, userId);
                     }
                 }
-                else if (nullable.HasValue)
+                else if (userEntryIndex.HasValue)
                 {
                     // On the Friends tab the entry stays and only its flag is hidden; on the Help
                     // tab the entry is removed, because that tab lists only users who still need
@@ -751,12 +751,12 @@ namespace RALREVAN.WB
                     {
                         case HelpFlagChangeType.Default:
                         {
-                            MenuEntry_Social_User user3 = (MenuEntry_Social_User) entries[nullable.Value];
-                            user3.HideHelpFlag();
+                            MenuEntry_Social_User clearedUser = (MenuEntry_Social_User) entries[userEntryIndex.Value];
+                            clearedUser.HideHelpFlag();
                             break;
                         }
                         case HelpFlagChangeType.RemoveNonHelpEntry:
-                            menu.RemoveEntry(nullable.Value);
+                            menu.RemoveEntry(userEntryIndex.Value);
                             break;
                     }
                 }
