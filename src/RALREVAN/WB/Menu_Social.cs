@@ -305,7 +305,7 @@ namespace RALREVAN.WB
             int iTabType = 0;
             // Tab types are walked as the integers 0 to 4, so this bound and the one in
             // OnClick_Tab must match the number of SocialManager.SocialType values that have tabs.
-            while (iTabType < 5)
+            while (iTabType < (int) SocialManager.SocialType.COUNT)
             {
                 SocialManager.SocialType key = (SocialManager.SocialType) iTabType;
                 if (this.ShouldCreateTab(key))
@@ -623,7 +623,7 @@ namespace RALREVAN.WB
             int iTabType = (int) pItem.GetComponent<RALREVAN.TK2D.Button>().ButtonInfo;
             // ButtonInfo holds the tab type set in CreateTabButton; values outside 0 to 4 are
             // ignored rather than cast to an undefined enum value.
-            if ((iTabType >= 0) && (iTabType < 5))
+            if ((iTabType >= 0) && (iTabType < (int) SocialManager.SocialType.COUNT))
             {
                 this.RecreateScrollable((SocialManager.SocialType) iTabType);
             }
@@ -783,9 +783,9 @@ namespace RALREVAN.WB
                 // Swapping depths keeps the selected tab drawn in front of the others: 0x22 is
                 // UnselectedTab and 0x20 is SelectedTab, the same values CreateTabButton picks
                 // from LocalSpriteDepth.
-                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth(0x22);
+                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth((int) LocalSpriteDepth.UnselectedTab);
                 this.m_eTabType_SelectedTab = eTabType;
-                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth(0x20);
+                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth((int) LocalSpriteDepth.SelectedTab);
                 this.DestroyScrollableMenu("Social");
                 this.FetchUsers();
             }
