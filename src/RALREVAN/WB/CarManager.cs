@@ -369,10 +369,10 @@ public class CarManager : GameComponent {
 		AddConnectedPoints(ref set_pRoadPoints, pRoadPoint, 0, iDepth);
 
 		foreach(Car pCar in Get.AllCars) {
-			float fMinDesiredDistance = Vector2.Distance(pCar.CurrentLocation, pRoadPoint.vLocation);
-			float fMinActualDistance = (pCar.Spec.Length * 0.5f) + (pCarSpecAttemptingToSpawn.Length * 0.5f);
+			float fDistanceToRoadPoint = Vector2.Distance(pCar.CurrentLocation, pRoadPoint.vLocation);
+			float fMinSpawnClearance = (pCar.Spec.Length * 0.5f) + (pCarSpecAttemptingToSpawn.Length * 0.5f);
 
-			if(fMinDesiredDistance < fMinActualDistance) {
+			if(fDistanceToRoadPoint < fMinSpawnClearance) {
 				//Make sure they're not travelling in a different direction, retrieve a road point any number of traffic points away in the past
 				RoadFlowManager.RoadPointConnection pRecentPath = pCar.GetRecentPath(iDepth);
 				RoadFlowManager.RoadPoint pStartPoint = pRecentPath.pStartPoint;
@@ -381,12 +381,12 @@ public class CarManager : GameComponent {
 				//Check to see whether the car we're close to is coming from a similar path
 				if(set_pRoadPoints.Contains(pEndPoint)) {
 					//Make sure the road point the car left is also leading to the same destination
-					HashSet<RoadFlowManager.RoadPoint> set_pRoadPoints2 = new HashSet<RoadFlowManager.RoadPoint>();
-					set_pRoadPoints2.Add(pStartPoint);
-					AddConnectedPoints(ref set_pRoadPoints2, pStartPoint, 0, iDepth);
+					HashSet<RoadFlowManager.RoadPoint> set_pRoadPointsFromStart = new HashSet<RoadFlowManager.RoadPoint>();
+					set_pRoadPointsFromStart.Add(pStartPoint);
+					AddConnectedPoints(ref set_pRoadPointsFromStart, pStartPoint, 0, iDepth);
 
 					//This may be a performance concern, however this check is necessary to make the arteries of traffic flow look as natural as possible
-					if (set_pRoadPoints2.Contains(pRoadPoint)) {
+					if (set_pRoadPointsFromStart.Contains(pRoadPoint)) {
 						return true;
 					}
 				} else {
