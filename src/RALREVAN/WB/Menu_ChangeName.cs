@@ -160,15 +160,15 @@ namespace RALREVAN.WB
 			m_pSprite_TextBox.SetDimensions(configSprite.Size.V2);
 			m_pSprite_TextBox.SetColor(configSprite.Color.ToColor());
 
-			JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig configSprite2 = m_pConfig.SpriteConfig_TitleBackground;
+			JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig configTitleSprite = m_pConfig.SpriteConfig_TitleBackground;
 			m_pSprite_TitleBackground = TK2DFactory.Get.CreateSlicedSprite(strAtlasName: null,
-																		   strTextureName: configSprite2.Asset,
-																		   borders: configSprite2.Borders,
+																		   strTextureName: configTitleSprite.Asset,
+																		   borders: configTitleSprite.Borders,
 																		   fDepth: (int)LocalSpriteDepth.TitleBackground,
 																		   pParentTransform: PositionParent.transform);
-			m_pSprite_TitleBackground.anchor = configSprite2.Anchor;
-			m_pSprite_TitleBackground.SetPositionXY(configSprite2.Pos.V2);
-			m_pSprite_TitleBackground.SetDimensions(configSprite2.Size.V2);
+			m_pSprite_TitleBackground.anchor = configTitleSprite.Anchor;
+			m_pSprite_TitleBackground.SetPositionXY(configTitleSprite.Pos.V2);
+			m_pSprite_TitleBackground.SetDimensions(configTitleSprite.Size.V2);
 
 			string sDefaultText = null;
 			// Once a name has been accepted the current world name is offered; otherwise a social
