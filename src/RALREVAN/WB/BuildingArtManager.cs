@@ -42,14 +42,14 @@ namespace RALREVAN.WB {
                 pData.KeyObjectID.Add(pair.Key);
                 pData.ValueArtConfigIndex.Add(pair.Value);
             }
-            foreach (KeyValuePair<string, List<int>> pair1 in m_dct_strObjectID_to_lstPurchasedArtConfigs) {
-                pData.KeyObjectIDPurchased.Add(pair1.Key);
+            foreach (KeyValuePair<string, List<int>> purchasedPair in m_dct_strObjectID_to_lstPurchasedArtConfigs) {
+                pData.KeyObjectIDPurchased.Add(purchasedPair.Key);
 
                 PurchasedArtConfigs_WorldBuilderData pPurchasedArtData = new PurchasedArtConfigs_WorldBuilderData();
 
-                List<int> l = pair1.Value;
-                for (int i = 0; i < l.Count; i++) {
-                    pPurchasedArtData.ArtConfigs.Add(l[i]);
+                List<int> lst_iPurchasedConfigs = purchasedPair.Value;
+                for (int i = 0; i < lst_iPurchasedConfigs.Count; i++) {
+                    pPurchasedArtData.ArtConfigs.Add(lst_iPurchasedConfigs[i]);
                 }
 
                 pData.ValueArtConfigsPurchased.Add(pPurchasedArtData);
@@ -76,12 +76,12 @@ namespace RALREVAN.WB {
             }
             for (int i = 0; i < pData.KeyObjectIDPurchased.Count; i++) {
                 PurchasedArtConfigs_WorldBuilderData pPurchasedArtData = pData.ValueArtConfigsPurchased[i];
-                List<int> l = new List<int>();
+                List<int> lst_iPurchasedConfigs = new List<int>();
                 for (int j = 0; j < pPurchasedArtData.ArtConfigs.Count; j++) {
-                    l.Add(pPurchasedArtData.ArtConfigs[j]);
+                    lst_iPurchasedConfigs.Add(pPurchasedArtData.ArtConfigs[j]);
                 }
 
-                m_dct_strObjectID_to_lstPurchasedArtConfigs.Add(pData.KeyObjectIDPurchased[i], l);
+                m_dct_strObjectID_to_lstPurchasedArtConfigs.Add(pData.KeyObjectIDPurchased[i], lst_iPurchasedConfigs);
             }
         }
 
