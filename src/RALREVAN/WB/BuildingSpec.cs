@@ -78,10 +78,10 @@ namespace RALREVAN.WB
                 string artCfgName = pair.Value;
                 if (dctArtCfgIndexToArtCfgNameLowEndDevice != null)
                 {
-                    string temp = dctArtCfgIndexToArtCfgNameLowEndDevice.TryGetValueOrReturnDefault(pair.Key);
-                    if (!string.IsNullOrEmpty(temp))
+                    string lowEndArtCfgName = dctArtCfgIndexToArtCfgNameLowEndDevice.TryGetValueOrReturnDefault(pair.Key);
+                    if (!string.IsNullOrEmpty(lowEndArtCfgName))
                     {
-                        artCfgName = temp;
+                        artCfgName = lowEndArtCfgName;
                     }
                 }
                 WorldObjectArtSpec pArtSpec = pSpecManager.GetArtSpecWithConfigName(artCfgName);
