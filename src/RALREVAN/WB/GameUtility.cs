@@ -119,9 +119,9 @@ namespace RALREVAN.WB
         public static List<string> GetResourceCodesExcept(ResourceCollection pCollection, params string[] ary_strResourceCodesExcluded)
         {
             List<string> lstReturn = new List<string>(pCollection.GetResourceCodes());
-            foreach (string s in ary_strResourceCodesExcluded)
+            foreach (string strExcludedCode in ary_strResourceCodesExcluded)
             {
-                lstReturn.Remove(s);
+                lstReturn.Remove(strExcludedCode);
             }
             return lstReturn;
         }
