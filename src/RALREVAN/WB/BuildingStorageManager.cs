@@ -169,16 +169,14 @@ public class BuildingStorageManager : GameComponent
     /// </summary>
     public BuildingObject CreateBuildingFromManualStorage(int iIndex) {
         BuildingStorageData pData = m_lst_pManuallyStoredBuildings[iIndex];
-        BuildingObject pObject = WorldObjectFactory.Get.CreateWorldObject(pData) as BuildingObject;
-        return pObject;
+        return WorldObjectFactory.Get.CreateWorldObject(pData) as BuildingObject;
     }
     #endregion
 
     #region Auto Storage
     public BuildingObject CreateBuildingFromAutoStorage(string strWorldObjectID, int iIndex) {
         BuildingStorageData pData = GetAutoBuildingStorageData(strWorldObjectID, iIndex);
-        BuildingObject pObject = WorldObjectFactory.Get.CreateWorldObject(pData) as BuildingObject;
-        return pObject;
+        return WorldObjectFactory.Get.CreateWorldObject(pData) as BuildingObject;
     }
     #endregion
 
