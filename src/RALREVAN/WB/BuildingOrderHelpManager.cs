@@ -276,12 +276,12 @@ namespace RALREVAN.WB
 
       public bool TryHandleCreatedHelpTask(string strHelpTaskID)
       {
-         BuildingInfo test = BuildingInfo.TryParseHelpTaskID(strHelpTaskID);
-         if (test != null)
+         BuildingInfo pInfo = BuildingInfo.TryParseHelpTaskID(strHelpTaskID);
+         if (pInfo != null)
          {
             // Creation announced from outside this client overwrites the local entry for that
             // building, resetting Completed, Canceled, helper and thank-you state to defaults.
-            m_dct_iUniqueInstanceID_to_pBuildingInfo[test.UniqueInstanceID] = test;
+            m_dct_iUniqueInstanceID_to_pBuildingInfo[pInfo.UniqueInstanceID] = pInfo;
             RequestSave();
             return true;
          }
@@ -291,35 +291,35 @@ namespace RALREVAN.WB
 
       public bool TryHandleCompletedHelpTask(string strHelpTaskID, UserId pHelperID, string strWorldName)
       {
-         BuildingInfo test = BuildingInfo.TryParseHelpTaskID(strHelpTaskID);
-         if (test != null)
+         BuildingInfo pInfo = BuildingInfo.TryParseHelpTaskID(strHelpTaskID);
+         if (pInfo != null)
          {
-            test = m_dct_iUniqueInstanceID_to_pBuildingInfo.TryGetValueOrReturnDefault(test.UniqueInstanceID);
-            if (test != null)
+            pInfo = m_dct_iUniqueInstanceID_to_pBuildingInfo.TryGetValueOrReturnDefault(pInfo.UniqueInstanceID);
+            if (pInfo != null)
             {
-               BuildingObject pBuilding = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(test.UniqueInstanceID) as BuildingObject;
+               BuildingObject pBuilding = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(pInfo.UniqueInstanceID) as BuildingObject;
                if (pBuilding != null)
                {
                   // In the home world the completion only counts if the building is still on the
                   // same order that asked for help; a visitor's view is not checked against the
                   // order.
-                  if (!GameLogic.Get.IsInHomeWorld() || pBuilding.GetOrderID() == test.OrderID)
+                  if (!GameLogic.Get.IsInHomeWorld() || pBuilding.GetOrderID() == pInfo.OrderID)
                   {
                      // Guards against a second completion (for example the local confirmation in
                      // CompleteHelpTaskForBuilding followed by the announcement) overwriting the
                      // helper or raising another bubble.
-                     if (!test.Completed)
+                     if (!pInfo.Completed)
                      {
-                        test.Completed = true;
-                        test.HelperID = pHelperID;
-                        test.HelperWorldName = strWorldName;
+                        pInfo.Completed = true;
+                        pInfo.HelperID = pHelperID;
+                        pInfo.HelperWorldName = strWorldName;
                         RequestSave();
 
                         CloseContextMenuIfNeeded(pBuilding);
 
                         if (GameLogic.Get.IsInHomeWorld())
                         {
-                           if (!test.ThankYouSent)
+                           if (!pInfo.ThankYouSent)
                            {
                               pBuilding.CreateHelpReceivedBubble_Order();
                            }
@@ -331,9 +331,9 @@ namespace RALREVAN.WB
                      if (!GameLogic.Get.IsInHomeWorld())
                      {
                         string strText = Extensions_String.LocalizeKey("SocialHelp_BuildingOrder_SomeoneElseCompleted");
-                        if (test.HelperWorldName != null)
+                        if (pInfo.HelperWorldName != null)
                         {
-                           strText = strText.Replace("<WORLDNAME>", test.HelperWorldName);
+                           strText = strText.Replace("<WORLDNAME>", pInfo.HelperWorldName);
                         }
 
                         FloatingTextPresentationManager.Get.PresentText("OrderHelpCompletedOrCanceled", strText, "OrderHelpCompletedOrCanceled", WorldView.Get.FloatingWorldTextRoot,
@@ -354,16 +354,16 @@ namespace RALREVAN.WB
 
       public bool TryHandleCanceledHelpTask(string strHelpTaskID)
       {
-         BuildingInfo test = BuildingInfo.TryParseHelpTaskID(strHelpTaskID);
-         if (test != null)
+         BuildingInfo pInfo = BuildingInfo.TryParseHelpTaskID(strHelpTaskID);
+         if (pInfo != null)
          {
-            test = m_dct_iUniqueInstanceID_to_pBuildingInfo.TryGetValueOrReturnDefault(test.UniqueInstanceID);
-            if (test != null)
+            pInfo = m_dct_iUniqueInstanceID_to_pBuildingInfo.TryGetValueOrReturnDefault(pInfo.UniqueInstanceID);
+            if (pInfo != null)
             {
-               BuildingObject pBuilding = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(test.UniqueInstanceID) as BuildingObject;
+               BuildingObject pBuilding = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(pInfo.UniqueInstanceID) as BuildingObject;
                if (pBuilding != null)
                {
-                  test.Canceled = true;
+                  pInfo.Canceled = true;
                   RequestSave();
 
                   CloseContextMenuIfNeeded(pBuilding);
