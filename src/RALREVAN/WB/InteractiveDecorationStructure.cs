@@ -94,8 +94,7 @@ namespace RALREVAN.WB
 		}
 
 		public void RestoreBuilding() {
-			WorldObject test = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(m_iUniqueBuildingID);
-			m_pBuildingObject = test as BuildingObject;
+			m_pBuildingObject = WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(m_iUniqueBuildingID) as BuildingObject;
 
 			if(m_pBuildingObject == null) {
 				// If the building no longer exists after a load, this structure removes itself
