@@ -35,13 +35,13 @@ namespace RALREVAN.WB
 			for( int ii = 0; ii < WorldObjectSpecManager.Get.GetNumRoadSpecs(); ii++ )
 			{
 				RoadSpec pRoadSpec= WorldObjectSpecManager.Get.GetRoadSpec(ii);
-				string rm = pRoadSpec.Material;
+				string strMaterial = pRoadSpec.Material;
 				
 				// Keys are built from the material name, e.g. material "Dirt" reads "Bounce Max
 				// Height Offset For Car (Dirt)"; two road specs sharing a material overwrite the
 				// same entry.
-				m_dct_strRoad_to_fCarBounceHeight[rm] = properties.GetFloat("Bounce Max Height Offset For Car (" + rm + ")");
-				m_dct_strRoad_to_fWheelBounceHeight[rm] = properties.GetFloat ("Bounce Max Height Offset For Wheels (" + rm + ")");
+				m_dct_strRoad_to_fCarBounceHeight[strMaterial] = properties.GetFloat("Bounce Max Height Offset For Car (" + strMaterial + ")");
+				m_dct_strRoad_to_fWheelBounceHeight[strMaterial] = properties.GetFloat ("Bounce Max Height Offset For Wheels (" + strMaterial + ")");
 			}
 
 			// An absent offset falls back to (0,0) so views need no null check.
