@@ -151,22 +151,22 @@ namespace RALREVAN.WB
 			
             MiscContextData pContext = (pMessage as MiscContextData);
 
-            var construct = new AchievementManager_WorldBuilderData();
-            construct.MergeFrom(pContext.AchievementManagerData);
+            var pData = new AchievementManager_WorldBuilderData();
+            pData.MergeFrom(pContext.AchievementManagerData);
 
             // Old saves store values only by position; they are read in list order, which depends
             // on the current spec order.
-            if( construct.ObsoleteAchievements.Count > 0 )
+            if( pData.ObsoleteAchievements.Count > 0 )
             {
-                ReadFromRestoreCode_Obsolete(construct, iMode);
+                ReadFromRestoreCode_Obsolete(pData, iMode);
             }
             else
             {
-                for (int ii = 0; ii < construct.AchievementsKeys.Count; ii++)
+                for (int ii = 0; ii < pData.AchievementsKeys.Count; ii++)
                 {
-                    string strUniqueAchievementId = construct.AchievementsKeys[ii];
+                    string strUniqueAchievementId = pData.AchievementsKeys[ii];
                     // A saved ID absent from the current specs throws here.
-                    m_dct_strUniqueAchievementID_to_pAchievement[strUniqueAchievementId].ReadData(iMode, construct.AchievementsValues[ii]);
+                    m_dct_strUniqueAchievementID_to_pAchievement[strUniqueAchievementId].ReadData(iMode, pData.AchievementsValues[ii]);
                 }
             }
 		}
