@@ -110,16 +110,16 @@ namespace RALREVAN.WB
                     Response<DuplicateUserData> resultDuplicateData = new Response<DuplicateUserData>();
                     yield return RALREVANEngine.Get.StartCoroutine(TrackCoroutine(ServerCommunication.Get.AssociateUser(pAuthData, resultDuplicateData)));
                     // A duplicate means the social account already owns another world; the player
-                    // chooses between the local world (data0) and the server one (data1).
+                    // chooses between the local world (pLocalWorldData) and the server one (pServerWorldData).
                     if (resultDuplicateData.responseCode == (int)GenericResult.DetectedDuplicateUserData)
                     {
-                        Menu_ResolveMultipleWorlds.WorldDisplayData data0 = new Menu_ResolveMultipleWorlds.WorldDisplayData(
+                        Menu_ResolveMultipleWorlds.WorldDisplayData pLocalWorldData = new Menu_ResolveMultipleWorlds.WorldDisplayData(
                             m_strWorldName, ResourceManager.Get.GetResourceCount("xp", false), ResourceManager.Get.GetResourceCount("sc", false), ResourceManager.Get.GetResourceCount("hc", false), resultDuplicateData.data.CurrentUserLastPlayed.ToDateTime());
-                        Menu_ResolveMultipleWorlds.WorldDisplayData data1 = new Menu_ResolveMultipleWorlds.WorldDisplayData(
+                        Menu_ResolveMultipleWorlds.WorldDisplayData pServerWorldData = new Menu_ResolveMultipleWorlds.WorldDisplayData(
                             resultDuplicateData.data.Name, resultDuplicateData.data.Xp.Value, resultDuplicateData.data.SoftCurrency, resultDuplicateData.data.HardCurrency, resultDuplicateData.data.LastPlayed.ToDateTime());
                         // Keeping this world migrates the social account onto the current world;
                         // loading the other hands world switching to the menu handler.
-                        Menu_ResolveMultipleWorlds.Get.Create(data0, data1, () => { /* Keep this world */ RALREVANEngine.Get.StartCoroutine(TrackCoroutine(OverwriteAuthenticatorGame(service))); Menu_ResolveMultipleWorlds.Get.Close(); }, () => { /* Load other world */ RALREVANEngine.Get.StartCoroutine(TrackCoroutine(MenuClickHandler.Get.Handle_ResolvedWorld(LoadAuthenticatorGame(service)))); });
+                        Menu_ResolveMultipleWorlds.Get.Create(pLocalWorldData, pServerWorldData, () => { /* Keep this world */ RALREVANEngine.Get.StartCoroutine(TrackCoroutine(OverwriteAuthenticatorGame(service))); Menu_ResolveMultipleWorlds.Get.Close(); }, () => { /* Load other world */ RALREVANEngine.Get.StartCoroutine(TrackCoroutine(MenuClickHandler.Get.Handle_ResolvedWorld(LoadAuthenticatorGame(service)))); });
                     }
                     else if (resultDuplicateData.responseCode != (int)GenericResult.Ok)
                     {
