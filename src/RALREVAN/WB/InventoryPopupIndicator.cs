@@ -245,21 +245,21 @@ namespace RALREVAN.WB
 						
 						if(GameLogic.Get.IsInHomeWorld())
 						{
-							List<WorldObject> lst = WorldObjectManager.Get.GetSpecialStructureObjects(
+							List<WorldObject> lst_pSpecialStructures = WorldObjectManager.Get.GetSpecialStructureObjects(
 								GameUtility.GetSpecialStructureCodeForInventory(pSpec.InventoryID));
 							// Without a special structure for this inventory, no upgrade doober is
 							// sent; this return also skips the sound below.
-							if(lst == null)
+							if(lst_pSpecialStructures == null)
 							{
 								return;
 							}
 							
-							BuildingObject pUpgradeStation = lst[0] as BuildingObject;
+							BuildingObject pUpgradeStation = lst_pSpecialStructures[0] as BuildingObject;
 							pUpgradeStation.Notify_Selected();
 							
-							ResourceCollection res = new ResourceCollection(pSpec.UniqueResourceCode, pDoober.ResourceValue);
+							ResourceCollection pUpgradeResources = new ResourceCollection(pSpec.UniqueResourceCode, pDoober.ResourceValue);
 							RALREVAN.TK2D.DooberTransactionManager.DooberTransactionCreationSpec spec =
-								new RALREVAN.TK2D.DooberTransactionManager.DooberTransactionCreationSpec(res,
+								new RALREVAN.TK2D.DooberTransactionManager.DooberTransactionCreationSpec(pUpgradeResources,
 									pUpgradeStation.GridLocation.ToV2(),
 									0.30f,
 									"Upgrade Doober End",
