@@ -250,12 +250,12 @@ namespace RALREVAN.WB
         /// </summary>
         private System.Collections.Generic.SortedDictionary<float, float> BuildDisplayRatioMapping()
         {
-            SortedDictionary<float, float> dictionary = new SortedDictionary<float, float>();
-            dictionary[0f] = this.m_pConfig.Ratio_DisplayProgress_0;
-            float key = 1f / this.m_iXP_Denominator;
-            dictionary[key] = this.m_pConfig.Ratio_DisplayProgress_1;
-            dictionary[1f] = 1f;
-            return dictionary;
+            SortedDictionary<float, float> dct_fProgress_to_fDisplayProgress = new SortedDictionary<float, float>();
+            dct_fProgress_to_fDisplayProgress[0f] = this.m_pConfig.Ratio_DisplayProgress_0;
+            float fSingleXPProgress = 1f / this.m_iXP_Denominator;
+            dct_fProgress_to_fDisplayProgress[fSingleXPProgress] = this.m_pConfig.Ratio_DisplayProgress_1;
+            dct_fProgress_to_fDisplayProgress[1f] = 1f;
+            return dct_fProgress_to_fDisplayProgress;
         }
 
         /// <summary>
