@@ -246,7 +246,7 @@ namespace RALREVAN.WB
 				
 				// A one-resource collection holding only the shortfall, so the alternate price
 				// covers just what is missing for this row.
-				ResourceCollection pTemp = new ResourceCollection();
+				ResourceCollection pShortfall = new ResourceCollection();
 				long lValueMissing = 0;
 				
 				if( pAmountMissing != null )
@@ -254,9 +254,9 @@ namespace RALREVAN.WB
 					lValueMissing = pAmountMissing.GetResourceCount( strResourceCode );
 				}
 				
-				pTemp.SetResourceCount( strResourceCode, lValueMissing );
+				pShortfall.SetResourceCount( strResourceCode, lValueMissing );
 				
-				ResourceCollection pAlternateCost = GameUtility.GetAlternateCost( pTemp );
+				ResourceCollection pAlternateCost = GameUtility.GetAlternateCost( pShortfall );
 				// Throws if the cost list repeats a resource code.
 				m_dct_strResourceCode_pAlternateCost.Add( strResourceCode, pAlternateCost );
 				
