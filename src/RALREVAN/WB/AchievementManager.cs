@@ -125,7 +125,7 @@ namespace RALREVAN.WB
 		/// </summary>
 		public void WriteToRestoreCode( Google.Protobuf.IMessage pMessage, int iMode )
 		{
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             MiscContextData pContext = pMessage as MiscContextData;
@@ -146,7 +146,7 @@ namespace RALREVAN.WB
 		
 		public void ReadFromRestoreCode( Google.Protobuf.IMessage pMessage, int iMode )
 		{
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 			
             MiscContextData pContext = (pMessage as MiscContextData);

@@ -31,7 +31,7 @@ namespace RALREVAN.WB {
         //This is one of the few classes that writes to restore code that is outside of the framework library - may need to make sure this class is as modable as possible for lock and key restore code scripts.
         public void WriteToRestoreCode(IMessage pMessage, int iMode) {
             // Mode 1 skips both writing and reading, so this data is absent from those saves.
-            if (iMode == 1) { return; } //Do not write this data to client save files.
+            if (iMode == (int)RestoreCodeMode.Lean) { return; } //Do not write this data to client save files.
 
             MiscContextData pImplementation = pMessage as MiscContextData;
 
@@ -62,7 +62,7 @@ namespace RALREVAN.WB {
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode) {
             // Reading is skipped in mode 1 too, because that save never contains this data.
-            if (iMode == 1) { return; } //Do not write this data to client save files. This will throw errors if we were to read from an empty string
+            if (iMode == (int)RestoreCodeMode.Lean) { return; } //Do not write this data to client save files. This will throw errors if we were to read from an empty string
 
             MiscContextData pImplementation = pMessage as MiscContextData;
 

@@ -101,7 +101,7 @@ namespace RALREVAN.WB
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
 			// There's no need to save/restore anything while in the Editor; it should always start clean
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -139,7 +139,7 @@ namespace RALREVAN.WB
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
 			// There's no need to save/restore anything while in the Editor; it should always start clean
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}

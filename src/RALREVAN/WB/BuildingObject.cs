@@ -492,7 +492,7 @@ namespace RALREVAN.WB
 
 			pData.BlockedLocationIds.Add( m_set_strBlockedLocationIds );
 
-			if ( iMode != 1 )
+			if ( iMode != (int)RestoreCodeMode.Lean )
 			{
 				for ( int i = m_lst_pNextSelectableDecals.Count, k = 0; k < i; k++ )
 					pData.NextSelectableDecalsVisualIDs.Add( m_lst_pNextSelectableDecals[k].BaseDecalSpec.VisualID );
@@ -623,7 +623,7 @@ namespace RALREVAN.WB
 
 			m_lst_pNextSelectableDecals.Clear();
 			// Mode 1 data carries no next-selectable decals, and the list stays empty.
-			if ( iMode != 1 )
+			if ( iMode != (int)RestoreCodeMode.Lean )
 			{
 				int iNumNextSelectableDecalsVisualIDs = pData.NextSelectableDecalsVisualIDs.Count;
 				for ( int i = 0; i < iNumNextSelectableDecalsVisualIDs; i++ )

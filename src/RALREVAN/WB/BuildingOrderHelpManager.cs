@@ -100,7 +100,7 @@ namespace RALREVAN.WB
       public void WriteToRestoreCode(IMessage pMessage, int iMode)
       {
          // Mode 1 writes nothing and leaves the message's field untouched.
-         if (iMode == 1)
+         if (iMode == (int)RestoreCodeMode.Lean)
          {
             // there isn't anything to write on a restore code since it only matters for the logged in user
             return;
@@ -142,7 +142,7 @@ namespace RALREVAN.WB
 
       public void ReadFromRestoreCode(IMessage pMessage, int iMode)
       {
-         if (iMode == 1)
+         if (iMode == (int)RestoreCodeMode.Lean)
          {
             // there isn't anything to read on a restore code since it only matters for the logged in user
             return;

@@ -106,7 +106,7 @@ namespace RALREVAN.WB
         {
             // Mode 1 neither writes nor reads order data; the two checks must stay matched so a
             // save and its restore agree.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -129,7 +129,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }

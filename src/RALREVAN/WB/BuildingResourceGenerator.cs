@@ -31,7 +31,7 @@ namespace RALREVAN.WB
         {
             m_pSpec = pSpec;
 
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -48,7 +48,7 @@ namespace RALREVAN.WB
         /// </summary>
         public BuildingResourceGeneratorData WriteData(int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return null;
             }

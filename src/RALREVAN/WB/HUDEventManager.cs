@@ -33,7 +33,7 @@ namespace RALREVAN.WB
 		public			void													WriteToRestoreCode		(Google.Protobuf.IMessage pMessage, int iMode		)
 		{
 			// Mode 1 neither writes nor reads this data.
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			MiscContextData														pMiscContext			= pMessage as MiscContextData;
@@ -50,7 +50,7 @@ namespace RALREVAN.WB
 		}
 		public			void													ReadFromRestoreCode		(Google.Protobuf.IMessage pMessage, int iMode		)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 
 			MiscContextData														pMiscContext			= pMessage as MiscContextData;

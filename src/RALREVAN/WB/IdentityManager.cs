@@ -26,7 +26,7 @@ namespace RALREVAN.WB
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
             // Mode 1 writes nothing, so the flags stay out of that kind of restore code.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -41,7 +41,7 @@ namespace RALREVAN.WB
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
             // Mode 1 leaves both flags untouched, matching the write side.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }

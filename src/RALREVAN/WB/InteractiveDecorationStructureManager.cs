@@ -23,7 +23,7 @@ namespace RALREVAN.WB
         virtual public void Initialize() { }
         virtual public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -40,7 +40,7 @@ namespace RALREVAN.WB
         }
         virtual public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }

@@ -41,7 +41,7 @@ namespace RALREVAN.WB
         {
             // Mode 1 writes nothing, so the message keeps whatever LevelManagerData it already
             // had.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             ResourcesContextData rd = pMessage as ResourcesContextData;
@@ -88,7 +88,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             ResourcesContextData rd = pMessage as ResourcesContextData;

@@ -57,7 +57,7 @@ namespace RALREVAN.WB
         //-----------------------------------------------------------------------------
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             LevelUpManager_WorldBuilderData pData = pMessage as LevelUpManager_WorldBuilderData;
@@ -81,7 +81,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             LevelUpManager_WorldBuilderData pData = pMessage as LevelUpManager_WorldBuilderData;

@@ -54,7 +54,7 @@ namespace RALREVAN.WB
 
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             MiscContextData pMiscData = pMessage as MiscContextData;
@@ -83,7 +83,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             MiscContextData pMiscData = pMessage as MiscContextData;
