@@ -194,14 +194,14 @@ namespace RALREVAN.WB
             this.m_pXPProgressBar.SetProgressToDisplayProgressMapping(this.BuildDisplayRatioMapping());
             // A denominator of 0 makes this an infinite or NaN ratio.
             this.m_pXPProgressBar.SetProgress(((float) this.m_iXP_Numerator) / ((float) this.m_iXP_Denominator));
-            string abbreviatedNumber = RALREVAN.Util.Text.GetAbbreviatedNumber(this.m_iXP_Numerator);
+            string strNumerator = RALREVAN.Util.Text.GetAbbreviatedNumber(this.m_iXP_Numerator);
             string strDenominator = RALREVAN.Util.Text.GetAbbreviatedNumber(this.m_iXP_Denominator);
             // The localized template must contain the <NUMERATOR> and <DENOMINATOR> placeholders;
             // any missing one is left unreplaced.
-            StringBuilder text = new StringBuilder(this.m_pConfig.TextKey_XPProgress.LocalizeKey());
-            text = text.Replace("<NUMERATOR>", abbreviatedNumber);
-            text = text.Replace("<DENOMINATOR>", strDenominator);
-            base.SetText("Text_Progress", this.m_pConfig.TextConfig_XPProgress, text.ToString());
+            StringBuilder sbProgressText = new StringBuilder(this.m_pConfig.TextKey_XPProgress.LocalizeKey());
+            sbProgressText = sbProgressText.Replace("<NUMERATOR>", strNumerator);
+            sbProgressText = sbProgressText.Replace("<DENOMINATOR>", strDenominator);
+            base.SetText("Text_Progress", this.m_pConfig.TextConfig_XPProgress, sbProgressText.ToString());
             tk2dSprite pSpriteXPIcon = RALREVAN.TK2D.TK2DFactory.Get.CreateSprite(null, ResourceSpecManager.Get.GetAsset("xp", "User Info Progress Icon"), 2f, this.ParentTransform);
             pSpriteXPIcon.SetPositionXY(this.m_pConfig.Pos_XPIcon.V2);
         }
