@@ -889,8 +889,8 @@ namespace RALREVAN.WB
                 pButtonConfig_Minus = m_pConfig.ButtonConfig_MinusPrice;
 			}
 			
-			tk2dSlicedSprite lSprite = m_dct_eContext_to_pBackground.TryGetValueOrReturnDefault(ePlusMinusContext);
-			if(lSprite == null)
+			tk2dSlicedSprite pBackgroundSprite = m_dct_eContext_to_pBackground.TryGetValueOrReturnDefault(ePlusMinusContext);
+			if(pBackgroundSprite == null)
 			{
                 JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig pSpriteConfig;
                 if (ePlusMinusContext == PlusMinusContext.Quantity)
@@ -902,25 +902,25 @@ namespace RALREVAN.WB
                     pSpriteConfig = m_pConfig.SpriteConfig_PriceBackground;
                 }
 
-                lSprite = TK2DFactory.Get.CreateSlicedSprite(null,
+                pBackgroundSprite = TK2DFactory.Get.CreateSlicedSprite(null,
 				                                             pSpriteConfig.Asset,
 				                                             pSpriteConfig.Borders,
 				                                             (int) LocalSpriteDepth.Rectangle_Back,
 				                                             PositionParent.transform);
-                lSprite.SetDimensions(pSpriteConfig.Size.V2);
-                lSprite.anchor = pSpriteConfig.Anchor;
-                lSprite.SetPositionXY(pSpriteConfig.Pos.V2);
+                pBackgroundSprite.SetDimensions(pSpriteConfig.Size.V2);
+                pBackgroundSprite.anchor = pSpriteConfig.Anchor;
+                pBackgroundSprite.SetPositionXY(pSpriteConfig.Pos.V2);
 
-                m_dct_eContext_to_pBackground[ePlusMinusContext] = lSprite;
+                m_dct_eContext_to_pBackground[ePlusMinusContext] = pBackgroundSprite;
 			}
 			
-			RALREVAN.TK2D.Button lButtonPlus = m_dct_eContext_to_pButton_Plus.TryGetValueOrReturnDefault(ePlusMinusContext);
-			RALREVAN.TK2D.Button lButtonMinus = m_dct_eContext_to_pButton_Minus.TryGetValueOrReturnDefault(ePlusMinusContext);
+			RALREVAN.TK2D.Button pButtonPlus = m_dct_eContext_to_pButton_Plus.TryGetValueOrReturnDefault(ePlusMinusContext);
+			RALREVAN.TK2D.Button pButtonMinus = m_dct_eContext_to_pButton_Minus.TryGetValueOrReturnDefault(ePlusMinusContext);
 			
 			bool bMinButtonDetected = lCurrentValue <= GetMinValue(ePlusMinusContext);
 			bool bMaxButtonDetected = lCurrentValue >= GetMaxValue(ePlusMinusContext);
 			
-			if(lButtonPlus == null)
+			if(pButtonPlus == null)
 			{
 				// Plus and minus buttons are created on the first refresh for each context and
 				// reused afterward. Destroy clears the dictionaries so the next Create builds them
@@ -930,18 +930,18 @@ namespace RALREVAN.WB
 				                                                                 null,
 				                                                                 OnDown_Plus,
 				                                                                 OnUp_Plus);
-				lButtonPlus = m_dct_eContext_to_pButton_Plus[ePlusMinusContext];
+				pButtonPlus = m_dct_eContext_to_pButton_Plus[ePlusMinusContext];
 			}
 
 			//Need to also update the ui state of the button
 			bool bEnable = bMaxButtonDetected || (m_strCurrentlySelectedResourceCode == null);
 			if(bEnable)
 			{
-                lButtonPlus.GetNormalSprite().SwitchToAlternateMaterial();
+                pButtonPlus.GetNormalSprite().SwitchToAlternateMaterial();
 			}
 			else
 			{
-                lButtonPlus.GetNormalSprite().SwitchToBaseMaterial();
+                pButtonPlus.GetNormalSprite().SwitchToBaseMaterial();
             }
 
 			m_dct_eContext_to_pButton_Plus[ePlusMinusContext].SetColliderEnable(!bEnable);
@@ -949,25 +949,25 @@ namespace RALREVAN.WB
 			// act on quantity or price.
 			m_dct_eContext_to_pButton_Plus[ePlusMinusContext].ButtonInfo = ePlusMinusContext;
 
-			if(lButtonMinus == null)
+			if(pButtonMinus == null)
 			{
 				m_dct_eContext_to_pButton_Minus[ePlusMinusContext] = CreateButton("Button_Minus_" + ePlusMinusContext.ToString(),
 				                                                                  pButtonConfig_Minus,
 				                                                                  null,
 				                                                                  OnDown_Minus,
 				                                                                  OnUp_Minus);
-				lButtonMinus = m_dct_eContext_to_pButton_Minus[ePlusMinusContext];
+				pButtonMinus = m_dct_eContext_to_pButton_Minus[ePlusMinusContext];
 			}
 
 			//Need to also update the ui state of the button
 			bEnable = bMinButtonDetected || (m_strCurrentlySelectedResourceCode == null);
 			if(bEnable)
 			{
-                lButtonMinus.GetNormalSprite().SwitchToAlternateMaterial();
+                pButtonMinus.GetNormalSprite().SwitchToAlternateMaterial();
 			}
 			else
 			{
-                lButtonMinus.GetNormalSprite().SwitchToBaseMaterial();
+                pButtonMinus.GetNormalSprite().SwitchToBaseMaterial();
             }
 
 			m_dct_eContext_to_pButton_Minus[ePlusMinusContext].SetColliderEnable(!bEnable);
@@ -979,14 +979,14 @@ namespace RALREVAN.WB
         {
 			MTLTK2D.Get.PushRenderLayer(9);
 			
-			RALREVAN.TK2D.Button lCreateSaleButton = GetButton("Button_CreateSale");
-			if(lCreateSaleButton == null)
+			RALREVAN.TK2D.Button pCreateSaleButton = GetButton("Button_CreateSale");
+			if(pCreateSaleButton == null)
 			{
-				lCreateSaleButton = CreateButton("Button_CreateSale",
+				pCreateSaleButton = CreateButton("Button_CreateSale",
 				                                 m_pConfig.ButtonConfig_CreateSale,
 				                                 OnClick_CreateSale);
 				
-				lCreateSaleButton.ButtonInfo = true;
+				pCreateSaleButton.ButtonInfo = true;
 			}
 			
             tk2dSprite pCreateButtonSprite = GetButtonDecal("Button_CreateSale");
@@ -998,27 +998,27 @@ namespace RALREVAN.WB
 				 									  (PlayerMarketManager.Get.GetPendingAction(iSelectedStorefrontSlot) == PlayerMarketManager.PlayerMarketAction.NONE);
 			// ButtonInfo holds the create button's current enabled flag, set to true on creation,
 			// so the materials and response are only switched when the state actually changes.
-			bool bCurrentlyEnabled = (bool)lCreateSaleButton.ButtonInfo;
+			bool bCurrentlyEnabled = (bool)pCreateSaleButton.ButtonInfo;
 			
             if (bShouldBeEnabled &&
                 !bCurrentlyEnabled)
             {
-				lCreateSaleButton.GetNormalSprite().SwitchToBaseMaterial();
-				lCreateSaleButton.GetPressedSprite().SwitchToBaseMaterial();
+				pCreateSaleButton.GetNormalSprite().SwitchToBaseMaterial();
+				pCreateSaleButton.GetPressedSprite().SwitchToBaseMaterial();
 
-				lCreateSaleButton.EnableResponse();
-                lCreateSaleButton.ButtonInfo = true;
+				pCreateSaleButton.EnableResponse();
+                pCreateSaleButton.ButtonInfo = true;
 				pCreateButtonSprite.SwitchToBaseMaterial();
             }
             else if (!bShouldBeEnabled)
             {
                 if (bCurrentlyEnabled)
                 {
-					lCreateSaleButton.GetNormalSprite().SwitchToAlternateMaterial();
-					lCreateSaleButton.GetPressedSprite().SwitchToAlternateMaterial();
+					pCreateSaleButton.GetNormalSprite().SwitchToAlternateMaterial();
+					pCreateSaleButton.GetPressedSprite().SwitchToAlternateMaterial();
 					
-					lCreateSaleButton.DisableResponse();
-                    lCreateSaleButton.ButtonInfo = false;
+					pCreateSaleButton.DisableResponse();
+                    pCreateSaleButton.ButtonInfo = false;
 					pCreateButtonSprite.SwitchToAlternateMaterial();
                 }
             }
@@ -1110,22 +1110,22 @@ namespace RALREVAN.WB
 		private void RefreshStorage(int iInventoryID)
 		{
 			//Need to find out which storage container we're using so we can display text appropriate
-			ResourceCollection lTotalResources = ResourceManager.Get.GetFullResourceCollection(true);
-			ResourceCollection lToAddLater = ResourceDooberManager.Get.GetTotalResourcesOfAllAwardOnSpawnDoobers();
+			ResourceCollection pTotalResources = ResourceManager.Get.GetFullResourceCollection(true);
+			ResourceCollection pToAddLater = ResourceDooberManager.Get.GetTotalResourcesOfAllAwardOnSpawnDoobers();
 
 			long lFoundCount = 0;
-			foreach(string strResourceCode in lTotalResources.GetResourceCodes())
+			foreach(string strResourceCode in pTotalResources.GetResourceCodes())
 			{
-				ResourceSpec lResourceSpec = ResourceSpecManager.Get.GetResourceSpec(strResourceCode);
+				ResourceSpec pResourceSpec = ResourceSpecManager.Get.GetResourceSpec(strResourceCode);
 
 				//This is storage that is ocnsidered valid for this particular container
 				//Add count of each of these
-				if(lResourceSpec.InventoryID == iInventoryID)
+				if(pResourceSpec.InventoryID == iInventoryID)
 				{
-					lFoundCount += lTotalResources.GetResourceCount(strResourceCode);
+					lFoundCount += pTotalResources.GetResourceCount(strResourceCode);
 					// Resources still waiting in award-on-spawn doobers are taken out, so the
 					// gauge shows only what is already stored.
-					lFoundCount -= lToAddLater.GetResourceCount(strResourceCode); //check for pending doobers
+					lFoundCount -= pToAddLater.GetResourceCount(strResourceCode); //check for pending doobers
 				}
 			}
 
