@@ -24,11 +24,11 @@ namespace RALREVAN.WB
 
 			// Maps a scale of 1.0 from the MinScale..MaxScale range into the sine range -1..1, to
 			// find where in the pulse wave the icon is at its normal size.
-			float																fTime					= Util.Math.GetInterpolatedValue(-1.0f, 1.0f, m_jConfig.FirstAppearancePulse.MinScale, m_jConfig.FirstAppearancePulse.MaxScale, 1.0f, true);
+			float																fSineAtNormalScale		= Util.Math.GetInterpolatedValue(-1.0f, 1.0f, m_jConfig.FirstAppearancePulse.MinScale, m_jConfig.FirstAppearancePulse.MaxScale, 1.0f, true);
 			// Takes the phase on the falling half of the sine (PI - asin), so a new pulse starts
 			// at normal size and then shrinks first. For example, MinScale 0.8 and MaxScale 1.2
-			// give fTime 0 and a start time of Period / 2.
-			m_fTimer_FirstAppearancePulse_Default								= (Mathf.PI - Mathf.Asin(fTime)) * m_jConfig.FirstAppearancePulse.Period / (2.0f * Mathf.PI);
+			// give fSineAtNormalScale 0 and a start time of Period / 2.
+			m_fTimer_FirstAppearancePulse_Default								= (Mathf.PI - Mathf.Asin(fSineAtNormalScale)) * m_jConfig.FirstAppearancePulse.Period / (2.0f * Mathf.PI);
 		}
 		public			void													WriteToRestoreCode		(Google.Protobuf.IMessage pMessage, int iMode		)
 		{
