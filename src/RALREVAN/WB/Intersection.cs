@@ -580,8 +580,8 @@ namespace RALREVAN.WB {
                     // Distance from where the leader's connection ended to its obstacle. This must
                     // be at least the sum of both car lengths. For example, cars of 4 and 5 need a
                     // gap of 9 or more.
-                    float carLength = Vector2.Distance(pOtherCarInfo.LocationCarExited, pObstacle.Location);
-                    if (carLength < pOtherCarInfo.Car.Spec.Length + pInfoForCar.Car.Spec.Length) {
+                    float gapToObstacle = Vector2.Distance(pOtherCarInfo.LocationCarExited, pObstacle.Location);
+                    if (gapToObstacle < pOtherCarInfo.Car.Spec.Length + pInfoForCar.Car.Spec.Length) {
                         return false;
                     }
                 }
