@@ -401,7 +401,7 @@ namespace RALREVAN.WB {
         /// first half, off the sync path because 7 % 6 = 1 is not ≥ 3.
         /// </summary>
         protected bool ArePathsCompatible(SmallPointLocation eFirstIncomingPoint, TurnType eFirstTurnType, SmallPointLocation eSecondIncomingPoint, TurnType eSecondTurnType) {
-            int nIncomingPoints = 8;
+            int nIncomingPoints = (int)SmallPointLocation.END;
             int nTurnTypes = 3;
             int nTotalIntersectionComponents = nIncomingPoints * nTurnTypes;
 
