@@ -283,16 +283,16 @@ namespace RALREVAN.WB
 
         private RALREVAN.TK2D.Button CreateTabButton(SocialManager.SocialType eTabType)
         {
-            LocalSpriteDepth selectedTab;
+            LocalSpriteDepth tabDepth;
             if (this.m_eTabType_SelectedTab == eTabType)
             {
-                selectedTab = LocalSpriteDepth.SelectedTab;
+                tabDepth = LocalSpriteDepth.SelectedTab;
             }
             else
             {
-                selectedTab = LocalSpriteDepth.UnselectedTab;
+                tabDepth = LocalSpriteDepth.UnselectedTab;
             }
-            RALREVAN.TK2D.Button button = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Normal, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Pressed, null, tk2dBaseSprite.Anchor.MiddleCenter, null, null, (int) selectedTab, null, null, null, null, new Action<tk2dUIItem>(this.OnClick_Tab), base.PositionParent.transform, false);
+            RALREVAN.TK2D.Button button = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Normal, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Pressed, null, tk2dBaseSprite.Anchor.MiddleCenter, null, null, (int) tabDepth, null, null, null, null, new Action<tk2dUIItem>(this.OnClick_Tab), base.PositionParent.transform, false);
             button.SetDimensions(JSONData.Get.Menus_WB.Social.TabButtons.Size_Tabs[eTabType].V2);
             button.SetPositionXY(JSONData.Get.Menus_WB.Social.TabButtons.Pos_Tabs[eTabType].V2);
             button.ButtonInfo = (int) eTabType;
