@@ -76,43 +76,41 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// This maps the base menu's depth kinds onto the local values. Several do not match this
-        /// class's own enum values: Background resolves to 33 here while
-        /// LocalSpriteDepth.Background is 0x21, which is also 33.
+        /// This maps the base menu's depth kinds onto this class's own LocalSpriteDepth values.
         /// </summary>
         public override int ResolveLocalSpriteDepth(RALREVAN.TK2D.Menu_Base.LocalSpriteDepth eLocalSpriteDepth)
         {
             switch (eLocalSpriteDepth)
             {
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Scroller_Min:
-                    return 5;
+                    return (int) LocalSpriteDepth.Scroller_Min;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Scroller_Max:
-                    return 23;
+                    return (int) LocalSpriteDepth.Scroller_Max;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.ButtonDecal:
-                    return 27;
+                    return (int) LocalSpriteDepth.ButtonDecal;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Button:
-                    return 28;
+                    return (int) LocalSpriteDepth.Button;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Text:
-                    return 25;
+                    return (int) LocalSpriteDepth.Text;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Text_Outline:
-                    return 26;
+                    return (int) LocalSpriteDepth.Text_Outline;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Rectangle_Front:
-                    return 29;
+                    return (int) LocalSpriteDepth.Rectangle_Front;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Rectangle_Mid:
-                    return 30;
+                    return (int) LocalSpriteDepth.Rectangle_Mid;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Rectangle_Back:
-                    return 31;
+                    return (int) LocalSpriteDepth.Rectangle_Back;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Background:
-                    return 33;
+                    return (int) LocalSpriteDepth.Background;
             }
             // Any depth kind not listed above resolves to 0, the bottom of the menu's local range.
             return 0;
@@ -852,22 +850,22 @@ namespace RALREVAN.WB
                 switch (eLocalSpriteDepth)
                 {
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Border:
-                        return 0;
+                        return (int) LocalSpriteDepth.Scroller_Border;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Mask_Start:
-                        return 1;
+                        return (int) LocalSpriteDepth.Scroller_Mask_Start;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Entry_MinDepth:
-                        return 2;
+                        return (int) LocalSpriteDepth.Entry_MinDepth;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Entry_MaxDepth:
-                        return 0x10;
+                        return (int) LocalSpriteDepth.Entry_MaxDepth;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Background:
-                        return 0x11;
+                        return (int) LocalSpriteDepth.Scroller_Background;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Mask_End:
-                        return 0x12;
+                        return (int) LocalSpriteDepth.Scroller_Mask_End;
                 }
                 return 0;
             }
