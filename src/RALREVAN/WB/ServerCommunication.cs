@@ -452,9 +452,8 @@ namespace RALREVAN.WB
 		{
 			AddVisitorParams pData = new AddVisitorParams();
 			pData.VisitedId = pVisitedId._id;
-			// Both values are already int, so these casts change nothing.
-			pData.MaxVisitors = (int) nMaxVisitors;
-			pData.MaxVisitedTowns = (int) nMaxVisitedTowns;
+			pData.MaxVisitors = nMaxVisitors;
+			pData.MaxVisitedTowns = nMaxVisitedTowns;
 			yield return RALREVANEngine.Get.StartCoroutine(
 				TrackCoroutine(ConnectionManager.Get.SendRequest(
 							Ralrevan.Gameserver.Worldbuilder.Proto.WorldBuilderCommands.addVisitor,
@@ -468,10 +467,10 @@ namespace RALREVAN.WB
 		)
 		{
 			GetVisitorsParams pData = new GetVisitorsParams();
-			pData.MaxVisitors = (int) nMaxVisitors;
+			pData.MaxVisitors = nMaxVisitors;
 			// GetVisitors and GetHelpers share the getVisitors command and differ only in this
 			// flag.
-			pData.OnlyHelpers = (bool) false;
+			pData.OnlyHelpers = false;
 			yield return RALREVANEngine.Get.StartCoroutine(
 				TrackCoroutine(ConnectionManager.Get.SendRequest(
 							Ralrevan.Gameserver.Worldbuilder.Proto.WorldBuilderCommands.getVisitors,
@@ -485,10 +484,10 @@ namespace RALREVAN.WB
 		)
 		{
 			GetVisitorsParams pData = new GetVisitorsParams();
-			pData.MaxVisitors = (int) nMaxHelpers;
+			pData.MaxVisitors = nMaxHelpers;
 			// This flag makes the server query the helpers subset through the same getVisitors
 			// command.
-			pData.OnlyHelpers = (bool) true;
+			pData.OnlyHelpers = true;
 			yield return RALREVANEngine.Get.StartCoroutine(
 				TrackCoroutine(ConnectionManager.Get.SendRequest(
 							Ralrevan.Gameserver.Worldbuilder.Proto.WorldBuilderCommands.getVisitors,
@@ -502,7 +501,7 @@ namespace RALREVAN.WB
 		)
 		{
 			GetLocationsParams pData = new GetLocationsParams();
-			pData.MaxLocations = (int) nMaxLocations;
+			pData.MaxLocations = nMaxLocations;
 			yield return RALREVANEngine.Get.StartCoroutine(
 				TrackCoroutine(ConnectionManager.Get.SendRequest(
 							Ralrevan.Gameserver.Worldbuilder.Proto.WorldBuilderCommands.getLocations,
