@@ -485,7 +485,7 @@ namespace RALREVAN.WB
                 {
                     // Only the leading slot, or every slot in a parallel queue, can be hurried.
                     // onClick_HurryDisplay applies the same rule.
-                    if((int)QueueIndex == 0 || QueueSlotList.GetActionQueue().RunsInParallel)
+                    if(QueueIndex == 0 || QueueSlotList.GetActionQueue().RunsInParallel)
                     {
                         m_eSlotType = SlotType.Full_Hurryable;
                     }
@@ -561,7 +561,7 @@ namespace RALREVAN.WB
                     // Hurry is skipped for actions that are already ready to complete.
                     if (actionInfo != null && actionInfo.IsReadyToComplete() == false)
                     {
-                        if ((int)QueueIndex == 0 || m_pQueueSlotList.GetActionQueue().RunsInParallel)
+                        if (QueueIndex == 0 || m_pQueueSlotList.GetActionQueue().RunsInParallel)
                         {
                             QueueSlotList.HandleHurry(m_iQueueIndex);
                         }

@@ -967,7 +967,7 @@ public class View_ResourceOrderDetails : View
 		// only changes the wording.
 		if ( m_pText_OrderUnavailable == null )
 		{
-			m_pText_OrderUnavailable = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_Unavailable, (float)LocalSpriteDepth.Text, m_pRootObject.transform, (int)MTLTK2D.Get.CurrentRenderLayer, strUnavailabilityText );
+			m_pText_OrderUnavailable = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_Unavailable, (float)LocalSpriteDepth.Text, m_pRootObject.transform, MTLTK2D.Get.CurrentRenderLayer, strUnavailabilityText );
 		}
 		else
 		{
@@ -994,7 +994,7 @@ public class View_ResourceOrderDetails : View
 
 		if ( m_pText_Timer == null )
 		{
-			m_pText_Timer = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_Timer, (float)LocalSpriteDepth.Text, m_pRootObject.transform, (int)MTLTK2D.Get.CurrentRenderLayer, " ");
+			m_pText_Timer = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_Timer, (float)LocalSpriteDepth.Text, m_pRootObject.transform, MTLTK2D.Get.CurrentRenderLayer, " ");
 		}
 		// Filled in at once so the first frame does not show the blank placeholder.
 		RefreshTimer();
@@ -1081,7 +1081,7 @@ public class View_ResourceOrderDetails : View
 		// Created only once. SetResourceOrder does not retext it while it stays locked.
 		if ( m_pText_OrderLocked == null )
 		{
-			m_pText_OrderLocked = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_Unavailable, (float)LocalSpriteDepth.Text, m_pRootObject.transform, (int)MTLTK2D.Get.CurrentRenderLayer, strOrderLockedText );
+			m_pText_OrderLocked = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_Unavailable, (float)LocalSpriteDepth.Text, m_pRootObject.transform, MTLTK2D.Get.CurrentRenderLayer, strOrderLockedText );
 		}
 
 		JSON_AssetMap_TK2D.JSON_SlicedSpriteConfig pDetailedBackgroundConfig = pConfig.ResourceOrderDetails.SpriteConfig_CostBackgroundTrashed;
@@ -1098,7 +1098,7 @@ public class View_ResourceOrderDetails : View
 
 		if ( m_pText_OrderRequester == null )
 		{
-			m_pText_OrderRequester = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_RequesterTitleTrashed, (float)LocalSpriteDepth.Text, m_pRootObject.transform, (int)MTLTK2D.Get.CurrentRenderLayer, strName );
+			m_pText_OrderRequester = new RALREVANText( pConfig.ResourceOrderDetails.TextConfig_RequesterTitleTrashed, (float)LocalSpriteDepth.Text, m_pRootObject.transform, MTLTK2D.Get.CurrentRenderLayer, strName );
 		}
 		else
 		{
