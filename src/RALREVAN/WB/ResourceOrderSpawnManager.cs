@@ -149,15 +149,15 @@ namespace RALREVAN.WB
                         // gets ×0.9.
                         fMultiplier *= 2f - fVarianceRoll.Value;
                     }
-                    float amount = pCollection.GetResourceCount(strResourceCode) * fMultiplier;
+                    float fRewardAmount = pCollection.GetResourceCount(strResourceCode) * fMultiplier;
                     // The cast truncates toward zero. Any nonzero multiplier still yields at least
                     // 1, so a small reward is never rounded away. A multiplier of zero can give 0.
-                    int pCount = (int) amount;
+                    int iRewardCount = (int) fRewardAmount;
                     if (!Mathf.Approximately(fMultiplier, 0f))
                     {
-                        pCount = Mathf.Max(pCount, 1);
+                        iRewardCount = Mathf.Max(iRewardCount, 1);
                     }
-                    pCollectionReward.SetResourceCount(strResourceCode, pCount);
+                    pCollectionReward.SetResourceCount(strResourceCode, iRewardCount);
                 }
             }
             // Picks a random requester name index. The upper bound is Length - 1, so the range is
