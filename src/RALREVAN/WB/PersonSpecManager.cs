@@ -51,19 +51,19 @@ namespace RALREVAN.WB
                 // The parsing runs as a single task on the scene startup loop, so the lookups stay
                 // empty until that task has finished.
                 RunLoop.Task singleTask = new RunLoop.SingleRunTask(delegate {
-                    foreach (Dictionary<string, string> dictionary in dct_lst_Persons["Default"])
+                    foreach (Dictionary<string, string> dct_strProperties in dct_lst_Persons["Default"])
                     {
-                        PersonSpec item = PersonFactory.Get.CreatePersonSpec(dictionary);
-                        this.m_lst_pPersonSpecs.Add(item);
+                        PersonSpec pPersonSpec = PersonFactory.Get.CreatePersonSpec(dct_strProperties);
+                        this.m_lst_pPersonSpecs.Add(pPersonSpec);
                         // Dictionary.Add throws on a repeated UniquePersonID, so duplicate IDs
                         // under "Default" stop the load partway through.
-                        this.m_dct_strUniquePersonID_to_pPersonSpecs.Add(item.UniquePersonID, item);
-                        if (!string.IsNullOrEmpty(item.InteractiveDecoration))
+                        this.m_dct_strUniquePersonID_to_pPersonSpecs.Add(pPersonSpec.UniquePersonID, pPersonSpec);
+                        if (!string.IsNullOrEmpty(pPersonSpec.InteractiveDecoration))
                         {
                             // Several residents can share one decoration, so each decoration key
                             // maps to a list.
-                            List<PersonSpec> list = this.m_dct_strInteractiveDecoration.TryGetValueOrInsertAndReturnNew<string, List<PersonSpec>>(item.InteractiveDecoration);
-                            list.Add(item);
+                            List<PersonSpec> lst_pDecorationResidents = this.m_dct_strInteractiveDecoration.TryGetValueOrInsertAndReturnNew<string, List<PersonSpec>>(pPersonSpec.InteractiveDecoration);
+                            lst_pDecorationResidents.Add(pPersonSpec);
                         }
                     }
                 });
