@@ -25,9 +25,9 @@ namespace RALREVAN.WB
         public void AddStoredPerson(string strUniqueID)
         {
             // Each call adds a separate entry, so storing the same ID twice gives a list of two.
-            PeopleStorageData item = new PeopleStorageData();
-            item.UniqueID = strUniqueID;
-            (this.m_dct_strID_to_lst_pStorageData.TryGetValueOrInsertAndReturnNew<string, List<PeopleStorageData>>(item.UniqueID)).Add(item);
+            PeopleStorageData pStoredPerson = new PeopleStorageData();
+            pStoredPerson.UniqueID = strUniqueID;
+            (this.m_dct_strID_to_lst_pStorageData.TryGetValueOrInsertAndReturnNew<string, List<PeopleStorageData>>(pStoredPerson.UniqueID)).Add(pStoredPerson);
             // Every change asks for a world-state save so the stored residents outlive the
             // session.
             this.RequestSave();
@@ -35,9 +35,9 @@ namespace RALREVAN.WB
 
         public bool HasAutoStoredPerson(string strUniqueID)
         {
-            List<PeopleStorageData> list;
+            List<PeopleStorageData> lst_pStorageData;
             // A key whose list has been emptied by removals still counts as not stored.
-            return (this.m_dct_strID_to_lst_pStorageData.TryGetValue(strUniqueID, out list) && (list.Count > 0));
+            return (this.m_dct_strID_to_lst_pStorageData.TryGetValue(strUniqueID, out lst_pStorageData) && (lst_pStorageData.Count > 0));
         }
 
         /// <summary>
@@ -48,15 +48,15 @@ namespace RALREVAN.WB
         {
             if (iMode != 1)
             {
-                WorldStateContextData data = pMessage as WorldStateContextData;
-                PersonStorageManagerData data2 = new PersonStorageManagerData();
+                WorldStateContextData pWorldStateData = pMessage as WorldStateContextData;
+                PersonStorageManagerData pStorageData = new PersonStorageManagerData();
                 // The storage data is kept as serialized bytes inside the world-state message and
                 // parsed here.
-                data2.MergeFrom(data.PersonStorageManagerData);
-                for (int i = 0; i < data2.AutoStoredPeople.Count; i++)
+                pStorageData.MergeFrom(pWorldStateData.PersonStorageManagerData);
+                for (int i = 0; i < pStorageData.AutoStoredPeople.Count; i++)
                 {
-                    PeopleStorageData item = data2.AutoStoredPeople[i];
-                    (this.m_dct_strID_to_lst_pStorageData.TryGetValueOrInsertAndReturnNew<string, List<PeopleStorageData>>(item.UniqueID)).Add(item);
+                    PeopleStorageData pStoredPerson = pStorageData.AutoStoredPeople[i];
+                    (this.m_dct_strID_to_lst_pStorageData.TryGetValueOrInsertAndReturnNew<string, List<PeopleStorageData>>(pStoredPerson.UniqueID)).Add(pStoredPerson);
                 }
             }
         }
@@ -88,18 +88,18 @@ namespace RALREVAN.WB
         {
             if (iMode != 1)
             {
-                WorldStateContextData data = pMessage as WorldStateContextData;
-                PersonStorageManagerData data2 = new PersonStorageManagerData();
+                WorldStateContextData pWorldStateData = pMessage as WorldStateContextData;
+                PersonStorageManagerData pStorageData = new PersonStorageManagerData();
                 // All lists are flattened into one repeated field; reading groups them back by
                 // UniqueID.
                 foreach (KeyValuePair<string, List<PeopleStorageData>> pair in this.m_dct_strID_to_lst_pStorageData)
                 {
                     for (int i = 0; i < pair.Value.Count; i++)
                     {
-                        data2.AutoStoredPeople.Add(pair.Value[i]);
+                        pStorageData.AutoStoredPeople.Add(pair.Value[i]);
                     }
                 }
-                data.PersonStorageManagerData = data2.ToByteString();
+                pWorldStateData.PersonStorageManagerData = pStorageData.ToByteString();
             }
         }
     }
