@@ -67,24 +67,24 @@ namespace RALREVAN.WB
             // levels.
             long experienceRequiredForLevel = LevelRequirementsManager.Get.GetExperienceRequiredForLevel(PlayerMarketManager.Get.GetRequiredLevel(), "xp");
             List<UserInfo> friends = infoCache.Friends;
-            List<UserInfo> list2 = new List<UserInfo>(friends.Count);
+            List<UserInfo> eligibleFriends = new List<UserInfo>(friends.Count);
             // The NPC goes in before sorting; if it has no Xp value the sort moves it to the end.
             if (this.ShouldIncludeNPC())
             {
-                list2.Add(infoCache.GetNPCUserInfo());
+                eligibleFriends.Add(infoCache.GetNPCUserInfo());
             }
             int index = 0;
             while (index < friends.Count)
             {
-                UserInfo item = friends[index];
+                UserInfo friend = friends[index];
                 // Friends with no Xp value are left out.
-                if (item.Xp.HasValue && ((item.Xp.HasValue && (item.Xp.Value >= experienceRequiredForLevel))))
+                if (friend.Xp.HasValue && ((friend.Xp.HasValue && (friend.Xp.Value >= experienceRequiredForLevel))))
                 {
-                    list2.Add(item);
+                    eligibleFriends.Add(friend);
                 }
                 index++;
             }
-            this.m_lst_pFriendsUserInfo = list2;
+            this.m_lst_pFriendsUserInfo = eligibleFriends;
             this.m_lst_pFriendsUserInfo.Sort(delegate (UserInfo x, UserInfo y) {
                 if (!x.Xp.HasValue && !y.Xp.HasValue)
                 {
