@@ -174,11 +174,10 @@ namespace RALREVAN.WB
 		/// </summary>
 		public RoadPoint GetRandomPoint( Predicate<RoadObject> checkRoadFunc = null, Predicate<RoadPoint> checkPointFunc = null )
 		{
-			IEnumerable<RoadPoint> enumerator = GetRandomPoints( checkRoadFunc, checkPointFunc );
-			var enumerator2 = enumerator.GetEnumerator();
-			if ( enumerator2.MoveNext() )
+			var pPointEnumerator = GetRandomPoints( checkRoadFunc, checkPointFunc ).GetEnumerator();
+			if ( pPointEnumerator.MoveNext() )
 			{
-				return enumerator2.Current;	
+				return pPointEnumerator.Current;	
 			}
 			return null;
 		}
