@@ -30,15 +30,15 @@ namespace RALREVAN.WB
 			// loading of existing saves.
 			PlayerMarktet_LastUpdatedTime = pNode["PlayerMarktet_LastUpdatedTime"].AsInt;
 			
-			JSONArray list = pNode["CachedSales"].AsArray;
+			JSONArray pCachedSalesArray = pNode["CachedSales"].AsArray;
 			// The list is replaced rather than appended to, so deserializing twice does not
 			// duplicate sales.
-			CachedSales = new List<PlayerMarketSaleInfo.JSON_PlayerMarketSaleInfo>( list.Count );
-			for( int i = 0; i < list.Count; ++i )
+			CachedSales = new List<PlayerMarketSaleInfo.JSON_PlayerMarketSaleInfo>( pCachedSalesArray.Count );
+			for( int i = 0; i < pCachedSalesArray.Count; ++i )
 			{
 				PlayerMarketSaleInfo.JSON_PlayerMarketSaleInfo entry = new PlayerMarketSaleInfo.JSON_PlayerMarketSaleInfo();
 				
-				entry.Deserialize( list[i] );
+				entry.Deserialize( pCachedSalesArray[i] );
 				CachedSales.Add( entry );
 			}
 
