@@ -123,11 +123,11 @@ namespace RALREVAN.WB
 
 			// Ingredient Cost Transaction.
 			m_pIngredientTransaction = new ResourceCollection();
-			foreach (var val in m_dctIngredients)
+			foreach (var pIngredient in m_dctIngredients)
 			{
 				// Ingredients are stored as negative counts so this collection can be applied
 				// directly as a deduction. For example, an ingredient count of 3 is stored as -3.
-				m_pIngredientTransaction.SetResourceCount(val.Key, -val.Value);
+				m_pIngredientTransaction.SetResourceCount(pIngredient.Key, -pIngredient.Value);
 			}
 
 			// Alternate Cost.
