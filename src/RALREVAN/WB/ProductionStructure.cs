@@ -394,12 +394,10 @@ namespace RALREVAN.WB
             if (IsResourceFreeToHurry(strResource))
             {
                 bisFree = true;
-                ResourceCollection pResourceCollection = ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
-                return pResourceCollection;
+                return ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
             }
             bisFree = false;
-            ResourceCollection pResourceCollectionNotFree = ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
-            return pResourceCollectionNotFree;
+            return ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
         }
 
         public int GetTimeToFinishProducing(int iQueueIndex)
@@ -410,8 +408,7 @@ namespace RALREVAN.WB
 
         public int GetMomentOfProductionCompletion(int iQueueIndex)
         {
-            int iMoment = ActionQueue.GetQueueSlot(iQueueIndex).QueueableAction.GetQueueableActionInfo().MomentOfCompletion;
-            return iMoment;
+            return ActionQueue.GetQueueSlot(iQueueIndex).QueueableAction.GetQueueableActionInfo().MomentOfCompletion;
         }
 
         public string GetResourceBeingProduced(int iQueueIndex)
