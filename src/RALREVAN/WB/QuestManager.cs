@@ -284,8 +284,7 @@ namespace RALREVAN.WB
         // gets the quest with the given string
         public Quest GetQuest(string strQuestID)
         {
-            Quest pQuest = m_dct_strQuestID_to_pQuest.TryGetValueOrReturnDefault(strQuestID);
-            return pQuest;
+            return m_dct_strQuestID_to_pQuest.TryGetValueOrReturnDefault(strQuestID);
         }
 
         // returns false if not found
