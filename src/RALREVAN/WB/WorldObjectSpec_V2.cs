@@ -246,8 +246,7 @@ namespace RALREVAN.WB
             public int GetResolvedMicroOrder( int iUnresolvedMicroOrderIndex, int iNanoOrderIndex )
             {
                 int iNanoStep = m_dct_iUnresolvedMicroOrderIndex_to_iNumNanoOrders[ iUnresolvedMicroOrderIndex ] - 1 - iNanoOrderIndex;
-                int iResolvedMicroOrder = m_dct_iUnresolvedMicroOrderIndex_to_iResolvedMicroOrderIndex[ iUnresolvedMicroOrderIndex ] + iNanoStep;
-                return iResolvedMicroOrder;
+                return m_dct_iUnresolvedMicroOrderIndex_to_iResolvedMicroOrderIndex[ iUnresolvedMicroOrderIndex ] + iNanoStep;
             }
 
             /// <summary>
