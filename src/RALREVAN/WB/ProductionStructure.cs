@@ -387,16 +387,16 @@ namespace RALREVAN.WB
         /// Both branches return the same spec cost. Only the free flag differs, and callers zero
         /// the hc amount when it is set.
         /// </summary>
-        public ResourceCollection GetHurryCost(int iQueueIndex, out bool bisFree)
+        public ResourceCollection GetHurryCost(int iQueueIndex, out bool bIsFree)
         {
             string strResource = GetResourceBeingProduced(iQueueIndex);
 
             if (IsResourceFreeToHurry(strResource))
             {
-                bisFree = true;
+                bIsFree = true;
                 return ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
             }
-            bisFree = false;
+            bIsFree = false;
             return ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
         }
 
