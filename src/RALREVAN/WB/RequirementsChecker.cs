@@ -100,8 +100,8 @@ namespace RALREVAN.WB
             }
             else if (strExpression.Contains("HasChangedWorldName"))
             {
-                bool b = IdentityManager.Get.UserHasChangedName;
-                return b.ToString();
+                bool bHasChangedName = IdentityManager.Get.UserHasChangedName;
+                return bHasChangedName.ToString();
             }
             else if (strExpression.Contains("BuildingLevel"))
             {
@@ -112,8 +112,8 @@ namespace RALREVAN.WB
                 {
                     return "0";
                 }
-                int i = pBuildingObject.Level;
-                return i.ToString();
+                int iLevel = pBuildingObject.Level;
+                return iLevel.ToString();
             }
             else if (strExpression.Contains("BuildingSubLevel"))
             {
@@ -122,8 +122,8 @@ namespace RALREVAN.WB
                 {
                     return "0";
                 }
-                int i = pBuildingObject.SubLevelSteps;
-                return i.ToString();
+                int iSubLevelSteps = pBuildingObject.SubLevelSteps;
+                return iSubLevelSteps.ToString();
             }
             else if (strExpression.Contains("BuildingUpgradeOrder"))
             {
@@ -150,8 +150,8 @@ namespace RALREVAN.WB
             {
                 // Converts the bool to "1" or "0", unlike the other bool terms, which return
                 // "True" or "False".
-                int i = System.Convert.ToInt32(DirectorScriptRunner.Get.IsCharacterDialogActive(strParameters));
-                return i.ToString();
+                int iIsDialogActive = System.Convert.ToInt32(DirectorScriptRunner.Get.IsCharacterDialogActive(strParameters));
+                return iIsDialogActive.ToString();
             }
             else if (strExpression.Contains("IsMenuOpen"))
             {
@@ -165,8 +165,8 @@ namespace RALREVAN.WB
                 {
                     int iInventoryID = TutorialManager.Get.GetInventoryIDForInventoryFullMessage();
                     // The message counts only for inventory IDs 0 and 1.
-                    bool b = iInventoryID == 0 || iInventoryID == 1; // Important! Hardcoded.
-                    return b.ToString();
+                    bool bIsDepotOrWarehouse = iInventoryID == 0 || iInventoryID == 1; // Important! Hardcoded.
+                    return bIsDepotOrWarehouse.ToString();
                 }
                 else
                 {
