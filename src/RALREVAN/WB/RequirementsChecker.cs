@@ -221,9 +221,7 @@ namespace RALREVAN.WB
         private string GetMenuFromParameters(string strParameters)
         {
             string[] asParameters = strParameters.Split(new char[] { ',' });
-            string s = asParameters[0];
-
-            return s;
+            return asParameters[0];
         }
     }
 }
