@@ -121,12 +121,12 @@ namespace RALREVAN.WB
     }
 
     /// <summary>
-    /// Mode 1 saves nothing for this manager. Only the home-world copy is serialised; the foreign
+    /// Lean mode saves nothing for this manager. Only the home-world copy is serialised; the foreign
     /// copy is never written here.
     /// </summary>
     public void WriteToRestoreCode(IMessage pMessage, int iMode)
     {
-      if (iMode == 1)
+      if (iMode == (int)RestoreCodeMode.Lean)
       {
         return;
       }
@@ -147,7 +147,7 @@ namespace RALREVAN.WB
     /// </summary>
     public void ReadFromRestoreCode(IMessage pMessage, int iMode)
     {
-      if (iMode == 1)
+      if (iMode == (int)RestoreCodeMode.Lean)
       {
         return;
       }

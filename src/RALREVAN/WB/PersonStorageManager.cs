@@ -41,12 +41,12 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// Mode 1 is skipped on both read and write, so that mode neither loads nor saves storage
+        /// Lean mode is skipped on both read and write, so that mode neither loads nor saves storage
         /// data.
         /// </summary>
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode != 1)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 WorldStateContextData pWorldStateData = pMessage as WorldStateContextData;
                 PersonStorageManagerData pStorageData = new PersonStorageManagerData();
@@ -86,7 +86,7 @@ namespace RALREVAN.WB
 
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode != 1)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 WorldStateContextData pWorldStateData = pMessage as WorldStateContextData;
                 PersonStorageManagerData pStorageData = new PersonStorageManagerData();

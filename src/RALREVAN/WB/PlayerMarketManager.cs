@@ -110,7 +110,7 @@ namespace RALREVAN.WB
         /// </summary>
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             PlayerMarketManager_WorldBuilderData pData = pMessage as PlayerMarketManager_WorldBuilderData;
@@ -133,7 +133,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             PlayerMarketManager_WorldBuilderData pData = pMessage as PlayerMarketManager_WorldBuilderData;

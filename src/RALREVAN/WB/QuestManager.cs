@@ -25,8 +25,8 @@ namespace RALREVAN.WB
         //////////////////////////////////////////////////////////////
         public void WriteToRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
         {
-            // Mode 1 writes no quest data at all, leaving the field unset.
-            if (iMode == 1)
+            // Lean mode writes no quest data at all, leaving the field unset.
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -44,8 +44,8 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(Google.Protobuf.IMessage pMessage, int iMode)
         {
-            // Matches the writer: mode 1 has no quest data to read.
-            if (iMode == 1)
+            // Matches the writer: lean mode has no quest data to read.
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }

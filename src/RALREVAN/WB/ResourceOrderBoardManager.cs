@@ -59,12 +59,12 @@ namespace RALREVAN.WB
 
 		public void WriteToRestoreCode( IMessage pMessage, int iMode )
 		{
-			if( iMode == 1 )
+			if( iMode == (int)RestoreCodeMode.Lean )
 			{
 				return;
 			}
 
-			// Restore codes use mode 1 for nothing here, so neither writing nor reading touches
+			// Restore codes use lean mode for nothing here, so neither writing nor reading touches
 			// the board data in that mode.
 			ResourceOrdersContextData	pResourceOrdersContextData = pMessage as ResourceOrdersContextData;
 			var							pResourceOrderBoardManager_WorldBuilderData = new ResourceOrderBoardManager_WorldBuilderData();
@@ -84,7 +84,7 @@ namespace RALREVAN.WB
 
 		public void ReadFromRestoreCode( IMessage pMessage, int iMode )
 		{
-			if( iMode == 1 )
+			if( iMode == (int)RestoreCodeMode.Lean )
 			{
 				return;
 			}

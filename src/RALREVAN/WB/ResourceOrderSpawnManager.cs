@@ -37,11 +37,11 @@ namespace RALREVAN.WB
 
         /// <summary>
         /// Writes the spawn counts as two parallel lists, keys and counts in the same order, then
-        /// stores them as a nested byte string. Mode 1 writes nothing.
+        /// stores them as a nested byte string. Lean mode writes nothing.
         /// </summary>
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode != 1)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 // An 'as' cast gives null for any other message type, so the assignment below
                 // would throw. The caller must pass a ResourceOrdersContextData.
@@ -62,7 +62,7 @@ namespace RALREVAN.WB
         /// </summary>
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode != 1)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 ResourceOrdersContextData pContextData = pMessage as ResourceOrdersContextData;
                 ResourceOrderSpawnManager_WorldBuilderData pSpawnData = new ResourceOrderSpawnManager_WorldBuilderData();

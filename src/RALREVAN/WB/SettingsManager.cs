@@ -44,9 +44,9 @@ namespace RALREVAN.WB
         // ---------------------------------------------------
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            // Mode 1 writes nothing, so SettingsManagerData keeps whatever the message already
+            // Lean mode writes nothing, so SettingsManagerData keeps whatever the message already
             // held.
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }
@@ -73,8 +73,8 @@ namespace RALREVAN.WB
         // ---------------------------------------------------
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            // Mode 1 reads nothing, so the current setting survives the restore unchanged.
-            if (iMode == 1)
+            // Lean mode reads nothing, so the current setting survives the restore unchanged.
+            if (iMode == (int)RestoreCodeMode.Lean)
             {
                 return;
             }

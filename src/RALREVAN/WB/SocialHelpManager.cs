@@ -47,9 +47,9 @@ namespace RALREVAN.WB
 		//! Add all the data required for the social help manager in this component to the code.
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			// Mode 1 writes nothing, so the restore code keeps whatever SocialHelpManagerData it
+			// Lean mode writes nothing, so the restore code keeps whatever SocialHelpManagerData it
 			// already held.
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 			
 			// The "as" cast gives null for any other message type, and the assignment at the end
@@ -96,7 +96,7 @@ namespace RALREVAN.WB
 		{
 			// Must match the mode skipped in WriteToRestoreCode, or the reader would parse data
 			// that was never written.
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 				return;
 			
 			MiscForeignWorldContextData pForeignWorldContextData = (pMessage as MiscForeignWorldContextData);

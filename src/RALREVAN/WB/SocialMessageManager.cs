@@ -91,7 +91,7 @@ namespace RALREVAN.WB
         #region Save Data
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             SocialMessageManager_WorldBuilderData pData = pMessage as SocialMessageManager_WorldBuilderData;
@@ -103,7 +103,7 @@ namespace RALREVAN.WB
 
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode == 1)
+            if (iMode == (int)RestoreCodeMode.Lean)
                 return;
 
             SocialMessageManager_WorldBuilderData pData = pMessage as SocialMessageManager_WorldBuilderData;

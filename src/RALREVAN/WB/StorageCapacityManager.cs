@@ -55,8 +55,8 @@ namespace RALREVAN.WB
         }
 
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode) {
-            // Mode 1 reads nothing.
-            if(iMode == 1) {
+            // Lean mode reads nothing.
+            if(iMode == (int)RestoreCodeMode.Lean) {
                 return;
             }
 

@@ -53,8 +53,8 @@ namespace RALREVAN.WB
         //collapses data to protobuffer
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            // Mode 1 writes nothing, so this feature's data is left out of that save.
-            if(iMode == 1) return;
+            // Lean mode writes nothing, so this feature's data is left out of that save.
+            if(iMode == (int)RestoreCodeMode.Lean) return;
             ResourceOrdersContextData data = pMessage as ResourceOrdersContextData;
             TimedCargoShipmentPortManager_WorldBuilderData protobufManager = new TimedCargoShipmentPortManager_WorldBuilderData();
             foreach(KeyValuePair<string, TimedCargoShipmentPort> pair in m_dct_strPortContext_to_pTimedCargoShipmentPort)
@@ -70,7 +70,7 @@ namespace RALREVAN.WB
         //unzips data from protobuffer
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if(iMode == 1) return;
+            if(iMode == (int)RestoreCodeMode.Lean) return;
             ResourceOrdersContextData data = pMessage as ResourceOrdersContextData;
             TimedCargoShipmentPortManager_WorldBuilderData protobufManager = new TimedCargoShipmentPortManager_WorldBuilderData();
             // Contexts and shipments are read back by the same index, so both lists must have the

@@ -37,7 +37,7 @@ namespace RALREVAN.WB
         //protobuff write function
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if(iMode == 1) return;
+            if(iMode == (int)RestoreCodeMode.Lean) return;
             ResourceOrdersContextData data = pMessage as ResourceOrdersContextData;
             TimedCargoShipmentSpawner_WorldBuilderData protobufManager =new TimedCargoShipmentSpawner_WorldBuilderData();
             foreach(KeyValuePair<string, int> pair in m_dct_strPortContext_to_iNextShipmentID)
@@ -51,7 +51,7 @@ namespace RALREVAN.WB
         //protobuff read function
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if(iMode == 1) return;
+            if(iMode == (int)RestoreCodeMode.Lean) return;
             ResourceOrdersContextData data = pMessage as ResourceOrdersContextData;
             TimedCargoShipmentSpawner_WorldBuilderData protobufManager = new TimedCargoShipmentSpawner_WorldBuilderData();
             protobufManager.MergeFrom(data.TimedCargoShipmentSpawnerData);

@@ -58,7 +58,7 @@ namespace RALREVAN.WB
 		#region GameSave.Misc_ForeignWorld Stuff
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -80,7 +80,7 @@ namespace RALREVAN.WB
 		{
 			// History is only restored while in the home world, so loading a foreign world leaves
 			// the buffer untouched.
-			if (iMode == 1 || !GameLogic.Get.IsInHomeWorld())
+			if (iMode == (int)RestoreCodeMode.Lean || !GameLogic.Get.IsInHomeWorld())
 			{
 				return;
 			}
@@ -104,7 +104,7 @@ namespace RALREVAN.WB
 		#region GameSave.Misc Stuff
 		public void ReadFromRestoreCode_Legacy(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1 || !GameLogic.Get.IsInHomeWorld())
+			if (iMode == (int)RestoreCodeMode.Lean || !GameLogic.Get.IsInHomeWorld())
 			{
 				return;
 			}

@@ -32,7 +32,7 @@ namespace RALREVAN.WB
 		#region GameSave
 		public void WriteToRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
@@ -54,7 +54,7 @@ namespace RALREVAN.WB
 		}
 		public void ReadFromRestoreCode(IMessage pMessage, int iMode)
 		{
-			if (iMode == 1)
+			if (iMode == (int)RestoreCodeMode.Lean)
 			{
 				return;
 			}
