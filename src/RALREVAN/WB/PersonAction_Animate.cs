@@ -62,7 +62,7 @@ public class PersonAction_Animate : PersonAction {
 	}
 
 	public override int GetActionTypeID() {
-		return(7);
+		return((int)PersonActionType.Animate);
 	}
 
 	/// <summary>

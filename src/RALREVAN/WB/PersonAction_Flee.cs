@@ -195,8 +195,7 @@ namespace RALREVAN.WB
 		===============================================================*/
 		public override int GetActionTypeID()
 		{
-			// Flee is 1. The other actions here use 2 to 6, so each class returns its own id.
-			return 1;
+			return (int)PersonActionType.Flee;
 		}
 
 		/*===============================================================

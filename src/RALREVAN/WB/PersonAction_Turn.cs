@@ -153,8 +153,7 @@ namespace RALREVAN.WB
 		===============================================================*/
 		public override int GetActionTypeID()
 		{
-			// Turn is 2.
-			return 2;
+			return (int)PersonActionType.Turn;
 		}
 
 		/*===============================================================

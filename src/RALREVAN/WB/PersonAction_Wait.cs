@@ -88,8 +88,7 @@ namespace RALREVAN.WB
 		===============================================================*/
 		public override int GetActionTypeID()
 		{
-			// Wait is 3.
-			return 3;
+			return (int)PersonActionType.Wait;
 		}
 
 		/*===============================================================

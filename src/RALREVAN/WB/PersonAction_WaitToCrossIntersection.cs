@@ -120,8 +120,7 @@ namespace RALREVAN.WB
     ===============================================================*/
     public override int GetActionTypeID()
     {
-      // WaitToCrossIntersection is 4.
-      return 4;
+      return (int)PersonActionType.WaitToCrossIntersection;
     }
 
     /*===============================================================

@@ -151,8 +151,7 @@ namespace RALREVAN.WB
 		===============================================================*/
 		public override int GetActionTypeID()
 		{
-			// Walk is 5.
-			return 5;
+			return (int)PersonActionType.Walk;
 		}
 
 		/*===============================================================

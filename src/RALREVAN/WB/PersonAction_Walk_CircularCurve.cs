@@ -263,8 +263,7 @@ namespace RALREVAN.WB
 		===============================================================*/
 		public override int GetActionTypeID()
 		{
-			// The circular walk is 6.
-			return 6;
+			return (int)PersonActionType.Walk_CircularCurve;
 		}
 
 		/*===============================================================

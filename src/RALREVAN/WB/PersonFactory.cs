@@ -59,13 +59,13 @@ namespace RALREVAN.WB
     {
       switch (iPersonActionType)
       {
-        case 0: return new PersonAction_CrossIntersection(pPerson, pBytes);
-        case 1: return new PersonAction_Flee(pPerson, pBytes);
-        case 2: return new PersonAction_Turn(pPerson, pBytes);
-        case 3: return new PersonAction_Wait(pPerson, pBytes);
-        case 4: return new PersonAction_WaitToCrossIntersection(pPerson, pBytes);
-        case 5: return new PersonAction_Walk(pPerson, pBytes);
-        case 6: return new PersonAction_Walk_CircularCurve(pPerson, pBytes);
+        case (int)PersonActionType.CrossIntersection: return new PersonAction_CrossIntersection(pPerson, pBytes);
+        case (int)PersonActionType.Flee: return new PersonAction_Flee(pPerson, pBytes);
+        case (int)PersonActionType.Turn: return new PersonAction_Turn(pPerson, pBytes);
+        case (int)PersonActionType.Wait: return new PersonAction_Wait(pPerson, pBytes);
+        case (int)PersonActionType.WaitToCrossIntersection: return new PersonAction_WaitToCrossIntersection(pPerson, pBytes);
+        case (int)PersonActionType.Walk: return new PersonAction_Walk(pPerson, pBytes);
+        case (int)PersonActionType.Walk_CircularCurve: return new PersonAction_Walk_CircularCurve(pPerson, pBytes);
       }
 
       return null;
