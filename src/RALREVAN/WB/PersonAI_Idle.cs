@@ -22,7 +22,7 @@ namespace RALREVAN.WB
 
 		protected override int GetAITypeID()
 		{
-			return 2;
+			return (int)PersonAIType.Idle;
 		}
 
 		protected override bool ShouldSaveActions()

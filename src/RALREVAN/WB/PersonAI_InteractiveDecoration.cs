@@ -349,7 +349,7 @@ public abstract class PersonAI_InteractiveDecoration : PersonAI {
     }
 
     protected override int GetAITypeID() {
-        return(7);
+        return((int)PersonAIType.InteractiveDecoration);
     }
 
     protected override bool ShouldSaveActions() {

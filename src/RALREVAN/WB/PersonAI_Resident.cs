@@ -167,7 +167,7 @@ public class PersonAI_Resident : PersonAI_HasCar {
     }
 
     protected override int GetAITypeID() {
-        return(6);
+        return((int)PersonAIType.Resident);
     }
 
     protected override bool ShouldSaveActions() {

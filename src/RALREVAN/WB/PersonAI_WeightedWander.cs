@@ -38,7 +38,7 @@ public class PersonAI_WeightedWander : PersonAI {
 	}
 
     protected override int GetAITypeID() {
-        return(5);
+        return((int)PersonAIType.WeightedWander);
     }
 
     protected override bool ShouldSaveActions() {
