@@ -56,33 +56,33 @@ namespace RALREVAN.WB
 
             for (int i = 0; i < questManagerData.Quests.Count; i++)
             {
-                Quest q = new Quest(iMode, questManagerData.Quests[i]);
+                Quest pRestoredQuest = new Quest(iMode, questManagerData.Quests[i]);
 
                 // Saved quests whose ID is not among the current specs are dropped.
                 // CreateQuestsFromQuestSpecs must therefore have run first, or nothing is
                 // restored.
-                if (m_dct_strQuestID_to_pQuest.ContainsKey(q.Spec.QuestID))
+                if (m_dct_strQuestID_to_pQuest.ContainsKey(pRestoredQuest.Spec.QuestID))
                 {
-                    m_dct_strQuestID_to_pQuest[q.Spec.QuestID] = q;
+                    m_dct_strQuestID_to_pQuest[pRestoredQuest.Spec.QuestID] = pRestoredQuest;
 
                     // The old entry is removed from every status bucket, because its previous
                     // status is not known here.
                     foreach (QuestStatus status in Enum.GetValues(typeof(QuestStatus)))
                     {
-                        m_dct_eQuestStatus_to_dct_strQuestID_to_pQuest.TryGetValueOrInsertAndReturnNew(status).Remove(q.Spec.QuestID);
+                        m_dct_eQuestStatus_to_dct_strQuestID_to_pQuest.TryGetValueOrInsertAndReturnNew(status).Remove(pRestoredQuest.Spec.QuestID);
                     }
 
-                    m_dct_eQuestStatus_to_dct_strQuestID_to_pQuest.TryGetValueOrInsertAndReturnNew(q.Status)[q.Spec.QuestID] = q;
+                    m_dct_eQuestStatus_to_dct_strQuestID_to_pQuest.TryGetValueOrInsertAndReturnNew(pRestoredQuest.Status)[pRestoredQuest.Spec.QuestID] = pRestoredQuest;
 
                     int iCount = m_lst_pQuests.Count;
                     for (int j = 0; j < iCount; j++)
                     {
                         Quest pCompare = m_lst_pQuests[j];
-                        if (pCompare.Spec.QuestID == q.Spec.QuestID)
+                        if (pCompare.Spec.QuestID == pRestoredQuest.Spec.QuestID)
                         {
                             // The list entry is replaced in place, so the list order stays the
                             // spec order.
-                            m_lst_pQuests[j] = q;
+                            m_lst_pQuests[j] = pRestoredQuest;
                             break;
                         }
                     }
