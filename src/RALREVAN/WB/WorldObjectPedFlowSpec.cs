@@ -587,17 +587,17 @@ namespace RALREVAN.WB
 		public void SetPointCanSpawnPedForDefaultPhase(int iPointID, bool bCanSpawnPed) {
 			PhaseData pPhaseData = GetPhaseData(WorldObject.Phase.L1);
 			var lst_Points = pPhaseData.lst_pPointSpecs;
-			// Throws for an id beyond the list. For an id that was cleared, p is null and
+			// Throws for an id beyond the list. For an id that was cleared, pPointSpec is null and
 			// SetCanSpawnPed throws only after the spawn list has been changed.
-			WorldObjectPedFlowPointSpec p = lst_Points[iPointID];
+			WorldObjectPedFlowPointSpec pPointSpec = lst_Points[iPointID];
 			if(bCanSpawnPed) {
 				// Throws if the spawn list was never created, and adds a duplicate if the point is
 				// already in it.
-				pPhaseData.lst_pPointSpecs_ThatCanSpawnPeds.Add(p);
+				pPhaseData.lst_pPointSpecs_ThatCanSpawnPeds.Add(pPointSpec);
 			} else {
-				pPhaseData.lst_pPointSpecs_ThatCanSpawnPeds.Remove(p);
+				pPhaseData.lst_pPointSpecs_ThatCanSpawnPeds.Remove(pPointSpec);
 			}
-			p.SetCanSpawnPed(bCanSpawnPed);
+			pPointSpec.SetCanSpawnPed(bCanSpawnPed);
 		}
 		#endregion
 
