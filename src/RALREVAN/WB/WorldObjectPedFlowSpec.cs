@@ -569,14 +569,14 @@ namespace RALREVAN.WB
 		/// Registers two opposite one-way paths with the same weight, so each direction is removed
 		/// on its own by the Remove methods.
 		/// </summary>
-		public void ForRoadCreateTwoWayPathFromNodeSpecs_LinearPath(WorldObjectPedFlowNodeSpec pNodeSpec1, WorldObjectPedFlowNodeSpec pNodeSpec2, int iWeight = 1, bool bCrossesdRoad = false) {
+		public void ForRoadCreateTwoWayPathFromNodeSpecs_LinearPath(WorldObjectPedFlowNodeSpec pNodeSpec1, WorldObjectPedFlowNodeSpec pNodeSpec2, int iWeight = 1, bool bCrossesRoad = false) {
 			// 1 to 2
-			this.RegisterPathOnDefaultPhase(new WorldObjectPedFlowPathSpec(pNodeSpec1, pNodeSpec2, iWeight, bCrossesdRoad));
+			this.RegisterPathOnDefaultPhase(new WorldObjectPedFlowPathSpec(pNodeSpec1, pNodeSpec2, iWeight, bCrossesRoad));
 
 			// 2 to 1
-			this.RegisterPathOnDefaultPhase(new WorldObjectPedFlowPathSpec(pNodeSpec2, pNodeSpec1, iWeight, bCrossesdRoad));
+			this.RegisterPathOnDefaultPhase(new WorldObjectPedFlowPathSpec(pNodeSpec2, pNodeSpec1, iWeight, bCrossesRoad));
 		}
-		public void ForRoadCreateTwoWayPathFromNodeSpecs_CircularPath(WorldObjectPedFlowNodeSpec pNodeSpec1, WorldObjectPedFlowNodeSpec pNodeSpec2, float fRadius, Vector2 vGridLocation_ControlPoint, int iWeight = 1, bool bCrossesdRoad = false) {
+		public void ForRoadCreateTwoWayPathFromNodeSpecs_CircularPath(WorldObjectPedFlowNodeSpec pNodeSpec1, WorldObjectPedFlowNodeSpec pNodeSpec2, float fRadius, Vector2 vGridLocation_ControlPoint, int iWeight = 1, bool bCrossesRoad = false) {
 			// Both directions share one control point and radius.
 			this.RegisterPathOnDefaultPhase(new WorldObjectPedFlowPathSpec(pNodeSpec1, pNodeSpec2, fRadius, vGridLocation_ControlPoint, iWeight, false));
 
