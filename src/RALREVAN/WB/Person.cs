@@ -314,10 +314,10 @@ namespace RALREVAN.WB
             if(InteractiveDecorationInstanceID == -1 || GameLogic.Get.IsInHomeWorld() == false)
                 return false;
 
-            var inte = InteractiveDecorationStructureManager.Get.GetInteractiveDecorationStructure(InteractiveDecorationInstanceID);
-            if (inte.IsFulfilledAndWaiting(this.m_iInteractiveDecorationSlot))
+            var pDecorationStructure = InteractiveDecorationStructureManager.Get.GetInteractiveDecorationStructure(InteractiveDecorationInstanceID);
+            if (pDecorationStructure.IsFulfilledAndWaiting(this.m_iInteractiveDecorationSlot))
             {
-                inte.ClaimReward(this.m_iInteractiveDecorationSlot);
+                pDecorationStructure.ClaimReward(this.m_iInteractiveDecorationSlot);
                 return true;
             }
 
@@ -752,8 +752,8 @@ namespace RALREVAN.WB
                 {
                     
                     Vector2 tLocalPosition = pWalkableObject.WorldToLocal(m_vGridLocation);
-                    Vector2i pSize = pWalkableObject.GetCurrentSize();
-                    float fMaxDepth = pSize.x + pSize.y;
+                    Vector2i vSize = pWalkableObject.GetCurrentSize();
+                    float fMaxDepth = vSize.x + vSize.y;
 
                     if(pWalkableObject is RoadObject)
                     {
