@@ -204,15 +204,15 @@ namespace RALREVAN.WB
                 }
 
                 int iIndexToSplit = Math.GetRandomValueInRange(0, lst_pItemIndicesThatCanBeSplit.Count - 1);
-                ItemGroup thingToSplit = lst_pItemIndicesThatCanBeSplit[iIndexToSplit];
+                ItemGroup pGroupToSplit = lst_pItemIndicesThatCanBeSplit[iIndexToSplit];
                 // Splitting leaves the group's total unchanged. For example, a count of 5 with a
                 // move of 2 leaves groups of 2 and 3.
-                int iAmountToMove = Math.GetRandomValueInRange(1, thingToSplit.Count - 1);
+                int iAmountToMove = Math.GetRandomValueInRange(1, pGroupToSplit.Count - 1);
 
-                lst_pItemGroup.Add(new ItemGroup(thingToSplit.Time, thingToSplit.Count - iAmountToMove));
+                lst_pItemGroup.Add(new ItemGroup(pGroupToSplit.Time, pGroupToSplit.Count - iAmountToMove));
 
-                thingToSplit.Count = iAmountToMove;
-                dct_iTimeInMinutes_to_iNumGroupsAdded[thingToSplit.Time]++;
+                pGroupToSplit.Count = iAmountToMove;
+                dct_iTimeInMinutes_to_iNumGroupsAdded[pGroupToSplit.Time]++;
             }
 
             // Make a copy of the time->product info so we don't accidentally clear our base data. We need to remove the
@@ -230,14 +230,14 @@ namespace RALREVAN.WB
             foreach (ItemGroup pItemGroup in lst_pItemGroup)
             {
                 // randomly select from the pool of possible goods
-                int iImdex = Math.GetRandomValueInRange(0, dct_iEstimatedTotalProductionMinutes_to_lst_pUnlockedGoods_Copy[pItemGroup.Time].Count - 1);
-                ProductionGoodSpec pThing = dct_iEstimatedTotalProductionMinutes_to_lst_pUnlockedGoods_Copy[pItemGroup.Time][iImdex];
+                int iIndex = Math.GetRandomValueInRange(0, dct_iEstimatedTotalProductionMinutes_to_lst_pUnlockedGoods_Copy[pItemGroup.Time].Count - 1);
+                ProductionGoodSpec pGoodSpec = dct_iEstimatedTotalProductionMinutes_to_lst_pUnlockedGoods_Copy[pItemGroup.Time][iIndex];
 
                 // subtract that thing from the user hand
-                pResourceCollection_Result.SetResourceCount(pThing.ID, -pItemGroup.Count);
+                pResourceCollection_Result.SetResourceCount(pGoodSpec.ID, -pItemGroup.Count);
 
                 // remove that item from the pool of possibilities so that we lessen the chance of receiving the same item twice
-                dct_iEstimatedTotalProductionMinutes_to_lst_pUnlockedGoods_Copy[pItemGroup.Time].RemoveAt(iImdex);
+                dct_iEstimatedTotalProductionMinutes_to_lst_pUnlockedGoods_Copy[pItemGroup.Time].RemoveAt(iIndex);
             }
 
             return pResourceCollection_Result;
