@@ -218,8 +218,8 @@ namespace RALREVAN.WB
       public LinkedList<HashSet<string>> GetRecentOrders_Creation_Building(int iUniqueBuildingInstanceID)
       {
          // Returns null for a building with no creation history.
-         RecencyBuffer<HashSet<string>> rb_pRecentOrders_Creation_Buildingf = m_dct_iUniqueBuildingInstanceID_to_rb_pRecentOrders_Creation_Building.TryGetValueOrReturnDefault(iUniqueBuildingInstanceID);
-         return rb_pRecentOrders_Creation_Buildingf == null ? null : rb_pRecentOrders_Creation_Buildingf.List;
+         RecencyBuffer<HashSet<string>> rb_pBuildingOrderHistory = m_dct_iUniqueBuildingInstanceID_to_rb_pRecentOrders_Creation_Building.TryGetValueOrReturnDefault(iUniqueBuildingInstanceID);
+         return rb_pBuildingOrderHistory == null ? null : rb_pBuildingOrderHistory.List;
       }
 
       void RequestSave() // helper method
