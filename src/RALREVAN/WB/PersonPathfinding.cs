@@ -765,17 +765,17 @@ namespace RALREVAN.WB
             int iIndex;
             // A return value other than NotCloser means the step joins or replaces an entry in the
             // search.
-            LocationResolution iRes = ResolveLocationWeight(vWorldLocation, fDistance, OBJECT_PATH, out iIndex);
+            LocationResolution eResolution = ResolveLocationWeight(vWorldLocation, fDistance, OBJECT_PATH, out iIndex);
 
             // Don't add to the open list if we don't have to
-            if (iRes == LocationResolution.NotCloser)
+            if (eResolution == LocationResolution.NotCloser)
             {
                 return false;
             }
 
             ObjectSearchStep tNewStep = new ObjectSearchStep(pWorldObject, pCurrentStep.PoolIndex, iStepWeight);
 
-            if (iRes == LocationResolution.AddNewStep)
+            if (eResolution == LocationResolution.AddNewStep)
             {
                 int iStepIndex = s_pool_tObjectSearchSteps.RegisterStruct(tNewStep);
                 AddNewOpenStep(fDistance, iStepIndex);
@@ -784,7 +784,7 @@ namespace RALREVAN.WB
                 CheckOpenStepCapacity();
                 CheckLocationDataCapacity();
             }
-            else if (iRes == LocationResolution.UpdateStep)
+            else if (eResolution == LocationResolution.UpdateStep)
             {
                 // Update the step in the pool for retrieval later
                 tNewStep.PoolIndex = iIndex;
@@ -1009,23 +1009,23 @@ namespace RALREVAN.WB
             float fDistance = fManhattanDistance + iStepWeight;
 
             int iIndex;
-            LocationResolution iRes = ResolveLocationWeight(vNextLocation, fDistance, NODE_PATH, out iIndex);
+            LocationResolution eResolution = ResolveLocationWeight(vNextLocation, fDistance, NODE_PATH, out iIndex);
 
             // Don't add to the open list if we don't have to
-            if (iRes == LocationResolution.NotCloser)
+            if (eResolution == LocationResolution.NotCloser)
             {
                 return false;
             }
 
             NodeSearchStep tNewStep = new NodeSearchStep(tNodeSpec, vNextLocation, pPathObject, pPath, tCurrentStep.PoolIndex, iStepWeight);
 
-            if (iRes == LocationResolution.AddNewStep)
+            if (eResolution == LocationResolution.AddNewStep)
             {
                 int iStepIndex = s_pool_tNodeSearchSteps.RegisterStruct(tNewStep);
                 AddNewOpenStep(fDistance, iStepIndex);
                 s_lst_tLocationData.Add(new LocationData(vNextLocation, fDistance, iStepIndex));
             }
-            else if (iRes == LocationResolution.UpdateStep)
+            else if (eResolution == LocationResolution.UpdateStep)
             {
                 // Update the step in the pool for retrieval later
                 tNewStep.PoolIndex = iIndex;
