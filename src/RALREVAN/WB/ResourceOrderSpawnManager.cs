@@ -123,8 +123,8 @@ namespace RALREVAN.WB
                         // Math.Abs is used because required counts may be stored as negative
                         // amounts. For example, 3 of a good with a base reward of 10 sc gives 30
                         // sc.
-                        long pCount = baseReward.GetResourceCount(strRewardCode) * Math.Abs(pCollectionRequired.GetResourceCount(strGoodCode));
-                        pCollection.AddResourceCount(strRewardCode, pCount);
+                        long iRewardCount = baseReward.GetResourceCount(strRewardCode) * Math.Abs(pCollectionRequired.GetResourceCount(strGoodCode));
+                        pCollection.AddResourceCount(strRewardCode, iRewardCount);
                     }
                 }
                 pCollectionReward = new ResourceCollection();
