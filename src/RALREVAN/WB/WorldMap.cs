@@ -198,8 +198,8 @@ namespace RALREVAN.WB
 							}
 							else if (strOpt.StartsWith ("struc="))
 							{
-								string strStructrue = strOpt.Substring (6, strOpt.Length - 6);
-								m_aryStructures[iLoopX, iLoopY] = strStructrue;
+								string strStructure = strOpt.Substring (6, strOpt.Length - 6);
+								m_aryStructures[iLoopX, iLoopY] = strStructure;
 							}
 						}
 					}
