@@ -168,9 +168,9 @@ namespace RALREVAN.WB
 
           // The position is rebuilt from the angle each frame, so the person always stays on the
           // circle.
-          Vector2 vegridLocation = CalculateGridLocationFromAngle(m_fCurrentAngle, m_fRadius, m_vGridLocation_CircleCenter);
+          Vector2 vGridLocation = CalculateGridLocationFromAngle(m_fCurrentAngle, m_fRadius, m_vGridLocation_CircleCenter);
 
-          Person.SetGridLocation(vegridLocation, false);
+          Person.SetGridLocation(vGridLocation, false);
 
           if (m_bAlwaysFaceDestination)
           {
