@@ -589,32 +589,32 @@ namespace RALREVAN.WB
             string strSlotType = null;
 
             bool bMain = QueueIndex == 0;
-            bool blParallelOrLeading = bMain || m_pQueueSlotList.GetActionQueue().RunsInParallel;
+            bool bParallelOrLeading = bMain || m_pQueueSlotList.GetActionQueue().RunsInParallel;
             switch (m_eSlotType)
             {
                 case SlotType.Empty:
                     {
-                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Empty(blParallelOrLeading);
+                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Empty(bParallelOrLeading);
                     }
                     break;
                 case SlotType.Empty_Previewing:
                     {
-                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Empty(blParallelOrLeading);
+                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Empty(bParallelOrLeading);
                     }
                     break;
                 case SlotType.Full_Hurryable:
                     {
-                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Hurryable(blParallelOrLeading);
+                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Hurryable(bParallelOrLeading);
                     }
                     break;
                 case SlotType.Full_Unhurryable:
                     {
-                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Full(blParallelOrLeading);
+                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Full(bParallelOrLeading);
                     }
                     break;
                 case SlotType.Expandable:
                     {
-                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Expandable(blParallelOrLeading);
+                        strSlotType = QueueSlotList.QueueConfig.GetQueueSlot_Expandable(bParallelOrLeading);
                     }
                     break;
             }
@@ -636,7 +636,7 @@ namespace RALREVAN.WB
                     {
                         m_pSprite_QueueSlotContents = TK2DFactory.Get.CreateSprite(null, iconSheetAttr, (int)LocalSpriteDepth.QueueSlotContents, m_pParentObject.transform);
                         m_pSprite_QueueSlotContents.SetPositionXY(0.5f * m_pButton.GetSize());
-                        float slotScale = QueueSlotList.QueueConfig.GetActionScale(blParallelOrLeading);
+                        float slotScale = QueueSlotList.QueueConfig.GetActionScale(bParallelOrLeading);
                         m_pSprite_QueueSlotContents.SetScaleXY(slotScale, slotScale);
                     }
                 }
