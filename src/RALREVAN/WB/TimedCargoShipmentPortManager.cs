@@ -41,12 +41,12 @@ namespace RALREVAN.WB
         {
             // The new port's ID is the number of ports already registered, so IDs run 0, 1, 2 in
             // creation order; a repeated context makes Add throw before either dict changes.
-            int dct_size = m_dct_strPortContext_to_pTimedCargoShipmentPort.Count;
-            TimedCargoShipmentPort pPort = new TimedCargoShipmentPort(strPortContext, dct_size);
+            int iPortID = m_dct_strPortContext_to_pTimedCargoShipmentPort.Count;
+            TimedCargoShipmentPort pPort = new TimedCargoShipmentPort(strPortContext, iPortID);
             m_dct_strPortContext_to_pTimedCargoShipmentPort.Add(strPortContext, pPort);
             // Both dicts must be filled together, since help tasks find ports by ID and everything
             // else finds them by context.
-            m_dct_iPortID_to_pTimedCargoShipmentPort.Add(dct_size, pPort);
+            m_dct_iPortID_to_pTimedCargoShipmentPort.Add(iPortID, pPort);
             GameSaver.Get.RequestSave(SaveGameContexts_WB.Get.ResourceOrders);
         }
 
