@@ -23,11 +23,11 @@ namespace RALREVAN.WB
             null
         };
 
-        public TrafficPointData( RoadSize pSize )
+        public TrafficPointData( RoadSize eSize )
         {
             // Only small roads get points; other sizes leave the list empty, so index lookups on
             // it will fail.
-            if (pSize == RoadSize.Small)
+            if (eSize == RoadSize.Small)
             {
                 for (int i = 0; i < 8; i++)
                 {
