@@ -150,13 +150,13 @@ namespace RALREVAN.WB
         /// </summary>
         public virtual void PostRestore()
         {
-            List<ProductionStructure> lst = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
+            List<ProductionStructure> lst_pProductionStructures = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
 
-            for (int i = 0; i < lst.Count; ++i)
+            for (int i = 0; i < lst_pProductionStructures.Count; ++i)
             {
-                if (lst[i].BuildingObject == null)
+                if (lst_pProductionStructures[i].BuildingObject == null)
                 {
-                    RemoveProductionStructure(lst[i].UniqueInstanceID);
+                    RemoveProductionStructure(lst_pProductionStructures[i].UniqueInstanceID);
                 }
             }
         }
@@ -291,7 +291,7 @@ namespace RALREVAN.WB
         // if user taps nav square, try to find the next production structure in the list and return it
         public BuildingObject GetNextProductionStructure()
         {
-            List<ProductionStructure> lst = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
+            List<ProductionStructure> lst_pProductionStructures = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
 
             do
             {
@@ -303,16 +303,16 @@ namespace RALREVAN.WB
                 {
                     m_iProductionStructureCycleViewIndex = 0;
                 }
-            } while (!IsProductionStructureValidForCycling(lst[m_iProductionStructureCycleViewIndex]));
+            } while (!IsProductionStructureValidForCycling(lst_pProductionStructures[m_iProductionStructureCycleViewIndex]));
 
             // Picks by position in the sorted key order, as the loop condition above does.
-            return lst[m_iProductionStructureCycleViewIndex].BuildingObject;
+            return lst_pProductionStructures[m_iProductionStructureCycleViewIndex].BuildingObject;
         }
 
         // if user taps nav square, try to find the previous production structure in the list and return it
         public BuildingObject GetPreviousProductionStructure()
         {
-            List<ProductionStructure> lst = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
+            List<ProductionStructure> lst_pProductionStructures = new List<ProductionStructure>(m_dct_iUniqueID_to_pProductionStructure.Values);
 
             do
             {
@@ -321,9 +321,9 @@ namespace RALREVAN.WB
                 {
                     m_iProductionStructureCycleViewIndex = m_dct_iUniqueID_to_pProductionStructure.Count - 1;
                 }
-            } while (!IsProductionStructureValidForCycling(lst[m_iProductionStructureCycleViewIndex]));
+            } while (!IsProductionStructureValidForCycling(lst_pProductionStructures[m_iProductionStructureCycleViewIndex]));
 
-            return lst[m_iProductionStructureCycleViewIndex].BuildingObject;
+            return lst_pProductionStructures[m_iProductionStructureCycleViewIndex].BuildingObject;
         }
 
         // check if there are at least two production structures in the list so we can handle proper showing/hiding logic of the nav squares
