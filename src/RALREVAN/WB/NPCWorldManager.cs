@@ -158,9 +158,9 @@ namespace RALREVAN.WB
 
       pData.MergeFrom(pWorldMessage.NpcWorldManagerData);
 
-      PersistentData pPersondata = GetPersistentData(false);
+      PersistentData pPersistentData = GetPersistentData(false);
 
-      pPersondata.ReadData(iMode, pData.HomeworldData);
+      pPersistentData.ReadData(iMode, pData.HomeworldData);
     }
 
     /// <summary>
