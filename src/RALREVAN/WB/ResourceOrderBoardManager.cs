@@ -131,7 +131,7 @@ namespace RALREVAN.WB
 		public Dictionary<ResourceOrderBoard, List<int>> GetInvalidResourceOrders( int iUserLevel )
 		{
 			// Lazy initialize.
-			Dictionary<ResourceOrderBoard, List<int>> dct = null;
+			Dictionary<ResourceOrderBoard, List<int>> dct_pBoard_to_lst_iInvalidOrderIndices = null;
 			// Returns null, not an empty map, when no order is invalid, so callers must check for
 			// null before passing the result to HandleInvalidResourceOrders.
 			foreach( var pair in m_dct_strOrderBoardContext_to_pResourceOrderBoard )
@@ -150,9 +150,9 @@ namespace RALREVAN.WB
 						if( ResourceSpecManager.Get.GetResourceSpec( strID ).ItemLevel > iUserLevel )
 						{
 							// Lazy initialize.
-							if( dct == null ) dct = new Dictionary<ResourceOrderBoard, List<int>>();
-							List<int> lst = dct.TryGetValueOrInsertAndReturnNew( pair.Value );
-							lst.Add( i );
+							if( dct_pBoard_to_lst_iInvalidOrderIndices == null ) dct_pBoard_to_lst_iInvalidOrderIndices = new Dictionary<ResourceOrderBoard, List<int>>();
+							List<int> lst_iInvalidOrderIndices = dct_pBoard_to_lst_iInvalidOrderIndices.TryGetValueOrInsertAndReturnNew( pair.Value );
+							lst_iInvalidOrderIndices.Add( i );
 							// One good above the level is enough to flag an order, so the break
 							// stops the same index being added twice.
 							break;
@@ -160,7 +160,7 @@ namespace RALREVAN.WB
 					}
 				}
 			}
-			return dct;
+			return dct_pBoard_to_lst_iInvalidOrderIndices;
 		}
 
 		//////////////////////////////////////////////////////////////////////////
