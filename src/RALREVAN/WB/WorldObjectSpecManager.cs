@@ -84,12 +84,12 @@ namespace RALREVAN.WB
                 {
                     for (int i = 0; i < iNumSpecs; i++)
                     {
-                        Proto.Structure.SpecData rptd = rptd_Specs.Specs[i];
-                        strArtConfigName = rptd.SpecName;
+                        Proto.Structure.SpecData pProtoSpec = rptd_Specs.Specs[i];
+                        strArtConfigName = pProtoSpec.SpecName;
                         // Art specs are built first so they can be looked up by config name while
                         // building specs are created.
-                        WorldObjectArtSpec pObject = new WorldObjectArtSpec(rptd.SpecData_, strArtConfigName);
-                        m_lst_pWorldObjArtSpecs.Add(pObject);
+                        WorldObjectArtSpec pArtSpec = new WorldObjectArtSpec(pProtoSpec.SpecData_, strArtConfigName);
+                        m_lst_pWorldObjArtSpecs.Add(pArtSpec);
                     }
 
                     foreach (Dictionary<string, string> properties in dct_lst_Buildings["Default"])
