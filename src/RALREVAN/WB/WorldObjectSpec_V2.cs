@@ -407,8 +407,8 @@ namespace RALREVAN.WB
 
                 for( int j = 0; j < iNumGridOffsets; ++j )
                 {
-                    Proto.Structure.Vec2 pVec = pProtoGridSquares.GridOffset[ j ];
-                    Vector2i vGridOffset = new Vector2i( pVec.X, pVec.Y );
+                    Proto.Structure.Vec2 pProtoOffset = pProtoGridSquares.GridOffset[ j ];
+                    Vector2i vGridOffset = new Vector2i( pProtoOffset.X, pProtoOffset.Y );
 
                     pPhaseData.GridTouchDetection[ j ] = vGridOffset;
                     // An offset at column 4 needs a culling extent of at least 5. Example: a 2x3
