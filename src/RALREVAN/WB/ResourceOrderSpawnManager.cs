@@ -37,11 +37,11 @@ namespace RALREVAN.WB
 
         /// <summary>
         /// Writes the spawn counts as two parallel lists, keys and counts in the same order, then
-        /// stores them as a nested byte string. Mode 1 writes nothing.
+        /// stores them as a nested byte string. Lean mode writes nothing.
         /// </summary>
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode != 1)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 // An 'as' cast gives null for any other message type, so the assignment below
                 // would throw. The caller must pass a ResourceOrdersContextData.
@@ -62,7 +62,7 @@ namespace RALREVAN.WB
         /// </summary>
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if (iMode != 1)
+            if (iMode != (int)RestoreCodeMode.Lean)
             {
                 ResourceOrdersContextData pContextData = pMessage as ResourceOrdersContextData;
                 ResourceOrderSpawnManager_WorldBuilderData pSpawnData = new ResourceOrderSpawnManager_WorldBuilderData();
@@ -123,8 +123,8 @@ namespace RALREVAN.WB
                         // Math.Abs is used because required counts may be stored as negative
                         // amounts. For example, 3 of a good with a base reward of 10 sc gives 30
                         // sc.
-                        long pCount = baseReward.GetResourceCount(strRewardCode) * Math.Abs(pCollectionRequired.GetResourceCount(strGoodCode));
-                        pCollection.AddResourceCount(strRewardCode, pCount);
+                        long iRewardCount = baseReward.GetResourceCount(strRewardCode) * Math.Abs(pCollectionRequired.GetResourceCount(strGoodCode));
+                        pCollection.AddResourceCount(strRewardCode, iRewardCount);
                     }
                 }
                 pCollectionReward = new ResourceCollection();
@@ -149,15 +149,15 @@ namespace RALREVAN.WB
                         // gets ×0.9.
                         fMultiplier *= 2f - fVarianceRoll.Value;
                     }
-                    float amount = pCollection.GetResourceCount(strResourceCode) * fMultiplier;
+                    float fRewardAmount = pCollection.GetResourceCount(strResourceCode) * fMultiplier;
                     // The cast truncates toward zero. Any nonzero multiplier still yields at least
                     // 1, so a small reward is never rounded away. A multiplier of zero can give 0.
-                    int pCount = (int) amount;
+                    int iRewardCount = (int) fRewardAmount;
                     if (!Mathf.Approximately(fMultiplier, 0f))
                     {
-                        pCount = Mathf.Max(pCount, 1);
+                        iRewardCount = Mathf.Max(iRewardCount, 1);
                     }
-                    pCollectionReward.SetResourceCount(strResourceCode, pCount);
+                    pCollectionReward.SetResourceCount(strResourceCode, iRewardCount);
                 }
             }
             // Picks a random requester name index. The upper bound is Length - 1, so the range is
