@@ -70,9 +70,9 @@ namespace RALREVAN
 		            s_dct_strCommand_to_nCommandIndex = dct_strCommand_to_nCommandIndex;
 		        }
 		        
-		        int num;
-		        if (s_dct_strCommand_to_nCommandIndex.TryGetValue(strCommand, out num)) {
-		            switch (num) {
+		        int nCommandIndex;
+		        if (s_dct_strCommand_to_nCommandIndex.TryGetValue(strCommand, out nCommandIndex)) {
+		            switch (nCommandIndex) {
 		                case 0:
 		                    AudioManager.Get.ToggleAudioGroup(AudioGroupContexts.Get.Music);
 		                    break;
