@@ -112,16 +112,16 @@ namespace RALREVAN
 			long lRank = m_lst_pEntries.Count;
 			
 			//Iterate over the entries
-			for( int Entryi = 0; Entryi < m_lst_pEntries.Count; Entryi++ )
+			for( int iEntry = 0; iEntry < m_lst_pEntries.Count; iEntry++ )
 			{
 				// Example: with 5 entries, index 4 (the highest score) gives rank 5 - 4 = 1 and
 				// index 0 gives rank 5.
-				LeaderboardEntryData pData = m_lst_pEntries[Entryi];
+				LeaderboardEntryData pData = m_lst_pEntries[iEntry];
 				
 				if( pData.UniqueID == pUniqueID )
 				{
 					//This is the data we are looking for
-					return (int)(lRank - Entryi);
+					return (int)(lRank - iEntry);
 				}//if this is the score
 			}//loop through entries
 			
