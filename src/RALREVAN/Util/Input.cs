@@ -42,12 +42,12 @@ namespace RALREVAN.Util
         {
             // Y is flipped to count from the top of the screen, matching the grid's downward rows.
             // Example: height 600, mouse y 100, scale 2 gives y 250.
-            get { return new Vector2(UnityEngine.Input.mousePosition.x / s_vMousePositionScaleFactor.x, (float)(UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y) / s_vMousePositionScaleFactor.y); }
+            get { return new Vector2(UnityEngine.Input.mousePosition.x / s_vMousePositionScaleFactor.x, (UnityEngine.Screen.height - UnityEngine.Input.mousePosition.y) / s_vMousePositionScaleFactor.y); }
         }
         public static Vector2 ReflectedMousePosition
         {
             // X is mirrored from the right edge while y keeps Unity's bottom-up origin.
-            get { return new Vector2((float)(UnityEngine.Screen.width - UnityEngine.Input.mousePosition.x) / s_vMousePositionScaleFactor.x, UnityEngine.Input.mousePosition.y / s_vMousePositionScaleFactor.y); }
+            get { return new Vector2((UnityEngine.Screen.width - UnityEngine.Input.mousePosition.x) / s_vMousePositionScaleFactor.x, UnityEngine.Input.mousePosition.y / s_vMousePositionScaleFactor.y); }
         }
     }
 }
