@@ -98,7 +98,7 @@ namespace RALREVAN {
             }
             else
             {
-                bool b = false;
+                bool bFoundMatchingContext = false;
 
                 // The first screen key found sets both orientations; with none both stay null.
                 for (int i = 0; i < iScreenKeys; i++)
@@ -106,7 +106,7 @@ namespace RALREVAN {
                     string s;
                     if (ScreenMap.TryGetValue(Screen.ScreenKeys[i], out s))
                     {
-                        b = true;
+                        bFoundMatchingContext = true;
                         m_str_Landscape = s;
                         m_str_Portrait = s;
                         break;
