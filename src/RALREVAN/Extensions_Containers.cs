@@ -191,8 +191,8 @@ namespace RALREVAN
     /// </summary>
     public static void  ExpandToSize<T>(this IList<T> lst, int iSize)
     {
-      int iParticlesToAdd = iSize - lst.Count;
-      for (int iP = 0; iP < iParticlesToAdd; ++iP)
+      int iItemsToAdd = iSize - lst.Count;
+      for (int iItem = 0; iItem < iItemsToAdd; ++iItem)
         lst.Add(default(T));
     }
 
