@@ -319,12 +319,12 @@ namespace RALREVAN
         /// The foreign world's counts and seen set are cleared, so that a world whose restore
         /// carries no resources (a file world) holds none; pending transactions stay.
         /// </summary>
-        public void Shutdown(bool bReturningToHomWorld)
+        public void Shutdown(bool bReturningToHomeWorld)
         {
             m_pData_ForeignWorld.m_pResourceCollection = new ResourceCollection();
             m_pData_ForeignWorld.m_set_strResourcesSeen.Clear();
 
-            if (bReturningToHomWorld)
+            if (bReturningToHomeWorld)
             {
                 m_pData_HomeWorld.m_set_strResourcesSeen.Clear();
             }
