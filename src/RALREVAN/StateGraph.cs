@@ -109,11 +109,11 @@ namespace RALREVAN
 					// Visited flags stop cycles during one search and are cleared after each edge
 					// so the next search starts fresh.
 					data.Destinations = GetDestinations(currentNode, data);
-					foreach (KeyValuePair<string, PathNode> pair2 in m_dct_strName_to_pPath)
+					foreach (KeyValuePair<string, PathNode> pairToReset in m_dct_strName_to_pPath)
 					{
-						foreach (PathNodeData data2 in pair2.Value.NextPaths)
+						foreach (PathNodeData dataToReset in pairToReset.Value.NextPaths)
 						{
-							data2.Visited = false;
+							dataToReset.Visited = false;
 						}
 					}
 				}
