@@ -638,9 +638,9 @@ namespace RALREVAN
             }
             else if (tParamType == typeof(int))
             {
-              int iParam2;
-              bool bParseSuccess = int.TryParse(strParam, out iParam2);
-              ary_oFunctionParameters[iParam] = iParam2;
+              int iParsedParam;
+              bool bParseSuccess = int.TryParse(strParam, out iParsedParam);
+              ary_oFunctionParameters[iParam] = iParsedParam;
             }
           }
         }
