@@ -25,8 +25,8 @@ namespace RALREVAN {
     /// not read.
     /// </summary>
     public ItemBucket(int iMode, ItemBucketData pData) {
-      foreach (int p in pData.NumOfEachIndex) {
-        m_lst_iNumOfEachIndex.Add(p);
+      foreach (int iValue in pData.NumOfEachIndex) {
+        m_lst_iNumOfEachIndex.Add(iValue);
       }
 
       // Keys and values are parallel lists of the same length, so entry i of each belongs
@@ -41,14 +41,14 @@ namespace RALREVAN {
       }
       if (typeof(T) == typeof(string)) {
         for (int i = 0; i < pData.Items.Count; ++i) {
-          Google.Protobuf.ByteString pB = pData.Items[i];
-          string sV = pB.ToStringUtf8();
+          Google.Protobuf.ByteString pItemBytes = pData.Items[i];
+          string strItem = pItemBytes.ToStringUtf8();
           // WriteData stores a null item as this marker text, so it is turned back into null here.
           // A real item with that exact text also comes back as null.
-          if (sV == "__null__") {
-            sV = null;
+          if (strItem == "__null__") {
+            strItem = null;
           }
-          m_lst_Items.Add((T)(object)sV);
+          m_lst_Items.Add((T)(object)strItem);
         }
       }
   
@@ -61,33 +61,33 @@ namespace RALREVAN {
     public ItemBucketData WriteData(int iMode) {
       // The iMode argument is not read. Dictionary order is written as it stands, which keeps the
       // order the draw routines walk after a restore.
-      ItemBucketData p = new ItemBucketData();
+      ItemBucketData pData = new ItemBucketData();
   
       foreach (int iValue in m_lst_iNumOfEachIndex) {
-        p.NumOfEachIndex.Add(iValue);
+        pData.NumOfEachIndex.Add(iValue);
       }
       foreach (KeyValuePair<int, int> kvp in m_dct_iIndex_to_iRemainingCount) {
-        p.KeysRemainingIndices.Add(kvp.Key);
-        p.ValuesRemainingIndices.Add(kvp.Value);
+        pData.KeysRemainingIndices.Add(kvp.Key);
+        pData.ValuesRemainingIndices.Add(kvp.Value);
       }
       foreach (KeyValuePair<int, int> kvp in m_dct_iIndex_to_iTotalCount) {
-        p.KeysTotalIndices.Add(kvp.Key);
-        p.ValuesTotalIndices.Add(kvp.Value);
+        pData.KeysTotalIndices.Add(kvp.Key);
+        pData.ValuesTotalIndices.Add(kvp.Value);
       }
       if (typeof(T) == typeof(string)) {
-        foreach (T pT in m_lst_Items) {
-          string sV = pT as string ?? "__null__";
-          Google.Protobuf.ByteString pB = Google.Protobuf.ByteString.CopyFromUtf8(sV);
-          p.Items.Add(pB);
+        foreach (T pItem in m_lst_Items) {
+          string strItem = pItem as string ?? "__null__";
+          Google.Protobuf.ByteString pItemBytes = Google.Protobuf.ByteString.CopyFromUtf8(strItem);
+          pData.Items.Add(pItemBytes);
         }
       }
 
-      p.MaxHistoryBuffer = m_iMaxHistoryBuffer;
+      pData.MaxHistoryBuffer = m_iMaxHistoryBuffer;
       foreach (int iValue in m_HistoryQueue) {
-        p.HistoryQueue.Add(iValue);
+        pData.HistoryQueue.Add(iValue);
       }
 
-      return p;
+      return pData;
     }
 
     public void Init(int iNumItems, int iNumOfEachItemInBucket) {
