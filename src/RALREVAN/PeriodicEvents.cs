@@ -34,9 +34,9 @@ namespace RALREVAN
 
 			var pTypedPacket = pMessage as TimeContextData;
 			var pPeriodicEventsData = new PeriodicEventsData();
-			foreach( var iterator in m_dct_strEvent_to_iMoment ) {
-				pPeriodicEventsData.EventToMomentKeys.Add( iterator.Key );
-				pPeriodicEventsData.EventToMomentValues.Add( iterator.Value );
+			foreach( var kvp in m_dct_strEvent_to_iMoment ) {
+				pPeriodicEventsData.EventToMomentKeys.Add( kvp.Key );
+				pPeriodicEventsData.EventToMomentValues.Add( kvp.Value );
 			}
 
 			pTypedPacket.PeriodicEventsData = pPeriodicEventsData.ToByteString( );
