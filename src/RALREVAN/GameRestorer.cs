@@ -217,11 +217,11 @@ namespace RALREVAN
 			if(!m_dct_Restored_strPlatform_to_strSaveGameVersion.ContainsKey(platform))
 				return true;
 
-            foreach (var it in m_dct_Restored_strPlatform_to_strSaveGameVersion)
+            foreach (var kvp in m_dct_Restored_strPlatform_to_strSaveGameVersion)
             {
                 // Every restored platform key must exist in this build's version table, or the
                 // lookup throws.
-                if(JSONData.Get.BuildVersion.VersionNumbers.SaveGame[it.Key] != it.Value)
+                if(JSONData.Get.BuildVersion.VersionNumbers.SaveGame[kvp.Key] != kvp.Value)
                 {
                     return true;
                 }
