@@ -49,19 +49,19 @@ namespace RALREVAN
 			//He doesn't have a value.
 			else {
 				//find the minimum value from among all of his registered subkeys, if he has them.
-				int iMinKeyOfSubKeys = int.MaxValue;
+				int iMinValueOfSubKeys = int.MaxValue;
 				if (ary_pSubKeys != null) {
 					foreach (T pSubKey in ary_pSubKeys) {
 						int iSubKeyVal;
 						if (m_dct_pKey_to_iValue.TryGetValue (pSubKey, out iSubKeyVal)) {
-							iMinKeyOfSubKeys = Math.Min (iMinKeyOfSubKeys, iSubKeyVal);
+							iMinValueOfSubKeys = Math.Min (iMinValueOfSubKeys, iSubKeyVal);
 						}
 					}
 				}
 				
 				
 				// With separation 1 and registered subkeys at 3 and 5, the key gets 2.
-				iVal = (iMinKeyOfSubKeys == int.MaxValue) ? 0 : (iMinKeyOfSubKeys - m_iMinSeparation); //we're one step removed from all of our subkeys if we have them. if we don't have them, then dropping us at 0 is fine.
+				iVal = (iMinValueOfSubKeys == int.MaxValue) ? 0 : (iMinValueOfSubKeys - m_iMinSeparation); //we're one step removed from all of our subkeys if we have them. if we don't have them, then dropping us at 0 is fine.
 				m_dct_pKey_to_iValue.Add (pKey, iVal);
 				
 				//set the temporary values on all of our subkeys, only if they haven't been seen before. if they have been seen before and don't have values, something else is wrong.
