@@ -95,7 +95,7 @@ namespace RALREVAN.Prime31
                     bCallbackDone = true;
                 };
 
-                Action<P31Error> failEvent = (P31Error obj) =>
+                Action<P31Error> failEvent = (P31Error pError) =>
                  {
                      bCallbackDone = true;
                  };
