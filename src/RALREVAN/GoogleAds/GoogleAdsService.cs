@@ -152,9 +152,9 @@ namespace RALREVAN.GoogleAds
             List<AdsManager.PreloadComplete> lst_pCallbacks = m_lst_pLoadingCallbacks;
             m_lst_pLoadingCallbacks = null;
 
-            foreach (var v in lst_pCallbacks)
+            foreach (var pCallback in lst_pCallbacks)
             {
-                v.Invoke(bSuccessful);
+                pCallback.Invoke(bSuccessful);
             }
         }
         #endregion PRIVATE
