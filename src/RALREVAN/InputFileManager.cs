@@ -473,12 +473,12 @@ namespace RALREVAN
             TextAsset pTextAsset = Resources.Load(strResourcePath) as TextAsset;
             if (pTextAsset != null)
             {
-                string s = pTextAsset.text;
+                string strText = pTextAsset.text;
                 // The text has already been copied out, so the asset is unloaded to free its
                 // memory.
                 Resources.UnloadAsset(pTextAsset);
 
-                return s;
+                return strText;
             }
 
             return null;
