@@ -123,10 +123,10 @@ namespace RALREVAN
 			{
 				Type = (string)pNode["Type"];
 
-				string str = (string)pNode["Anchor"];
-				if(string.IsNullOrEmpty(str) == false)
+				string strAnchor = (string)pNode["Anchor"];
+				if(string.IsNullOrEmpty(strAnchor) == false)
 				{
-					Anchor = str.ToEnum<PositionAnchor>();
+					Anchor = strAnchor.ToEnum<PositionAnchor>();
 				}
 				else
 				{
@@ -136,10 +136,10 @@ namespace RALREVAN
 				ContainerContext = (string)pNode["ContainerContext"];
 				if(string.IsNullOrEmpty(ContainerContext) == false)
 				{
-					str = (string)pNode["ContainerAnchor"];
-					if(string.IsNullOrEmpty(str) == false)
+					strAnchor = (string)pNode["ContainerAnchor"];
+					if(string.IsNullOrEmpty(strAnchor) == false)
 					{
-						ContainerAnchor = str.ToEnum<PositionAnchor>();
+						ContainerAnchor = strAnchor.ToEnum<PositionAnchor>();
 					}
 					else
 					{
