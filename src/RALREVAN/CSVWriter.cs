@@ -257,11 +257,11 @@ namespace RALREVAN
         /// <summary>
         /// Adds a series of cells to the CSV repeatedly.
         /// </summary>
-        /// <param name="iNum">Number of times to repeat the sequence.</param>
+        /// <param name="iRepeatCount">Number of times to repeat the sequence.</param>
         /// <param name="ary_strData">Array of data that correspond to cells being added.</param>
-        public void WriteRepeatedCells(int iNum, params string[] ary_strData) 
+        public void WriteRepeatedCells(int iRepeatCount, params string[] ary_strData) 
         {
-            for (int iSerialNumber = 0; iSerialNumber < iNum; iSerialNumber++)
+            for (int iRepeat = 0; iRepeat < iRepeatCount; iRepeat++)
             {
                 WriteCells(ary_strData);
             }
