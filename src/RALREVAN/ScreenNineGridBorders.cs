@@ -56,32 +56,32 @@ namespace RALREVAN
         /// </summary>
         public override void PostReadOrganize()
         {
-            float[] f;
+            float[] ary_fBorders;
 
             int iScreenKeys = Screen.ScreenKeys.Length;
             for (int i = 0; i < iScreenKeys; i++)
             {
                 // Throws if ScreenMap was never set, for example with the list constructor
                 // followed by this call.
-                if (ScreenMap.TryGetValue(Screen.ScreenKeys[i], out f))
+                if (ScreenMap.TryGetValue(Screen.ScreenKeys[i], out ary_fBorders))
                 {
                     // Any length other than 4 or 2 stops the search without setting Borders,
                     // leaving it null.
-                    if (f.Length == 4)
+                    if (ary_fBorders.Length == 4)
                     {
                         Borders = new List<float>();
-                        Borders.Add(f[0]);
-                        Borders.Add(f[1]);
-                        Borders.Add(f[2]);
-                        Borders.Add(f[3]);
+                        Borders.Add(ary_fBorders[0]);
+                        Borders.Add(ary_fBorders[1]);
+                        Borders.Add(ary_fBorders[2]);
+                        Borders.Add(ary_fBorders[3]);
                     }
-                    else if (f.Length == 2)
+                    else if (ary_fBorders.Length == 2)
                     {
                         Borders = new List<float>();
-                        Borders.Add(f[0]);
-                        Borders.Add(f[1]);
-                        Borders.Add(f[0]);
-                        Borders.Add(f[1]);
+                        Borders.Add(ary_fBorders[0]);
+                        Borders.Add(ary_fBorders[1]);
+                        Borders.Add(ary_fBorders[0]);
+                        Borders.Add(ary_fBorders[1]);
                     }
 
                     break;
