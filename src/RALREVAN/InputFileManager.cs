@@ -489,10 +489,10 @@ namespace RALREVAN
 			if (File.Exists(strPath))
 			{
                 StreamReader sr = new StreamReader(strPath);
-				string s = sr.ReadToEnd();
+				string strText = sr.ReadToEnd();
 				sr.Close();
 
-                return s;
+                return strText;
 			}
 			
 			return null;
