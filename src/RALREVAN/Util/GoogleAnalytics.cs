@@ -326,10 +326,9 @@ namespace RALREVAN.Util
 			TimeSpan epochTime = t.Subtract(epochStart);
 			// Counts whole seconds since 1970 from the local clock, e.g. 1 day and 2 hours gives
 			// (24 + 2) * 3600 = 93600.
-			long s = 	(epochTime.Days * 24 + epochTime.Hours) * 60 * 60 +
+			return (epochTime.Days * 24 + epochTime.Hours) * 60 * 60 +
 									epochTime.Minutes * 60 + 
 									epochTime.Seconds;
-			return s;
 		}
 		#endregion
 	}
