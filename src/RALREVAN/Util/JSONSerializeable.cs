@@ -26,7 +26,7 @@ namespace RALREVAN.Util
                     //Get object member.
                     FieldInfo fi = this.GetType().GetField(info.Name);
                     object obj = fi.GetValue(this);
-                    if (obj != null && ((System.Object)obj) != (System.Object)this)
+                    if (obj != null && obj != (System.Object)this)
                         CallPostReadOrganizeOnAnyJSONMembers(obj);
                 }
             }
