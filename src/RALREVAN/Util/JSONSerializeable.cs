@@ -53,22 +53,22 @@ namespace RALREVAN.Util
                 if (t.IsArray)
                 {
                     var objArray = (Array)obj;
-                    var objs = objArray.GetEnumerator();
-                    while (objs.MoveNext()) { CallPostReadOrganizeOnAnyJSONMembers(objs.Current); }
+                    var elementEnumerator = objArray.GetEnumerator();
+                    while (elementEnumerator.MoveNext()) { CallPostReadOrganizeOnAnyJSONMembers(elementEnumerator.Current); }
                 }
                 // Non-generic collections other than arrays, such as ArrayList, are not walked.
                 if (t.IsGenericType)//Both generic lists and generic dictionaries land here.
                 {
                     if (obj is IList)
                     {
-                        var objls = obj as IList;
-                        foreach (System.Object innerObj in objls)
+                        var items = obj as IList;
+                        foreach (System.Object innerObj in items)
                             CallPostReadOrganizeOnAnyJSONMembers(innerObj);
                     }
                     else if (obj is IDictionary)
                     {
-                        var objls = (obj as IDictionary).Values;
-                        foreach (System.Object innerObj in objls)
+                        var values = (obj as IDictionary).Values;
+                        foreach (System.Object innerObj in values)
                             CallPostReadOrganizeOnAnyJSONMembers(innerObj);
                     }
                 }
