@@ -73,16 +73,16 @@ namespace RALREVAN.Util
 		/// Stays null until SetSettings is called, and every logging method silently drops its hit
 		/// while it is null.
 		/// </summary>
-		static Settings s;
+		static Settings settings;
 		
 		/// <summary>
 		/// Sets the settings for the current session
 		/// </summary>
-		public static void SetSettings(Settings s)
+		public static void SetSettings(Settings settings)
 		{
 			// Replaces the settings for all later hits; hits already queued keep the values they
 			// were built with.
-			GoogleAnalytics.s = s;
+			GoogleAnalytics.settings = settings;
 		}
 		
 		/// <summary>
@@ -90,7 +90,7 @@ namespace RALREVAN.Util
 		/// </summary>
 		public static void StartSession()
 		{
-			if( s == null )
+			if( settings == null )
 				return;
 			
 			Hashtable requestParams = new Hashtable();
@@ -111,7 +111,7 @@ namespace RALREVAN.Util
 		/// </summary>
 		public static void EndSession()
 		{
-			if( s == null )
+			if( settings == null )
 				return;
 			
 			Hashtable requestParams = new Hashtable();
@@ -130,7 +130,7 @@ namespace RALREVAN.Util
 		/// </summary>
 		public static void LogPage(string page)
 		{
-			if( s == null )
+			if( settings == null )
 				return;
 			
 			Hashtable requestParams = new Hashtable();
@@ -156,7 +156,7 @@ namespace RALREVAN.Util
 		
 		public static void LogEvent(string page, string category, string action, string opt_label, int opt_value, Dictionary<int, string> cust_dimension, Dictionary<int, int> cust_metric)
 		{
-			if( s == null )
+			if( settings == null )
 				return;
 			
 			Hashtable requestParams = new Hashtable();
@@ -214,7 +214,7 @@ namespace RALREVAN.Util
 		
 		private static IEnumerator LogEcommerce_Coroutine(string TransactionId, string Affiliation, string Revenue, string Shipping, string Tax, string CurrencyCode, IEnumerable<EcommerceItem> Items)
 		{
-			if( s == null )
+			if( settings == null )
 				yield break;
 			
 			// first log transaction
@@ -275,15 +275,15 @@ namespace RALREVAN.Util
 		
 		static void setDefaultRequestParams(IDictionary requestParams)
 		{
-			// Every hit carries these fields. Callers must check that s is non-null first, because
+			// Every hit carries these fields. Callers must check that settings is non-null first, because
 			// this method reads it without a check.
 			requestParams[version]			= 1;
-			requestParams[trackingId]		= s.AccountId;
-			requestParams[clientId]			= s.ClientId;
+			requestParams[trackingId]		= settings.AccountId;
+			requestParams[clientId]			= settings.ClientId;
 
-			requestParams[applicationName]	= s.ApplicationName;
-			requestParams[applicationVersion]	= s.ApplicationVersion;
-			requestParams[applicationId]	= s.ApplicationId;
+			requestParams[applicationName]	= settings.ApplicationName;
+			requestParams[applicationVersion]	= settings.ApplicationVersion;
+			requestParams[applicationId]	= settings.ApplicationId;
 			// Uses the current display resolution, e.g. 1920 by 1080 gives "1920x1080".
 			requestParams[screenResolution]= UnityEngine.Screen.currentResolution.width + "x" + UnityEngine.Screen.currentResolution.height;
 		}
