@@ -199,8 +199,8 @@ namespace TMPro
 			float fTop = pInfo.lineInfo[0].lineExtents.max.y, fBottom = pInfo.lineInfo[pInfo.lineCount - 1].lineExtents.min.y;
 			for (int i = 0; i < pInfo.lineCount; ++i)
 			{
-				Extents e = pInfo.lineInfo[i].lineExtents;
-				if (vBox.x > 0f && e.max.x - e.min.x > vBox.x + 0.001f)
+				Extents pExtents = pInfo.lineInfo[i].lineExtents;
+				if (vBox.x > 0f && pExtents.max.x - pExtents.min.x > vBox.x + 0.001f)
 					return false;
 			}
 			return vBox.y <= 0f || fTop - fBottom <= vBox.y + 0.001f;
