@@ -1,7 +1,7 @@
 namespace Game
 {
     /// <summary>
-    /// Save sections, 0..22. Members take consecutive implicit values, so inserting or reordering
+    /// Save sections, 0..23. Members take consecutive implicit values, so inserting or reordering
     /// one shifts every later value. Add new sections just before COUNT.
     /// </summary>
     public enum SaveGameContext
@@ -31,7 +31,7 @@ namespace Game
         WorldObjects_Sorted,
         Metrics,
         /// <summary>
-        /// 23. One past the last section.
+        /// 24. One past the last section.
         /// </summary>
         COUNT,
     }
