@@ -76,43 +76,41 @@ namespace RALREVAN.WB
         }
 
         /// <summary>
-        /// This maps the base menu's depth kinds onto the local values. Several do not match this
-        /// class's own enum values: Background resolves to 33 here while
-        /// LocalSpriteDepth.Background is 0x21, which is also 33.
+        /// This maps the base menu's depth kinds onto this class's own LocalSpriteDepth values.
         /// </summary>
         public override int ResolveLocalSpriteDepth(RALREVAN.TK2D.Menu_Base.LocalSpriteDepth eLocalSpriteDepth)
         {
             switch (eLocalSpriteDepth)
             {
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Scroller_Min:
-                    return 5;
+                    return (int) LocalSpriteDepth.Scroller_Min;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Scroller_Max:
-                    return 23;
+                    return (int) LocalSpriteDepth.Scroller_Max;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.ButtonDecal:
-                    return 27;
+                    return (int) LocalSpriteDepth.ButtonDecal;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Button:
-                    return 28;
+                    return (int) LocalSpriteDepth.Button;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Text:
-                    return 25;
+                    return (int) LocalSpriteDepth.Text;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Text_Outline:
-                    return 26;
+                    return (int) LocalSpriteDepth.Text_Outline;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Rectangle_Front:
-                    return 29;
+                    return (int) LocalSpriteDepth.Rectangle_Front;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Rectangle_Mid:
-                    return 30;
+                    return (int) LocalSpriteDepth.Rectangle_Mid;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Rectangle_Back:
-                    return 31;
+                    return (int) LocalSpriteDepth.Rectangle_Back;
 
                 case RALREVAN.TK2D.Menu_Base.LocalSpriteDepth.Background:
-                    return 33;
+                    return (int) LocalSpriteDepth.Background;
             }
             // Any depth kind not listed above resolves to 0, the bottom of the menu's local range.
             return 0;
@@ -283,16 +281,16 @@ namespace RALREVAN.WB
 
         private RALREVAN.TK2D.Button CreateTabButton(SocialManager.SocialType eTabType)
         {
-            LocalSpriteDepth selectedTab;
+            LocalSpriteDepth tabDepth;
             if (this.m_eTabType_SelectedTab == eTabType)
             {
-                selectedTab = LocalSpriteDepth.SelectedTab;
+                tabDepth = LocalSpriteDepth.SelectedTab;
             }
             else
             {
-                selectedTab = LocalSpriteDepth.UnselectedTab;
+                tabDepth = LocalSpriteDepth.UnselectedTab;
             }
-            RALREVAN.TK2D.Button button = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Normal, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Pressed, null, tk2dBaseSprite.Anchor.MiddleCenter, null, null, (int) selectedTab, null, null, null, null, new Action<tk2dUIItem>(this.OnClick_Tab), base.PositionParent.transform, false);
+            RALREVAN.TK2D.Button button = RALREVAN.TK2D.TK2DFactory.Get.CreateSlicedButton(null, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Normal, JSONData.Get.Menus_WB.Social.TabButtons.Asset_Pressed, null, tk2dBaseSprite.Anchor.MiddleCenter, null, null, (int) tabDepth, null, null, null, null, new Action<tk2dUIItem>(this.OnClick_Tab), base.PositionParent.transform, false);
             button.SetDimensions(JSONData.Get.Menus_WB.Social.TabButtons.Size_Tabs[eTabType].V2);
             button.SetPositionXY(JSONData.Get.Menus_WB.Social.TabButtons.Pos_Tabs[eTabType].V2);
             button.ButtonInfo = (int) eTabType;
@@ -302,12 +300,12 @@ namespace RALREVAN.WB
         private void CreateTabButtons()
         {
             JSON_Menus_WB.JSON_Social.ScreenPositions_Menus_Social_TabButtons tabButtons = JSONData.Get.Menus_WB.Social.TabButtons;
-            int num = 0;
+            int iTabType = 0;
             // Tab types are walked as the integers 0 to 4, so this bound and the one in
             // OnClick_Tab must match the number of SocialManager.SocialType values that have tabs.
-            while (num < 5)
+            while (iTabType < (int) SocialManager.SocialType.COUNT)
             {
-                SocialManager.SocialType key = (SocialManager.SocialType) num;
+                SocialManager.SocialType key = (SocialManager.SocialType) iTabType;
                 if (this.ShouldCreateTab(key))
                 {
                     RALREVAN.TK2D.Button button = this.CreateTabButton(key);
@@ -321,7 +319,7 @@ namespace RALREVAN.WB
                         this.m_dct_eTabType_to_pSprite_TabIcon.Add(key, sprite);
                     }
                 }
-                num++;
+                iTabType++;
             }
             // Radio grouping makes pressing one tab release the others; it only covers tabs that
             // ShouldCreateTab allowed.
@@ -426,15 +424,15 @@ namespace RALREVAN.WB
             {
                 case SocialManager.SocialType.Guestbook:
                 {
-                    string text = social.TextKey_Guestbook.LocalizeKey();
-                    this.CreateGuestbookOrFollowerScrollable(text, JSONData.Get.Menus_WB.Social.TextConfig_GuestbookCount, true);
+                    string strGuestbookText = social.TextKey_Guestbook.LocalizeKey();
+                    this.CreateGuestbookOrFollowerScrollable(strGuestbookText, JSONData.Get.Menus_WB.Social.TextConfig_GuestbookCount, true);
                     enumerator = this.FillGuestbookOrFollowerScrollable(true);
                     break;
                 }
                 case SocialManager.SocialType.Followers:
                 {
-                    string str2 = social.TextKey_Followers.LocalizeKey();
-                    this.CreateGuestbookOrFollowerScrollable(str2, JSONData.Get.Menus_WB.Social.TextConfig_FollowerCount, false);
+                    string strFollowersText = social.TextKey_Followers.LocalizeKey();
+                    this.CreateGuestbookOrFollowerScrollable(strFollowersText, JSONData.Get.Menus_WB.Social.TextConfig_FollowerCount, false);
                     enumerator = this.FillGuestbookOrFollowerScrollable(false);
                     break;
                 }
@@ -623,7 +621,7 @@ namespace RALREVAN.WB
             int iTabType = (int) pItem.GetComponent<RALREVAN.TK2D.Button>().ButtonInfo;
             // ButtonInfo holds the tab type set in CreateTabButton; values outside 0 to 4 are
             // ignored rather than cast to an undefined enum value.
-            if ((iTabType >= 0) && (iTabType < 5))
+            if ((iTabType >= 0) && (iTabType < (int) SocialManager.SocialType.COUNT))
             {
                 this.RecreateScrollable((SocialManager.SocialType) iTabType);
             }
@@ -666,15 +664,15 @@ namespace RALREVAN.WB
 
         private void OnClick_Entry(int iIndex)
         {
-            RALREVAN.TK2D.MenuEntry_Base base2 = this.GetScrollableMenu("Social").Entries[iIndex];
-            if (base2 is MenuEntry_Social_User)
+            RALREVAN.TK2D.MenuEntry_Base pClickedEntry = this.GetScrollableMenu("Social").Entries[iIndex];
+            if (pClickedEntry is MenuEntry_Social_User)
             {
-                MenuEntry_Social_User pEntry = (MenuEntry_Social_User) base2;
+                MenuEntry_Social_User pEntry = (MenuEntry_Social_User) pClickedEntry;
                 RALREVANEngine.Get.StartCoroutine(base.TrackCoroutine(this.HandleClickUserEntry(pEntry), string.Empty));
             }
-            else if (base2.GetType() == typeof(MenuEntry_Social_Special))
+            else if (pClickedEntry.GetType() == typeof(MenuEntry_Social_Special))
             {
-                MenuEntry_Social_Special special = (MenuEntry_Social_Special) base2;
+                MenuEntry_Social_Special special = (MenuEntry_Social_Special) pClickedEntry;
                 // The entry is disabled before login starts, so repeated taps cannot start
                 // parallel logins; ConnectToFacebook enables it again on failure.
                 if (special.Enabled)
@@ -685,7 +683,7 @@ namespace RALREVAN.WB
             }
             else
             {
-                this.HandleUniqueEntry(base2);
+                this.HandleUniqueEntry(pClickedEntry);
             }
         }
 
@@ -712,7 +710,7 @@ namespace RALREVAN.WB
             {
                 RALREVAN.TK2D.ScrollableMenu menu = this.GetScrollableMenu("Social");
                 List<RALREVAN.TK2D.MenuEntry_Base> entries = menu.Entries;
-                int? nullable = null;
+                int? userEntryIndex = null;
                 // Only the first user entry with a matching id is used; special and unique entries
                 // are skipped by the type test.
                 for (int i = 0; i < entries.Count; i++)
@@ -722,7 +720,7 @@ namespace RALREVAN.WB
                         MenuEntry_Social_User user = (MenuEntry_Social_User) entries[i];
                         if (user.UserInfo.Id == userId._id)
                         {
-                            nullable = new int?(i);
+                            userEntryIndex = new int?(i);
                             break;
                         }
                     }
@@ -732,17 +730,17 @@ namespace RALREVAN.WB
                 // Help tab is open.
                 if (flag)
                 {
-                    if (nullable.HasValue)
+                    if (userEntryIndex.HasValue)
                     {
-                        MenuEntry_Social_User user2 = (MenuEntry_Social_User) entries[nullable.Value];
-                        user2.ShowHelpFlag();
+                        MenuEntry_Social_User flaggedUser = (MenuEntry_Social_User) entries[userEntryIndex.Value];
+                        flaggedUser.ShowHelpFlag();
                     }
                     else
                     {
                         this.AddNewEntry(menu, userId);
                     }
                 }
-                else if (nullable.HasValue)
+                else if (userEntryIndex.HasValue)
                 {
                     // On the Friends tab the entry stays and only its flag is hidden; on the Help
                     // tab the entry is removed, because that tab lists only users who still need
@@ -751,12 +749,12 @@ namespace RALREVAN.WB
                     {
                         case HelpFlagChangeType.Default:
                         {
-                            MenuEntry_Social_User user3 = (MenuEntry_Social_User) entries[nullable.Value];
-                            user3.HideHelpFlag();
+                            MenuEntry_Social_User clearedUser = (MenuEntry_Social_User) entries[userEntryIndex.Value];
+                            clearedUser.HideHelpFlag();
                             break;
                         }
                         case HelpFlagChangeType.RemoveNonHelpEntry:
-                            menu.RemoveEntry(nullable.Value);
+                            menu.RemoveEntry(userEntryIndex.Value);
                             break;
                     }
                 }
@@ -783,9 +781,9 @@ namespace RALREVAN.WB
                 // Swapping depths keeps the selected tab drawn in front of the others: 0x22 is
                 // UnselectedTab and 0x20 is SelectedTab, the same values CreateTabButton picks
                 // from LocalSpriteDepth.
-                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth(0x22);
+                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth((int) LocalSpriteDepth.UnselectedTab);
                 this.m_eTabType_SelectedTab = eTabType;
-                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth(0x20);
+                this.m_dct_eTabType_to_pButton[this.m_eTabType_SelectedTab].SetLocalDepth((int) LocalSpriteDepth.SelectedTab);
                 this.DestroyScrollableMenu("Social");
                 this.FetchUsers();
             }
@@ -852,22 +850,22 @@ namespace RALREVAN.WB
                 switch (eLocalSpriteDepth)
                 {
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Border:
-                        return 0;
+                        return (int) LocalSpriteDepth.Scroller_Border;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Mask_Start:
-                        return 1;
+                        return (int) LocalSpriteDepth.Scroller_Mask_Start;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Entry_MinDepth:
-                        return 2;
+                        return (int) LocalSpriteDepth.Entry_MinDepth;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Entry_MaxDepth:
-                        return 0x10;
+                        return (int) LocalSpriteDepth.Entry_MaxDepth;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Background:
-                        return 0x11;
+                        return (int) LocalSpriteDepth.Scroller_Background;
 
                     case RALREVAN.TK2D.ScrollableMenu.LocalSpriteDepth.Scroller_Mask_End:
-                        return 0x12;
+                        return (int) LocalSpriteDepth.Scroller_Mask_End;
                 }
                 return 0;
             }

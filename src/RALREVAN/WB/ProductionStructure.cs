@@ -387,19 +387,17 @@ namespace RALREVAN.WB
         /// Both branches return the same spec cost. Only the free flag differs, and callers zero
         /// the hc amount when it is set.
         /// </summary>
-        public ResourceCollection GetHurryCost(int iQueueIndex, out bool bisFree)
+        public ResourceCollection GetHurryCost(int iQueueIndex, out bool bIsFree)
         {
             string strResource = GetResourceBeingProduced(iQueueIndex);
 
             if (IsResourceFreeToHurry(strResource))
             {
-                bisFree = true;
-                ResourceCollection pResourceCollection = ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
-                return pResourceCollection;
+                bIsFree = true;
+                return ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
             }
-            bisFree = false;
-            ResourceCollection pResourceCollectionNotFree = ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
-            return pResourceCollectionNotFree;
+            bIsFree = false;
+            return ProductionPipelineManager.Get.GetProductionGoodSpec(strResource).GetHurryCost(GetTimeToFinishProducing(iQueueIndex));
         }
 
         public int GetTimeToFinishProducing(int iQueueIndex)
@@ -410,8 +408,7 @@ namespace RALREVAN.WB
 
         public int GetMomentOfProductionCompletion(int iQueueIndex)
         {
-            int iMoment = ActionQueue.GetQueueSlot(iQueueIndex).QueueableAction.GetQueueableActionInfo().MomentOfCompletion;
-            return iMoment;
+            return ActionQueue.GetQueueSlot(iQueueIndex).QueueableAction.GetQueueableActionInfo().MomentOfCompletion;
         }
 
         public string GetResourceBeingProduced(int iQueueIndex)

@@ -41,20 +41,20 @@ namespace RALREVAN.WB
         {
             // The new port's ID is the number of ports already registered, so IDs run 0, 1, 2 in
             // creation order; a repeated context makes Add throw before either dict changes.
-            int dct_size = m_dct_strPortContext_to_pTimedCargoShipmentPort.Count;
-            TimedCargoShipmentPort pPort = new TimedCargoShipmentPort(strPortContext, dct_size);
+            int iPortID = m_dct_strPortContext_to_pTimedCargoShipmentPort.Count;
+            TimedCargoShipmentPort pPort = new TimedCargoShipmentPort(strPortContext, iPortID);
             m_dct_strPortContext_to_pTimedCargoShipmentPort.Add(strPortContext, pPort);
             // Both dicts must be filled together, since help tasks find ports by ID and everything
             // else finds them by context.
-            m_dct_iPortID_to_pTimedCargoShipmentPort.Add(dct_size, pPort);
+            m_dct_iPortID_to_pTimedCargoShipmentPort.Add(iPortID, pPort);
             GameSaver.Get.RequestSave(SaveGameContexts_WB.Get.ResourceOrders);
         }
 
         //collapses data to protobuffer
         public void WriteToRestoreCode(IMessage pMessage, int iMode)
         {
-            // Mode 1 writes nothing, so this feature's data is left out of that save.
-            if(iMode == 1) return;
+            // Lean mode writes nothing, so this feature's data is left out of that save.
+            if(iMode == (int)RestoreCodeMode.Lean) return;
             ResourceOrdersContextData data = pMessage as ResourceOrdersContextData;
             TimedCargoShipmentPortManager_WorldBuilderData protobufManager = new TimedCargoShipmentPortManager_WorldBuilderData();
             foreach(KeyValuePair<string, TimedCargoShipmentPort> pair in m_dct_strPortContext_to_pTimedCargoShipmentPort)
@@ -70,7 +70,7 @@ namespace RALREVAN.WB
         //unzips data from protobuffer
         public void ReadFromRestoreCode(IMessage pMessage, int iMode)
         {
-            if(iMode == 1) return;
+            if(iMode == (int)RestoreCodeMode.Lean) return;
             ResourceOrdersContextData data = pMessage as ResourceOrdersContextData;
             TimedCargoShipmentPortManager_WorldBuilderData protobufManager = new TimedCargoShipmentPortManager_WorldBuilderData();
             // Contexts and shipments are read back by the same index, so both lists must have the

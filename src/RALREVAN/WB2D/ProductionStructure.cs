@@ -55,7 +55,7 @@ namespace RALREVAN.WB2D
             ProductionStructureData pData = new ProductionStructureData();
             // The base state is nested as bytes, so ReadData must unwrap BaseData before handing
             // it to the base class.
-            pData.BaseData = ((Google.Protobuf.IMessage)base.WriteData(iMode)).ToByteString();
+            pData.BaseData = base.WriteData(iMode).ToByteString();
 
             for (int i = 0; i < m_lst_strSelectedProductionVisuals.Count; i++)
             {
@@ -262,8 +262,7 @@ namespace RALREVAN.WB2D
 
         private JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation GetProductionPresentationTuning(string strContext)
         {
-            JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation tuning = JSONData.Get.ProductionPresentation_WB2D.ProductionPresentations.TryGetValueOrReturnDefault<string, JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation>(strContext);
-            return tuning;
+            return JSONData.Get.ProductionPresentation_WB2D.ProductionPresentations.TryGetValueOrReturnDefault<string, JSON_ProductionPresentation_WB2D.JSON_ProductionPresentation>(strContext);
         }
 
         /// <summary>
