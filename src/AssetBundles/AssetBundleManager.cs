@@ -44,7 +44,7 @@ namespace AssetBundles {
 			return pOperation;
 		}
 
-		public static AssetBundleLoadOperation LoadAssetAsync<T>(string strBundleName, string strAssetName) {
+		public static AssetBundleLoadOperation LoadAssetAsync<T>(string strBundleName, string strAssetName) where T : Object {
 			return Track(strBundleName, pExisting => AssetBundleLoadOperation.LoadAsset<T>(strBundleName, strAssetName, pExisting));
 		}
 

@@ -183,7 +183,7 @@ namespace AssetBundles {
 		}
 
 		//--------------------------------------------------
-		public static AssetBundleLoadOperation LoadAsset<T>(string strBundleName, string strAssetName, AssetBundleLoadOperation pExistingOperation) {
+		public static AssetBundleLoadOperation LoadAsset<T>(string strBundleName, string strAssetName, AssetBundleLoadOperation pExistingOperation) where T : Object {
 			AssetBundleLoadOperation op = new AssetBundleLoadOperation();
 			op.SetCoroutine(op.LoadAssetImpl<T>(strBundleName, strAssetName, pExistingOperation));
 			return op;
@@ -196,7 +196,7 @@ namespace AssetBundles {
 			return op;
 		}
 
-		private IEnumerator LoadAssetImpl<T>(string strBundleName, string strAssetName, AssetBundleLoadOperation pExistingOperation) {
+		private IEnumerator LoadAssetImpl<T>(string strBundleName, string strAssetName, AssetBundleLoadOperation pExistingOperation) where T : Object {
 
 			yield return RALREVANEngine.Get.StartCoroutine(DownloadBundle(strBundleName, pExistingOperation));
 

@@ -144,7 +144,7 @@ namespace UnityEngine
         }
 
         /// <summary>Loads at once; the request is done when returned.</summary>
-        public AssetBundleRequest LoadAssetAsync<T>(string name)
+        public AssetBundleRequest LoadAssetAsync<T>(string name) where T : Object
         {
             AssetBundleRequest pRequest = new AssetBundleRequest();
             pRequest.m_pAsset = LoadAsset(name, typeof(T));
