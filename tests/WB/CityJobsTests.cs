@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -180,6 +181,32 @@ namespace Tests.WB
             Assert.Equal(lSC, ResourceManager.Get.GetResourceCount("sc"));
             Assert.Equal(0.0f, pHouse.GetSubLevelProgress());
             Assert.DoesNotContain("Exception", m_pLog.ToString());
+        }
+
+        // A house a level below the top its kind has reached orders for the tuned share of the
+        // user level's time (a half in this tuning; the shipped one gives every level all of it).
+        [Fact]
+        public void AHouseBelowTheTopLevelOrdersForLessTime()
+        {
+            Func<string, string, List<Dictionary<string, string>>> pRow = (strNames, strValues) => new List<Dictionary<string, string>> { strNames.Split(',').Zip(strValues.Split(','), (strName, strValue) => new { strName, strValue }).ToDictionary(p => p.strName, p => p.strValue) };
+            Game.ResourceOrderGenerationManager pManager = new Game.ResourceOrderGenerationManager();
+            pManager.Initialize(new Dictionary<string, List<Dictionary<string, string>>>
+            {
+                { "Global Variables", pRow("Low Max Ratio Of Storage Structure,High Max Ratio Of Storage Structure,Min ETPT Multiplier For Building Type,Max ETPT Multiplier Difference For Building Type,Min ETPT Multiplier For Building Level,Max ETPT Multiplier Difference For Building Level,ETPT Ratio Cutoff To Stop Adding Goods To Order,Building Type Multiplier Formula", "0.25,0.5,1,0,0.5,0.5,0.9,X") },
+                { "User Level to ETPT", pRow("User Level,Min Absolute ETPT of Order,Max Absolute ETPT of Order", "1,1m,10m") },
+                { "Building ID to ETPT Multiplier", pRow("Building ID,Base ETPT to Complete Level,Building Type Multiplier Formula Parameter", "House_01,2m,X:10") },
+                { "House Order Variance Rules", new List<Dictionary<string, string>>() }, { "Num Unique Items", new List<Dictionary<string, string>>() },
+                { "Min and Max Cumulative Portions", new List<Dictionary<string, string>>() }, { "Building Level to ETPT Multiplier", new List<Dictionary<string, string>>() },
+            });
+            Game.GameContextData pGame = new Game.GameContextData();
+            Game.ResourceOrderGenerationManager_GameData pData = new Game.ResourceOrderGenerationManager_GameData();
+            pData.KeysHouseIDToMaxLevel.Add("House_01");
+            pData.ValuesHouseIDToMaxLevel.Add(2);
+            pGame.ResourceOrderGenerationManagerData = Google.Protobuf.MessageExtensions.ToByteString(pData);
+            pManager.ReadFromRestoreCode(pGame, (int)RestoreCodeMode.Full);
+
+            Assert.Equal(new[] { 60, 600 }, new[] { pManager.GetETPTRangeOfOrder(1, "House_01", 2).Min, pManager.GetETPTRangeOfOrder(1, "House_01", 2).Max });
+            Assert.Equal(new[] { 30, 300 }, new[] { pManager.GetETPTRangeOfOrder(1, "House_01", 1).Min, pManager.GetETPTRangeOfOrder(1, "House_01", 1).Max });
         }
 
         // The house from the vault on (12, 4) and the farm from its production tab on (16, 4),

@@ -376,8 +376,7 @@ namespace RALREVAN.WB
 				fMultiplier_Formula = Mathf.Clamp01(fMultiplier_Formula);
 			}
 
-			// The building-level multiplier is worked out but not applied to the range.
-			return new Range<int>( (int)( fMinETPTSeconds_User * fMultiplier_BuildingType * fMultiplier_Formula ), (int)( fMaxETPTSeconds_User * fMultiplier_BuildingType * fMultiplier_Formula ) );
+			return new Range<int>( (int)( fMinETPTSeconds_User * fMultiplier_BuildingType * fMultiplier_BuildingLevel * fMultiplier_Formula ), (int)( fMaxETPTSeconds_User * fMultiplier_BuildingType * fMultiplier_BuildingLevel * fMultiplier_Formula ) );
 		}
 
 		/// <summary>
