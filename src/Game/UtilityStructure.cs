@@ -510,9 +510,8 @@ namespace Game
                             }
                             else
                             {
-                                // With no end phase, the time left after the delay is the run
-                                // time; the counter keeps running down from the delay value and
-                                // reaches 0 again on the next frame.
+                                // With no end phase, the emitter runs for its tuned time to play.
+                                m_fCurrentTime = m_pConfig.TimeToPlay;
                                 m_eCurrentPhase = EmitterPhase.Running_TimeOut;
                             }
                         }

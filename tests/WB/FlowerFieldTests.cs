@@ -91,6 +91,21 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // A utility's tuned emitter with no end phase runs for its time to play once its delay
+        // is out, and then ends (here on the mailbox, as the electric company's would).
+        [Fact]
+        public void AUtilitysEmitterWithoutAnEndPhaseRunsForItsTimeToPlay()
+        {
+            StartGame();
+            Game.JSON_Tuning_Game.JSON_Utilities.JSON_SimpleEmitterData pConfig = new Game.JSON_Tuning_Game.JSON_Utilities.JSON_SimpleEmitterData { Delay = 1, TimeToPlay = 5, EmitterID = "Sparks", OffsetFromBuilding = new System.Collections.Generic.List<int> { 0, 0 } };
+            object pEmitter = System.Activator.CreateInstance(typeof(Game.UtilityStructure).GetNestedType("EmitterData", System.Reflection.BindingFlags.NonPublic), pConfig, WorldObjectOrganizer.Get.GetLandmarkBuilding("Mailbox"));
+            System.Func<float, bool> pUpdate = fSeconds => (bool)pEmitter.GetType().GetMethod("Update").Invoke(pEmitter, new object[] { fSeconds });
+
+            Assert.True(pUpdate(1.0f));
+            Assert.True(pUpdate(4.5f));
+            Assert.False(pUpdate(1.0f));
+        }
+
         // A new player past the splash and the tutorial, the field and the silo from the vault's
         // production tab, both built.
         private void BuildFieldAndSilo()
