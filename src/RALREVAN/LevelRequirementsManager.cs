@@ -109,7 +109,8 @@ namespace RALREVAN
         private long CalculateXPRequired(int iLevel, XPRequiredForLevelList lst_iXPRequiredForLevel)
         {
             int iIndex_lastBagiLevel = lst_iXPRequiredForLevel.Count - 1;
-            long Ln_2 = lst_iXPRequiredForLevel[iIndex_lastBagiLevel - 2];
+            // With a single requirement row, the level before level 0 is read as level 0's 0.
+            long Ln_2 = lst_iXPRequiredForLevel[Mathf.Max(0, iIndex_lastBagiLevel - 2)];
             long Ln_1 = lst_iXPRequiredForLevel[iIndex_lastBagiLevel - 1];
             long L_n = lst_iXPRequiredForLevel[iIndex_lastBagiLevel];
             long L_N = default(long);

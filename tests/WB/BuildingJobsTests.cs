@@ -147,6 +147,24 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // A resource whose levels have one requirement row has its next levels extrapolated: 10
+        // to level 1, 30 to level 2 and 60 to level 3.
+        [Fact]
+        public void LevelsPastASingleRequirementRowAreExtrapolated()
+        {
+            LevelRequirementsManager pLevels = new LevelRequirementsManager();
+            pLevels.Initialize(new Dictionary<string, List<Dictionary<string, string>>>
+            {
+                { "Default", new List<Dictionary<string, string>>
+                    {
+                        new Dictionary<string, string> { { "Resource Code", "xp" }, { "Resource Required", "10" } },
+                        new Dictionary<string, string> { { "Resource Code", "sc" }, { "Resource Required", "10" } },
+                    } },
+            });
+            Assert.Equal(60, pLevels.GetExperienceRequiredForLevel(3, "xp"));
+            Assert.Equal(2, pLevels.GetLevelForExperience(35, "sc"));
+        }
+
         // A house from the vault on (12, 4), its build time passed on the game's clock and the
         // player's tap on it that finishes it, then a tap on empty ground.
         private void BuildHouse()
