@@ -165,6 +165,17 @@ namespace Tests.WB
             Assert.Equal(2, pLevels.GetLevelForExperience(35, "sc"));
         }
 
+        // A structure's times of day are kept with its art, to be read by its schedule.
+        [Fact]
+        public void AStructuresTimesOfDayAreKeptWithItsArt()
+        {
+            new Game.WorldObjectFactory();
+            Proto.Structure.StructureData pData = new Proto.Structure.StructureData { TextureSize4X = new Proto.Structure.Vec2(), GridSize = new Proto.Structure.Vec2(), SnapSize = new Proto.Structure.Vec2() };
+            pData.TimesOfDay.Add(new Proto.Structure.TimeOfDay { TimeID = "Dusk", EarliestTime = "18:00:00", LatestTime = "18:00:00" });
+            WorldObjectArtSpec pArtSpec = new WorldObjectArtSpec(pData, "House_01");
+            Assert.Equal(18 * 60 * 60, pArtSpec.TimeIntervalCollection.GetRandomTime("Dusk", new Dictionary<string, int>()));
+        }
+
         // A house from the vault on (12, 4), its build time passed on the game's clock and the
         // player's tap on it that finishes it, then a tap on empty ground.
         private void BuildHouse()

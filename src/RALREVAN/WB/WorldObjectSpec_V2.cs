@@ -310,6 +310,10 @@ namespace RALREVAN.WB
             if( pProtoData.TimesOfDay.Count > 0 )
             {
                 m_pTimeIntervalCollection = new TimeIntervalCollection();
+                foreach( Proto.Structure.TimeOfDay pProtoTimeOfDay in pProtoData.TimesOfDay )
+                {
+                    m_pTimeIntervalCollection.RegisterTime( pProtoTimeOfDay.TimeID, pProtoTimeOfDay.EarliestTime, pProtoTimeOfDay.LatestTime );
+                }
             }
 
             // Create object's asset specs
