@@ -81,9 +81,9 @@ namespace RALREVAN
             if (Landscape != null)
             {
                 m_V3_Landscape = Landscape.V3;
-                // Only runs when Landscape was read; Portrait must then be present too, as its V3
-                // is read without a check.
-                m_V3_Portrait = Portrait.V3;
+                // Only runs when Landscape was read; without a Portrait block, the Landscape
+                // vector serves both orientations.
+                m_V3_Portrait = (Portrait != null) ? Portrait.V3 : m_V3_Landscape;
             }
             else if (ScreenMap != null)
             {

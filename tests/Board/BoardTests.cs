@@ -469,6 +469,24 @@ namespace Tests.Board
             Type(TapAt(RALREVAN.WB.GameUtility.GetWorldObjectCenterGridPosition(pBoard)), "frames 150");
         }
 
+        // A board position given for landscape only holds for portrait too.
+        [Fact]
+        public void AScreenPositionWithOnlyALandscapeBlockServesBothOrientations()
+        {
+            string[] ary_strScreenKeys = RALREVAN.Util.Screen.ScreenKeys;
+            RALREVAN.Util.Screen.ScreenKeys = new[] { "Phone" };
+            try
+            {
+                ScreenVector3 pPosition = new ScreenVector3();
+                pPosition.Deserialize(SimpleJSON.JSON.Parse("{\"Landscape\": {\"ScreenMap\": {\"Phone\": [1, 2, 3]}}}"));
+                Assert.Equal(new Vector3(1, 2, 3), pPosition.V3);
+            }
+            finally
+            {
+                RALREVAN.Util.Screen.ScreenKeys = ary_strScreenKeys;
+            }
+        }
+
         private static long Coins()
         {
             return ResourceManager.Get.GetResourceCount("sc");
