@@ -25,10 +25,11 @@ namespace RALREVAN
 
         private List<List<string>> m_lst_lst_strData = new List<List<string>>();
 
-        public CSVWriter()
+        public CSVWriter() :
+            this(null)
         {
-            // Only this constructor sets the shared instance; the path constructor leaves path and
-            // cursors unset here.
+            // Only this constructor sets the shared instance; it has no path, so WriteFile needs
+            // the path constructor.
             s_instance = this;
         }
 
