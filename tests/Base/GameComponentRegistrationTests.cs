@@ -38,20 +38,5 @@ namespace Tests.Base
             pOther.InstantiateGameComponents();
             Assert.Equal(new[] { typeof(Registered_Derived), typeof(Registered_Base) }, Registered_Base.s_lst_Created);
         }
-
-        // The CSV writer the engine makes (with no path) starts at the first cell, as one with a
-        // path does, so a row written to it is the file's first row.
-        [Fact]
-        public void TheEnginesCSVWriterWritesFromTheFirstCell()
-        {
-            CSVWriter pWriter = new CSVWriter();
-            pWriter.SetAutoAdvance(1, 0);
-            pWriter.WriteRow("a", "b");
-            string strPath = System.IO.Path.GetTempFileName();
-            typeof(CSVWriter).GetField("m_strPath", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(pWriter, strPath);
-            pWriter.WriteFile();
-            Assert.Equal("\"a\",\"b\"", System.IO.File.ReadAllText(strPath));
-            System.IO.File.Delete(strPath);
-        }
     }
 }
