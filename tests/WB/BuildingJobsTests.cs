@@ -147,6 +147,35 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // A resource whose levels have one requirement row has its next levels extrapolated: 10
+        // to level 1, 30 to level 2 and 60 to level 3.
+        [Fact]
+        public void LevelsPastASingleRequirementRowAreExtrapolated()
+        {
+            LevelRequirementsManager pLevels = new LevelRequirementsManager();
+            pLevels.Initialize(new Dictionary<string, List<Dictionary<string, string>>>
+            {
+                { "Default", new List<Dictionary<string, string>>
+                    {
+                        new Dictionary<string, string> { { "Resource Code", "xp" }, { "Resource Required", "10" } },
+                        new Dictionary<string, string> { { "Resource Code", "sc" }, { "Resource Required", "10" } },
+                    } },
+            });
+            Assert.Equal(60, pLevels.GetExperienceRequiredForLevel(3, "xp"));
+            Assert.Equal(2, pLevels.GetLevelForExperience(35, "sc"));
+        }
+
+        // A structure's times of day are kept with its art, to be read by its schedule.
+        [Fact]
+        public void AStructuresTimesOfDayAreKeptWithItsArt()
+        {
+            new Game.WorldObjectFactory();
+            Proto.Structure.StructureData pData = new Proto.Structure.StructureData { TextureSize4X = new Proto.Structure.Vec2(), GridSize = new Proto.Structure.Vec2(), SnapSize = new Proto.Structure.Vec2() };
+            pData.TimesOfDay.Add(new Proto.Structure.TimeOfDay { TimeID = "Dusk", EarliestTime = "18:00:00", LatestTime = "18:00:00" });
+            WorldObjectArtSpec pArtSpec = new WorldObjectArtSpec(pData, "House_01");
+            Assert.Equal(18 * 60 * 60, pArtSpec.TimeIntervalCollection.GetRandomTime("Dusk", new Dictionary<string, int>()));
+        }
+
         // A house from the vault on (12, 4), its build time passed on the game's clock and the
         // player's tap on it that finishes it, then a tap on empty ground.
         private void BuildHouse()
