@@ -141,7 +141,7 @@ namespace Game
 				// Register rewards.
 				foreach (int iLevel in pCardSpec.LevelsAwarded)
 				{
-					var collection = new ResourceCollection(pCardSpec.CardID, 1);
+					var collection = new ResourceCollection(pCardSpec.CardID, pCardSpec.GetAmountAtLevelIndex(pCardSpec.LevelsAwarded.IndexOf(iLevel)));
 					LevelRewardsManager.Get.RegisterRewardForLevel(iLevel, "xp", collection);
 				}
 			}

@@ -372,6 +372,25 @@ namespace Tests.Board
             Assert.Equal(1000 + 200 + 10, Coins());
         }
 
+        // Rule: a card with amounts at its levels puts each level's amount in that level's
+        // rewards: 2 copies at level 3 and 4 at level 5.
+        [Fact]
+        public void ACardsLevelRewardsHoldItsAmountsAtLevels()
+        {
+            StartGame();
+            Dictionary<string, string> dct_strCard = new Dictionary<string, string>
+            {
+                { "ID", "C_Test" }, { "Rarity", "Common" }, { "Card Inventory Type", "Rent" }, { "Card Filter Types", "ALL" },
+                { "Object Ids", "House_01" }, { "Num Levels To Show Before Unlock", "0" }, { "Use Zero Copies On Level Up", "no" },
+                { "Levels Awarded", "3,5" }, { "Amounts At Levels", "2,4" }, { "Object Icon Large", "House_01" },
+            };
+
+            new Game.CardSpecManager().Initialize(new Dictionary<string, List<Dictionary<string, string>>> { { "Default", new List<Dictionary<string, string>> { dct_strCard } } });
+
+            Assert.Equal(2, LevelRewardsManager.Get.GetRewardsForLevelUp(3, "xp").GetResourceCount("C_Test"));
+            Assert.Equal(4, LevelRewardsManager.Get.GetRewardsForLevelUp(5, "xp").GetResourceCount("C_Test"));
+        }
+
         // Job: after the level-up to level 2 the ratings prompt asks for a rating; the player taps
         // its rate button and the store's review page of the app opens.
         [Fact]
