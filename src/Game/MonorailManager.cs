@@ -180,10 +180,15 @@ namespace Game
 
 		private void ResetRoute()
 		{
-			// Without the station there is no start or end point, and the previous route is kept
-			// unchanged.
+			// Without the station there is no start or end point: the tram, stopped where it stands,
+			// is shut down as when the world is left, and the next world start sets it up again.
 			if (m_iStation_StartingMonorailInstance == -1)
+			{
+				if (m_eState != MonorailState.Traveling)
+					HideTramVisuals(WorldObjectOrganizer.Get.GetWorldObjectFromUniqueInstanceID(m_pCurrentDestination.BuildingInstance) as BuildingObject_Game, true);
+				Shutdown();
 				return;
+			}
 			
 			m_lst_pRoute.Clear();
 
@@ -447,8 +452,8 @@ namespace Game
 			// Only the first matching entry is removed. If nothing matches, removing key -1 does
 			// nothing.
 			m_dct_iMonorailInstance_to_iBuildingInstance.Remove(iInstanceID);
-			// Removing the station disables routing until a station is set up again. The station's
-			// ending ID is removed from the dictionary as well.
+			// Removing the station stops the tram until the next world start finds a station. The
+			// station's ending ID is removed from the dictionary as well.
 			if (m_iStation_StartingMonorailInstance == iInstanceID)
 			{
 				m_dct_iMonorailInstance_to_iBuildingInstance.Remove(m_iStation_EndingMonorailInstance);
