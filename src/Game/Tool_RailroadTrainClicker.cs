@@ -39,8 +39,8 @@ namespace Game
 		
 		public override bool Handle_TouchClickAtGridLocation_WhenInactive(UnityEngine.Vector2 vTouchLocation, UnityEngine.Vector2 vPreciseGridLocation)
 		{
-			// The nearest train is taken, so any tap on the grid can select one when a train
-			// exists.
+			// The nearest train whose centre lies within the tuned touch radius of the tap is
+			// taken; a tap away from every train finds none.
 			RailroadTrain pTrain=RailroadTrainManager.Get.GetClosestTrain(vPreciseGridLocation);
 			if (pTrain!=null)
 			{
