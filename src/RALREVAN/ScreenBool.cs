@@ -67,12 +67,11 @@ namespace RALREVAN
         {
             base.PostReadOrganize();
 
-            // Only Landscape is checked; when Landscape is given, Portrait must be given too or
-            // this throws.
+            // Without a Portrait child, the Landscape value serves both orientations.
             if (Landscape != null)
             {
                 m_b_Landscape = Landscape.Bool;
-                m_b_Portrait = Portrait.Bool;
+                m_b_Portrait = (Portrait != null) ? Portrait.Bool : m_b_Landscape;
             }
             else
             {

@@ -91,11 +91,11 @@ namespace RALREVAN {
 
             int iScreenKeys = Screen.ScreenKeys.Length;
 
-            // Portrait is read whenever Landscape exists, so both must be given together.
+            // Without a Portrait child, the Landscape value serves both orientations.
             if (Landscape != null)
             {
                 m_f_Landscape = Landscape.Float;
-                m_f_Portrait = Portrait.Float;
+                m_f_Portrait = (Portrait != null) ? Portrait.Float : m_f_Landscape;
             }
             else
             {

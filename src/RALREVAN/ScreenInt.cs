@@ -65,11 +65,11 @@ namespace RALREVAN {
         {
             base.PostReadOrganize();
 
-            // A Landscape child without a Portrait child throws here.
+            // Without a Portrait child, the Landscape value serves both orientations.
             if (Landscape != null)
             {
                 m_iValue_Landscape = Landscape.Int;
-                m_iValue_Portrait = Portrait.Int;
+                m_iValue_Portrait = (Portrait != null) ? Portrait.Int : m_iValue_Landscape;
             }
             else
             {

@@ -90,11 +90,11 @@ namespace RALREVAN {
             base.PostReadOrganize();
 
             int iScreenKeys = Screen.ScreenKeys.Length;
-            // A Landscape child without a matching Portrait child throws here.
+            // Without a Portrait child, the Landscape value serves both orientations.
             if (Landscape != null)
             {
                 m_str_Landscape = Landscape.String;
-                m_str_Portrait = Portrait.String;
+                m_str_Portrait = (Portrait != null) ? Portrait.String : m_str_Landscape;
             }
             else
             {

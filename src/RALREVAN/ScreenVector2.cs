@@ -182,7 +182,8 @@ namespace RALREVAN
             else if (Landscape != null)
             {
                 m_V2_Landscape = Landscape.V2_Landscape;
-                m_V2_Portrait = Portrait.V2_Portrait;
+                // Without a Portrait block, the Landscape vector serves both orientations.
+                m_V2_Portrait = (Portrait != null) ? Portrait.V2_Portrait : m_V2_Landscape;
             }
             else if (TreatmentInfo != null)
             {
