@@ -51,6 +51,26 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // The editor tints every road view it shows: a crosswalk that a road's view took off is
+        // tinted no more. The shipped tuning places no crosswalk; this one lies on the road's
+        // origin.
+        [Fact]
+        public void ARemovedCrosswalkIsNotTintedWithItsRoad()
+        {
+            StartGame();
+            StartPastTheTutorial();
+            RALREVAN.WB2D.JSONData.Get.Tuning_WB2D.Crosswalks.NorthPixelOffset_4x = new float[] { 0, 0 };
+            RALREVAN.WB2D.RoadView_2D pView = (RALREVAN.WB2D.RoadView_2D)WorldObjectOrganizer.Get.Roads[0].BaseView;
+            System.Collections.Generic.List<tk2dSprite> lst_pSprites = new System.Collections.Generic.List<tk2dSprite>(pView.GetParentObject().GetComponentsInChildren<tk2dSprite>(true));
+            pView.CreateCrosswalk(SpecConnections.North, false);
+            tk2dSprite pCrosswalk = System.Array.Find(pView.GetParentObject().GetComponentsInChildren<tk2dSprite>(true), pSprite => !lst_pSprites.Contains(pSprite));
+
+            pView.RemoveCrosswalk(SpecConnections.North);
+            pView.Color = UnityEngine.Color.red;
+
+            Assert.Equal(UnityEngine.Color.white, pCrosswalk.color);
+        }
+
         [Fact]
         public void AGrassBoughtInTheSurfaceModeIsLaidOnACell()
         {

@@ -408,9 +408,9 @@ namespace RALREVAN.WB2D
       // longer touches the destroyed sprite.
       if(m_dct_eConnection_to_pCrosswalkSprite.TryGetValue(eConnection, out pCrosswalk))
       {
+        m_lst_pChildSprites.Remove(pCrosswalk);
         MTLTK2D.SafeDestroy(ref pCrosswalk);
         m_dct_eConnection_to_pCrosswalkSprite.Remove(eConnection);
-        m_lst_pChildSprites.Remove(pCrosswalk);
       }
     }
 
