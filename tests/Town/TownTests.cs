@@ -68,6 +68,24 @@ namespace Tests.Town
             }
         }
 
+        // Job: the town's people wander; once no walkable object is left in the town, a wanderer
+        // finds nowhere to go and stands where it is, and the game goes on.
+        [Fact]
+        public void AWandererWithNowhereToGoStands()
+        {
+            StartTown();
+            Person pWalker = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "Pedestrian_01");
+            foreach (WorldObject_Walkable pWalkable in new List<WorldObject_Walkable>(WorldObjectOrganizer.Get.WalkableWorldObjects))
+                WorldObjectManager.Get.DestroyWorldObject(pWalkable);
+            Vector2 vWalker = pWalker.GridLocation;
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => pWalker.WeightedWander()).Wait(10000), "The wanderer's search for a destination did not end");
+            Type("frames 30");
+
+            Assert.False(pWalker.AI.HasDestination);
+            Assert.Equal(vWalker, pWalker.GridLocation);
+        }
+
         // Job: the park and its jogger are placed from the vault for their costs; the player's
         // tap on the jogger makes it sprint.
         [Fact]

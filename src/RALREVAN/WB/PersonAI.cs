@@ -882,8 +882,14 @@ namespace RALREVAN.WB
             // keep widening possible range until a destination is found
             while ( !WalkableAreaManager.Get.TryGetDestinationWithinDistance( out m_vFinalDestinationLocation, out m_pFinalDestinationWalkableObject, out m_pFinalDestinationPoint, Person.GridLocation, fMaxDistance ) )
             {
-                // Grows the search radius by half each failed try, e.g. 10, 15, 22.5; it never
-                // stops if no destination exists at any distance.
+                // Once the range takes in every distance, no destination exists at any distance,
+                // and the person is left without a path.
+                if ( float.IsPositiveInfinity( fMaxDistance ) )
+                {
+                    return;
+                }
+                // Grows the search radius by half each failed try, e.g. 10, 15, 22.5, until it
+                // reaches infinity.
                 fMaxDistance *= 1.5f;
             }
 
