@@ -155,9 +155,12 @@ namespace RALREVAN.WB
                 UpdatePersonLocationToCarsLastLocation();
             } else {
                 // With no walkable object under the car, the person is set at the car's exact
-                // position.
+                // position on the last walkable object the car was on. The car is destroyed here,
+                // since DestroyAndClearCar would place the person on the walkable object under it.
                 this.Person.SetGridLocation(vCarPosition, bRestored:false);
-                pCurrentWalkableObject = pObject;           
+                SetCurrentWalkableObject(pObject);
+                CarManager.Get.DestroyCar(m_pCar);
+                m_pCar = null;
             }
 
             DestroyAndClearCar();
