@@ -275,7 +275,7 @@ namespace RALREVAN.WB
                     ChangeState(PathLegTypes.NotCloseEnoughToDrive, bImmediateChange:true);
                     this.Person.Show();
                     AddSpecialObjectToReferenceList(pRoadObject);
-                    QueueAction(new PersonAction_Walk(Person, CurrentWalkableObject.GetPointLocation(CurrentNode.ID.id), false));
+                    QueueAction(new PersonAction_Walk(Person, pRoadObject.GetPointLocation(pRoadObject.GetClosestPoint(this.Person.GridLocation).ID.id), false));
                 }
             } else {    
                 this.Person.Show();            
