@@ -119,6 +119,31 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // A doober transaction of two resources, whose second doober the player collects at
+        // once: the transaction ends only when the first doober, still on its way, is gone too.
+        [Fact]
+        public void ADooberTransactionEndsOnlyWhenEachOfItsDoobersIsGone()
+        {
+            StartGame();
+            bool bCompleted = false;
+            ResourceCollection pReward = new ResourceCollection("sc", 5);
+            pReward.AddResourceCount("xp", 5);
+            DooberTransactionManager.Get.CreateDooberTransaction(new DooberTransactionManager.DooberTransactionCreationSpec(pReward, new Vector2(640, 360), 0.1f, null, null, "Default", RALREVAN.TK2D.DooberTransaction.DooberPositionType.Screen),
+                                                                 null, null, ary_pParams => bCompleted = true);
+            Type("frames 5");
+            System.Collections.Generic.List<RALREVAN.TK2D.ResourceDoober> lst_pDoobers = ResourceDooberManager.Get.GetCollectibleResourceDoobersNearScreenPosition(Vector2.zero, float.MaxValue);
+            Assert.Equal(2, lst_pDoobers.Count);
+
+            ResourceDooberManager.Get.CollectDoober(lst_pDoobers[1]);
+            Type("frames 2");
+
+            Assert.True(ResourceDooberManager.Get.IsDooberStillAlive(lst_pDoobers[0]));
+            Assert.False(bCompleted);
+            WaitFor(() => !ResourceDooberManager.Get.IsDooberStillAlive(lst_pDoobers[0]));
+            Type("frames 2");
+            Assert.True(bCompleted);
+        }
+
         [Fact]
         public void TheOrdersXPReachLevel2WhoseMenuPaysItsCoins()
         {

@@ -93,7 +93,7 @@ namespace RALREVAN.TK2D
         /// </summary>
         private IEnumerator BeginVisualTransactionImpl()
         {
-            UnityEngine.Coroutine corDooberPresentation = null;
+            List<UnityEngine.Coroutine> lst_corDooberPresentations = new List<UnityEngine.Coroutine>();
             
             int iCurrentResource = 0;
             foreach (string strCurrentCode in m_pResources.GetResourceCodes())
@@ -125,15 +125,15 @@ namespace RALREVAN.TK2D
                 // May be null if no doober is to be created as indicated by the BehaviorSpec
                 if (pCreatedDoober != null)
                 {
-                    corDooberPresentation = RALREVANEngine.Get.StartCoroutine(this.TrackCoroutine(PresentDooberImpl(pCreatedDoober, iCurrentResource)));
+                    lst_corDooberPresentations.Add(RALREVANEngine.Get.StartCoroutine(this.TrackCoroutine(PresentDooberImpl(pCreatedDoober, iCurrentResource))));
                     yield return new WaitForSeconds(m_fDelayBetweenDoobers);
                 }
                 
                 iCurrentResource++;
             }
             
-            // Only the last started presentation is awaited.
-            if (corDooberPresentation != null)
+            // Every started presentation is awaited, since an earlier doober may outlive a later one.
+            foreach (UnityEngine.Coroutine corDooberPresentation in lst_corDooberPresentations)
             {
                 yield return corDooberPresentation;
             }
