@@ -144,6 +144,22 @@ namespace Tests.WB
             Assert.True(bCompleted);
         }
 
+        // A chunked panel 56 wide of 16-pixel tiles: its top edge's two tiles (32) overshoot the
+        // 24 between its corners, and are stretched so that the top row spans the panel alone.
+        [Fact]
+        public void AChunkedSpritesTopRowSpansItsWidth()
+        {
+            StartGame();
+            System.Collections.Generic.List<string> lst_strTextures = new System.Collections.Generic.List<string> { "Asset" };
+            RALREVAN.TK2D.ChunkedSprite pPanel = new RALREVAN.TK2D.ChunkedSprite(new GameObject("Panel"), null, lst_strTextures, lst_strTextures, lst_strTextures, lst_strTextures, lst_strTextures, lst_strTextures,
+                                                                                 lst_strTextures, lst_strTextures, "Asset", new System.Collections.Generic.List<int> { 255, 255, 255, 255 }, tk2dBaseSprite.Anchor.UpperLeft, 0);
+            pPanel.SetDimensions(new Vector2(56, 56));
+
+            tk2dSprite[] ary_pTopRow = System.Array.FindAll(GameObject.Find("Panel").GetComponentsInChildren<tk2dSprite>(), pSprite => pSprite.transform.localPosition.y == 0);
+            Assert.Equal(4, ary_pTopRow.Length);
+            Assert.Equal(56f, ary_pTopRow.Sum(pSprite => RALREVAN.TK2D.Extensions_MTLTK2D.GetWidth(pSprite)), 3);
+        }
+
         [Fact]
         public void TheOrdersXPReachLevel2WhoseMenuPaysItsCoins()
         {

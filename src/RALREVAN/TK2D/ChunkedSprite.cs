@@ -181,8 +181,8 @@ namespace RALREVAN.TK2D {
                 this.m_pSprite_Center = TK2DFactory.Get.CreateSprite(this.m_strAtlas, this.m_strCenter, this.m_iDepth, this.m_pGameObject_Parent.transform);
                 
             }
-            this.PositionChunks();
             this.ScaleChunks();
+            this.PositionChunks();
         }
 
         /// <summary>
@@ -278,7 +278,15 @@ namespace RALREVAN.TK2D {
 
         private void ResetSpriteScales(List<EdgeSpriteInfo> lst) {
             foreach (EdgeSpriteInfo pSpriteInfo in lst) {
-                pSpriteInfo.pSprite.SetScaleX(1f);
+                pSpriteInfo.pSprite.SetScaleXY(1f);
+            }
+        }
+
+        private void ScaleEdge(List<EdgeSpriteInfo> lst, Dimension eDimension, float fTotalSize, float fDesiredTotalSize) {
+            float fEdgeSize = this.GetTotalSizeOfSprites(lst, eDimension);
+            float fScale = (fEdgeSize - (fTotalSize - fDesiredTotalSize)) / fEdgeSize;
+            foreach (EdgeSpriteInfo pSpriteInfo in lst) {
+                pSpriteInfo.pSprite.SetScaleXY(eDimension == Dimension.Width ? fScale : 1f, eDimension == Dimension.Height ? fScale : 1f);
             }
         }
 
@@ -363,6 +371,13 @@ namespace RALREVAN.TK2D {
             foreach (EdgeSpriteInfo pInfo in m_lst_pSprites_Left) {
                 fHeightForLeft += pInfo.pSprite.GetHeight();
             }
+
+            // Each edge's tiles are stretched along it so that the edge, its corners included,
+            // spans the panel size, as the last tile may overshoot.
+            this.ScaleEdge(this.m_lst_pSprites_Top, Dimension.Width, fWidth, this.m_vDimensions.x);
+            this.ScaleEdge(this.m_lst_pSprites_Right, Dimension.Height, fHeight, this.m_vDimensions.y);
+            this.ScaleEdge(this.m_lst_pSprites_Bottom, Dimension.Width, fWidthForBottom, this.m_vDimensions.x);
+            this.ScaleEdge(this.m_lst_pSprites_Left, Dimension.Height, fHeightForLeft, this.m_vDimensions.y);
 
             // The centre is stretched to the panel size minus the corner sizes, so it fills the
             // area inside the corners. The edge tiles are not used for this.
