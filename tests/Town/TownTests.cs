@@ -265,6 +265,26 @@ namespace Tests.Town
             Assert.True(Menu_Quests.Get.Showing);
         }
 
+        // Job: a quest with a second payable objective (a copy of the park's donation): once the
+        // first is paid, the menu selects the second and its button pays it at once.
+        [Fact]
+        public void AQuestsNextPayableObjectiveIsPaidWithTheButtonItShows()
+        {
+            StartTown();
+            Type(TourToTheQuests);
+            Quest pQuest = QuestManager.Get.GetQuest("Quest_Park");
+            pQuest.Objectives.Add(QuestObjective.CreateQuestObjective(pQuest.Objectives[0].Spec));
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Type("press Menu Quests/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30");
+            PressLast(c_strQuestButton);
+            Assert.True(pQuest.Objectives[0].IsComplete());
+            PressLast(c_strQuestButton);
+
+            Assert.True(pQuest.Objectives[1].IsComplete());
+            Assert.Equal(lSC - 100, ResourceManager.Get.GetResourceCount("sc"));
+        }
+
         // Job: once the tutorial has ended, the HUD's event icon of the restorable landmarks
         // shows, and its press moves the view to the landmark it stands for and opens its
         // restore menu.

@@ -453,13 +453,12 @@ namespace RALREVAN.WB
                 QuestManager.Get.Notify_QuestObjectivePaid(m_pQuest, pQuestObjective);
 
 
+                // This runs before the rebuild, so it removes only the paid objective's button.
+                DestroyPayableButton();
+
                 // Refresh rebuilds the whole menu, reselecting the first objective that is not
                 // complete and showing Finish if none is left.
                 Refresh();
-
-                // This runs after the rebuild, so it removes any Payable button that the rebuilt
-                // menu just made.
-                DestroyPayableButton();
             }
 
             TutorialArrowManager.Get.Notify_TutorialArrowContext("TapButton_QuestDetails_Payable");
