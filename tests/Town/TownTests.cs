@@ -68,6 +68,24 @@ namespace Tests.Town
             }
         }
 
+        // Job: the town's people wander; once no walkable object is left in the town, a wanderer
+        // finds nowhere to go and stands where it is, and the game goes on.
+        [Fact]
+        public void AWandererWithNowhereToGoStands()
+        {
+            StartTown();
+            Person pWalker = PersonManager.Get.AllPersons.Find(pPerson => pPerson.Spec.UniquePersonID == "Pedestrian_01");
+            foreach (WorldObject_Walkable pWalkable in new List<WorldObject_Walkable>(WorldObjectOrganizer.Get.WalkableWorldObjects))
+                WorldObjectManager.Get.DestroyWorldObject(pWalkable);
+            Vector2 vWalker = pWalker.GridLocation;
+
+            Assert.True(System.Threading.Tasks.Task.Run(() => pWalker.WeightedWander()).Wait(10000), "The wanderer's search for a destination did not end");
+            Type("frames 30");
+
+            Assert.False(pWalker.AI.HasDestination);
+            Assert.Equal(vWalker, pWalker.GridLocation);
+        }
+
         // Job: the park and its jogger are placed from the vault for their costs; the player's
         // tap on the jogger makes it sprint.
         [Fact]
@@ -263,6 +281,26 @@ namespace Tests.Town
             Assert.Equal(lHC + 5, ResourceManager.Get.GetResourceCount("hc"));
             Assert.False(Menu_QuestDetails.Get.Showing);
             Assert.True(Menu_Quests.Get.Showing);
+        }
+
+        // Job: a quest with a second payable objective (a copy of the park's donation): once the
+        // first is paid, the menu selects the second and its button pays it at once.
+        [Fact]
+        public void AQuestsNextPayableObjectiveIsPaidWithTheButtonItShows()
+        {
+            StartTown();
+            Type(TourToTheQuests);
+            Quest pQuest = QuestManager.Get.GetQuest("Quest_Park");
+            pQuest.Objectives.Add(QuestObjective.CreateQuestObjective(pQuest.Objectives[0].Spec));
+            long lSC = ResourceManager.Get.GetResourceCount("sc");
+
+            Type("press Menu Quests/Scale Parent/Position Offset Parent/Position Parent/ScrollableMenu/ScrollableArea ScrollableArea/Background", "frames 30");
+            PressLast(c_strQuestButton);
+            Assert.True(pQuest.Objectives[0].IsComplete());
+            PressLast(c_strQuestButton);
+
+            Assert.True(pQuest.Objectives[1].IsComplete());
+            Assert.Equal(lSC - 100, ResourceManager.Get.GetResourceCount("sc"));
         }
 
         // Job: once the tutorial has ended, the HUD's event icon of the restorable landmarks

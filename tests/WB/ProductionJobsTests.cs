@@ -119,6 +119,47 @@ namespace Tests.WB
             Assert.DoesNotContain("Error:", m_pLog.ToString());
         }
 
+        // A doober transaction of two resources, whose second doober the player collects at
+        // once: the transaction ends only when the first doober, still on its way, is gone too.
+        [Fact]
+        public void ADooberTransactionEndsOnlyWhenEachOfItsDoobersIsGone()
+        {
+            StartGame();
+            bool bCompleted = false;
+            ResourceCollection pReward = new ResourceCollection("sc", 5);
+            pReward.AddResourceCount("xp", 5);
+            DooberTransactionManager.Get.CreateDooberTransaction(new DooberTransactionManager.DooberTransactionCreationSpec(pReward, new Vector2(640, 360), 0.1f, null, null, "Default", RALREVAN.TK2D.DooberTransaction.DooberPositionType.Screen),
+                                                                 null, null, ary_pParams => bCompleted = true);
+            Type("frames 5");
+            System.Collections.Generic.List<RALREVAN.TK2D.ResourceDoober> lst_pDoobers = ResourceDooberManager.Get.GetCollectibleResourceDoobersNearScreenPosition(Vector2.zero, float.MaxValue);
+            Assert.Equal(2, lst_pDoobers.Count);
+
+            ResourceDooberManager.Get.CollectDoober(lst_pDoobers[1]);
+            Type("frames 2");
+
+            Assert.True(ResourceDooberManager.Get.IsDooberStillAlive(lst_pDoobers[0]));
+            Assert.False(bCompleted);
+            WaitFor(() => !ResourceDooberManager.Get.IsDooberStillAlive(lst_pDoobers[0]));
+            Type("frames 2");
+            Assert.True(bCompleted);
+        }
+
+        // A chunked panel 56 wide of 16-pixel tiles: its top edge's two tiles (32) overshoot the
+        // 24 between its corners, and are stretched so that the top row spans the panel alone.
+        [Fact]
+        public void AChunkedSpritesTopRowSpansItsWidth()
+        {
+            StartGame();
+            System.Collections.Generic.List<string> lst_strTextures = new System.Collections.Generic.List<string> { "Asset" };
+            RALREVAN.TK2D.ChunkedSprite pPanel = new RALREVAN.TK2D.ChunkedSprite(new GameObject("Panel"), null, lst_strTextures, lst_strTextures, lst_strTextures, lst_strTextures, lst_strTextures, lst_strTextures,
+                                                                                 lst_strTextures, lst_strTextures, "Asset", new System.Collections.Generic.List<int> { 255, 255, 255, 255 }, tk2dBaseSprite.Anchor.UpperLeft, 0);
+            pPanel.SetDimensions(new Vector2(56, 56));
+
+            tk2dSprite[] ary_pTopRow = System.Array.FindAll(GameObject.Find("Panel").GetComponentsInChildren<tk2dSprite>(), pSprite => pSprite.transform.localPosition.y == 0);
+            Assert.Equal(4, ary_pTopRow.Length);
+            Assert.Equal(56f, ary_pTopRow.Sum(pSprite => RALREVAN.TK2D.Extensions_MTLTK2D.GetWidth(pSprite)), 3);
+        }
+
         [Fact]
         public void TheOrdersXPReachLevel2WhoseMenuPaysItsCoins()
         {

@@ -155,9 +155,12 @@ namespace RALREVAN.WB
                 UpdatePersonLocationToCarsLastLocation();
             } else {
                 // With no walkable object under the car, the person is set at the car's exact
-                // position.
+                // position on the last walkable object the car was on. The car is destroyed here,
+                // since DestroyAndClearCar would place the person on the walkable object under it.
                 this.Person.SetGridLocation(vCarPosition, bRestored:false);
-                pCurrentWalkableObject = pObject;           
+                SetCurrentWalkableObject(pObject);
+                CarManager.Get.DestroyCar(m_pCar);
+                m_pCar = null;
             }
 
             DestroyAndClearCar();
@@ -272,7 +275,7 @@ namespace RALREVAN.WB
                     ChangeState(PathLegTypes.NotCloseEnoughToDrive, bImmediateChange:true);
                     this.Person.Show();
                     AddSpecialObjectToReferenceList(pRoadObject);
-                    QueueAction(new PersonAction_Walk(Person, CurrentWalkableObject.GetPointLocation(CurrentNode.ID.id), false));
+                    QueueAction(new PersonAction_Walk(Person, pRoadObject.GetPointLocation(pRoadObject.GetClosestPoint(this.Person.GridLocation).ID.id), false));
                 }
             } else {    
                 this.Person.Show();            
